@@ -1,0 +1,69 @@
+using System;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using Quanotra.Account.Libcreact;
+using Quanotra.Account.Model;
+using Quanotra.Account.OAuth;
+using Quanotra.Account.OAuthV2;
+using Quanotra.Configuration.Model;
+using Newtonsoft.Json;
+using IConfiguration = Quanotra.Configuration.Model.IConfiguration;
+using Header = Quanotra.Account.OAuth.Header;
+
+namespace Quanotra.Bucket.HttpClient
+{
+    public class HttpClientGenerator
+    {
+        public System.Net.Http.HttpClient client;
+        public HttpClientGenerator()
+        {
+            // No proxy is used, not even the system default; requests go direct.
+            var httpHandler = new HttpClientHandler()
+            {
+                UseProxy = false,
+                Proxy = null,
+            };
+            client = new System.Net.Http.HttpClient(httpHandler);
+        }
+
+        /// <summary>
+        /// Every call changes the one shared client; headers added here stay for all later
+        /// requests.
+        /// </summary>
+        public System.Net.Http.HttpClient GetHttpClient(Guid machineId, IAccountManager accountManager, IConfiguration configuration)
+        {
+            var serialized = configuration.Serialize();
+
+            switch (configuration.Auth)
+            {
+                case AuthType.HASH:
+                    // The cast must match the configured auth type or it throws
+                    // InvalidCastException.
+                    var headerHASH = (Quanotra.Account.Libcreact.Header)accountManager.GetHeaderValue();
+                    client.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", headerHASH.Authentication);
+                    break;
+                case AuthType.AUTH:
+                    var headerAUTH = (Header)accountManager.GetHeaderValue();
+
+                    client.DefaultRequestHeaders.TryAddWithoutValidation("x-quanotra-sync-serverids", JsonConvert.SerializeObject(headerAUTH.ServerIds));
+                    client.DefaultRequestHeaders.TryAddWithoutValidation("x-quanotra-sync-refresh-token", headerAUTH.RefreshToken);
+                    client.DefaultRequestHeaders.TryAddWithoutValidation("x-quanotra-sync-account", headerAUTH.Credential);
+                    client.DefaultRequestHeaders.TryAddWithoutValidation("x-quanotra-sync-access-token", headerAUTH.AccessToken);
+                    break;
+                case AuthType.GAUTH:
+                    var headerGAUTH = (Quanotra.Account.OAuthV2.Header)accountManager.GetHeaderValue();
+                    client.DefaultRequestHeaders.TryAddWithoutValidation("x-quanotra-sync-access-token", headerGAUTH.AccessToken);
+                    break;
+            }
+
+            // Add, unlike TryAddWithoutValidation, throws if the value is not a legal header
+            // value.
+            client.DefaultRequestHeaders.Add("x-quanotra-sync-config", serialized);
+            client.DefaultRequestHeaders.TryAddWithoutValidation("x-quanotra-sync-machineid", machineId.ToString());
+            // 30000 seconds is 8 h 20 min; HttpClient refuses this change after its first request.
+            client.Timeout = TimeSpan.FromSeconds(30000);
+
+            return client;
+        }
+    }
+}

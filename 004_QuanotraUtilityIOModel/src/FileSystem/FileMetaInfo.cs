@@ -1,0 +1,23 @@
+using System;
+
+namespace Quanotra.Utility.IO.Model.FileSystem
+{
+	/// <summary>
+	/// Immutable snapshot of a file's size, attribute text and timestamps.
+	/// </summary>
+	public class FileMetaInfo
+	{
+		public FileMetaInfo(long size, string attributes, DateTime createDate, DateTime updateTime)
+		{
+			this.Size = size;
+			this.Attributes = attributes;
+			this.CreateDate = createDate;
+			this.UpdateTime = updateTime;
+		}
+
+		public long Size { get; }
+		public string Attributes { get; }
+		public DateTime CreateDate { get; }
+		public DateTime UpdateTime { get; }
+	}
+}

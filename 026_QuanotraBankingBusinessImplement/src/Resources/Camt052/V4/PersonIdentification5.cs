@@ -1,0 +1,24 @@
+namespace Quanotra.Banking.Business.Implementation.Resources.Camt052.V4 {
+    using System.Xml.Serialization;
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.6.81.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="urn:iso:std:iso:20022:tech:xsd:camt.052.001.04")]
+    public class PersonIdentification5 {
+        
+        private DateAndPlaceOfBirth dtAndPlcOfBirthField;
+
+        private GenericPersonIdentification1[] othrField;
+
+        public DateAndPlaceOfBirth DtAndPlcOfBirth {
+            get { return this.dtAndPlcOfBirthField; }
+            set { this.dtAndPlcOfBirthField = value; }
+        }
+
+        [System.Xml.Serialization.XmlElementAttribute("Othr")]
+        public GenericPersonIdentification1[] Othr {
+            get { return this.othrField; }
+            set { this.othrField = value; }
+        }
+    }
+}

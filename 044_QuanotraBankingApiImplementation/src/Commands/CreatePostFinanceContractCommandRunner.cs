@@ -1,0 +1,62 @@
+using System;
+using System.Threading.Tasks;
+
+using Quanotra.Banking.Api.Exceptions;
+using Quanotra.Banking.Base;
+using Quanotra.Banking.Engine;
+using Quanotra.Banking.Engine.Account;
+using Quanotra.Banking.Model.Account;
+using Quanotra.Banking.Model.Account.Factories;
+
+namespace Quanotra.Banking.Api.Implementation.Commands
+{
+	/// <summary>
+	/// This class implements and run the CreatePostFinanceContractCommand command
+	/// </summary>
+	internal class CreatePostFinanceContractCommandRunner : CommandRunner<CreatePostFinanceContractCommand>
+	{
+		/// <summary>
+		/// Run the command
+		/// </summary>
+		public override async Task Run()
+		{			
+			this.CreateContract ();
+			
+			// The contract is created synchronously; this only satisfies the async signature and
+			// adds no real awaiting.
+			await Task.FromResult (true);
+		}
+
+		private void CreateContract()
+		{
+			var contractEngine = EngineProvider.Get<ITransmissionContractEngine>();
+			var factory = InterfaceProvider.Provide<ITransmissionContractFactory>();
+
+			// Repeated here because the runner can be reached without Check having rejected a
+			// blank number.
+			if (string.IsNullOrWhiteSpace (this.Command.EFinanceNumber))
+			{
+				throw new CredentialsException ("Missing E-Finance number");
+			}
+
+			// The display name combines number and user when a user is given, e.g. number 12345
+			// with user anna gives "12345 (anna)".
+			var name = string.IsNullOrWhiteSpace (this.Command.UserId) ? this.Command.EFinanceNumber : $"{this.Command.EFinanceNumber} ({this.Command.UserId})";
+
+			ITransmissionContract contract = null;
+
+			// The mobile flag decides the contract type, which later login commands cast to, so it
+			// must match the login path used.
+			if (this.Command.IsMobile)
+			{
+				contract = factory.CreatePostFinanceMobileId (this.Command.ContractId, this.Command.BankId, name, this.Command.EFinanceNumber, this.Command.UserId);
+			}
+			else
+			{
+				contract = factory.CreatePostFinanceEFinance (this.Command.ContractId, this.Command.BankId, name, this.Command.EFinanceNumber, this.Command.UserId);
+			}
+
+			contractEngine.CreateContract (this.Command.UserConfig, contract);
+		}
+	}
+}

@@ -1,0 +1,55 @@
+using System;
+using System.Threading.Tasks;
+
+using Quanotra.Banking.Api.Implementation.Responses;
+using Quanotra.Banking.Base;
+using Quanotra.Banking.Engine;
+using Quanotra.Banking.Engine.Account;
+using Quanotra.Banking.Model.Account;
+using Quanotra.Banking.Transmission.Exceptions;
+using Quanotra.Banking.Transmission.Login;
+using Quanotra.Banking.Transmission.PostFinance;
+
+namespace Quanotra.Banking.Api.Implementation.Commands
+{
+	/// <summary>
+	/// This class implements and run the LoginPostFinancePasscodeCommand command
+	/// </summary>
+	internal class LoginPostFinancePasscodeCommandRunner : CommandRunner<LoginPostFinancePasscodeCommand>
+	{
+		/// <summary>
+		/// Run the command
+		/// </summary>
+		public override async Task Run()
+		{			
+			await this.LoginB ();
+		}
+
+		private async Task LoginB()
+		{
+			var signer = InterfaceProvider.Provide<IPostFinanceSigner>();
+			var contractEngine = EngineProvider.Get<ITransmissionContractEngine>();
+
+			try
+			{
+				// The challenge must be the one dispatched by the first login phase for this
+				// contract.
+				var session = await signer.LoginPhase2 (this.Command.UserConfig, this.Command.Challenge, this.Command.Passcode, this.Token);
+				
+				// The session is saved only after a successful second phase; failures below leave
+				// any previous session untouched.
+				contractEngine.SaveSession (this.Command.UserConfig, this.Command.ContractId, session);
+			}
+			catch (LoginException)
+			{
+				Logger.WriteLine (this.Command.UserConfig, "Api::CommandProcessor - The passcode is incorrect");
+				this.DispatchWarning (Responses.Enumerations.WarningCode.WrongIdentity, "The passcode is incorrect");
+			}
+			catch (SessionExpiredException)
+			{
+				Logger.WriteLine (this.Command.UserConfig, "Api::CommandProcessor - The session has expired");
+				this.DispatchWarning (Responses.Enumerations.WarningCode.SessionExpired, "The session has expired");
+			}
+		}
+	}
+}

@@ -1,0 +1,17 @@
+namespace Quanotra.Banking.Api.Implementation.Commands
+{
+	using Quanotra.Banking.Api.Records;
+
+	/// <summary>
+	/// Run the MigrateCommand.
+	/// </summary>
+	internal class MigrateCommandRunner : CommandRunner<MigrateCommand>
+	{
+		/// <summary>
+		/// Does nothing; running this command has no effect.
+		/// </summary>
+		public override void Run()
+		{
+		}
+	}
+}

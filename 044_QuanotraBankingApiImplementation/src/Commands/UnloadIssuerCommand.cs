@@ -1,0 +1,24 @@
+using System;
+using Quanotra.Banking.Api.Commands;
+using Quanotra.Banking.Base.Config;
+
+namespace Quanotra.Banking.Api.Implementation.Commands
+{
+    /// <summary>
+    /// Command with no parameters that uses CommandType.Unload.
+    /// </summary>
+    internal sealed class UnloadIssuerCommand : Command
+    {
+        public UnloadIssuerCommand(Guid identification, IUserConfig userConfig, IContext context)
+            : base(identification, userConfig, context, CommandType.Unload)
+        {
+        }
+
+        /// <summary>
+        /// Empty override: base.Check is not called.
+        /// </summary>
+        public override void Check()
+        {
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using Quanotra.Banking.Model.Account;
+using Quanotra.Banking.Transmission.Implementation.Login;
+
+namespace Quanotra.Banking.Transmission.Implementation.PostFinance
+{
+    /// <summary>
+    /// Session for the Tcp contract type; SessionId is sent as p_sess_id with every later request.
+    /// </summary>
+    internal class PostFinanceLoginSession : LoginSession
+    {
+        public PostFinanceLoginSession(string sessionId) : base(ContractType.Tcp)
+        {
+            this.SessionId = sessionId;
+        }
+
+        public string SessionId { get; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Quanotra.Banking.Model.Payment
+{
+    /// <summary>
+    /// Payment information together with its transmission state.
+    /// </summary>
+    public interface IPaymentTransmissionInfo : IPaymentInfo
+    {
+        TransmissionStatus? TransmissionStatus { get; }
+    }
+}

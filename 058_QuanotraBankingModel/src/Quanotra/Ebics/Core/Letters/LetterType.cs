@@ -1,0 +1,11 @@
+namespace Quanotra.Ebics.Core.Letters
+{
+	/// <summary>
+	/// The value passed to GenerateInitializationLetters to pick the letter format.
+	/// </summary>
+	public enum LetterType
+	{
+		Json,
+		Text
+	}
+}

@@ -1,0 +1,10 @@
+namespace Quanotra.Ebics.Interfaces
+{
+	public interface IKeyStore
+	{
+		/// <summary>
+		/// Opaque bytes; IEbicsClient.IsPasswordCorrect checks a password against them.
+		/// </summary>
+		byte[] Store { get; }
+	}
+}

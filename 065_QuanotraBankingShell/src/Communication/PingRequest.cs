@@ -1,0 +1,14 @@
+using Newtonsoft.Json;
+
+namespace Quanotra.Banking.Shell.Communication
+{
+    class PingRequest
+    {
+        public PingRequest(string url)
+        {
+            this.Url = url;
+        }
+
+        public string Url { get; }
+    }
+}

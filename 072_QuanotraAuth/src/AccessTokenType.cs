@@ -1,0 +1,8 @@
+namespace Quanotra.Auth;
+
+/// <summary>
+/// Bearer is the only token type.
+/// </summary>
+public enum AccessTokenType {
+    Bearer
+}

@@ -1,0 +1,24 @@
+using Quanotra.ComponentModel;
+
+namespace Quanotra.Brirelio.Engine.Case
+{
+	/// <summary>
+	/// States of a transmission case, in order.
+	/// </summary>
+	public enum CaseState
+	{
+		InitialState,
+		EivFileGenerated,
+		DataSent,
+		DataProcessing,
+		/// <summary>
+		/// Extra tag mapping for DataUploaded; the meaning of its text is defined by RTag.
+		/// </summary>
+		[RTag ("-1:UploadJobFinished; DataUploaded")]
+		DataUploaded,
+		DataReleased,
+		DataDownloaded,
+		DataIntegrated,
+		FinalState,
+	}
+}

@@ -1,0 +1,10 @@
+namespace Quanotra.Brirelio.Engine.Case
+{
+	public enum CaseType
+	{
+		EivDeclarationCase,
+		OneWayPivDeclarationCase,
+		TwoWayPivDeclarationCase,
+		TwoWayPivSynchronizationCase
+	}
+}

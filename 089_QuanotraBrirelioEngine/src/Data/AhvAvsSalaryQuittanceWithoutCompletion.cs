@@ -1,0 +1,13 @@
+using Quanotra.Brirelio.Model;
+
+namespace Quanotra.Brirelio.Engine.Data
+{
+	public class AhvAvsSalaryQuittanceWithoutCompletion
+		: SalaryQuittanceWithoutCompletion
+	{
+		public AhvAvsSalaryQuittanceWithoutCompletion(INotificationsGroup notifications, AhvAvs institution)
+			: base (notifications, institution)
+		{
+		}
+	}
+}

@@ -1,0 +1,29 @@
+using Quanotra.Brirelio.Model;
+
+namespace Quanotra.Brirelio.Engine.Data
+{
+	/// <summary>
+	/// A success result that carries only the institution, for a quittance that still needs
+	/// completion.
+	/// </summary>
+	public class SalaryQuittanceWithCompletion
+		: SalaryResultSuccess
+	{
+		public SalaryQuittanceWithCompletion(Quanotra.Brirelio.Model.INotificationsGroup notifications, Institution institution)
+			: base (notifications)
+		{
+			this.institution = institution;
+		}
+
+		public Institution Institution
+		{
+			get
+			{
+				return this.institution;
+			}
+		}
+
+
+		private readonly Institution institution;
+	}
+}

@@ -1,0 +1,68 @@
+using System;
+using System.Xml.Linq;
+
+namespace Quanotra.Brirelio.Model
+{
+	/// <summary>
+	/// The copy constructor keeps the source's version and writes the three numbers under the new
+	/// root tag.
+	/// </summary>
+	public abstract class AhvAvsInfo : ReceiverInfo, IAhvAvsInfo
+	{
+		public AhvAvsInfo(SdTag tag, AhvAvsInfo info) : base(info.Version, tag)
+		{
+			this.AkCcBranchNumber = info.AkCcBranchNumber;
+			this.AkCcCustomerNumber = info.AkCcCustomerNumber;
+			this.AkCcSubNumber = info.AkCcSubNumber;
+		}
+		
+		public AhvAvsInfo(XElement element) : base(element)
+		{ }
+
+		public AhvAvsInfo(XElement element, BrirelioVersion version) : base(element, version)
+		{ }
+
+		public string AkCcBranchNumber
+		{
+			get { return (string)Element(SdTag.SD_TG_CO_AKCCBRANCHNO); }
+			private set { SetValue(SdTag.SD_TG_CO_AKCCBRANCHNO, value); }
+		}
+
+		public string AkCcCustomerNumber
+		{
+			get { return (string)Element(SdTag.SD_TG_CO_AKCCCUSTNO); }
+			private set { SetValue(SdTag.SD_TG_CO_AKCCCUSTNO, value); }
+		}
+
+		public string AkCcSubNumber
+		{
+			get { return (string)Element(SdTag.SD_TG_CO_AKCCSUBNO); }
+			private set { SetValue(SdTag.SD_TG_CO_AKCCSUBNO, value); }
+		}
+
+		public override string InstanceName
+		{
+			// The branch number names the instance; it is null when the element is absent.
+			get { return this.AkCcBranchNumber; }
+		}
+
+		public override DomainId DomainId
+		{
+			get { return DomainId.AhvAvs; }
+		}
+
+		/// <summary>
+		/// Write order of the child elements; the comment comes last.
+		/// </summary>
+		protected override System.Collections.Generic.IEnumerable<SdTag> OrderedSdTags
+		{
+			get
+			{
+				yield return SdTag.SD_TG_CO_AKCCBRANCHNO;
+				yield return SdTag.SD_TG_CO_AKCCCUSTNO;
+				yield return SdTag.SD_TG_CO_AKCCSUBNO;
+				yield return SdTag.SD_TG_CO_COMPANYCOMMENT;
+			}
+		}
+	}
+}

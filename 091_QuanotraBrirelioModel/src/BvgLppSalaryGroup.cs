@@ -1,0 +1,92 @@
+using System.Linq;
+using System.Xml.Linq;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace Quanotra.Brirelio.Model
+{
+	/// <summary>
+	/// Pension-fund group. Period salaries (Eck20) are counted only from v40 on; older versions
+	/// expose salaries only.
+	/// </summary>
+	public class BvgLppSalaryGroup : CustomerSalaryGroup, IInsuranceSalaryGroup
+	{
+		public BvgLppSalaryGroup(XElement element)
+			: base (element)
+		{
+		}
+
+		public BvgLppSalaryGroup(XElement element, BrirelioVersion version)
+			: base (element, version)
+		{
+		}
+
+		public IEnumerable<BvgLppSalary> BvgLppSalary
+		{
+			get
+			{
+				return from element in this.Elements (SdTag.Eck22) select new BvgLppSalary (element, this.Version);
+			}
+		}
+
+		public IEnumerable<BvgLppPeriodSalary> BvgLppPeriodSalary
+		{
+			get
+			{
+				return from element in this.Elements (SdTag.Eck20) select new BvgLppPeriodSalary (element, this.Version);
+			}
+		}
+
+		public override DomainId DomainId
+		{
+			get
+			{
+				return DomainId.BvgLpp;
+			}
+		}
+
+		protected override System.Collections.Generic.IEnumerable<SdTag> AllowedSdRootTags
+		{
+			get
+			{
+				yield return SdTag.Eck21;
+			}
+		}
+
+		/// <summary>
+		/// The order of tags matters: Eck22 comes first, and Eck20 is allowed only from v40 on, so
+		/// earlier documents reject period salaries.
+		/// </summary>
+		protected override IEnumerable<SdTag> OrderedSdTags
+		{
+			get
+			{
+				yield return SdTag.Eck22;
+				
+				if (this.Version >= BrirelioVersion.v40)
+				{
+					yield return SdTag.Eck20;
+				}
+			}
+		}
+
+		protected override IEnumerable<ISalary> Salaries
+		{
+            get
+            {
+				// Plain salaries come first, then period salaries, keeping the same order as
+				// OrderedSdTags.
+				IEnumerable<ISalary> salaries = this.BvgLppSalary.AsEnumerable<ISalary>();
+
+                if (this.Version >= BrirelioVersion.v40)
+                {
+					// Below v40, any Eck20 elements are left out of the enumeration even though
+					// the BvgLppPeriodSalary property still reads them.
+					salaries = salaries.Concat(this.BvgLppPeriodSalary);
+				}
+				
+				return salaries;
+			}
+		}
+	}
+}

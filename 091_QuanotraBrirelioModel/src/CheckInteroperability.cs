@@ -1,0 +1,189 @@
+using Quanotra;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Xml.Linq;
+
+namespace Quanotra.Brirelio.Model
+{
+    /// <summary>
+    /// CheckInteroperability
+    /// 
+    /// STestTypes.xsd:
+    /// [element] CheckInteroperability
+    /// 
+    /// DOC:
+    /// Interoperability Request
+    /// </summary>
+    public class CheckInteroperability : SdService
+    {
+        /// <summary>
+        /// The optional arguments are always written through the setters, so any argument left at
+        /// null is passed on as null rather than keeping the loaded value.
+        /// </summary>
+        public static CheckInteroperability Load(string uri, string umlautString = null, decimal? firstOperand = null, decimal? secondOperand = null, DateTime? systemDateTime = null, string monitoringId = null)
+        {
+            var doc = XDocument.Load(uri);
+            return new CheckInteroperability(doc, umlautString, firstOperand, secondOperand, systemDateTime, monitoringId);
+        }
+
+        public static CheckInteroperability Load(TextReader textReader, string umlautString = null, decimal? firstOperand = null, decimal? secondOperand = null, DateTime? systemDateTime = null, string monitoringId = null)
+        {
+            var doc = XDocument.Load(textReader);
+            return new CheckInteroperability(doc, umlautString, firstOperand, secondOperand, systemDateTime, monitoringId);
+        }
+
+        public static CheckInteroperability Parse(string text, string umlautString = null, decimal? firstOperand = null, decimal? secondOperand = null, DateTime? systemDateTime = null, string monitoringId = null)
+        {
+            var doc = XDocument.Parse(text);
+            return new CheckInteroperability(doc, umlautString, firstOperand, secondOperand, systemDateTime, monitoringId);
+        }
+
+        public CheckInteroperability(BrirelioVersion version, string umlautString = null, decimal? firstOperand = null, decimal? secondOperand = null, DateTime? systemDateTime = null, string monitoringId = null)
+            : base(version, SdstTag.CheckInteroperability)
+        {
+            this.UmlautString = umlautString;
+            this.FirstOperand = firstOperand;
+            this.SecondOperand = secondOperand;
+            this.SystemDateTime = systemDateTime;
+            this.MonitoringId = monitoringId;
+        }
+
+        /// <summary>
+        /// Wraps the existing document and then applies the five values, which means loaded values
+        /// are replaced by the arguments, nulls included.
+        /// </summary>
+        public CheckInteroperability(XDocument document, string umlautString = null, decimal? firstOperand = null, decimal? secondOperand = null, DateTime? systemDateTime = null, string monitoringId = null)
+            : base(document)
+        {
+            this.UmlautString = umlautString;
+            this.FirstOperand = firstOperand;
+            this.SecondOperand = secondOperand;
+            this.SystemDateTime = systemDateTime;
+            this.MonitoringId = monitoringId;
+        }
+
+        public CheckInteroperability(XDocument document, BrirelioVersion version, string umlautString = null, decimal? firstOperand = null, decimal? secondOperand = null, DateTime? systemDateTime = null, string monitoringId = null)
+            : base(document, version)
+        {
+            this.UmlautString = umlautString;
+            this.FirstOperand = firstOperand;
+            this.SecondOperand = secondOperand;
+            this.SystemDateTime = systemDateTime;
+            this.MonitoringId = monitoringId;
+        }
+
+        public override Func<XDocument, SdService> Factory
+        {
+            get { return (doc) => new CheckInteroperability(doc); }
+        }
+
+        /// <summary>
+        /// 
+        /// SDkTranslate: UmlautString
+        /// </summary>
+        public string UmlautString
+        {
+            get { return (string)this.Element(SdstTag.CheckInteroperabilityUmlautString); }
+            private set { this.SetValue(SdstTag.CheckInteroperabilityUmlautString, value); }
+        }
+
+        public decimal? FirstOperand
+        {
+            get { return (decimal?)this.Element(SdstTag.CheckInteroperabilityFirstOperand); }
+            private set { this.SetValue(SdstTag.CheckInteroperabilityFirstOperand, value); }
+        }
+
+        public decimal? SecondOperand
+        {
+            get { return (decimal?)this.Element(SdstTag.CheckInteroperabilitySecondOperand); }
+            private set { this.SetValue(SdstTag.CheckInteroperabilitySecondOperand, value); }
+        }
+
+        public DateTime? SystemDateTime
+        {
+            get { return (DateTime?)this.Element(SdstTag.CheckInteroperabilitySystemDateTime); }
+            private set { this.SetValue(SdstTag.CheckInteroperabilitySystemDateTime, value); }
+        }
+
+        public string MonitoringId
+        {
+            get { return (string)this.Element(SdstTag.CheckInteroperabilityMonitoringId); }
+            private set { this.SetValue(SdstTag.CheckInteroperabilityMonitoringId, value); }
+        }
+
+        /// <summary>
+        /// Returns this unchanged when no argument differs from the current value; otherwise it
+        /// clones the document and sets all five values on the clone, nulls included, so the
+        /// original is never modified.
+        /// </summary>
+        public CheckInteroperability With(string umlautString = null, decimal? firstOperand = null, decimal? secondOperand = null, DateTime? systemDateTime = null, string monitoringId = null)
+        {
+            if (WillCauseChange(this.UmlautString, umlautString) || WillCauseChange(this.FirstOperand, firstOperand) || WillCauseChange(this.SecondOperand, secondOperand) || WillCauseChange(this.SystemDateTime, systemDateTime) || WillCauseChange(this.MonitoringId, monitoringId))
+            {
+                var clone = this.Clone();
+                clone.UmlautString = umlautString;
+                clone.FirstOperand = firstOperand;
+                clone.SecondOperand = secondOperand;
+                clone.SystemDateTime = systemDateTime;
+                clone.MonitoringId = monitoringId;
+                return clone;
+            }
+            else
+            {
+                return this;
+            }
+        }
+
+        /// <summary>
+        /// Mutates in place and overwrites all five values; an omitted argument becomes null.
+        /// </summary>
+        public CheckInteroperability Modify(string umlautString = null, decimal? firstOperand = null, decimal? secondOperand = null, DateTime? systemDateTime = null, string monitoringId = null)
+        {
+            this.UmlautString = umlautString;
+            this.FirstOperand = firstOperand;
+            this.SecondOperand = secondOperand;
+            this.SystemDateTime = systemDateTime;
+            this.MonitoringId = monitoringId;
+            return this;
+        }
+
+        public CheckInteroperabilityResponse GetResponse(IBrirelioWebService webService)
+        {
+            return new CheckInteroperabilityResponse(this.GetResponseDocument(webService));
+        }
+
+        /// <summary>
+        /// Order in which these child elements are written; the schema expects this sequence, so
+        /// keep it when adding tags.
+        /// </summary>
+        protected override IEnumerable<SdstTag> OrderedSdstTags
+        {
+            get
+            {
+                yield return SdstTag.CheckInteroperabilityUmlautString;
+                yield return SdstTag.CheckInteroperabilityFirstOperand;
+                yield return SdstTag.CheckInteroperabilitySecondOperand;
+                yield return SdstTag.CheckInteroperabilitySystemDateTime;
+                yield return SdstTag.CheckInteroperabilityMonitoringId;
+            }
+        }
+
+        protected override IEnumerable<SdstTag> AllowedSdstRootTags
+        {
+            get
+            {
+                yield return SdstTag.CheckInteroperability;
+            }
+        }
+
+        /// <summary>
+        /// Uses a copy of the document so that edits on the clone do not reach this instance.
+        /// </summary>
+        private CheckInteroperability Clone()
+        {
+            var doc = this.CloneDocument();
+            return new CheckInteroperability(doc);
+        }
+    }
+}

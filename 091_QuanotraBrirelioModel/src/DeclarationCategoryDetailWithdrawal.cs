@@ -1,0 +1,39 @@
+using System.Xml.Linq;
+
+namespace Quanotra.Brirelio.Model
+{
+	/// <summary>
+	/// Reads a withdrawal declaration category detail, accepted only when rooted at Eck189.
+	/// </summary>
+	public class DeclarationCategoryDetailWithdrawal : DeclarationCategoryDetailBase
+	{
+		public DeclarationCategoryDetailWithdrawal(XElement element)
+			: base (element)
+		{
+		}
+
+		public DeclarationCategoryDetailWithdrawal(XElement element, BrirelioVersion version)
+			: base (element, version)
+		{
+		}
+
+		public DeclarationCategoryReasonWithdrawal Reason
+		{
+			get
+			{
+				// Underscores become hyphens before parsing; if Eck125 is missing, Replace is
+				// called on null and throws.
+				string value = ((string) this.Element (SdTag.Eck125)).Replace ('_', '-');
+				return (DeclarationCategoryReasonWithdrawal) System.Enum.Parse (typeof (DeclarationCategoryReasonWithdrawal), value, true);
+			}
+		}
+
+		protected override System.Collections.Generic.IEnumerable<SdTag> AllowedSdRootTags
+		{
+			get
+			{
+				yield return SdTag.Eck189;
+			}
+		}
+	}
+}

@@ -1,0 +1,68 @@
+using System.Collections.Generic;
+using System.Xml.Linq;
+
+namespace Quanotra.Brirelio.Model
+{
+        /// <summary>
+        /// One FAK/CAF institution entry, identified by its V1 attribute.
+        /// </summary>
+        public class FakCafInstance : FakCafInfo, IFakCafInstance
+        {
+                /// <param name="element">
+                /// This should be a subelement of a common:Insurances or a common:Institutions element.
+                /// </param>
+                public FakCafInstance(XElement element) :
+                        base(element)
+                {
+                }
+
+                /// <param name="element">
+                /// This should be a subelement of a common:Insurances or a common:Institutions element.
+                /// </param>
+                public FakCafInstance(XElement element, BrirelioVersion version) :
+                        base(element, version)
+                {
+                }
+
+
+                /// <summary>
+                /// Null when the V1 attribute is absent; the ReceiverId is then built with a null
+                /// id.
+                /// </summary>
+                public string InstitutionId
+                {
+                        get
+                        {
+                                XAttribute attribute = this.Attribute(SdAttribute.V1);
+                                if (attribute != null)
+                                {
+                                        return (string) attribute;
+                                }
+                                return null;
+                        }
+                }
+                public override ReceiverId ReceiverId
+                {
+                        get
+                        {
+                                return new ReceiverId(this.DomainId, this.InstitutionId);
+                        }
+                }
+
+                protected override IEnumerable<SdTag> AllowedSdRootTags
+                {
+                        get
+                        {
+                                yield return SdTag.FakInstitutionV1;
+                        }
+                }
+                protected override IEnumerable<SdcTag> AllowedSdcRootTags
+                {
+                        get
+                        {
+                                yield return SdcTag.Institution;
+                        }
+                }
+
+        }
+}

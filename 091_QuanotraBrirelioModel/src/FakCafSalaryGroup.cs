@@ -1,0 +1,48 @@
+using System.Linq;
+using System.Xml.Linq;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace Quanotra.Brirelio.Model
+{
+	/// <summary>
+	/// Family-allowance group rooted at Eck66. It enumerates one FakCafSalary for each Eck67 child,
+	/// in document order.
+	/// </summary>
+	public class FakCafSalaryGroup : CustomerSalaryGroup, IInsuranceSalaryGroup
+	{
+		public FakCafSalaryGroup(XElement element)
+			: base (element)
+		{
+		}
+
+		public FakCafSalaryGroup(XElement element, BrirelioVersion version)
+			: base (element, version)
+		{
+		}
+
+		public override DomainId DomainId
+		{
+			get
+			{
+				return DomainId.FakCaf;
+			}
+		}
+
+		protected override System.Collections.Generic.IEnumerable<SdTag> AllowedSdRootTags
+		{
+			get
+			{
+				yield return SdTag.Eck66;
+			}
+		}
+
+		protected override IEnumerable<ISalary> Salaries
+		{
+			get
+			{
+                return from element in this.Elements(SdTag.Eck67) select new FakCafSalary(element, this.Version);
+			}
+		}
+	}
+}

@@ -1,0 +1,59 @@
+using Quanotra.Brirelio.Extensions;
+using System;
+using System.Collections.Generic;
+using System.Xml.Linq;
+
+namespace Quanotra.Brirelio.Model
+{
+	/// <summary>
+	/// Header of a fault message; it is read only.
+	/// </summary>
+	public class FaultContext : MessageContext<FaultContext>
+	{
+		public FaultContext(XElement element) : base(element)
+		{
+		}
+
+		public FaultContext(XElement element, BrirelioVersion version) : base(element, version)
+		{
+		}
+
+		public string InstitutionName
+		{
+			get { return (string) Element(SdcTag.SdcInstitutionName); }
+		}
+
+		public string ResponseId
+		{
+			get { return (string) Element(SdcTag.SdcResponseId); }
+		}
+
+		/// <summary>
+		/// Exists only before V050200; reading it on later versions throws rather than returning
+		/// null.
+		/// </summary>
+		public AccessInformation Information
+		{
+			get
+			{
+				if (Version >= BrirelioVersion.V050200)
+					throw PropertyNotAvailableException(SdcTag.SdcAccessInformation);
+
+				var element = (XElement) Element(SdcTag.SdcAccessInformation);
+				if (element != null)
+					return new AccessInformation(element, Version);
+				return null;
+			}
+		}
+
+		public override FaultContext Clone()
+		{
+			return new FaultContext(CloneRoot());
+		}
+
+		protected override IEnumerable<SdcTag> AllowedSdcRootTags
+		{
+			get { yield return SdcTag.SdcFaultContext; }
+		}
+	}
+}

@@ -1,0 +1,13 @@
+namespace Quanotra.Brirelio.Model
+{
+	public interface IPlausibilitySuccess : IPlausibilityStatus, ISuccess
+	{
+		/// <summary>
+		/// The notifications returned together with a successful plausibility result.
+		/// </summary>
+		SuccessNotifications Notifications
+		{
+			get;
+		}
+	}
+}

@@ -1,0 +1,49 @@
+using System;
+using System.Collections.Generic;
+using System.Xml.Linq;
+
+namespace Quanotra.Brirelio.Model
+{
+	/// <summary>
+	/// Plausibility result: warning, info and job state, in that element order.
+	/// </summary>
+	public class PlausibleNotifications : SdcNotificationsGroup
+	{
+		public PlausibleNotifications(XElement element) : base(element)
+		{
+		}
+
+		public PlausibleNotifications(XElement element, BrirelioVersion version) : base(element, version)
+		{
+		}
+
+		/// <summary>
+		/// Null when the job state element is absent.
+		/// </summary>
+		public JobState JobState {
+			get
+			{
+				var element = Element(SdcTag.SdcJobState);
+
+				if (element != null)
+					return new JobState(element, Version);
+				return null;
+			}
+		}
+
+		protected override IEnumerable<SdcTag> OrderedSdcTags
+		{
+			get
+			{
+				yield return SdcTag.SdcWarning;
+				yield return SdcTag.SdcInfo;
+				yield return SdcTag.SdcJobState;
+			}
+		}
+
+		protected override IEnumerable<SdcTag> AllowedSdcRootTags
+		{
+			get { yield return SdcTag.SdcPlausibleNotifications; }
+		}
+	}
+}

@@ -1,0 +1,24 @@
+using System.Xml.Linq;
+
+namespace Quanotra.Brirelio.Model
+{
+	/// <summary>
+	/// Accepts only the AHV/AVS institution tag as root.
+	/// </summary>
+	public class TaxAtSourceConsumer : TaxAtSourceInfo, IInstitutionConsumer
+	{
+		public TaxAtSourceConsumer(SdTag tag, TaxAtSourceInfo info) : base(tag, info)
+		{ }
+		
+		public TaxAtSourceConsumer(XElement element) : base(element)
+		{ }
+
+		public TaxAtSourceConsumer(XElement element, BrirelioVersion version) : base(element, version)
+		{ }
+
+		protected override System.Collections.Generic.IEnumerable<SdTag> AllowedSdRootTags
+		{
+			get { yield return SdTag.SD_TG_CO_AHVAVSINSTITUTION; }
+		}
+	}
+}

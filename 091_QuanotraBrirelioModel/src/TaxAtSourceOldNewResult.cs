@@ -1,0 +1,30 @@
+using System.Xml.Linq;
+
+namespace Quanotra.Brirelio.Model
+{
+	/// <summary>
+	/// Accepts both Eck113 and Eck99 as root, so one type serves both ReversalResult.Old and
+	/// ReversalResult.New.
+	/// </summary>
+	public class TaxAtSourceOldNewResult : TaxAtSourceCorrectionBase
+	{
+        public TaxAtSourceOldNewResult(XElement element)
+            : base(element)
+        {
+        }
+
+        public TaxAtSourceOldNewResult(XElement element, BrirelioVersion version)
+			: base (element, version)
+		{
+		}
+
+		protected override System.Collections.Generic.IEnumerable<SdTag> AllowedSdRootTags
+		{
+			get
+			{
+				yield return SdTag.Eck113;
+				yield return SdTag.Eck99;
+			}
+		}
+	}
+}

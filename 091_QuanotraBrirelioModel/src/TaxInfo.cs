@@ -1,0 +1,67 @@
+using System;
+using System.Xml.Linq;
+
+namespace Quanotra.Brirelio.Model
+{
+	public class TaxInfo : ReceiverInfo, ITaxInfo
+	{
+		public TaxInfo(SdTag tag, TaxInfo info) : base(info.Version, tag)
+		{
+			this.CantonId = info.CantonId;
+		}
+		
+		public TaxInfo(XElement element) : base(element)
+		{ }
+
+		public TaxInfo(XElement element, BrirelioVersion version) : base(element, version)
+		{ }
+
+		/// <summary>
+		/// An absent element maps to null instead of throwing.
+		/// </summary>
+		public Canton? CantonId
+		{
+			get
+			{
+				var value = (string)Element(SdTag.SD_TG_CO_TAXCANTONID);
+				if (value == null)
+				{
+					return null;
+				}
+				else
+				{
+					return (Canton)Enum.Parse(typeof(Canton), value);
+				}
+			}
+			private set
+			{
+				// Throws if given null, so copying an info without a canton fails.
+				SetValue(SdTag.SD_TG_CO_TAXCANTONID, value.Value.ToString());
+			}
+		}
+
+		public override string InstanceName
+		{
+			// With no canton, falls back to the receiver id name.
+			get { return this.CantonId == null ? base.InstanceName : this.CantonId.Value.ToString(); }
+		}
+
+		public override DomainId DomainId
+		{
+			get { return DomainId.Tax; }
+		}
+
+		protected override System.Collections.Generic.IEnumerable<SdTag> AllowedSdRootTags
+		{
+			get { yield return SdTag.SD_TG_CO_AHVAVSINSTITUTION; }
+		}
+
+		protected override System.Collections.Generic.IEnumerable<SdTag> OrderedSdTags
+		{
+			get
+			{
+				yield return SdTag.SD_TG_CO_TAXCANTONID;
+			}
+		}
+	}
+}

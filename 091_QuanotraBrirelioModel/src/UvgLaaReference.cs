@@ -1,0 +1,38 @@
+using System.Collections.Generic;
+using System.Xml.Linq;
+
+namespace Quanotra.Brirelio.Model
+{
+	/// <summary>
+	/// One-way case because IsTwoWayCase keeps the base false. Identity is the domain plus the
+	/// institution id.
+	/// </summary>
+	public class UvgLaaReference : InstitutionReference, IInsuranceReference
+	{
+		public UvgLaaReference(XElement element)
+			: base(element)
+		{
+		}
+
+		public UvgLaaReference(XElement element, BrirelioVersion version)
+			: base(element, version)
+		{
+		}
+
+		public override DomainId DomainId
+		{
+			get
+			{
+				return DomainId.UvgLaa;
+			}
+		}
+
+		protected override IEnumerable<SdcTag> AllowedSdcRootTags
+		{
+			get
+			{
+				yield return SdcTag.UvgLaaSalaryResultQuery;
+			}
+		}
+	}
+}
