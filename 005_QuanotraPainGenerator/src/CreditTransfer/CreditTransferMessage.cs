@@ -76,6 +76,8 @@ namespace Quanotra.Pain.Generator.CreditTransfer
         {
             string uriXsi = "http://www.w3.org/2001/XMLSchema-instance";
             string uriNS = "http://www.six-interbank-clearing.com/de/pain.001.001.03.ch.02.xsd  pain.001.001.03.ch.02.xsd";
+            // Set again here, since building a Euro message before leaves the ISO namespace set.
+            XmlPain001.SetXmlNamespace(XmlPain001.SwissNamespace);
 
             XName xsl = XNamespace.Xmlns + "xsi";
             XName xslSchemaLocation = XNamespace.Get(uriXsi) + "schemaLocation";

@@ -84,7 +84,7 @@ namespace Quanotra.Pain.Generator.PaymentStatusReport
 
         private static IEnumerable<string> ParseAdditionalInformations(XElement xStatusReason)
         {
-            var xAddtInf = XmlPain002.GetName("AddtInf");
+            var xAddtInf = XmlPain002.GetName("AddtlInf");
             // Keeps document order and duplicates. An empty element gives an empty string, and no
             // elements give an empty list.
             return xStatusReason.Elements(xAddtInf).Select(x => x.Value);

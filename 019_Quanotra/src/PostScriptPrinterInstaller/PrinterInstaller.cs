@@ -93,7 +93,7 @@ namespace Quanotra.PostScriptPrinterInstaller
 
         private static void SetInstallCounter(int value)
         {
-            Internal.Win32Registry.WriteStringValue (regKey, "InstallCount", value.ToString (CultureInfo.InvariantCulture));
+            Quanotra.CresusToolkit.Internal.Win32Registry.WriteStringValue (regKey, "InstallCount", value.ToString (CultureInfo.InvariantCulture));
         }
 
         protected override void Dispose (bool disposing)
