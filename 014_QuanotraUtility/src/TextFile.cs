@@ -66,8 +66,9 @@ namespace Quanotra.Utility
         /// <summary>
         /// Makes up to 8 attempts. On a matching HResult the existing file is deleted before the
         /// next try, except after the eighth, so a failed final attempt leaves whatever remains.
+        /// Without a type, every line is written as a hidden ISO-8859-1 file.
         /// </summary>
-        public static void ManageFile(string path, IEnumerable<string> text, WritingType type)
+        public static void ManageFile(string path, IEnumerable<string> text, WritingType type = WritingType.Hidden)
         {
             // The status log file in the temp folder shares the target's file name, so each target
             // has one log entry that is overwritten.

@@ -40,6 +40,11 @@ namespace Quanotra.Bucket.ModelCommon
         /// > **Note:** This is an inactive state.
         /// </summary>
         Inactive,
+
+        /// <summary>
+        /// No status is known, e.g. for a configuration prepared for a ticket.
+        /// </summary>
+        None,
     }
 
 }

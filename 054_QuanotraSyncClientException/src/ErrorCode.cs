@@ -21,5 +21,11 @@ namespace Quanotra.Sync.Client.Exception
         AlreadyRegistered = 2048,
         LocalMandate = 4096,
         FileMoved = 8192,
+        IsOld = 16384,
+        InvalidFileForSetup = 32768,
+        InvalidFolder = 65536,
+        RequiredTagsNotFound = 131072,
+        WrongTicket = 262144,
+        InternalError = 524288,
     }
 }

@@ -88,4 +88,65 @@ namespace Quanotra.Utility.IO.Model.Adapters
 			await this.stream.WriteAsync (buffer, 0, length, ct);
 		}
 	}
+
+	/// <summary>
+	/// Write-only stream that hands every write to the output and closes the output when disposed.
+	/// </summary>
+	class InputStreamAdapter : Stream
+	{
+		readonly IOutputStream output;
+		bool closed;
+
+		public InputStreamAdapter(IOutputStream output)
+		{
+			this.output = output;
+		}
+
+		public override bool CanRead => false;
+		public override bool CanSeek => false;
+		public override bool CanWrite => true;
+		public override long Length => throw new NotSupportedException ();
+		public override long Position
+		{
+			get => throw new NotSupportedException ();
+			set => throw new NotSupportedException ();
+		}
+
+		public override void Write(byte[] buffer, int offset, int count)
+		{
+			this.WriteAsync (buffer, offset, count, CancellationToken.None).GetAwaiter ().GetResult ();
+		}
+
+		public override Task WriteAsync(byte[] buffer, int offset, int count, CancellationToken ct)
+		{
+			if (offset != 0)
+			{
+				// IOutputStream.Write takes no offset, so the slice is copied to a new array.
+				var slice = new byte[count];
+				Array.Copy (buffer, offset, slice, 0, count);
+				buffer = slice;
+			}
+
+			return this.output.Write (buffer, count, ct);
+		}
+
+		public override void Flush()
+		{
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing && !this.closed)
+			{
+				this.closed = true;
+				this.output.Close (CancellationToken.None).GetAwaiter ().GetResult ();
+			}
+
+			base.Dispose (disposing);
+		}
+
+		public override int Read(byte[] buffer, int offset, int count) => throw new NotSupportedException ();
+		public override long Seek(long offset, SeekOrigin origin) => throw new NotSupportedException ();
+		public override void SetLength(long value) => throw new NotSupportedException ();
+	}
 }

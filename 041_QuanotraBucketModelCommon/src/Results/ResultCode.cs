@@ -21,5 +21,11 @@ namespace Quanotra.Bucket.ModelCommon.Results
         /// the server.
         /// </summary>
         FileNotFound,
+
+        /// <summary>
+        /// This result code is used when a local item is missing and is handed back as an empty
+        /// file.
+        /// </summary>
+        EmptyFile,
     }
 }
