@@ -136,5 +136,18 @@ namespace Quanotra.Synchro.Exception
         Token,
         TooLongPath,
         UserNotLoggedIn,
+        TimeOut,
+        WrongPath,
+        ComptaFileNotFound,
+        Gaia1NotFound,
+        ErrorOnNetworkVcf,
+        FolderAlreadyConnected,
+        AnotherFolderOverlap,
+        FilesAlreadyConnected,
+        OnlyOneError,
+        Mandate,
+        WithoutMandate,
+        NetworkProblem,
+        Dot7ZipNotAvailable,
     }
 }
