@@ -276,7 +276,7 @@ namespace Quanotra
 		/// else an exception is thrown.
 		/// </param>
 		/// <returns>A new <c>DirectoryInfo</c> instance for this directory.</returns>
-		public static System.IO.DirectoryInfo MoveSafe(this System.IO.DirectoryInfo source, System.IO.DirectoryInfo destination, bool overwrite)
+		public static System.IO.DirectoryInfo MoveSafe(this System.IO.DirectoryInfo source, System.IO.DirectoryInfo destination, bool overwrite = false)
 		{
 			return source.MoveSafe (destination.FullName, overwrite);
 		}

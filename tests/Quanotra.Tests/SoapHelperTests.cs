@@ -1,0 +1,63 @@
+using System;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Xml;
+using Quanotra.Security;
+using Quanotra.Xml.Soap;
+using Xunit;
+
+namespace Quanotra.Tests
+{
+	public class SoapHelperTests
+	{
+		[Fact]
+		public void SignedEncryptedMessageRoundTrips()
+		{
+			var certificate = CreateCertificate ();
+			var message = new XmlDocument ();
+			message.LoadXml ("<Ping xmlns='urn:test'><Text>hello</Text></Ping>");
+
+			var sent = message.AddSoapHeaderAndBody ().Sign (certificate).Encrypt (certificate).OuterXml;
+			Assert.DoesNotContain ("hello", sent);
+
+			var received = new XmlDocument { PreserveWhitespace = true };
+			received.LoadXml (sent);
+			var body = received.Decrypt (certificate).CheckSignature (certificate).RemoveSoapHeaderAndBody ();
+
+			Assert.Equal ("hello", body.DocumentElement.InnerText);
+		}
+
+		[Fact]
+		public void TamperedMessageFailsCheck()
+		{
+			var certificate = CreateCertificate ();
+			var message = new XmlDocument ();
+			message.LoadXml ("<Ping xmlns='urn:test'><Text>hello</Text></Ping>");
+			var sent = message.AddSoapHeaderAndBody ().Sign (certificate).OuterXml.Replace ("hello", "hallo");
+
+			var received = new XmlDocument { PreserveWhitespace = true };
+			received.LoadXml (sent);
+
+			Assert.Equal (SignatureException.Reasons.Tampered, Assert.Throws<SignatureException> (() => received.CheckSignature (certificate)).Reason);
+		}
+
+		private static X509Certificate2 CreateCertificate()
+		{
+			var rsa = new RSACryptoServiceProvider (2048);
+			var builder = new Mono.Security.X509.X509CertificateBuilder (3)
+			{
+				SerialNumber     = new byte[] { 1 },
+				IssuerName       = "CN=Quanotra Test",
+				SubjectName      = "CN=Quanotra Test",
+				NotBefore        = DateTime.UtcNow.AddDays (-1),
+				NotAfter         = DateTime.UtcNow.AddDays (1),
+				SubjectPublicKey = rsa,
+				Hash             = "SHA256",
+			};
+			var p12 = new Mono.Security.X509.PKCS12 { Password = "t" };
+			p12.AddCertificate (new Mono.Security.X509.X509Certificate (builder.Sign (rsa)));
+			p12.AddPkcs8ShroudedKeyBag (rsa);
+			return new X509Certificate2 (p12.GetBytes (), "t", X509KeyStorageFlags.Exportable);
+		}
+	}
+}
