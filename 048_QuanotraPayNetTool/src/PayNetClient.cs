@@ -106,11 +106,11 @@ namespace Quanotra.PayNetTool
 
             if (UserName.StartsWith("TEST:"))
             {
-                ws.Url = "https://dws-test.paynet.ch/DWS/DWS";
+                ws.Url = Properties.Settings.Default.PayNetTestUrl;
             }
             else
             {
-                ws.Url = "https://dws.paynet.ch/DWS/DWS";
+                ws.Url = Properties.Settings.Default.PayNetUrl;
             }
             return ws;
         }

@@ -95,11 +95,21 @@ namespace Quanotra.YellowTool
 
         internal static void HideConsoleWindow()
         {
+            // Only Windows has a console window to hide or show.
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+            {
+                return;
+            }
             ShowWindow (GetConsoleWindow (), SW_HIDE);
         }
 
         internal static void ShowConsoleWindow()
         {
+            // Only Windows has a console window to hide or show.
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+            {
+                return;
+            }
             ShowWindow (GetConsoleWindow (), SW_SHOWNORMAL);
         }
 

@@ -1,0 +1,8 @@
+namespace Quanotra.PayNetTool
+{
+    public enum PayNetStatus
+    {
+        Ok,
+        Error,
+    }
+}
