@@ -4,6 +4,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Reflection;
 using System.Text.Json;
 using System.Text.Json.Serialization;
+using Quanotra.Net.Utilities;
 
 namespace Quanotra.Net.Json
 {
@@ -117,7 +118,7 @@ namespace Quanotra.Net.Json
 
       reader.Read();
 
-      if (typeToConvert == typeof(object))
+      if (typeToConvert == typeof(object) || typeToConvert.IsInterface)
       {
         typeToConvert = ResolveTypeFromTypeId(ref reader);
       }

@@ -27,6 +27,6 @@ public sealed record AuthorizationPersonae(
     /// </summary>
     public IEnumerable<AuthorizationPersona> GetCompatible(ResourceScope scope)
     {
-        return this.Personae.Where(x => x.GetScope().Contains(scope));
+        return this.Personae.Where(x => scope.IsSubsetOf(x.GetScope()));
     }
 }

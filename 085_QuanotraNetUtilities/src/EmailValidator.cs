@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 namespace Quanotra.Net.Utilities
 {
     /// <summary>
-    /// Checks address syntax locally and asks DnsEmailResolver whether the mail domain has a valid
+    /// Checks address syntax locally and asks DnsMailResolver whether the mail domain has a valid
     /// MX record.
     /// </summary>
     public static class EmailValidator
@@ -137,8 +137,8 @@ namespace Quanotra.Net.Utilities
             if (!IsValidSyntax(value))
                 return false;
 
-            DnsEmailResolver dnsEmailResolver = DnsEmailResolver.Instance;
-            string host = DnsEmailResolver.GetHostFromAddress(value!)!;
+            DnsMailResolver dnsEmailResolver = DnsMailResolver.Instance;
+            string host = DnsMailResolver.GetHost(value!)!;
             bool isValid = await dnsEmailResolver.ValidateMXRecord(host).ConfigureAwait(false);
             return isValid;
         }
@@ -150,7 +150,7 @@ namespace Quanotra.Net.Utilities
         {
             if (EmailValidator.IsValidSyntax(address))
             {
-                mailHost = DnsEmailResolver.GetHostFromAddress(address)!;
+                mailHost = DnsMailResolver.GetHost(address)!;
                 return !string.IsNullOrEmpty(mailHost);
             }
 
@@ -164,7 +164,7 @@ namespace Quanotra.Net.Utilities
             if (string.IsNullOrEmpty(mailHost))
                 return false;
 
-            var result = await DnsEmailResolver.Instance.ValidateMXRecord(mailHost!).ConfigureAwait(false);
+            var result = await DnsMailResolver.Instance.ValidateMXRecord(mailHost!).ConfigureAwait(false);
 
             return result;
         }
@@ -194,7 +194,7 @@ namespace Quanotra.Net.Utilities
                     continue;
                 }
 
-                string host = DnsEmailResolver.GetHostFromAddress(value)!;
+                string host = DnsMailResolver.GetHost(value)!;
                 hostAndMails.Add(new(host, value));
             }
 
@@ -206,7 +206,7 @@ namespace Quanotra.Net.Utilities
               .Select(
               async host =>
               {
-                  bool isValid = await DnsEmailResolver.Instance.ValidateMXRecord(host).ConfigureAwait(false);
+                  bool isValid = await DnsMailResolver.Instance.ValidateMXRecord(host).ConfigureAwait(false);
 
                   if (isValid)
                       return;

@@ -16,4 +16,8 @@ public interface IUnixClock
     /// Projects <see cref="Now"/> onto a <see cref="DateOnly"/> instance.
     /// </summary>
     public DateOnly Today => this.Now.ToDateOnly();
+
+    public UnixSeconds Since(TimeSpan span) => this.Now - span;
+
+    public UnixSeconds SinceSeconds(int seconds) => this.Since(TimeSpan.FromSeconds(seconds));
 }

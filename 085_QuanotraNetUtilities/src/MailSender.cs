@@ -37,12 +37,9 @@ namespace Quanotra.Net.Utilities
                 message.Body = text;
                 message.IsBodyHtml = false;
 
-                using (var smtp = new SmtpClient ("smtp.gmail.com"))
+                using (var smtp = SmtpServerSetting.CreateClient (path))
                 {
-                    // Port 587 uses STARTTLS, which EnableSsl turns on.
-                    smtp.Port = 587;
                     smtp.Credentials = new NetworkCredential (from, pw);
-                    smtp.EnableSsl = true;
                     smtp.Send (message);
                 }
             }

@@ -62,11 +62,8 @@ public class MailTopicSender : IMailTopicSender
         mail.Body = text;
         mail.IsBodyHtml = false;
 
-        using SmtpClient smtp = new SmtpClient("smtp.gmail.com");
-        // Port 587 with EnableSsl uses STARTTLS on the SMTP connection.
-        smtp.Port = 587;
+        using SmtpClient smtp = SmtpServerSetting.CreateClient(path);
         smtp.Credentials = new NetworkCredential(userName, password);
-        smtp.EnableSsl = true;
 
         smtp.Send(mail);
     }

@@ -15,7 +15,7 @@ namespace Quanotra.Auth.JsonConverters
 
         public override bool CanConvert(Type objectType)
         {
-            return objectType == typeof(IUserCredentialPolicy);
+            return typeof(IUserCredentialPolicy).IsAssignableFrom(objectType);
         }
 
         public override object? ReadJson(JsonReader reader, Type objectType, object? existingValue, JsonSerializer serializer)
@@ -44,8 +44,8 @@ namespace Quanotra.Auth.JsonConverters
             // type.
             var type = RuntimeTypeResolver.Instance.ResolveType(typeId);
 
-            // Deserialising as the concrete type avoids re-entering this converter, which only
-            // matches the interface.
+            // ToObject uses a default serializer, so deserialising as the concrete type does not
+            // re-enter this converter.
             return (IUserCredentialPolicy)item.ToObject(type);
         }
 

@@ -22,8 +22,14 @@ namespace Quanotra.Net
             this.dns = new DnsLite();
             this.servers = new Dictionary<string, bool>();
             this.fails = new List<string>();
-            //google dns
-            this.dns.SetDnsServers(new[] { "8.8.8.8" });
+            // The DNS server comes from the QUANOTRA_DNS_SERVERS setting ("host[:port]", ';'
+            // between servers), else Google's public one.
+            this.SetDnsServers((Environment.GetEnvironmentVariable("QUANOTRA_DNS_SERVERS") ?? "8.8.8.8").Split(';', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries));
+        }
+
+        public void SetDnsServers(params string[] servers)
+        {
+            this.dns.SetDnsServers(servers);
         }
 
         /// <summary>

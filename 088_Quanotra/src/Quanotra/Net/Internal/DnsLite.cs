@@ -56,7 +56,11 @@ public sealed class DnsLite
 
     private async Task<IReadOnlyList<MXRecord>> GetMXRecords(string host, string serverAddress)
     {
-        using var dnsClient = new UdpClient(serverAddress, DnsUdpPort);
+        // An entry may name its port ("127.0.0.1:5353"); port 53 otherwise.
+        var colon = serverAddress.LastIndexOf(':');
+        using var dnsClient = colon > 0 && serverAddress.IndexOf(':') == colon
+            ? new UdpClient(serverAddress[..colon], int.Parse(serverAddress[(colon + 1)..]))
+            : new UdpClient(serverAddress, DnsUdpPort);
         var hosts = new HashSet<string>();
         return await this.TryGetMXRecords(host, 0, 2000, hosts, dnsClient).ConfigureAwait(false);
     }

@@ -1,0 +1,9 @@
+namespace Quanotra.Net.Utilities;
+
+public enum Expiration
+{
+    Never,
+    Minute,
+    Hour,
+    Day,
+}

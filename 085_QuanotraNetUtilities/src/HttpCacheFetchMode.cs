@@ -1,0 +1,7 @@
+namespace Quanotra.Net.Utilities;
+
+public enum HttpCacheFetchMode
+{
+    UseCache,
+    BypassCache,
+}

@@ -1,0 +1,8 @@
+namespace Quanotra.Net.Utilities;
+
+public enum ValidationRule
+{
+    Strict,
+    AcceptEmpty,
+    AcceptNullOrEmpty,
+}
