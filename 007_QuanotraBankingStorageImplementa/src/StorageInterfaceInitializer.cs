@@ -2,6 +2,7 @@ using Quanotra.Banking.Base;
 using Quanotra.Banking.Storage.File;
 using Quanotra.Banking.Storage.Log;
 using Quanotra.Banking.Storage.Security;
+using Quanotra.Banking.Storage.Store;
 
 
 namespace Quanotra.Banking.Storage.Implementation
@@ -27,6 +28,7 @@ namespace Quanotra.Banking.Storage.Implementation
 			InterfaceProvider.Register<IStorageFactory>(() => new StorageFactory());
 
 			InterfaceProvider.Register<IEncryptedStoreFactory>(() => new Implementation.Security.EncryptedStoreFactory());
+			InterfaceProvider.Register<IStoreFactory>(() => new Implementation.Store.StoreFactory());
 
 			// Configuration's constructor provides IFileSystem and IFileReader, so both must be
 			// registered before this lambda runs.

@@ -270,7 +270,7 @@ namespace Quanotra.Banking.Storage.Implementation.File
             return SystemPaths.IsAbsolute(path);
         }
 
-        public bool IsPathEqual(string originalPath, string checkPath, CaseSensitivity sensitivity = CaseSensitivity.RelativeToFileSystem)
+        public bool IsPathEqual(string originalPath, string checkPath, CaseSensitivity sensitivity = CaseSensitivity.Unknown)
         {
             return SystemPaths.IsPathEqual(originalPath, checkPath, sensitivity);
         }

@@ -181,7 +181,7 @@ namespace Quanotra.Banking.Storage.Implementation.Identities
         {
             try
             {
-                byte[] ciphered = await InterfaceProvider.Provide<IFileReader>().ReadBytesAsync(config, GetStorePath());
+                byte[] ciphered = InterfaceProvider.Provide<IFileReader>().ReadBytes(config, GetStorePath());
                 var idsJson = Encrypter.DecryptBytes(ciphered).ToUTF8String();
 
                 // A file that decrypts to blank or whitespace text is treated as an empty store,
@@ -209,7 +209,7 @@ namespace Quanotra.Banking.Storage.Implementation.Identities
             var ids = InterfaceProvider.Provide<IFileWriter>();
             string idsJson = JsonConvert.SerializeObject(this.Identities);
             byte[] bytes = this.Encrypter.EncryptBytes(idsJson.ToUTF8Bytes());
-            await ids.WriteAsync(config, GetStorePath(), bytes);
+            ids.Write(config, GetStorePath(), bytes);
         }
 
         string GetStorePath()

@@ -145,7 +145,7 @@ namespace Quanotra.Banking.Storage.Implementation.Identities
         {
             IFileReader fileReader = InterfaceProvider.Provide<IFileReader>();
             
-            var bytes = await fileReader.ReadBytesAsync (config, this.GetStorePath());
+            var bytes = fileReader.ReadBytes (config, this.GetStorePath());
             var decrypted = this.Encrypter.DecryptBytes(bytes);
             var json = decrypted.ToUTF8String ();
 
@@ -162,7 +162,7 @@ namespace Quanotra.Banking.Storage.Implementation.Identities
             var json = JsonConvert.SerializeObject(this.Identities);
             var bytes = this.Encrypter.EncryptBytes (json.ToUTF8Bytes ());
 
-            await fileWriter.WriteAsync (config, this.GetStorePath (), bytes);
+            fileWriter.Write (config, this.GetStorePath (), bytes);
         }
 
         private string GetStorePath()

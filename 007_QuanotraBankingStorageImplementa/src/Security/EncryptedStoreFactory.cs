@@ -20,7 +20,7 @@ namespace Quanotra.Banking.Storage.Implementation.Security
 				case Platforms.Windows:
 					return new DefaultEncryptedStore(storeName);
 
-				case Platforms.Mac:
+				case Platforms.MacOS:
 					return new OsxEncryptedStore(storeName);
 
 				case Platforms.Gnome:

@@ -117,8 +117,25 @@ namespace Quanotra.Banking.Api.Commands
         /// </summary>
         GetSetting = 74,
         /// <summary>
-        /// Highest value; the next command takes 76.
+        /// Highest value of the first block; the members after it continue from 76.
         /// </summary>
         GenerateQRInvoices = 75,
+        #region Issuer lifecycle
+        PingIssuer = 76,
+        DisposeIssuer = 77,
+        RemoveEndpoint = 78,
+        RemoveBroadcastEndpoint = 79,
+        Initialize = 80,
+        DeleteApplicationData = 81,
+        CommandIgnored = 82,
+        #endregion
+        GetBvrs = 83,
+        #region PostFinance
+        CreatePostFinanceContract = 84,
+        LoginPostFinance = 85,
+        LoginPostFinancePasscode = 86,
+        MobileLoginPostFinance = 87,
+        MobileSessionPostFinance = 88,
+        #endregion
     }
 }

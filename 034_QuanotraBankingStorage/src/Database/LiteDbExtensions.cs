@@ -18,11 +18,12 @@ namespace Quanotra.Banking.Storage.Database
     {
         /// <summary>
         /// Parses LiteDB's duplicate key message. Group 1 is the index name and group 2 is the
-        /// duplicate value. If LiteDB changes the message text, the upsert fallback stops matching
-        /// and the insert fails.
+        /// duplicate value, without the JSON quotes and Guid wrapper LiteDB 5 puts around it. If
+        /// LiteDB changes the message text, the upsert fallback stops matching and the insert
+        /// fails.
         /// </summary>
         private static Regex DuplicateKeyErrorPattern
-            = new Regex("^Cannot insert duplicate key in unique index '(.+?)'. The duplicate value is '(.+?)'\\.$");
+            = new Regex("^Cannot insert duplicate key in unique index '(.+?)'. The duplicate value is '(?:\\{\"\\$guid\":)?\"?(.+?)\"?\\}?'\\.$");
 
         /// <summary>
         /// Number of documents per Insert call. For example, 250 documents go in as batches of 100,
@@ -45,7 +46,7 @@ namespace Quanotra.Banking.Storage.Database
         /// Makes the collection's indexes match the request: a unique index on indexName, and
         /// non-unique indexes on additionalIndexes.
         /// </summary>
-        public static void TryCreateTable(this LiteDB.LiteCollection<LiteDB.BsonDocument> col, string indexName, params string[] additionalIndexes)
+        public static void TryCreateTable(this LiteDB.ILiteCollection<LiteDB.BsonDocument> col, string indexName, params string[] additionalIndexes)
         {
             try
             {
@@ -54,16 +55,15 @@ namespace Quanotra.Banking.Storage.Database
                 col.EnsureIndex(indexName, unique: true);
 
                 var existingIndexes = col.GetIndexes()
-                    .Select(index => index.Field)
-                    .Except(additionalIndexes)
+                    .Where(index => !additionalIndexes.Contains(index.Value))
                     .ToList();
                 // Drops any index that was not requested. "_id", the key index and fields
                 // containing ".Value" are always kept.
                 foreach (var index in existingIndexes)
                 {
-                    if (index != "_id" && index != indexName && !index.Contains(".Value"))
+                    if (index.Value != "_id" && index.Value != indexName && !index.Value.Contains(".Value"))
                     {
-                        col.DropIndex(index);
+                        col.DropIndex(index.Key);
                     }
                 }
 
@@ -84,7 +84,7 @@ namespace Quanotra.Banking.Storage.Database
         /// Inserts in batches and updates documents whose unique key already exists. The return
         /// value counts inserted plus updated documents.
         /// </summary>
-        private static int InsertElements<T>(this LiteDB.LiteCollection<LiteDB.BsonDocument> col, Func<T, LiteDB.BsonDocument> toBsonFunc, params T[] elements)
+        private static int InsertElements<T>(this LiteDB.ILiteCollection<LiteDB.BsonDocument> col, Func<T, LiteDB.BsonDocument> toBsonFunc, params T[] elements)
         {
             try
             {
@@ -148,7 +148,7 @@ namespace Quanotra.Banking.Storage.Database
         /// <summary>
         /// Maps each element with the global BsonMapper before inserting.
         /// </summary>
-        public static int InsertElements<T>(this LiteDB.LiteCollection<LiteDB.BsonDocument> col, params T[] elements)
+        public static int InsertElements<T>(this LiteDB.ILiteCollection<LiteDB.BsonDocument> col, params T[] elements)
         {
             return col.InsertElements(
                 elem => LiteDB.BsonMapper.Global.ToDocument<T>(elem),
@@ -158,7 +158,7 @@ namespace Quanotra.Banking.Storage.Database
         /// <summary>
         /// The documents are inserted as given, with no mapping.
         /// </summary>
-        public static int InsertDocuments(this LiteDB.LiteCollection<LiteDB.BsonDocument> col, params LiteDB.BsonDocument[] documents)
+        public static int InsertDocuments(this LiteDB.ILiteCollection<LiteDB.BsonDocument> col, params LiteDB.BsonDocument[] documents)
         {
             return col.InsertElements(
                 elem => elem,
@@ -168,12 +168,12 @@ namespace Quanotra.Banking.Storage.Database
         /// <summary>
         /// Applies an anonymous object's properties as field changes; see Update(doc, object).
         /// </summary>
-        public static bool UpdateElement(this LiteDB.LiteCollection<LiteDB.BsonDocument> col, string indexName, string indexValue, object changes)
+        public static bool UpdateElement(this LiteDB.ILiteCollection<LiteDB.BsonDocument> col, string indexName, string indexValue, object changes)
         {
             return col.UpdateElement(indexName, indexValue, doc => doc.Update(changes));
         }
 
-        public static bool UpdateElement(this LiteDB.LiteCollection<LiteDB.BsonDocument> col, string indexName, Guid indexValue, object changes)
+        public static bool UpdateElement(this LiteDB.ILiteCollection<LiteDB.BsonDocument> col, string indexName, Guid indexValue, object changes)
         {
             return col.UpdateElement(indexName, indexValue, doc => doc.Update(changes));
         }
@@ -182,7 +182,7 @@ namespace Quanotra.Banking.Storage.Database
         /// The stored document must exist. If it is missing, this throws DatabaseException with
         /// "Cannot find element" as the inner error.
         /// </summary>
-        public static bool UpdateElement(this LiteDB.LiteCollection<LiteDB.BsonDocument> col, string indexName, Guid indexValue, Func<LiteDB.BsonDocument, LiteDB.BsonDocument> updateFunc)
+        public static bool UpdateElement(this LiteDB.ILiteCollection<LiteDB.BsonDocument> col, string indexName, Guid indexValue, Func<LiteDB.BsonDocument, LiteDB.BsonDocument> updateFunc)
         {
             try
             {
@@ -201,7 +201,7 @@ namespace Quanotra.Banking.Storage.Database
             }
         }
 
-        public static bool UpdateElement(this LiteDB.LiteCollection<LiteDB.BsonDocument> col, string indexName, string indexValue, Func<LiteDB.BsonDocument, LiteDB.BsonDocument> updateFunc)
+        public static bool UpdateElement(this LiteDB.ILiteCollection<LiteDB.BsonDocument> col, string indexName, string indexValue, Func<LiteDB.BsonDocument, LiteDB.BsonDocument> updateFunc)
         {
             try
             {
@@ -223,7 +223,7 @@ namespace Quanotra.Banking.Storage.Database
         /// Applies updateFunc to every match and returns the number of documents updated. With no
         /// matches, this returns 0.
         /// </summary>
-        public static int UpdateElements(this LiteDB.LiteCollection<LiteDB.BsonDocument> col, LiteDB.Query filterFunc, Func<LiteDB.BsonDocument, LiteDB.BsonDocument> updateFunc)
+        public static int UpdateElements(this LiteDB.ILiteCollection<LiteDB.BsonDocument> col, LiteDB.BsonExpression filterFunc, Func<LiteDB.BsonDocument, LiteDB.BsonDocument> updateFunc)
         {
             try
             {
@@ -248,14 +248,14 @@ namespace Quanotra.Banking.Storage.Database
         /// Selects documents whose indexName value is one of indexValues. An empty array matches
         /// nothing.
         /// </summary>
-        public static int UpdateElements(this LiteDB.LiteCollection<LiteDB.BsonDocument> col, string indexName, string[] indexValues, Func<LiteDB.BsonDocument, LiteDB.BsonDocument> updateFunc)
+        public static int UpdateElements(this LiteDB.ILiteCollection<LiteDB.BsonDocument> col, string indexName, string[] indexValues, Func<LiteDB.BsonDocument, LiteDB.BsonDocument> updateFunc)
         {
             return col.UpdateElements(
                 LiteDB.Query.In(indexName, new LiteDB.BsonArray(indexValues.Select(index => new LiteDB.BsonValue(index)))),
                 updateFunc);
         }
 
-        public static int UpdateElements(this LiteDB.LiteCollection<LiteDB.BsonDocument> col, string indexName, Guid[] indexValues, Func<LiteDB.BsonDocument, LiteDB.BsonDocument> updateFunc)
+        public static int UpdateElements(this LiteDB.ILiteCollection<LiteDB.BsonDocument> col, string indexName, Guid[] indexValues, Func<LiteDB.BsonDocument, LiteDB.BsonDocument> updateFunc)
         {
             return col.UpdateElements(
                 LiteDB.Query.In(indexName, new LiteDB.BsonArray(indexValues.Select(index => new LiteDB.BsonValue(index)))),
@@ -265,14 +265,14 @@ namespace Quanotra.Banking.Storage.Database
         /// <summary>
         /// Applies the same anonymous-object changes to every document matching the filter.
         /// </summary>
-        public static int UpdateElements(this LiteDB.LiteCollection<LiteDB.BsonDocument> col, LiteDB.Query filterFunc, object changes)
+        public static int UpdateElements(this LiteDB.ILiteCollection<LiteDB.BsonDocument> col, LiteDB.BsonExpression filterFunc, object changes)
         {
             return col.UpdateElements(
                 filterFunc,
                 doc => doc.Update(changes));
         }
 
-        public static int UpdateElements(this LiteDB.LiteCollection<LiteDB.BsonDocument> col, string indexName, string[] indexValues, object changes)
+        public static int UpdateElements(this LiteDB.ILiteCollection<LiteDB.BsonDocument> col, string indexName, string[] indexValues, object changes)
         {
             return col.UpdateElements(
                 indexName,
@@ -280,7 +280,7 @@ namespace Quanotra.Banking.Storage.Database
                 doc => doc.Update(changes));
         }
 
-        public static int UpdateElements(this LiteDB.LiteCollection<LiteDB.BsonDocument> col, string indexName, Guid[] indexValues, object changes)
+        public static int UpdateElements(this LiteDB.ILiteCollection<LiteDB.BsonDocument> col, string indexName, Guid[] indexValues, object changes)
         {
             return col.UpdateElements(
                 indexName,
@@ -292,7 +292,7 @@ namespace Quanotra.Banking.Storage.Database
         /// Replaces whole stored documents with freshly mapped elements, matched by the property
         /// named indexName.
         /// </summary>
-        public static int ReplaceElements<T>(this LiteDB.LiteCollection<LiteDB.BsonDocument> col, string indexName, T[] elements)
+        public static int ReplaceElements<T>(this LiteDB.ILiteCollection<LiteDB.BsonDocument> col, string indexName, T[] elements)
         {
             try
             {
@@ -323,11 +323,11 @@ namespace Quanotra.Banking.Storage.Database
         /// <summary>
         /// Returns true when at least one document was removed.
         /// </summary>
-        public static bool DeleteElement(this LiteDB.LiteCollection<LiteDB.BsonDocument> col, string indexName, string indexValue)
+        public static bool DeleteElement(this LiteDB.ILiteCollection<LiteDB.BsonDocument> col, string indexName, string indexValue)
         {
             try
             {
-                var deleted = col.Delete(LiteDB.Query.EQ(indexName, new LiteDB.BsonValue(indexValue)));
+                var deleted = col.DeleteMany(LiteDB.Query.EQ(indexName, new LiteDB.BsonValue(indexValue)));
                 return deleted > 0;
             }
             catch (Exception ex)
@@ -336,11 +336,11 @@ namespace Quanotra.Banking.Storage.Database
             }
         }
 
-        public static bool DeleteElement(this LiteDB.LiteCollection<LiteDB.BsonDocument> col, string indexName, Guid indexValue)
+        public static bool DeleteElement(this LiteDB.ILiteCollection<LiteDB.BsonDocument> col, string indexName, Guid indexValue)
         {
             try
             {
-                var deleted = col.Delete(LiteDB.Query.EQ(indexName, new LiteDB.BsonValue(indexValue)));
+                var deleted = col.DeleteMany(LiteDB.Query.EQ(indexName, new LiteDB.BsonValue(indexValue)));
                 return deleted > 0;
             }
             catch (Exception ex)
@@ -349,11 +349,11 @@ namespace Quanotra.Banking.Storage.Database
             }
         }
 
-        public static int DeleteElements(this LiteDB.LiteCollection<LiteDB.BsonDocument> col, string indexName, string[] indexValues)
+        public static int DeleteElements(this LiteDB.ILiteCollection<LiteDB.BsonDocument> col, string indexName, string[] indexValues)
         {
             try
             {
-                return col.Delete(LiteDB.Query.In(indexName, new LiteDB.BsonArray(indexValues.Select(index => new LiteDB.BsonValue(index)))));
+                return col.DeleteMany(LiteDB.Query.In(indexName, new LiteDB.BsonArray(indexValues.Select(index => new LiteDB.BsonValue(index)))));
             }
             catch (Exception ex)
             {
@@ -361,11 +361,11 @@ namespace Quanotra.Banking.Storage.Database
             }
         }
 
-        public static int DeleteElements(this LiteDB.LiteCollection<LiteDB.BsonDocument> col, string indexName, Guid[] indexValues)
+        public static int DeleteElements(this LiteDB.ILiteCollection<LiteDB.BsonDocument> col, string indexName, Guid[] indexValues)
         {
             try
             {
-                return col.Delete(LiteDB.Query.In(indexName, new LiteDB.BsonArray(indexValues.Select(index => new LiteDB.BsonValue(index)))));
+                return col.DeleteMany(LiteDB.Query.In(indexName, new LiteDB.BsonArray(indexValues.Select(index => new LiteDB.BsonValue(index)))));
             }
             catch (Exception ex)
             {
@@ -376,7 +376,7 @@ namespace Quanotra.Banking.Storage.Database
         /// <summary>
         /// Checks whether a document with this key value exists, without loading it.
         /// </summary>
-        public static bool ElementExists(this LiteDB.LiteCollection<LiteDB.BsonDocument> col, string indexName, string indexValue)
+        public static bool ElementExists(this LiteDB.ILiteCollection<LiteDB.BsonDocument> col, string indexName, string indexValue)
         {
             try
             {
@@ -388,7 +388,7 @@ namespace Quanotra.Banking.Storage.Database
             }
         }
 
-        public static bool ElementExists(this LiteDB.LiteCollection<LiteDB.BsonDocument> col, string indexName, Guid indexValue)
+        public static bool ElementExists(this LiteDB.ILiteCollection<LiteDB.BsonDocument> col, string indexName, Guid indexValue)
         {
             try
             {
@@ -404,7 +404,7 @@ namespace Quanotra.Banking.Storage.Database
         /// <summary>
         /// True if any document matches filterQuery.
         /// </summary>
-        public static bool FilteredElementsExist(this LiteDB.LiteCollection<LiteDB.BsonDocument> col, LiteDB.Query filterQuery)
+        public static bool FilteredElementsExist(this LiteDB.ILiteCollection<LiteDB.BsonDocument> col, LiteDB.BsonExpression filterQuery)
         {
             try
             {
@@ -419,7 +419,7 @@ namespace Quanotra.Banking.Storage.Database
         /// <summary>
         /// The key must match and filterQuery must also hold.
         /// </summary>
-        public static bool FilteredElementExists(this LiteDB.LiteCollection<LiteDB.BsonDocument> col, string indexName, string indexValue, LiteDB.Query filterQuery)
+        public static bool FilteredElementExists(this LiteDB.ILiteCollection<LiteDB.BsonDocument> col, string indexName, string indexValue, LiteDB.BsonExpression filterQuery)
         {
             try
             {
@@ -434,7 +434,7 @@ namespace Quanotra.Banking.Storage.Database
             }
         }
 
-        public static bool FilteredElementExists(this LiteDB.LiteCollection<LiteDB.BsonDocument> col, string indexName, Guid indexValue, LiteDB.Query filterQuery)
+        public static bool FilteredElementExists(this LiteDB.ILiteCollection<LiteDB.BsonDocument> col, string indexName, Guid indexValue, LiteDB.BsonExpression filterQuery)
         {
             try
             {
@@ -452,7 +452,7 @@ namespace Quanotra.Banking.Storage.Database
         /// <summary>
         /// Returns the document as a JSON string, or null when no document matches.
         /// </summary>
-        public static string GetElement(this LiteDB.LiteCollection<LiteDB.BsonDocument> col, string indexName, string indexValue)
+        public static string GetElement(this LiteDB.ILiteCollection<LiteDB.BsonDocument> col, string indexName, string indexValue)
         {
             try
             {
@@ -465,7 +465,7 @@ namespace Quanotra.Banking.Storage.Database
             }
         }
 
-        public static string GetElement(this LiteDB.LiteCollection<LiteDB.BsonDocument> col, string indexName, Guid indexValue)
+        public static string GetElement(this LiteDB.ILiteCollection<LiteDB.BsonDocument> col, string indexName, Guid indexValue)
         {
             try
             {
@@ -482,7 +482,7 @@ namespace Quanotra.Banking.Storage.Database
         /// The matches are read into a list before returning, so the caller does not keep a query
         /// open.
         /// </summary>
-        public static IEnumerable<LiteDB.BsonDocument> GetElements(this LiteDB.LiteCollection<LiteDB.BsonDocument> col, string indexName, string[] indexValues)
+        public static IEnumerable<LiteDB.BsonDocument> GetElements(this LiteDB.ILiteCollection<LiteDB.BsonDocument> col, string indexName, string[] indexValues)
         {
             try
             {
@@ -497,7 +497,7 @@ namespace Quanotra.Banking.Storage.Database
             }
         }
 
-        public static IEnumerable<LiteDB.BsonDocument> GetElements(this LiteDB.LiteCollection<LiteDB.BsonDocument> col, string indexName, Guid[] indexValues)
+        public static IEnumerable<LiteDB.BsonDocument> GetElements(this LiteDB.ILiteCollection<LiteDB.BsonDocument> col, string indexName, Guid[] indexValues)
         {
             try
             {
@@ -517,7 +517,7 @@ namespace Quanotra.Banking.Storage.Database
         /// Returns one field, such as "_id", from the matching document, or null when no document
         /// matches.
         /// </summary>
-        public static LiteDB.BsonValue PluckElement(this LiteDB.LiteCollection<LiteDB.BsonDocument> col, string indexName, string indexValue, string elementPath)
+        public static LiteDB.BsonValue PluckElement(this LiteDB.ILiteCollection<LiteDB.BsonDocument> col, string indexName, string indexValue, string elementPath)
         {
             try
             {
@@ -530,7 +530,7 @@ namespace Quanotra.Banking.Storage.Database
             }
         }
 
-        public static LiteDB.BsonValue PluckElement(this LiteDB.LiteCollection<LiteDB.BsonDocument> col, string indexName, Guid indexValue, string elementPath)
+        public static LiteDB.BsonValue PluckElement(this LiteDB.ILiteCollection<LiteDB.BsonDocument> col, string indexName, Guid indexValue, string elementPath)
         {
             try
             {
@@ -547,9 +547,40 @@ namespace Quanotra.Banking.Storage.Database
         /// <summary>
         /// path is a field path resolved by BsonDocument.Get.
         /// </summary>
+        /// <summary>
+        /// Reads a dotted path such as "Info.Name"; a missing step gives BsonValue.Null.
+        /// </summary>
         public static LiteDB.BsonValue Field(this LiteDB.BsonDocument doc, string path)
         {
-            return doc.Get(path);
+            LiteDB.BsonValue value = doc;
+            foreach (var name in path.Split('.'))
+            {
+                if (!value.IsDocument || !value.AsDocument.TryGetValue(name, out value))
+                {
+                    return LiteDB.BsonValue.Null;
+                }
+            }
+            return value;
+        }
+
+        /// <summary>
+        /// Index names by the field each one indexes. LiteDB 5 lists them in its "$indexes"
+        /// system collection, which only the collection's engine reaches.
+        /// </summary>
+        private static IEnumerable<KeyValuePair<string, string>> GetIndexes(this LiteDB.ILiteCollection<LiteDB.BsonDocument> col)
+        {
+            var engine = (LiteDB.Engine.ILiteEngine)col.GetType().GetField("_engine", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(col);
+            var query = new LiteDB.Query();
+            query.Where.Add(LiteDB.Query.EQ("collection", col.Name));
+            var indexes = new List<KeyValuePair<string, string>>();
+            using (var reader = engine.Query("$indexes", query))
+            {
+                while (reader.Read())
+                {
+                    indexes.Add(new KeyValuePair<string, string>(reader.Current["name"].AsString, reader.Current["expression"].AsString.Substring(2)));
+                }
+            }
+            return indexes;
         }
 
         /// <summary>
@@ -561,9 +592,24 @@ namespace Quanotra.Banking.Storage.Database
             return docs.Select(doc => parseFunc(doc.ToString())).ToList();
         }
 
+        /// <summary>
+        /// Sets a dotted path such as "Info.Name", creating the documents on the way.
+        /// </summary>
         public static LiteDB.BsonDocument Update(this LiteDB.BsonDocument doc, string path, LiteDB.BsonValue value)
         {
-            return doc.Set(path, value);
+            var names = path.Split('.');
+            var parent = doc;
+            foreach (var name in names.Take(names.Length - 1))
+            {
+                if (!parent.TryGetValue(name, out var child) || !child.IsDocument)
+                {
+                    child = new LiteDB.BsonDocument();
+                    parent[name] = child;
+                }
+                parent = child.AsDocument;
+            }
+            parent[names.Last()] = value;
+            return doc;
         }
 
         /// <summary>

@@ -37,9 +37,9 @@ namespace Quanotra.Banking.Storage.Extensions
         public void Dispose()
         {
             var fileSystem = InterfaceProvider.Provide<IFileSystem>();
-            if (fileSystem.FolderExists(Config))
+            if (fileSystem.FolderExists(Config, ""))
             {
-                fileSystem.DeleteFolder(Config);
+                fileSystem.DeleteFolder(Config, "");
             }
         }
     }

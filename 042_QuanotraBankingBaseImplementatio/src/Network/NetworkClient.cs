@@ -45,11 +45,11 @@ namespace Quanotra.Banking.Base.Implementation.Network
             this.ResetFallbackValues();
         }
 
-        public async Task<Tuple<HttpStatusCode, string>> SendJsonAsync(string url, object content, CancellationToken token, int timeout = -1, bool throwErrors = false, ISecurityInfo securityInfo = null)
+        public async Task<Tuple<HttpStatusCode, string>> SendJsonAsync(string url, object content, CancellationToken token, int timeout = -1, bool blocking = false, ISecurityInfo securityInfo = null)
         {
             // JSON is always sent with PUT.
             var request = new NetworkRequest(url, NetworkMethod.PUT, content, ContentType.Json, securityInfo, timeout, token);
-            return await this.SendRequestAsync(request, throwErrors);
+            return await this.SendRequestAsync(request, blocking);
         }
 
         public async Task<Tuple<HttpStatusCode, string>> SendGetRequestAsync(string url, CancellationToken token, int timeout = -1, bool throwErrors = false)

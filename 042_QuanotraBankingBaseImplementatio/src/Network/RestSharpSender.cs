@@ -51,7 +51,6 @@ namespace Quanotra.Banking.Base.Implementation.Network
             }
 
             var client = new RestClient(request.Url);
-            client.DoNotUseIEProxySettings = true;
 
             // Timeout in milliseconds; without one the source never fires and only RestSharp's own
             // limits apply.

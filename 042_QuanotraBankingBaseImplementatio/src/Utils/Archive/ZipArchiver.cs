@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using ICSharpCode.SharpZipLib.Zip;
+using Quanotra.Banking.Base.Utils.Archive;
 
 namespace Quanotra.Banking.Base.Implementation.Utils.Archive
 {

@@ -1,0 +1,8 @@
+using Quanotra.Banking.Base.Json;
+
+namespace Quanotra.Banking.Api.Queries
+{
+    public interface IQueryFactory : IJsonSerializable<IQuery>
+    {
+    }
+}

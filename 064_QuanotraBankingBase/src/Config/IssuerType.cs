@@ -1,0 +1,7 @@
+namespace Quanotra.Banking.Base.Config
+{
+    public enum IssuerType
+    {
+        Unspecified,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Quanotra.Banking.Base.Core
+{
+    public interface IPlatform
+    {
+        bool IsRunningOnWindows();
+        bool IsRunningOnMacOS();
+        Platforms GetPlatform();
+        string GetUserName();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Quanotra.Banking.Base.Crypto
+{
+    public interface ISessionEncrypterFactory
+    {
+        ISessionEncrypter Create();
+    }
+}

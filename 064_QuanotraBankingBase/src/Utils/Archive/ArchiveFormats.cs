@@ -1,0 +1,7 @@
+namespace Quanotra.Banking.Base.Utils.Archive
+{
+    public enum ArchiveFormats
+    {
+        Zip,
+    }
+}

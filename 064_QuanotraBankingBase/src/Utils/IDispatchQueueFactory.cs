@@ -1,0 +1,7 @@
+namespace Quanotra.Banking.Base.Utils
+{
+    public interface IDispatchQueueFactory
+    {
+        IDispatchQueue<T> Create<T>();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Quanotra.Banking.Base.Utils
+{
+    public interface IFileFactory
+    {
+        IFile Create(string fileName, byte[] content);
+    }
+}
