@@ -175,7 +175,7 @@ namespace SwissQRInvoice.Generation
                 var height = Height + GetTopMargin(mode);
 
                 // The call's dpi, if given, overrides the renderer's default for this image only.
-                using (var s = new QRBaseDrawer(CanvasType.Png, width, height, dpi ?? this.dpi, this.stringRenderingFactory, mode))
+                using (var s = new QRBaseDrawer(CanvasType.GrapeCity, width, height, dpi ?? this.dpi, this.stringRenderingFactory, mode))
                 {
                     s.Clear();
                     Draw(s, invoice, mode, messages);

@@ -1,0 +1,46 @@
+using System.IO;
+using SkiaSharp;
+using SwissQRInvoice.Model;
+using Xunit;
+using ZXing;
+using ZXing.Common;
+
+namespace SwissQRInvoice.Generation.Tests
+{
+    public class QRBillRendererTests
+    {
+        private static readonly string Bill = string.Join("\r\n",
+            "SPC", "0200", "1", "CH4431999123000889012",
+            "S", "Robert Schneider AG", "Rue du Lac", "1268", "2501", "Biel", "CH",
+            "", "", "", "", "", "", "",
+            "1949.75", "CHF",
+            "S", "Pia-Maria Rutschmann-Schnyder", "Grosse Marktgasse", "28", "9400", "Rorschach", "CH",
+            "QRR", "210000000003139471430009017", "Order of 15 June 2020", "EPD");
+
+        [Fact]
+        public void Render_WritesAPngWhoseQRCodeHoldsThePayload()
+        {
+            IQRBillRenderer renderer = new QRBillRenderer();
+            using var stream = new MemoryStream();
+
+            renderer.Render(Bill, "de-ch", QRBillRenderingMode.Pdf, stream, 150);
+
+            using var bitmap = SKBitmap.Decode(stream.ToArray()).Copy(SKColorType.Bgra8888);
+            // 210 x 110 mm (5 mm top margin) at 150 dpi.
+            Assert.Equal(1240, bitmap.Width);
+            Assert.Equal(649, bitmap.Height);
+            var source = new RGBLuminanceSource(bitmap.Bytes, bitmap.Width, bitmap.Height, RGBLuminanceSource.BitmapFormat.BGRA32);
+            var reader = new BarcodeReaderGeneric { Options = new DecodingOptions { PossibleFormats = new[] { BarcodeFormat.QR_CODE }, TryHarder = true } };
+            Assert.Equal(Bill, reader.Decode(source)?.Text);
+        }
+
+        [Fact]
+        public void Render_ReportsAnUnknownLocale()
+        {
+            using var renderer = new QRBillRenderer();
+            var ex = Assert.Throws<ServerException>(() => renderer.Render(SwissQRInvoicePayload.FromRaw(Bill), "xx-ch", QRBillRenderingMode.Full, new MemoryStream(), 150));
+            Assert.Equal("GenerationError", ex.ErrorCode);
+            Assert.Equal("InvalidLocale", Assert.IsType<ServerException>(ex.InnerException).ErrorCode);
+        }
+    }
+}
