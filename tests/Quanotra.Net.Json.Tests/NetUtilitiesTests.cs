@@ -1,7 +1,7 @@
 using System.Net;
 using System.Net.Sockets;
 using Microsoft.Extensions.Configuration;
-using Quanotra.Tests;
+using Stubs;
 using Quanotra.Net.Utilities;
 using Xunit;
 
@@ -72,15 +72,15 @@ public class NetUtilitiesTests
 	[Fact]
 	public async Task MailTopicSender_SendsToTheRecipientsOfTheSource()
 	{
-		using var smtp = new LocalSmtpServer();
 		var folder = Directory.CreateTempSubdirectory().FullName;
+		using var smtp = new SmtpSink(Path.Combine(folder, "mail"));
 		File.WriteAllText(Path.Combine(folder, "smtp-server.txt"), $"127.0.0.1:{smtp.Port}");
 		File.WriteAllText(Path.Combine(folder, "gmail-password.txt"), "secret\n");
 		File.WriteAllLines(Path.Combine(folder, "gmail-to-billing.txt"), ["ops@example.com", "", " cfo@example.com "]);
 
 		new MailTopicSender(new Root(folder)).Send("billing", "failed", "3 invoices failed");
 
-		var message = await smtp.Message.WaitAsync(TimeSpan.FromSeconds(10));
+		var message = await smtp.Messages.ReadAsync().AsTask().WaitAsync(TimeSpan.FromSeconds(10));
 		Assert.Contains("To: ops@example.com, cfo@example.com", message);
 		Assert.Contains("Subject: billing failed", message);
 		Assert.Contains("3 invoices failed", message);
@@ -90,7 +90,7 @@ public class NetUtilitiesTests
 	[Fact]
 	public async Task EmailValidator_ChecksSyntaxThenTheMxRecordOfTheHost()
 	{
-		using var dns = new LocalDnsServer(new() { ["good.test"] = "mx.good.test" });
+		using var dns = new DnsStub(new Dictionary<string, string> { ["good.test"] = "mx.good.test" });
 		DnsMailResolver.Instance.SetDnsServers(dns.Address);
 
 		Assert.True(await EmailValidator.IsValidEmailAndHost("anna@good.test"));

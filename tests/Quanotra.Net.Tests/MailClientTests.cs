@@ -1,5 +1,5 @@
 using Quanotra.Net;
-using Quanotra.Tests;
+using Stubs;
 using Xunit;
 
 namespace Quanotra.Net.Tests;
@@ -21,13 +21,13 @@ public class MailClientTests
 		var attachment = Path.Combine(folder, "report.txt");
 		File.WriteAllBytes(image, [0x89, 0x50, 0x4e, 0x47]);
 		File.WriteAllText(attachment, "report");
-		using var server = new LocalSmtpServer();
+		using var server = new SmtpSink(Path.Combine(folder, "mail"));
 		LocalMail.Port = server.Port;
 
 		LocalMail.SendHtmlMessage("from@example.com", "a@example.com; b@example.com;", null, null, "Subject", "text",
 			$"<p>Café</p><img src=\"{image}\">", null, [new FileAttachment(attachment, "report.txt", "text/plain")]);
 
-		var message = await server.Message.WaitAsync(TimeSpan.FromSeconds(10));
+		var message = await server.Messages.ReadAsync().AsTask().WaitAsync(TimeSpan.FromSeconds(10));
 		var html = System.Text.RegularExpressions.Regex.Match(message, @"text/html.*\n.*base64\s+([^-]+)").Groups[1].Value;
 		Assert.Contains("To: a@example.com, b@example.com", message);
 		Assert.Equal($"<p>Caf&eacute;</p><img src=\"cid:{image}\">", System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(html)));
@@ -45,7 +45,7 @@ public class MailClientTests
 	[Fact]
 	public async Task DnsMailResolver_AsksTheConfiguredServerForMxRecords()
 	{
-		using var dns = new LocalDnsServer(new() { ["mail.test"] = "mx.mail.test" });
+		using var dns = new DnsStub(new Dictionary<string, string> { ["mail.test"] = "mx.mail.test" });
 		var resolver = new DnsMailResolver();
 		resolver.SetDnsServers(dns.Address);
 
