@@ -36,13 +36,13 @@ namespace Quanotra.Bucket.HttpClient
 
             switch (configuration.Auth)
             {
-                case AuthType.HASH:
+                case AuthType.Libcreact:
                     // The cast must match the configured auth type or it throws
                     // InvalidCastException.
                     var headerHASH = (Quanotra.Account.Libcreact.Header)accountManager.GetHeaderValue();
                     client.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", headerHASH.Authentication);
                     break;
-                case AuthType.AUTH:
+                case AuthType.OAuthV1:
                     var headerAUTH = (Header)accountManager.GetHeaderValue();
 
                     client.DefaultRequestHeaders.TryAddWithoutValidation("x-quanotra-sync-serverids", JsonConvert.SerializeObject(headerAUTH.ServerIds));
@@ -50,7 +50,7 @@ namespace Quanotra.Bucket.HttpClient
                     client.DefaultRequestHeaders.TryAddWithoutValidation("x-quanotra-sync-account", headerAUTH.Credential);
                     client.DefaultRequestHeaders.TryAddWithoutValidation("x-quanotra-sync-access-token", headerAUTH.AccessToken);
                     break;
-                case AuthType.GAUTH:
+                case AuthType.OAuthV2:
                     var headerGAUTH = (Quanotra.Account.OAuthV2.Header)accountManager.GetHeaderValue();
                     client.DefaultRequestHeaders.TryAddWithoutValidation("x-quanotra-sync-access-token", headerGAUTH.AccessToken);
                     break;

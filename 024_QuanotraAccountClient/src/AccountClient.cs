@@ -32,7 +32,7 @@ namespace Quanotra.Account.Client
                     break;
                    
 
-                case Configuration.Model.AuthType.OAuth:
+                case Configuration.Model.AuthType.OAuthV1:
                     
                     this.accountManager = new OAuth.AccountManager();
                     break;
@@ -50,7 +50,7 @@ namespace Quanotra.Account.Client
                     }
                     catch (System.Exception)
                     {
-                        throw new SyncException("Can't connect to login server", ErrorCode.IO_NoInternetConnection);
+                        throw new SyncException("Can't connect to login server", ErrorCode.Network);
                     }
                     
                     break;

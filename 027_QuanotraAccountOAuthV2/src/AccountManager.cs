@@ -120,6 +120,6 @@ namespace Quanotra.Account.OAuthV2
 
 		private static string tokenPath => Path.Combine(LocalStore.Current.TokenFolder, "token.login");
 
-		private static AuthType authentication => AuthType.oAuthV2;
+		private static AuthType authentication => AuthType.OAuthV2;
 	}
 }

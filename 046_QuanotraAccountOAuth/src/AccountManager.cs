@@ -123,7 +123,7 @@ namespace Quanotra.Account.OAuth
 
 		#region Constants
 
-		private static AuthType authentication => AuthType.Connect;
+		private static AuthType authentication => AuthType.OAuthV1;
 
 		#endregion Constants
 

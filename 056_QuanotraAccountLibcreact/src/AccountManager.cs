@@ -106,6 +106,6 @@ namespace Quanotra.Account.Libcreact
             => Path.Combine(LocalStore.Current.TokenFolder, "token.login");
 
         private static Configuration.Model.AuthType authentication
-            => Configuration.Model.AuthType.LibCreAct;
+            => Configuration.Model.AuthType.Libcreact;
     }
 }

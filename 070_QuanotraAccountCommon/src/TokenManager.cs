@@ -60,10 +60,10 @@ namespace Quanotra.Account.Common
                 string? path = null;
                 switch (authentication)
                 {
-                    case AuthType.LibCreActiv:
+                    case AuthType.Libcreact:
                         path = LocalStore.Current.TokenLibCreActFolder;
                         break;
-                    case AuthType.OAuth:
+                    case AuthType.OAuthV1:
                         path = LocalStore.Current.TokenOAuthFolder;
                         break;
                     case AuthType.OAuthV2:
@@ -99,7 +99,7 @@ namespace Quanotra.Account.Common
         {
             lock (_locker)
             {
-                TextFile.ManageFile(path, new List<string> { token}, WritingType.Overwrite);
+                TextFile.ManageFile(path, new List<string> { token}, WritingType.Text);
             }
         }
 

@@ -10,7 +10,8 @@ namespace Quanotra.Account.Common
 {
     public class TokenValidator
     {
-        private static readonly string PartoutRootUrl = "https://keys.example/";
+        // The QUANOTRA_AUTH_URL setting points the key server elsewhere, e.g. at a local one.
+        private static readonly string PartoutRootUrl = System.Environment.GetEnvironmentVariable("QUANOTRA_AUTH_URL") ?? "https://keys.example/";
         private static readonly string LocalhostRootUrl = "http://localhost:5000/";
 
         /// <summary>

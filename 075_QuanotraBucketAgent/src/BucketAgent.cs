@@ -51,9 +51,9 @@ namespace Quanotra.Bucket.Agent
                 .GetResult(ct)
                 .ConfigureAwait(false);
 
-            // Only this path throws on a non-Ok result; the file-meta step below needs a header
+            // Only this path throws on a non-Success result; the file-meta step below needs a header
             // that a failed download never delivered.
-            if (result.ResultCode != ModelCommon.Results.ResultCode.Ok)
+            if (result.ResultCode != ModelCommon.Results.ResultCode.Success)
             {
                 throw new RequestException(result.Reason ?? "", $"{result.ResultCode}", true);
             }

@@ -158,7 +158,7 @@ namespace Quanotra.Sync.Storage
             // value stays the same across runs as long as the file survives.
             if (!File.Exists(crsyncPathIdPath))
             {
-                TextFile.ManageFile(crsyncPathIdPath, new List<string>{ crsyncPathIdContent }, WritingType.ReadOnlyFile);
+                TextFile.ManageFile(crsyncPathIdPath, new List<string>{ crsyncPathIdContent }, WritingType.Text);
 
                 // ReadOnly together with Hidden makes accidental edits less likely. Removing the
                 // folder therefore has to clear these attributes first, which DeleteFolder does.

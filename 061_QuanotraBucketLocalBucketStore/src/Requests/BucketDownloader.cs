@@ -70,7 +70,7 @@ namespace Quanotra.Bucket.LocalBucketStore.Requests
             {
                 await Adapter.Forward(file, output, ct).ConfigureAwait(false);
             }
-            return new DownloadResult(itemName, 0, ResultCode.Ok, "");
+            return new DownloadResult(itemName, 0, ResultCode.Success, "");
         }
     }
 

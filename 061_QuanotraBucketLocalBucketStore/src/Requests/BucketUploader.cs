@@ -40,7 +40,7 @@ namespace Quanotra.Bucket.LocalBucketStore.Requests
                 {
                     throw new RequestException($"File {this.itemName} busy, retry later", this.itemName, true);
                 }
-                TextFile.ManageFile(originPath, new List<string>() { "" });
+                TextFile.ManageFile(originPath, new List<string>() { "" }, WritingType.Text);
             }
         }
 
@@ -59,7 +59,7 @@ namespace Quanotra.Bucket.LocalBucketStore.Requests
             if (IsNotSettings())
             {
                 // Writing to destination file, adding content
-                using (FileStream stream = new FileStream(originPath, FileMode.Append, FileAccess.ReadWrite, FileShare.None))
+                using (FileStream stream = new FileStream(originPath, FileMode.Append, FileAccess.Write, FileShare.None))
                 {
                     stream.Write(data.ToArray(), 0, data.Count());
                 }
@@ -73,7 +73,7 @@ namespace Quanotra.Bucket.LocalBucketStore.Requests
         public Task<UploadResult> GetResult(CancellationToken ct)
         {
             var taskUpload = new TaskCompletionSource<UploadResult>();
-            taskUpload.SetResult(new UploadResult(0, ResultCode.Ok));
+            taskUpload.SetResult(new UploadResult(0, ResultCode.Success));
             return taskUpload.Task;
         }
         /// <summary>

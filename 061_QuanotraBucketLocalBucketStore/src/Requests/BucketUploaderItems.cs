@@ -78,7 +78,7 @@ namespace Quanotra.Bucket.LocalBucketStore.Requests
             var taskUploaderItems = new TaskCompletionSource<BucketDescription>();
             // Only the bucket id is meaningful in the returned description; the other fields are
             // placeholders.
-            taskUploaderItems.SetResult(new BucketDescription(bucketId,"","","", BucketStatus.Active,0));
+            taskUploaderItems.SetResult(new BucketDescription(bucketId,"","","", BucketStatus.Enabled,0));
             return taskUploaderItems.Task;
         }
     }

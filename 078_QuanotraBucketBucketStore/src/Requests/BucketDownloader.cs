@@ -62,7 +62,7 @@ namespace Quanotra.Bucket.BucketStore.Requests
                 var name = response.Headers.GetValues("x-item-name").Single();
                 long seqq = Int64.Parse(seq, NumberStyles.Integer, CultureInfo.InvariantCulture);
 
-                return new DownloadResult(name, seqq, ResultCode.Ok, "");
+                return new DownloadResult(name, seqq, ResultCode.Success, "");
             } 
 
             // NotFound is an expected outcome, so it returns a result with placeholder name and
@@ -74,7 +74,7 @@ namespace Quanotra.Bucket.BucketStore.Requests
                 {
                     v = response.ReasonPhrase;
                 }
-                return new DownloadResult("no-name", 0, ResultCode.Error, v);
+                return new DownloadResult("no-name", 0, ResultCode.FileNotFound, v);
             } else
             {
                 var z = await response.Content.ReadAsStringAsync();

@@ -86,16 +86,16 @@ namespace Quanotra.Bucket.BucketStore.Requests
                 throw new RequestException(exception.Message, HttpStatusCode.ServiceUnavailable, false);
             }
 
-            // Conflict also carries an item body; its sequence is returned with a Conflict code
+            // Conflict also carries an item body; its sequence is returned with a SequenceMismatch code
             // instead of throwing.
             if (response.StatusCode == HttpStatusCode.OK || response.StatusCode == HttpStatusCode.Conflict)
             {
                 var serialized = response.Content.ReadAsStringAsync();
                 BucketItemInfo item = JsonConvert.DeserializeObject<BucketItemInfo>(await serialized);
 
-                ResultCode ee = ResultCode.Ok;
+                ResultCode ee = ResultCode.Success;
                 if (response.StatusCode == HttpStatusCode.Conflict)
-                { ee = ResultCode.Conflict; }
+                { ee = ResultCode.SequenceMismatch; }
 
                 return new UploadResult(item.SequenceId, ee);
             } else

@@ -31,7 +31,7 @@ namespace Quanotra.Account.Communication.RequestsOAuthV2
             var accessToken = oAuthHeader.AccessToken;
             var credential = oAuthHeader.Credential;
 
-            var user = new User(credential.UserId)
+            var user = new User(credential.id)
             {
                 AccessToken = accessToken,
                 RefreshToken = refreshToken

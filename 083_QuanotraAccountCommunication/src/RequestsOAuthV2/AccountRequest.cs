@@ -28,9 +28,10 @@ namespace Quanotra.Account.Communication.RequestsOAuthV2
             this.TokenValidator = validator;
         }
 
-        private static readonly string PartoutRootUrl = "https://sync-auth.example/";
+        // The QUANOTRA_AUTH_URL setting points both auth roots elsewhere, e.g. at a local server.
+        private static readonly string PartoutRootUrl = System.Environment.GetEnvironmentVariable("QUANOTRA_AUTH_URL") ?? "https://sync-auth.example/";
 
-        private static readonly string LocalhostRootUrl = "http://localhost:5000/";
+        private static readonly string LocalhostRootUrl = System.Environment.GetEnvironmentVariable("QUANOTRA_AUTH_URL") ?? "http://localhost:5000/";
 
         public (string userId, string key) Credential { get; }
 

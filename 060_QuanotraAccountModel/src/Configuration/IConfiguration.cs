@@ -1,0 +1,12 @@
+namespace Quanotra.Configuration.Model
+{
+	/// <summary>
+	/// Client configuration sent to the server with each request.
+	/// </summary>
+	public interface IConfiguration
+	{
+		AuthType Auth { get; }
+
+		string Serialize();
+	}
+}

@@ -1,0 +1,9 @@
+namespace Quanotra.Account.Model
+{
+	/// <summary>
+	/// A signed-in user as each auth scheme's server describes it.
+	/// </summary>
+	public interface IUser
+	{
+	}
+}
