@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Collections.Immutable;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Text.Json.Serialization;
+using Quanotra.Bacchus.Serialization;
 
 namespace Quanotra.Bacchus
 {
@@ -10,6 +12,7 @@ namespace Quanotra.Bacchus
     /// Holds one index or a list of two or more; an empty values list means the single-index form,
     /// so Count is never zero.
     /// </summary>
+    [JsonConverter(typeof(EntryIdIndexesTextConverter))]
     public sealed class EntryIdIndexes
     {
         private readonly uint                           value;

@@ -8,6 +8,7 @@ using Quanotra.Banking.Model.Dynamic;
 using Quanotra.Banking.Model.Ebics;
 using Quanotra.Banking.Model.Payment;
 using Quanotra.Banking.Model.Statement;
+using Quanotra.Banking.Model.StatusReport;
 using Quanotra.Banking.Model.Validation;
 
 namespace Quanotra.Banking.EventStore.Events
@@ -329,5 +330,11 @@ namespace Quanotra.Banking.EventStore.Events
 		public IDomainEvent SettingSet(string key, string value, bool isPublic);
 
 		public IDomainEvent SettingDeleted(string key);
+
+		public IDomainEvent StatusReportsCreated(IStatusReport[] reports);
+
+		public IDomainEvent StatusReportsUpdated(IStatusReport[] reports);
+
+		public IDomainEvent StatusReportDeleted(string paymentId);
 	}
 }

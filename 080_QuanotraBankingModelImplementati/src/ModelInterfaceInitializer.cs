@@ -36,6 +36,9 @@ namespace Quanotra.Banking.Model.Implementation {
             // like the others.
             InterfaceProvider.Register<Model.Bvr.IBvrNotificationFactory>(() => new Model.Implementation.Bvr.BvrNotificationFactory());
 
+            // Status reports read back by the engine.
+            InterfaceProvider.Register<Model.StatusReport.Factories.IStatusReportFactory>(() => new Model.Implementation.StatusReport.Factories.StatusReportFactory());
+
             // Statement builders. Keep one line per interface in Model.Statement.Factories, since
             // a missing one shows up only when that interface is requested.
             InterfaceProvider.Register<Model.Statement.Factories.IStatementReportFactory>(() => new Model.Implementation.Statement.Factories.StatementReportFactory());

@@ -64,7 +64,18 @@ namespace Quanotra.Banking.Model.Account
         /// kind EBICS files in the same archive.
         /// Depecrated, throws an exception.
         /// </summary>
-        Archive_AllPaymentResults
+        Archive_AllPaymentResults,
+
+        /// <summary>
+        /// Verification of payee (VOP): an extension order type, kept apart in
+        /// AdditionalSupportedOrderTypes.
+        /// </summary>
+        VOP,
+
+        /// <summary>
+        /// The YCW extension order type, kept apart in AdditionalSupportedOrderTypes.
+        /// </summary>
+        YCW
     }
 
     /// <summary>

@@ -1,5 +1,3 @@
-using Quanotra.Banking.Model.Logic;
-
 namespace Quanotra.Banking.Model.Account
 {
     public interface IPostFinanceMobileIdContract : ITransmissionContract

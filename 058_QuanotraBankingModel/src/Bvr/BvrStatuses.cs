@@ -8,11 +8,11 @@ namespace Quanotra.Banking.Model.Bvr
         /// <summary>
         /// Notification is pending
         /// </summary>
-        Pending,
+        Unacked,
         /// <summary>
         /// Notification has been acknowledged
         /// </summary>
-        Acknowledged,
+        Acked,
         /// <summary>
         /// Notification has been removed.
         /// </summary>

@@ -20,13 +20,13 @@ namespace Quanotra.Banking.Model.Statement
                 case CustomTransactionManagement.Automatic:
                     switch (accountingInfo.Management)
                     {
-                        // The only case excluded under automatic handling is not Automatic:
-                        // Manual, Deferred and Reversal transactions are all kept out of exports.
-                        case TransactionManagement.Automatic:
+                        // Under automatic handling only Accounted transactions are kept in exports:
+                        // every Excluded value keeps them out.
+                        case TransactionManagement.Accounted:
                             return false;
-                        case TransactionManagement.Manual: 
-                        case TransactionManagement.Deferred:
-                        case TransactionManagement.Reversal:
+                        case TransactionManagement.ExcludedIgnored: 
+                        case TransactionManagement.ExcludedIbanIgnored:
+                        case TransactionManagement.ExcludedStartingDate:
                             return true;
                         default: 
                             throw new Exception(string.Format("Transaction management {0} is not supported", accountingInfo.Management.ToString()));
@@ -56,11 +56,11 @@ namespace Quanotra.Banking.Model.Statement
                 case CustomTransactionManagement.Automatic:
                     switch (accountingInfo.Management)
                     {
-                        case TransactionManagement.Automatic:
+                        case TransactionManagement.Accounted:
                             return false;
-                        case TransactionManagement.Manual:
-                        case TransactionManagement.Deferred:
-                        case TransactionManagement.Reversal:
+                        case TransactionManagement.ExcludedIgnored:
+                        case TransactionManagement.ExcludedIbanIgnored:
+                        case TransactionManagement.ExcludedStartingDate:
                             return true;
                         default:
                             throw new Exception(string.Format("Transaction management {0} is not supported", accountingInfo.Management.ToString()));

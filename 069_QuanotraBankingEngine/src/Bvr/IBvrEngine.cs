@@ -33,10 +33,10 @@ namespace Quanotra.Banking.Engine.Bvr
         IBvrNotification GetBvr(IUserConfig config, string bvrId);
         IEnumerable<IBvrNotification> GetBvrs(IUserConfig config, string[] bvrsIds);
         /// <summary>
-        /// Matches on either the client number or the QR-IBAN; by default only slips with the New
-        /// status are returned.
+        /// Matches on either the client number or the QR-IBAN; by default only unacknowledged slips
+        /// are returned.
         /// </summary>
-        IEnumerable<IBvrNotification> GetBvrsFromClientNumberOrQrIban(IUserConfig config, string clientBvrNumber, string clientQrIban, BvrStatuses status = BvrStatuses.New);
+        IEnumerable<IBvrNotification> GetBvrsFromClientNumberOrQrIban(IUserConfig config, string clientBvrNumber, string clientQrIban, BvrStatuses status = BvrStatuses.Unacked);
         IEnumerable<IBvrNotification> GetBvrsFromReferenceNumber(IUserConfig config, string referenceNumber);
     }
 }

@@ -10,7 +10,7 @@ using Quanotra.Banking.Model.Validation;
 namespace Quanotra.Banking.Model.Implementation.Account
 {
     /// <summary>
-    /// Payment-slip account. Type is always BankAccountType.BVR. It links to an IBAN account
+    /// Payment-slip account. Type is always BankAccountType.Bvr. It links to an IBAN account
     /// through IbanAccountId and carries a beneficiary rather than an owner.
     /// </summary>
     internal class BvrAccount : BankAccount, IBvrAccount
@@ -34,7 +34,7 @@ namespace Quanotra.Banking.Model.Implementation.Account
             string beneficiaryName,
             IAddress beneficiaryAddress) : base(
             identification,
-            BankAccountType.BVR,
+            BankAccountType.Bvr,
             title,
             description,
             bankId,

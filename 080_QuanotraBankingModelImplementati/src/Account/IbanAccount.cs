@@ -10,7 +10,7 @@ using Quanotra.Banking.Model.Validation;
 namespace Quanotra.Banking.Model.Implementation.Account
 {
     /// <summary>
-    /// IBAN bank account. Type is always BankAccountType.IBAN. It adds currency, owner, order
+    /// IBAN bank account. Type is always BankAccountType.Iban. It adds currency, owner, order
     /// generation and accounting options, and e-banking settings.
     /// </summary>
     internal class IbanAccount : BankAccount, IIbanAccount
@@ -35,7 +35,7 @@ namespace Quanotra.Banking.Model.Implementation.Account
             string eBankingUrl,
             string downloadsPath) : base(
             identification,
-            BankAccountType.IBAN,
+            BankAccountType.Iban,
             title,
             description,
             bankId,

@@ -23,7 +23,7 @@ namespace Quanotra.Banking.Model.Implementation.Account
             IAccountingSettings charges,
             IAccountingSettings positiveInterests,
             IAccountingSettings negativeInterests,
-            IEnumerable<ITransactionRule> rules) : base(templateIdentification, BankAccountType.IBAN)
+            IEnumerable<ITransactionRule> rules) : base(templateIdentification, BankAccountType.Iban)
         {
             this.Assets = assets;
             this.Cash = cash;

@@ -21,7 +21,8 @@ namespace Quanotra.Banking.Model.Implementation.Account
             string userId)
         : base (
             identification: identification,
-            contractType: ContractType.PostFinanceMobileId,
+            type: ContractType.PostFinanceMobileId,
+            desactivated: null,
             bankId: bankId,
             title: title,
             passwordStored: passwordStored)

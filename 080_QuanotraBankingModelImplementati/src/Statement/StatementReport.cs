@@ -50,7 +50,7 @@ namespace Quanotra.Banking.Model.Implementation.Statement
                 Identification,
                 PageNo,
                 SequenceNo,
-                new Party(Owner?.Name, Owner?.Address, new Account(iban, Owner?.Account?.Number), Owner?.FinancialInstitution),
+                new Party(Owner?.Name, Owner?.Address, new Payment.Account(iban, Owner?.Account?.Number), Owner?.FinancialInstitution),
                 FromDate,
                 ToDate,
                 Balance,

@@ -28,7 +28,7 @@ namespace Quanotra.Banking.Model.Implementation.Account.Factories
                   new InterfaceConverter<IOrderGenerationOptions, Payment.OrderGenerationOptions>(),
                   new InterfaceConverter<IAccountingOptions, AccountingOptions>(),
                   new InterfaceConverter<IBvrReferenceFormat, BvrReferenceFormat>(),
-                  new FactoryElementConverter<Validation.Factories.IValidationReportFactory, Validation.IValidationReport>(),
+                  new FactoryElementConverter<Model.Validation.Factories.IValidationReportFactory, Model.Validation.IValidationReport>(),
                   new FactoryElementConverter<IAccountingPlanFactory, IAccountingPlan>(),
                   new LambdaConverter<IBvrAccountingPlan>((jo, serializer) => InterfaceProvider.Provide<IAccountingPlanFactory>().CreateFromJson(jo.ToString())),
                   new LambdaConverter<IIbanAccountingPlan>((jo, serializer) => InterfaceProvider.Provide<IAccountingPlanFactory>().CreateFromJson(jo.ToString())),

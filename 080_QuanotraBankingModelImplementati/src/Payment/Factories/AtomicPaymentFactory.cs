@@ -37,13 +37,13 @@ namespace Quanotra.Banking.Model.Implementation.Payment.Factories
         }
 
         /// <summary>
-        /// New payments always start with PaymentStatus.Unknown and an empty ValidationReport. The
+        /// New payments always start with PaymentStatus.Released and an empty ValidationReport. The
         /// arguments are reordered to match the AtomicPayment constructor, for example
         /// localInstrument comes before chargeBearer here but after it there.
         /// </summary>
         public IAtomicPayment Create(string identification, string customIdentification, string type, Guid ibanAccountId, bool isSalary, IParty creditor, decimal? amount, string currency, IRemittanceInformation remittanceInformation, DateTime? requestedExecutionDate, string localInstrument, string chargeBearer, string serviceLevel, string paymentMethod, string reason, string additionalPayload, string accountingAccount, string customAccountingAccount, Dictionary<string, IDynamicField> dynamicFields)
         {
-            return new AtomicPayment(identification, customIdentification, type, ibanAccountId, PaymentStatus.Unknown, isSalary, creditor, amount, currency, remittanceInformation, requestedExecutionDate, chargeBearer, reason, paymentMethod, localInstrument, serviceLevel, additionalPayload, accountingAccount, customAccountingAccount, dynamicFields, new ValidationReport());
+            return new AtomicPayment(identification, customIdentification, type, ibanAccountId, PaymentStatus.Released, isSalary, creditor, amount, currency, remittanceInformation, requestedExecutionDate, chargeBearer, reason, paymentMethod, localInstrument, serviceLevel, additionalPayload, accountingAccount, customAccountingAccount, dynamicFields, new ValidationReport());
         }
     }
 }

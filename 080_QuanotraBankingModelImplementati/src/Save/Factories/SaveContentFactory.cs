@@ -6,11 +6,11 @@ namespace Quanotra.Banking.Model.Implementation.Save.Factories
     internal class SaveContentFactory : ISaveContentFactory
     {
         /// <summary>
-        /// The default content covers payments and statements.
+        /// The default content covers the events, which hold the payments and statements.
         /// </summary>
         public ISaveContent CreateDefault()
         {
-            return new SaveContent(SaveContentKind.Payment, SaveContentKind.Statement);
+            return new SaveContent(SaveContentKind.Events);
         }
     }
 }

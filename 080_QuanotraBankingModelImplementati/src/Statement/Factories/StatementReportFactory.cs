@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Quanotra.Banking.Base.Json;
-using Quanotra.Banking.Model.Implementation.General;
 using Quanotra.Banking.Model.Implementation.Payment;
 using Quanotra.Banking.Model.Payment;
 using Quanotra.Banking.Model.Statement;

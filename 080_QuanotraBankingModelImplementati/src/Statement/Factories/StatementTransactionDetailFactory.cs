@@ -16,7 +16,7 @@ namespace Quanotra.Banking.Model.Implementation.Statement.Factories
         {
             // Every detail gets its own new AccountingInfo and ValidationReport, so details never
             // share them; account currency is left null.
-            return new StatementTransactionDetail(identification, status, type, matchingRule, isCredit, transactionCodes, counterParty, amount, charges, bvrNumber, qrIban, remittanceInformation, additionalInformation, new AccountingInfo(TransactionManagement.Standard, CustomTransactionManagement.None, null, null, null, null, null, null, null, null, null, null, 0.1m, null, null, null, null, null, AccountingTextType.RemittanceText, null), accountCurrency:null, validationReport: new ValidationReport());
+            return new StatementTransactionDetail(identification, status, type, matchingRule, isCredit, transactionCodes, counterParty, amount, charges, bvrNumber, qrIban, remittanceInformation, additionalInformation, new AccountingInfo(TransactionManagement.Accounted, CustomTransactionManagement.Automatic, null, null, null, null, null, null, null, null, null, null, 0.1m, null, null, null, null, null, AccountingTextType.Communication, null), templateIdentification: null, validation: new ValidationReport());
         }
     }
 }

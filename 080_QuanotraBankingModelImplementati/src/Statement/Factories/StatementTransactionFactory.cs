@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Quanotra.Banking.Base.Json;
 using Quanotra.Banking.Model.Account;
-using Quanotra.Banking.Model.Implementation.General;
 using Quanotra.Banking.Model.Implementation.Payment;
 using Quanotra.Banking.Model.Implementation.Validation;
 using Quanotra.Banking.Model.Payment;
@@ -49,7 +48,7 @@ namespace Quanotra.Banking.Model.Implementation.Statement.Factories
         {
             // Each transaction gets its own standard AccountingInfo (with 0.1 as the only numeric
             // setting) and an empty ValidationReport; account currency stays null.
-            return new StatementTransaction(identification, status, type, matchingRule, iban, bvrNumber, qrIban, isCredit, reversalIndicator, transactionCodes, bookingDate, valueDate, totalAmount, totalCharges, additionalInformation, accountingInfo: new AccountingInfo(TransactionManagement.Standard, CustomTransactionManagement.None, null, null, null, null, null, null, null, null, null, null, 0.1m, null, null, null, null, null, AccountingTextType.RemittanceText, null), accountCurrency: null, transactionDetails: details, validationReport: new ValidationReport());
+            return new StatementTransaction(identification, status, type, matchingRule, iban, bvrNumber, qrIban, isCredit, reversalIndicator, transactionCodes, bookingDate, valueDate, totalAmount, totalCharges, additionalInformation, accountingInfo: new AccountingInfo(TransactionManagement.Accounted, CustomTransactionManagement.Automatic, null, null, null, null, null, null, null, null, null, null, 0.1m, null, null, null, null, null, AccountingTextType.Communication, null), templateIdentification: null, details: details, validation: new ValidationReport());
         }
     }
 }

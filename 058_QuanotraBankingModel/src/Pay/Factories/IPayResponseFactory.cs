@@ -1,0 +1,11 @@
+using Quanotra.Banking.Base.Json;
+
+namespace Quanotra.Banking.Model.Pay.Factories
+{
+    /// <summary>
+    /// Reads IPayResponse answers of the pay server from JSON and writes them back.
+    /// </summary>
+    public interface IPayResponseFactory : IJsonSerializable<IPayResponse>
+    {
+    }
+}
