@@ -168,7 +168,7 @@ namespace Quanotra.Synchro.EntriesAccount
                 cleanedFileLine,
                 exchangedLedgers,
                 exchangedMessages,
-                FileStatus.RECEIPT_CONFIRMATION_REQUEST,
+                FileStatus.Unknown,
                 remainderIncluded,
                 backup,
                 uniqueNumber

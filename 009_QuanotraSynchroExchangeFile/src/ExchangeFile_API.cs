@@ -7,6 +7,7 @@ using Quanotra.Synchro.Exception;
 using Quanotra.Synchro.Exchange;
 using Quanotra.Synchro.Model;
 using Quanotra.Synchro.Utility.IO.Model;
+using Quanotra.Synchro.Utility.IO.Manager;
 using Obretec.Synchro.Model;
 
 namespace Quanotra.Synchro.ExchangeFile
@@ -160,20 +161,20 @@ namespace Quanotra.Synchro.ExchangeFile
                     // Loro-side files link to every non-Loro folder, and Vostro-side files link to
                     // Loro folders. When removed is set, the partners come from this machine's
                     // folders only, not the whole share.
-                    if (linkedFolder.ProcessorType == ProcessorType.Loro
-                        || linkedFolder.ProcessorType == ProcessorType.LoroPatch)
+                    if (linkedFolder.ProcessorType == ProcessorType.Compta
+                        || linkedFolder.ProcessorType == ProcessorType.Nmc)
                     {
-                        var vostroFolders = shared.Folders.Where(f => f.ProcessorType != ProcessorType.Loro && !(f.ProcessorType == ProcessorType.LoroPatch));
+                        var vostroFolders = shared.Folders.Where(f => f.ProcessorType != ProcessorType.Compta && !(f.ProcessorType == ProcessorType.Nmc));
                         if(removed)
-                            vostroFolders = currentFolders.Where(f => f.ProcessorType != ProcessorType.Loro && !(f.ProcessorType == ProcessorType.LoroPatch));
+                            vostroFolders = currentFolders.Where(f => f.ProcessorType != ProcessorType.Compta && !(f.ProcessorType == ProcessorType.Nmc));
                         otherInfos = EcxManager.FoldersToEcxInfos(vostroFolders, linkedFolder, removed, currentEcxInfos);
                     }
-                    else if (linkedFolder.ProcessorType == ProcessorType.Vostro
-                        || linkedFolder.ProcessorType == ProcessorType.VostroPatch)
+                    else if (linkedFolder.ProcessorType == ProcessorType.SalaireXml
+                        || linkedFolder.ProcessorType == ProcessorType.CreditXml)
                     {
-                        var loroFolders = shared.Folders.Where(f => f.ProcessorType == ProcessorType.Loro || f.ProcessorType == ProcessorType.LoroPatch);
+                        var loroFolders = shared.Folders.Where(f => f.ProcessorType == ProcessorType.Compta || f.ProcessorType == ProcessorType.Nmc);
                         if (removed)
-                            loroFolders = currentFolders.Where(f => f.ProcessorType == ProcessorType.Loro || f.ProcessorType == ProcessorType.LoroPatch);
+                            loroFolders = currentFolders.Where(f => f.ProcessorType == ProcessorType.Compta || f.ProcessorType == ProcessorType.Nmc);
                         otherInfos = EcxManager.FoldersToEcxInfos(loroFolders, linkedFolder, removed, currentEcxInfos);
                     }
 

@@ -73,9 +73,9 @@ namespace Quanotra.Amandine.Mandate.Editor
             return new Mandatheque_API(((currentStorage ?? new MandateStorage(f))), f).GetMandate(mandateId.ToString());
         }
 
-        public static async Task<IAmandineMandateInfo> FindMandate(string cresusGuid, string cresusDirectory, IMandateStorage currentStorage = null, bool force = false)
+        public static async Task<IAmandineMandateInfo> FindMandate(string cresusGuid, string path, IMandateStorage currentStorage = null, bool force = false)
         {
-            return await FindMandate(cresusGuid, cresusDirectory, null, currentStorage, force);
+            return await FindMandate(cresusGuid, path, null, currentStorage, force);
 
         }
 

@@ -59,7 +59,7 @@ namespace Quanotra.Synchro.Processors.Common
             }
 
             // SME mandates may not use a file on a network path.
-            var isNetwork = Utils.IsNetworkPath(cresusFilePath);
+            var isNetwork = Quanotra.Utility.PathEx.IsRemotePath(cresusFilePath);
             if (mandateType == MandateType.SME && isNetwork)
             {
                 canAttach = false;

@@ -36,7 +36,7 @@ namespace Quanotra.Synchro.Exchange
             {
                 // Ledger folders give one Salx entry per folder, named after the main file and the
                 // folder's period. Other XML kinds give one entry per file.
-                if (folder.ProcessorType == ProcessorType.Compta || folder.ProcessorType == ProcessorType.ComptaXml)
+                if (folder.ProcessorType == ProcessorType.Compta || folder.ProcessorType == ProcessorType.Nmc)
                 {
                     string relativePath = System.IO.Path.Combine(".crsync", "exc", folder.Id, folder.FullName);
                     // When removed is set, the path points at the folder relative to the main
@@ -235,7 +235,7 @@ namespace Quanotra.Synchro.Exchange
             var exchangePath = Path.ChangeExtension(cresusPath, exchangeExtension);
             if (fileSystem.IsFileLocked(exchangePath, FileAccess.ReadWrite))
             {
-                throw new Quanotra.Synchro.Exception.SyncException(string.Empty, Quanotra.Synchro.Exception.ErrorCode.FileLocked, exchangePath);
+                throw new Quanotra.Synchro.Exception.SyncException(string.Empty, Quanotra.Synchro.Exception.ErrorCode.FileBusy, exchangePath);
             }
 
             var existingLines = new List<string>();
@@ -247,8 +247,8 @@ namespace Quanotra.Synchro.Exchange
                 Directory.CreateDirectory(logFolder);
             }
 
-            // Colons are replaced so the timestamp can be used in a Windows file name.
-            var date = DateTime.UtcNow.ToString().Replace(':', '-');
+            // Colons and slashes are replaced so the timestamp can be used in a file name.
+            var date = DateTime.UtcNow.ToString().Replace(':', '-').Replace('/', '-');
 
             File.WriteAllText(Path.Combine(logFolder, date + ".txt"), $"ep: {exchangePath} - cp: {cresusPath}");
 
@@ -397,7 +397,7 @@ namespace Quanotra.Synchro.Exchange
             var eccPath = Path.ChangeExtension(this.crePath, ".ecc");
             if (fileSystem.IsFileLocked(eccPath, FileAccess.ReadWrite))
             {
-                throw new Quanotra.Synchro.Exception.SyncException(string.Empty, Quanotra.Synchro.Exception.ErrorCode.FileLocked, eccPath);
+                throw new Quanotra.Synchro.Exception.SyncException(string.Empty, Quanotra.Synchro.Exception.ErrorCode.FileBusy, eccPath);
             }
 
             if (File.Exists(eccPath))

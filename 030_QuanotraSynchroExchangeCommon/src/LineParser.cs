@@ -20,7 +20,8 @@ namespace Quanotra.Synchro.Exchange.Common
             string modif = strParts[0].Split('\t')[1];
             var protocol = int.Parse(modif, CultureInfo.InvariantCulture);
 
-            string file = strParts[1].Trim();
+            // Names are written between quotes; the quotes are not part of the name.
+            string file = strParts[1].Trim().Trim('"');
 
             string size = strParts[2];
             var fileSize = long.Parse(size, CultureInfo.InvariantCulture);
@@ -63,7 +64,7 @@ namespace Quanotra.Synchro.Exchange.Common
             var date1 = new Date(d1[2], d1[1], d1[0]);
             var date2 = new Date(d2[2], d2[1], d2[0]);
             var dateRange = new DateRange(date1, date2);
-            string vFile = strParts[3].Trim();
+            string vFile = strParts[3].Trim().Trim('"');
 
             int flag = 0;
             // The sixth field is optional; shorter lines keep flag 0, and field 4 is never read.
@@ -90,7 +91,7 @@ namespace Quanotra.Synchro.Exchange.Common
             string modif = strParts[0].Split('\t')[1];
             var protocol = int.Parse(modif, CultureInfo.InvariantCulture);
 
-            var file = strParts[2].Trim();
+            var file = strParts[2].Trim().Trim('"');
             string[] dParts = file.Split("(");
             string d = dParts[dParts.Length - 1];
             string[] d2 = d.Split("~").Select(s => s.Split(")")[0].Trim()).ToArray();

@@ -32,13 +32,13 @@ public class FileSystem : IFileSystem
         if (File.Exists(filePath) && this.IsFileLocked(filePath, FileAccess.Read))
         {
             Trace.WriteLine("---- SyncClient : File " + filePath + " is busy, can't read");
-            throw new SyncException(string.Empty, ErrorCode.FileIsBusy, filePath);
+            throw new SyncException(string.Empty, ErrorCode.FileBusy, filePath);
         }
 
         if (!File.Exists(filePath))
         {
             Trace.WriteLine("---- SyncClient : File " + filePath + " not esist");
-            throw new SyncException(string.Empty, ErrorCode.InvalidFolder, filePath);
+            throw new SyncException(string.Empty, ErrorCode.FileNotFound, filePath);
         }
 
         return new FileReader(filePath);
@@ -51,7 +51,7 @@ public class FileSystem : IFileSystem
             if (this.IsFileLocked(filePath, FileAccess.Write))
             {
                 Trace.WriteLine("---- SyncClient : File " + filePath + " is busy, can't write");
-                throw new SyncException(string.Empty, ErrorCode.FileIsBusy, filePath);
+                throw new SyncException(string.Empty, ErrorCode.FileBusy, filePath);
             }
         }
 

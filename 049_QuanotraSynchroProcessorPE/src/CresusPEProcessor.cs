@@ -82,7 +82,7 @@ public class CresusPEProcessor
 				.ConfigureAwait(false);
 			string name = Path.GetFileNameWithoutExtension(compta);
 			// Create a folder containing all the files of the compta
-			var folder = new FolderInfo(ProcessorType.Pe, this.PeFolderPath, new List<FileInfo>(), name, "", null, range, AttachState.None, false);
+			var folder = new FolderInfo(ProcessorType.Compta, this.PeFolderPath, new List<FileInfo>(), name, "", null, range, AttachState.None, false);
 			folders.Add(folder);
 		}
 
@@ -93,7 +93,7 @@ public class CresusPEProcessor
 			string ext = Path.GetExtension(acus1File);
 			// Kept for any extension the switch does not match, such as ".fac", whose range then
 			// stays at its default value.
-			ProcessorType processor = ProcessorType.AbaForma;
+			ProcessorType processor = ProcessorType.CreditXml;
 			DateRange range = default(DateRange);
 			try
 			{
@@ -102,20 +102,20 @@ public class CresusPEProcessor
 				switch (ext)
 				{
 					case ".salx":
-						processor = ProcessorType.PeSalary;
+						processor = ProcessorType.SalaireXml;
 						range = await CresusFileReader.GetRange(acus1File, this.FileSystem).ConfigureAwait(false);
 						break;
 					case ".crb":
-						processor = ProcessorType.PeFile;
+						processor = ProcessorType.BvrXml;
 						range = await CresusFileReader.GetRange(acus1File, this.FileSystem).ConfigureAwait(false);
 						break;
 					case ".crx":
-						processor = ProcessorType.PeRates;
+						processor = ProcessorType.ListeFactureXml;
 						range = await CresusFileReader.GetRange(acus1File, this.FileSystem).ConfigureAwait(false);
 						break;
 				}
 			}
-			catch (Exception)
+			catch (System.Exception)
 			{
 				Trace.WriteLine("---- SyncClient : GestionPE catch ");
 				continue;

@@ -6,9 +6,9 @@ namespace Quanotra.Synchro.Exchange.Common.Tests
     public class LineParserTests
     {
         [Fact]
-        public void ParseExchange_ReadsRangeFromLastParenthesis()
+        public void ParseExchange_ReadsRangeFromLastParenthesisWithoutQuotes()
         {
-            var (file, size, protocol, range) = LineParser.ParseExchange("#FILE\t3;Firm (old) (05-03-2024 ~ 31-12-2024).ecx ;1234", true);
+            var (file, size, protocol, range) = LineParser.ParseExchange("#EXCHANGE\t3; \"Firm (old) (05-03-2024 ~ 31-12-2024).ecx\" ;1234", true);
 
             Assert.Equal("Firm (old) (05-03-2024 ~ 31-12-2024).ecx", file);
             Assert.Equal(1234, size);
@@ -19,7 +19,7 @@ namespace Quanotra.Synchro.Exchange.Common.Tests
         [Fact]
         public void ParseOutFileAndInfo_ReadFlagAndStatus()
         {
-            var (range, vFile, flag) = LineParser.ParseOutFile("#OUTFILE;01.01.2023;31.12.2023;out.ecs;x;2");
+            var (range, vFile, flag) = LineParser.ParseOutFile("#OUTFILE\t1; 01.01.2023; 31.12.2023; \"out.ecs\"; 5; 2");
             Assert.Equal((new Date(2023, 1, 1), new Date(2023, 12, 31), "out.ecs", 2), (range.First, range.Last, vFile, flag));
 
             var info = LineParser.ParseInfo("#INFO\t1;x;Salaires (01-01-2023 ~ 31-12-2023).salx;99;1");

@@ -5,7 +5,7 @@ namespace Obretec.Synchro.Model
     /// <summary>
     /// The days from First to Last, both included; an empty Last leaves the range open.
     /// </summary>
-    public struct DateRange : IEquatable<DateRange>
+    public struct DateRange : IEquatable<DateRange>, IComparable<DateRange>
     {
         public DateRange(Date first, Date last)
         {
@@ -22,6 +22,8 @@ namespace Obretec.Synchro.Model
         public override bool Equals(object obj) => obj is DateRange range && this.Equals(range);
 
         public override int GetHashCode() => HashCode.Combine(this.First, this.Last);
+
+        public int CompareTo(DateRange other) => this.First.CompareTo(other.First) != 0 ? this.First.CompareTo(other.First) : this.Last.CompareTo(other.Last);
 
         /// <summary>
         /// An empty range overlaps everything.

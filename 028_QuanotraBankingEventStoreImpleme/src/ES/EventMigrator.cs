@@ -135,7 +135,7 @@ namespace Quanotra.Banking.EventStore.Implementation.ES
             }
             else
             {
-                throw new VersionException(string.Format(CultureInfo.InvariantCulture, "Version ({0}) of event {1} is newer than supported version ({2})", evt.Version, evt.Type, supportedVersion));
+                throw new VersionException(string.Format(CultureInfo.InvariantCulture, "Version ({0}) of event {1} is newer than supported version ({2})", evt.Version, evt.Type, supportedVersion), VersionException.Errors.UnsupportedEventVersion);
             }
         }
 
@@ -175,7 +175,7 @@ namespace Quanotra.Banking.EventStore.Implementation.ES
             }
             else
             {
-                var exceptionCode = VersionException.Errors.None;
+                var exceptionCode = VersionException.Errors.UnsupportedEventVersion;
                 throw new VersionException(string.Format(CultureInfo.InvariantCulture, "Version ({0}) of event {1} is newer than supported version ({2})", evt.Version, evt.Type, version), exceptionCode);
             }
         }
@@ -209,7 +209,7 @@ namespace Quanotra.Banking.EventStore.Implementation.ES
         {
             var fileSys = InterfaceProvider.Provide<IFileSystem>();
             var eventFactory = InterfaceProvider.Provide<IDomainEventFactory>() as DomainEventFactory;
-            var archiver = InterfaceProvider.Provide<IArchiverFactory>().Create(ArchiveFormats.Zipstorer);
+            var archiver = InterfaceProvider.Provide<IArchiverFactory>().Create(ArchiveFormats.Zip);
             // A fresh temporary folder per checkpoint; the returned event refers to this path, so
             // the folder must outlive this call.
             var checkpointFolderPath = fileSys.GetTemporaryFolder();

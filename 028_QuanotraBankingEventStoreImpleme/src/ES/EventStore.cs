@@ -94,7 +94,7 @@ namespace Quanotra.Banking.EventStore.Implementation.ES
                 }
 
                 return commitSize;
-            }, throwOnError: true);
+            });
 
             return evtCommit;
         }
@@ -138,7 +138,7 @@ namespace Quanotra.Banking.EventStore.Implementation.ES
                 // last global checkpoint. Only archives ending at or after the requested
                 // checkpoint are used, in ascending order, and the current store is appended
                 // without its checkpoint event.
-                return fileManager.GetFiles(this.Config, evtStoreFolder, searchRecursively: true)
+                return fileManager.GetFiles(this.Config, evtStoreFolder, true)
                      .Select(fileName =>
                      {
                          var match = SQLiteBackupExtensions.ArchivedEventStorePattern.Match(fileName);
@@ -265,7 +265,7 @@ namespace Quanotra.Banking.EventStore.Implementation.ES
             fileManager.MoveFile(this.Config, tmpEvtStorePath, evtStorePath);
             // The archive is written to a .zip.tmp file and then renamed, so a .zip file only
             // exists when complete. The uncompressed backup is deleted only after the rename.
-            InterfaceProvider.Provide<IArchiverFactory>().Create(ArchiveFormats.ZIP).ArchiveFile(backupEvtStorePath, archivedBackupEvtStorePath);
+            InterfaceProvider.Provide<IArchiverFactory>().Create(ArchiveFormats.Zip).ArchiveFile(backupEvtStorePath, archivedBackupEvtStorePath);
             fileManager.MoveFile(this.Config, archivedBackupEvtStorePath, preparedBackupEvtStorePath);
             fileManager.DeleteFile(config, backupEvtStorePath);
             
@@ -279,7 +279,7 @@ namespace Quanotra.Banking.EventStore.Implementation.ES
             {
                 try
                 {
-                    if (saveContent.Content.Contains(SaveContentKind.EventStore))
+                    if (saveContent.Content.Contains(SaveContentKind.Events))
                     {
                         var fileManager = InterfaceProvider.Provide<IFileSystem>();
                         var destEvtStorePath = fileManager.CombinePath(folder, "Events_EventStore.db");
@@ -471,7 +471,7 @@ namespace Quanotra.Banking.EventStore.Implementation.ES
                 this.EventsStream = this.EventsStore.OpenStream("Banking", !string.IsNullOrWhiteSpace(this.StreamInfo?.StreamId) ? this.StreamInfo.StreamId : "Banking", this.StreamInfo?.LastRevision ?? 0, Int32.MaxValue);
 
                 return evtStoreFileExisted;
-            }, throwOnError: true);
+            });
         }
 
         private IEnumerable<Tuple<string/*stream id*/, IDomainEvent>> OpenAndRetrievePersistedEvents(
@@ -502,11 +502,11 @@ namespace Quanotra.Banking.EventStore.Implementation.ES
                         .Build();
 
                     return this.RetrievePersistedEvents(evtStore, evtStorePath, streamId, checkpointOffset, checkpoint, evtNumber, true);
-                }, throwOnError: true);
+                });
             }
             else if (fileManager.FileExists(this.Config, evtStorePath + ".zip"))
             {
-                var archiver = InterfaceProvider.Provide<IArchiverFactory>().Create(ArchiveFormats.ZIP);
+                var archiver = InterfaceProvider.Provide<IArchiverFactory>().Create(ArchiveFormats.Zip);
 
                 var archiveTempFolder = fileManager.GetTemporaryFolder(null);
                 var archiveFileName = fileManager.GetFileName(evtStorePath);
@@ -549,7 +549,7 @@ namespace Quanotra.Banking.EventStore.Implementation.ES
                 return SQLiteEventStoreExtensions.PerformActionWithRecover<IEnumerable<Tuple<string/*stream id*/, IDomainEvent>>>(this.Config, evtStorePath, () =>
                 {
                     return evtStore.Advanced.GetFrom(checkpoint).SelectMany((commit) => this.EventsFromCommit(this.Config, evtStorePath, streamId, commit, checkpointOffset, migrationContext, ignoreCheckpointEvent));
-                }, throwOnError: true).ToList();
+                }).ToList();
             }
             else
             {
@@ -559,7 +559,7 @@ namespace Quanotra.Banking.EventStore.Implementation.ES
                     // Reads from the commit before the checkpoint and skips evtNumber+1 events,
                     // the ones already delivered.
                     return evtStore.Advanced.GetFrom(checkpoint - 1).SelectMany((commit) => this.EventsFromCommit(this.Config, evtStorePath, streamId, commit, checkpointOffset, migrationContext, ignoreCheckpointEvent)).Skip(evtNumber.Value + 1); // we skip already integrated events (0..evtNumber]
-                }, throwOnError: true).ToList();
+                }).ToList();
             }
         }
 
@@ -589,6 +589,8 @@ namespace Quanotra.Banking.EventStore.Implementation.ES
         {
             this.EventsStream?.Dispose();
             this.EventsStore?.Dispose();
+            // The file is moved or replaced next; pooled connections would keep the old file open.
+            SqliteConnection.ClearAllPools();
         }
 
         public IObservable<double> Migrate(IUserConfig config, Func<ICommit, IEnumerable<EventMessage>> migrateCommitFunc)

@@ -126,7 +126,7 @@ internal static class SQLiteBackupExtensions
     /// Snapshots always go into bucket "Banking" at StreamRevision 1. The payload is read into
     /// memory in full before it is bound as a blob.
     /// </summary>
-    public static void StoreSnapshot(string dbPath, string streamId, Stream payloadStream)
+    public static void StoreSnapshot(this string dbPath, string streamId, Stream payloadStream)
     {
         using (var conn = SqliteFactory.Instance.CreateConnection())
         {
@@ -166,7 +166,7 @@ internal static class SQLiteBackupExtensions
     /// Returns the payload of the stream's revision-1 snapshot and throws
     /// EventStoreOperationException when there is none.
     /// </summary>
-    public static MemoryStream RetrieveSnapshot(string dbPath, string streamId)
+    public static MemoryStream RetrieveSnapshot(this string dbPath, string streamId)
     {
         using (var conn = SqliteFactory.Instance.CreateConnection())
         {
@@ -204,7 +204,7 @@ internal static class SQLiteBackupExtensions
         }
     }
 
-    public static void DeleteSnapshot(string dbPath, string streamId)
+    public static void DeleteSnapshot(this string dbPath, string streamId)
     {
         using (var conn = SqliteFactory.Instance.CreateConnection())
         {

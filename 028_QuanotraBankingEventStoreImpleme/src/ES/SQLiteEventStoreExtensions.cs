@@ -47,7 +47,7 @@ internal static class SQLiteEventStoreExtensions
         }
         catch (BadImageFormatException ex)
         {
-            throw new EventStoreException("The event store file is corrupted", inner: ex);
+            throw new EventStoreException("The event store file is corrupted", EventStoreException.Errors.Corrupted, ex);
         }
         catch (Exception ex)
         {
@@ -138,7 +138,7 @@ internal static class SQLiteEventStoreExtensions
             }
             catch (Exception recoveryException)
             {
-                throw new EventStoreException("Could not recover corrupted event store", inner: recoveryException);
+                throw new EventStoreException("Could not recover corrupted event store", EventStoreException.Errors.Corrupted, recoveryException);
             }
 
             // The retry passes performRecover=false, so a database that is still corrupted fails
@@ -146,7 +146,7 @@ internal static class SQLiteEventStoreExtensions
             return PerformActionWithRecover(config, dbPath, action, false);
         }
 
-        throw new EventStoreException("The event store file is corrupted", inner: ex);
+        throw new EventStoreException("The event store file is corrupted", EventStoreException.Errors.Corrupted, ex);
     }
 
     /// <summary>

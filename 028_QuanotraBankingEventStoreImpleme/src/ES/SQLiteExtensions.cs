@@ -68,12 +68,11 @@ internal static class SQLiteExtensions
     /// </summary>
     public static DbDataReader QueryReader(this DbConnection conn, string query, params string[] args)
     {
-        using (var cmd = conn.CreateCommand())
-        {
-            cmd.Connection = conn;
-            cmd.CommandText = string.Format(CultureInfo.InvariantCulture, query, args);
+        // Not disposed here: disposing a SqliteCommand closes the reader it returned.
+        var cmd = conn.CreateCommand();
+        cmd.Connection = conn;
+        cmd.CommandText = string.Format(CultureInfo.InvariantCulture, query, args);
 
-            return cmd.ExecuteReader();
-        }
+        return cmd.ExecuteReader();
     }
 }

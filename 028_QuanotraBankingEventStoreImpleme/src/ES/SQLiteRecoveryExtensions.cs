@@ -112,6 +112,8 @@ internal static class SQLiteRecoveryExtensions
         var reconstructedTmpPath = dbPath + ".reconstructed.tmp";
         var reconstructedPath = dbPath + ".reconstructed";
         var oldPath = dbPath + ".old";
+        // Pooled connections would keep the replaced file open.
+        SqliteConnection.ClearAllPools();
         // Remove temporary artefacts if they exist
         if (fileSystem.FileExists(config, reconstructedTmpPath))
         {

@@ -17,6 +17,14 @@ namespace Quanotra.Banking.EventStore.Implementation.Events
             Version = version;
         }
 
+        /// <summary>
+        /// A fresh id and the local time of creation, as the factory gives every event.
+        /// </summary>
+        public DomainEvent(string type, int version)
+            : this(Guid.NewGuid(), type, DateTime.Now, version)
+        {
+        }
+
         public Guid Id { get; }
 
         public string Type { get; }

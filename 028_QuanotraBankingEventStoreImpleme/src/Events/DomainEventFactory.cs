@@ -27,6 +27,8 @@ namespace Quanotra.Banking.EventStore.Implementation.Events
   using Quanotra.Banking.Model.Statement.Factories;
   using Quanotra.Banking.Model.Validation.Factories;
   using Quanotra.Banking.Model.Clx.Factories;
+  using Quanotra.Banking.Model.StatusReport;
+  using Quanotra.Banking.Model.StatusReport.Factories;
 
   /// <summary>
   /// This factory builds every domain event with a fresh identifier, the local time of creation and
@@ -79,6 +81,7 @@ namespace Quanotra.Banking.EventStore.Implementation.Events
         new FactoryElementConverter<IPaymentExecutionInfoFactory, IPaymentExecutionInfo>(),
         new FactoryElementConverter<IStatementReportFactory, IStatementReport>(),
         new FactoryElementConverter<IValidationReportFactory, IValidationReport>(),
+        new FactoryElementConverter<IStatusReportFactory, IStatusReport>(),
         new LambdaConverter<IBvrAccount>(this.CreateBankAccount),
         new LambdaConverter<IIbanAccount>(this.CreateBankAccount),
         new FactoryElementConverter<IAccountingPlanTemplateFactory, IAccountingPlanTemplate>(),
@@ -717,6 +720,21 @@ namespace Quanotra.Banking.EventStore.Implementation.Events
     public IDomainEvent SettingDeleted(string key)
     {
       return new SettingDeleted(Guid.NewGuid(), DateTime.Now, 1, key);
+    }
+
+    public IDomainEvent StatusReportsCreated(IStatusReport[] reports)
+    {
+      return new StatusReportsCreated(reports);
+    }
+
+    public IDomainEvent StatusReportsUpdated(IStatusReport[] reports)
+    {
+      return new StatusReportsUpdated(reports);
+    }
+
+    public IDomainEvent StatusReportDeleted(string paymentId)
+    {
+      return new StatusReportDeleted(paymentId);
     }
 
     public IDomainEvent CheckpointTaken(ModelVersion modelVersion)

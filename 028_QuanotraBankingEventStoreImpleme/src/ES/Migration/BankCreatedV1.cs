@@ -3,7 +3,6 @@ using Quanotra.Banking.Base;
 using Quanotra.Banking.Base.Config;
 using Quanotra.Banking.EventStore.Events;
 using Quanotra.Banking.EventStore.Implementation.Events;
-using Quanotra.Banking.Model.Banking;
 
 namespace Quanotra.Banking.EventStore.Implementation.ES.Migration
 {

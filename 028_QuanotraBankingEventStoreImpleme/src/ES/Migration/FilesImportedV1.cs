@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Quanotra.Banking.EventStore.Events;
 using Quanotra.Banking.EventStore.Implementation.Events;
-using Quanotra.Banking.Model.Importation.Processing.Listing;
 using Quanotra.Banking.Model.Payment;
 using Quanotra.Banking.Model.Payment.Factories;
 using Quanotra.Banking.Base;

@@ -52,7 +52,8 @@ namespace Quanotra.Banking.EventStore.Implementation.ES.Migration
                   // and "Item2".
                   return infoFactory.Create(
                           (string)paymentId["Item1"],
-                          (string)paymentId["Item2"]
+                          (string)paymentId["Item2"],
+                          null, null, null, null, null, null
                           );
                 }).ToArray(),
               ((IEnumerable<JToken>)evt.FileNames)
