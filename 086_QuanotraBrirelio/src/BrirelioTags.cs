@@ -17,7 +17,7 @@ namespace Quanotra.Brirelio
     {
         /// <summary>
         /// An entry with no range prefix applies to every version. A prefix "N..:" limits the name
-        /// to version N and later, and "..N:" limits it to version N and earlier. Changing a prefix
+        /// to version N and later, and "..N:" limits it to the versions before N. Changing a prefix
         /// changes which documents accept or write the element.
         /// </summary>
         [Quanotra.ComponentModel.RTag ("AccountingPeriod")]
@@ -90,8 +90,8 @@ namespace Quanotra.Brirelio
         CodeDescription,
         /// <summary>
         /// One identifier, two XML names: "Comments" carries the "..4:" prefix and "Comment"
-        /// carries "4..:". Both ranges include version 4, so which name a version-4 document uses
-        /// depends on how the range bounds are read; test both names before changing either prefix.
+        /// carries "4..:". "..4" ends before version 4, so a version-4 document uses "Comment" and
+        /// older ones "Comments".
         /// </summary>
         [Quanotra.ComponentModel.RTag ("..4:Comments")]
         [Quanotra.ComponentModel.RTag ("4..:Comment")]

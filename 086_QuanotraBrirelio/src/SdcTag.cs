@@ -134,8 +134,7 @@ namespace Quanotra.Brirelio
         Information,
 
         /// <summary>
-        /// Both ranges include version 4, so which name wins at 4 depends on how the tag reader
-        /// picks among several matching tags.
+        /// "..4" ends before version 4, so version 4 takes the name whose range starts at 4.
         /// </summary>
         [RTag ("..4:Insurance")]
         [RTag ("4..:Institution")]

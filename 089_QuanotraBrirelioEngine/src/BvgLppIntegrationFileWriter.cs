@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using BvgLpp = Quanotra.Brirelio.Engine.Data.BvgLpp;
 
 namespace Quanotra.Brirelio.Engine
 {

@@ -4,6 +4,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
+using SalaryResult = Quanotra.Brirelio.Engine.Data.SalaryResult;
 
 namespace Quanotra.Brirelio.Engine
 {
@@ -154,7 +155,7 @@ namespace Quanotra.Brirelio.Engine
         {
             switch (level)
             {
-                case QualityLevel.BusinessConsistancy:
+                case QualityLevel.Acceptance:
                     return "Acceptance";
                 case QualityLevel.Plausibility:
                     return "Plausibility";

@@ -5,6 +5,8 @@ using Quanotra.Brirelio.Engine.Case;
 using Quanotra.Brirelio.Model;
 using Quanotra.Brirelio.Gui.Resources;
 using System.Collections.Generic;
+using Sex = Quanotra.Brirelio.Engine.Data.Sex;
+using CivilStatus = Quanotra.Brirelio.Engine.Data.CivilStatus;
 
 namespace Quanotra.Brirelio.Gui
 {
@@ -142,16 +144,16 @@ namespace Quanotra.Brirelio.Gui
 		{
 			switch(caseType)
 			{
-				case CaseType.Eiv:
+				case CaseType.EivDeclarationCase:
 					return Texts.EivDeclarationCase;
 
-				case CaseType.OneWayPiv:
+				case CaseType.OneWayPivDeclarationCase:
 					return Texts.OneWayPivDeclarationCase;
 
-				case CaseType.TwoWayPiv:
+				case CaseType.TwoWayPivDeclarationCase:
 					return Texts.TwoWayPivDeclarationCase;
 
-				case CaseType.Synchronization:
+				case CaseType.TwoWayPivSynchronizationCase:
 					return Texts.TwoWaySynchronizationCase;
                  default:
 				    throw new NotSupportedException();
@@ -168,13 +170,13 @@ namespace Quanotra.Brirelio.Gui
 		{
 			switch(code)
 			{
-				case FaultCode.Validity:
+				case FaultCode.NotAccepted:
 					return Texts.DataNotAccepted;
 
-				case FaultCode.Plausibility:
+				case FaultCode.NotPlausible:
 					return Texts.DataNotPlausible;
 
-				case FaultCode.Acceptance:
+				case FaultCode.NotValid:
 					return Texts.DataNotValid;
 
 				default:
@@ -186,16 +188,16 @@ namespace Quanotra.Brirelio.Gui
 		{
 			switch(mutation)
 			{
-				case LppMutationKind.Transcription:
+				case LppMutationKind.MappingFrom:
 					return Texts.Transcription;
 				
-				case LppMutationKind.WanasMutationPossible:
+				case LppMutationKind.AutomaticMutationPossibleFrom:
 					return Texts.AutomaticMutationPossible;
 				
-				case LppMutationKind.ManualMutation:
+				case LppMutationKind.ManualMutationRequiredFrom:
 					return Texts.ManualMutationRequired;
 				
-				case LppMutationKind.DatasheetEmbedded:
+				case LppMutationKind.AutomaticMutationProcessedFrom:
 					return Texts.AutomaticMutationProcessed;
 				default:
 				         throw new NotSupportedException();
@@ -206,13 +208,13 @@ namespace Quanotra.Brirelio.Gui
 		{
 			switch(kind)
 			{
-				case LppInvalidContributionKind.ContributionUnknown:
+				case LppInvalidContributionKind.LppCodeUnknown:
 					return Texts.CodeUnknown;
 
-				case LppInvalidContributionKind.ContributionMissing:
+				case LppInvalidContributionKind.LppCodeMissing:
 					return Texts.CodeMissing;
 
-				case LppInvalidContributionKind.NoContributionAvailable:
+				case LppInvalidContributionKind.NoContributionsAvailable:
 					return Texts.NoContributionsAvailable;
                 default:
 				        throw new NotSupportedException();
@@ -229,7 +231,7 @@ namespace Quanotra.Brirelio.Gui
 				return Texts.Single;
 			case CivilStatus.Married:
 				return Texts.Married;
-			case CivilStatus.Windowed:
+			case CivilStatus.Widowed:
 				return Texts.Windowed;
 			case CivilStatus.Divorced:
 				return Texts.Divorced;
@@ -239,7 +241,7 @@ namespace Quanotra.Brirelio.Gui
 				return Texts.RegisteredPartnership;
 			case CivilStatus.PartnershipDissolvedByLaw:
 				return Texts.PartnershipDissolvedByLaw;
-			case CivilStatus.DissolvedByDeath:
+			case CivilStatus.PartnershipDissolvedByDeath:
 				return Texts.PartnershipDissolvedByDeath;
 			case CivilStatus.PartnershipDissolvedByDeclarationOfLost:
 				return Texts.PartnershipDissolvedByDeclarationOfLost;
@@ -252,10 +254,10 @@ namespace Quanotra.Brirelio.Gui
 		{
 			switch(sex)
 			{
-				case Sex.Female: 
+				case Sex.F: 
 					return Texts.Female;
 
-				case Sex.Male: 
+				case Sex.M: 
 					return Texts.Male;
 				default:
 					   throw new NotSupportedException();
@@ -285,12 +287,12 @@ namespace Quanotra.Brirelio.Gui
 				switch (useCase.Type)
 				{
 					
-					case CaseType.Eiv:
+					case CaseType.EivDeclarationCase:
 						return Texts.BrirelioRequestId;
 
-					case CaseType.OneWayPiv:
-					case CaseType.TwoWayPiv:
-					case CaseType.Synchronization:
+					case CaseType.OneWayPivDeclarationCase:
+					case CaseType.TwoWayPivDeclarationCase:
+					case CaseType.TwoWayPivSynchronizationCase:
 						return Texts.BrirelioDeclarationId;
                     default:
 					      throw new NotSupportedException();
@@ -315,29 +317,29 @@ namespace Quanotra.Brirelio.Gui
 			switch (args.CurrentState)
 			{
 				// A case that has only occurred has no display text; callers must not ask for one.
-				case CaseState.Occured:
+				case CaseState.InitialState:
 					throw new NotSupportedException();
 
 				case CaseState.EivFileGenerated:
 					return Texts.EIVFileGenerated;
 
-				case CaseState.EivQueriedOnce:
-				case CaseState.PivQueried:
+				case CaseState.DataUploaded:
+				case CaseState.DataProcessing:
 					return Texts.DataProcessing;
 
-				case CaseState.PivSent:
+				case CaseState.DataSent:
 					return Texts.DataSent;
 
-				case CaseState.PivQualityChecked:
+				case CaseState.DataReleased:
 					return Texts.DataReleased;
 
-				case CaseState.PivDownloaded:
+				case CaseState.DataDownloaded:
 					return Texts.DataDownloaded;
 
-				case CaseState.EivPivIntegrated:
+				case CaseState.DataIntegrated:
 					return Texts.DataIntegrated;
 
-				case CaseState.TerminatedWithSuccess:
+				case CaseState.FinalState:
 					return Texts.Ended;
                 default:
 				      throw new NotSupportedException();

@@ -15,7 +15,7 @@ namespace Quanotra.Brirelio.Model
 
         public string Url
         {
-            get { return (string)Element(SdcTag.AccessInformationUrl); }
+            get { return (string)Element(SdcTag.Url); }
         }
 
         /// <summary>
@@ -23,15 +23,15 @@ namespace Quanotra.Brirelio.Model
         /// </summary>
         public System.DateTime ExpiryDate
         {
-            get { return (System.DateTime)Element(SdcTag.AccessInformationExpiryDate); }
+            get { return (System.DateTime)Element(SdcTag.ExpiryDate); }
         }
 
         protected override System.Collections.Generic.IEnumerable<SdcTag> AllowedSdcRootTags
         {
             get
             {
-                yield return SdcTag.AccessInformationCompletion;
-                yield return SdcTag.AddresseeContextCompletion;
+                yield return SdcTag.Completion;
+                yield return SdcTag.Completion;
             }
         }
     }

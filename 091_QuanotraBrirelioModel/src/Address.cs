@@ -1,4 +1,3 @@
-using Quanotra.Brirelio.Foundation;
 
 using System.Collections.Generic;
 using System.Xml.Linq;
@@ -20,7 +19,7 @@ namespace Quanotra.Brirelio.Model
 			string zipCode,
 			string city,
 			string country)
-			: base (version, SdTag.BusinessAdressEnvelope)
+			: base (version, SdTag.Address)
 		{
 			this.ComplementaryLine = complementaryLine;
 			this.Street = street;
@@ -45,11 +44,11 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				return (string) this.Element (SdTag.BusinessAdressAdditionalData);
+				return (string) this.Element (SdTag.ComplementaryLine);
 			}
 			private set
 			{
-				this.SetValue (SdTag.BusinessAdressAdditionalData, value);
+				this.SetValue (SdTag.ComplementaryLine, value);
 			}
 		}
 
@@ -57,11 +56,11 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				return (string) this.Element (SdTag.StreetBrirelio2);
+				return (string) this.Element (SdTag.Street);
 			}
 			private set
 			{
-				this.SetValue (SdTag.StreetBrirelio2, value);
+				this.SetValue (SdTag.Street, value);
 			}
 		}
 
@@ -69,11 +68,11 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				return (string) this.Element (SdTag.MailingBox);
+				return (string) this.Element (SdTag.Postbox);
 			}
 			private set
 			{
-				this.SetValue (SdTag.MailingBox, value);
+				this.SetValue (SdTag.Postbox, value);
 			}
 		}
 
@@ -81,11 +80,11 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				return (string) this.Element (SdTag.BusinessAdressLocality);
+				return (string) this.Element (SdTag.Locality);
 			}
 			private set
 			{
-				this.SetValue (SdTag.BusinessAdressLocality, value);
+				this.SetValue (SdTag.Locality, value);
 			}
 		}
 
@@ -105,11 +104,11 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				return (string) this.Element (SdTag.BusinessAdressCity);
+				return (string) this.Element (SdTag.City);
 			}
 			private set
 			{
-				this.SetValue (SdTag.BusinessAdressCity, value);
+				this.SetValue (SdTag.City, value);
 			}
 		}
 
@@ -117,11 +116,11 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				return (string) this.Element (SdTag.BusinessAdressCountryISOcode);
+				return (string) this.Element (SdTag.Country);
 			}
 			private set
 			{
-				this.SetValue (SdTag.BusinessAdressCountryISOcode, value);
+				this.SetValue (SdTag.Country, value);
 			}
 		}
 
@@ -133,7 +132,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.BusinessAdressEnvelope;
+				yield return SdTag.Address;
 			}
 		}
 
@@ -145,13 +144,13 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.BusinessAdressAdditionalData;
-				yield return SdTag.StreetBrirelio2;
-				yield return SdTag.MailingBox;
-				yield return SdTag.BusinessAdressLocality;
+				yield return SdTag.ComplementaryLine;
+				yield return SdTag.Street;
+				yield return SdTag.Postbox;
+				yield return SdTag.Locality;
 				yield return SdTag.ZipCode;
-				yield return SdTag.BusinessAdressCity;
-				yield return SdTag.BusinessAdressCountryISOcode;
+				yield return SdTag.City;
+				yield return SdTag.Country;
 			}
 		}
 	}

@@ -26,8 +26,8 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.AddressRow;
-				yield return SdTag.CompensationOfficeRow;
+				yield return SdTag.Address;
+				yield return SdTag.CompensationOffice;
 			}
 		}
 	}

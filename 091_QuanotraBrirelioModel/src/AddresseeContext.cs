@@ -18,12 +18,12 @@ namespace Quanotra.Brirelio.Model
 
         public string InstitutionName
         {
-            get { return (string)Element(SdcTag.AddresseeContextInstitutionName); }
+            get { return (string)Element(SdcTag.InstitutionName); }
         }
 
         public string ResponseId
         {
-            get { return (string)Element(SdcTag.AddresseeContextResponseId); }
+            get { return (string)Element(SdcTag.ResponseId); }
         }
 
         /// <summary>
@@ -33,10 +33,10 @@ namespace Quanotra.Brirelio.Model
         {
             get
             {
-                if (Version >= BrirelioVersion.Version4_0)
-                    throw PropertyNotAvailableException(SdcTag.AddresseeContextPartialDeclaration);
+                if (Version >= BrirelioVersion.V4)
+                    throw PropertyNotAvailableException(SdcTag.PartialDeclaration);
 
-                var element = Element(SdcTag.AddresseeContextPartialDeclaration);
+                var element = Element(SdcTag.PartialDeclaration);
 
                 return element != null ? new PartialDeclaration(element, Version) : null;
             }
@@ -49,10 +49,10 @@ namespace Quanotra.Brirelio.Model
         {
             get
             {
-                if (Version >= BrirelioVersion.Version4_0)
-                    throw PropertyNotAvailableException(SdcTag.AddresseeContextCredentials);
+                if (Version >= BrirelioVersion.V4)
+                    throw PropertyNotAvailableException(SdcTag.Credentials);
 
-                var element = Element(SdcTag.AddresseeContextCredentials);
+                var element = Element(SdcTag.Credentials);
 
                 return element != null ? new Credentials(element, Version) : null;
             }
@@ -65,10 +65,10 @@ namespace Quanotra.Brirelio.Model
         {
             get
             {
-                if (Version >= BrirelioVersion.Version4_0)
-                    throw PropertyNotAvailableException(SdcTag.AddresseeContextCompletion);
+                if (Version >= BrirelioVersion.V4)
+                    throw PropertyNotAvailableException(SdcTag.Completion);
 
-                var element = Element(SdcTag.AddresseeContextCompletion);
+                var element = Element(SdcTag.Completion);
 
                 return element != null ? new AccessInformation(element, Version) : null;
             }

@@ -27,7 +27,7 @@ namespace Quanotra.Brirelio.Model
 			{
 				// Builds fresh wrappers on every enumeration, so two passes return distinct
 				// objects over the same elements.
-				return this.Elements(SdcTag.AddresseeAhvAvs).Select(e => new AhvAvsReference(e, this.Version));
+				return this.Elements(SdcTag.AhvAvs).Select(e => new AhvAvsReference(e, this.Version));
 			}
 		}
 
@@ -35,7 +35,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				return this.Elements(SdcTag.AddresseeUvgLaa).Select(e => new UvgLaaReference(e, this.Version));
+				return this.Elements(SdcTag.UvgLaa).Select(e => new UvgLaaReference(e, this.Version));
 			}
 		}
 
@@ -43,7 +43,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				return this.Elements(SdcTag.AddresseeUvgzLaac).Select(e => new UvgzLaacReference(e, this.Version));
+				return this.Elements(SdcTag.UvgzLaac).Select(e => new UvgzLaacReference(e, this.Version));
 			}
 		}
 
@@ -51,7 +51,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				return this.Elements(SdcTag.AddresseeKtgAmc).Select(e => new KtgAmcReference(e, this.Version));
+				return this.Elements(SdcTag.KtgAmc).Select(e => new KtgAmcReference(e, this.Version));
 			}
 		}
 
@@ -59,7 +59,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				return this.Elements(SdcTag.AddresseeBvgLpp).Select(e => new BvgLppReference(e, this.Version));
+				return this.Elements(SdcTag.BvgLpp).Select(e => new BvgLppReference(e, this.Version));
 			}
 		}
 
@@ -67,7 +67,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				return this.Elements(SdcTag.AddresseeFakCaf).Select(e => new FakCafReference(e, this.Version));
+				return this.Elements(SdcTag.FakCaf).Select(e => new FakCafReference(e, this.Version));
 			}
 		}
 
@@ -78,7 +78,7 @@ namespace Quanotra.Brirelio.Model
 			{
 				// Reads the V4 tag whatever the version. Only InstitutionSets limits it to V40 or
 				// later.
-				return this.Elements(SdcTag.AddresseeTaxAtSourceV4).Select(e => new TaxAtSourceReference(e, this.Version));
+				return this.Elements(SdcTag.TaxAtSource).Select(e => new TaxAtSourceReference(e, this.Version));
 			}
 		}
 
@@ -87,7 +87,7 @@ namespace Quanotra.Brirelio.Model
 			get
 			{
 				// Only one tax office per salary declaration.
-				var e = this.Element(SdcTag.AddresseeTax);
+				var e = this.Element(SdcTag.Tax);
 				// Returns null when the element is absent; Offices filters that null out.
 				return e == null ? null : new TaxReference(e, this.Version);
 			}
@@ -98,7 +98,7 @@ namespace Quanotra.Brirelio.Model
 			get
 			{
 				// Only one statistic office per salary declaration.
-				var e = this.Element(SdcTag.AddresseeStatistics);
+				var e = this.Element(SdcTag.Statistic);
 				return e == null ? null : new StatisticReference(e, this.Version);
 			}
 		}
@@ -161,7 +161,7 @@ namespace Quanotra.Brirelio.Model
 		public IEnumerable<IReceiverReference> Get(ReceiverId receiverId, bool strict)
 		{
 			// A non-strict comparer may match several addressees when only some id fields agree.
-			IReceiverIdEqualityComparer comparer = strict ? ReceiverIdEqualityComparer.Strict : ReceiverIdEqualityComparer.Default;
+			IEqualityComparer<ReceiverId> comparer = strict ? ReceiverIdEqualityComparer.Strict : ReceiverIdEqualityComparer.Default;
 
 			return this.All.Where(state => comparer.Equals(state.ReceiverId, receiverId));
 		}
@@ -243,7 +243,7 @@ namespace Quanotra.Brirelio.Model
 
 				// Before V40 the tax-at-source references are left out of Institutions and
 				// lookups, even if such elements exist.
-				if (this.Version >= BrirelioVersion.V40)
+				if (this.Version >= BrirelioVersion.V4)
 				{
 					yield return this.TaxAtSource;
 				}

@@ -1,4 +1,3 @@
-using Quanotra.Brirelio.Base;
 
 
 namespace Quanotra.Brirelio.Model

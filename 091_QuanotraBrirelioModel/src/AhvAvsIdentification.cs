@@ -1,4 +1,3 @@
-using Quanotra.Brirelio.Base;
 
 using System.Xml.Linq;
 
@@ -9,9 +8,9 @@ namespace Quanotra.Brirelio.Model
 		/// <summary>
 		/// Wraps the credentials and a copy of the info, nested under the AHV/AVS institution tag.
 		/// </summary>
-		public AhvAvsIdentification(Credentials credentials, AhvAvsInfo info) : base(info.Version, SdcTag.SDC_TG_RE_AHVAVSINSTITUTION, credentials)
+		public AhvAvsIdentification(Credentials credentials, AhvAvsInfo info) : base(info.Version, SdcTag.AhvAvs, credentials)
 		{
-			this.Institution = new AhvAvsConsumer(SdTag.SD_TG_CO_AHVAVSINSTITUTION, info);
+			this.Institution = new AhvAvsConsumer(SdTag.Institution, info);
 		}
 
 		public AhvAvsIdentification(XElement element) : base(element)
@@ -26,7 +25,7 @@ namespace Quanotra.Brirelio.Model
 			{
 				// Parsed anew on each read, so changing the result does not write back; null when
 				// absent.
-				var institution = Element(SdTag.SD_TG_CO_AHVAVSINSTITUTION);
+				var institution = Element(SdTag.Institution);
 				if (institution != null)
 				{
 					return new AhvAvsConsumer(institution, this.Version);
@@ -36,7 +35,7 @@ namespace Quanotra.Brirelio.Model
 					return null;
 				}
 			}
-			private set { SetElement(SdTag.SD_TG_CO_AHVAVSINSTITUTION, value); }
+			private set { SetElement(SdTag.Institution, value); }
 		}
 
 		public override DomainId DomainId
@@ -46,7 +45,7 @@ namespace Quanotra.Brirelio.Model
 
 		protected override System.Collections.Generic.IEnumerable<SdcTag> AllowedSdcRootTags
 		{
-			get { yield return SdcTag.SDC_TG_RE_AHVAVSINSTITUTION; }
+			get { yield return SdcTag.AhvAvs; }
 		}
 	}
 }

@@ -24,20 +24,20 @@ namespace Quanotra.Brirelio.Model
 
 		public string AkCcBranchNumber
 		{
-			get { return (string)Element(SdTag.SD_TG_CO_AKCCBRANCHNO); }
-			private set { SetValue(SdTag.SD_TG_CO_AKCCBRANCHNO, value); }
+			get { return (string)Element(SdTag.AkCcBranchNumber); }
+			private set { SetValue(SdTag.AkCcBranchNumber, value); }
 		}
 
 		public string AkCcCustomerNumber
 		{
-			get { return (string)Element(SdTag.SD_TG_CO_AKCCCUSTNO); }
-			private set { SetValue(SdTag.SD_TG_CO_AKCCCUSTNO, value); }
+			get { return (string)Element(SdTag.AkCcCustomerNumber); }
+			private set { SetValue(SdTag.AkCcCustomerNumber, value); }
 		}
 
 		public string AkCcSubNumber
 		{
-			get { return (string)Element(SdTag.SD_TG_CO_AKCCSUBNO); }
-			private set { SetValue(SdTag.SD_TG_CO_AKCCSUBNO, value); }
+			get { return (string)Element(SdTag.AkCcSubNumber); }
+			private set { SetValue(SdTag.AkCcSubNumber, value); }
 		}
 
 		public override string InstanceName
@@ -58,10 +58,10 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.SD_TG_CO_AKCCBRANCHNO;
-				yield return SdTag.SD_TG_CO_AKCCCUSTNO;
-				yield return SdTag.SD_TG_CO_AKCCSUBNO;
-				yield return SdTag.SD_TG_CO_COMPANYCOMMENT;
+				yield return SdTag.AkCcBranchNumber;
+				yield return SdTag.AkCcCustomerNumber;
+				yield return SdTag.AkCcSubNumber;
+				yield return SdTag.Comment;
 			}
 		}
 	}

@@ -34,7 +34,7 @@ namespace Quanotra.Brirelio.Model
                 {
                         get
                         {
-                                XAttribute attribute = this.Attribute(SdAttribute.V1);
+                                XAttribute attribute = this.Attribute(SdAttribute.InstitutionId);
                                 if (attribute != null)
                                 {
                                         return (string) attribute;
@@ -57,7 +57,7 @@ namespace Quanotra.Brirelio.Model
                 {
                         get
                         {
-                                yield return SdTag.Avs;
+                                yield return SdTag.AhvAvs;
                         }
                 }
                 protected override IEnumerable<SdcTag> AllowedSdcRootTags

@@ -50,7 +50,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				return (string) this.Element (SdTag.PersonLastname);
+				return (string) this.Element (SdTag.Lastname);
 			}
 		}
 
@@ -58,7 +58,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				return (string) this.Element (SdTag.PersonFirstname);
+				return (string) this.Element (SdTag.Firstname);
 			}
 		}
 
@@ -66,7 +66,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				return (string) this.Element (SdTag.PersonNationality);
+				return (string) this.Element (SdTag.Nationality);
 			}
 		}
 
@@ -78,7 +78,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				string e = (string)this.Element (SdTag.PersonSex);
+				string e = (string)this.Element (SdTag.Sex);
 				return (Sex)Enum.Parse (typeof (Sex), e);
 			}
 		}
@@ -132,7 +132,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.AhvAvsCompetenceRecord;
+				yield return SdTag.Person;
 			}
 		}
 	}

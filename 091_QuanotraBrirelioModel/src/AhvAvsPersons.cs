@@ -47,7 +47,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				return this.Elements (SdTag.AhvAvsCompetenceRecord).Select (e => new AhvAvsPerson (e, this.Version));
+				return this.Elements (SdTag.Person).Select (e => new AhvAvsPerson (e, this.Version));
 			}
 		}
 	}

@@ -39,7 +39,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdcTag.AhvAvsSalaryResultQuery;
+				yield return SdcTag.AhvAvs;
 			}
 		}
 	}

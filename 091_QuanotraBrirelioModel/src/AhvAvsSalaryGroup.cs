@@ -33,7 +33,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-                return from element in this.Elements(SdTag.Eck8) select new AhvAvsSalary(element, this.Version);
+                return from element in this.Elements(SdTag.AhvAvsSalary) select new AhvAvsSalary(element, this.Version);
 			}
 		}
 
@@ -41,7 +41,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.Eck6;
+				yield return SdTag.AhvAvsSalaries;
 			}
 		}
 	}

@@ -94,7 +94,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdcTag.AhvAvsSalaryResultQuery;
+				yield return SdcTag.AhvAvs;
 			}
 		}
 	}

@@ -20,7 +20,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				XElement e = this.Element (SdcTag.QuittanceWithoutCompletion);
+				XElement e = this.Element (SdcTag.AhvAvsQuittanceWithoutCompletion);
 
 				if (e != null)
 				{

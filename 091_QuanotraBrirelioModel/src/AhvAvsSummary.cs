@@ -25,7 +25,7 @@ namespace Quanotra.Brirelio.Model
 			{
 				// Throws when the count element is missing, and throws FormatException when its
 				// text is not an integer.
-				return (int) this.Element (SdTag.NumberOfPersonRecords);
+				return (int) this.Element (SdTag.NumberOfPersonTags);
 			}
 		}
 

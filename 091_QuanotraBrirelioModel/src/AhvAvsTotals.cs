@@ -29,7 +29,7 @@ namespace Quanotra.Brirelio.Model
             {
                 // Only this tag passes the debug root check; a consumer-tagged root allowed by the
                 // base class fails it.
-                yield return SdTag.TotalAhvAvs;
+                yield return SdTag.AhvAvsTotals;
             }
         }
 

@@ -31,7 +31,7 @@ namespace Quanotra.Brirelio.Model
             get
             {
                 // Root must be this consumer tag for the debug root check to pass.
-                yield return SdcTag.Consumer;
+                yield return SdcTag.AhvAvs;
             }
         }
     }

@@ -19,13 +19,13 @@ namespace Quanotra.Brirelio.Model
 
 		public DateTime ValidAsOf {
 			// The explicit DateTime cast throws when the date element is missing.
-			get { return (DateTime) Element (SdTag.SdcValidAsOf); }
+			get { return (DateTime) Element (SdTag.ValidAsOf); }
 		}
 
 		public TaxAtSourceCategory TaxAtSourceCategory {
 			get 
 			{
-				var element = (XElement) Element (SdTag.SdcTaxAtSourceCategory);
+				var element = (XElement) Element (SdTag.TaxAtSourceCategory);
 				if (element != null)
 					return new TaxAtSourceCategory (element, Version);
 				return null;
@@ -36,12 +36,12 @@ namespace Quanotra.Brirelio.Model
 		/// Returns the comments found under the notifications tag.
 		/// </summary>
 		public INotifications Comment {
-			get { return GetNotifications (SdTag.SdcNotifications); }
+			get { return GetNotifications (SdTag.Notification); }
 		}
 
 		protected override IEnumerable<SdTag> AllowedSdRootTags
 		{
-			get { yield return SdTag.SdcAwaitCorrectionFromCompany; }
+			get { yield return SdTag.AwaitCorrectionFromCompany; }
 		}
 	}
 }

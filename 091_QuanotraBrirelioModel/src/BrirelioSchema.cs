@@ -62,11 +62,11 @@ namespace Quanotra.Brirelio.Model
 		{
 			switch (version)
 			{
-				case BrirelioVersion.V20051111:
+				case BrirelioVersion.V2:
 					return BrirelioSchema.SchemaResourcesV2;
-				case BrirelioVersion.V20190201:
+				case BrirelioVersion.V3:
 					return BrirelioSchema.SchemaResourcesV3;
-				case BrirelioVersion.V20240426:
+				case BrirelioVersion.V4:
 					return BrirelioSchema.SchemaResourcesV4;
 				default:
 					// Any version without bundled schemas fails here, before anything is added to

@@ -1,5 +1,3 @@
-using Quanotra.Alririo.Xml;
-using Quanotra.Alririo.Xml.Data;
 
 
 using System;
@@ -28,7 +26,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			// Returns null when the reply names no institution; the wrapper carries this status's
 			// version down so the institution reads with the same rules.
-			get	{ XElement e = this.Element(SdcTag.AdbIId); return (e == null) ? null : new BvgLppInstance(e, this.Version); }
+			get	{ XElement e = this.Element(SdcTag.Institution); return (e == null) ? null : new BvgLppInstance(e, this.Version); }
 		}
 
 		// The specific allowed XML tags for subclasses.
@@ -39,9 +37,9 @@ namespace Quanotra.Brirelio.Model
 			{
 				// A shared base can wrap any of the three pension-fund status elements; each
 				// concrete subclass narrows this to its own single tag.
-				yield return SdcTag.LppSalDatRes_Status_CompletionReleaseIsMissing;
-				yield return SdcTag.LppSalDatRes_Status_Processing;
-				yield return SdcTag.LppSalDatRes_Status_Success;
+				yield return SdcTag.CompletionReleaseIsMissing;
+				yield return SdcTag.Processing;
+				yield return SdcTag.Success;
 			}
 		}
 	}
@@ -65,7 +63,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdcTag.LppSalDatRes_Status_CompletionReleaseIsMissing;
+				yield return SdcTag.CompletionReleaseIsMissing;
 			}
 		}
 	}
@@ -87,7 +85,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			// A contribution counts as valid exactly when a single-contribution amount is present,
 			// whatever else the element holds.
-			get { return this.Element(SdTag.SingleContribution) != null; }
+			get { return this.Element(SdTag.EmployeeContribution) != null; }
 		}
 
 		private bool IsInvalid
@@ -103,7 +101,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			// Available to both the valid and the invalid view; null when the element has no
 			// pension-fund code.
-			get { XElement e = this.Element(SdTag.BvgLppPrvCod); return (e == null) ? null : new BvgLppAssuranceCategoryCodeDiff(e, this.Version); }
+			get { XElement e = this.Element(SdTag.BvgLppCode); return (e == null) ? null : new BvgLppAssuranceCategoryCodeDiff(e, this.Version); }
 		}
 
 		// (only valid)
@@ -162,7 +160,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			// The explicit XElement conversion yields null for an absent element but throws
 			// FormatException on text that is not an XML date.
-			get	{ return (DateTime?)this.Element(SdTag.SingleContributionPriorTime); }
+			get	{ return (DateTime?)this.Element(SdTag.ValidAsOf); }
 		}
 
 		// child elements (required):
@@ -171,17 +169,17 @@ namespace Quanotra.Brirelio.Model
 		{
 			// The non-nullable cast throws ArgumentNullException when the element is missing, so
 			// this is read only through ValidType, which exists only if the element is there.
-			get	{ return (decimal)this.Element(SdTag.SingleContribution); }
+			get	{ return (decimal)this.Element(SdTag.EmployeeContribution); }
 		}
 
 		private decimal? EmployerContribution
 		{
-			get	{ return (decimal?)this.Element(SdTag.SingleContributionOther); }
+			get	{ return (decimal?)this.Element(SdTag.EmployerContribution); }
 		}
 
 		private decimal? ThirdPartyContribution
 		{
-			get	{ return (decimal?)this.Element(SdTag.SingleContributionThirdPayer); }
+			get	{ return (decimal?)this.Element(SdTag.ThirdPartyContribution); }
 		}
 
 
@@ -236,23 +234,23 @@ namespace Quanotra.Brirelio.Model
 		{
 			// These flags test only for presence; the content of the marker elements is never
 			// read.
-			get { return this.Element(SdTag.BvgLppSumPerAvnLppNum) != null; }
+			get { return this.Element(SdTag.Unknown) != null; }
 		}
 
 		private bool Missing
 		{
-			get { return this.Element(SdTag.BvgLppSumPerAvpCon) != null; }
+			get { return this.Element(SdTag.Missing) != null; }
 		}
 
 		private bool NoContributionsAvailable
 		{
-			get { return this.Element(SdTag.BvgLppNoContribution) != null; }
+			get { return this.Element(SdTag.NoContributionsAvailable) != null; }
 		}
 
 
 		protected override IEnumerable<SdTag> AllowedSdRootTags
 		{
-			get { yield return SdTag.BvgLppPrvBvgLpp; }
+			get { yield return SdTag.Contribution; }
 		}
 	}
 
@@ -294,7 +292,7 @@ namespace Quanotra.Brirelio.Model
 
 		protected override IEnumerable<SdTag> AllowedSdRootTags
 		{
-			get { yield return SdTag.LppSalDat_Person_Contributions; }
+			get { yield return SdTag.Contributions; }
 		}
 
 		// child elements:
@@ -302,11 +300,11 @@ namespace Quanotra.Brirelio.Model
 		private IEnumerable<BvgLppContribution> Contribution
 		{
 			// Contributions are yielded in document order.
-			get { return this.Elements(SdTag.BvgLppPrvBvgLpp).Select(e => new BvgLppContribution(e, Version)); }
+			get { return this.Elements(SdTag.Contribution).Select(e => new BvgLppContribution(e, Version)); }
 		}
 	}
 
-	public class BvgLppProcessing : BvgLppMinimalResultStatus, Quanotra.Brirelio.IResultProcessing
+	public class BvgLppProcessing : BvgLppMinimalResultStatus, Quanotra.Brirelio.Model.IResultProcessing
 	{
 		public BvgLppProcessing(XElement element)
 			: base(element)
@@ -322,7 +320,7 @@ namespace Quanotra.Brirelio.Model
 		/// </summary>
 		public DateTime? ExpectedAvailability
 		{
-			get	{ return (DateTime?)this.Element(SdcTag.LppSalDatRes_Status_Processing_ExpectedAvailability); }
+			get	{ return (DateTime?)this.Element(SdcTag.ExpectedAvailability); }
 		}
 
 
@@ -330,7 +328,7 @@ namespace Quanotra.Brirelio.Model
 
 		protected override IEnumerable<SdcTag> AllowedSdcRootTags
 		{
-			get { yield return SdcTag.LppSalDatRes_Status_Processing; }
+			get { yield return SdcTag.Processing; }
 		}
 	}
 
@@ -338,7 +336,7 @@ namespace Quanotra.Brirelio.Model
 	/// Pension-fund reply; the only receiver type that SalaryResult reads before version 4.0 as
 	/// well.
 	/// </summary>
-	public class BvgLppSalaryResult : ReceiverSalaryResult, Quanotra.Brirelio.IInsuranceSalaryResult, Quanotra.Brirelio.IInstitutionSalaryResult
+	public class BvgLppSalaryResult : ReceiverSalaryResult, Quanotra.Brirelio.Model.IInsuranceSalaryResult, Quanotra.Brirelio.Model.IInstitutionSalaryResult
 	{
 		public BvgLppSalaryResult(XElement element)
 			: base(element)
@@ -356,17 +354,17 @@ namespace Quanotra.Brirelio.Model
 		{
 			// Each status getter returns null when its element is absent, so at most the present
 			// status yields a non-null wrapper.
-			get	{ XElement e = this.Element(SdcTag.LppSalDatRes_Status_CompletionReleaseIsMissing); return (e == null)? null : new BvgLppCompletionReleaseIsMissing(e, this.Version); }
+			get	{ XElement e = this.Element(SdcTag.CompletionReleaseIsMissing); return (e == null)? null : new BvgLppCompletionReleaseIsMissing(e, this.Version); }
 		}
 
 		public override IResultProcessing Processing
 		{
-			get	{ XElement e = this.Element(SdcTag.LppSalDatRes_Status_Processing); return (e == null)? null : new BvgLppProcessing(e, this.Version); }
+			get	{ XElement e = this.Element(SdcTag.Processing); return (e == null)? null : new BvgLppProcessing(e, this.Version); }
 		}
 
 		public override IResultSuccess Success
 		{
-			get { XElement e = this.Element(SdcTag.LppSalDatRes_Status_Success); return (e == null) ? null : new BvgLppSuccess(e, this.Version); }
+			get { XElement e = this.Element(SdcTag.Success); return (e == null) ? null : new BvgLppSuccess(e, this.Version); }
 		}
 
 		#endregion
@@ -382,12 +380,12 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdcTag.LppSalDatRes;
+				yield return SdcTag.BvgLpp;
 			}
 		}
 	}
 
-	public class BvgLppSuccess : BvgLppMinimalResultStatus, Quanotra.Brirelio.IResultSuccess
+	public class BvgLppSuccess : BvgLppMinimalResultStatus, Quanotra.Brirelio.Model.IResultSuccess
 	{
 		public BvgLppSuccess(XElement element)
 			: base(element)
@@ -401,23 +399,23 @@ namespace Quanotra.Brirelio.Model
 		public BvgLppCodeDescriptions CodeDescriptions
 		{
 			// Code descriptions, staff and summary are optional and return null when absent.
-			get	{ XElement e = this.Element(SdcTag.LppSalDatRes_Status_Success_CodeDescriptions); return (e == null) ? null : new BvgLppCodeDescriptions(e, Version); }
+			get	{ XElement e = this.Element(SdcTag.CodeDescriptions); return (e == null) ? null : new BvgLppCodeDescriptions(e, Version); }
 		}
 
 		public DateTime ChangesConsideredUpTo
 		{
 			// Required: the non-nullable DateTime cast throws when the element is missing.
-			get	{ return (DateTime)this.Element(SdcTag.LppSalDatRes_Status_Success_ChangesConsideredUpTo); }
+			get	{ return (DateTime)this.Element(SdcTag.ChangesConsideredUpTo); }
 		}
 
 		public ContributionsStaff Staff
 		{
-			get	{ XElement e = this.Element(SdcTag.LppSalDatRes_Status_Success_ContributionsStaff); return (e == null) ? null : new ContributionsStaff(e, this.Version); }
+			get	{ XElement e = this.Element(SdcTag.Staff); return (e == null) ? null : new ContributionsStaff(e, this.Version); }
 		}
 
 		public Summary Summary
 		{
-			get	{ XElement e = this.Element(SdcTag.LppSalDatRes_Status_Success_Summary); return (e == null) ? null : new Summary(e, this.Version); }
+			get	{ XElement e = this.Element(SdcTag.Summary); return (e == null) ? null : new Summary(e, this.Version); }
 		}
 
 
@@ -425,7 +423,7 @@ namespace Quanotra.Brirelio.Model
 
 		protected override IEnumerable<SdcTag> AllowedSdcRootTags
 		{
-			get { yield return SdcTag.LppSalDatRes_Status_Success; }
+			get { yield return SdcTag.Success; }
 		}
 	}
 
@@ -446,44 +444,44 @@ namespace Quanotra.Brirelio.Model
 
 		public int Identical
 		{
-			get { return (int)this.Element(SdTag.BvgLppSumConBvgLppCodIde); }
+			get { return (int)this.Element(SdTag.Identical); }
 		}
 
 		public int ManualMutationRequiredFrom
 		{
-			get { return (int)this.Element(SdTag.BvgLppSumConBvgLppCodMut); }
+			get { return (int)this.Element(SdTag.ManualMutationRequiredFrom); }
 		}
 
 		public int AutomaticMutationPossibleFrom
 		{
-			get { return (int)this.Element(SdTag.BvgLppSumConBvgLppAutMutReq); }
+			get { return (int)this.Element(SdTag.AutomaticMutationPossibleFrom); }
 		}
 
 		public int AutomaticMutationProcessedFrom
 		{
-			get { return (int)this.Element(SdTag.BvgLppSumConBvgLppAutMutPro); }
+			get { return (int)this.Element(SdTag.AutomaticMutationProcessedFrom); }
 		}
 
 		public int MappedFrom
 		{
-			get { return (int)this.Element(SdTag.BvgLppSumConBvgLppCodMap); }
+			get { return (int)this.Element(SdTag.MappedFrom); }
 		}
 
 		public int Unknown
 		{
 			// Reuses the person-summary tags for the unknown and missing counts.
-			get { return (int)this.Element(SdTag.BvgLppSumPerAvnLppNum); }
+			get { return (int)this.Element(SdTag.Unknown); }
 		}
 
 		public int Missing
 		{
-			get { return (int)this.Element(SdTag.BvgLppSumPerAvpCon); }
+			get { return (int)this.Element(SdTag.Missing); }
 		}
 
 
 		protected override IEnumerable<SdTag> AllowedSdRootTags
 		{
-			get { yield return SdTag.BvgLppSumCon_AssCat_BvgLppCod; }
+			get { yield return SdTag.ContributionsBvgLppCode; }
 		}
 	}
 
@@ -500,29 +498,29 @@ namespace Quanotra.Brirelio.Model
 
 		public SocialInsuranceIdentification SocialInsuranceIdentification
 		{
-			get	{ XElement e = this.Element(SdTag.OasIdn); return (e == null) ? null : new SocialInsuranceIdentification(e, Version); }
+			get	{ XElement e = this.Element(SdTag.SocialInsuranceIdentification); return (e == null) ? null : new SocialInsuranceIdentification(e, Version); }
 		}
 
 		public string Lastname
 		{
-			get { return (string)this.Element(SdTag.LppPerson_LastName); }
+			get { return (string)this.Element(SdTag.Lastname); }
 		}
 
 		public string Firstname
 		{
-			get { return (string)this.Element(SdTag.LppPerson_FirstName); }
+			get { return (string)this.Element(SdTag.Firstname); }
 		}
 
 		public Sex Sex
 		{
 			// Enum.Parse is case-sensitive and throws on a null or unrecognised value, so a
 			// missing sex element fails here instead of returning a default.
-			get { string e = (string)this.Element(SdTag.LppPerson_Sex); return (Sex)Enum.Parse(typeof(Sex), e); }
+			get { string e = (string)this.Element(SdTag.Sex); return (Sex)Enum.Parse(typeof(Sex), e); }
 		}
 
 		public DateTime? DateOfBirth
 		{
-			get	{ return (DateTime?)this.Element(SdTag.LppPerson_DateOfBirth); }
+			get	{ return (DateTime?)this.Element(SdTag.DateOfBirth); }
 		}
 
 		public ICivilStatusAndDate CivilStatus
@@ -531,13 +529,13 @@ namespace Quanotra.Brirelio.Model
 			{
 				// Before version 4.0 civil status is read from this person element itself; from
 				// 4.0 on it comes from a separate child and can be null.
-				if (this.Version < BrirelioVersion.Version40)
+				if (this.Version < BrirelioVersion.V4)
 				{
 					return new CivilStatusAndDateV3(this);
 				}
 				else
 				{
-					XElement e = this.Element(SdTag.SzvPersonType_AhvCivilStatus);
+					XElement e = this.Element(SdTag.CivilStatus);
 					return (e == null) ? null : new CivilStatusAndDateV4(e, this.Version);
 				}
 			}
@@ -545,14 +543,14 @@ namespace Quanotra.Brirelio.Model
 
 		public BvgLppContributions Contributions
 		{
-			get	{ XElement e = this.Element(SdTag.LppSalDat_Person_Contributions); return (e == null) ? null : new BvgLppContributions(e, this.Version); }
+			get	{ XElement e = this.Element(SdTag.Contributions); return (e == null) ? null : new BvgLppContributions(e, this.Version); }
 		}
 
 		protected override IEnumerable<SdTag> AllowedSdRootTags
 		{
 			get
 			{
-				yield return SdTag.LppSalDat_Person;
+				yield return SdTag.Person;
 			}
 		}
 	}
@@ -594,16 +592,16 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.BvgLppSumPerIde;
-				yield return SdTag.BvgLppSumPerAvnLppNum;
-				yield return SdTag.BvgLppSumPerAvpCon;
+				yield return SdTag.Identified;
+				yield return SdTag.Unknown;
+				yield return SdTag.Missing;
 			}
 		}
 
 		private IEnumerable<ContributionsPerson> Person
 		{
 			// Persons are built lazily, one per person element and in document order.
-			get	{ return this.Elements(SdTag.LppSalDat_Person).Select(e => new ContributionsPerson(e, this.Version)); }
+			get	{ return this.Elements(SdTag.Person).Select(e => new ContributionsPerson(e, this.Version)); }
 		}
 	}
 
@@ -624,24 +622,24 @@ namespace Quanotra.Brirelio.Model
 		/// </summary>
 		public ContributionsPersons Identified
 		{
-			get	{ XElement e = this.Element(SdTag.BvgLppSumPerIde); return (e == null) ? null : new ContributionsPersons(e, this.Version); }
+			get	{ XElement e = this.Element(SdTag.Identified); return (e == null) ? null : new ContributionsPersons(e, this.Version); }
 		}
 
 		public ContributionsPersons Unknown
 		{
-			get	{ XElement e = this.Element(SdTag.BvgLppSumPerAvnLppNum); return (e == null) ? null : new ContributionsPersons(e, this.Version); }
+			get	{ XElement e = this.Element(SdTag.Unknown); return (e == null) ? null : new ContributionsPersons(e, this.Version); }
 		}
 
 		public ContributionsPersons Missing
 		{
-			get	{ XElement e = this.Element(SdTag.BvgLppSumPerAvpCon); return (e == null) ? null : new ContributionsPersons(e, this.Version); }
+			get	{ XElement e = this.Element(SdTag.Missing); return (e == null) ? null : new ContributionsPersons(e, this.Version); }
 		}
 
 		// The specific allowed XML tags for subclasses.
 
 		protected override IEnumerable<SdcTag> AllowedSdcRootTags
 		{
-			get { yield return SdcTag.LppSalDatRes_Status_Success_ContributionsStaff; }
+			get { yield return SdcTag.Staff; }
 		}
 	}
 
@@ -658,19 +656,19 @@ namespace Quanotra.Brirelio.Model
 
 		public SummaryPersons Persons
 		{
-			get { XElement e = this.Element(SdTag.BvgLppSumPer); return (e == null) ? null : new SummaryPersons(e, this.Version); }
+			get { XElement e = this.Element(SdTag.Persons); return (e == null) ? null : new SummaryPersons(e, this.Version); }
 		}
 
 		public BvgLppSummaryContributions ContributionsBvgLppCode
 		{
-			get { XElement e = this.Element(SdTag.BvgLppSumCon_AssCat_BvgLppCod); return (e == null) ? null : new BvgLppSummaryContributions(e, this.Version); }
+			get { XElement e = this.Element(SdTag.ContributionsBvgLppCode); return (e == null) ? null : new BvgLppSummaryContributions(e, this.Version); }
 		}
 
 		// The specific allowed XML tags for subclasses.
 
 		protected override IEnumerable<SdcTag> AllowedSdcRootTags
 		{
-			get { yield return SdcTag.LppSalDatRes_Status_Success_Summary; }
+			get { yield return SdcTag.Summary; }
 		}
 	}
 
@@ -687,17 +685,17 @@ namespace Quanotra.Brirelio.Model
 
 		public SummaryPersonsTotal Identified
 		{
-			get	{ XElement e = this.Element(SdTag.BvgLppSumPerIde); return (e == null) ? null : new SummaryPersonsTotal(e, this.Version); }
+			get	{ XElement e = this.Element(SdTag.Identified); return (e == null) ? null : new SummaryPersonsTotal(e, this.Version); }
 		}
 
 		public SummaryPersonsTotal Unknown
 		{
-			get { XElement e = this.Element(SdTag.BvgLppSumPerAvnLppNum); return (e == null) ? null : new SummaryPersonsTotal(e, this.Version); }
+			get { XElement e = this.Element(SdTag.Unknown); return (e == null) ? null : new SummaryPersonsTotal(e, this.Version); }
 		}
 
 		public SummaryPersonsTotal Missing
 		{
-			get	{ XElement e = this.Element(SdTag.BvgLppSumPerAvpCon); return (e == null) ? null : new SummaryPersonsTotal(e, this.Version); }
+			get	{ XElement e = this.Element(SdTag.Missing); return (e == null) ? null : new SummaryPersonsTotal(e, this.Version); }
 		}
 
 
@@ -705,7 +703,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.BvgLppSumPer;
+				yield return SdTag.Persons;
 			}
 		}
 	}
@@ -727,12 +725,12 @@ namespace Quanotra.Brirelio.Model
 
 		public int Total
 		{
-			get { return (int)this.Element(SdTag.BvgLppSumPerNum); }
+			get { return (int)this.Element(SdTag.Total); }
 		}
 
 		public int DetailsAvailable
 		{
-			get { return (int)this.Element(SdTag.BvgLppSumPerDetRes); }
+			get { return (int)this.Element(SdTag.DetailsAvailable); }
 		}
 
 
@@ -740,9 +738,9 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.BvgLppSumPerIde;
-				yield return SdTag.BvgLppSumPerAvnLppNum;
-				yield return SdTag.BvgLppSumPerAvpCon;
+				yield return SdTag.Identified;
+				yield return SdTag.Unknown;
+				yield return SdTag.Missing;
 			}
 		}
 	}

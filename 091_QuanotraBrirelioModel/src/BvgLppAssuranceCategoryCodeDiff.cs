@@ -70,7 +70,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.BvgLppAssuranceCategoryCode;
+				yield return SdTag.BvgLppCode;
 			}
 		}
 	}

@@ -22,7 +22,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				return (string) Element (SdTag.BvgLppAssuranceCategoryCode);
+				return (string) Element (SdTag.BvgLppCode);
 			}
 		}
 

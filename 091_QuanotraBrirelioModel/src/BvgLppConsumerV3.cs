@@ -29,30 +29,30 @@ namespace Quanotra.Brirelio.Model
 
 		public string InsuranceId
 		{
-			get { return (string)Element(SdTag.SD_TG_CO_INSURANCEID); }
-			private set { SetValue(SdTag.SD_TG_CO_INSURANCEID, value); }
+			get { return (string)Element(SdTag.InsuranceId); }
+			private set { SetValue(SdTag.InsuranceId, value); }
 		}
 
 		public string InsuranceCompanyName
 		{
 			// This form has no company name or customer id, so both getters throw.
-			get { throw PropertyNotAvailableException(SdTag.SD_TG_CO_INSURANCENAME); }
+			get { throw PropertyNotAvailableException(SdTag.InsuranceCompanyName); }
 		}
 
 		public string CustomerIdentity
 		{
-			get { throw PropertyNotAvailableException(SdTag.SD_TG_CO_INSURANCECUSTOMERID); }
+			get { throw PropertyNotAvailableException(SdTag.CustomerIdentity); }
 		}
 
 		public string ContractIdentity
 		{
-			get { return (string)Element(SdTag.SD_TG_CO_CONTRACTID); }
-			private set { SetValue(SdTag.SD_TG_CO_CONTRACTID, value); }
+			get { return (string)Element(SdTag.ContractIdentity); }
+			private set { SetValue(SdTag.ContractIdentity, value); }
 		}
 
 		public string Comments
 		{
-			get { return (string)Element(SdTag.SD_TG_CO_COMPANYCOMMENT); }
+			get { return (string)Element(SdTag.Comment); }
 		}
 
 		public INotifications Comment
@@ -73,7 +73,7 @@ namespace Quanotra.Brirelio.Model
 
 		protected override System.Collections.Generic.IEnumerable<SdcTag> AllowedSdcRootTags
 		{
-			get { yield return SdcTag.SDC_TG_CO_BVGINSTITUTION; }
+			get { yield return SdcTag.BvgLpp; }
 		}
 
 		/// <summary>
@@ -83,10 +83,10 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.SD_TG_CO_SOFTWAREID;
-				yield return SdTag.SD_TG_CO_SOFTWAREPASS;
-				yield return SdTag.SD_TG_CO_INSURANCEID;
-				yield return SdTag.SD_TG_CO_CONTRACTID;
+				yield return SdTag.Key;
+				yield return SdTag.Password;
+				yield return SdTag.InsuranceId;
+				yield return SdTag.ContractIdentity;
 			}
 		}
 	}

@@ -14,7 +14,7 @@ namespace Quanotra.Brirelio.Model
                 /// </summary>
                 public static IBvgLppIdentification Create(Credentials credentials, CommonInsuranceInfo info)
                 {
-                        if (info.Version < BrirelioVersion.V40)
+                        if (info.Version < BrirelioVersion.V4)
                         {
                                 return new V3(credentials, info);
                         }
@@ -40,7 +40,7 @@ namespace Quanotra.Brirelio.Model
                 /// </summary>
                 public static IBvgLppIdentification Create(XElement element, BrirelioVersion version)
                 {
-                        if (version < BrirelioVersion.V40)
+                        if (version < BrirelioVersion.V4)
                         {
                                 return new V3(element, version);
                         }
@@ -63,7 +63,7 @@ namespace Quanotra.Brirelio.Model
                 private class V3 : ReceiverIdentification, IBvgLppIdentification
                 {
                         public V3(Credentials credentials, CommonInsuranceInfo info) :
-                                base(info.Version, SdcTag.Lpp, credentials)
+                                base(info.Version, SdcTag.BvgLpp, credentials)
                         {
                                 // The consumer is built against this.Root, so in V3 it writes into
                                 // the identification's own root element instead of into a separate
@@ -99,7 +99,7 @@ namespace Quanotra.Brirelio.Model
                         {
                                 get
                                 {
-                                        yield return SdcTag.Lpp;
+                                        yield return SdcTag.BvgLpp;
                                 }
                         }
 
@@ -116,7 +116,7 @@ namespace Quanotra.Brirelio.Model
                 private class V4 : ReceiverIdentification, IBvgLppIdentification
                 {
                         public V4(Credentials credentials, CommonInsuranceInfo info) : 
-                                base(info.Version, SdcTag.Lpp, credentials)
+                                base(info.Version, SdcTag.BvgLpp, credentials)
                         {
                                 this.Institution = new BvgLppConsumer(SdTag.Institution, info);
                         }
@@ -162,7 +162,7 @@ namespace Quanotra.Brirelio.Model
                         {
                                 get
                                 {
-                                        yield return SdcTag.Lpp;
+                                        yield return SdcTag.BvgLpp;
                                 }
                         }
                 }

@@ -34,7 +34,7 @@ namespace Quanotra.Brirelio.Model
                 {
                         get
                         {
-                                return (System.DateTime) this.Element(SdTag.BvgLppV1GeneralValidation);
+                                return (System.DateTime) this.Element(SdTag.GeneralValidAsOf);
                         }
                 }
 
@@ -45,7 +45,7 @@ namespace Quanotra.Brirelio.Model
                 {
                         get
                         {
-                                return (string) this.Element(SdTag.BvgLppV1PayrollUnit);
+                                return (string) this.Element(SdTag.PayrollUnit);
                         }
                 }
                 public override DomainId DomainId

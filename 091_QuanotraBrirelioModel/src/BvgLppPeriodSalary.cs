@@ -25,7 +25,7 @@ namespace Quanotra.Brirelio.Model
 
 		protected override System.Collections.Generic.IEnumerable<SdTag> AllowedSdRootTags
 		{
-			get { yield return SdTag.SdcBvgLppTaxAtSourcePeriod; }
+			get { yield return SdTag.BvgLppPeriodSalary; }
 		}
 	}
 }

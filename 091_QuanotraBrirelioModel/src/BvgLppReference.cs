@@ -38,7 +38,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdcTag.BvgLppSalaryResultQuery;
+				yield return SdcTag.BvgLpp;
 			}
 		}
 	}

@@ -21,22 +21,22 @@ namespace Quanotra.Brirelio.Model
 
 		public string BvgLppCode
 		{
-			get { return (string) Element(SdTag.SdcBvgLppCode); }
-			private set { SetValue(SdTag.SdcBvgLppCode, value); }
+			get { return (string) Element(SdTag.BvgLppCode); }
+			private set { SetValue(SdTag.BvgLppCode, value); }
 		}
 
 		public decimal? BvgLppAnnualBasis
 		{
 			// The nullable cast gives null when the element is absent instead of throwing.
-			get { return (decimal?) Element(SdTag.SdcBvgLppAnnualBasis); }
-			private set { SetValue(SdTag.SdcBvgLppAnnualBasis, value); }
+			get { return (decimal?) Element(SdTag.BvgLppAnnualBasis); }
+			private set { SetValue(SdTag.BvgLppAnnualBasis, value); }
 		}
 
 		public override DomainId DomainId { get { return DomainId.BvgLpp; } }
 
 		protected override System.Collections.Generic.IEnumerable<SdTag> AllowedSdRootTags
 		{
-			get { yield return SdTag.SdcBvgLppTaxAtSource; }
+			get { yield return SdTag.BvgLppSalary; }
 		}
 	}
 }

@@ -25,7 +25,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				return from element in this.Elements (SdTag.Eck22) select new BvgLppSalary (element, this.Version);
+				return from element in this.Elements (SdTag.BvgLppSalary) select new BvgLppSalary (element, this.Version);
 			}
 		}
 
@@ -33,7 +33,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				return from element in this.Elements (SdTag.Eck20) select new BvgLppPeriodSalary (element, this.Version);
+				return from element in this.Elements (SdTag.BvgLppPeriodSalary) select new BvgLppPeriodSalary (element, this.Version);
 			}
 		}
 
@@ -49,7 +49,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.Eck21;
+				yield return SdTag.BvgLppSalaries;
 			}
 		}
 
@@ -61,11 +61,11 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.Eck22;
+				yield return SdTag.BvgLppSalary;
 				
-				if (this.Version >= BrirelioVersion.v40)
+				if (this.Version >= BrirelioVersion.V4)
 				{
-					yield return SdTag.Eck20;
+					yield return SdTag.BvgLppPeriodSalary;
 				}
 			}
 		}
@@ -78,7 +78,7 @@ namespace Quanotra.Brirelio.Model
 				// OrderedSdTags.
 				IEnumerable<ISalary> salaries = this.BvgLppSalary.AsEnumerable<ISalary>();
 
-                if (this.Version >= BrirelioVersion.v40)
+                if (this.Version >= BrirelioVersion.V4)
                 {
 					// Below v40, any Eck20 elements are left out of the enumeration even though
 					// the BvgLppPeriodSalary property still reads them.

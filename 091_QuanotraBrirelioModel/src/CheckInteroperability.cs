@@ -84,32 +84,32 @@ namespace Quanotra.Brirelio.Model
         /// </summary>
         public string UmlautString
         {
-            get { return (string)this.Element(SdstTag.CheckInteroperabilityUmlautString); }
-            private set { this.SetValue(SdstTag.CheckInteroperabilityUmlautString, value); }
+            get { return (string)this.Element(SdstTag.UmlautString); }
+            private set { this.SetValue(SdstTag.UmlautString, value); }
         }
 
         public decimal? FirstOperand
         {
-            get { return (decimal?)this.Element(SdstTag.CheckInteroperabilityFirstOperand); }
-            private set { this.SetValue(SdstTag.CheckInteroperabilityFirstOperand, value); }
+            get { return (decimal?)this.Element(SdstTag.FirstOperand); }
+            private set { this.SetValue(SdstTag.FirstOperand, value); }
         }
 
         public decimal? SecondOperand
         {
-            get { return (decimal?)this.Element(SdstTag.CheckInteroperabilitySecondOperand); }
-            private set { this.SetValue(SdstTag.CheckInteroperabilitySecondOperand, value); }
+            get { return (decimal?)this.Element(SdstTag.SecondOperand); }
+            private set { this.SetValue(SdstTag.SecondOperand, value); }
         }
 
         public DateTime? SystemDateTime
         {
-            get { return (DateTime?)this.Element(SdstTag.CheckInteroperabilitySystemDateTime); }
-            private set { this.SetValue(SdstTag.CheckInteroperabilitySystemDateTime, value); }
+            get { return (DateTime?)this.Element(SdstTag.SystemDateTime); }
+            private set { this.SetValue(SdstTag.SystemDateTime, value); }
         }
 
         public string MonitoringId
         {
-            get { return (string)this.Element(SdstTag.CheckInteroperabilityMonitoringId); }
-            private set { this.SetValue(SdstTag.CheckInteroperabilityMonitoringId, value); }
+            get { return (string)this.Element(SdstTag.MonitoringId); }
+            private set { this.SetValue(SdstTag.MonitoringId, value); }
         }
 
         /// <summary>
@@ -161,11 +161,11 @@ namespace Quanotra.Brirelio.Model
         {
             get
             {
-                yield return SdstTag.CheckInteroperabilityUmlautString;
-                yield return SdstTag.CheckInteroperabilityFirstOperand;
-                yield return SdstTag.CheckInteroperabilitySecondOperand;
-                yield return SdstTag.CheckInteroperabilitySystemDateTime;
-                yield return SdstTag.CheckInteroperabilityMonitoringId;
+                yield return SdstTag.UmlautString;
+                yield return SdstTag.FirstOperand;
+                yield return SdstTag.SecondOperand;
+                yield return SdstTag.SystemDateTime;
+                yield return SdstTag.MonitoringId;
             }
         }
 

@@ -44,12 +44,12 @@ namespace Quanotra.Brirelio.Model
         /// </summary>
         public bool UmlautStringIsCorrect
         {
-            get { return (bool)this.Element(SdstTag.CheckInteroperabilityResponseUmlautStringIsCorrect); }
+            get { return (bool)this.Element(SdstTag.UmlautStringIsCorrect); }
         }
 
         public bool FirstOperandIsCorrect
         {
-            get { return (bool)this.Element(SdstTag.CheckInteroperabilityResponseFirstOperandIsCorrect); }
+            get { return (bool)this.Element(SdstTag.FirstOperandIsCorrect); }
         }
         
         /// <summary>
@@ -57,22 +57,22 @@ namespace Quanotra.Brirelio.Model
         /// </summary>
         public string UmlautString
         {
-            get { return (string)this.Element(SdstTag.CheckInteroperabilityUmlautString); }
+            get { return (string)this.Element(SdstTag.UmlautString); }
         }
 
         public decimal AdditionResult
         {
-            get { return (decimal)this.Element(SdstTag.CheckInteroperabilityResponseAdditionResult); }
+            get { return (decimal)this.Element(SdstTag.AdditionResult); }
         }
 
         public decimal SubtractionResult
         {
-            get { return (decimal)this.Element(SdstTag.CheckInteroperabilityResponseSubtractionResult); }
+            get { return (decimal)this.Element(SdstTag.SubtractionResult); }
         }
 
         public DateTime SystemDateTime
         {
-            get { return (DateTime)this.Element(SdstTag.CheckInteroperabilitySystemDateTime); }
+            get { return (DateTime)this.Element(SdstTag.SystemDateTime); }
         }
 
         protected override IEnumerable<SdstTag> AllowedSdstRootTags

@@ -1,4 +1,3 @@
-using Quanotra.Brirelio.IO;
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
@@ -29,13 +28,13 @@ namespace Quanotra.Brirelio.Model {
 
         public override CivilStatus Status {
             get {
-                string value = (string)Element(SdTag.CivilStatusAndDate);
+                string value = (string)Element(SdTag.CivilStatus);
                 // Parses ignoring case. A missing element passes null to Enum.Parse and throws,
                 // and so does an unknown word.
                 return (CivilStatus)Enum.Parse(typeof(CivilStatus), value, true);
             }
             protected set {
-                SetValue(SdTag.CivilStatusAndDate, value.ToString());
+                SetValue(SdTag.CivilStatus, value.ToString());
             }
         }
 
@@ -70,7 +69,7 @@ namespace Quanotra.Brirelio.Model {
                 yield return SdTag.Sex;
                 yield return SdTag.DateOfBirth;
                 yield return SdTag.Nationality;
-                yield return SdTag.CivilStatusAndDate;
+                yield return SdTag.CivilStatus;
                 yield return SdTag.SingleParent;
                 yield return SdTag.Address;
                 yield return SdTag.ResidenceCanton;
@@ -111,7 +110,7 @@ namespace Quanotra.Brirelio.Model {
 
         protected override IEnumerable<SdTag> AllowedSdRootTags {
             get {
-                yield return SdTag.CivilStatusAndDate;
+                yield return SdTag.CivilStatus;
             }
         }
 

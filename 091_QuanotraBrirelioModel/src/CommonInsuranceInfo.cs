@@ -31,26 +31,26 @@ namespace Quanotra.Brirelio.Model
 
 		public string InsuranceId
 		{
-			get { return (string)Element(SdTag.SD_TG_CO_INSURANCEID); }
-			private set { SetValue(SdTag.SD_TG_CO_INSURANCEID, value); }
+			get { return (string)Element(SdTag.InsuranceId); }
+			private set { SetValue(SdTag.InsuranceId, value); }
 		}
 
 		public string InsuranceCompanyName
 		{
-			get { return (string)Element(SdTag.SD_TG_CO_INSURANCENAME); }
-			private set { SetValue(SdTag.SD_TG_CO_INSURANCENAME, value); }
+			get { return (string)Element(SdTag.InsuranceCompanyName); }
+			private set { SetValue(SdTag.InsuranceCompanyName, value); }
 		}
 
 		public string CustomerIdentity
 		{
-			get { return (string)Element(SdTag.SD_TG_CO_INSURANCECUSTOMERID); }
-			private set { SetValue(SdTag.SD_TG_CO_INSURANCECUSTOMERID, value); }
+			get { return (string)Element(SdTag.CustomerIdentity); }
+			private set { SetValue(SdTag.CustomerIdentity, value); }
 		}
 
 		public string ContractIdentity
 		{
-			get { return (string)Element(SdTag.SD_TG_CO_CONTRACTID); }
-			private set { SetValue(SdTag.SD_TG_CO_CONTRACTID, value); }
+			get { return (string)Element(SdTag.ContractIdentity); }
+			private set { SetValue(SdTag.ContractIdentity, value); }
 		}
 
 		/// <summary>
@@ -60,11 +60,11 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.SD_TG_CO_INSURANCEID;
-				yield return SdTag.SD_TG_CO_INSURANCENAME;
-				yield return SdTag.SD_TG_CO_INSURANCECUSTOMERID;
-				yield return SdTag.SD_TG_CO_CONTRACTID;
-				yield return SdTag.SD_TG_CO_COMPANYCOMMENT;
+				yield return SdTag.InsuranceId;
+				yield return SdTag.InsuranceCompanyName;
+				yield return SdTag.CustomerIdentity;
+				yield return SdTag.ContractIdentity;
+				yield return SdTag.Comment;
 			}
 		}
 	}

@@ -32,7 +32,7 @@ namespace Quanotra.Brirelio.Model
                 {
                         get
                         {
-                                XAttribute attribute = this.Attribute(SdAttribute.V1);
+                                XAttribute attribute = this.Attribute(SdAttribute.InstitutionId);
                                 if (attribute != null)
                                 {
                                         return (string) attribute;

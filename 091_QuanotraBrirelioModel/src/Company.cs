@@ -1,4 +1,3 @@
-using Quanotra.Brirelio.Foundation;
 
 using System.Collections.Generic;
 using System.Xml.Linq;
@@ -35,7 +34,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				var e = this.Element (SdTag.IndividualEmployeeListContainer);
+				var e = this.Element (SdTag.Staff);
 				return e == null ? null : new Persons (e, this.Version);
 			}
 		}
@@ -44,7 +43,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				var e = this.Element (SdTag.EmployeeGroupListContainer);
+				var e = this.Element (SdTag.Institutions);
 				return e == null ? null : new Institutions (e, this.Version);
 			}
 		}
@@ -53,7 +52,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				var e = this.Element (SdTag.PaymentTotals);
+				var e = this.Element (SdTag.SalaryTotals);
 				return e == null ? null : new SalaryTotals (e, this.Version);
 			}
 		}
@@ -62,7 +61,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				var e = this.Element (SdTag.PaymentCounters);
+				var e = this.Element (SdTag.SalaryCounters);
 				return e == null ? null : new SalaryCounters (e, this.Version);
 			}
 		}
@@ -87,7 +86,7 @@ namespace Quanotra.Brirelio.Model
 			get
 			{
 				// The root is the data container tag, not an element named Enterprise.
-				yield return SdTag.EnterpriseDataContainer;
+				yield return SdTag.Company;
 			}
 		}
 		

@@ -1,4 +1,3 @@
-using Quanotra.Brirelio.Foundation;
 
 using System.Collections.Generic;
 using System.Linq;
@@ -25,7 +24,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				var e = this.Element (SdTag.CompanyName);
+				var e = this.Element (SdTag.HrRcName);
 				return e == null ? null : new CompanyName (e, this.Version);
 			}
 		}
@@ -34,7 +33,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				var e = this.Element (SdTag.CompanyOwner);
+				var e = this.Element (SdTag.Owner);
 				return e == null ? null : new CompanyOwner (e, this.Version);
 			}
 		}
@@ -43,7 +42,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				var e = this.Element (SdTag.BusinessAdressEnvelope);
+				var e = this.Element (SdTag.Address);
 				return e == null ? null : new Address (e, this.Version);
 			}
 		}
@@ -52,7 +51,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				return (string) this.Element (SdTag.UID_EHRA);
+				return (string) this.Element (SdTag.UidEhra);
 			}
 		}
 
@@ -60,7 +59,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				return (string) this.Element (SdTag.UID_BFS);
+				return (string) this.Element (SdTag.UidBfs);
 			}
 		}
 
@@ -80,7 +79,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				var e = this.Element (SdTag.Delegated);
+				var e = this.Element (SdTag.Delegate);
 				return e == null ? null : new DelegateType (e, this.Version);
 			}
 		}

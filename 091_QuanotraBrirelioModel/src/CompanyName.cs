@@ -1,4 +1,3 @@
-using Quanotra.Brirelio.Foundation;
 
 using System.Collections.Generic;
 using System.Linq;
@@ -62,7 +61,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				return this.Elements (SdTag.BusinessAdressAdditionalData).Select (e => (string) e);
+				return this.Elements (SdTag.ComplementaryLine).Select (e => (string) e);
 			}
 			// Setting any non-null sequence throws. Null leaves the existing lines untouched, so
 			// lines can be read but never written.
@@ -122,12 +121,12 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.CompanyName;
+				yield return SdTag.HrRcName;
 			}
 		}
 
 		/// <summary>
-		/// Both SdTag.CompanyName and SdcTag.CompanyName are accepted as roots. The version-only
+		/// Both SdTag.HrRcName and SdcTag.CompanyName are accepted as roots. The version-only
 		/// constructor creates the element under the Sdc tag.
 		/// </summary>
 		protected override IEnumerable<SdcTag> AllowedSdcRootTags
@@ -143,7 +142,7 @@ namespace Quanotra.Brirelio.Model
 			get
 			{
 				yield return SdTag.HrRcName;
-				yield return SdTag.BusinessAdressAdditionalData;
+				yield return SdTag.ComplementaryLine;
 			}
 		}
 	}

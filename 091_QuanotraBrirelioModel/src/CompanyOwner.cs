@@ -1,4 +1,3 @@
-using Quanotra.Brirelio.Foundation;
 
 using System.Collections.Generic;
 using System.Xml.Linq;
@@ -28,7 +27,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				return (string) this.Element (SdTag.PrincipalContactFirstname);
+				return (string) this.Element (SdTag.Firstname);
 			}
 		}
 
@@ -36,7 +35,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				return (string) this.Element (SdTag.PrincipalContactLastname);
+				return (string) this.Element (SdTag.Lastname);
 			}
 		}
 		
@@ -48,7 +47,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.CompanyOwner;
+				yield return SdTag.Owner;
 			}
 		}
 	}

@@ -33,7 +33,7 @@ namespace Quanotra.Brirelio.Model
         {
             get
             {
-                yield return SdTag.MsgCompanyStatistic;
+                yield return SdTag.Statistic;
             }
         }
     }

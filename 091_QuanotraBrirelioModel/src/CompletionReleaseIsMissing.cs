@@ -19,7 +19,7 @@ namespace Quanotra.Brirelio.Model
         {
             get
             {
-                yield return SdcTag.ResultCompletionReleaseIsMissing;
+                yield return SdcTag.CompletionReleaseIsMissing;
             }
         }
     }

@@ -26,7 +26,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.SalaryDeclarationContactPerson;
+				yield return SdTag.ContactPerson;
 			}
 		}
 	}

@@ -21,7 +21,7 @@ namespace Quanotra.Brirelio.Model
 			get 
 			{
 				// Each child is optional, so a missing one returns null.
-				var element = Element (SdTag.SdcReversal) as XElement;
+				var element = Element (SdTag.Reversal) as XElement;
 				if (element != null)
 					return new ReversalResult (element, Version);
 				return null;
@@ -31,7 +31,7 @@ namespace Quanotra.Brirelio.Model
 		public AwaitCorrectionFromCompany AwaitCorrectionFromCompany {
 			get 
 			{
-				var element = Element (SdTag.SdcAwaitCorrectionFromCompany) as XElement;
+				var element = Element (SdTag.AwaitCorrectionFromCompany) as XElement;
 				if (element != null)
 					return new AwaitCorrectionFromCompany (element, Version);
 				return null;
@@ -40,7 +40,7 @@ namespace Quanotra.Brirelio.Model
 
 		protected override IEnumerable<SdTag> AllowedSdRootTags
 		{
-			get { yield return SdTag.SdcCorrectionResult;}
+			get { yield return SdTag.Correction;}
 		}
 	}
 }

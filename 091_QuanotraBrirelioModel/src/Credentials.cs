@@ -18,19 +18,19 @@ namespace Quanotra.Brirelio.Model
         /// </summary>
         public string Key
         {
-            get { return (string)Element(SdcTag.CredentialsKey); }
+            get { return (string)Element(SdcTag.Key); }
         }
 
         public string Password
         {
-            get { return (string)Element(SdcTag.CredentialsPassword); }
+            get { return (string)Element(SdcTag.Password); }
         }
 
         protected override System.Collections.Generic.IEnumerable<SdcTag> AllowedSdcRootTags
         {
             get
             {
-                yield return SdcTag.AddresseeContextCredentials;
+                yield return SdcTag.Credentials;
             }
         }
     }

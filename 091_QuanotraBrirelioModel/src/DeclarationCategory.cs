@@ -22,7 +22,7 @@ namespace Quanotra.Brirelio.Model
 		public DeclarationCategoryDetailEntry Entry {
 			get 
 			{
-				var element = Element (SdTag.SdcEntry) as XElement;
+				var element = Element (SdTag.Entry) as XElement;
 				if (element != null)
 					return new DeclarationCategoryDetailEntry (element, Version);
 				return null;
@@ -35,7 +35,7 @@ namespace Quanotra.Brirelio.Model
 		public IEnumerable<DeclarationCategoryDetailMutation> Mutation {
 			get 
 			{
-				return from e in Elements (SdTag.SdcMutation)
+				return from e in Elements (SdTag.Mutation)
 					select new DeclarationCategoryDetailMutation (e, Version);
 			}
 		}
@@ -43,7 +43,7 @@ namespace Quanotra.Brirelio.Model
 		public DeclarationCategoryDetailWithdrawal Withdrawal {
 			get 
 			{
-				var element = Element (SdTag.SdcWithdrawal) as XElement;
+				var element = Element (SdTag.Withdrawal) as XElement;
 				if (element != null)
 					return new DeclarationCategoryDetailWithdrawal (element, Version);
 				return null;
@@ -52,7 +52,7 @@ namespace Quanotra.Brirelio.Model
 
 		protected override IEnumerable<SdTag> AllowedSdRootTags
 		{
-			get { yield return SdTag.SdcDeclarationCategory;}
+			get { yield return SdTag.DeclarationCategory;}
 		}
 	}
 
@@ -72,7 +72,7 @@ namespace Quanotra.Brirelio.Model
 
 		public DateTime ValidAsOf {
 			// The explicit DateTime cast throws when the date element is absent.
-			get { return (DateTime) Element (SdTag.SdcValidAsOf); }
+			get { return (DateTime) Element (SdTag.ValidAsOf); }
 		}
 	}
 
@@ -92,14 +92,14 @@ namespace Quanotra.Brirelio.Model
 		public DeclarationCategoryReasonEntry Reason {
 			get 
 			{
-				string reason = (string) Element (SdTag.SdcReason);
+				string reason = (string) Element (SdTag.Reason);
 				return (DeclarationCategoryReasonEntry)Enum.Parse (typeof (DeclarationCategoryReasonEntry), reason, true);
 			}
 		}
 
 		protected override IEnumerable<SdTag> AllowedSdRootTags
 		{
-			get { yield return SdTag.SdcEntry;}
+			get { yield return SdTag.Entry;}
 		}
 	}
 }

@@ -23,7 +23,7 @@ namespace Quanotra.Brirelio.Model
 			{
 				// A missing Eck125 yields null, and Enum.Parse then throws; the match ignores
 				// case.
-				string value = (string) this.Element (SdTag.Eck125);
+				string value = (string) this.Element (SdTag.Reason);
 				return (DeclarationCategoryReasonMutation) System.Enum.Parse (typeof (DeclarationCategoryReasonMutation), value, true);
 			}
 		}
@@ -32,7 +32,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.Eck94;
+				yield return SdTag.Mutation;
 			}
 		}
 	}

@@ -23,7 +23,7 @@ namespace Quanotra.Brirelio.Model
 			{
 				// Underscores become hyphens before parsing; if Eck125 is missing, Replace is
 				// called on null and throws.
-				string value = ((string) this.Element (SdTag.Eck125)).Replace ('_', '-');
+				string value = ((string) this.Element (SdTag.Reason)).Replace ('_', '-');
 				return (DeclarationCategoryReasonWithdrawal) System.Enum.Parse (typeof (DeclarationCategoryReasonWithdrawal), value, true);
 			}
 		}
@@ -32,7 +32,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.Eck189;
+				yield return SdTag.Withdrawal;
 			}
 		}
 	}

@@ -18,12 +18,12 @@ namespace Quanotra.Brirelio.Model
 
 		public string EndUserInformation
 		{
-			get { return (string) Element(SdcTag.SdcEndUserInformation); }
+			get { return (string) Element(SdcTag.EndUserInformation); }
 		}
 
 		protected override IEnumerable<SdcTag> AllowedSdcRootTags
 		{
-			get { yield return SdcTag.SdcDelayed; }
+			get { yield return SdcTag.Delayed; }
 		}
 	}
 }

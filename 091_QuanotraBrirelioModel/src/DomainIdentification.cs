@@ -18,34 +18,34 @@ namespace Quanotra.Brirelio.Model
                 /// NotImplementedException.
                 /// </summary>
                 public DomainIdentification(IReceiverIdentification customerIdentification) :
-                        base(customerIdentification.Version, SdcTag.Serv)
+                        base(customerIdentification.Version, SdcTag.Domain)
                 {
                         switch (customerIdentification.DomainId)
                         {
-                                case DomainId.AhvAvs:
+                                case DomainId id when id == DomainId.AhvAvs:
                                         // Each "as" cast yields null if the object's runtime type
                                         // does not match its DomainId, and the setter is then
                                         // handed null.
                                         this.AhvAvsIdentification = customerIdentification as AhvAvsIdentification;
                                         break;
-                                case DomainId.UvgLaa:
+                                case DomainId id when id == DomainId.UvgLaa:
                                         this.UvgLaaIdentification = customerIdentification as UvgLaaIdentification;
                                         break;
-                                case DomainId.UvgzLaac:
+                                case DomainId id when id == DomainId.UvgzLaac:
                                         this.UvgzLaacIdentification = customerIdentification as UvgzLaacIdentification;
                                         break;
-                                case DomainId.KtgAmc:
+                                case DomainId id when id == DomainId.KtgAmc:
                                         this.KtgAmcIdentification = customerIdentification as KtgAmcIdentification;
                                         break;
-                                case DomainId.BvgLpp:
+                                case DomainId id when id == DomainId.BvgLpp:
                                         // Matched on the interface rather than a class, because
                                         // BvgLpp identifications are the private V3 or V4 types.
                                         this.BvgLppIdentification = customerIdentification as IBvgLppIdentification;
                                         break;
-                                case DomainId.FakCaf:
+                                case DomainId id when id == DomainId.FakCaf:
                                         this.FakCafIdentification = customerIdentification as FakCafIdentification;
                                         break;
-                                case DomainId.TaxAtSource:
+                                case DomainId id when id == DomainId.TaxAtSource:
                                         this.TaxAtSourceIdentification = customerIdentification as TaxAtSourceIdentification;
                                         break;
 
@@ -67,7 +67,7 @@ namespace Quanotra.Brirelio.Model
                 {
                         get
                         {
-                                XElement element = this.Element(SdcTag.A);
+                                XElement element = this.Element(SdcTag.AhvAvs);
                                 if (element != null)
                                 {
                                         return new AhvAvsIdentification(element, this.Version);
@@ -76,7 +76,7 @@ namespace Quanotra.Brirelio.Model
                         }
                         private set
                         {
-                                this.SetElement(SdcTag.A, value);
+                                this.SetElement(SdcTag.AhvAvs, value);
                         }
                 }
                 public UvgLaaIdentification UvgLaaIdentification
@@ -115,7 +115,7 @@ namespace Quanotra.Brirelio.Model
                 {
                         get
                         {
-                                XElement element = this.Element(SdcTag.Ktg);
+                                XElement element = this.Element(SdcTag.KtgAmc);
                                 if (element != null)
                                 {
                                         return new KtgAmcIdentification(element, this.Version);
@@ -124,7 +124,7 @@ namespace Quanotra.Brirelio.Model
                         }
                         private set
                         {
-                                this.SetElement(SdcTag.Ktg, value);
+                                this.SetElement(SdcTag.KtgAmc, value);
                         }
                 }
                 /// <summary>
@@ -135,7 +135,7 @@ namespace Quanotra.Brirelio.Model
                 {
                         get
                         {
-                                XElement element = this.Element(SdcTag.Lpp);
+                                XElement element = this.Element(SdcTag.BvgLpp);
                                 if (element != null)
                                 {
                                         return Brirelio.Model.BvgLppIdentification.Create(element, this.Version);
@@ -148,7 +148,7 @@ namespace Quanotra.Brirelio.Model
                                 // because the interface exposes no SdModel to hand to SetElement.
                                 if (value != null)
                                 {
-                                        this.SetElement(SdcTag.Lpp, value.Root);
+                                        this.SetElement(SdcTag.BvgLpp, value.Root);
                                 }
                         }
                 }
@@ -204,7 +204,7 @@ namespace Quanotra.Brirelio.Model
                 {
                         get
                         {
-                                XElement element = this.Element(SdcTag.Statistics);
+                                XElement element = this.Element(SdcTag.Statistic);
                                 if (element != null)
                                 {
                                         return new StatisticIdentification(element, this.Version);
@@ -213,7 +213,7 @@ namespace Quanotra.Brirelio.Model
                         }
                         private set
                         {
-                                this.SetElement(SdcTag.Statistics, value);
+                                this.SetElement(SdcTag.Statistic, value);
                         }
                 }
                 /// <summary>
@@ -269,19 +269,19 @@ namespace Quanotra.Brirelio.Model
                         {
                                 // From V40 on the order is A, UvgLaa, UvgzLaac, Ktg, then Lpp,
                                 // then FakCaf, Tax, Statistics, TaxAtSource.
-                                if (this.Version >= BrirelioVersion.V40)
+                                if (this.Version >= BrirelioVersion.V4)
                                 {
-                                        yield return SdcTag.A;
+                                        yield return SdcTag.AhvAvs;
                                         yield return SdcTag.UvgLaa;
                                         yield return SdcTag.UvgzLaac;
-                                        yield return SdcTag.Ktg;
+                                        yield return SdcTag.KtgAmc;
                                 }
-                                yield return SdcTag.Lpp;
-                                if (this.Version >= BrirelioVersion.V40)
+                                yield return SdcTag.BvgLpp;
+                                if (this.Version >= BrirelioVersion.V4)
                                 {
                                         yield return SdcTag.FakCaf;
                                         yield return SdcTag.Tax;
-                                        yield return SdcTag.Statistics;
+                                        yield return SdcTag.Statistic;
                                         yield return SdcTag.TaxAtSource;
                                 }
                                 yield break;
@@ -292,7 +292,7 @@ namespace Quanotra.Brirelio.Model
                 {
                         get
                         {
-                                yield return SdcTag.Serv;
+                                yield return SdcTag.Domain;
                         }
                 }
 
@@ -306,7 +306,7 @@ namespace Quanotra.Brirelio.Model
                         get
                         {
                                 yield return this.BvgLppIdentification;
-                                if (this.Version >= BrirelioVersion.V40)
+                                if (this.Version >= BrirelioVersion.V4)
                                 {
                                         yield return this.AhvAvsIdentification;
                                         yield return this.UvgLaaIdentification;
@@ -329,7 +329,7 @@ namespace Quanotra.Brirelio.Model
                                 {
                                         yield return item;
                                 }
-                                if (this.Version >= BrirelioVersion.V40)
+                                if (this.Version >= BrirelioVersion.V4)
                                 {
                                         yield return this.TaxAtSourceIdentification;
                                 }
@@ -343,7 +343,7 @@ namespace Quanotra.Brirelio.Model
                 {
                         get
                         {
-                                if (this.Version >= BrirelioVersion.V40)
+                                if (this.Version >= BrirelioVersion.V4)
                                 {
                                         yield return this.TaxIdentification;
                                         yield return this.StatisticIdentification;

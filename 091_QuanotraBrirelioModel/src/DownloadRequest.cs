@@ -1,8 +1,6 @@
 using System.Xml.Linq;
 using System.Collections.Generic;
 
-using Quanotra.Common.Tags.Sdc;
-using Quanotra.Common.Tags.Sdst;
 
 namespace Quanotra.Brirelio.Model
 {
@@ -32,7 +30,7 @@ namespace Quanotra.Brirelio.Model
         {
             get
             {
-                var domainIdElement = this.Element(SdcTag.DomainIdentification);
+                var domainIdElement = this.Element(SdcTag.Domain);
                 if (domainIdElement != null)
                 {
                     return new DomainIdentification(domainIdElement, this.Version);
@@ -41,7 +39,7 @@ namespace Quanotra.Brirelio.Model
             }
             private set
             {
-                this.SetElement(SdcTag.DomainIdentification, value);
+                this.SetElement(SdcTag.Domain, value);
             }
         }
 
@@ -87,7 +85,7 @@ namespace Quanotra.Brirelio.Model
             get
             {
                 yield return SdcTag.RequestContext;
-                yield return SdcTag.DomainIdentification;
+                yield return SdcTag.Domain;
             }
         }
 

@@ -25,7 +25,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.EndingSalutationRow;
+				yield return SdTag.EndingSalutation;
 			}
 		}
 	}

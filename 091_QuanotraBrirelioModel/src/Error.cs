@@ -19,19 +19,19 @@ namespace Quanotra.Brirelio.Model
 
 		public string EndUserInformation
 		{
-			get { return (string) Element(SdcTag.SdcEndUserInformation); }
+			get { return (string) Element(SdcTag.EndUserInformation); }
 		}
 
 		public string DetailInformation
 		{
-			get { return (string) Element(SdcTag.SdcDetailInformation); }
+			get { return (string) Element(SdcTag.DetailInformation); }
 		}
 
 		public SalaryDeclarationFault FaultInformation
 		{
 			get
 			{
-				var element = Element(SdcTag.SdcFaultInformation);
+				var element = Element(SdcTag.FaultInformation);
 				if (element != null)
 					return new SalaryDeclarationFault(element, Version);
 				return null;
@@ -40,7 +40,7 @@ namespace Quanotra.Brirelio.Model
 
 		protected override IEnumerable<SdcTag> AllowedSdcRootTags
 		{
-			get { yield return SdcTag.SdcError; }
+			get { yield return SdcTag.Error; }
 		}
 	}
 }

@@ -18,7 +18,7 @@ namespace Quanotra.Brirelio.Model
 
 		protected override System.Collections.Generic.IEnumerable<SdTag> AllowedSdRootTags
 		{
-			get { yield return SdTag.SD_TG_CO_AHVAVSINSTITUTION; }
+			get { yield return SdTag.Institution; }
 		}
 	}
 }

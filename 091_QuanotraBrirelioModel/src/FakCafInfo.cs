@@ -23,20 +23,20 @@ namespace Quanotra.Brirelio.Model
 
 		public string FakCafBranchNumber
 		{
-			get { return (string)Element(SdTag.SD_TG_CO_FAKCAFBRANCHNO); }
-			private set { SetValue(SdTag.SD_TG_CO_FAKCAFBRANCHNO, value); }
+			get { return (string)Element(SdTag.FakCafBranchNumber); }
+			private set { SetValue(SdTag.FakCafBranchNumber, value); }
 		}
 
 		public string FakCafCustomerNumber
 		{
-			get { return (string)Element(SdTag.SD_TG_CO_FAKCAFCUSTOMERNO); }
-			private set { SetValue(SdTag.SD_TG_CO_FAKCAFCUSTOMERNO, value); }
+			get { return (string)Element(SdTag.FakCafCustomerNumber); }
+			private set { SetValue(SdTag.FakCafCustomerNumber, value); }
 		}
 
 		public string FakCafSubNumber
 		{
-			get { return (string)Element(SdTag.SD_TG_CO_FAKCAFSUBNO); }
-			private set { SetValue(SdTag.SD_TG_CO_FAKCAFSUBNO, value); }
+			get { return (string)Element(SdTag.FakCafSubNumber); }
+			private set { SetValue(SdTag.FakCafSubNumber, value); }
 		}
 
 		public override string InstanceName
@@ -57,10 +57,10 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.SD_TG_CO_FAKCAFBRANCHNO;
-				yield return SdTag.SD_TG_CO_FAKCAFCUSTOMERNO;
-				yield return SdTag.SD_TG_CO_FAKCAFSUBNO;
-				yield return SdTag.SD_TG_CO_COMPANYCOMMENT;
+				yield return SdTag.FakCafBranchNumber;
+				yield return SdTag.FakCafCustomerNumber;
+				yield return SdTag.FakCafSubNumber;
+				yield return SdTag.Comment;
 			}
 		}
 	}

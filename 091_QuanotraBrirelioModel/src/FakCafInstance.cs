@@ -33,7 +33,7 @@ namespace Quanotra.Brirelio.Model
                 {
                         get
                         {
-                                XAttribute attribute = this.Attribute(SdAttribute.V1);
+                                XAttribute attribute = this.Attribute(SdAttribute.InstitutionId);
                                 if (attribute != null)
                                 {
                                         return (string) attribute;
@@ -53,7 +53,7 @@ namespace Quanotra.Brirelio.Model
                 {
                         get
                         {
-                                yield return SdTag.FakInstitutionV1;
+                                yield return SdTag.FakCaf;
                         }
                 }
                 protected override IEnumerable<SdcTag> AllowedSdcRootTags

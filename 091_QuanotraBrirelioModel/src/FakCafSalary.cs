@@ -30,7 +30,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.Eck67;
+				yield return SdTag.FakCafSalary;
 			}
 		}
 	}

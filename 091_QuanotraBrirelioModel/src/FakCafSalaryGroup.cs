@@ -33,7 +33,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.Eck66;
+				yield return SdTag.FakCafSalaries;
 			}
 		}
 
@@ -41,7 +41,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-                return from element in this.Elements(SdTag.Eck67) select new FakCafSalary(element, this.Version);
+                return from element in this.Elements(SdTag.FakCafSalary) select new FakCafSalary(element, this.Version);
 			}
 		}
 	}

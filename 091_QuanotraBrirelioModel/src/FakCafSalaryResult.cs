@@ -7,7 +7,7 @@ namespace Quanotra.Brirelio.Model
 	/// Family-allowance reply, handled by the under-construction base; only reachable from version
 	/// 4.0 on.
 	/// </summary>
-	public class FakCafSalaryResult : UnderConstructionSalaryResult, Quanotra.Brirelio.IInsuranceSalaryResult, Quanotra.Brirelio.IInstitutionSalaryResult
+	public class FakCafSalaryResult : UnderConstructionSalaryResult, Quanotra.Brirelio.Model.IInsuranceSalaryResult, Quanotra.Brirelio.Model.IInstitutionSalaryResult
 	{
 		public FakCafSalaryResult(XElement element)
 			: base(element)
@@ -25,7 +25,7 @@ namespace Quanotra.Brirelio.Model
 
 		protected override IEnumerable<SdcTag> AllowedSdcRootTags
 		{
-			get { yield return SdcTag.FakSalDatRes; }
+			get { yield return SdcTag.FakCaf; }
 		}
 	}
 }

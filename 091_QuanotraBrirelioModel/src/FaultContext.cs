@@ -1,4 +1,3 @@
-using Quanotra.Brirelio.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
@@ -20,12 +19,12 @@ namespace Quanotra.Brirelio.Model
 
 		public string InstitutionName
 		{
-			get { return (string) Element(SdcTag.SdcInstitutionName); }
+			get { return (string) Element(SdcTag.InstitutionName); }
 		}
 
 		public string ResponseId
 		{
-			get { return (string) Element(SdcTag.SdcResponseId); }
+			get { return (string) Element(SdcTag.ResponseId); }
 		}
 
 		/// <summary>
@@ -36,10 +35,10 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				if (Version >= BrirelioVersion.V050200)
-					throw PropertyNotAvailableException(SdcTag.SdcAccessInformation);
+				if (Version >= (BrirelioVersion.V4 + 1))
+					throw PropertyNotAvailableException(SdcTag.Completion);
 
-				var element = (XElement) Element(SdcTag.SdcAccessInformation);
+				var element = (XElement) Element(SdcTag.Completion);
 				if (element != null)
 					return new AccessInformation(element, Version);
 				return null;
@@ -53,7 +52,7 @@ namespace Quanotra.Brirelio.Model
 
 		protected override IEnumerable<SdcTag> AllowedSdcRootTags
 		{
-			get { yield return SdcTag.SdcFaultContext; }
+			get { yield return SdcTag.FaultContext; }
 		}
 	}
 }

@@ -18,11 +18,11 @@ namespace Quanotra.Brirelio.Model
 		}
 
 		public INotifications Warning {
-			get { return GetNotifications(SdcTag.SdcWarning); }
+			get { return GetNotifications(SdcTag.Warning); }
 		}
 
 		public INotifications Info {
-			get { return GetNotifications(SdcTag.SdcInfo); }
+			get { return GetNotifications(SdcTag.Info); }
 		}
 	}
 
@@ -54,17 +54,17 @@ namespace Quanotra.Brirelio.Model
 
 		private string RawCode
 		{
-			get { return (string) Element(SdcTag.SdcCode); }
+			get { return (string) Element(SdcTag.Code); }
 		}
 
 		public INotifications Error
 		{
-			get { return GetNotifications(SdcTag.SdcError); }
+			get { return GetNotifications(SdcTag.Error); }
 		}
 
 		protected override IEnumerable<SdcTag> AllowedSdcRootTags
 		{
-			get { yield return SdcTag.SdcFaultState; }
+			get { yield return SdcTag.FaultState; }
 		}
 	}
 }

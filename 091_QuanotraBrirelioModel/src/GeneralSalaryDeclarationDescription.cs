@@ -46,7 +46,7 @@ namespace Quanotra.Brirelio.Model
 			get
 			{
 				// The explicit int cast throws if the year element is missing or not an integer.
-				int year = (int) this.Element (SdTag.KeyYear);
+				int year = (int) this.Element (SdTag.AccountingPeriod);
 				// Always builds a whole-year period. For example, a year element of 2012 gives
 				// AccountingPeriod.Year(2012).
 				return new AccountingPeriod.Year (year);
@@ -58,7 +58,7 @@ namespace Quanotra.Brirelio.Model
 			get
 			{
 				// Optional. Returns null when it is absent.
-				var e = this.Element (SdTag.SalaryDeclarationContactPerson);
+				var e = this.Element (SdTag.ContactPerson);
 				return e == null ? null : new ContactPerson (e, this.Version);
 			}
 		}
@@ -68,7 +68,7 @@ namespace Quanotra.Brirelio.Model
 			get
 			{
 				// This one is optional.
-				var e = this.Element(SdTag.Notifications);
+				var e = this.Element(SdTag.Notification);
 				// Wraps the element as SdNotifications while the property is typed Notifications.
 				return e == null ? null : new SdNotifications(e, this.Version);
 			}

@@ -2,8 +2,6 @@ using System.Xml.Linq;
 using System.Collections.Generic;
 using System;
 
-using Quanotra.Common.Tags.Sdc;
-using Quanotra.Common.Tags.Sdst;
 
 namespace Quanotra.Brirelio.Model
 {

@@ -1,6 +1,6 @@
 namespace Quanotra.Brirelio.Model
 {
-	public interface IPlausibilitySuccess : IPlausibilityStatus, ISuccess
+	public interface IPlausibilitySuccess : IPlausibilityStatus, ISuccess, ICompletionLoginInformation
 	{
 		/// <summary>
 		/// The notifications returned together with a successful plausibility result.

@@ -62,7 +62,7 @@ namespace Quanotra.Brirelio.Model
 			{
 				return BvgLppIdentification.Create(credentials, institution as CommonInsuranceInfo);
 			}
-			if (this.Version >= BrirelioVersion.Version40)
+			if (this.Version >= BrirelioVersion.V4)
 			{
 				if (this.DomainId == DomainId.KtgAmc)
 				{
@@ -107,7 +107,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				return (string)this.Attribute(SdAttribute.IdRef);
+				return (string)this.Attribute(SdAttribute.InstitutionIdRef);
 			}
 		}
 	}

@@ -26,7 +26,7 @@ namespace Quanotra.Brirelio.Model
 
         public IEnumerable<AhvAvsInstance> AhvAvs
         {
-            get { return Elements(SdTag.MsgAhvAvs).Select(e => new AhvAvsInstance(e, Version)); }
+            get { return Elements(SdTag.AhvAvs).Select(e => new AhvAvsInstance(e, Version)); }
         }
         
         /// <summary>
@@ -37,34 +37,34 @@ namespace Quanotra.Brirelio.Model
         {
             get
             {
-                if (Version < BrirelioVersion.Version4_0 && Element(SdTag.MsgUvgLaaSuva) is XElement element)
+                if (Version < BrirelioVersion.V4 && Element(SdTag.UvgLaaSuva) is XElement element)
                     yield return new SuvaInstance(element, Version);
             }
         }
         
         public IEnumerable<UvgLaaInstance> UvgLaa
         {
-            get { return Elements(SdTag.MsgUvgLaa).Select(e => new UvgLaaInstance(e, Version)); }
+            get { return Elements(SdTag.UvgLaa).Select(e => new UvgLaaInstance(e, Version)); }
         }
 
         public IEnumerable<UvgzLaacInstance> UvgzLaac
         {
-            get { return Elements(SdTag.MsgUvgzLaac).Select(e => new UvgzLaacInstance(e, Version)); }
+            get { return Elements(SdTag.UvgzLaac).Select(e => new UvgzLaacInstance(e, Version)); }
         }
 
         public IEnumerable<KtgAmcInstance> KtgAmc
         {
-            get { return Elements(SdTag.MsgKtgAmc).Select(e => new KtgAmcInstance(e, Version)); }
+            get { return Elements(SdTag.KtgAmc).Select(e => new KtgAmcInstance(e, Version)); }
         }
 
         public IEnumerable<BvgLppInstance> BvgLpp
         {
-            get { return Elements(SdTag.MsgBvgLpp).Select(e => new BvgLppInstance(e, Version)); }
+            get { return Elements(SdTag.BvgLpp).Select(e => new BvgLppInstance(e, Version)); }
         }
 
         public IEnumerable<FakCafInstance> FakCaf
         {
-            get { return Elements(SdTag.MsgFakCaf).Select(e => new FakCafInstance(e, Version)); }
+            get { return Elements(SdTag.FakCaf).Select(e => new FakCafInstance(e, Version)); }
         }
 
         /// <summary>
@@ -75,10 +75,10 @@ namespace Quanotra.Brirelio.Model
         {
             get
             {
-                if (Version < BrirelioVersion.Version4_0)
-                    throw PropertyNotAvailableException(SdTag.MsgCantaxQs);
+                if (Version < BrirelioVersion.V4)
+                    throw PropertyNotAvailableException(SdTag.TaxAtSource);
 
-                return Elements(SdTag.MsgCantaxQs).Select(e => new TaxAtSourceInstance(e, Version));
+                return Elements(SdTag.TaxAtSource).Select(e => new TaxAtSourceInstance(e, Version));
             }
         }
 
@@ -128,7 +128,7 @@ namespace Quanotra.Brirelio.Model
         {
             get
             {
-                yield return SdTag.MsgRtInstitutions;
+                yield return SdTag.Institutions;
             }
         }
         
@@ -143,7 +143,7 @@ namespace Quanotra.Brirelio.Model
                 foreach (var insuranceSet in InsuranceSets)
                     yield return insuranceSet;
 
-                if (Version >= BrirelioVersion.Version4_0)
+                if (Version >= BrirelioVersion.V4)
                     yield return TaxAtSource;
             }
         }
@@ -163,7 +163,7 @@ namespace Quanotra.Brirelio.Model
                 yield return BvgLpp;
                 yield return FakCaf;
 
-                if (Version < BrirelioVersion.Version4_0)
+                if (Version < BrirelioVersion.V4)
                     yield return UvgLaaSuva;
             }
         }

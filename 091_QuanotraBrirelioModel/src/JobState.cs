@@ -155,7 +155,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdcTag.SDCJob;
+				yield return SdcTag.JobState;
 			}
 		}
 
@@ -205,7 +205,7 @@ namespace Quanotra.Brirelio.Model
 				}
 				// Before version 4.0, tax at source is not treated as an institution, so it gets
 				// no identification.
-				if (this.Version >= BrirelioVersion.Version40)
+				if (this.Version >= BrirelioVersion.V4)
 				{
 					yield return this.TaxAtSource;
 				}

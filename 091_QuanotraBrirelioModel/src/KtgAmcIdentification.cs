@@ -15,7 +15,7 @@ namespace Quanotra.Brirelio.Model
                 /// child from the shared insurance info.
                 /// </summary>
                 public KtgAmcIdentification(Credentials credentials, CommonInsuranceInfo info) :
-                        base(info.Version, SdcTag.Ktg, credentials)
+                        base(info.Version, SdcTag.KtgAmc, credentials)
                 {
                         this.Institution = new KtgAmcConsumer(SdTag.Institution, info);
                 }
@@ -67,7 +67,7 @@ namespace Quanotra.Brirelio.Model
                 {
                         get
                         {
-                                yield return SdcTag.Ktg;
+                                yield return SdcTag.KtgAmc;
                         }
                 }
         }

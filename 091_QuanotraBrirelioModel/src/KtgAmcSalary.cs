@@ -30,7 +30,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.Eck84;
+				yield return SdTag.KtgAmcSalary;
 			}
 		}
 	}

@@ -33,7 +33,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.Eck83;
+				yield return SdTag.KtgAmcSalaries;
 			}
 		}
 
@@ -41,7 +41,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-                return from element in this.Elements(SdTag.Eck84) select new KtgAmcSalary(element, this.Version);
+                return from element in this.Elements(SdTag.KtgAmcSalary) select new KtgAmcSalary(element, this.Version);
 			}
 		}
 	}

@@ -7,7 +7,7 @@ namespace Quanotra.Brirelio.Model
 	/// Sickness-insurance reply, handled by the under-construction base; its root is the
 	/// LamalSalDatRes tag, and it is only reachable from version 4.0 on.
 	/// </summary>
-	public class KtgAmcSalaryResult : UnderConstructionSalaryResult, Quanotra.Brirelio.IInsuranceSalaryResult, Quanotra.Brirelio.IInstitutionSalaryResult
+	public class KtgAmcSalaryResult : UnderConstructionSalaryResult, Quanotra.Brirelio.Model.IInsuranceSalaryResult, Quanotra.Brirelio.Model.IInstitutionSalaryResult
 	{
 		public KtgAmcSalaryResult(XElement element)
 			: base(element)
@@ -27,7 +27,7 @@ namespace Quanotra.Brirelio.Model
 
 		protected override IEnumerable<SdcTag> AllowedSdcRootTags
 		{
-			get { yield return SdcTag.LamalSalDatRes; }
+			get { yield return SdcTag.KtgAmc; }
 		}
 	}
 }

@@ -29,7 +29,7 @@ namespace Quanotra.Brirelio.Model
             {
                 // Debug root validation accepts only this tag; any other root name throws an
                 // ArgumentException.
-                yield return SdTag.TotalKtgAmc;
+                yield return SdTag.KtgAmcTotals;
             }
         }
 

@@ -28,31 +28,31 @@ namespace Quanotra.Brirelio.Model
         {
             get
             {
-                var element = Element(SdcTag.AddresseeContextUserAgent);
+                var element = Element(SdcTag.UserAgent);
 
                 return element != null ? new UserAgent(element, Version) : null;
             }
-            private set { SetElement(SdcTag.AddresseeContextUserAgent, (XElement)value); }
+            private set { SetElement(SdcTag.UserAgent, (XElement)value); }
         }
 
         public DateTime TransmissionDate
         {
-            get { return (DateTime)Element(SdcTag.AddresseeContextTransmissionDate); }
-            private set { SetValue(SdcTag.AddresseeContextTransmissionDate, value); }
+            get { return (DateTime)Element(SdcTag.TransmissionDate); }
+            private set { SetValue(SdcTag.TransmissionDate, value); }
         }
 
         public string RequestId
         {
-            get { return (string)Element(SdcTag.AddresseeContextRequestId); }
-            private set { SetValue(SdcTag.AddresseeContextRequestId, value); }
+            get { return (string)Element(SdcTag.RequestId); }
+            private set { SetValue(SdcTag.RequestId, value); }
         }
 
         public bool? TestCase
         {
             // The test flag is read only from element presence, so the getter never returns null
             // and false means absent.
-            get { return Element(SdcTag.AddresseeContextTestCase) != null; }
-            private set { ToggleElement(SdcTag.AddresseeContextTestCase, value); }
+            get { return Element(SdcTag.TestCase) != null; }
+            private set { ToggleElement(SdcTag.TestCase, value); }
         }
 
         /// <summary>

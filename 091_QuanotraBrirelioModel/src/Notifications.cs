@@ -50,9 +50,9 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.SdcNotifications;
-				yield return SdTag.SdcGlobalWarning;
-				yield return SdTag.SdcGlobalInfo;
+				yield return SdTag.Notification;
+				yield return SdTag.Warning;
+				yield return SdTag.Info;
 			}
 		}
 
@@ -60,9 +60,9 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdcTag.SdcError;
-				yield return SdcTag.SdcWarning;
-				yield return SdcTag.SdcInfo;
+				yield return SdcTag.Error;
+				yield return SdcTag.Warning;
+				yield return SdcTag.Info;
 			}
 		}
 		#endregion

@@ -1,4 +1,3 @@
-using Quanotra.Brirelio.IO;
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
@@ -86,10 +85,10 @@ namespace Quanotra.Brirelio.Model {
         /// </summary>
         public ICivilStatusAndDate CivilStatus {
             get {
-                if (Version < BrirelioVersion.v4) {
+                if (Version < BrirelioVersion.V4) {
                     return new CivilStatusAndDateV3(this);
                 } else {
-                    var element = Element(SdTag.CivilStatusAndDate);
+                    var element = Element(SdTag.CivilStatus);
                     return element == null ? null : new CivilStatusAndDateV4(element, Version);
                 }
             }
@@ -97,7 +96,7 @@ namespace Quanotra.Brirelio.Model {
                 // Null is ignored, so an existing civil status can't be removed through this
                 // setter.
                 if (value != null) {
-                    SetElement(SdTag.CivilStatusAndDate, value.Root);
+                    SetElement(SdTag.CivilStatus, value.Root);
                 }
             }
         }
@@ -213,20 +212,20 @@ namespace Quanotra.Brirelio.Model {
                 yield return SdTag.Sex;
                 yield return SdTag.DateOfBirth;
                 yield return SdTag.Nationality;
-                yield return SdTag.CivilStatusAndDate;
+                yield return SdTag.CivilStatus;
                 yield return SdTag.SingleParent;
                 yield return SdTag.Address;
-                if (Version >= BrirelioVersion.v4) {
+                if (Version >= BrirelioVersion.V4) {
                     yield return SdTag.EmailAddress;
                     yield return SdTag.PhoneNumber;
                 }
                 yield return SdTag.ResidenceCanton;
-                if (Version >= BrirelioVersion.v4) {
+                if (Version >= BrirelioVersion.V4) {
                     yield return SdTag.MunicipalityId;
                 }
                 yield return SdTag.ResidenceCategory;
                 yield return SdTag.DegreeOfRelationship;
-                if (Version >= BrirelioVersion.v4) {
+                if (Version >= BrirelioVersion.V4) {
                     yield return SdTag.LanguageCode;
                 }
             }

@@ -1,4 +1,3 @@
-using Quanotra.Brirelio.Foundation;
 
 using System.Collections.Generic;
 using System.Linq;
@@ -34,7 +33,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				var e = this.Element (SdTag.ActivityAndPayment);
+				var e = this.Element (SdTag.Work);
 				return e == null ? null : new Work (e, this.Version);
 			}
 		}
@@ -43,7 +42,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				var e = this.Element (SdTag.AhvAvs_ALVSalaryGroupTemplate);
+				var e = this.Element (SdTag.AhvAvsSalaries);
 				return e == null ? null : new AhvAvsSalaryGroup (e, this.Version);
 			}
 		}
@@ -52,7 +51,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				var e = this.Element (SdTag.UvgLaaSalaryGroupTemplate);
+				var e = this.Element (SdTag.UvgLaaSalaries);
 				return e == null ? null : new UvgLaaSalaryGroup (e, this.Version);
 			}
 		}
@@ -61,7 +60,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				var e = this.Element (SdTag.UvgzLaacSalaryGroupTemplate);
+				var e = this.Element (SdTag.UvgzLaacSalaries);
 				return e == null ? null : new UvgzLaacSalaryGroup (e, this.Version);
 			}
 		}
@@ -70,7 +69,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				var e = this.Element (SdTag.KtgAmcSalaryGroupTemplate);
+				var e = this.Element (SdTag.KtgAmcSalaries);
 				return e == null ? null : new KtgAmcSalaryGroup (e, this.Version);
 			}
 		}
@@ -79,7 +78,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				var e = this.Element (SdTag.BvgLppSalaryGroupTemplate);
+				var e = this.Element (SdTag.BvgLppSalaries);
 				return e == null ? null : new BvgLppSalaryGroup (e, this.Version);
 			}
 		}
@@ -88,7 +87,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				var e = this.Element (SdTag.FakCafSalaryGroupTemplate);
+				var e = this.Element (SdTag.FakCafSalaries);
 				return e == null ? null : new FakCafSalaryGroup (e, this.Version);
 			}
 		}
@@ -100,7 +99,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				var e = this.Element (SdTag.TaxSalaryGroupTemplate);
+				var e = this.Element (SdTag.TaxSalaries);
 				return e == null ? null : new TaxSalaryGroup (e, this.Version);
 			}
 		}
@@ -112,7 +111,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				var e = this.Element (SdTag.StatisticSalaryGroupTemplate);
+				var e = this.Element (SdTag.StatisticSalaries);
 				return e == null ? null : new StatisticSalaryGroup (e, this.Version);
 			}
 		}
@@ -121,7 +120,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				var e = this.Element (SdTag.TaxAtSourceSalaryGroupTemplate);
+				var e = this.Element (SdTag.TaxAtSourceSalaries);
 				return e == null ? null : new TaxAtSourceSalaryGroup (e, this.Version);
 			}
 		}
@@ -231,7 +230,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.IndividualEmployeeData;
+				yield return SdTag.Person;
 			}
 		}
 

@@ -1,4 +1,3 @@
-using Quanotra.Brirelio.Foundation;
 
 using System.Collections.Generic;
 using System.Linq;
@@ -42,7 +41,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.IndividualEmployeeListContainer;
+				yield return SdTag.Staff;
 			}
 		}
 
@@ -54,7 +53,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				return this.Elements (SdTag.IndividualEmployeeData).Select (e => new Person (e, this.Version));
+				return this.Elements (SdTag.Person).Select (e => new Person (e, this.Version));
 			}
 		}
 

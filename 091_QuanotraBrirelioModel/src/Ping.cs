@@ -87,7 +87,7 @@ namespace Quanotra.Brirelio.Model
         {
             get
             {
-                yield return SdstTag.CheckInteroperabilitySystemDateTime;
+                yield return SdstTag.SystemDateTime;
             }
         }
 
@@ -129,7 +129,7 @@ namespace Quanotra.Brirelio.Model
             public V4(DateTime? systemDateTime = null) : base(BrirelioVersion.V4)
             {
                 // The new V4 document always carries a time element, defaulting to now.
-                this.SetValue(SdstTag.CheckInteroperabilitySystemDateTime, systemDateTime ?? DateTime.Now);
+                this.SetValue(SdstTag.SystemDateTime, systemDateTime ?? DateTime.Now);
             }
 
             public V4(XDocument document, DateTime? systemDateTime = null) : base(document, BrirelioVersion.V4)
@@ -137,12 +137,12 @@ namespace Quanotra.Brirelio.Model
                 // Passes the argument on even when it is null, so a loaded document keeps or loses
                 // its time according to what SetValue does with null; the getter throws if no
                 // element remains.
-                this.SetValue(SdstTag.CheckInteroperabilitySystemDateTime, systemDateTime);
+                this.SetValue(SdstTag.SystemDateTime, systemDateTime);
             }
 
             public override DateTime SystemDateTime
             {
-                get { return (DateTime)this.Element(SdstTag.CheckInteroperabilitySystemDateTime); }
+                get { return (DateTime)this.Element(SdstTag.SystemDateTime); }
             }
         }
     }

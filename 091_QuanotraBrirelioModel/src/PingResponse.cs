@@ -48,7 +48,7 @@ namespace Quanotra.Brirelio.Model
         /// </summary>
         public DateTime SystemDateTime
         {
-            get { return (DateTime)this.Element(SdstTag.CheckInteroperabilitySystemDateTime); }
+            get { return (DateTime)this.Element(SdstTag.SystemDateTime); }
         }
 
         protected override IEnumerable<SdstTag> AllowedSdstRootTags

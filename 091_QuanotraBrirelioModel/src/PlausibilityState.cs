@@ -60,7 +60,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdcTag.BrirelioMessages;
+				yield return SdcTag.PlausibilityState;
 			}
 		}
 	}

@@ -34,7 +34,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				var element = this.Element(SdcTag.Notifications);
+				var element = this.Element(SdcTag.Notification);
 				if (element != null)
 				{
 					return new SuccessNotifications(element, this.Version);
@@ -51,7 +51,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				if (this.Version < BrirelioVersion.Version40)
+				if (this.Version < BrirelioVersion.V4)
 				{
 					var context = this.AddresseeContext;
 					if (context != null)
@@ -76,7 +76,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				if (this.Version < BrirelioVersion.Version40)
+				if (this.Version < BrirelioVersion.V4)
 				{
 					var context = this.AddresseeContext;
 					if (context != null)
@@ -112,7 +112,7 @@ namespace Quanotra.Brirelio.Model
 			get
 			{
 				// Version-gated so that callers reach it only through the version checks above.
-				if (this.Version < BrirelioVersion.Version40)
+				if (this.Version < BrirelioVersion.V4)
 				{
 					throw this.PropertyNotAvailableException(SdcTag.CompletionAndResult);
 				}
@@ -129,7 +129,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				if (this.Version < BrirelioVersion.Version40)
+				if (this.Version < BrirelioVersion.V4)
 				{
 					throw this.PropertyNotAvailableException(SdcTag.Result);
 				}

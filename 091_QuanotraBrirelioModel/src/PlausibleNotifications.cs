@@ -23,7 +23,7 @@ namespace Quanotra.Brirelio.Model
 		public JobState JobState {
 			get
 			{
-				var element = Element(SdcTag.SdcJobState);
+				var element = Element(SdcTag.JobState);
 
 				if (element != null)
 					return new JobState(element, Version);
@@ -35,15 +35,15 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdcTag.SdcWarning;
-				yield return SdcTag.SdcInfo;
-				yield return SdcTag.SdcJobState;
+				yield return SdcTag.Warning;
+				yield return SdcTag.Info;
+				yield return SdcTag.JobState;
 			}
 		}
 
 		protected override IEnumerable<SdcTag> AllowedSdcRootTags
 		{
-			get { yield return SdcTag.SdcPlausibleNotifications; }
+			get { yield return SdcTag.Plausible; }
 		}
 	}
 }

@@ -28,7 +28,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				XElement e = this.Element (SdTag.LinkRow);
+				XElement e = this.Element (SdTag.Link);
 
 				if (e != null)
 				{
@@ -43,7 +43,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				XElement e = this.Element (SdTag.CompensationOfficeRow);
+				XElement e = this.Element (SdTag.CompensationOffice);
 
 				if (e != null)
 				{
@@ -60,7 +60,7 @@ namespace Quanotra.Brirelio.Model
 			{
 				// The company address uses AddressRow and CompensationOffice uses
 				// CompensationOfficeRow. AddressRows allows both.
-				XElement e = this.Element (SdTag.AddressRow);
+				XElement e = this.Element (SdTag.Address);
 
 				if (e != null)
 				{
@@ -96,7 +96,7 @@ namespace Quanotra.Brirelio.Model
 			{
 				// A single string, unlike the ending salutation. Text nested under the element is
 				// concatenated.
-				return (string) this.Element (SdTag.StartingSalutationRow);
+				return (string) this.Element (SdTag.StartingSalutation);
 			}
 		}
 
@@ -104,7 +104,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				XElement e = this.Element (SdTag.TextRow);
+				XElement e = this.Element (SdTag.Text);
 
 				if (e != null)
 				{
@@ -119,7 +119,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				XElement e = this.Element (SdTag.EndingSalutationRow);
+				XElement e = this.Element (SdTag.EndingSalutation);
 
 				if (e != null)
 				{

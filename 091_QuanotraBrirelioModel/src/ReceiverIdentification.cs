@@ -1,4 +1,3 @@
-using Quanotra.Brirelio.Base;
 
 using System.Xml.Linq;
 
@@ -29,14 +28,14 @@ namespace Quanotra.Brirelio.Model
 
 		public string Key
 		{
-			get { return (string)this.Element(SdTag.SD_TG_CO_SOFTWAREID); }
-			private set { this.SetValue(SdTag.SD_TG_CO_SOFTWAREID, value); }
+			get { return (string)this.Element(SdTag.Key); }
+			private set { this.SetValue(SdTag.Key, value); }
 		}
 
 		public string Password
 		{
-			get { return (string)this.Element(SdTag.SD_TG_CO_SOFTWAREPASS); }
-			private set { this.SetValue(SdTag.SD_TG_CO_SOFTWAREPASS, value); }
+			get { return (string)this.Element(SdTag.Password); }
+			private set { this.SetValue(SdTag.Password, value); }
 		}
 
 		public ReceiverId ReceiverId
@@ -51,9 +50,9 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.SD_TG_CO_SOFTWAREID;
-				yield return SdTag.SD_TG_CO_SOFTWAREPASS;
-				yield return SdTag.SD_TG_CO_AHVAVSINSTITUTION;
+				yield return SdTag.Key;
+				yield return SdTag.Password;
+				yield return SdTag.Institution;
 			}
 		}
 

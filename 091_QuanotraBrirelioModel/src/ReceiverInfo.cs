@@ -28,13 +28,13 @@ namespace Quanotra.Brirelio.Model
 			{
 				// Before V5_0 only the plain Comments string exists, so the structured form
 				// throws.
-				if (Version < BrirelioVersion.V5_0)
+				if (Version < (BrirelioVersion.V4 + 1))
 				{
-					throw PropertyNotAvailableException(SdTag.SD_TG_CO_COMPANYCOMMENT);
+					throw PropertyNotAvailableException(SdTag.Comment);
 				}
 				else
 				{
-					return GetNotifications(SdTag.SD_TG_CO_COMPANYCOMMENT);
+					return GetNotifications(SdTag.Comment);
 				}
 			}
 		}
@@ -45,13 +45,13 @@ namespace Quanotra.Brirelio.Model
 			{
 				// From V5_0 the same tag holds notifications, so the plain string is only read
 				// before it.
-				if (Version < BrirelioVersion.V5_0)
+				if (Version < (BrirelioVersion.V4 + 1))
 				{
-					return (string)Element(SdTag.SD_TG_CO_COMPANYCOMMENT);
+					return (string)Element(SdTag.Comment);
 				}
 				else
 				{
-					throw PropertyNotAvailableException(SdTag.SD_TG_CO_COMPANYCOMMENT);
+					throw PropertyNotAvailableException(SdTag.Comment);
 				}
 			}
 		}

@@ -65,7 +65,7 @@ namespace Quanotra.Brirelio.Model
 			{
 				// Throws in version 4.0 and later instead of returning null, so version-neutral
 				// code must check the version first.
-				if (this.Version >= BrirelioVersion.Version40)
+				if (this.Version >= BrirelioVersion.V4)
 				{
 					throw this.PropertyNotAvailableException(SdcTag.Delayed);
 				}
@@ -167,7 +167,7 @@ namespace Quanotra.Brirelio.Model
 				yield return this.Processing;
 				yield return this.Ignored;
 				yield return this.Error;
-				if (this.Version < BrirelioVersion.Version40)
+				if (this.Version < BrirelioVersion.V4)
 				{
 					yield return this.Delayed;
 				}

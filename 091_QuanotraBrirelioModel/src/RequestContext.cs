@@ -1,4 +1,3 @@
-using Quanotra.Brirelio.Extensions;
 using System;
 using System.Collections. Generic;
 using System.Xml.Linq;
@@ -19,7 +18,7 @@ namespace Quanotra. Brirelio. Model
 			Modify(configuration);
 		}
 
-		public RequestContext(BrirelioVersion version) : base(version, SdcTag.SdcRequestContext)
+		public RequestContext(BrirelioVersion version) : base(version, SdcTag.RequestContext)
 		{
 		}
 
@@ -35,25 +34,25 @@ namespace Quanotra. Brirelio. Model
 		{
 			get
 			{
-				var element = Element(SdcTag.SdcCompanyName);
+				var element = Element(SdcTag.CompanyName);
 				if (element!= null)
 					return new CompanyName(element, Version);
 				return null;
 			}
 			set
 			{
-				SetElement(SdcTag.SdcCompanyName, value);
+				SetElement(SdcTag.CompanyName, value);
 			}
 		}
 
 		public string LanguageCode {
-			get { return (string) Element(SdcTag.SdcLanguageCode); }
-			set { SetValue(SdcTag.SdcLanguageCode, value); }
+			get { return (string) Element(SdcTag.LanguageCode); }
+			set { SetValue(SdcTag.LanguageCode, value); }
 		}
 
 		public string MonitoringId {
-			get { return (string) Element(SdcTag.SdcMonitoringId); }
-			set { SetValue(SdcTag.SdcMonitoringId, value); }
+			get { return (string) Element(SdcTag.MonitoringId); }
+			set { SetValue(SdcTag.MonitoringId, value); }
 		}
 
 		/// <summary>
@@ -65,15 +64,15 @@ namespace Quanotra. Brirelio. Model
 			{
 				// Reading on V050200 or later throws instead of returning null, so callers must
 				// check the version first.
-				if (Version >= BrirelioVersion.V050200)
-					throw PropertyNotAvailableException(SdcTag.SdcPartialDeclaration);
+				if (Version >= (BrirelioVersion.V4 + 1))
+					throw PropertyNotAvailableException(SdcTag.PartialDeclaration);
 
-				var element = Element(SdcTag.SdcPartialDeclaration);
+				var element = Element(SdcTag.PartialDeclaration);
 				if (element != null)
 					return new PartialDeclaration(element, Version);
 				return null;
 			}
-			private set { SetElement(SdcTag.SdcPartialDeclaration, value); }
+			private set { SetElement(SdcTag.PartialDeclaration, value); }
 		}
 
 		/// <summary>
@@ -81,7 +80,7 @@ namespace Quanotra. Brirelio. Model
 		/// </summary>
 		public ISubstitution CreateSubstitution()
 		{
-			if (Version < BrirelioVersion.V050200)
+			if (Version < (BrirelioVersion.V4 + 1))
 				return new SubstitutionV3(this);
 			return new SubstitutionV4(this);
 		}
@@ -243,20 +242,20 @@ namespace Quanotra. Brirelio. Model
 		{
 			get
 			{
-				yield return SdcTag.SdcUserAgent;
-				yield return SdcTag.SdcCompanyName;
-				yield return SdcTag.SdcDateTimeTransmission;
-				yield return SdcTag.SdcMessageId;
-				yield return SdcTag.SdcLanguageCode;
-				yield return SdcTag.SdcTestCase;
-				yield return SdcTag.SdcMonitoringId;
-				yield return SdcTag.SdcPartialDeclaration;
+				yield return SdcTag.UserAgent;
+				yield return SdcTag.CompanyName;
+				yield return SdcTag.TransmissionDate;
+				yield return SdcTag.RequestId;
+				yield return SdcTag.LanguageCode;
+				yield return SdcTag.TestCase;
+				yield return SdcTag.MonitoringId;
+				yield return SdcTag.PartialDeclaration;
 			}
 		}
 
 		protected override IEnumerable<SdcTag> AllowedSdcRootTags
 		{
-			get { yield return SdcTag.SdcRequestContext; }
+			get { yield return SdcTag.RequestContext; }
 		}
 
 		private CompanyName EnsureCompanyName()

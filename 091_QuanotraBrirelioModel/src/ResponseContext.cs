@@ -1,4 +1,3 @@
-using Quanotra. Brirelio.Extensions;
 using System;
 using System.Collections. Generic;
 using System.Xml.Linq;
@@ -21,17 +20,17 @@ namespace Quanotra. Brirelio. Model
 
 		public string InstitutionName
 		{
-			get { return (string) Element(SdcTag.SdcInstitutionName); }
+			get { return (string) Element(SdcTag.InstitutionName); }
 		}
 
 		public string DeclarationId
 		{
-			get { return (string) Element(SdcTag.SdcDeclarationId); }
+			get { return (string) Element(SdcTag.DeclarationId); }
 		}
 
 		public string ResponseId
 		{
-			get { return (string) Element(SdcTag.SdcResponseId); }
+			get { return (string) Element(SdcTag.ResponseId); }
 		}
 
 		/// <summary>
@@ -40,7 +39,7 @@ namespace Quanotra. Brirelio. Model
 		/// </summary>
 		public ISubstitution CreateSubstitution()
 		{
-			if (Version < BrirelioVersion.V050200)
+			if (Version < (BrirelioVersion.V4 + 1))
 				return new SubstitutionV3(this);
 			return new SubstitutionV4(this);
 		}
@@ -56,7 +55,7 @@ namespace Quanotra. Brirelio. Model
 		public AccessInformation Completion {
 			get
 			{
-				var element =  Element(SdcTag.SdcCompletion);
+				var element =  Element(SdcTag.Completion);
 				if (element != null)
 					return new AccessInformation(element, Version);
 				return null;
@@ -67,7 +66,7 @@ namespace Quanotra. Brirelio. Model
 		{
 			get
 			{
-				var element = Element(SdcTag.SdcCredentials);
+				var element = Element(SdcTag.Credentials);
 				if (element!= null)
 					return new Credentials(element, Version);
 				return null;
@@ -81,21 +80,21 @@ namespace Quanotra. Brirelio. Model
 		{
 			get
 			{
-				yield return SdcTag.SdcUserAgent;
-				yield return SdcTag.SdcInstitutionName;
-				yield return SdcTag.SdcDateTimeTransmission;
-				yield return SdcTag.SdcDeclarationId;
-				yield return SdcTag.SdcResponseId;
-				yield return SdcTag.SdcMessageId;
-				yield return SdcTag.SdcCredentials;
-				yield return SdcTag.SdcCompletion;
-				yield return SdcTag.SdcTestCase;
+				yield return SdcTag.UserAgent;
+				yield return SdcTag.InstitutionName;
+				yield return SdcTag.TransmissionDate;
+				yield return SdcTag.DeclarationId;
+				yield return SdcTag.ResponseId;
+				yield return SdcTag.ResponseId;
+				yield return SdcTag.Credentials;
+				yield return SdcTag.Completion;
+				yield return SdcTag.TestCase;
 			}
 		}
 
 		protected override IEnumerable<SdcTag> AllowedSdcRootTags
 		{
-			get { yield return SdcTag.SdcResponseContext; }
+			get { yield return SdcTag.ResponseContext; }
 		}
 	}
 }

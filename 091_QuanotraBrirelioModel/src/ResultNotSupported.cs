@@ -26,7 +26,7 @@ namespace Quanotra.Brirelio.Model
         {
             get
             {
-                yield return SdcTag.ResultNotSupported;
+                yield return SdcTag.NotSupported;
             }
         }
     }

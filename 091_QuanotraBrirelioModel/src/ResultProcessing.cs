@@ -26,14 +26,14 @@ namespace Quanotra.Brirelio.Model
 
         public DateTime? ExpectedAvailability
         {
-            get { return (DateTime?)this.Element(SdcTag.ResultProcessingExpectedAvailability); }
+            get { return (DateTime?)this.Element(SdcTag.ExpectedAvailability); }
         }
 
         protected override IEnumerable<SdcTag> AllowedSdcRootTags
         {
             get
             {
-                yield return SdcTag.ResultProcessing;
+                yield return SdcTag.Processing;
             }
         }
     }

@@ -28,7 +28,7 @@ namespace Quanotra.Brirelio.Model
         {
             get
             {
-                yield return SdcTag.ResultSuccess;
+                yield return SdcTag.Success;
             }
         }
     }

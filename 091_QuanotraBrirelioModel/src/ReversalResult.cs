@@ -23,7 +23,7 @@ namespace Quanotra.Brirelio.Model
 			get
 			{
 				// An explicit DateTime cast of a missing element throws, so Eck95 must be present.
-				return (System.DateTime) this.Element (SdTag.Eck95);
+				return (System.DateTime) this.Element (SdTag.Date);
 			}
 		}
 
@@ -31,7 +31,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				XElement element = this.Element (SdTag.Eck113);
+				XElement element = this.Element (SdTag.Old);
 
 				if (element != null)
 				{
@@ -47,7 +47,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				XElement element = this.Element (SdTag.Eck99);
+				XElement element = this.Element (SdTag.New);
 
 				if (element != null)
 				{
@@ -65,7 +65,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				return this.GetNotifications (SdTag.Eck30);
+				return this.GetNotifications (SdTag.Notification);
 			}
 		}
 
@@ -73,7 +73,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.Eck128;
+				yield return SdTag.Reversal;
 			}
 		}
 	}

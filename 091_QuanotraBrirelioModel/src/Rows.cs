@@ -40,11 +40,11 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.AddressRow;
-				yield return SdTag.CompensationOfficeRow;
-				yield return SdTag.EndingSalutationRow;
-				yield return SdTag.LinkRow;
-				yield return SdTag.TextRow;
+				yield return SdTag.Address;
+				yield return SdTag.CompensationOffice;
+				yield return SdTag.EndingSalutation;
+				yield return SdTag.Link;
+				yield return SdTag.Text;
 			}
 		}
 

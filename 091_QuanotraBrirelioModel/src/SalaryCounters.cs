@@ -27,69 +27,69 @@ namespace Quanotra.Brirelio.Model
         /// </summary>
         public int? NumberOfAhvAvsSalaryTags
         {
-            get { return (int?)Element(SdTag.MsgAhvAvsAnzahlLohndeklarationen); }
-            private set { SetValue(SdTag.MsgAhvAvsAnzahlLohndeklarationen, value); }
+            get { return (int?)Element(SdTag.NumberOfAhvAvsSalaryTags); }
+            private set { SetValue(SdTag.NumberOfAhvAvsSalaryTags, value); }
         }
 
         public int? NumberOfUvgLaaSalaryTags
         {
-            get { return (int?)Element(SdTag.MsgUvgLaaAnzahlLohndeklarationen); }
-            private set { SetValue(SdTag.MsgUvgLaaAnzahlLohndeklarationen, value); }
+            get { return (int?)Element(SdTag.NumberOfUvgLaaSalaryTags); }
+            private set { SetValue(SdTag.NumberOfUvgLaaSalaryTags, value); }
         }
 
         public int? NumberOfUvgzLaacSalaryTags
         {
-            get { return (int?)Element(SdTag.MsgUvgzLaacAnzahlLohndeklarationen); }
-            private set { SetValue(SdTag.MsgUvgzLaacAnzahlLohndeklarationen, value); }
+            get { return (int?)Element(SdTag.NumberOfUvgzLaacSalaryTags); }
+            private set { SetValue(SdTag.NumberOfUvgzLaacSalaryTags, value); }
         }
         
         public int? NumberOfKtgAmcSalaryTags
         {
-            get { return (int?)Element(SdTag.MsgKtgAmcAnzahlLohndeklarationen); }
-            private set { SetValue(SdTag.MsgKtgAmcAnzahlLohndeklarationen, value); }
+            get { return (int?)Element(SdTag.NumberOfKtgAmcSalaryTags); }
+            private set { SetValue(SdTag.NumberOfKtgAmcSalaryTags, value); }
         }
 
         public int? NumberOfBvgLppSalaryTags
         {
-            get { return (int?)Element(SdTag.MsgBvgLppAnzahlLohndeklarationen); }
-            private set { SetValue(SdTag.MsgBvgLppAnzahlLohndeklarationen, value); }
+            get { return (int?)Element(SdTag.NumberOfBvgLppSalaryTags); }
+            private set { SetValue(SdTag.NumberOfBvgLppSalaryTags, value); }
         }
 
         public int? NumberOfFakCafSalaryTags
         {
-            get { return (int?)Element(SdTag.MsgFakCafAnzahlLohndeklarationen); }
-            private set { SetValue(SdTag.MsgFakCafAnzahlLohndeklarationen, value); }
+            get { return (int?)Element(SdTag.NumberOfFakCafSalaryTags); }
+            private set { SetValue(SdTag.NumberOfFakCafSalaryTags, value); }
         }
 
         public int? NumberOfTaxAnnuityTags
         {
-            get { return (int?)Element(SdTag.MsgTaxJahrrentenAnzahlLohndeklarationen); }
-            private set { SetValue(SdTag.MsgTaxJahrrentenAnzahlLohndeklarationen, value); }
+            get { return (int?)Element(SdTag.NumberOfTaxAnnuityTags); }
+            private set { SetValue(SdTag.NumberOfTaxAnnuityTags, value); }
         }
 
         public int? NumberOfTaxSalaryTags
         {
-            get { return (int?)Element(SdTag.MsgTaxQsAnzahlLohndeklarationen); }
-            private set { SetValue(SdTag.MsgTaxQsAnzahlLohndeklarationen, value); }
+            get { return (int?)Element(SdTag.NumberOfTaxSalaryTags); }
+            private set { SetValue(SdTag.NumberOfTaxSalaryTags, value); }
         }
 
         public int? NumberOfStatisticSalaryTags
         {
-            get { return (int?)Element(SdTag.MsgStatistikQsAnzahlLohndeklarationen); }
-            private set { SetValue(SdTag.MsgStatistikQsAnzahlLohndeklarationen, value); }
+            get { return (int?)Element(SdTag.NumberOfStatisticSalaryTags); }
+            private set { SetValue(SdTag.NumberOfStatisticSalaryTags, value); }
         }
 
         public int? NumberOfTaxAtSourceSalaryTags
         {
-            get { return (int?)Element(SdTag.MsgCantaxQsAnzahlLohndeklarationen); }
-            private set { SetValue(SdTag.MsgCantaxQsAnzahlLohndeklarationen, value); }
+            get { return (int?)Element(SdTag.NumberOfTaxAtSourceSalaryTags); }
+            private set { SetValue(SdTag.NumberOfTaxAtSourceSalaryTags, value); }
         }
 
         protected override IEnumerable<SdTag> AllowedSdRootTags
         {
             get
             {
-                yield return SdTag.MsgRtSalaryCounters;
+                yield return SdTag.SalaryCounters;
             }
         }
 
@@ -100,16 +100,16 @@ namespace Quanotra.Brirelio.Model
         {
             get
             {
-                yield return SdTag.MsgAhvAvsAnzahlLohndeklarationen;
-                yield return SdTag.MsgUvgLaaAnzahlLohndeklarationen;
-                yield return SdTag.MsgUvgzLaacAnzahlLohndeklarationen;
-                yield return SdTag.MsgKtgAmcAnzahlLohndeklarationen;
-                yield return SdTag.MsgBvgLppAnzahlLohndeklarationen;
-                yield return SdTag.MsgFakCafAnzahlLohndeklarationen;
-                yield return SdTag.MsgTaxJahrrentenAnzahlLohndeklarationen;
-                yield return SdTag.MsgTaxQsAnzahlLohndeklarationen;
-                yield return SdTag.MsgStatistikQsAnzahlLohndeklarationen;
-                yield return SdTag.MsgCantaxQsAnzahlLohndeklarationen;
+                yield return SdTag.NumberOfAhvAvsSalaryTags;
+                yield return SdTag.NumberOfUvgLaaSalaryTags;
+                yield return SdTag.NumberOfUvgzLaacSalaryTags;
+                yield return SdTag.NumberOfKtgAmcSalaryTags;
+                yield return SdTag.NumberOfBvgLppSalaryTags;
+                yield return SdTag.NumberOfFakCafSalaryTags;
+                yield return SdTag.NumberOfTaxAnnuityTags;
+                yield return SdTag.NumberOfTaxSalaryTags;
+                yield return SdTag.NumberOfStatisticSalaryTags;
+                yield return SdTag.NumberOfTaxAtSourceSalaryTags;
             }
         }
 
@@ -170,16 +170,16 @@ namespace Quanotra.Brirelio.Model
         private static readonly IDictionary<SdTag, SdTag> unversionedSalaryToCounterTagsMap =
             new Dictionary<SdTag, SdTag>
             {
-                {SdTag.MsgLohndeklarationAhvAvs, SdTag.MsgAhvAvsAnzahlLohndeklarationen},
-                {SdTag.MsgLohndeklarationUvgLaa, SdTag.MsgUvgLaaAnzahlLohndeklarationen},
-                {SdTag.MsgLohndeklarationUvgzLaac, SdTag.MsgUvgzLaacAnzahlLohndeklarationen},
-                {SdTag.MsgLohndeklarationKtgAmc, SdTag.MsgKtgAmcAnzahlLohndeklarationen},
-                {SdTag.MsgLohndeklarationBvgLpp, SdTag.MsgBvgLppAnzahlLohndeklarationen},
-                {SdTag.MsgLohndeklarationFakCaf, SdTag.MsgFakCafAnzahlLohndeklarationen},
-                {SdTag.MsgLohndeklarationCantaxAusgangTeleinlieferung, SdTag.MsgCantaxQsAnzahlLohndeklarationen},
-                {SdTag.MsgLohndeklarationTaxJahrrenten, SdTag.MsgTaxJahrrentenAnzahlLohndeklarationen},
-                {SdTag.MsgLohndeklarationTax, SdTag.MsgTaxQsAnzahlLohndeklarationen},
-                {SdTag.MsgLohndeklarationStatistik, SdTag.MsgStatistikQsAnzahlLohndeklarationen},
+                {SdTag.AhvAvsSalary, SdTag.NumberOfAhvAvsSalaryTags},
+                {SdTag.UvgLaaSalary, SdTag.NumberOfUvgLaaSalaryTags},
+                {SdTag.UvgzLaacSalary, SdTag.NumberOfUvgzLaacSalaryTags},
+                {SdTag.KtgAmcSalary, SdTag.NumberOfKtgAmcSalaryTags},
+                {SdTag.BvgLppSalary, SdTag.NumberOfBvgLppSalaryTags},
+                {SdTag.FakCafSalary, SdTag.NumberOfFakCafSalaryTags},
+                {SdTag.TaxAtSourceSalary, SdTag.NumberOfTaxAtSourceSalaryTags},
+                {SdTag.TaxAnnuity, SdTag.NumberOfTaxAnnuityTags},
+                {SdTag.TaxSalary, SdTag.NumberOfTaxSalaryTags},
+                {SdTag.StatisticSalary, SdTag.NumberOfStatisticSalaryTags},
             };
     }
 }

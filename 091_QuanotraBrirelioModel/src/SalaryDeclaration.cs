@@ -51,7 +51,7 @@ namespace Quanotra.Brirelio.Model
 			{
 				// The nullable decimal cast gives null when the attribute is missing, and throws
 				// when the text is not a number.
-				return (decimal?) this.Attribute(SdAttribute.MetadataVersion);
+				return (decimal?) this.Attribute(SdAttribute.SchemaVersion);
 			}
 		}
 		

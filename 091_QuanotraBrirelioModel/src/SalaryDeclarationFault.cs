@@ -45,7 +45,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				var element = Element(SdcTag.SdcFaultContext);
+				var element = Element(SdcTag.FaultContext);
 				if (element != null)
 					return new FaultContext(element, Version);
 				return null;
@@ -56,7 +56,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				var element = Element(SdcTag.SdcFaultState);
+				var element = Element(SdcTag.FaultState);
 				if (element != null)
 					return new FaultState(element, Version);
 				return null;
@@ -65,12 +65,12 @@ namespace Quanotra.Brirelio.Model
 
 		protected override IEnumerable<SdcTag> AllowedSdcRootTags
 		{
-			get { yield return SdcTag.SdcSalaryDeclarationFault; }
+			get { yield return SdcTag.FaultInformation; }
 		}
 
 		protected override IEnumerable<SdstTag> AllowedSdstRootTags
 		{
-			get { yield return SdstTag.SystemException; }
+			get { yield return SdstTag.SalaryDeclarationFault; }
 		}
 	}
 }

@@ -80,7 +80,7 @@ namespace Quanotra.Brirelio.Model
 
 		protected override IEnumerable<SdcTag> AllowedSdcRootTags
 		{
-			get { yield return SdcTag.SalaryDataResult; }
+			get { yield return SdcTag.SalaryResult; }
 		}
 
 		protected override IEnumerable<SdcTag> OrderedSdcTags
@@ -88,14 +88,14 @@ namespace Quanotra.Brirelio.Model
 			get
 			{
 				// The order in which the receiver elements are expected in a reply.
-				yield return SdcTag.AhvAvsSalDatRes;
-				yield return SdcTag.UvgLaaSalDatRes;
-				yield return SdcTag.UvgzLaacSalDatRes;
-				yield return SdcTag.LamalSalDatRes;
-				yield return SdcTag.LppSalDatRes;
-				yield return SdcTag.FakSalDatRes;
-				yield return SdcTag.AhvAvsStaSalDat;
-				yield return SdcTag.AhvAvsQstSalDat;
+				yield return SdcTag.AhvAvs;
+				yield return SdcTag.UvgLaa;
+				yield return SdcTag.UvgzLaac;
+				yield return SdcTag.KtgAmc;
+				yield return SdcTag.BvgLpp;
+				yield return SdcTag.FakCaf;
+				yield return SdcTag.Statistic;
+				yield return SdcTag.TaxAtSource;
 			}
 		}
 
@@ -103,45 +103,45 @@ namespace Quanotra.Brirelio.Model
 		{
 			// Reading any receiver other than the pension fund below version 4.0 throws; the
 			// helpers below avoid this by skipping those receivers for older versions.
-			get	{ if (this.Version < BrirelioVersion.Version40) throw this.PropertyNotAvailableException(SdcTag.AhvAvsSalDatRes); XElement e = this.Element(SdcTag.AhvAvsSalDatRes); return (e == null) ? null : new AhvAvsSalaryResult(e, this.Version); }
+			get	{ if (this.Version < BrirelioVersion.V4) throw this.PropertyNotAvailableException(SdcTag.AhvAvs); XElement e = this.Element(SdcTag.AhvAvs); return (e == null) ? null : new AhvAvsSalaryResult(e, this.Version); }
 		}
 
 		private UvgLaaSalaryResult UvgLaa
 		{
-			get	{ if (this.Version < BrirelioVersion.Version40) throw this.PropertyNotAvailableException(SdcTag.UvgLaaSalDatRes); XElement e = this.Element(SdcTag.UvgLaaSalDatRes); return (e == null) ? null : new UvgLaaSalaryResult(e, this.Version); }
+			get	{ if (this.Version < BrirelioVersion.V4) throw this.PropertyNotAvailableException(SdcTag.UvgLaa); XElement e = this.Element(SdcTag.UvgLaa); return (e == null) ? null : new UvgLaaSalaryResult(e, this.Version); }
 		}
 
 		private UvgzLaacSalaryResult UvgzLaac
 		{
-			get	{ if (this.Version < BrirelioVersion.Version40) throw this.PropertyNotAvailableException(SdcTag.UvgzLaacSalDatRes); XElement e = this.Element(SdcTag.UvgzLaacSalDatRes); return (e == null) ? null : new UvgzLaacSalaryResult(e, this.Version); }
+			get	{ if (this.Version < BrirelioVersion.V4) throw this.PropertyNotAvailableException(SdcTag.UvgzLaac); XElement e = this.Element(SdcTag.UvgzLaac); return (e == null) ? null : new UvgzLaacSalaryResult(e, this.Version); }
 		}
 
 		private KtgAmcSalaryResult KtgAmc
 		{
-			get	{ if (this.Version < BrirelioVersion.Version40) throw this.PropertyNotAvailableException(SdcTag.LamalSalDatRes); XElement e = this.Element(SdcTag.LamalSalDatRes); return (e == null) ? null : new KtgAmcSalaryResult(e, this.Version); }
+			get	{ if (this.Version < BrirelioVersion.V4) throw this.PropertyNotAvailableException(SdcTag.KtgAmc); XElement e = this.Element(SdcTag.KtgAmc); return (e == null) ? null : new KtgAmcSalaryResult(e, this.Version); }
 		}
 
 		private BvgLppSalaryResult BvgLpp
 		{
 			// No version check: the pension-fund reply is the only receiver available in every
 			// version.
-			get	{ XElement e = this.Element(SdcTag.LppSalDatRes); return (e == null) ? null : new BvgLppSalaryResult(e, this.Version); }
+			get	{ XElement e = this.Element(SdcTag.BvgLpp); return (e == null) ? null : new BvgLppSalaryResult(e, this.Version); }
 		}
 
 		private FakCafSalaryResult FakCaf
 		{
-			get	{ if (this.Version < BrirelioVersion.Version40) throw this.PropertyNotAvailableException(SdcTag.FakSalDatRes); XElement e = this.Element(SdcTag.FakSalDatRes); return (e == null) ? null : new FakCafSalaryResult(e, this.Version); }
+			get	{ if (this.Version < BrirelioVersion.V4) throw this.PropertyNotAvailableException(SdcTag.FakCaf); XElement e = this.Element(SdcTag.FakCaf); return (e == null) ? null : new FakCafSalaryResult(e, this.Version); }
 		}
 
 		private StatisticSalaryResult Statistic
 		{
-			get	{ if (this.Version < BrirelioVersion.Version40) throw this.PropertyNotAvailableException(SdcTag.AhvAvsStaSalDat); XElement e = this.Element(SdcTag.AhvAvsStaSalDat); return (e == null) ? null : new StatisticSalaryResult(e, this.Version); }
+			get	{ if (this.Version < BrirelioVersion.V4) throw this.PropertyNotAvailableException(SdcTag.Statistic); XElement e = this.Element(SdcTag.Statistic); return (e == null) ? null : new StatisticSalaryResult(e, this.Version); }
 		}
 
 
 		private TaxAtSourceSalaryResult TaxAtSource
 		{
-			get	{ if (this.Version < BrirelioVersion.Version40) throw this.PropertyNotAvailableException(SdcTag.AhvAvsQstSalDat); XElement e = this.Element(SdcTag.AhvAvsQstSalDat); return (e == null) ? null : new TaxAtSourceSalaryResult(e, this.Version); }
+			get	{ if (this.Version < BrirelioVersion.V4) throw this.PropertyNotAvailableException(SdcTag.TaxAtSource); XElement e = this.Element(SdcTag.TaxAtSource); return (e == null) ? null : new TaxAtSourceSalaryResult(e, this.Version); }
 		}
 
 
@@ -175,7 +175,7 @@ namespace Quanotra.Brirelio.Model
 			{
 				yield return this.BvgLpp;
 
-				if (this.Version >= BrirelioVersion.Version40)
+				if (this.Version >= BrirelioVersion.V4)
 				{
 					yield return this.AhvAvs;
 					yield return this.UvgLaa;
@@ -195,7 +195,7 @@ namespace Quanotra.Brirelio.Model
 					yield return insurance;
 				}
 
-				if (this.Version >= BrirelioVersion.Version40)
+				if (this.Version >= BrirelioVersion.V4)
 				{
 					// Tax at source is an institution but not an insurance, so it is added only
 					// here.
@@ -208,7 +208,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				if (this.Version >= BrirelioVersion.Version40)
+				if (this.Version >= BrirelioVersion.V4)
 				{
 					yield return this.Statistic;
 				}

@@ -1,4 +1,3 @@
-using Quanotra.Brirelio.IO;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
@@ -90,7 +89,7 @@ namespace Quanotra.Brirelio.Model {
                 yield return KtgAmcTotals;
                 // Below v4, BvgLppTotals elements are skipped even when present, so code that
                 // reads the BVG totals must check the version.
-                if (Version >= BrirelioVersion.v4)
+                if (Version >= BrirelioVersion.V4)
                     yield return BvgLppTotals;
                 yield return FakCafTotals;
             }
@@ -103,7 +102,7 @@ namespace Quanotra.Brirelio.Model {
                 }
                 // Tax at source totals are an institution but not an insurance, so they are added
                 // only here and only from v4 onwards.
-                if (Version < BrirelioVersion.v4) yield break;
+                if (Version < BrirelioVersion.V4) yield break;
                 yield return TaxAtSourceTotals;
             }
         }

@@ -22,23 +22,23 @@ namespace Quanotra.Brirelio.Model
 		public override QualityLevel QualityLevel {
 			get
 			{
-				string code = (string)Element(SdTag.SdQualityLevel);
+				string code = (string)Element(SdTag.QualityLevel);
 				return (QualityLevel)Enum.Parse(typeof(QualityLevel), code);
 			}
 		}
 
 		public override decimal DescriptionCode {
 			// An explicit decimal cast from XElement throws when the element is absent.
-			get { return (decimal) Element (SdTag.SdDescriptionCode); }
+			get { return (decimal) Element (SdTag.DescriptionCode); }
 		}
 
 		public override string Description {
-			get { return (string) Element (SdTag.SdDescription); }
+			get { return (string) Element (SdTag.Description); }
 		}
 
 		protected override System.Collections.Generic.IEnumerable<SdTag> AllowedSdRootTags
 		{
-			get { yield return SdTag.SdNotification; }
+			get { yield return SdTag.Notification; }
 		}
 	}
 }

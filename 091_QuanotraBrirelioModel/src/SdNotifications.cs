@@ -24,7 +24,7 @@ namespace Quanotra.Brirelio.Model
 		public override IEnumerator<INotification> GetEnumerator()
 		{
 			return 
-				(from element in Elements(SdTag.SdNotification)
+				(from element in Elements(SdTag.Notification)
 				select (INotification) new SdNotification (element, Version)).GetEnumerator();
 		}
 	}

@@ -15,12 +15,12 @@ namespace Quanotra.Brirelio.Model
 
 		public INotifications Warning
 		{
-			get { return GetNotifications (SdTag.SdGlobalWarning); }
+			get { return GetNotifications (SdTag.Warning); }
 		}
 
 		public INotifications Info
 		{
-			get { return GetNotifications (SdTag.SdGlobalInfo); }
+			get { return GetNotifications (SdTag.Info); }
 		}
 	}
 }

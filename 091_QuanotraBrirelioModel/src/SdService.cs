@@ -10,9 +10,9 @@ namespace Quanotra.Brirelio.Model
         /// Builds a fresh root element in the namespace of the given version, so the new document
         /// is parentless and passes the root check below.
         /// </summary>
-        protected SdService(BrirelioVersion version, SdTag tag) : this(new XElement(SdTagExtensions.XName(tag, version))) { }
-        protected SdService(BrirelioVersion version, SdcTag tag) : this(new XElement(SdTagExtensions.XName(tag, version))) { }
-        protected SdService(BrirelioVersion version, SdstTag tag) : this(new XElement(SdTagExtensions.XName(tag, version))) { }
+        protected SdService(BrirelioVersion version, SdTag tag) : this(new XElement(XmlTag.XName(tag, version))) { }
+        protected SdService(BrirelioVersion version, SdcTag tag) : this(new XElement(XmlTag.XName(tag, version))) { }
+        protected SdService(BrirelioVersion version, SdstTag tag) : this(new XElement(XmlTag.XName(tag, version))) { }
 
         /// <summary>
         /// Reads the version back from the namespace of the element just created.

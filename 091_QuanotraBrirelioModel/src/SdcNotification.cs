@@ -23,23 +23,23 @@ namespace Quanotra.Brirelio.Model
 		public override QualityLevel QualityLevel {
 			get 
 			{
-				string code = (string)Element (SdcTag.SdcQualityLevel);
+				string code = (string)Element (SdcTag.QualityLevel);
 				return (QualityLevel)Enum.Parse (typeof (QualityLevel), code);
 			}
 		}
 
 		public override decimal DescriptionCode {
 			// An explicit decimal cast from XElement throws when the element is absent.
-			get { return (Decimal) Element (SdcTag.SdcDescriptionCode); }
+			get { return (Decimal) Element (SdcTag.DescriptionCode); }
 		}
 
 		public override string Description {
-			get { return (string) Element (SdcTag.SdcDescription); }
+			get { return (string) Element (SdcTag.Description); }
 		}
 
 		protected override IEnumerable<SdcTag> AllowedSdcRootTags
 		{
-			get { yield return SdcTag.SdcNotification; }
+			get { yield return SdcTag.Notification; }
 		}
 	}
 }

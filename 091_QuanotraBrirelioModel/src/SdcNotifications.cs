@@ -22,13 +22,13 @@ namespace Quanotra.Brirelio.Model
 		{
 			// Deferred query; elements added later show up on the next enumeration.
 			return 
-				(from element in Elements(SdcTag.SdcNotification)
+				(from element in Elements(SdcTag.Notification)
 				select (INotification) new SdcNotification (element, Version)).GetEnumerator();
 		}
 
 		protected override IEnumerable<SdTag> AllowedSdRootTags
 		{
-			get { yield return SdTag.SdcNotifications; }
+			get { yield return SdTag.Notification; }
 		}
 	}
 }

@@ -1,6 +1,4 @@
 using System.Xml.Linq;
-using Quanotra.Common.Tags.Sdc;
-using Quanotra.Common.Tags.Sdst;
 
 namespace Quanotra.Brirelio.Model
 {

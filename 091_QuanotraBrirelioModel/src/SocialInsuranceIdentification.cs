@@ -1,4 +1,3 @@
-using Quanotra.Brirelio.Foundation;
 
 using System.Collections.Generic;
 using System.Xml.Linq;
@@ -90,7 +89,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.SocialInsuranceIdentificationContainer;
+				yield return SdTag.SocialInsuranceIdentification;
 			}
 		}
 

@@ -15,7 +15,7 @@ namespace Quanotra.Brirelio.Model
                 /// unlike the other identifications no institution child is written.
                 /// </summary>
                 public StatisticIdentification(Credentials credentials) :
-                        base(credentials.Version, SdcTag.Statistics, credentials)
+                        base(credentials.Version, SdcTag.Statistic, credentials)
                 {
                 }
 
@@ -48,7 +48,7 @@ namespace Quanotra.Brirelio.Model
                 {
                         get
                         {
-                                yield return SdcTag.Statistics;
+                                yield return SdcTag.Statistic;
                         }
                 }
         }

@@ -30,7 +30,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.Eck139;
+				yield return SdTag.StatisticSalary;
 			}
 		}
 	}

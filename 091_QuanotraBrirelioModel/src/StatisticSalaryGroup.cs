@@ -33,7 +33,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.Eck138;
+				yield return SdTag.StatisticSalaries;
 			}
 		}
 
@@ -41,7 +41,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-                return from element in this.Elements(SdTag.Eck139) select new StatisticSalary(element, this.Version);
+                return from element in this.Elements(SdTag.StatisticSalary) select new StatisticSalary(element, this.Version);
 			}
 		}
 	}

@@ -25,7 +25,7 @@ namespace Quanotra.Brirelio.Model
 
 		protected override IEnumerable<SdcTag> AllowedSdcRootTags
 		{
-			get { yield return SdcTag.AhvAvsStaSalDat; }
+			get { yield return SdcTag.Statistic; }
 		}
 	}
 }

@@ -20,7 +20,7 @@ namespace Quanotra.Brirelio.Model
 		public static ISubstitution Create(XElement element, BrirelioVersion version)
 		{
 			// If "Brirelio V3" is used, return a V3 substitution, else return a V4.
-			if (version < BrirelioVersion.V40)
+			if (version < BrirelioVersion.V4)
 			{
 				return new SubstitutionV3(element);
 			}
@@ -63,11 +63,11 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				return (string) this.Element(SdcTag.SubstitutionPredecessorId);
+				return (string) this.Element(SdcTag.PredecessorIdWithAcceptedState);
 			}
 			private set
 			{
-				this.SetValue(SdcTag.SubstitutionPredecessorId, value);
+				this.SetValue(SdcTag.PredecessorIdWithAcceptedState, value);
 			}
 		}
 

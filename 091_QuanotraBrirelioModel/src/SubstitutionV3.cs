@@ -24,13 +24,13 @@ namespace Quanotra.Brirelio.Model
 		/// The response id becomes the predecessor id, and the request id is stored separately.
 		/// </summary>
 		public SubstitutionV3(string predecessorRequestId, string predecessorResponseIdWithAcceptedState)
-			: base(predecessorResponseIdWithAcceptedState, BrirelioVersion.V30)
+			: base(predecessorResponseIdWithAcceptedState, BrirelioVersion.V3)
 		{
 			this.PredecessorRequestId = predecessorRequestId;
 		}
 		
 		public SubstitutionV3(XElement element)
-			: base(element, BrirelioVersion.V30)
+			: base(element, BrirelioVersion.V3)
 		{ }
 	
 		public string PredecessorRequestId
@@ -38,21 +38,21 @@ namespace Quanotra.Brirelio.Model
 			get
 			{
 				// This throws only if Version is V40 or later. These constructors always pass V30.
-				if (this.Version >= BrirelioVersion.V40)
+				if (this.Version >= BrirelioVersion.V4)
 				{
-					throw this.PropertyNotAvailableException(SdcTag.SubstitutionPredecessorRequestId);
+					throw this.PropertyNotAvailableException(SdcTag.PredecessorRequestId);
 				}
 
-				return (string) this.Element(SdcTag.SubstitutionPredecessorRequestId);
+				return (string) this.Element(SdcTag.PredecessorRequestId);
 			}
 			private set
 			{
-				if (this.Version >= BrirelioVersion.V40)
+				if (this.Version >= BrirelioVersion.V4)
 				{
-					throw this.PropertyNotAvailableException(SdcTag.SubstitutionPredecessorRequestId);
+					throw this.PropertyNotAvailableException(SdcTag.PredecessorRequestId);
 				}
 
-				this.SetValue(SdcTag.SubstitutionPredecessorRequestId, value);
+				this.SetValue(SdcTag.PredecessorRequestId, value);
 			}
 		}
 
@@ -103,8 +103,8 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdcTag.SubstitutionPredecessorRequestId;
-				yield return SdcTag.SubstitutionPredecessorId;
+				yield return SdcTag.PredecessorRequestId;
+				yield return SdcTag.PredecessorIdWithAcceptedState;
 			}
 		}
 	}

@@ -11,7 +11,7 @@ namespace Quanotra.Brirelio.Model
 		public SubstitutionV4(RequestContext requestContext)
 			: this("EIV")
 		{
-			if (requestContext.Version < BrirelioVersion.V40)
+			if (requestContext.Version < BrirelioVersion.V4)
 			{
 				throw new InvalidOperationException("Invalid brirelio version");
 			}
@@ -30,11 +30,11 @@ namespace Quanotra.Brirelio.Model
 		{ }
 		public SubstitutionV4(
 			string predecessorDeclarationIdWithAcceptedState)
-			: base (predecessorDeclarationIdWithAcceptedState, BrirelioVersion.V40)
+			: base (predecessorDeclarationIdWithAcceptedState, BrirelioVersion.V4)
 		{ }
 
 		public SubstitutionV4(XElement element)
-			: base (element, BrirelioVersion.V40)
+			: base (element, BrirelioVersion.V4)
 		{ }
 	}	
 }

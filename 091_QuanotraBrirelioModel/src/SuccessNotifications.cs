@@ -21,7 +21,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				var code = (string) Element (SdcTag.SdcCode);
+				var code = (string) Element (SdcTag.Code);
 				if (code == null)
 					return null;
 
@@ -32,7 +32,7 @@ namespace Quanotra.Brirelio.Model
 
 		protected override IEnumerable<SdcTag> AllowedSdcRootTags
 		{
-			get { yield return SdcTag.SdcSuccessNotifications; }
+			get { yield return SdcTag.Notification; }
 		}
 	}
 }

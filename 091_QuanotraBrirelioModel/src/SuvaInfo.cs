@@ -39,14 +39,14 @@ namespace Quanotra.Brirelio.Model
                 {
                         get
                         {
-                                return (string) this.Element(SdTag.UvgLaaSuvaCustomerNumber);
+                                return (string) this.Element(SdTag.SuvaCustomerNumber);
                         }
                 }
                 public string SuvaSubNumber
                 {
                         get
                         {
-                                return (string) this.Element(SdTag.UvgLaaSuvaSubNumber);
+                                return (string) this.Element(SdTag.SuvaSubNumber);
                         }
                 }
 

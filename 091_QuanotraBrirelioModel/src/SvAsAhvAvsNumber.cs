@@ -1,4 +1,3 @@
-using Quanotra.Brirelio.Foundation;
 
 using System.Collections.Generic;
 using System.Xml.Linq;

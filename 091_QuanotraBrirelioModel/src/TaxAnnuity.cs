@@ -30,7 +30,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.Eck149;
+				yield return SdTag.TaxAnnuity;
 			}
 		}
 	}

@@ -1,5 +1,3 @@
-using Quanotra.Alririo.Xml;
-using Quanotra.Alririo.Xml.Data;
 
 
 using System;
@@ -28,7 +26,7 @@ namespace Quanotra.Brirelio.Model
 		public TaxAtSourceInstance Institution
 		{
 			// Returns null when the reply names no institution.
-			get { XElement e = this.Element(SdcTag.AdbIId); return (e == null) ? null : new TaxAtSourceInstance(e, this.Version); }
+			get { XElement e = this.Element(SdcTag.Institution); return (e == null) ? null : new TaxAtSourceInstance(e, this.Version); }
 		}
 
 		// The specific allowed XML tags for subclasses.
@@ -37,9 +35,9 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdcTag.LppSalDatRes_Status_CompletionReleaseIsMissing;
-				yield return SdcTag.LppSalDatRes_Status_Processing;
-				yield return SdcTag.LppSalDatRes_Status_Success;
+				yield return SdcTag.CompletionReleaseIsMissing;
+				yield return SdcTag.Processing;
+				yield return SdcTag.Success;
 			}
 		}
 	}
@@ -61,7 +59,7 @@ namespace Quanotra.Brirelio.Model
 
 		protected override IEnumerable<SdcTag> AllowedSdcRootTags
 		{
-			get { yield return SdcTag.LppSalDatRes_Status_CompletionReleaseIsMissing; }
+			get { yield return SdcTag.CompletionReleaseIsMissing; }
 		}
 	}
 }

@@ -22,7 +22,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				return (string) this.Element (SdTag.Eck153);
+				return (string) this.Element (SdTag.TaxAtSourceCode);
 			}
 		}
 
@@ -30,7 +30,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				return (string) this.Element (SdTag.Eck26);
+				return (string) this.Element (SdTag.CategoryPredefined);
 			}
 		}
 
@@ -38,7 +38,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				return (string) this.Element (SdTag.Eck25);
+				return (string) this.Element (SdTag.CategoryOpen);
 			}
 		}
 
@@ -46,7 +46,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.Eck152;
+				yield return SdTag.TaxAtSourceCategory;
 			}
 		}
 	}

@@ -22,7 +22,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				XElement element = this.Element (SdTag.Eck49);
+				XElement element = this.Element (SdTag.DeclarationCategory);
 
 				if (element != null)
 				{
@@ -37,7 +37,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				XElement element = this.Element (SdTag.Eck152);
+				XElement element = this.Element (SdTag.TaxAtSourceCategory);
 
 				if (element != null)
 				{
@@ -56,7 +56,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				return (decimal?) this.Element (SdTag.Eck148);
+				return (decimal?) this.Element (SdTag.TaxableEarning);
 			}
 		}
 
@@ -64,7 +64,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				return (decimal?) this.Element (SdTag.Eck13);
+				return (decimal?) this.Element (SdTag.AscertainedTaxableEarning);
 			}
 		}
 
@@ -72,7 +72,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				return (decimal?) this.Element (SdTag.Eck150);
+				return (decimal?) this.Element (SdTag.TaxAtSource);
 			}
 		}
 	}

@@ -26,23 +26,23 @@ namespace Quanotra.Brirelio.Model
 			get
 			{
 				// Enum.Parse throws when the element is missing or holds an unknown canton name.
-				var canton = (string)Element(SdTag.SD_TG_CO_TAXCANTONID);
+				var canton = (string)Element(SdTag.CantonId);
 				return (Canton)Enum.Parse(typeof(Canton), canton);
 			}
 			// Stored as the enum name, so reading it back parses the same text.
-			private set { SetValue(SdTag.SD_TG_CO_TAXCANTONID, value.ToString()); }
+			private set { SetValue(SdTag.CantonId, value.ToString()); }
 		}
 
 		public string CustomerIdentity
 		{
-			get { return (string)Element(SdTag.SD_TG_CO_INSURANCECUSTOMERID); }
-			private set { SetValue(SdTag.SD_TG_CO_INSURANCECUSTOMERID, value); }
+			get { return (string)Element(SdTag.CustomerIdentity); }
+			private set { SetValue(SdTag.CustomerIdentity, value); }
 		}
 
 		public string PayrollUnit
 		{
-			get { return (string)Element(SdTag.SD_TG_BY_PAYROLLUNIT); }
-			private set { SetValue(SdTag.SD_TG_BY_PAYROLLUNIT, value); }
+			get { return (string)Element(SdTag.PayrollUnit); }
+			private set { SetValue(SdTag.PayrollUnit, value); }
 		}
 
 		public override string InstanceName
@@ -62,9 +62,9 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.SD_TG_CO_TAXCANTONID;
-				yield return SdTag.SD_TG_CO_INSURANCECUSTOMERID;
-				yield return SdTag.SD_TG_BY_PAYROLLUNIT;
+				yield return SdTag.CantonId;
+				yield return SdTag.CustomerIdentity;
+				yield return SdTag.PayrollUnit;
 			}
 		}
 	}

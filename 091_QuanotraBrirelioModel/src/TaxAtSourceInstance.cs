@@ -33,7 +33,7 @@ namespace Quanotra.Brirelio.Model
                 {
                         get
                         {
-                                XAttribute attribute = this.Attribute(SdAttribute.V1);
+                                XAttribute attribute = this.Attribute(SdAttribute.InstitutionId);
                                 if (attribute != null)
                                 {
                                         return (string) attribute;
@@ -56,7 +56,7 @@ namespace Quanotra.Brirelio.Model
                 {
                         get
                         {
-                                yield return SdTag.TaxAtSourceInstitutionV1;
+                                yield return SdTag.TaxAtSource;
                         }
                 }
                 protected override IEnumerable<SdcTag> AllowedSdcRootTags

@@ -22,8 +22,8 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.Eck113;
-				yield return SdTag.Eck99;
+				yield return SdTag.Old;
+				yield return SdTag.New;
 			}
 		}
 	}

@@ -39,17 +39,17 @@ namespace Quanotra.Brirelio.Model
 
         public string EmployeeNumber
         {
-            get { return (string)this.Element(SdTag.PersonEmployeeNumber); }
+            get { return (string)this.Element(SdTag.EmployeeNumber); }
         }
 
         public string Lastname
         {
-            get { return (string)this.Element(SdTag.BaseLastname); }
+            get { return (string)this.Element(SdTag.Lastname); }
         }
 
         public string Firstname
         {
-            get { return (string)this.Element(SdTag.BaseFirstname); }
+            get { return (string)this.Element(SdTag.Firstname); }
         }
 
         /// <summary>
@@ -60,7 +60,7 @@ namespace Quanotra.Brirelio.Model
         {
             get
             {
-                string value = (string)this.Element(SdTag.PersonSex);
+                string value = (string)this.Element(SdTag.Sex);
                 return (Sex)Enum.Parse(typeof(Sex), value);
             }
         }
@@ -71,7 +71,7 @@ namespace Quanotra.Brirelio.Model
         /// </summary>
         public DateTime? DateOfBirth
         {
-            get { return (DateTime?)this.Element(SdTag.PersonDateOfBirth); }
+            get { return (DateTime?)this.Element(SdTag.DateOfBirth); }
         }
 
         /// <summary>
@@ -87,7 +87,7 @@ namespace Quanotra.Brirelio.Model
                 {
                     return new CivilStatusAndDateV3(this);
                 }
-                XElement node = this.Element(SdTag.PersonCivilStatusAndDate);
+                XElement node = this.Element(SdTag.CivilStatus);
                 if (node != null)
                 {
                     return new CivilStatusAndDateV4(node, this.Version);
@@ -100,7 +100,7 @@ namespace Quanotra.Brirelio.Model
         {
             get
             {
-                XElement node = this.Element(SdTag.TaxAtSourceSalaryGroup);
+                XElement node = this.Element(SdTag.TaxAtSourceSalaries);
                 if (node != null)
                 {
                     return new TaxAtSourceSalaryGroup(node, this.Version);

@@ -38,7 +38,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdcTag.TaxAtSourceSalaryResultQuery;
+				yield return SdcTag.TaxAtSource;
 			}
 		}
 	}

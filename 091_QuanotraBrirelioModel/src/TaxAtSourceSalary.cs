@@ -23,7 +23,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				string value = (string) this.Element (SdTag.Eck151);
+				string value = (string) this.Element (SdTag.TaxAtSourceCanton);
 				// Parsing is case-sensitive. A missing Eck151 gives null and Enum.Parse throws.
 				return (Canton) System.Enum.Parse (typeof (Canton), value);
 			}
@@ -34,7 +34,7 @@ namespace Quanotra.Brirelio.Model
 			get
 			{
 				// An int cast of a missing element throws, so Eck154 is required.
-				return (int) this.Element (SdTag.Eck154);
+				return (int) this.Element (SdTag.TaxAtSourceMunicipalityId);
 			}
 		}
 
@@ -42,7 +42,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				System.DateTime month = (System.DateTime) this.Element (SdTag.Eck45);
+				System.DateTime month = (System.DateTime) this.Element (SdTag.CurrentMonth);
 				return new AccountingPeriod.Month (month);
 			}
 		}
@@ -52,7 +52,7 @@ namespace Quanotra.Brirelio.Model
 			get
 			{
 				// Confirmation is shown only by Eck44 being present; its content is never read.
-				return this.Element (SdTag.Eck44) != null;
+				return this.Element (SdTag.CurrentConfirmed) != null;
 			}
 		}
 
@@ -62,7 +62,7 @@ namespace Quanotra.Brirelio.Model
 			{
                 // Evaluated lazily, so every enumeration builds new CorrectionResult objects.
                 return
-                    from element in this.Elements(SdTag.Eck40)
+                    from element in this.Elements(SdTag.Correction)
                     select new CorrectionResult(element, this.Version);
 			}
 		}
@@ -89,7 +89,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.Eck156;
+				yield return SdTag.TaxAtSourceSalary;
 			}
 		}
 	}

@@ -33,7 +33,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.Eck155;
+				yield return SdTag.TaxAtSourceSalaries;
 			}
 		}
 
@@ -41,7 +41,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-                return from element in this.Elements(SdTag.Eck156) select new TaxAtSourceSalary(element, this.Version);
+                return from element in this.Elements(SdTag.TaxAtSourceSalary) select new TaxAtSourceSalary(element, this.Version);
 			}
 		}
 	}

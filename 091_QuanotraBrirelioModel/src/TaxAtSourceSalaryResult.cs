@@ -11,7 +11,7 @@ namespace Quanotra.Brirelio.Model
     /// MENavTypes.xsd:
     /// [element] Result
     /// </summary>
-    public class TaxAtSourceSalaryResult : ReceiverSalaryResult
+    public class TaxAtSourceSalaryResult : ReceiverSalaryResult, IInstitutionSalaryResult
     {
         /// <summary>
         /// Maps each status element to its tax-at-source type; a status whose element is absent is
@@ -24,7 +24,7 @@ namespace Quanotra.Brirelio.Model
         {
             get
             {
-                XElement result = this.Element(SdcTag.ResultCompletionReleaseIsMissing);
+                XElement result = this.Element(SdcTag.CompletionReleaseIsMissing);
                 if (result != null)
                 {
                     return new TaxAtSourceCompletionReleaseIsMissing(result, this.Version);
@@ -37,7 +37,7 @@ namespace Quanotra.Brirelio.Model
         {
             get
             {
-                XElement result = this.Element(SdcTag.ResultProcessing);
+                XElement result = this.Element(SdcTag.Processing);
                 if (result != null)
                 {
                     return new TaxAtSourceProcessing(result, this.Version);
@@ -54,7 +54,7 @@ namespace Quanotra.Brirelio.Model
         {
             get
             {
-                XElement result = this.Element(SdcTag.ResultSuccess);
+                XElement result = this.Element(SdcTag.Success);
                 if (result != null)
                 {
                     return new TaxAtSourceSuccess(result, this.Version);

@@ -28,7 +28,7 @@ namespace Quanotra.Brirelio.Model
         {
             get
             {
-                XElement node = this.Element(SdcTag.SuccessQuittanceWithoutCompletion);
+                XElement node = this.Element(SdcTag.TaxAtSourceQuittanceWithoutCompletion);
                 if (node != null)
                 {
                     return new TaxAtSourceTotalsConsumer(node, this.Version);
@@ -43,7 +43,7 @@ namespace Quanotra.Brirelio.Model
         /// </summary>
         public DateTime ChangesConsideredUpTo
         {
-            get { return (DateTime)this.Element(SdcTag.SuccessChangesConsideredUpTo); }
+            get { return (DateTime)this.Element(SdcTag.ChangesConsideredUpTo); }
         }
 
         public TaxAtSourcePersons Staff
@@ -66,7 +66,7 @@ namespace Quanotra.Brirelio.Model
         {
             get
             {
-                XElement node = this.Element(SdcTag.SuccessSummary);
+                XElement node = this.Element(SdcTag.Summary);
                 if (node != null)
                 {
                     return new TaxAtSourceSummary(node, this.Version);

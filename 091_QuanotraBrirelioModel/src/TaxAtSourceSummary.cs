@@ -33,14 +33,14 @@ namespace Quanotra.Brirelio.Model
         /// </summary>
         public int NumberOfTaxAtSourceSalaryTags
         {
-            get { return (int)this.Element(SdTag.SummaryNumberOfTaxAtSourceSalaryTags); }
+            get { return (int)this.Element(SdTag.NumberOfTaxAtSourceSalaryTags); }
         }
 
         protected override IEnumerable<SdcTag> AllowedSdcRootTags
         {
             get
             {
-                yield return SdcTag.SuccessSummary;
+                yield return SdcTag.Summary;
             }
         }
     }

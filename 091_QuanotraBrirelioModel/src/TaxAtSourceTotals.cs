@@ -1,4 +1,3 @@
-using Quanotra.Brirelio.IO;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
@@ -36,7 +35,7 @@ namespace Quanotra.Brirelio.Model {
         }
 
         protected override IEnumerable<SdcTag> AllowedSdcRootTags {
-            get { yield return SdcTag.TaxAtSourceTotalsConsumer; }
+            get { yield return SdcTag.TaxAtSource; }
         }
     }
 

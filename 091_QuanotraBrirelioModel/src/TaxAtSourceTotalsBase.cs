@@ -20,19 +20,19 @@ namespace Quanotra.Brirelio.Model
         /// </summary>
         public DateTime? CurrentMonth
         {
-            get { return (DateTime?)this.Element(SdTag.BaseCurrentMonth); }
+            get { return (DateTime?)this.Element(SdTag.CurrentMonth); }
         }
 
         public DateTime? Month
         {
-            get { return (DateTime?)this.Element(SdTag.BaseMonth); }
+            get { return (DateTime?)this.Element(SdTag.Month); }
         }
 
         public TimePeriod Period
         {
             get
             {
-                XElement node = this.Element(SdTag.BasePeriod);
+                XElement node = this.Element(SdTag.Period);
                 if (node != null)
                 {
                     return new TimePeriod(node, this.Version);
@@ -47,26 +47,26 @@ namespace Quanotra.Brirelio.Model
         /// </summary>
         public decimal TotalTaxableEarning
         {
-            get { return (decimal)this.Element(SdTag.BaseTotalTaxableEarning); }
+            get { return (decimal)this.Element(SdTag.TotalTaxableEarning); }
         }
 
         public decimal TotalTaxAtSource
         {
-            get { return (decimal)this.Element(SdTag.BaseTotalTaxAtSource); }
+            get { return (decimal)this.Element(SdTag.TotalTaxAtSource); }
         }
 
         public decimal TotalCommission
         {
-            get { return (decimal)this.Element(SdTag.BaseTotalCommission); }
+            get { return (decimal)this.Element(SdTag.TotalCommission); }
         }
 
         protected override IEnumerable<SdTag> AllowedSdRootTags
         {
             get
             {
-                yield return SdTag.TaxAtSourceTotalsCorrectionMonth;
-                yield return SdTag.TaxAtSourceTotalsMonth;
-                yield return SdTag.TaxAtSourceTotalsPeriod;
+                yield return SdTag.CorrectionMonth;
+                yield return SdTag.TotalMonth;
+                yield return SdTag.TotalYear;
             }
         }
     }

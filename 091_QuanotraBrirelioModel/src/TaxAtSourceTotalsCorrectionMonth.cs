@@ -16,7 +16,7 @@ namespace Quanotra.Brirelio.Model
         {
             get
             {
-                yield return SdTag.TaxAtSourceTotalsCorrectionMonth;
+                yield return SdTag.CorrectionMonth;
             }
         }
     }

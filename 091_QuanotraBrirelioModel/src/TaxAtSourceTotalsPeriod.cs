@@ -15,7 +15,7 @@ namespace Quanotra.Brirelio.Model
         {
             get
             {
-                yield return SdTag.TaxAtSourceTotalsPeriod;
+                yield return SdTag.TotalYear;
             }
         }
     }

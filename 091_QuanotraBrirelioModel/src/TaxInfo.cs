@@ -23,7 +23,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				var value = (string)Element(SdTag.SD_TG_CO_TAXCANTONID);
+				var value = (string)Element(SdTag.CantonId);
 				if (value == null)
 				{
 					return null;
@@ -36,7 +36,7 @@ namespace Quanotra.Brirelio.Model
 			private set
 			{
 				// Throws if given null, so copying an info without a canton fails.
-				SetValue(SdTag.SD_TG_CO_TAXCANTONID, value.Value.ToString());
+				SetValue(SdTag.CantonId, value.Value.ToString());
 			}
 		}
 
@@ -53,14 +53,14 @@ namespace Quanotra.Brirelio.Model
 
 		protected override System.Collections.Generic.IEnumerable<SdTag> AllowedSdRootTags
 		{
-			get { yield return SdTag.SD_TG_CO_AHVAVSINSTITUTION; }
+			get { yield return SdTag.Institution; }
 		}
 
 		protected override System.Collections.Generic.IEnumerable<SdTag> OrderedSdTags
 		{
 			get
 			{
-				yield return SdTag.SD_TG_CO_TAXCANTONID;
+				yield return SdTag.CantonId;
 			}
 		}
 	}

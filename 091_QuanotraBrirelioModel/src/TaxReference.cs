@@ -30,7 +30,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdcTag.TaxSalaryResultQuery;
+				yield return SdcTag.Tax;
 			}
 		}
 	}

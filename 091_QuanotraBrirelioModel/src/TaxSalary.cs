@@ -30,7 +30,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.Eck159;
+				yield return SdTag.TaxSalary;
 			}
 		}
 	}

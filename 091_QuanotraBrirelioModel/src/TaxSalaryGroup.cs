@@ -25,7 +25,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				return from element in this.Elements (SdTag.Eck149) select new TaxAnnuity (element, this.Version);
+				return from element in this.Elements (SdTag.TaxAnnuity) select new TaxAnnuity (element, this.Version);
 			}
 		}
 
@@ -33,7 +33,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				return from element in this.Elements (SdTag.Eck159) select new TaxSalary (element, this.Version);
+				return from element in this.Elements (SdTag.TaxSalary) select new TaxSalary (element, this.Version);
 			}
 		}
 
@@ -49,7 +49,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.Eck158;
+				yield return SdTag.TaxSalaries;
 			}
 		}
 

@@ -25,19 +25,19 @@ namespace Quanotra.Brirelio.Model
         /// </summary>
         public DateTime From
         {
-            get { return (DateTime)this.Element(SdTag.TimePeriodFrom); }
+            get { return (DateTime)this.Element(SdTag.From); }
         }
 
         public DateTime Until
         {
-            get { return (DateTime)this.Element(SdTag.TimePeriodUntil); }
+            get { return (DateTime)this.Element(SdTag.Until); }
         }
 
         protected override IEnumerable<SdTag> AllowedSdRootTags
         {
             get
             {
-                yield return SdTag.BasePeriod;
+                yield return SdTag.Period;
             }
         }
 	}

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 
-using Quanotra.Common.Tags.Sdc;
-using Quanotra.Common.Tags.Sdst;
 
 namespace Quanotra.Brirelio.Model
 {

@@ -1,7 +1,5 @@
 using System.Xml.Linq;
 
-using Quanotra.Common.Tags.Sdc;
-using Quanotra.Common.Tags.Sdst;
 
 namespace Quanotra.Brirelio.Model
 {

@@ -55,11 +55,11 @@ namespace Quanotra.Brirelio.Model
 			get
 			{
 				// Returns null when the job element is absent.
-				return (string) this.Element (SdcTag.CDtSDJob);
+				return (string) this.Element (SdcTag.JobKey);
 			}
 			private set
 			{
-				this.SetValue (SdcTag.CDtSDJob, value);
+				this.SetValue (SdcTag.JobKey, value);
 			}
 		}
 
@@ -115,8 +115,8 @@ namespace Quanotra.Brirelio.Model
 			{
 				// The test case id must come before the job element when elements are written in
 				// order.
-				yield return SdcTag.SdTestCaseId;
-				yield return SdcTag.CDtSDJob;
+				yield return SdcTag.TestCase;
+				yield return SdcTag.JobKey;
 			}
 		}
 

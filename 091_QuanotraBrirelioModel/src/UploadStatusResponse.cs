@@ -42,7 +42,7 @@ namespace Quanotra.Brirelio.Model
 			{
 				// The element is optional, so a missing plausibility state yields null rather than
 				// an empty object; the members below dereference it without checking.
-				XElement e = this.Element (SdcTag.CDtSDPlausibilityState);
+				XElement e = this.Element (SdcTag.PlausibilityState);
 				return e == null ? null : new PlausibilityState (e, this.Version);
 			}
 		}
@@ -57,7 +57,7 @@ namespace Quanotra.Brirelio.Model
 			{
 				// The explicit conversion throws if the completion flag is absent, so a response
 				// without it cannot be read as finished or unfinished.
-				return (bool) this.Element (SdcTag.SdIsJobComplete);
+				return (bool) this.Element (SdcTag.JobFinished);
 			}
 		}
 

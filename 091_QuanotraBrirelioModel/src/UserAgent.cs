@@ -1,4 +1,3 @@
-using Quanotra.Brirelio.Extensions;
 using System.Collections.Generic;
 using System.Xml.Linq;
 
@@ -12,7 +11,7 @@ namespace Quanotra.Brirelio.Model
 	{
 		public static UserAgent Create(BrirelioVersion version)
 		{
-			return new UserAgent(new XElement(SdcTag.SdcUserAgent.XName(version)));
+			return new UserAgent(new XElement(SdcTag.UserAgent.XName(version)));
 		}
 
 		/// <summary>
@@ -41,7 +40,7 @@ namespace Quanotra.Brirelio.Model
 		/// <summary>
 		/// Copies the values of any IUserAgent into a new element of the given version.
 		/// </summary>
-		public UserAgent(BrirelioVersion version, IUserAgent userAgent) : base(version, SdcTag.SdcUserAgent)
+		public UserAgent(BrirelioVersion version, IUserAgent userAgent) : base(version, SdcTag.UserAgent)
 		{
 			Modify(userAgent);
 		}
@@ -83,47 +82,47 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdcTag.SdcProducer;
-				yield return SdcTag.SdcName;
-				yield return SdcTag.SdcVersion;
-				yield return SdcTag.SdcCertificate;
-				yield return SdcTag.SdcElmSalaryStandardVersion;
+				yield return SdcTag.Producer;
+				yield return SdcTag.Name;
+				yield return SdcTag.Version;
+				yield return SdcTag.Certificate;
+				yield return SdcTag.ElmSalaryStandardVersion;
 			}
 		}
 
 		protected override IEnumerable<SdcTag> AllowedSdcRootTags
 		{
-			get { yield return SdcTag.SdcUserAgent; }
+			get { yield return SdcTag.UserAgent; }
 		}
 
 		public string Producer
 		{
-			get { return (string)Element(SdcTag.SdcProducer); }
-			private set { SetValue(SdcTag.SdcProducer, value); }
+			get { return (string)Element(SdcTag.Producer); }
+			private set { SetValue(SdcTag.Producer, value); }
 		}
 
 		public string Name
 		{
-			get { return (string)Element(SdcTag.SdcName); }
-			private set { SetValue(SdcTag.SdcName, value); }
+			get { return (string)Element(SdcTag.Name); }
+			private set { SetValue(SdcTag.Name, value); }
 		}
 
 		public string AgentVersion
 		{
-			get { return (string)Element(SdcTag.SdcVersion); }
-			private set { SetValue(SdcTag.SdcVersion, value); }
+			get { return (string)Element(SdcTag.Version); }
+			private set { SetValue(SdcTag.Version, value); }
 		}
 
 		public string Certificate
 		{
-			get { return (string) Element(SdcTag.SdcCertificate); }
-			private set { SetValue(SdcTag.SdcCertificate, value); }
+			get { return (string) Element(SdcTag.Certificate); }
+			private set { SetValue(SdcTag.Certificate, value); }
 		}
 
 		public string ElmSalaryStandardVersion
 		{
-			get { return (string) Element(SdcTag.SdcElmSalaryStandardVersion); }
-			private set { SetValue(SdcTag.SdcElmSalaryStandardVersion, value); }
+			get { return (string) Element(SdcTag.ElmSalaryStandardVersion); }
+			private set { SetValue(SdcTag.ElmSalaryStandardVersion, value); }
 		}
 	}
 }

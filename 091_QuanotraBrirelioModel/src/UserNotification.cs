@@ -27,7 +27,7 @@ namespace Quanotra.Brirelio.Model
 			{
 				// The explicit string cast yields null when the child element is absent, so each
 				// property may be null.
-				return (string) this.Element(SdcTag.UserNotificationName);
+				return (string) this.Element(SdcTag.Name);
 			}
 		}
 
@@ -35,7 +35,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				return (string) this.Element(SdcTag.UserNotificationMail);
+				return (string) this.Element(SdcTag.EmailAddress);
 			}
 		}
 
@@ -43,7 +43,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				return (string) this.Element(SdcTag.UserNotificationPhoneNumber);
+				return (string) this.Element(SdcTag.PhoneNumber);
 			}
 		}
 

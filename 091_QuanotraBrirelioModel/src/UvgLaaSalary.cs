@@ -30,7 +30,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.Eck180;
+				yield return SdTag.UvgLaaSalary;
 			}
 		}
 	}

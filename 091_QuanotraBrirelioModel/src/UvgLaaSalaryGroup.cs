@@ -33,7 +33,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.Eck179;
+				yield return SdTag.UvgLaaSalaries;
 			}
 		}
 
@@ -41,7 +41,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-                return from element in this.Elements(SdTag.Eck180) select new UvgLaaSalary(element, this.Version);
+                return from element in this.Elements(SdTag.UvgLaaSalary) select new UvgLaaSalary(element, this.Version);
 			}
 		}
 	}

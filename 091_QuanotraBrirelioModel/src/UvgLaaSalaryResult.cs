@@ -21,7 +21,7 @@ namespace Quanotra.Brirelio.Model
         {
             get
             {
-                yield return SdcTag.ResultUVGLAA;
+                yield return SdcTag.UvgLaa;
             }
         }
     }

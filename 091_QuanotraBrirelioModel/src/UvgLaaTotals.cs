@@ -1,4 +1,3 @@
-using Quanotra.Brirelio.IO;
 using System.Collections.Generic;
 using System.Xml.Linq;
 

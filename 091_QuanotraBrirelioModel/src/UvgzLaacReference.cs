@@ -31,7 +31,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdcTag.UvgzLaacSalaryResultQuery;
+				yield return SdcTag.UvgzLaac;
 			}
 		}
 	}

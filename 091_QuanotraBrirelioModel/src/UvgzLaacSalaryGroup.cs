@@ -33,7 +33,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.Eck184;
+				yield return SdTag.UvgzLaacSalaries;
 			}
 		}
 
@@ -41,7 +41,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-                return from element in this.Elements(SdTag.Eck185) select new UvgzLaacSalary(element, this.Version);
+                return from element in this.Elements(SdTag.UvgzLaacSalary) select new UvgzLaacSalary(element, this.Version);
 			}
 		}
 	}

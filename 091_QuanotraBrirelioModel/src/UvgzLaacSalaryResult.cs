@@ -21,7 +21,7 @@ namespace Quanotra.Brirelio.Model
         {
             get
             {
-                yield return SdcTag.ResultUVGZLAAC;
+                yield return SdcTag.UvgzLaac;
             }
         }
     }

@@ -1,4 +1,3 @@
-using Quanotra.Brirelio.Foundation;
 
 using System;
 using System.Collections.Generic;
@@ -25,12 +24,12 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				var e = this.Element (SdTag.TimedataTemplate);
+				var e = this.Element (SdTag.WorkingTime);
 				return e == null ? null : new WorkingTime (e, this.Version);
 			}
 			private set
 			{
-				this.SetElement (SdTag.TimedataTemplate, (XElement) value);
+				this.SetElement (SdTag.WorkingTime, (XElement) value);
 			}
 		}
 
@@ -173,7 +172,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.ActivityAndPayment;
+				yield return SdTag.Work;
 			}
 		}
 
@@ -181,7 +180,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.TimedataTemplate;
+				yield return SdTag.WorkingTime;
 				yield return SdTag.ActivityRate;
 				// From V4 on, EntryDate replaces YearsOfService. WorkplaceCanton and Apprentice
 				// are ordered only before V4.

@@ -1,4 +1,3 @@
-using Quanotra.Brirelio.Foundation;
 
 using System.Collections.Generic;
 using System.Xml.Linq;
@@ -25,7 +24,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.TimedataTemplate;
+				yield return SdTag.WorkingTime;
 			}
 		}
 	}

@@ -17,7 +17,7 @@ namespace Quanotra.Brirelio.Model
         {
             get
             {
-                yield return SdTag.MsgRtWorkplace;
+                yield return SdTag.Workplace;
             }
         }
     }

@@ -9,8 +9,8 @@ using System.Globalization;
 using Quanotra.Brirelio.Model;
 using Quanotra.Brirelio.Engine.Message;
 using Quanotra.Brirelio.Engine.Data;
-using Quanotra.Brirelio.Engine.Serialization;
-using Quanotra.Brirelio.Engine.Serialization.TupleSerialization;
+using ISubstitution = Quanotra.Brirelio.Engine.Data.ISubstitution;
+using UploadRequest = Quanotra.Brirelio.Model.UploadRequest;
 
 namespace Quanotra.Brirelio.Engine.Case
 {
@@ -65,14 +65,14 @@ namespace Quanotra.Brirelio.Engine.Case
 			// Cases are read as an ordered sequence of key-value pairs; every parse call below
 			// consumes the current pair and expects the exact key, so read order must mirror the
 			// write order in GetSerializationData.
-			IEnumerable<Tuple<string, string>> enumerable = TupleSerialization.TupleSerialization.Deserialize(fileInfo);
+			IEnumerable<Tuple<string, string>> enumerable = TupleSerialization.Deserialize(fileInfo);
 			using (var data = enumerable.GetEnumerator())
 			{
 				// Positions the enumerator on the first pair; the Try helpers below peek at
 				// Current before consuming anything.
 				data.MoveNext();
 				var revision = Helper.TryGetSerializationRevision(data);
-				CaseType type = TupleSerialization.TupleSerialization.ParseEnum<CaseType>(data, "Type");
+				CaseType type = TupleSerialization.ParseEnum<CaseType>(data, "Type");
 				// Files without a revision key but with a type at or after
 				// OneWayPivDeclarationCase are treated as revision 3; older types fall through and
 				// get revision 1 or 2 from the constructor, based on the version.
@@ -91,7 +91,7 @@ namespace Quanotra.Brirelio.Engine.Case
 				// unknown trailing data.
 				if (strict)
 				{
-				TupleSerialization.TupleSerialization.EnsureIsAtEnd(data);
+				TupleSerialization.EnsureIsAtEnd(data);
 				}
 				return instance;
 			}
@@ -111,7 +111,7 @@ namespace Quanotra.Brirelio.Engine.Case
 		{
 			var fileInfo = GetCaseFile(this.Folder);
 			var data = this.GetSerializationData();
-			TupleSerialization.TupleSerialization.Serialize(fileInfo, data);
+			TupleSerialization.Serialize(fileInfo, data);
 		}
 
 		/// <summary>
@@ -123,7 +123,7 @@ namespace Quanotra.Brirelio.Engine.Case
 			this.folder = folder;
 			this.serializationRevision = revision;
 			this.version = Helper.TryGetBrirelioVersion(data);
-			this.startTime = TupleSerialization.TupleSerialization.ParseDateTime(data, AbstractCase.Strings.StartTime);
+			this.startTime = TupleSerialization.ParseDateTime(data, AbstractCase.Strings.StartTime);
 
 			// The state key sits directly after the start time only in newer layouts; its presence
 			// there implies at least version V4 when no version key was written.
@@ -133,7 +133,7 @@ namespace Quanotra.Brirelio.Engine.Case
 				{
 					this.version = BrirelioVersion.V4;
 				}
-				this.currentState = (int)TupleSerialization.TupleSerialization.ParseEnum<CaseState>(data, AbstractCase.Strings.State);
+				this.currentState = (int)TupleSerialization.ParseEnum<CaseState>(data, AbstractCase.Strings.State);
 			}
 			// No version key and no early state means the oldest layout, which is V3.
 			if (!this.version.HasValue)
@@ -151,20 +151,20 @@ namespace Quanotra.Brirelio.Engine.Case
 			// known from the upload request.
 			this.endReceiver = Data.EndReceiver.Deserialize(this.Version, data);
 
-			var hasDeclarationId = TupleSerialization.TupleSerialization.ParseBool(data, AbstractCase.Strings.HasDeclarationId);
+			var hasDeclarationId = TupleSerialization.ParseBool(data, AbstractCase.Strings.HasDeclarationId);
 			// The declaration id pair is present only when this flag was written as true, and
 			// likewise for the end time under IsDone.
 			if (hasDeclarationId)
 			{
-				this.DeclarationId = TupleSerialization.TupleSerialization.ParseString(data, AbstractCase.Strings.DeclarationId);
+				this.DeclarationId = TupleSerialization.ParseString(data, AbstractCase.Strings.DeclarationId);
 			}
-			this.IsDone = TupleSerialization.TupleSerialization.ParseBool(data, AbstractCase.Strings.IsDone);
+			this.IsDone = TupleSerialization.ParseBool(data, AbstractCase.Strings.IsDone);
 			if (this.IsDone)
 			{
-				this.EndTime = TupleSerialization.TupleSerialization.ParseDateTime(data, AbstractCase.Strings.EndTime);
+				this.EndTime = TupleSerialization.ParseDateTime(data, AbstractCase.Strings.EndTime);
 			}
-			this.IsError = TupleSerialization.TupleSerialization.ParseBool(data, AbstractCase.Strings.IsError);
-			this.IsSubstituted = TupleSerialization.TupleSerialization.ParseBool(data, AbstractCase.Strings.IsSubstituted);
+			this.IsError = TupleSerialization.ParseBool(data, AbstractCase.Strings.IsError);
+			this.IsSubstituted = TupleSerialization.ParseBool(data, AbstractCase.Strings.IsSubstituted);
 			this.uploadRequestSaver = Helper.DeserializeMessageSaver(folder, AbstractCase.Strings.UploadRequestFile, data, this.GetUploadRequestFactory());
 
 			// Single throws unless the upload request yields exactly one processed receiver; each
@@ -180,13 +180,13 @@ namespace Quanotra.Brirelio.Engine.Case
 		{
 			// Writing always uses the current revision and layout, so saving a case read from an
 			// older format upgrades its file.
-			yield return TupleSerialization.TupleSerialization.CreateTupleForEnum<int>(AbstractCase.Strings.Revision, AbstractCase.CurrentSerializationRevision);
-			yield return TupleSerialization.TupleSerialization.CreateTupleForEnum<CaseType>(AbstractCase.Strings.Type, this.Type);
-			yield return TupleSerialization.TupleSerialization.CreateTupleForEnum<BrirelioVersion>(AbstractCase.Strings.Version, this.Version);
-			yield return TupleSerialization.TupleSerialization.CreateTupleForDateTime(AbstractCase.Strings.StartTime, this.StartTime);
+			yield return TupleSerialization.CreateTupleForEnum<int>(AbstractCase.Strings.Revision, AbstractCase.CurrentSerializationRevision);
+			yield return TupleSerialization.CreateTupleForEnum<CaseType>(AbstractCase.Strings.Type, this.Type);
+			yield return TupleSerialization.CreateTupleForEnum<BrirelioVersion>(AbstractCase.Strings.Version, this.Version);
+			yield return TupleSerialization.CreateTupleForDateTime(AbstractCase.Strings.StartTime, this.StartTime);
 			// The state is written early; the reader relies on this position to tell newer layouts
 			// from V3 ones.
-			yield return TupleSerialization.TupleSerialization.CreateTupleForEnum<CaseState>(AbstractCase.Strings.State, this.CurrentState);
+			yield return TupleSerialization.CreateTupleForEnum<CaseState>(AbstractCase.Strings.State, this.CurrentState);
 
 			foreach (var item in this.endReceiver.GetData(this.Version))
 			{
@@ -195,21 +195,21 @@ namespace Quanotra.Brirelio.Engine.Case
 
 			// The boolean flag comes before the optional value so the reader knows whether to
 			// expect the value.
-			yield return TupleSerialization.TupleSerialization.CreateTupleForBool(AbstractCase.Strings.HasDeclarationId, this.DeclarationId != null);
+			yield return TupleSerialization.CreateTupleForBool(AbstractCase.Strings.HasDeclarationId, this.DeclarationId != null);
 			if (this.DeclarationId != null)
 			{
-				yield return TupleSerialization.TupleSerialization.CreateTupleForString(AbstractCase.Strings.DeclarationId, this.DeclarationId);
+				yield return TupleSerialization.CreateTupleForString(AbstractCase.Strings.DeclarationId, this.DeclarationId);
 			}
-			yield return TupleSerialization.TupleSerialization.CreateTupleForBool(AbstractCase.Strings.IsDone, this.IsDone);
+			yield return TupleSerialization.CreateTupleForBool(AbstractCase.Strings.IsDone, this.IsDone);
 			if (this.IsDone)
 			{
-				yield return TupleSerialization.TupleSerialization.CreateTupleForDateTime(AbstractCase.Strings.EndTime, this.EndTime.Value);
+				yield return TupleSerialization.CreateTupleForDateTime(AbstractCase.Strings.EndTime, this.EndTime.Value);
 			}
-			yield return TupleSerialization.TupleSerialization.CreateTupleForBool(AbstractCase.Strings.IsError, this.IsError);
-			yield return TupleSerialization.TupleSerialization.CreateTupleForBool(AbstractCase.Strings.IsSubstituted, this.IsSubstituted);
+			yield return TupleSerialization.CreateTupleForBool(AbstractCase.Strings.IsError, this.IsError);
+			yield return TupleSerialization.CreateTupleForBool(AbstractCase.Strings.IsSubstituted, this.IsSubstituted);
 			// Only the file name is stored; on load it is resolved against the case folder, so the
 			// folder can move.
-			yield return TupleSerialization.TupleSerialization.CreateTupleForString(AbstractCase.Strings.UploadRequestFile, this.UploadRequestSaver.File.Name);
+			yield return TupleSerialization.CreateTupleForString(AbstractCase.Strings.UploadRequestFile, this.UploadRequestSaver.File.Name);
 		}
 
 		private static FileInfo GetCaseFile(DirectoryInfo folder)
@@ -221,7 +221,7 @@ namespace Quanotra.Brirelio.Engine.Case
 		{
 			switch (caseType)
 			{
-				case CaseType.CaseTypeEndReceiverTax:
+				case CaseType.EivDeclarationCase:
 					return (engineFactory, folder, data, rev) => new EivDeclarationCase(engineFactory, folder, data, rev);
 				case CaseType.OneWayPivDeclarationCase:
 					return (engineFactory, folder, data, rev) => new OneWayPivDeclarationCase(engineFactory, folder, data, rev);
@@ -241,7 +241,7 @@ namespace Quanotra.Brirelio.Engine.Case
 			//in the elder serialization protocoll these tuples came last, so we try to read them, when the normal serialization is at end...
 			if (data.Current.Item1 == AbstractCase.Strings.State)
 			{
-				this.currentState = (int)TupleSerialization.TupleSerialization.ParseEnum<CaseState>(data, AbstractCase.Strings.State);
+				this.currentState = (int)TupleSerialization.ParseEnum<CaseState>(data, AbstractCase.Strings.State);
 			}
 		}
 
@@ -695,7 +695,7 @@ namespace Quanotra.Brirelio.Engine.Case
 			{
 				// Optional entries are stored as a "<key> exists" flag followed, only when true,
 				// by the file name under the key itself.
-				var hasFile = TupleSerialization.TupleSerialization.ParseBool(data, ExistsKey(nameKey));
+				var hasFile = TupleSerialization.ParseBool(data, ExistsKey(nameKey));
 				if (!hasFile)
 				{
 					return null;
@@ -705,7 +705,7 @@ namespace Quanotra.Brirelio.Engine.Case
 
 			public static MessageSaver<T> DeserializeOptionalMessageSaver<T>(DirectoryInfo folder, string nameKey, IEnumerator<Tuple<string, string>> data, Func<XDocument, T> factory) where T : SdService
 			{
-				var hasFile = TupleSerialization.TupleSerialization.ParseBool(data, ExistsKey(nameKey));
+				var hasFile = TupleSerialization.ParseBool(data, ExistsKey(nameKey));
 				if (!hasFile)
 				{
 					return null;
@@ -715,13 +715,13 @@ namespace Quanotra.Brirelio.Engine.Case
 
 			public static FileInfo DeserializeFileInfo(DirectoryInfo folder, string nameKey, IEnumerator<Tuple<string, string>> data)
 			{
-				var name = TupleSerialization.TupleSerialization.ParseString(data, nameKey);
+				var name = TupleSerialization.ParseString(data, nameKey);
 				return folder.GetFile(name);
 			}
 
 			public static MessageSaver<T> DeserializeMessageSaver<T>(DirectoryInfo folder, string nameKey, IEnumerator<Tuple<string, string>> data, Func<XDocument, T> factory) where T : SdService
 			{
-				var name = TupleSerialization.TupleSerialization.ParseString(data, nameKey);
+				var name = TupleSerialization.ParseString(data, nameKey);
 				var fileInfo = folder.GetFile(name);
 				return new MessageSaver<T>(fileInfo, factory);
 			}
@@ -729,20 +729,20 @@ namespace Quanotra.Brirelio.Engine.Case
 			public static IEnumerable<Tuple<string, string>> GetData(string nameKey, FileInfo fileInfo)
 			{
 				var exists = fileInfo != null;
-				yield return TupleSerialization.TupleSerialization.CreateTupleForBool(ExistsKey(nameKey), exists);
+				yield return TupleSerialization.CreateTupleForBool(ExistsKey(nameKey), exists);
 				if (exists)
 				{
-					yield return TupleSerialization.TupleSerialization.CreateTupleForString(nameKey, fileInfo.Name);
+					yield return TupleSerialization.CreateTupleForString(nameKey, fileInfo.Name);
 				}
 			}
 
 			public static IEnumerable<Tuple<string, string>> GetData<T>(string nameKey, MessageSaver<T> saver) where T : SdService
 			{
 				var exists = saver != null;
-				yield return TupleSerialization.TupleSerialization.CreateTupleForBool(ExistsKey(nameKey), exists);
+				yield return TupleSerialization.CreateTupleForBool(ExistsKey(nameKey), exists);
 				if (exists)
 				{
-					yield return TupleSerialization.TupleSerialization.CreateTupleForString(nameKey, saver.File.Name);
+					yield return TupleSerialization.CreateTupleForString(nameKey, saver.File.Name);
 				}
 			}
 
@@ -758,7 +758,7 @@ namespace Quanotra.Brirelio.Engine.Case
 				// position.
 				if (data.Current.Item1 == AbstractCase.Strings.Revision)
 				{
-					return TupleSerialization.TupleSerialization.ParseInt(data, AbstractCase.Strings.Revision);
+					return TupleSerialization.ParseInt(data, AbstractCase.Strings.Revision);
 				}
 				return null;
 			}
@@ -767,7 +767,7 @@ namespace Quanotra.Brirelio.Engine.Case
 			{
 				if (data.Current.Item1 == AbstractCase.Strings.Version)
 				{
-					return TupleSerialization.TupleSerialization.ParseEnum<BrirelioVersion>(data, AbstractCase.Strings.Version);
+					return TupleSerialization.ParseEnum<BrirelioVersion>(data, AbstractCase.Strings.Version);
 				}
 				return null;
 			}

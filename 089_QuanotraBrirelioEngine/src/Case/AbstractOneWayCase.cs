@@ -14,7 +14,7 @@ namespace Quanotra.Brirelio.Engine.Case
             // The persisted key set depends on Version. Before version 4, the "Upload response
             // file" key holds the upload status response, and there are no separate status request
             // or response entries.
-            if (Version < 4)
+            if (Version < BrirelioVersion.V4)
             {
                 this.uploadRequestSoapFile = Helper.DeserializeOptionalFileInfo(folder, Strings.UploadRequestSoapFile, data);
                 this.UploadStatusResponseSaver = Helper.DeserializeOptionalMessageSaver(folder, Strings.UploadResponseFile, data, this.GetUploadStatusResponseFactory());
@@ -78,7 +78,7 @@ namespace Quanotra.Brirelio.Engine.Case
         private IEnumerable<IEnumerable<Tuple<string, string>>> GetDataSets()
         {
             // Write order must mirror the deserializing constructor for the same Version branch.
-            if (Version < 4)
+            if (Version < BrirelioVersion.V4)
             {
                 yield return Helper.GetData(Strings.UploadRequestSoapFile, this.uploadRequestSoapFile);
                 // In versions below 4, the status response is stored under the upload response
@@ -119,7 +119,7 @@ namespace Quanotra.Brirelio.Engine.Case
         {
             // Substitution is allowed from UploadStatusReceived onwards, relying on the ordinal
             // ordering of the CaseState values.
-            return !this.IsError && !this.IsSubstituted && this.CurrentState >= CaseState.UploadStatusReceived;
+            return !this.IsError && !this.IsSubstituted && this.CurrentState >= CaseState.DataProcessing;
         }
 
         public override bool IsStateValidForFinish()
@@ -353,7 +353,7 @@ namespace Quanotra.Brirelio.Engine.Case
 
         private Model.UploadResponse UploadData(IBrirelioEngine engine, Model.UploadRequest request)
         {
-            if (Version < 4)
+            if (Version < BrirelioVersion.V4)
             {
                 // Uploading is supported only for version 4 and later; older cases can be loaded
                 // but not sent.

@@ -11,9 +11,10 @@ using Quanotra.Brirelio;
 using Quanotra.Brirelio.Engine;
 using Quanotra.Brirelio.Engine.Data;
 using Quanotra.Brirelio.Model;
-using Quanotra.Brirelio.Services.LPPAA;
 
 using Quanotra;
+using ISubstitution = Quanotra.Brirelio.Engine.Data.ISubstitution;
+using UploadRequest = Quanotra.Brirelio.Model.UploadRequest;
 
 namespace Quanotra.Brirelio.Engine.Case
 {
@@ -165,10 +166,10 @@ namespace Quanotra.Brirelio.Engine.Case
 		{
 			switch (caseType)
 			{
-				case CaseType.Eiv: return this.AddEivDeclarationCase(startTime, request as DeclareSalary, substitution);
-				case CaseType.OnePiv: return this.AddOnePivDeclarationCase(startTime, request as DeclareSalary, substitution);
-				case CaseType.TwoPivDeclaration: return this.AddTwoWayDeclarationCase(startTime, request as DeclareSalary, substitution);
-				case CaseType.TwoPivSynchronisation: return this.AddTwoWaySynchronizationCase(startTime, request as SynchronizeContract);
+				case CaseType.EivDeclarationCase: return this.AddEivDeclarationCase(startTime, request as DeclareSalary, substitution);
+				case CaseType.OneWayPivDeclarationCase: return this.AddOnePivDeclarationCase(startTime, request as DeclareSalary, substitution);
+				case CaseType.TwoWayPivDeclarationCase: return this.AddTwoWayDeclarationCase(startTime, request as DeclareSalary, substitution);
+				case CaseType.TwoWayPivSynchronizationCase: return this.AddTwoWaySynchronizationCase(startTime, request as SynchronizeContract);
 				// Unknown case types throw. A request of the wrong type for its case type reaches
 				// the creator as null.
 				default: throw new NotImplementedException();

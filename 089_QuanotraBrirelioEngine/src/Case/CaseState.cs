@@ -20,5 +20,10 @@ namespace Quanotra.Brirelio.Engine.Case
 		DataDownloaded,
 		DataIntegrated,
 		FinalState,
+		/// <summary>
+		/// The distributor could not be reached; no case sets it yet, background execution
+		/// counts it.
+		/// </summary>
+		EposServerConnectionError,
 	}
 }

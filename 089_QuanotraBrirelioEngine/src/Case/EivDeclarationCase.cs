@@ -76,7 +76,7 @@ namespace Quanotra.Brirelio.Engine.Case
         {
             get
             {
-                return CaseType.EivDeclaration;
+                return CaseType.EivDeclarationCase;
             }
         }
 

@@ -27,7 +27,7 @@ namespace Quanotra.Brirelio.Engine.Case
         {
             get
             {
-                return CaseType.OneWayPivDeclaration;
+                return CaseType.OneWayPivDeclarationCase;
             }
         }
 
@@ -48,7 +48,7 @@ namespace Quanotra.Brirelio.Engine.Case
         protected override Func<XDocument, UploadStatusResponse> GetUploadStatusResponseFactory()
         {
             return
-                Version >= SdVersion.Sd43
+                Version >= BrirelioVersion.V4
                     ? (Func<XDocument, UploadStatusResponse>)(x => new GetStatusFromDeclareSalaryResponse(x))
                     : (Func<XDocument, UploadStatusResponse>)(x => new DeclareSalarySyncResponse(x));
         }

@@ -6,6 +6,11 @@ using System.Xml.Linq;
 using Quanotra;
 using Quanotra.Brirelio.Model;
 using Quanotra.Brirelio.Engine.Data;
+using DownloadRequest = Quanotra.Brirelio.Model.DownloadRequest;
+using DownloadResponse = Quanotra.Brirelio.Model.DownloadResponse;
+using UploadRequest = Quanotra.Brirelio.Model.UploadRequest;
+using UploadResponse = Quanotra.Brirelio.Model.UploadResponse;
+using UploadStatusResponse = Quanotra.Brirelio.Model.UploadStatusResponse;
 
 
 namespace Quanotra.Brirelio.Engine.Case
@@ -24,7 +29,7 @@ namespace Quanotra.Brirelio.Engine.Case
 
         public override CaseType Type
         {
-            get { return CaseType.TwoWayPivDeclaration; }
+            get { return CaseType.TwoWayPivDeclarationCase; }
         }
 
         protected override Func<XDocument, UploadResponse> GetUploadResponseFactory()

@@ -20,7 +20,7 @@ namespace Quanotra.Brirelio.Engine.Check
 			var version = engine.Version;
 
 			// Versions below V40 get the V3 ping, all others the V4 ping.
-			if (version < BrirelioVersion.V40)
+			if (version < BrirelioVersion.V4)
 			{
 				//	V3.0 - pings do not take a DateTime parameter.
 				return new V3 (engine);

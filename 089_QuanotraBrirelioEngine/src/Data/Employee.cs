@@ -178,8 +178,8 @@ namespace Quanotra.Brirelio.Engine.Data
 			// The id is null because the model has no application id. Entry dates are always empty
 			// because only exit dates are mapped from the model.
 			return new Employee(null, social.SvAsNumber, social.AhvAvsNumber,
-					particulars.Lastname,  particulars.Firstname,  particulars.Sex,  particulars.DateOfBirth,
-					particulars.CivilStatus.Status, model.LppCodes,
+					particulars.Lastname,  particulars.Firstname,  (Sex) particulars.Sex,  particulars.DateOfBirth,
+					(CivilStatus) particulars.CivilStatus.Status, model.LppCodes,
 					Enumerable.Empty<DateTime>(), model.Work.ExitDates);
 		}
 		

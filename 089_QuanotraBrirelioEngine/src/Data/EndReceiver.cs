@@ -1,5 +1,4 @@
 using Quanotra.Brirelio.Model;
-using Quanotra.Brirelio.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -106,9 +105,9 @@ namespace Quanotra.Brirelio.Engine.Data
         /// </summary>
         public static EndReceiver FromModel(Receiver source)
         {
-            if (source is Insurance)
+            if (source is Quanotra.Brirelio.Model.Insurance)
             {
-                var i = source as Insurance;
+                var i = source as Quanotra.Brirelio.Model.Insurance;
                 return new EndReceiverInsurance(i.InstanceName, i.InstitutionId, i.ToEndReceiverInsuranceKind());
             }
             else if (source is Quanotra.Brirelio.Model.TaxAtSource)
@@ -131,7 +130,7 @@ namespace Quanotra.Brirelio.Engine.Data
         /// Resolves the receiver state to a model receiver through the company's institutions, then
         /// converts it as FromModel does.
         /// </summary>
-        public static EndReceiver FromReceiverState(IReceiverState source, UploadRequest uploadRequest)
+        public static EndReceiver FromReceiverState(IReceiverState source, Quanotra.Brirelio.Model.UploadRequest uploadRequest)
         {
             var reference = source.GetReference (uploadRequest);
             var receiver = Receiver.Create(reference, uploadRequest.SalaryDeclaration.Company.Institutions, source);
@@ -253,7 +252,7 @@ namespace Quanotra.Brirelio.Engine.Data
         {
             // Institution ids are stored only from V40 on; older data has no id tuple, so the
             // field stays null.
-            if (version >= BrirelioVersion.V40)
+            if (version >= BrirelioVersion.V4)
             {
                 this.institutionId = TupleSerialization.ParseString(data, Strings.EndReceiverId);
             }
@@ -268,7 +267,7 @@ namespace Quanotra.Brirelio.Engine.Data
         {
             // Must mirror the version check in the reading constructor, or the tuple stream goes
             // out of step.
-            if (version >= BrirelioVersion.V40)
+            if (version >= BrirelioVersion.V4)
             {
                 yield return TupleSerialization.CreateTupleForString(Strings.EndReceiverId, this.InstitutionId);
             }

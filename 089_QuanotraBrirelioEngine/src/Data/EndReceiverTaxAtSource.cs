@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Quanotra.Brirelio.Model;
-using Quanotra.Brirelio.Base;
 
 namespace Quanotra.Brirelio.Engine.Data
 {
@@ -14,7 +13,7 @@ namespace Quanotra.Brirelio.Engine.Data
 	public sealed class EndReceiverTaxAtSource
 		: EndReceiverInstitution
 	{
-		public EndReceiverTaxAtSource(Services.BrirelioVersion version, IEnumerator<Tuple<string, string>> data)
+		public EndReceiverTaxAtSource(BrirelioVersion version, IEnumerator<Tuple<string, string>> data)
 			: base (version, data)
 		{
 			// Reads the canton after the base constructor has consumed its own tuples, so the
@@ -22,14 +21,14 @@ namespace Quanotra.Brirelio.Engine.Data
 			this.canton = TupleSerialization.ParseEnum<Canton>(data, "End receiver canton");
 		}
 
-		public override IEnumerable<Tuple<string, string>> GetData(Services.BrirelioVersion version)
+		public override IEnumerable<Tuple<string, string>> GetData(BrirelioVersion version)
 		{
 			// Base tuples come first and the canton last, the same order the deserializing
 			// constructor reads them in.
 			return base.GetData(version).Concat(GetSerializationDataHelper(version));
 		}
 
-		private IEnumerable<Tuple<string, string>> GetSerializationDataHelper(Services.BrirelioVersion version)
+		private IEnumerable<Tuple<string, string>> GetSerializationDataHelper(BrirelioVersion version)
 		{
 			yield return TupleSerialization.CreateTupleForEnum("End receiver canton", this.Canton);
 		}

@@ -12,7 +12,7 @@ namespace Quanotra.Brirelio.Engine.Data
 	public class EndReceiverTaxAtSourceCollection
 		: EndReceiverCollection<EndReceiverTaxAtSource>
 	{
-		public EndReceiverTaxAtSourceCollection(Services.BrirelioVersion version, IEnumerator<Tuple<string, string>> data)
+		public EndReceiverTaxAtSourceCollection(BrirelioVersion version, IEnumerator<Tuple<string, string>> data)
 			: base (version, data)
 		{
 		}

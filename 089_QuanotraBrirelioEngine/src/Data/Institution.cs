@@ -2,10 +2,8 @@ using System;
 using System.Xml.Linq;
 using System.Linq;
 
-using Quanotra.Brirelio.Services;
 using Quanotra.Brirelio.Model;
 
-using Quanotra.Alririo;
 
 namespace Quanotra.Brirelio.Engine.Data
 {

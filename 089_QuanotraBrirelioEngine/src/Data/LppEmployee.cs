@@ -146,11 +146,11 @@ namespace Quanotra.Brirelio.Engine.Data
 			var avsInsuranceId = ins.AhvAvsNumber;
 			var lastName = source.Lastname;
 			var firstName = source.Firstname;
-			var sex = source.Sex;
+			var sex = (Sex) source.Sex;
 			// DateOfBirth must have a value; a person without one throws InvalidOperationException
 			// here.
 			var birthDay = source.DateOfBirth.Value;
-			var civilStatus = source.CivilStatus.Status;
+			var civilStatus = (CivilStatus) source.CivilStatus.Status;
 
 			return new LppEmployee
 			(

@@ -11,7 +11,7 @@ namespace Quanotra.Brirelio.Engine.Data
 		/// </summary>
 		public static ISubstitution Create(BrirelioVersion version, string requestId, string responseId = null)
 		{
-			if (version < BrirelioVersion.Version4)
+			if (version < BrirelioVersion.V4)
 			{
 				return new SubstitutionV3(requestId, responseId);
 			}

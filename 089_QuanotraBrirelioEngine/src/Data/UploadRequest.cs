@@ -67,7 +67,7 @@ namespace Quanotra.Brirelio.Engine.Data
 
 			if (value != null)
 			{
-				return Substitution.FromModel(value);
+				return Data.Substitution.FromModel(value);
 			}
 			else
 			{

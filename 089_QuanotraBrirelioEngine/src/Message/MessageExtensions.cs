@@ -1,7 +1,6 @@
 using Quanotra.Brirelio.Model;
 using System;
 using System.Xml.Linq;
-using Quanotra.Brirelio.Model.Builders;
 using System.IO;
 
 namespace Quanotra.Brirelio.Engine.Message

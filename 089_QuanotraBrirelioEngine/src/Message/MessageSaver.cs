@@ -2,7 +2,6 @@ using Quanotra.Brirelio.Model;
 using System;
 using System.IO;
 using System.Xml.Linq;
-using Quanotra.Brirelio.Model.Builders;
 
 namespace Quanotra.Brirelio.Engine.Message
 {

@@ -128,7 +128,7 @@ namespace Quanotra.Brirelio.Engine.Model
 		{
 			get
 			{
-				yield return SdTag.CompanyName;
+				yield return SdTag.HrRcName;
 			}
 		}
 

@@ -24,7 +24,7 @@ namespace Quanotra.Brirelio.Engine.Model
 			get
 			{
 				// Null when the first-name element is missing.
-				return (string)this.Element(SdTag.PersonFirstname);
+				return (string)this.Element(SdTag.Firstname);
 			}
 		}
 

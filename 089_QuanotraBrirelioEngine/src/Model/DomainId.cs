@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Quanotra.Brirelio.Engine.Model
+namespace Quanotra.Brirelio.Model
 {
 	/// <summary>
 	/// Equality and hashing use only the tag, because every accessor returns a new instance and
@@ -18,7 +18,7 @@ namespace Quanotra.Brirelio.Engine.Model
 		{
 			get
 			{
-				return new DomainId (SdTag.RoleAhvAvs);
+				return new DomainId (SdTag.AhvAvs);
 			}
 		}
 
@@ -26,7 +26,7 @@ namespace Quanotra.Brirelio.Engine.Model
 		{
 			get
 			{
-				return new DomainId (SdTag.RoleBvgLpp);
+				return new DomainId (SdTag.BvgLpp);
 			}
 		}
 
@@ -34,7 +34,7 @@ namespace Quanotra.Brirelio.Engine.Model
 		{
 			get
 			{
-				return new DomainId (SdTag.RoleFakCaf);
+				return new DomainId (SdTag.FakCaf);
 			}
 		}
 
@@ -42,7 +42,7 @@ namespace Quanotra.Brirelio.Engine.Model
 		{
 			get
 			{
-				return new DomainId (SdTag.RoleKtgAmc);
+				return new DomainId (SdTag.KtgAmc);
 			}
 		}
 
@@ -50,7 +50,7 @@ namespace Quanotra.Brirelio.Engine.Model
 		{
 			get
 			{
-				return new DomainId (SdTag.RoleUvgLaa);
+				return new DomainId (SdTag.UvgLaa);
 			}
 		}
 
@@ -58,7 +58,7 @@ namespace Quanotra.Brirelio.Engine.Model
 		{
 			get
 			{
-				return new DomainId (SdTag.RoleUvgLaaSuva);
+				return new DomainId (SdTag.UvgLaaSuva);
 			}
 		}
 
@@ -66,7 +66,7 @@ namespace Quanotra.Brirelio.Engine.Model
 		{
 			get
 			{
-				return new DomainId (SdTag.RoleUvgzLaac);
+				return new DomainId (SdTag.UvgzLaac);
 			}
 		}
 
@@ -74,7 +74,7 @@ namespace Quanotra.Brirelio.Engine.Model
 		{
 			get
 			{
-				return new DomainId (SdTag.RoleQstAipo);
+				return new DomainId (SdTag.TaxAtSource);
 			}
 		}
 
@@ -82,7 +82,7 @@ namespace Quanotra.Brirelio.Engine.Model
 		{
 			get
 			{
-				return new DomainId (SdTag.RoleTaxOffice);
+				return new DomainId (SdTag.Tax);
 			}
 		}
 
@@ -90,7 +90,7 @@ namespace Quanotra.Brirelio.Engine.Model
 		{
 			get
 			{
-				return new DomainId (SdTag.RoleStatOffice);
+				return new DomainId (SdTag.Statistic);
 			}
 		}
 

@@ -1,4 +1,4 @@
-namespace Quanotra.Brirelio.Engine.Model
+namespace Quanotra.Brirelio.Model
 {
 	using System.Text.RegularExpressions;
 

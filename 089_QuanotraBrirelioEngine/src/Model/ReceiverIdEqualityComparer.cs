@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace Quanotra.Brirelio.Engine.Model
+namespace Quanotra.Brirelio.Model
 {
 	/// <summary>
 	/// Default equality treats a missing institution as a wildcard, so it is not transitive:

@@ -25,7 +25,7 @@ namespace Quanotra.Brirelio.Engine.Model
 		{
 			get
 			{
-				yield return SdcTag.ResultNotSupported;
+				yield return SdcTag.NotSupported;
 			}
 		}
 		

@@ -38,7 +38,7 @@ namespace Quanotra.Brirelio.Engine.Model
 		{
 			get
 			{
-				yield return SdcTag.ResultProcessing;
+				yield return SdcTag.Processing;
 			}
 		}
 		

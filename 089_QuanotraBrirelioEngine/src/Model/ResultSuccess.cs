@@ -25,7 +25,7 @@ namespace Quanotra.Brirelio.Engine.Model
 		{
 			get
 			{
-				yield return SdcTag.ResultSuccess;
+				yield return SdcTag.Success;
 			}
 		}
 	}

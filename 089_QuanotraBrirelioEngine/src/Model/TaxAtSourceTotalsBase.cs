@@ -87,9 +87,9 @@ namespace Quanotra.Brirelio.Engine.Model
 		{
 			get
 			{
-				yield return SdTag.TaxAtSourceTotalsCorrectionMonth;
-				yield return SdTag.TaxAtSourceTotalsMonth;
-				yield return SdTag.TaxAtSourceTotalsPeriod;
+				yield return SdTag.CorrectionMonth;
+				yield return SdTag.TotalMonth;
+				yield return SdTag.TotalYear;
 			}
 		}
 	}

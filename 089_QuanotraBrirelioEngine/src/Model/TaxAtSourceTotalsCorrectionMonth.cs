@@ -25,7 +25,7 @@ namespace Quanotra.Brirelio.Engine.Model
 		{
 			get
 			{
-				yield return SdTag.TaxAtSourceTotalsCorrectionMonth;
+				yield return SdTag.CorrectionMonth;
 			}
 		}
 	}

@@ -25,7 +25,7 @@ namespace Quanotra.Brirelio.Engine.Model
 		{
 			get
 			{
-				yield return SdTag.TaxAtSourceTotalsMonth;
+				yield return SdTag.TotalMonth;
 			}
 		}
 	}

@@ -25,7 +25,7 @@ namespace Quanotra.Brirelio.Engine.Model
 		{
 			get
 			{
-				yield return SdTag.TaxAtSourceTotalsPeriod;
+				yield return SdTag.TotalYear;
 			}
 		}
 	}

@@ -9,6 +9,8 @@ using Quanotra.Brirelio.Engine.Data;
 using Quanotra.Brirelio.Engine;
 using Quanotra.Brirelio.Gui.UserControls;
 using Quanotra.Brirelio.Model;
+using ISubstitution = Quanotra.Brirelio.Engine.Data.ISubstitution;
+using UploadRequest = Quanotra.Brirelio.Model.UploadRequest;
 
 
 namespace Quanotra.Brirelio.Gui.Forms
@@ -98,7 +100,7 @@ namespace Quanotra.Brirelio.Gui.Forms
 		{
             // A synchronization case can never replace another one, matching NotifySubstitution,
             // which throws for that type.
-            if (this.caseType != CaseType.Synchronization)
+            if (this.caseType != CaseType.TwoWayPivSynchronizationCase)
 			{
                 var cases = this.CaseManager.GetCases();
                 var casesForSubstitution = GetCasesForSubstitution(cases).ToList();
@@ -275,11 +277,11 @@ namespace Quanotra.Brirelio.Gui.Forms
         private WaitFormOperation GetCaseCreationWaitOperation()
         {
             switch (caseType) {
-                case CaseType.Eiv:
+                case CaseType.EivDeclarationCase:
                     return WaitFormOperation.Processing;
-    			case CaseType.OneWayPiv:
-                case CaseType.TwoWayPiv:
-                case CaseType.Synchronization:
+    			case CaseType.OneWayPivDeclarationCase:
+                case CaseType.TwoWayPivDeclarationCase:
+                case CaseType.TwoWayPivSynchronizationCase:
                     return WaitFormOperation.Uploading;
                   default:
 				    throw new NotSupportedException();
@@ -308,13 +310,13 @@ namespace Quanotra.Brirelio.Gui.Forms
         {
             switch (abstractCase.Type)
             {
-                case CaseType.Eiv:
+                case CaseType.EivDeclarationCase:
                     var eivCase = (EivDeclarationCase)abstractCase;
                     eivCase.GenerateEivFile();
                     break;
-                case CaseType.OneWayPiv:
-                case CaseType.TwoWayPiv:
-                case CaseType.Synchronization:
+                case CaseType.OneWayPivDeclarationCase:
+                case CaseType.TwoWayPivDeclarationCase:
+                case CaseType.TwoWayPivSynchronizationCase:
                     var oneWayPivCase = (AbstractOneWayCase)abstractCase;
                     oneWayPivCase.UploadData();
                     break;
@@ -327,13 +329,13 @@ namespace Quanotra.Brirelio.Gui.Forms
         {
             switch (substitutedCase.Type)
             {
-                case CaseType.Eiv:
-                case CaseType.OneWayPiv:
-                case CaseType.TwoWayPiv:
+                case CaseType.EivDeclarationCase:
+                case CaseType.OneWayPivDeclarationCase:
+                case CaseType.TwoWayPivDeclarationCase:
                     substitutedCase.NotifyThatCaseHasBeenSubstituted();
                     break;
 
-                case CaseType.Synchronization:
+                case CaseType.TwoWayPivSynchronizationCase:
                     throw new InvalidOperationException();
 
                 default:

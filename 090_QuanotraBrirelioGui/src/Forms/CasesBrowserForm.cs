@@ -64,7 +64,7 @@ namespace Quanotra.Brirelio.Gui.Forms
 			{
 				var message = ErrorManager.GetLogMessage(DateTime.Now, exception);
 				useCase.WriteFailureFile(message);
-				CaseManager.MarkAsFailure(useCase, failureFileInfo: null);
+				CaseManager.MarkAsFailure(useCase, originalInputFile: null);
 				caseTableUserControl1.SetCases(CaseManager.GetCases());
 			}
 		}
@@ -72,14 +72,14 @@ namespace Quanotra.Brirelio.Gui.Forms
 		{
 			// The command bar is rebuilt only for the selected case, and only past
 			// CreatedAndValid. Links then come from the event's upload status.
-			if (useCase == this.selectedCase && e.CurrentState > CaseState.CreatedAndValid)
+			if (useCase == this.selectedCase && e.CurrentState > CaseState.InitialState)
 			{
 				UpdateCommandBar(useCase, e);
 			}
 
 			// When the window has an owner, it closes by itself once release data has been
 			// acknowledged.
-			if (e.CurrentState == CaseState.ReleaseDataAcknowledged && this.Win32Owner != null)
+			if (e.CurrentState == CaseState.DataReleased && this.Win32Owner != null)
 			{
 				this.Close();
 			}
@@ -117,7 +117,7 @@ namespace Quanotra.Brirelio.Gui.Forms
 			.CaseManager
 			.GetCases()
 			.OfType<AbstractTwoWayCase>()
-            .All(c => c.CurrentState >= CaseState.ReleaseDataAcknowledged);
+            .All(c => c.CurrentState >= CaseState.DataReleased);
 	}
 
 	private void HandleFormLoad(object sender, EventArgs e)

@@ -20,7 +20,7 @@ namespace Quanotra.Brirelio.Gui.Forms
 
 			// On Mono the buttons are brought to the front so the table layout panel does not
 			// cover them.
-			if (Quanotra.Library.Runtime.IsMono())
+			if (Quanotra.Runtime.IsMono())
 			{
 				this.buttonOk.BringToFront();
 				this.buttonTest.BringToFront();

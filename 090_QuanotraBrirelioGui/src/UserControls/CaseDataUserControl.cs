@@ -83,7 +83,7 @@ namespace Quanotra.Brirelio.Gui.UserControls
 
 	        // For versions before Svdec000401 the substitution is cast to SubstitutionV3; a
 	        // different type there would make svdec3 null and throw on the next line.
-	        if (Case.Version < Version.Svdec000401)
+	        if (Case.Version < BrirelioVersion.V4)
 	        {
 	            var svdec3 = substitution as SubstitutionV3;
 	            string requestId = svdec3.PredecessorRequestId;

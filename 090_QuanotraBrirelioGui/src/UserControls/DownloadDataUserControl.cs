@@ -11,6 +11,9 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
+using DownloadRequest = Quanotra.Brirelio.Engine.Data.DownloadRequest;
+using DownloadResponse = Quanotra.Brirelio.Engine.Data.DownloadResponse;
+using SalaryResult = Quanotra.Brirelio.Engine.Data.SalaryResult;
 
 namespace Quanotra.Brirelio.Gui.UserControls
 {

@@ -10,6 +10,7 @@ using System.Data;
 using System.Diagnostics;
 using System.Linq;
 using System.Windows.Forms;
+using UploadRequest = Quanotra.Brirelio.Engine.Data.UploadRequest;
 
 namespace Quanotra.Brirelio.Gui.UserControls
 {

@@ -36,15 +36,15 @@ namespace Quanotra.Brirelio.Program
 
 		public BrirelioMode GetMode()
 		{
-			// The mode defaults to Max when omitted.
-			return this.GetEnum(CommandLine.optionMode, BrirelioMode.Max);
+			// The mode defaults to Production when omitted.
+			return this.GetEnum<BrirelioMode>(CommandLine.optionMode, BrirelioMode.Production);
 		}
 		
 		public Language GetLanguage()
 		{
 			// The language defaults to French when omitted. Only "de" and "fr", in lowercase, are
 			// accepted.
-			return this.GetEnum(CommandLine.optionLanguage, CommandLine.languageMapping, Language.Fr);
+			return this.GetEnum(CommandLine.optionLanguage, CommandLine.languageMapping, Language.French);
 		}
 
 		public Command GetCommand()
@@ -314,8 +314,8 @@ namespace Quanotra.Brirelio.Program
 
 		static readonly Dictionary<string, Language> languageMapping = new Dictionary<string, Language>
 		{
-			{ "de", Language.De },
-			{ "fr", Language.Fr },
+			{ "de", Language.German },
+			{ "fr", Language.French },
 		};
 	}
 

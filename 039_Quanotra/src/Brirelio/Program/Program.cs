@@ -21,6 +21,8 @@ using System.Xml;
 using System.Xml.Linq;
 using System.Xml.Schema;
 using System.Xml.Serialization;
+using Quanotra.Brirelio2;
+using UploadRequest = Quanotra.Brirelio.Model.UploadRequest;
 
 namespace Quanotra.Brirelio.Program
 {
@@ -98,7 +100,7 @@ namespace Quanotra.Brirelio.Program
 			get
 			{
 				// Ownership on Winforms dialogs does not work on mono
-				return Quanotra.Library.Runtime.IsMono() ? null : this.commandLine.GetExternalOwner();
+				return Quanotra.Runtime.IsMono() ? null : this.commandLine.GetExternalOwner();
 			}
 		}
 
@@ -255,7 +257,7 @@ namespace Quanotra.Brirelio.Program
 			this.ThrowIfCancellationRequested();
 
 			XDocument xDocument = XDocument.Load(inputPath.FullName);
-			BrirelioSchemaExtensions.Validate(xDocument, BrirelioVersion.Version_4);
+			BrirelioSchemaExtensions.Validate(xDocument, BrirelioVersion.V4);
 
 			Log.Instance.Write(() => "Xml file validity checked");
 			
@@ -458,7 +460,7 @@ namespace Quanotra.Brirelio.Program
 			Log.Instance.Write(() => "End of case creation");
 		}
 		
-		private IEnumerable<Tuple<UploadRequest, CaseType>> GetValidCreationRequests(BrirelioVersion version, CaseType optionCaseType, XDocument xDocument)
+		private IEnumerable<Tuple<UploadRequest, Engine.Case.CaseType>> GetValidCreationRequests(BrirelioVersion version, CaseType optionCaseType, XDocument xDocument)
 		{
 			var requests = this.CreateAndSplitDocumentIntoRequests(version, optionCaseType, xDocument);
 
@@ -482,23 +484,23 @@ namespace Quanotra.Brirelio.Program
 				switch (optionCaseType)
 				{
 					case CaseType.EivDeclaration:
-						yield return Tuple.Create(request, CaseType.EivDeclaration);
+						yield return Tuple.Create(request, Engine.Case.CaseType.EivDeclarationCase);
 						break;
 
 					case CaseType.PivDeclaration:
 						if (twoWayCaseReceiver)
 						{
-							yield return Tuple.Create(request, CaseType.PivDeclaration);
+							yield return Tuple.Create(request, Engine.Case.CaseType.TwoWayPivDeclarationCase);
 						}
 						else
 						{
-							yield return Tuple.Create(request, CaseType.StandardDeclaration);
+							yield return Tuple.Create(request, Engine.Case.CaseType.OneWayPivDeclarationCase);
 						}
 
 						break;
 
 					case CaseType.PivSynchronization:
-						yield return Tuple.Create(request, CaseType.PivSynchronization);
+						yield return Tuple.Create(request, Engine.Case.CaseType.TwoWayPivSynchronizationCase);
 						break;
 
 					default:
@@ -531,7 +533,7 @@ namespace Quanotra.Brirelio.Program
 		/// </summary>
 		private static IEnumerable<UploadRequest> SplitDeclaration(BrirelioVersion version, XDocument xDocument)
 		{
-			if (version < BrirelioVersion.Version_4)
+			if (version < BrirelioVersion.V4)
 			{
 				return new DeclareSalarySync(xDocument, null).Split().Cast<UploadRequest>();
 			}
@@ -543,7 +545,7 @@ namespace Quanotra.Brirelio.Program
 
 		private static IEnumerable<UploadRequest> SplitSynchronization(BrirelioVersion version, XDocument xDocument)
 		{
-			if (version < BrirelioVersion.Version_4)
+			if (version < BrirelioVersion.V4)
 			{
 				return new SynchronizeContractSync(xDocument, null).Split().Cast<UploadRequest>();
 			}
@@ -604,11 +606,11 @@ namespace Quanotra.Brirelio.Program
 
 				switch (@case.Type)
 				{
-					case CaseType.PivDeclaration:
+					case Engine.Case.CaseType.TwoWayPivDeclarationCase:
 						((TwoWayPivDeclarationCase)@case).GenerateSummaryFile(manager, employees);
 						break;
 
-					case CaseType.PivSynchronization:
+					case Engine.Case.CaseType.TwoWayPivSynchronizationCase:
 						((TwoWayPivSynchronizationCase)@case).GenerateSummaryFile(manager, employees);
 						break;
 
@@ -682,7 +684,7 @@ namespace Quanotra.Brirelio.Program
 
 		private int DownloadDeclarationDataWhenPossible(BrirelioCaseManager manager)
 		{
-			var casesToDownload = from c in manager.GetCases().Where(c => c.Type == CaseType.PivDeclaration).Cast<TwoWayPivDeclarationCase>()
+			var casesToDownload = from c in manager.GetCases().Where(c => c.Type == Engine.Case.CaseType.TwoWayPivDeclarationCase).Cast<TwoWayPivDeclarationCase>()
 							where c.IsStateValidForDownload()
 							select c;
 
@@ -714,7 +716,7 @@ namespace Quanotra.Brirelio.Program
 
 		private int DownloadSynchronizationDataWhenPossible(BrirelioCaseManager manager)
 		{
-			var casesToDownload = from c in manager.GetCases().Where(c => c.Type == CaseType.PivSynchronization).Cast<TwoWayPivSynchronizationCase>()
+			var casesToDownload = from c in manager.GetCases().Where(c => c.Type == Engine.Case.CaseType.TwoWayPivSynchronizationCase).Cast<TwoWayPivSynchronizationCase>()
 									  where c.IsStateValidForDownload()
 									  select c;
 

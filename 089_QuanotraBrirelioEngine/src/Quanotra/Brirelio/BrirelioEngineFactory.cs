@@ -84,7 +84,7 @@ namespace Quanotra.Brirelio {
 
         string IRequestConfiguration.LanguageCode
         {
-            get { return this.language.GetDescription(); }
+            get { return EnumEx.GetDescription(this.language); }
         }
 
         string IRequestConfiguration.MonitoringId

@@ -253,9 +253,9 @@ namespace Quanotra.Brirelio.Net
 				}
 				catch (SignatureException exception)
 				{
-					// In non-strict mode only a failure with reason None is tolerated; any
-					// specific signature fault still throws.
-					if (strict || exception.Reason != SignatureException.Reasons.None)
+					// In non-strict mode only a missing signature is tolerated; a tampered
+					// one still throws.
+					if (strict || exception.Reason != SignatureException.Reasons.Missing)
 					{
 						throw new SecurityException ("Security problem", exception);
 					}

@@ -20,7 +20,7 @@ namespace Quanotra.Brirelio.Net
 		{
 			BrirelioWebServiceContext.contexts = new Dictionary<ContextKey, IBrirelioWebServiceContext> ();
 
-			var key = new ContextKey (BrirelioVersion.V30, BrirelioMode.Test);
+			var key = new ContextKey (BrirelioVersion.V3, BrirelioMode.Test);
 			BrirelioWebServiceContext.contexts[key] = new BrirelioWebServiceContext (
 				key,
 				Urls.V3Test,
@@ -28,7 +28,7 @@ namespace Quanotra.Brirelio.Net
 				Certificates.TestServer
 			);
 
-			key = new ContextKey (BrirelioVersion.V40, BrirelioMode.Test);
+			key = new ContextKey (BrirelioVersion.V4, BrirelioMode.Test);
 			BrirelioWebServiceContext.contexts[key] = new BrirelioWebServiceContext (
 				key,
 				Urls.V4Test,
@@ -36,7 +36,7 @@ namespace Quanotra.Brirelio.Net
 				Certificates.TestServer
 			);
 
-			key = new ContextKey (BrirelioVersion.V30, BrirelioMode.ProdTest);
+			key = new ContextKey (BrirelioVersion.V3, BrirelioMode.ProdTest);
 			BrirelioWebServiceContext.contexts[key] = new BrirelioWebServiceContext (
 				key,
 				Urls.V3ProdTest,
@@ -44,7 +44,7 @@ namespace Quanotra.Brirelio.Net
 				Certificates.V3ProdServer
 			);
 
-			key = new ContextKey (BrirelioVersion.V40, BrirelioMode.ProdTest);
+			key = new ContextKey (BrirelioVersion.V4, BrirelioMode.ProdTest);
 			BrirelioWebServiceContext.contexts[key] = new BrirelioWebServiceContext (
 				key,
 				Urls.V4ProdTest,
@@ -52,7 +52,7 @@ namespace Quanotra.Brirelio.Net
 				Certificates.V4ProdServer
 			);
 
-			key = new ContextKey (BrirelioVersion.V30, BrirelioMode.Production);
+			key = new ContextKey (BrirelioVersion.V3, BrirelioMode.Production);
 			BrirelioWebServiceContext.contexts[key] = new BrirelioWebServiceContext (
 				key,
 				Urls.V3Prod,
@@ -60,7 +60,7 @@ namespace Quanotra.Brirelio.Net
 				Certificates.V3ProdServer
 			);
 
-			key = new ContextKey (BrirelioVersion.V40, BrirelioMode.Production);
+			key = new ContextKey (BrirelioVersion.V4, BrirelioMode.Production);
 			BrirelioWebServiceContext.contexts[key] = new BrirelioWebServiceContext (
 				key,
 				Urls.V4Prod,
@@ -72,9 +72,21 @@ namespace Quanotra.Brirelio.Net
 		private BrirelioWebServiceContext(ContextKey key, string url, X509Certificate2 clientCertificate, X509Certificate2 serverCertificate)
 		{
 			this.key = key;
-			this.uri = new Uri (url);
+			this.uri = BrirelioWebServiceContext.GetDistributorUri (url);
 			this.clientCertificate = clientCertificate;
 			this.serverCertificate = serverCertificate;
+		}
+
+		/// <summary>
+		/// The setting QUANOTRA_BRIRELIO_DISTRIBUTOR (environment), e.g. "http://127.0.0.1:8455",
+		/// replaces the scheme, host and port of the distributor URLs and keeps their paths.
+		/// </summary>
+		private static Uri GetDistributorUri(string url)
+		{
+			var uri = new Uri (url);
+			var distributor = Environment.GetEnvironmentVariable ("QUANOTRA_BRIRELIO_DISTRIBUTOR");
+
+			return string.IsNullOrEmpty (distributor) ? uri : new Uri (new Uri (distributor), uri.PathAndQuery);
 		}
 
 		/// <summary>

@@ -1,0 +1,37 @@
+using System.Drawing;
+using System.Windows.Forms;
+using Quanotra.Brirelio.Gui.Resources;
+
+namespace Quanotra.Brirelio.Gui.Forms
+{
+	/// <summary>
+	/// Shows rows (employees, codes, notifications) in a read-only grid.
+	/// </summary>
+	public class DataGridViewForm : Form
+	{
+		public DataGridViewForm(object dataSource)
+		{
+			this.Controls.Add (new DataGridView
+			{
+				Dock = DockStyle.Fill,
+				ReadOnly = true,
+				AllowUserToAddRows = false,
+				AllowUserToDeleteRows = false,
+				AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.AllCells,
+				DataSource = dataSource,
+			});
+			this.Text = Texts.WindowTitle;
+			this.ClientSize = new Size (800, 400);
+			this.StartPosition = FormStartPosition.CenterParent;
+			this.ShowInTaskbar = false;
+		}
+
+		public static void Show(IWin32Window owner, object dataSource)
+		{
+			using (var form = new DataGridViewForm (dataSource))
+			{
+				form.ShowDialog (owner);
+			}
+		}
+	}
+}
