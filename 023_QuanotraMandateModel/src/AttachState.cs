@@ -9,5 +9,9 @@ namespace Quanotra.Mandate.Model
         Detached,
         Removed,
         RemoteDetached,
+        None,
+        Attaching,
+        Alone,
+        Linked,
     }
 }

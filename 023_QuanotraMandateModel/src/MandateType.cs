@@ -7,5 +7,9 @@ namespace Quanotra.Mandate.Model
     {
         Shared = 1,
         Local,
+        Child,
+        Parent,
+        PilotClient,
+        Multi,
     }
 }

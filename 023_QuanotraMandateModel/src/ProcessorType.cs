@@ -19,5 +19,9 @@ namespace Quanotra.Mandate.Model
         Crb  = 0x00000010,
 
         Crx  = 0x00000020,
+
+        CresusBackup    = 0x00000040,
+
+        PchCresusBackup = 0x00000080,
     }
 }

@@ -2,9 +2,11 @@ using Quanotra.Banking.Base;
 using Quanotra.Banking.Business.Account.Validation;
 using Quanotra.Banking.Business.AccountingPlan;
 using Quanotra.Banking.Business.Bvr;
+using Quanotra.Banking.Business.Dta;
 using Quanotra.Banking.Business.Implementation.Account.Validation;
 using Quanotra.Banking.Business.Implementation.AccountingPlan;
 using Quanotra.Banking.Business.Implementation.Bvr;
+using Quanotra.Banking.Business.Implementation.Dta;
 using Quanotra.Banking.Business.Implementation.Notification;
 using Quanotra.Banking.Business.Implementation.Payment;
 using Quanotra.Banking.Business.Implementation.Payment.Factories;
@@ -82,6 +84,8 @@ namespace Quanotra.Banking.Business.Implementation
             InterfaceProvider.Register<IStatementParser>(() => new StatementParser());
             InterfaceProvider.Register<IStatementClassifier>(() => new StatementClassifier());
             InterfaceProvider.Register<IStatementValidator>(() => new StatementValidator());
+
+            InterfaceProvider.Register<IDtaParser>(() => new DtaParser());
 
             // These shared utilities are registered last, but each lambda runs only when its
             // interface is requested, so the order of these lines does not decide construction

@@ -25,7 +25,7 @@ namespace Quanotra.Mandate.Store
             return Task.Run(() =>
             {
                 var json = JsonConvert.SerializeObject(info);
-                Quanotra.Utility.TextFile.ManageFile(settingsFilePath, new List<string> { json }, Utility.WritingType.Replace);
+                Quanotra.Utility.TextFile.ManageFile(settingsFilePath, new List<string> { json }, Utility.WritingType.Text);
             });
         }
 

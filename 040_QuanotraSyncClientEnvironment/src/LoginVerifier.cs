@@ -25,7 +25,7 @@ namespace Quanotra.Sync.Client.Environment
             if (string.IsNullOrEmpty(accountManager.GetUserName()))
             {
                 logger.Log(LogLevel.Error, "User not logged in");
-                throw new SyncException(Catalog.GetString("User not logged in"), ErrorCode.Authentication);
+                throw new SyncException(Catalog.GetString("User not logged in"), ErrorCode.Login);
             }
 
             accountManager.InitializeAccount();
@@ -47,7 +47,7 @@ namespace Quanotra.Sync.Client.Environment
             catch (System.Exception)
             {
                 logger.Log(LogLevel.Error, "Can't login on bucket server");
-                throw new SyncException(Catalog.GetString("Can't login on bucket server"), ErrorCode.Authentication);
+                throw new SyncException(Catalog.GetString("Can't login on bucket server"), ErrorCode.Login);
             }
 
             return null;

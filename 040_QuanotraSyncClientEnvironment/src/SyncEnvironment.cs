@@ -44,7 +44,7 @@ namespace Quanotra.Sync.Client.Environment
         /// mandateInfo is kept as both the configuration id and the path. InitializeConfiguration
         /// later decides which of the two is used.
         /// </summary>
-        public SyncEnvironment(string command, string mandateInfo, MandateType type = MandateType.Classic)
+        public SyncEnvironment(string command, string mandateInfo, MandateType type = MandateType.Shared)
         {
             this.command = command;
             this.configId = this.configPath = mandateInfo;
@@ -79,7 +79,7 @@ namespace Quanotra.Sync.Client.Environment
 
             switch (Sync.Common.SyncConfiguration.Current.Auth)
             {
-                case AuthType.AccountV1:
+                case AuthType.Libcreact:
                     this.accountManager = new Account.Libcreact.AccountManager();
                     break;
                 case AuthType.OAuthV1:
@@ -127,7 +127,7 @@ namespace Quanotra.Sync.Client.Environment
                     }
                     catch (System.Exception)
                     {
-                        throw new SyncException("User not logged in", ErrorCode.Authentication);
+                        throw new SyncException("User not logged in", ErrorCode.Login);
                     }
 
                     this.User = await LoginVerifier.Verify(this.uri.ToString(), SyncEnvironment.logger, this, this.accountManager);
@@ -190,7 +190,7 @@ namespace Quanotra.Sync.Client.Environment
                 }
                 else
                 {
-                    this.Type = MandateType.Classic;
+                    this.Type = MandateType.Shared;
                 }
 
                 if (command.Equals("register") && this.Configuration.Type == MandateType.Local)
@@ -230,7 +230,7 @@ namespace Quanotra.Sync.Client.Environment
             if (ConfigCatalog.Exist(id))
             {
                 logger.Log(LogLevel.Error, "Configuration already registered");
-                throw new SyncException(SyncEnvironment.Catalog.GetString("Configuration already registered"), ErrorCode.ConfigAlreadyRegistered);
+                throw new SyncException(SyncEnvironment.Catalog.GetString("Configuration already registered"), ErrorCode.AlreadyRegistered);
             }
 
             ConfigCatalog.CreateNewConfiguration(id);

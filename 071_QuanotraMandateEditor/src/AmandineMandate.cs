@@ -134,7 +134,7 @@ namespace Quanotra.Mandate.Editor
 
                 foreach (var folder in localFolders)
                 {
-                    if (folder.ProcessorType == ProcessorType.Cresus || folder.ProcessorType == ProcessorType.Declaration)
+                    if (folder.ProcessorType == ProcessorType.Cre || folder.ProcessorType == ProcessorType.Salx)
                     {
                         logs.Add(string.Format("Process Folder {0} - {1}", folder.ProcessorType, folder.Path));
                         var crFolder = Path.Combine(folder.Path, folder.FullName);
@@ -160,7 +160,7 @@ namespace Quanotra.Mandate.Editor
                         // Accounting (Cresus) folders use the .ecf exchange file, and Declaration
                         // folders use .ecs.
                         var exchange = ".ecf";
-                        if (folder.ProcessorType == ProcessorType.Declaration)
+                        if (folder.ProcessorType == ProcessorType.Salx)
                         {
                             exchange = ".ecs";
                         }
@@ -257,7 +257,7 @@ namespace Quanotra.Mandate.Editor
                         }
                     }
 
-                    if (folder.ProcessorType == ProcessorType.Salary)
+                    if (folder.ProcessorType == ProcessorType.Salx)
                     {
                         var salaryFolder = Path.Combine(folder.Path, folder.FullName);
                         logs.Add(string.Format("Process Folder {0} - {1}", folder.ProcessorType, folder.Path));
@@ -278,7 +278,7 @@ namespace Quanotra.Mandate.Editor
                         }
                     }
 
-                    if (folder.ProcessorType == ProcessorType.Simple)
+                    if (folder.ProcessorType == ProcessorType.Crx)
                     {
                         var simpleFolder = Path.Combine(folder.Path, folder.FullName);
                         logs.Add(string.Format("Process Folder {0} - {1}", folder.ProcessorType, folder.Path));

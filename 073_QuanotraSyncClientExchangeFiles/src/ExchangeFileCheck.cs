@@ -27,13 +27,13 @@ namespace Quanotra.Sync.Client.ExchangeFiles
             string ext = null;
             switch (cresusFolder.ProcessorType)
             {
-                case ProcessorType.BookKeeping:
+                case ProcessorType.Salx:
                     ext = "*.ecs";
                     break;
-                case ProcessorType.Invoice:
+                case ProcessorType.Fac:
                     ext = "*.ecf";
                     break;
-                case ProcessorType.AccountMaster:
+                case ProcessorType.Crb:
                     ext = "*.ecb";
                     break;
                 default:
@@ -89,8 +89,8 @@ namespace Quanotra.Sync.Client.ExchangeFiles
             {
                 foreach (var folder in mac.Folders)
                 {
-                    if (folder.ProcessorType == ProcessorType.Accounting ||
-                        folder.ProcessorType == ProcessorType.OperationCounter)
+                    if (folder.ProcessorType == ProcessorType.Cre ||
+                        folder.ProcessorType == ProcessorType.Mch)
                         rangesWithOverlappings.Add(folder.DateRange);
                 }
             }
@@ -101,7 +101,7 @@ namespace Quanotra.Sync.Client.ExchangeFiles
         private static NGettext.ICatalog Catalog => CatalogRepository.Default.GetCatalog<ExchangeFileCheck>(SyncConfiguration.Current.Culture);
 
         /// <summary>
-        /// Never returns true: a locked file raises a SyncException with ErrorCode.FileLock, so
+        /// Never returns true: a locked file raises a SyncException with ErrorCode.Locked, so
         /// callers must catch it rather than test the result.
         /// </summary>
         public static bool IsFileLocked(string filePath)
@@ -109,7 +109,7 @@ namespace Quanotra.Sync.Client.ExchangeFiles
             if (FileAndDirectory.IsFileLocked(filePath))
             {
                 Trace.WriteLine($"-> Sync.CommonAction(File {filePath} locked)");
-                throw new SyncException(Catalog.GetString("File {0} is beeing used - Retry later", filePath), ErrorCode.FileLock);
+                throw new SyncException(Catalog.GetString("File {0} is beeing used - Retry later", filePath), ErrorCode.Locked);
             }
 
             return false;

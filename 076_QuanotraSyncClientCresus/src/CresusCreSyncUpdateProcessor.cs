@@ -41,7 +41,7 @@ namespace Quanotra.Sync.Client.Cresus
                         // Folders of any other processor type add no entry.
                         switch (folder.ProcessorType)
                         {
-                            case ProcessorType.BACK:
+                            case ProcessorType.Fac:
                                 {
                                     string shortName;
                                     var ecx = GetEcxInfo(file, fileCode, now, info.Path, folder, mandateId, out shortName);
@@ -52,7 +52,7 @@ namespace Quanotra.Sync.Client.Cresus
                                     valueFB[ecx] = valueFB1;
                                     break;
                                 }
-                            case ProcessorType.INVOICE:
+                            case ProcessorType.Salx:
                                 {
                                     string shortName;
                                     var ecx = GetEcxInfo(file, fileCode, now, info.Path, folder, mandateId, out shortName);
@@ -60,7 +60,7 @@ namespace Quanotra.Sync.Client.Cresus
                                     valueFS[ecx] = valueFS1;
                                     break;
                                 }
-                            case ProcessorType.SIDERPHARMA:
+                            case ProcessorType.Crb:
                                 {
                                     string shortName;
                                     var ecx = GetEcxInfo(file, fileCode, now, info.Path, folder, mandateId, out shortName);
@@ -75,7 +75,7 @@ namespace Quanotra.Sync.Client.Cresus
 
             // The maps are passed as backup, salary and ledger lists, in that order; swapping them
             // would file entries under the wrong heading.
-            new EcxManager(ProcessorType.CRESUS, info.FileName, info.Path, valueFB, valueFS, valueF, null,
+            new EcxManager(ProcessorType.Cre, info.FileName, info.Path, valueFB, valueFS, valueF, null,
                 info.DateRange, 0, DateTime.Now, fileSystem).EcxFile();
         }
 
@@ -86,7 +86,7 @@ namespace Quanotra.Sync.Client.Cresus
         private EcxInfo GetEcxInfo(FileInfo file, long code, DateTime now, string crePath, FolderInfo ecxFolder, string mandateId,
             out string fileName)
         {
-            var date = CresusFileIO.LongShortUtils.ExtractDate(file.ItemName);
+            var date = LongShortUtils.ExtractDate(file.ItemName);
             bool attach = false;
             // By default the entry points into the mandate's internal exchange folder, under the
             // linked folder's id.

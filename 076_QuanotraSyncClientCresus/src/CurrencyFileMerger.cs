@@ -58,7 +58,7 @@ namespace Quanotra.Sync.Client.Cresus
 
         public async Task<Dictionary<string, string>> Synchronize(CancellationToken ct)
         {
-            var folder = config.Shared.Folders.Where(f => f.ProcessorType == ProcessorType.Cresus || f.ProcessorType == ProcessorType.PchCresus).SelectMany(f => f.Files);
+            var folder = config.Shared.Folders.Where(f => f.ProcessorType == ProcessorType.Cre || f.ProcessorType == ProcessorType.Mch).SelectMany(f => f.Files);
 
             // Nothing to merge when no ledger folder in the shared configuration holds a .tcc
             // file; an empty upload map is returned.
@@ -135,7 +135,7 @@ namespace Quanotra.Sync.Client.Cresus
 
             foreach (var currentMachine in config.Shared.Machines)
             {
-                var folderBackup = currentMachine.Folders.Where(f => f.ProcessorType == ProcessorType.Cresus || f.ProcessorType == ProcessorType.PchCresus);
+                var folderBackup = currentMachine.Folders.Where(f => f.ProcessorType == ProcessorType.Cre || f.ProcessorType == ProcessorType.Mch);
 
                 foreach (var folder in folderBackup)
                 {
@@ -283,7 +283,7 @@ namespace Quanotra.Sync.Client.Cresus
                 {
                     folderIdPath = System.IO.Path.Combine(Quanotra.Sync.Storage.InternalFolder.GetOrCreateExchangeId(folder.Path, config.Id, comptaId), tccName);
                 }
-                else if (folder.ProcessorType == ProcessorType.Cresus || folder.ProcessorType == ProcessorType.PchCresus)
+                else if (folder.ProcessorType == ProcessorType.Cre || folder.ProcessorType == ProcessorType.Mch)
                 {
                     if (folder.Id == comptaId)
                     {
@@ -320,7 +320,7 @@ namespace Quanotra.Sync.Client.Cresus
             var local = engine.Host.MachineId;
 
             FileInfo changedTcc = tcc
-                                .With(addEntries: null, removeEntries: null, currentSize: 0, modifiedName: null, crc32: crc32, status: null, eccError: null, eccCorrected: null)
+                                .With(addEntries: null, removeEntries: null, crc32: crc32, status: null)
                                 .WithLocalChanger(local);
 
             var tccList = new List<FileInfo>();
@@ -500,7 +500,7 @@ namespace Quanotra.Sync.Client.Cresus
                 }
             }
 
-            TextFile.ManageFile(newFilePath, newFile, WritingType.CreateOrOveride);
+            TextFile.ManageFile(newFilePath, newFile, WritingType.Hidden);
             return newFilePath;
         }
     }

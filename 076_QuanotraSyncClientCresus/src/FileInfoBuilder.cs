@@ -63,7 +63,7 @@ namespace Quanotra.Sync.Client.Cresus
             }
             else
             {
-                throw new Exception.SyncException(Catalog.GetString("File {0} not found", path), Exception.ErrorCode.FileNotFound);
+                throw new Exception.SyncException(Catalog.GetString("File {0} not found", path), Exception.ErrorCode.NoFile);
             }
         }
 

@@ -36,7 +36,7 @@ namespace Quanotra.Sync.Client.Cresus
             {
                 foreach (var folder in machine.Folders)
                 {
-                    if (folder.ProcessorType == ProcessorType.CRESUS || folder.ProcessorType == ProcessorType.CREBOUCLEMENT)
+                    if (folder.ProcessorType == ProcessorType.Cre || folder.ProcessorType == ProcessorType.Mch)
                     {
                         if (Directory.Exists(folder.Path))
                         {
@@ -78,7 +78,7 @@ namespace Quanotra.Sync.Client.Cresus
                 foreach (var folder in mace.Folders)
                 {
                     FolderInfo newFolder = folder;
-                    if (folder.ProcessorType != ProcessorType.CRESUS && folder.ProcessorType != ProcessorType.CREBOUCLEMENT)
+                    if (folder.ProcessorType != ProcessorType.Cre && folder.ProcessorType != ProcessorType.Mch)
                     {
                         var files = new List<FileInfo>();
                         foreach (var file in folder.Files)

@@ -227,7 +227,7 @@ namespace Quanotra.Sync.Client.Cresus
         {
             DownloadResultData settingsResult = await bucketAgent.DownloadData("settings", ct);
 
-            if (settingsResult.ResultCode != ResultCode.Error)
+            if (settingsResult.ResultCode != ResultCode.FileNotFound)
             {
                 // Normalize puts the text in Unicode form C before it is patched and deserialised.
                 var utf8JsonString = Encoding.UTF8.GetString(settingsResult.ItemData, 0, settingsResult.ItemData.Length).Normalize();
@@ -254,7 +254,7 @@ namespace Quanotra.Sync.Client.Cresus
                 DownloadResultData download = await this.bucketAgent.DownloadData("settings", ct);
 
                 byte[] settings;
-                if (download.ResultCode != ResultCode.Error)
+                if (download.ResultCode != ResultCode.FileNotFound)
                 {
                     settings = this.settingsSync.UpdateSharedInfo(download.ItemData, Host.MachineId, mandateName);
                 }
@@ -275,7 +275,7 @@ namespace Quanotra.Sync.Client.Cresus
                     break;
                 }
                 result = await this.bucketAgent.UploadData("settings", settings, download.SequenceId, ct);
-            } while (result.ResultCode == ResultCode.VersionConflict);
+            } while (result.ResultCode == ResultCode.SequenceMismatch);
         }
 
         public override string ToString()
@@ -298,7 +298,7 @@ namespace Quanotra.Sync.Client.Cresus
         {
             var lsyn = DateTime.Now;
             var oldConfig = this.settingsSync.ConfigurationInfo;
-            var newConfig = oldConfig.With(lastSynchroDate: lsyn);
+            var newConfig = oldConfig.With(lastSync: lsyn);
             this.settingsSync.UpdateConfigurationInfo(newConfig);
         }
 
@@ -334,7 +334,7 @@ namespace Quanotra.Sync.Client.Cresus
                 }
 
                 result = await this.bucketAgent.UploadData("settings", settings, download.SequenceId, ct);
-            } while (result.ResultCode == ResultCode.VersionConflict);
+            } while (result.ResultCode == ResultCode.SequenceMismatch);
         }
     }
 }

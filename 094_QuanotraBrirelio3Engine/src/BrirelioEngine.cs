@@ -114,6 +114,13 @@ namespace Quanotra.Brirelio3.Engine
         {
             get
             {
+                // Setting: points both modes at another distributor, such as a local stand-in.
+                var distributorUrl = Environment.GetEnvironmentVariable("BRIRELIO3_DISTRIBUTOR_URL");
+                if (!string.IsNullOrEmpty(distributorUrl))
+                {
+                    return new Uri(distributorUrl);
+                }
+
                 switch (this.mode)
                 {
                     case BrirelioEngineMode.Production:

@@ -240,7 +240,7 @@ namespace Quanotra.Brirelio3.Gui
 
 		static string GetTempPath()
 		{
-			if (Tools.IsMono())
+			if (!Tools.IsMono())
 			{
 				uint size = 2000;
 				StringBuilder builder = new StringBuilder((int)size);

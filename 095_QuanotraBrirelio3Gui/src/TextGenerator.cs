@@ -58,22 +58,22 @@ namespace Quanotra.Brirelio3.Gui
             var text = "";
             switch (endReceiver.Kind)
             {
-                case EndReceiverInsuranceKind.AVS:
+                case EndReceiverInsuranceKind.AHVAVS:
                     text = Resources.Texts.AVS;
                     break;
-                case EndReceiverInsuranceKind.LPP:
+                case EndReceiverInsuranceKind.BVGLPP:
                     text = Resources.Texts.LPP;
                     break;
-                case EndReceiverInsuranceKind.CAF:
+                case EndReceiverInsuranceKind.FAKCAF:
                     text = Resources.Texts.CAF;
                     break;
-                case EndReceiverInsuranceKind.AMC:
+                case EndReceiverInsuranceKind.KTGAMC:
                     text = Resources.Texts.AMC;
                     break;
-                case EndReceiverInsuranceKind.LAA:
+                case EndReceiverInsuranceKind.UVGLAA:
                     text = Resources.Texts.LAA;
                     break;
-                case EndReceiverInsuranceKind.LAAC:
+                case EndReceiverInsuranceKind.UVGZLAAC:
                     text = Resources.Texts.LAAC;
                     break;
                 default:
@@ -123,13 +123,13 @@ namespace Quanotra.Brirelio3.Gui
             var type = caseType;
             switch (type)
             {
-                case CaseType.EivDeclaration:
+                case CaseType.EivDeclarationCase:
                     return Resources.Texts.EivDeclarationCase;
-                case CaseType.OneWayPivDeclaration:
+                case CaseType.OneWayPivDeclarationCase:
                     return Resources.Texts.OneWayPivDeclarationCase;
-                case CaseType.TwoWayPivDeclaration:
+                case CaseType.TwoWayPivDeclarationCase:
                     return Resources.Texts.TwoWayPivDeclarationCase;
-                case CaseType.TwoWayPivSynchronization:
+                case CaseType.TwoWayPivSynchronizationCase:
                     return Resources.Texts.TwoWaySynchronizationCase;
                 default:
                     throw new NotImplementedException();
@@ -141,11 +141,11 @@ namespace Quanotra.Brirelio3.Gui
             var faultCode = code;
             switch (faultCode)
             {
-                case FaultCode.DataNotAccepted:
+                case FaultCode.NotAccepted:
                     return Resources.Texts.DataNotAccepted;
-                case FaultCode.DataNotPlausible:
+                case FaultCode.NotPlausible:
                     return Resources.Texts.DataNotPlausible;
-                case FaultCode.DataNotValid:
+                case FaultCode.NotValid:
                     return Resources.Texts.DataNotValid;
                 default:
                     throw new NotImplementedException();
@@ -157,13 +157,13 @@ namespace Quanotra.Brirelio3.Gui
             var mutationKind = mutation;
             switch (mutationKind)
             {
-                case LppMutationKind.AutomaticPossible:
+                case LppMutationKind.AutomaticMutationPossibleFrom:
                     return Resources.Texts.AutomaticMutationPossible;
-                case LppMutationKind.AutomaticProcessed:
+                case LppMutationKind.AutomaticMutationProcessedFrom:
                     return Resources.Texts.AutomaticMutationProcessed;
-                case LppMutationKind.Manual:
+                case LppMutationKind.ManualMutationRequiredFrom:
                     return Resources.Texts.ManualMutationRequired;
-                case LppMutationKind.Transcription:
+                case LppMutationKind.MappingFrom:
                     return Resources.Texts.Transcription;
                 default:
                     throw new NotImplementedException();
@@ -175,9 +175,9 @@ namespace Quanotra.Brirelio3.Gui
             var contributionKind = kind;
             switch (contributionKind)
             {
-                case LppInvalidContributionKind.CodeMissing:
+                case LppInvalidContributionKind.LppCodeMissing:
                     return Resources.Texts.CodeMissing;
-                case LppInvalidContributionKind.CodeUnknown:
+                case LppInvalidContributionKind.LppCodeUnknown:
                     return Resources.Texts.CodeUnknown;
                 case LppInvalidContributionKind.NoContributionsAvailable:
                     return Resources.Texts.NoContributionsAvailable;
@@ -207,9 +207,9 @@ namespace Quanotra.Brirelio3.Gui
                     return Resources.Texts.Separated;
                 case CivilStatus.Single:
                     return Resources.Texts.Single;
-                case CivilStatus.Unkown:
+                case CivilStatus.Unknown:
                     return Resources.Texts.Unknown;
-                case CivilStatus.Windowed:
+                case CivilStatus.Widowed:
                     return Resources.Texts.Windowed;
                 default:
                     throw new NotImplementedException();
@@ -221,9 +221,9 @@ namespace Quanotra.Brirelio3.Gui
             var s = sex;
             switch (s)
             {
-                case Sex.Female:
+                case Sex.F:
                     return Resources.Texts.Female;
-                case Sex.Male:
+                case Sex.M:
                     return Resources.Texts.Male;
                 default:
                     throw new NotImplementedException();
@@ -234,11 +234,11 @@ namespace Quanotra.Brirelio3.Gui
             var cat = category;
             switch (cat)
             {
-                case LppEmployeeCategory.EmployeeIdentified:
+                case LppEmployeeCategory.Identified:
                     return Resources.Texts.EmployeeIdentified;
-                case LppEmployeeCategory.EmployeeMissing:
+                case LppEmployeeCategory.Missing:
                     return Resources.Texts.EmployeeMissing;
-                case LppEmployeeCategory.EmployeeUnknown:
+                case LppEmployeeCategory.Unknown:
                     return Resources.Texts.EmployeeUnknown;
                 default:
                     throw new NotImplementedException();
@@ -253,11 +253,11 @@ namespace Quanotra.Brirelio3.Gui
         {
             switch (brirelioCase.Type)
             {
-                case CaseType.EivDeclaration:
+                case CaseType.EivDeclarationCase:
                     return Resources.Texts.BrirelioRequestId;
-                case CaseType.OneWayPivDeclaration:
-                case CaseType.TwoWayPivDeclaration:
-                case CaseType.TwoWayPivSynchronization:
+                case CaseType.OneWayPivDeclarationCase:
+                case CaseType.TwoWayPivDeclarationCase:
+                case CaseType.TwoWayPivSynchronizationCase:
                     return Resources.Texts.BrirelioDeclarationId;
                 default:
                     throw new NotImplementedException();
@@ -278,13 +278,13 @@ namespace Quanotra.Brirelio3.Gui
                 {
                     // Each case type has its own State enum, so the cast picks the overload that
                     // can read that enum. Type must match the concrete class here as well.
-                    case CaseType.EivDeclaration:
+                    case CaseType.EivDeclarationCase:
                         return ((EivDeclarationCase) brirelioCase).GetStateText();
-                    case CaseType.OneWayPivDeclaration:
+                    case CaseType.OneWayPivDeclarationCase:
                         return ((OneWayPivDeclarationCase) brirelioCase).GetStateText();
-                    case CaseType.TwoWayPivDeclaration:
+                    case CaseType.TwoWayPivDeclarationCase:
                         return ((TwoWayPivDeclarationCase) brirelioCase).GetStateText();
-                    case CaseType.TwoWayPivSynchronization:
+                    case CaseType.TwoWayPivSynchronizationCase:
                         return ((TwoWayPivSynchronizationCase) brirelioCase).GetStateText();
                     default:
                         throw new NotImplementedException();
@@ -308,13 +308,13 @@ namespace Quanotra.Brirelio3.Gui
                 {
                     // SendingData has no text and throws, so callers must not ask for state text
                     // while sending is in progress.
-                    case EivDeclarationCase.State.SendingData:
+                    case EivDeclarationCase.State.InitialState:
                         throw new NotImplementedException();
-                    case EivDeclarationCase.State.DataSent:
+                    case EivDeclarationCase.State.EivFileGenerated:
                         return Resources.Texts.EIVFileGenerated;
                     // For an EIV declaration, being integrated already counts as ended; there is
                     // no separate Ended state.
-                    case EivDeclarationCase.State.DataIntegrated:
+                    case EivDeclarationCase.State.FinalState:
                         return Resources.Texts.Ended;
                     default:
                         throw new NotImplementedException();
@@ -330,15 +330,15 @@ namespace Quanotra.Brirelio3.Gui
             {
                 switch (brirelioCase.CurrentState)
                 {
-                    case OneWayPivDeclarationCase.State.SendingData:
+                    case OneWayPivDeclarationCase.State.InitialState:
                         throw new NotImplementedException();
-                    case OneWayPivDeclarationCase.State.DataSent:
+                    case OneWayPivDeclarationCase.State.DataUploaded:
                         return Resources.Texts.DataSent;
                     case OneWayPivDeclarationCase.State.DataReleased:
                         return Resources.Texts.DataReleased;
                     // A one-way declaration also treats integration as its final state and shows
                     // the ended text.
-                    case OneWayPivDeclarationCase.State.DataIntegrated:
+                    case OneWayPivDeclarationCase.State.FinalState:
                         return Resources.Texts.Ended;
                     default:
                         throw new NotImplementedException();
@@ -354,9 +354,9 @@ namespace Quanotra.Brirelio3.Gui
             {
                 switch (brirelioCase.CurrentState)
                 {
-                    case TwoWayPivDeclarationCase.State.SendingData:
+                    case TwoWayPivDeclarationCase.State.InitialState:
                         throw new NotImplementedException();
-                    case TwoWayPivDeclarationCase.State.DataSent:
+                    case TwoWayPivDeclarationCase.State.DataUploaded:
                         return Resources.Texts.DataSent;
                     case TwoWayPivDeclarationCase.State.DataReleased:
                         return Resources.Texts.DataReleased;
@@ -366,7 +366,7 @@ namespace Quanotra.Brirelio3.Gui
                     // different texts.
                     case TwoWayPivDeclarationCase.State.DataIntegrated:
                         return Resources.Texts.DataIntegrated;
-                    case TwoWayPivDeclarationCase.State.Ended:
+                    case TwoWayPivDeclarationCase.State.FinalState:
                         return Resources.Texts.Ended;
                     default:
                         throw new NotImplementedException();
@@ -382,9 +382,9 @@ namespace Quanotra.Brirelio3.Gui
         {
             switch (brirelioCase.CurrentState)
             {
-                case TwoWayPivSynchronizationCase.State.SendingData:
+                case TwoWayPivSynchronizationCase.State.InitialState:
                     throw new NotImplementedException();
-                case TwoWayPivSynchronizationCase.State.DataSent:
+                case TwoWayPivSynchronizationCase.State.DataUploaded:
                     return Resources.Texts.DataSent;
                 case TwoWayPivSynchronizationCase.State.DataReleased:
                     return Resources.Texts.DataReleased;
@@ -392,7 +392,7 @@ namespace Quanotra.Brirelio3.Gui
                     return Resources.Texts.DataDownloaded;
                 case TwoWayPivSynchronizationCase.State.DataIntegrated:
                     return Resources.Texts.DataIntegrated;
-                case TwoWayPivSynchronizationCase.State.Ended:
+                case TwoWayPivSynchronizationCase.State.FinalState:
                     return Resources.Texts.Ended;
                 default:
                     throw new NotImplementedException();

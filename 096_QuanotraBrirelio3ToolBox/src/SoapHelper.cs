@@ -5,12 +5,13 @@ using System.IO;
 using System;
 using System.Security.Cryptography;
 using System.Linq;
+using Quanotra.Security;
 
 namespace Quanotra.Brirelio3.ToolBox
 {
 	public static class SoapHelper
 	{
-		public static bool IsSoap(string message)
+		public static bool IsSoap(this string message)
 		{
 			if (message == null)
 			{
@@ -38,7 +39,7 @@ namespace Quanotra.Brirelio3.ToolBox
 		/// If the message contains a soap fault, this method throws the corresponding exception.
 		/// </summary>
 		/// <param name="xmlMessage"></param>
-		public static void ThrowIfSoapFault(XmlDocument xmlMessage)
+		public static void ThrowIfSoapFault(this XmlDocument xmlMessage)
 		{
 			var xmlNamespaceManager = CreateXmlNamespaceManager(xmlMessage);
 			var xPath = "/" + XmlPrefix.SoapEnvelope + ":Fault";
@@ -69,7 +70,7 @@ namespace Quanotra.Brirelio3.ToolBox
 		/// </summary>
 		/// <param name="xmlMessage"></param>
 		/// <returns></returns>
-		public static void AddSoapHeaderAndBody(XmlDocument xmlMessage)
+		public static void AddSoapHeaderAndBody(this XmlDocument xmlMessage)
 		{
 			var envelope = xmlMessage.CreateElement(XmlPrefix.SoapEnvelope, "Envelope", XmlNamespace.SoapEnvelope);
 			var header = xmlMessage.CreateElement(XmlPrefix.SoapEnvelope, "Header", XmlNamespace.SoapEnvelope);
@@ -89,7 +90,7 @@ namespace Quanotra.Brirelio3.ToolBox
 		/// </summary>
 		/// <param name="xmlMessage"></param>
 		/// <returns></returns>
-		public static void RemoveSoapHeaderAndBody(XmlDocument xmlMessage)
+		public static void RemoveSoapHeaderAndBody(this XmlDocument xmlMessage)
 		{
 			var xmlNamespaceManager = CreateXmlNamespaceManager(xmlMessage);
 			var body = GetBodyNode(xmlMessage, xmlNamespaceManager);
@@ -98,7 +99,7 @@ namespace Quanotra.Brirelio3.ToolBox
 			xmlMessage.AppendChild(request);
 		}
 
-		public static void Encrypt(XmlDocument xmlMessage, X509Certificate2 certificate)
+		public static void Encrypt(this XmlDocument xmlMessage, X509Certificate2 certificate)
 		{
 			var xmlNamespaceManager = CreateXmlNamespaceManager(xmlMessage);
 
@@ -200,7 +201,7 @@ namespace Quanotra.Brirelio3.ToolBox
 			return Convert.ToBase64String(rawKeyId, startIndex, length);
 		}
 
-		public static void Decrypt(XmlDocument xmlMessage, X509Certificate2 certificate)
+		public static void Decrypt(this XmlDocument xmlMessage, X509Certificate2 certificate)
 		{
 			var xmlNamespaceManager = CreateXmlNamespaceManager(xmlMessage);
 
@@ -387,7 +388,7 @@ namespace Quanotra.Brirelio3.ToolBox
 		}
 
 
-		public static void CheckSignature(XmlDocument xmlMessage, X509Certificate2 certificate)
+		public static void CheckSignature(this XmlDocument xmlMessage, X509Certificate2 certificate)
 		{
 			var xmlNamespaceManager = CreateXmlNamespaceManager(xmlMessage);
 			var xmlElement = GetSecurityNode(xmlMessage, xmlNamespaceManager);

@@ -85,7 +85,7 @@ namespace BucketServer
 				{
 					foreach (var part in parts)
 					{
-						store.Put(bucket, prefix + "-" + part.Name, prefix, part.Data);
+						store.Put(bucket, part.Name, prefix, part.Data);
 					}
 					return Results.Json(bucket);
 				});
@@ -100,7 +100,7 @@ namespace BucketServer
 						&& x.Value.Seq > after && (before <= 0 || x.Value.Seq < before) && x.Value.Seq != without))
 					{
 						var part = new ByteArrayContent(File.ReadAllBytes(store.DataPath(id, key)));
-						part.Headers.Add("x-item-name", key.Substring(item.Prefix.Length + 1));
+						part.Headers.Add("x-item-name", key);
 						part.Headers.Add("x-item-prefix", item.Prefix);
 						content.Add(part);
 					}

@@ -107,7 +107,7 @@ namespace Quanotra.Mandate.Model.Structure
 
             Trace.WriteLine(message + ", path=" + path);
 
-            TextFile.ManageFile(path, new List<string>() { content }, WritingType.Write);
+            TextFile.ManageFile(path, new List<string>() { content }, WritingType.Text);
         }
 
         /// <summary>

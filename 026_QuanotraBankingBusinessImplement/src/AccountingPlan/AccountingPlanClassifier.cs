@@ -42,9 +42,9 @@ namespace Quanotra.Banking.Business.Implementation.AccountingPlan
             // Archives are expanded first, so every contained file is classified on its own.
             foreach (var file in files.SelectMany(f => f.UnarchiveSafe()))
             {
-                if (file.IsOfType(FileFormats.AccountingPlanTemplate))
+                if (file.IsOfType(FileFormats.Crp))
                 {
-                    businessFiles.Add(new BusinessFile(file, FileFormats.AccountingPlanTemplate));
+                    businessFiles.Add(new BusinessFile(file, FileFormats.Crp));
                 }
                 else
                 {
@@ -55,8 +55,8 @@ namespace Quanotra.Banking.Business.Implementation.AccountingPlan
 
             return new FileClassification
             (
-                clientFiles: businessFiles,
-                ignoredFiles: ignoredFiles
+                supportedBusinessFiles: businessFiles,
+                unsupportedFiles: ignoredFiles
             );
         }
     }

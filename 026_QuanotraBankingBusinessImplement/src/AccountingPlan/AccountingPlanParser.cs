@@ -37,7 +37,7 @@ namespace Quanotra.Banking.Business.Implementation.AccountingPlan
             // for the whole batch.
             try
             {
-                var fileClientFiles = files.OfFormat(FileFormats.AccountingPlanTemplate);
+                var fileClientFiles = files.OfFormat(FileFormats.Crp);
 
                 var parser = new PlanParser();
 

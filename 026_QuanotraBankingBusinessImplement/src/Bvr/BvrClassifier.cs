@@ -37,26 +37,26 @@ namespace Quanotra.Banking.Business.Implementation.Bvr
             {
                 // The v2 schema is tried before v4; a file counts as v4 only when it does not
                 // deserialise as v2.
-                if (file.IsOfType(FileFormats.camt054v2) && XmlExtensions.CanDeserializeXmlFile<Document>(XmlSerializers.Instance.Camt054v2, file))
+                if (file.IsOfType(FileFormats.Camt054) && XmlExtensions.CanDeserializeXmlFile<Document>(XmlSerializers.Instance.Camt054v2, file))
                 {
-                    supported.Add(new BusinessFile(file, FileFormats.camt054v2, "2"));
+                    supported.Add(new BusinessFile(file, FileFormats.Camt054, "2"));
                 }
-                else if (file.IsOfType(FileFormats.camt054v2) && XmlExtensions.CanDeserializeXmlFile<Resources.Camt054.V4.Document>(XmlSerializers.Instance.Camt054v4, file))
+                else if (file.IsOfType(FileFormats.Camt054) && XmlExtensions.CanDeserializeXmlFile<Resources.Camt054.V4.Document>(XmlSerializers.Instance.Camt054v4, file))
                 {
-                    // v4 files keep the camt054v2 format and are told apart only by Version "4",
+                    // v4 files keep the Camt054 format and are told apart only by Version "4",
                     // so readers must branch on Version.
-                    supported.Add(new BusinessFile(file, FileFormats.camt054v2, "4"));
+                    supported.Add(new BusinessFile(file, FileFormats.Camt054, "4"));
                 }
-                else if (file.IsOfType(FileFormats.camt053) && XmlExtensions.CanDeserializeXmlFile<Resources.Camt053.V4.Document>(XmlSerializers.Instance.Camt053v4, file))
+                else if (file.IsOfType(FileFormats.Camt053) && XmlExtensions.CanDeserializeXmlFile<Resources.Camt053.V4.Document>(XmlSerializers.Instance.Camt053v4, file))
                 {
-                    supported.Add(new BusinessFile(file, FileFormats.camt053, "4"));
+                    supported.Add(new BusinessFile(file, FileFormats.Camt053, "4"));
                 }
-                else if (file.IsOfType(FileFormats.ctl))
+                else if (file.IsOfType(FileFormats.V11))
                 {
-                    // ctl files are accepted by their type alone, without any content check.
-                    supported.Add(new BusinessFile(file, FileFormats.ctl));
+                    // V11 files are accepted by their type alone, without any content check.
+                    supported.Add(new BusinessFile(file, FileFormats.V11));
                 }
-                else if (!file.IsOfType(FileFormats.zip))
+                else if (!file.IsOfType(FileFormats.Zip))
                 {
                     unsupported.Add(file.FileName);
                 }

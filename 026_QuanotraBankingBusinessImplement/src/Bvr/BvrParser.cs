@@ -35,10 +35,10 @@ namespace Quanotra.Banking.Business.Implementation.Bvr
                 // sub-parser's own ignored files, so one bad file never stops the others.
                 var ignoredFiles = new List<IParsingFileError>();
 
-                // Text files with version "2" are read as camt.054 v2; files that fail to
+                // Camt054 files with version "2" are read as camt.054 v2; files that fail to
                 // deserialize are logged, listed as ignored and dropped from the batch.
                 var camt054V2 = files
-                    .OfFormat(FileFormats.Text, "2")
+                    .OfFormat(FileFormats.Camt054, "2")
                     .Select(file =>
                     {
                         try
@@ -47,7 +47,7 @@ namespace Quanotra.Banking.Business.Implementation.Bvr
                         }
                         catch (Exception e)
                         {
-                            ignoredFiles.Add(new ParsingFileError(file.FileName, nameof(Business.Utils.ParsingError.Parse), false));
+                            ignoredFiles.Add(new ParsingFileError(file.FileName, nameof(Business.Utils.ParsingError.Invalid), false));
                             InterfaceProvider.Provide<ILogger>().WriteLine(config, "Business::Bvr - File {0} does not have a valid camt.54 (v2) format and is ignored", file.FileName);
                             InterfaceProvider.Provide<ILogger>().WriteLine(config, e, 0);
 
@@ -59,7 +59,7 @@ namespace Quanotra.Banking.Business.Implementation.Bvr
 
                 // Same handling as above for camt.054 v4 text files.
                 var camt054V4 = files
-                    .OfFormat(FileFormats.Text, "4")
+                    .OfFormat(FileFormats.Camt054, "4")
                     .Select(file =>
                     {
                         try
@@ -68,7 +68,7 @@ namespace Quanotra.Banking.Business.Implementation.Bvr
                         }
                         catch (Exception e)
                         {
-                            ignoredFiles.Add(new ParsingFileError(file.FileName, nameof(Business.Utils.ParsingError.Parse), false));
+                            ignoredFiles.Add(new ParsingFileError(file.FileName, nameof(Business.Utils.ParsingError.Invalid), false));
                             InterfaceProvider.Provide<ILogger>().WriteLine(config, "Business::Bvr - File {0} does not have a valid camt.54 (v4) format and is ignored", file.FileName);
                             InterfaceProvider.Provide<ILogger>().WriteLine(config, e, 0);
 
@@ -90,7 +90,7 @@ namespace Quanotra.Banking.Business.Implementation.Bvr
                         }
                         catch (Exception e)
                         {
-                            ignoredFiles.Add(new ParsingFileError(file.FileName, nameof(Business.Utils.ParsingError.Parse), false));
+                            ignoredFiles.Add(new ParsingFileError(file.FileName, nameof(Business.Utils.ParsingError.Invalid), false));
                             InterfaceProvider.Provide<ILogger>().WriteLine(config, "Business::Bvr - File {0} does not have a valid camt.53 (v4) format and is ignored", file.FileName);
                             InterfaceProvider.Provide<ILogger>().WriteLine(config, e, 0);
 
@@ -102,7 +102,7 @@ namespace Quanotra.Banking.Business.Implementation.Bvr
 
                 // Fixed-format records are read by their own parser with no XML step, so only that
                 // parser reports their failures.
-                var v11Files = files.OfFormat(FileFormats.Epas, null);
+                var v11Files = files.OfFormat(FileFormats.V11, null);
 
                 // Progress for this group is scaled from 0 to 0.25; for example, a sub-progress of
                 // 0.5 is reported as 0.125.
@@ -135,7 +135,7 @@ namespace Quanotra.Banking.Business.Implementation.Bvr
         {
             // ToList forces the renaming to run now, so progress is reported during this call.
             return classification
-                .OfFormat(FileFormats.Image, null)
+                .OfFormat(FileFormats.Tiff, null)
                 .Progress(onProgression, image => RenameBvImage(config, image))
                 .ToList();
         }

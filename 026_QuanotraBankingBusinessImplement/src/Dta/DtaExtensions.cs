@@ -250,7 +250,7 @@ namespace Quanotra.Banking.Business.Implementation.Dta
             var provider = InterfaceProvider.Provide<IFinancialInstitutionFactory>();
             // The debtor bank is always identified by the 7-character clearing number taken from
             // record 01.
-            return provider.CreateFromBankCode(BankCodeTypes.ClearingNumber.ToString(), lines.Line(1).Field(31, 7));
+            return provider.CreateFromBankCode(BankCodeTypes.CHBCC.ToString(), lines.Line(1).Field(31, 7));
         }
 
         private static IFinancialInstitution ExtractCreditorFinancialInstitution(this IEnumerable<string> lines)
@@ -265,7 +265,7 @@ namespace Quanotra.Banking.Business.Implementation.Dta
                     var clearingNumber = lines.Line(1).Field(8, 12);
                     // Field returns null for a blank value, so a missing clearing number also
                     // passes a null bank code type.
-                    var bankCodeType = clearingNumber == null ? null : BankCodeTypes.ClearingNumber.ToString();
+                    var bankCodeType = clearingNumber == null ? null : BankCodeTypes.CHBCC.ToString();
                     return provider.CreateFromBankCode(bankCodeType, clearingNumber);
                 case "830":
                     // Reuses the variable to hold the creditor bank option letter. A means a BIC
@@ -310,7 +310,7 @@ namespace Quanotra.Banking.Business.Implementation.Dta
             var addressProvider = InterfaceProvider.Provide<IAddressFactory>();
             var name = line.Field(0, lineWidth);
             var unstructured = line.Substring(lineWidth).ExtractUnstructured(linesNumber - 1, lineWidth);
-            var address = addressProvider.CreateUnstructured(unstructured);
+            var address = addressProvider.CreateUnstructured(unstructured, null);
             return Tuple.Create(name, address);
         }
 

@@ -55,7 +55,7 @@ namespace Quanotra.Banking.Business.Implementation.Dta
             // payments.
             if (ibans.Count() > 1)
             {
-                throw new DtaException("Dta lines contain different ibans", DtaException.Errors.CannotDetermineDebitAccount);
+                throw new DtaException("Dta lines contain different ibans", DtaException.Errors.IbansMissmatch);
             }
             // Single throws when no payment groups exist, because the list of IBANs is then empty.
             var iban = ibans.Single();
@@ -77,23 +77,30 @@ namespace Quanotra.Banking.Business.Implementation.Dta
             var atomicPayment = atomicPaymentProvider.Create
                 (
                     id,
-                    debtorIban: "",
+                    customIdentification: null,
+                    type: null,
+                    ibanAccountId: Guid.Empty,
+                    isSalary: false,
                     creditor: creditor,
                     amount: amount,
                     currency: currency,
                     remittanceInformation: remittanceInformation,
-                    requestedDate: requestedDate,
-                    endToEndReference: null,
+                    requestedExecutionDate: requestedDate,
+                    localInstrument: null,
                     chargeBearer: chargeBearer,
-                    purpose: null,
-                    instructionForCreditorAgent: null,
-                    reason: reason
+                    serviceLevel: null,
+                    paymentMethod: null,
+                    reason: reason,
+                    additionalPayload: null,
+                    accountingAccount: null,
+                    customAccountingAccount: null,
+                    dynamicFields: null
                 );
             // Only an IBAN debtor account is accepted. A plain account number, or a missing one,
             // rejects the payment.
             if (debtor.Account?.Iban == null)
             {
-                throw new DtaException("Dta line does not contain an Iban", DtaException.Errors.MissingDebitIban);
+                throw new DtaException("Dta line does not contain an Iban", DtaException.Errors.MissingIban);
             }
             return Tuple.Create(debtor.Account.Iban, atomicPayment);
         }

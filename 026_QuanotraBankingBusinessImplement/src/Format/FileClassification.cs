@@ -23,9 +23,9 @@ namespace Quanotra.Banking.Business.Implementation.Format
         public FileClassification(IEnumerable<BusinessFile> supportedBusinessFiles, IEnumerable<string> unsupportedFiles, IEnumerable<IPaymentFileDefinition> definitions = null)
         {
             this.SupportedBusinessFiles = supportedBusinessFiles;
-            // Every unsupported file is reported as SchemaFailed with the non-blocking flag. The
+            // Every unsupported file is reported as Unsupported with the non-blocking flag. The
             // Select is lazy, so each enumeration creates new error objects.
-            this.UnsupportedFiles = unsupportedFiles.Select(fileName => new ParsingFileError(fileName, ParsingError.SchemaFailed.ToString(), false));
+            this.UnsupportedFiles = unsupportedFiles.Select(fileName => new ParsingFileError(fileName, ParsingError.Unsupported.ToString(), false));
             this.Definitions = definitions;
             // Garder pour la compatibilité
             this.SupportedFiles = this.SupportedBusinessFiles.Select(file => file.File).ToList();

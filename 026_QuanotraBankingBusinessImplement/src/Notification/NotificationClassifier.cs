@@ -31,34 +31,34 @@ namespace Quanotra.Banking.Business.Implementation.Notification
             // Archives are expanded first, so a single input can yield several classified files.
             foreach (var file in files.SelectMany(f => f.UnarchiveSafe()))
             {
-                if (file.IsOfType(FileFormats.Xml) || file.IsOfType(FileFormats.XmlPost) || file.IsOfType(FileFormats.XmlBank))
+                if (file.IsOfType(FileFormats.Camt054) || file.IsOfType(FileFormats.Camt053) || file.IsOfType(FileFormats.Camt052))
                 {
                     // Serializers are tried in a fixed order and the first match wins; camt.54 v4
                     // is tested before v2, so a file both accept becomes v4. Reordering changes
                     // the result.
                     if (XmlSerializers.Instance.Camt054v4.CanDeserializeXmlFile(file))
                     {
-                        businessFiles.Add(new BusinessFile(file, FileFormats.Xml, "4"));
+                        businessFiles.Add(new BusinessFile(file, FileFormats.Camt054, "4"));
                     }
                     else
                     {
                         if (XmlSerializers.Instance.Camt054v2.CanDeserializeXmlFile(file))
                         {
-                            businessFiles.Add(new BusinessFile(file, FileFormats.Xml, "2"));
+                            businessFiles.Add(new BusinessFile(file, FileFormats.Camt054, "2"));
                         }
                         else
                         {
                             if (XmlSerializers.Instance.Camt053v4.CanDeserializeXmlFile(file))
                             {
-                                // The format tag is reused as a marker: XmlPost means camt.53 and
-                                // XmlBank means camt.52, whatever the file's own extension said.
-                                businessFiles.Add(new BusinessFile(file, FileFormats.XmlPost, "4"));
+                                // The format tag follows the content: Camt053 for camt.53 and Camt052
+                                // for camt.52, whatever the file's own extension said.
+                                businessFiles.Add(new BusinessFile(file, FileFormats.Camt053, "4"));
                             }
                             else
                             {
                                 if (XmlSerializers.Instance.Camt052v4.CanDeserializeXmlFile(file))
                                 {
-                                    businessFiles.Add(new BusinessFile(file, FileFormats.XmlBank, "4"));
+                                    businessFiles.Add(new BusinessFile(file, FileFormats.Camt052, "4"));
                                 }
                                 else
                                 {

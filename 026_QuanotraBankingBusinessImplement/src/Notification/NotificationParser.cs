@@ -33,11 +33,11 @@ namespace Quanotra.Banking.Business.Implementation.Notification
             {
                 var ignoredFiles = new List<IParsingFileError>();
 
-                // A file that fails here is logged, recorded as ignored with InvalidFormat and
+                // A file that fails here is logged, recorded as ignored with Invalid and
                 // dropped, so one bad file does not stop the rest. ToList forces this now, before
                 // ignoredFiles is read further down.
                 var camt054v4 = files
-                    .OfFormat(FileFormats.Xml, "4")
+                    .OfFormat(FileFormats.Camt054, "4")
                     .Select(file =>
                     {
                         try
@@ -46,7 +46,7 @@ namespace Quanotra.Banking.Business.Implementation.Notification
                         }
                         catch (Exception e)
                         {
-                            ignoredFiles.Add(new ParsingFileError(file.FileName, ParsingError.InvalidFormat.ToString(), false));
+                            ignoredFiles.Add(new ParsingFileError(file.FileName, ParsingError.Invalid.ToString(), false));
                             InterfaceProvider.Provide<Quanotra.Banking.Storage.Log.ILogger>().WriteLine(config, "Business::Notification - File {0} does not have a valid camt.54 (v4) format and is ignored", file.FileName);
                             InterfaceProvider.Provide<Quanotra.Banking.Storage.Log.ILogger>().WriteLine(config, e, SeverityLevel.Error);
 
@@ -57,7 +57,7 @@ namespace Quanotra.Banking.Business.Implementation.Notification
                     .ToList();
 
                 var camt054v2 = files
-                    .OfFormat(FileFormats.Xml, "2")
+                    .OfFormat(FileFormats.Camt054, "2")
                     .Select(file =>
                     {
                         try
@@ -66,7 +66,7 @@ namespace Quanotra.Banking.Business.Implementation.Notification
                         }
                         catch (Exception e)
                         {
-                            ignoredFiles.Add(new ParsingFileError(file.FileName, ParsingError.InvalidFormat.ToString(), false));
+                            ignoredFiles.Add(new ParsingFileError(file.FileName, ParsingError.Invalid.ToString(), false));
                             InterfaceProvider.Provide<Quanotra.Banking.Storage.Log.ILogger>().WriteLine(config, "Business::Notification - File {0} does not have a valid camt.54 (v2) format and is ignored", file.FileName);
                             InterfaceProvider.Provide<Quanotra.Banking.Storage.Log.ILogger>().WriteLine(config, e, SeverityLevel.Error);
 
@@ -77,7 +77,7 @@ namespace Quanotra.Banking.Business.Implementation.Notification
                     .ToList();
 
                 var camt053v4 = files
-                    .OfFormat(FileFormats.XmlPost, "4")
+                    .OfFormat(FileFormats.Camt053, "4")
                     .Select(file =>
                     {
                         try
@@ -86,7 +86,7 @@ namespace Quanotra.Banking.Business.Implementation.Notification
                         }
                         catch (Exception e)
                         {
-                            ignoredFiles.Add(new ParsingFileError(file.FileName, ParsingError.InvalidFormat.ToString(), false));
+                            ignoredFiles.Add(new ParsingFileError(file.FileName, ParsingError.Invalid.ToString(), false));
                             InterfaceProvider.Provide<Quanotra.Banking.Storage.Log.ILogger>().WriteLine(config, "Business::Notification - File {0} does not have a valid camt.53 (v4) format and is ignored", file.FileName);
                             InterfaceProvider.Provide<Quanotra.Banking.Storage.Log.ILogger>().WriteLine(config, e, SeverityLevel.Error);
 
@@ -97,7 +97,7 @@ namespace Quanotra.Banking.Business.Implementation.Notification
                     .ToList();
 
                 var camt052v4 = files
-                    .OfFormat(FileFormats.XmlBank, "4")
+                    .OfFormat(FileFormats.Camt052, "4")
                     .Select(file =>
                     {
                         try
@@ -106,7 +106,7 @@ namespace Quanotra.Banking.Business.Implementation.Notification
                         }
                         catch (Exception e)
                         {
-                            ignoredFiles.Add(new ParsingFileError(file.FileName, ParsingError.InvalidFormat.ToString(), false));
+                            ignoredFiles.Add(new ParsingFileError(file.FileName, ParsingError.Invalid.ToString(), false));
                             InterfaceProvider.Provide<Quanotra.Banking.Storage.Log.ILogger>().WriteLine(config, "Business::Notification - File {0} does not have a valid camt.52 (v4) format and is ignored", file.FileName);
                             InterfaceProvider.Provide<Quanotra.Banking.Storage.Log.ILogger>().WriteLine(config, e, SeverityLevel.Error);
 

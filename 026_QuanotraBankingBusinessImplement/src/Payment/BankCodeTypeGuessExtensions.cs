@@ -62,7 +62,7 @@ namespace Quanotra.Banking.Business.Implementation.Payment
 				{
 					// Domestic, tax and foreign payments always get CHBCC without looking at the
 					// code.
-					if (paymentType.HasValue && (paymentType.Value == PaymentType.DomesticPayment || paymentType.Value == PaymentType.TaxPayment || paymentType.Value == PaymentType.ForeignPayment))
+					if (paymentType.HasValue && (paymentType.Value == PaymentType.Domestic || paymentType.Value == PaymentType.BankIs || paymentType.Value == PaymentType.DomesticForeignCurrency))
 					{
 						return institution.WithBankCodeType(Business.Payment.BankCodeType.CHBCC.ToString());
 					}

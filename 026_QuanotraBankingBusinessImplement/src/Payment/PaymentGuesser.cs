@@ -18,11 +18,11 @@ namespace Quanotra.Banking.Business.Implementation.Payment
 		/// </summary>
 		private readonly IEnumerable<Tuple<bool, AdviceMode>> ConsistentBatchBookingAdviceModeCombinations = new List<Tuple<bool, AdviceMode>>
 		{
-			new Tuple<bool, AdviceMode>(false, AdviceMode.None),
-			new Tuple<bool, AdviceMode>(false, AdviceMode.Individual),
-			new Tuple<bool, AdviceMode>(true, AdviceMode.None),
-			new Tuple<bool, AdviceMode>(true, AdviceMode.ConsolidatedWithIndividual),
-			new Tuple<bool, AdviceMode>(true, AdviceMode.Consolidated),
+			new Tuple<bool, AdviceMode>(false, AdviceMode.NoAdvice),
+			new Tuple<bool, AdviceMode>(false, AdviceMode.SingleAdvice),
+			new Tuple<bool, AdviceMode>(true, AdviceMode.NoAdvice),
+			new Tuple<bool, AdviceMode>(true, AdviceMode.CollectiveAdviceWithDetails),
+			new Tuple<bool, AdviceMode>(true, AdviceMode.CollectiveAdviceWithNoDetails),
 
 		};
 
@@ -50,11 +50,11 @@ namespace Quanotra.Banking.Business.Implementation.Payment
 			{
 				// With batch booking, salary payments get Consolidated and others get
 				// ConsolidatedWithIndividual.
-				return new Tuple<bool, AdviceMode>(true, isSalary ? AdviceMode.Consolidated : AdviceMode.ConsolidatedWithIndividual);
+				return new Tuple<bool, AdviceMode>(true, isSalary ? AdviceMode.CollectiveAdviceWithNoDetails : AdviceMode.CollectiveAdviceWithDetails);
 			}
 			else
 			{
-				return new Tuple<bool, AdviceMode>(false, AdviceMode.Individual);
+				return new Tuple<bool, AdviceMode>(false, AdviceMode.SingleAdvice);
 			}
 		}
 

@@ -1,7 +1,6 @@
 using Quanotra.Banking.Model.Payment;
 using Quanotra.Banking.Business.Payment;
 using Quanotra.Banking.Base.Config;
-using Quanotra.Banking.Business.Extensions;
 
 
 namespace Quanotra.Banking.Business.Implementation.Payment
@@ -23,11 +22,11 @@ namespace Quanotra.Banking.Business.Implementation.Payment
             {
                 if(payment.Creditor.IsForeign())
                 {
-                    return PaymentTypes.ForeignForeign;
+                    return PaymentTypes.International;
                 }
                 else
                 {
-                    return PaymentTypes.ForeignDomestic;
+                    return PaymentTypes.DomesticForeignCurrency;
                 }
             }
 
@@ -41,11 +40,11 @@ namespace Quanotra.Banking.Business.Implementation.Payment
                 }
                 else
                 {
-                    return PaymentTypes.ForeignForeign;
+                    return PaymentTypes.International;
                 }
             }
 
-            return PaymentTypes.DomesticDomestic;
+            return PaymentTypes.Domestic;
         }
 
 

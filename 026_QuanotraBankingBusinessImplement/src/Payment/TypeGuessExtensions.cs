@@ -17,48 +17,48 @@ namespace Quanotra.Banking.Business.Implementation.Payment
 		{
 			if (payment.IsQrIban())
 			{
-				return PaymentType.QRBillPayment;
+				return PaymentType.DomesticQrIban;
 			}
 
-			if (payment.IsIsr())
+			if (IsIsr(payment))
 			{
-				return PaymentType.IsrPayment;
+				return PaymentType.Isr;
 			}
 
-			// A currency other than CHF or EUR gives CreditAvi or ForeignPayment. An empty
+			// A currency other than CHF or EUR gives International or DomesticForeignCurrency. An empty
 			// currency counts as domestic.
-			if (payment.Currency.IsForeignCurrency())
+			if (IsForeignCurrency(payment.Currency))
 			{
-				if (payment.Creditor.IsForeign())
+				if (IsForeign(payment.Creditor))
 				{
-					return PaymentType.CreditAvi;
+					return PaymentType.International;
 				}
-				return PaymentType.ForeignPayment;
+				return PaymentType.DomesticForeignCurrency;
 			}
 
-			if (payment.Creditor.IsForeign())
+			if (IsForeign(payment.Creditor))
 			{
 				// EUR to a foreign creditor is SEPA only if the IBAN prefix is in the SEPA list.
-				if (payment.Currency.IsEuro() && payment.Creditor.IsSepa())
+				if (IsEuro(payment.Currency) && payment.Creditor.IsSepa())
 				{
-					return PaymentType.SepaPayment;
+					return PaymentType.Sepa;
 				}
-				return PaymentType.CreditAvi;
+				return PaymentType.International;
 			}
 
-			return PaymentType.DomesticPayment;
+			return PaymentType.Domestic;
 
 		}
 
 		private static bool IsIsr(this IAtomicPayment payment) => !string.IsNullOrWhiteSpace(payment?.RemittanceInformation?.ReferenceNumber);
 		private static bool IsEuro(this string currency) => !string.IsNullOrWhiteSpace(currency) && currency.ToUpper() == CurrencyCodes.Euro;
-		private static bool IsForeignCurrency(this string currency) => !string.IsNullOrWhiteSpace(currency) && currency.ToUpper() != CurrencyCodes.SwissFranc && !currency.IsEuro();
+		private static bool IsForeignCurrency(this string currency) => !string.IsNullOrWhiteSpace(currency) && currency.ToUpper() != CurrencyCodes.SwissFranc && !IsEuro(currency);
 
 		/// <summary>
 		/// CH and LI count as domestic. The institution is checked only when the account has no
 		/// IBAN.
 		/// </summary>
-		private static bool IsForeign(this IParty party) => party.Account.IsForeign() || party.FinancialInstitution.IsForeign(party?.Account?.Iban);
+		private static bool IsForeign(this IParty party) => IsForeign(party.Account) || party.FinancialInstitution.IsForeign(party?.Account?.Iban);
 
 		private static bool IsForeign(this IAccount account)
 			=> !string.IsNullOrWhiteSpace(account?.Iban) && account.Iban.Length > 2 &&

@@ -18,16 +18,16 @@ namespace Quanotra.Banking.Business.Implementation.QRBill
 			{
 				if (ex.Message.EndsWith("QRR"))
 				{
-					throw new QRBillException("A QR IBAN must be used instead of an IBAN for creditor", QRBillException.Errors.UseQRIbanOverIBan, ex);
+					throw new QRBillException("A QR IBAN must be used instead of an IBAN for creditor", QRBillException.Errors.InvalidCreditorIban, ex);
 				}
 				else
 				{
-					throw new QRBillException("An IBAN must be used instead of a QR IBAN for creditor", QRBillException.Errors.UseIBanOverQRIban, ex);
+					throw new QRBillException("An IBAN must be used instead of a QR IBAN for creditor", QRBillException.Errors.InvalidCreditorQRIban, ex);
 				}
 			}
 			else if (ex is FormatException && ex.Message == "Value cannot be mapped to a compact UID: 9 digits are required")
 			{
-				throw new QRBillException("The TVA format is incorrect", QRBillException.Errors.InvalidTva, ex);
+				throw new QRBillException("The TVA format is incorrect", QRBillException.Errors.InvalidTVA, ex);
 			}
 		}
 	}

@@ -32,7 +32,7 @@ namespace Quanotra.Banking.Business.Implementation.Statement
             {
                 // Files typed as generic XML are also tried, since a statement may arrive without
                 // its specific format type.
-                if ((file.IsOfType(FileFormats.Camt053)) || (file.IsOfType(FileFormats.Xml)))
+                if ((file.IsOfType(FileFormats.Camt053)) || (file.IsOfType(FileFormats.Camt052)))
                 {
                     // camt.053 is tried before camt.052, so a file that satisfies both schemas is
                     // treated as camt.053.
@@ -42,9 +42,8 @@ namespace Quanotra.Banking.Business.Implementation.Statement
                     }
                     else if (file.CanDeserializeXmlFile<Quanotra.Banking.Business.Implementation.Resources.Camt052.V4.Document>(XmlSerializers.Instance.Camt052v4))
                     {
-                        // A camt.052 file is registered as generic Xml format with version "4",
-                        // not under a camt.052 format of its own.
-                        accounts.Add(new BusinessFile(file, FileFormats.Xml, "4"));
+                        // A camt.052 file is registered as Camt052 with version "4".
+                        accounts.Add(new BusinessFile(file, FileFormats.Camt052, "4"));
                     }
                     else
                     {

@@ -36,7 +36,7 @@ namespace Quanotra.Banking.Business.Implementation.StatusReport
                 {
                     // Any exception, including a wrong cast to Document, marks the file as ignored
                     // without stopping the other documents.
-                    ignoredFiles.Add(new ParsingFileError(doc.Item1.FileName, ParsingError.InvalidIsoFormat.ToString(), false));
+                    ignoredFiles.Add(new ParsingFileError(doc.Item1.FileName, ParsingError.Invalid.ToString(), false));
                     InterfaceProvider.Provide<ILogger>().WriteLine(config, string.Format(CultureInfo.InvariantCulture, "Business::StatusReport - File {0} does not have a valid camt format and is ignored", doc.Item1.FileName));
                     InterfaceProvider.Provide<ILogger>().WriteLine(config, ex.GetFullMessage());
                     InterfaceProvider.Provide<ILogger>().WriteLine(config, ex.StackTrace);

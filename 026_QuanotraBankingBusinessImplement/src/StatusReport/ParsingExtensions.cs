@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Quanotra.Banking.Model.StatusReport;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Quanotra.Banking.Business.Implementation.Resources.Pain002.V3;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Quanotra.Banking.Model.StatusReport;
 
 namespace Quanotra.Banking.Business.Implementation.StatusReport
 {

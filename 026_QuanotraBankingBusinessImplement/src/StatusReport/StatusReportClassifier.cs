@@ -28,10 +28,10 @@ namespace Quanotra.Banking.Business.Implementation.StatusReport
             {
                 // The format check and a trial deserialization must both pass, so a well-named
                 // file that is not valid XML is counted as unknown.
-                if (file.IsOfType(FileFormats.XMLPAIN002_V3) && XmlSerializers.Instance.Pain002v3.CanDeserializeXmlFile<Document>(file))
+                if (file.IsOfType(FileFormats.Pain002) && XmlSerializers.Instance.Pain002v3.CanDeserializeXmlFile<Document>(file))
                 {
                     // "3" records the pain.002 schema version used later for deserialization.
-                    businessFiles.Add(new BusinessFile(file, FileFormats.XMLPAIN002_V3, "3"));
+                    businessFiles.Add(new BusinessFile(file, FileFormats.Pain002, "3"));
                 }
                 else
                 {

@@ -29,7 +29,7 @@ namespace Quanotra.Banking.Business.Implementation.StatusReport
         {
         }
 
-        public IParsingResult<IEnumerable<(string paymentIdentification, Guid orderId, IValidationReport validationResult, IEnumerable<string>xmlFileNames)>> Parse(IUserConfig config, IFileClassification files, Action<double> onProgression = null)
+        public IParsingResult<(string, Guid, IValidationReport, IEnumerable<string>)> Parse(IUserConfig config, IFileClassification files, Action<double> onProgression = null)
         {
             try
             {
@@ -66,7 +66,7 @@ namespace Quanotra.Banking.Business.Implementation.StatusReport
                             // Only a failure in the second deserialization is recorded as an
                             // unsupported-format ignored file; processing carries on with the
                             // remaining files.
-                            ignoredFiles.Add(new ParsingFileError(file.FileName, ParsingError.UnsupportedFormat.ToString(), false));
+                            ignoredFiles.Add(new ParsingFileError(file.FileName, ParsingError.Unsupported.ToString(), false));
 
                             InterfaceProvider
                                 .Provide<ILogger>()
@@ -87,7 +87,7 @@ namespace Quanotra.Banking.Business.Implementation.StatusReport
                 // Only files that deserialized and matched a definition reach the pain.002 parser.
                 var parsingResult = new Pain002Parser().Parse(config, documents, onProgression);
 
-                return new ParsingResult<IEnumerable<(string paymentIdentification, Guid orderId, IValidationReport validationResult, IEnumerable<string>xmlFileNames)>>(
+                return new ParsingResult<(string paymentIdentification, Guid orderId, IValidationReport validationResult, IEnumerable<string>xmlFileNames)>(
                     items: new StatusReportValidator().Validate(parsingResult.Items).ToList(),
                     ignoredFiles: ignoredFiles.Concat(parsingResult.IgnoredFiles));
             }

@@ -32,6 +32,14 @@ namespace Quanotra.Banking.Business.Implementation.Utils
             }
         }
 
+        public static object DeserializeXmlFile(this XmlSerializer xmlSerializer, IFile file) => xmlSerializer.DeserializeXmlFile<object>(file);
+
+        public static bool CanDeserializeXmlFile(this XmlSerializer xmlSerializer, IFile file) => xmlSerializer.CanDeserializeXmlFile<object>(file);
+
+        public static T? DeserializeXmlFile<T>(this IFile file, XmlSerializer xmlSerializer) => xmlSerializer.DeserializeXmlFile<T>(file);
+
+        public static bool CanDeserializeXmlFile<T>(this IFile file, XmlSerializer xmlSerializer) => xmlSerializer.CanDeserializeXmlFile<T>(file);
+
         private static XmlReader GenerateReader(IFile file)
         {
             // Rewrites the time "T24:00:00" to "T23:59:59" because the XML date parser rejects

@@ -4,6 +4,7 @@ using Quanotra.Banking.Model.Validation.Factories;
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using Quanotra.Banking.Business.Payment.Validation;
 
 namespace Quanotra.Banking.Business.Implementation.Validation
 {

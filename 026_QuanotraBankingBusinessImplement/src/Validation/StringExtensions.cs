@@ -4,6 +4,7 @@ using Quanotra.Banking.Model.Validation.Factories;
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Quanotra.Banking.Business.Payment.Validation;
 
 namespace Quanotra.Banking.Business.Implementation.Validation
 {

@@ -76,7 +76,7 @@ namespace Quanotra.Sync.Client.Environment.Host
 
             lines.Add(prefix + this.machineGuid.ToString());
 
-            TextFile.ManageFile(path, lines.ToArray(), WritingType.Create);
+            TextFile.ManageFile(path, lines.ToArray(), WritingType.Hidden);
             File.SetAttributes(path, FileAttributes.Normal);
         }
 

@@ -70,7 +70,7 @@ namespace Quanotra.Sync.Client.ExchangeFiles.CresusFileIO
 		/// Parses "dd-MM-yyyy ~ dd-MM-yyyy"; for example, "01-01-2020 ~ 31-12-2020" gives the range
 		/// 1.1.2020 to 31.12.2020.
 		/// </summary>
-		public static DateRange ExtractDate(string fileName)
+		public static DateRange ExtractDate(this string fileName)
 		{
 			var dateRange = GetLongNameParameter(fileName);
 
@@ -99,7 +99,7 @@ namespace Quanotra.Sync.Client.ExchangeFiles.CresusFileIO
 			return new DateRange(first, last);
 		}
 
-		public static bool IsLongFile(string filePath)
+		public static bool IsLongFile(this string filePath)
 
 		{
 			var longFile = Path.GetFileName(filePath);

@@ -5,7 +5,6 @@ using System.IO;
 using Quanotra.Mandate.Model;
 using Quanotra.Mandate.Model.Date;
 using Quanotra.Sync.Client.ExchangeFiles.CresusFileIO;
-using Quanotra.Sync.Client.ExchangeFiles.CresusFileIO.DB;
 using Quanotra.Utility;
 
 namespace Quanotra.Sync.Client.ExchangeFiles.SynthesizedFile

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using Quanotra.Mandate.Model;
 using Quanotra.Sync.Client.ExchangeFiles.CresusFileIO;
-using Quanotra.Sync.Client.ExchangeFiles.CresusFileIO.DB;
 using Quanotra.Utility;
 
 namespace Quanotra.Sync.Client.ExchangeFiles.SynthesizedFile

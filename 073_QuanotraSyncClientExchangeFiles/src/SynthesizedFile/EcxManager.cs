@@ -41,6 +41,18 @@ namespace Quanotra.Sync.Client.ExchangeFiles.SynthesizedFile
 
 
 		/// <summary>
+		/// Writes the short index file of the data file, or updates the existing one.
+		/// </summary>
+		public void EcxFile()
+		{
+			lock (_locker)
+			{
+				this.GetShortFileAndGenerator(out var ecxFiles, out var generator);
+				this.GenerateOrUpdateShortFile(ecxFiles.FirstOrDefault(), this.cresusFile, generator);
+			}
+		}
+
+		/// <summary>
 		/// Picks the short index file pattern and generator for the processor type; any other type
 		/// throws SyncException.
 		/// </summary>
@@ -50,13 +62,13 @@ namespace Quanotra.Sync.Client.ExchangeFiles.SynthesizedFile
 
 			switch (this.cresusExtension)
 			{
-				case ProcessorType.VisionFacture:
+				case ProcessorType.Fac:
 					x += ".ecf";
 					ecxFiles = this.fileSystem.GetFiles(this.path, x, SearchOption.TopDirectoryOnly);
 					generator  = new EcfGenerator(this.cresusFile, this.path, this.crpInfo, this.mainRange);
 					break;
 
-				case ProcessorType.VisionServeur:
+				case ProcessorType.Salx:
 					x += ".ecs";
 					ecxFiles = this.fileSystem.GetFiles(this.path, x, SearchOption.TopDirectoryOnly);
 					generator  = new EcsGenerator(this.cresusFile, this.path, this.crpInfo, this.mainRange);
@@ -64,8 +76,8 @@ namespace Quanotra.Sync.Client.ExchangeFiles.SynthesizedFile
 
 				// Accounting and closing files share the .ecc index, built from the invoicing,
 				// server and .ecb entries rather than from crpInfo.
-				case ProcessorType.VisionComptable:
-				case ProcessorType.Bouclements:
+				case ProcessorType.Cre:
+				case ProcessorType.Mch:
 				{
 					x += ".ecc";
 					ecxFiles = this.fileSystem.GetFiles(this.path, x, SearchOption.TopDirectoryOnly);

@@ -66,7 +66,7 @@ namespace Quanotra.Sync.Client.Cresus.Folder
             {
                 await this.ProcessLocalMachine(machineId, machine);
             }
-            else if (this.engine.Type != MandateType.Personnal)
+            else if (this.engine.Type != MandateType.Local)
             {
                 await this.ProcessRemoteMachine(machineId, machine);
             }
@@ -164,7 +164,7 @@ namespace Quanotra.Sync.Client.Cresus.Folder
         {
             if (!Directory.Exists(directoryPath))
             {
-                throw new SyncException(Catalog.GetString("Path {0} not found", directoryPath), ErrorCode.NotExist);
+                throw new SyncException(Catalog.GetString("Path {0} not found", directoryPath), ErrorCode.NoFile);
             }
 
             DirectoryInfo directory = new DirectoryInfo(directoryPath);
@@ -198,7 +198,7 @@ namespace Quanotra.Sync.Client.Cresus.Folder
 
             if (!file.Exists)
             {
-                throw new SyncException(Catalog.GetString("File {0} not found", filePath), ErrorCode.NotExist);
+                throw new SyncException(Catalog.GetString("File {0} not found", filePath), ErrorCode.NoFile);
             }
             // The software id embedded in the file must match the folder id; a different file at
             // the same path is rejected. This blocks on async extraction.

@@ -118,17 +118,17 @@ namespace Quanotra.Sync.Client.Cresus.Folder
             toLower = true;
             switch (folderToUpdate.ProcessorType)
             {
-                case ProcessorType.Assistant:
-                case ProcessorType.Comptability:
+                case ProcessorType.Mch:
+                case ProcessorType.Cre:
                     searchPattern = "*.crp";
                     toLower = false;
                     break;
 
-                case ProcessorType.Facturation:
+                case ProcessorType.Fac:
                     searchPattern = "*.ecf";
                     break;
 
-                case ProcessorType.Bacchus:
+                case ProcessorType.Crb:
                     searchPattern = "*.ecb";
                     break;
             }

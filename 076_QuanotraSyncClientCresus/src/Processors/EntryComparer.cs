@@ -102,8 +102,8 @@ namespace Quanotra.Sync.Client.Cresus.Processors
         private static ChangeSet Compare(string newFilePath, string oldFilePath, int version)
         {
             var dates = new List<DateTime>();
-            var newItems = AccountEntryReader.Read(newFilePath, version, ref dates);
-            var oldItems = AccountEntryReader.Read(oldFilePath, version, ref dates);
+            var newItems = AccountEntryReader.Read(newFilePath, version, out dates);
+            var oldItems = AccountEntryReader.Read(oldFilePath, version, out dates);
 
             var removeEntries = new List<EccInfo>();
             var addEntries = new List<EccInfo>();
@@ -143,7 +143,7 @@ namespace Quanotra.Sync.Client.Cresus.Processors
         private static bool IsEmpty(string filePath, int version)
         {
             var dates = new List<DateTime>();
-            var items = AccountEntryReader.Read(filePath, version, ref dates);
+            var items = AccountEntryReader.Read(filePath, version, out dates);
             if (items.Count>0)
             {
                 return false;

@@ -32,7 +32,7 @@ namespace Quanotra.Sync.Client.Cresus.Processors
         {
             var changer = engine.Host.MachineId;
             file = file
-                .With(localOffset: 0)
+                .With()
                 .WithLocalChanger(changer)
                 .IncrementVersion();
 

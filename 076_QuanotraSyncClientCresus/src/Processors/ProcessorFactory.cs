@@ -36,7 +36,7 @@ namespace Quanotra.Sync.Client.Cresus.Processors
                 // Nmc reuses the Cre setup processor and differs only by the ProcessorType passed
                 // in.
                 case ".nmc":
-                    return new CresusCreSetupProcessor(engine, ProcessorType.Nmc);
+                    return new CresusCreSetupProcessor(engine, ProcessorType.Mch);
                 case ".salx":
                     return new CresusSalxSetupProcessor(engine, ProcessorType.Salx);
                 case ".fac":
@@ -72,7 +72,7 @@ namespace Quanotra.Sync.Client.Cresus.Processors
             switch (processor)
             {
                 case ProcessorType.Cre:
-                case ProcessorType.Nmc:
+                case ProcessorType.Mch:
                     return new CresusCreSyncSourceProcessor(engine);
                 case ProcessorType.Salx:
                     return new CresusSalxSyncSourceProcessor(engine);
@@ -90,7 +90,7 @@ namespace Quanotra.Sync.Client.Cresus.Processors
             switch (processor)
             {
                 case ProcessorType.Cre:
-                case ProcessorType.Nmc:
+                case ProcessorType.Mch:
                     return new CresusCreSyncTargetProcessor(engine);
                 case ProcessorType.Salx:
                     return new CresusSalxSyncTargetProcessor(engine);
@@ -108,7 +108,7 @@ namespace Quanotra.Sync.Client.Cresus.Processors
             switch (processor)
             {
                 case ProcessorType.Cre:
-                case ProcessorType.Nmc:
+                case ProcessorType.Mch:
                     return new CresusCreSyncUpdateProcessor();
                 case ProcessorType.Salx:
                     return new CresusSalxSyncUpdateProcessor();

@@ -68,7 +68,7 @@ namespace Quanotra.Sync.Client.Cresus.Processors
             {               
                 var comptaFiles = GetAccountingFiles(foundFiles.First());
                 if (comptaFiles.Count > 0)
-                    throw new SyncException(Catalog.GetString("File {0} already connected to a compta", shortFileName), ErrorCode.FileAlreadyAttach) { AccountingFiles = comptaFiles};
+                    throw new SyncException(Catalog.GetString("File {0} already connected to a compta", shortFileName), ErrorCode.Attached) { AccountingFiles = comptaFiles};
             }
         }
         

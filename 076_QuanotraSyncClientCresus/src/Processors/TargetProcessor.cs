@@ -34,7 +34,7 @@ namespace Quanotra.Sync.Client.Cresus.Processors
 				folderFilesByName[file.Code] = file;
 			}
 
-			IEnumerable<FolderInfo> foldersToProcess = machine.Folders.Where(f => f.ProcessorType == ProcessorType.CresusCompta || f.ProcessorType == ProcessorType.CresusAllAccounts);
+			IEnumerable<FolderInfo> foldersToProcess = machine.Folders.Where(f => f.ProcessorType == ProcessorType.Cre || f.ProcessorType == ProcessorType.Mch);
 			List<Task<Dictionary<long, FileInfo>>> allTasks = new();
 			foreach (FolderInfo folder in foldersToProcess) 
 			{

@@ -33,7 +33,7 @@ namespace Quanotra.Sync.Client.Cresus.Processors
 			uniqueValue = values.Item2;
 			List<(string, DateRange, string, FolderInfo, FolderInfo, string)> crpFiles = new List<(string, DateRange, string, FolderInfo, FolderInfo, string)>();
 			
-			IEnumerable<FolderInfo> foldersToProcess = machines.SelectMany(f => f.Folders).Where(f => f.ProcessorType == ProcessorType.CresusCompta || f.ProcessorType == ProcessorType.CresusAllAccounts);
+			IEnumerable<FolderInfo> foldersToProcess = machines.SelectMany(f => f.Folders).Where(f => f.ProcessorType == ProcessorType.Cre || f.ProcessorType == ProcessorType.Mch);
 
 			foreach (FolderInfo folder in foldersToProcess)
 			{
@@ -112,13 +112,13 @@ namespace Quanotra.Sync.Client.Cresus.Processors
 				foreach (string lf in overlapped)
 				{
 					long exchangeCode = LongFileReader.ReadExchangeCodeValue(lf);
-					EcxInfo info = new EcxInfo(creName, exchangeCode, crpRange, default, -1, 0, FileStatus.Active, false);
+					EcxInfo info = new EcxInfo(creName, exchangeCode, crpRange, default, -1, 0, FileStatus.Nominal, false);
 					result.Add(info);
 				}
 			}
 			else
 			{
-				EcxInfo info = new EcxInfo(creName, code, crpRange, default, -1, 0, FileStatus.Active, false);
+				EcxInfo info = new EcxInfo(creName, code, crpRange, default, -1, 0, FileStatus.Nominal, false);
 				result.Add(info);
 			}
 			return result;
@@ -171,7 +171,7 @@ namespace Quanotra.Sync.Client.Cresus.Processors
 			{
 				string crsyncFolderName = CrsyncName + @"\" + mandateId + @"\" + ExchangeName;
 				string aloneCrpFolderName = crsyncFolderName + @"\" + folder.Id + @"\" + folder.FullName;
-				EcxInfo ecxInfo = new EcxInfo(aloneCrpFolderName, 0, folder.DateRange, default, -1, 0, FileStatus.Active, true);
+				EcxInfo ecxInfo = new EcxInfo(aloneCrpFolderName, 0, folder.DateRange, default, -1, 0, FileStatus.Nominal, true);
                 var tmpEcxInfo = new List<EcxInfo>() { ecxInfo };
                 return tmpEcxInfo;
 			}

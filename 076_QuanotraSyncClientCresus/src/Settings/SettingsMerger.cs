@@ -5,7 +5,6 @@ using Alririo.Localization;
 using Quanotra.Mandate.Model;
 using Quanotra.Mandate.Model.Structure;
 using Quanotra.Sync.Common;
-using Quanotra.Sync.Common.Tasks;
 using Quanotra.Utility;
 using NGettext;
 

@@ -5,7 +5,6 @@ using System.Text;
 using System.Threading.Tasks;
 using Quanotra.Mandate.Model.Structure;
 using Quanotra.Mandate.Store;
-using Quanotra.Sync.Common.Tasks;
 using Quanotra.Utility;
 using Newtonsoft.Json;
 using Quanotra.Mandate.Model.Date;

@@ -1,6 +1,5 @@
 using Quanotra.Brirelio3.Engine.Data;
 using Quanotra.Brirelio3.Engine.Message;
-using Quanotra.Brirelio3.Engine.Setup;
 using Quanotra.Brirelio3.ToolBox;
 using System;
 using System.Collections.Generic;

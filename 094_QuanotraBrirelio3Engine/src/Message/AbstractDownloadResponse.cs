@@ -153,9 +153,9 @@ namespace Quanotra.Brirelio3.Engine.Message
 				 insurance : insurance,
 				 changesConsideredUpTo : changesConsideredUpTo,
 				 validAsOf : validAsOf,
-				 lppCodeDefinitions : lppCodeDescriptions,
-				 lppEmployees : lppEmployees,
-				 employeeTotaks : employeeTotals,
+				 lppCodeDescriptions : lppCodeDescriptions,
+				 lppPersons : lppEmployees,
+				 employeeTotals : employeeTotals,
 				 contributionTotals : contributionTotals);
 		}
 
@@ -235,14 +235,14 @@ namespace Quanotra.Brirelio3.Engine.Message
 			return new LppEmployee(
 				socialInsuranceId: socialInsuranceId,
 				avsInsuranceId: avsInsuranceId,
-				lastname: lastname,
-				firstname: firstname,
-				birthday: dateOfBirh,
+				lastName: lastname,
+				firstName: firstname,
+				birthDay: dateOfBirh,
 				sex: sex,
 				civilStatus: civilStatus,
 				category: category,
 				notifications: notifications,
-				contributions: lppContributions
+				lppContributions: lppContributions
 			);
 		}
 
@@ -270,8 +270,8 @@ namespace Quanotra.Brirelio3.Engine.Message
 			if (invalidityKind.HasValue)
 			{
 				return new LppInvalidContribution(
-					codeData: codeData,
-					invalidityKind: invalidityKind.Value
+					lppCode: codeData,
+					kind: invalidityKind.Value
 				);
 			}
 			else
@@ -296,7 +296,7 @@ namespace Quanotra.Brirelio3.Engine.Message
 				DateTime? validAsOf = (xmlValidAsOf == null) ? null : (DateTime?)xmlValidAsOf;
 
 				return new LppValidContribution(
-					codeData: codeData,
+					lppCode: codeData,
 					employeeContribution: employeeContribution,
 					employerContribution: employerContribution,
 					thirdPartyContribution: thirdpartyContribution,

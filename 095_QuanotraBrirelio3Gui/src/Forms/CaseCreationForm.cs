@@ -34,7 +34,7 @@ namespace Quanotra.Brirelio3.Gui.Forms
         {
             // Synchronization cases can never be substituted, so the checkbox stays disabled and
             // the table is never filled.
-            if (caseType != CaseType.Synchronization)
+            if (caseType != CaseType.TwoWayPivSynchronizationCase)
             {
                 var substitutionCases = GetCasesForSubstitution(cases).ToList();
                 // With no candidates the checkbox is disabled, the table keeps no cases and the
@@ -87,13 +87,13 @@ namespace Quanotra.Brirelio3.Gui.Forms
         {
             switch (brirelioCase.Type)
             {
-                case CaseType.EivDeclaration:
+                case CaseType.EivDeclarationCase:
                     return ((EivDeclarationCase)brirelioCase).IsStateValidForSubstitution();
-                case CaseType.OneWayPivDeclaration:
+                case CaseType.OneWayPivDeclarationCase:
                     return ((OneWayPivDeclarationCase)brirelioCase).IsStateValidForSubstitution();
-                case CaseType.TwoWayPivDeclaration:
+                case CaseType.TwoWayPivDeclarationCase:
                     return ((TwoWayPivDeclarationCase)brirelioCase).IsStateValidForSubstitution();
-                case CaseType.Synchronization:
+                case CaseType.TwoWayPivSynchronizationCase:
                     return false;
                 default:
                     throw new NotImplementedException();
@@ -223,11 +223,11 @@ namespace Quanotra.Brirelio3.Gui.Forms
         {
             switch (this.caseType)
             {
-                case CaseType.EivDeclaration:
+                case CaseType.EivDeclarationCase:
                     return WaitFormOperation.Processing;
-                case CaseType.OneWayPivDeclaration:
-                case CaseType.TwoWayPivDeclaration:
-                case CaseType.Synchronization:
+                case CaseType.OneWayPivDeclarationCase:
+                case CaseType.TwoWayPivDeclarationCase:
+                case CaseType.TwoWayPivSynchronizationCase:
                     return WaitFormOperation.Uploading;
                 default:
                     throw new NotImplementedException();
@@ -260,18 +260,18 @@ namespace Quanotra.Brirelio3.Gui.Forms
 
             switch (substitutedCase.Type)
             {
-                case CaseType.EivDeclaration:
+                case CaseType.EivDeclarationCase:
                     originalId = ((Message)substitutedCase.GetUploadRequestData()).Id;
                     originalIdType = "EIV";
                     break;
-                case CaseType.OneWayPivDeclaration:
-                case CaseType.TwoWayPivDeclaration:
+                case CaseType.OneWayPivDeclarationCase:
+                case CaseType.TwoWayPivDeclarationCase:
                     // Both PIV types are handled through AbstractOneWayCase.
                     var oneWayCase = (AbstractOneWayCase)substitutedCase;
                     originalId = ((Message)oneWayCase.GetUploadRequestData()).Id;
                     originalIdType = ((Message)oneWayCase.GetUploadResponseData()).Id;
                     break;
-                case CaseType.Synchronization:
+                case CaseType.TwoWayPivSynchronizationCase:
                     throw new NotImplementedException();
                 default:
                     throw new NotImplementedException();
@@ -288,19 +288,19 @@ namespace Quanotra.Brirelio3.Gui.Forms
             AbstractCase createdCase;
             switch (this.caseType)
             {
-                case CaseType.EivDeclaration:
+                case CaseType.EivDeclarationCase:
                     var eivDeclarationRequest = (SalaryDeclarationRequest)this.uploadRequest;
                     createdCase = this.manager.CreateEivDeclarationCase(this.engine, eivDeclarationRequest, substitution);
                     break;
-                case CaseType.OneWayPivDeclaration:
+                case CaseType.OneWayPivDeclarationCase:
                     var oneWayDeclarationRequest = (SalaryDeclarationRequest)this.uploadRequest;
                     createdCase = this.manager.CreateOnePivDeclarationCase(this.engine, oneWayDeclarationRequest, substitution);
                     break;
-                case CaseType.TwoWayPivDeclaration:
+                case CaseType.TwoWayPivDeclarationCase:
                     var twoWayDeclarationRequest = (SalaryDeclarationRequest)this.uploadRequest;
                     createdCase = this.manager.CreateTwoWayDeclarationCase(this.engine, twoWayDeclarationRequest, substitution);
                     break;
-                case CaseType.Synchronization:
+                case CaseType.TwoWayPivSynchronizationCase:
                     var synchronizationRequest = (ContractSynchronizationRequest)this.uploadRequest;
                     createdCase = this.manager.CreateTwoWaySynchronizationCase(this.engine, synchronizationRequest);
                     break;
@@ -318,13 +318,13 @@ namespace Quanotra.Brirelio3.Gui.Forms
         {
             switch (abstractCase.Type)
             {
-                case CaseType.EivDeclaration:
+                case CaseType.EivDeclarationCase:
                     var eivDeclarationCase = (EivDeclarationCase)abstractCase;
                     eivDeclarationCase.GenerateEivFile(this.engine);
                     break;
-                case CaseType.OneWayPivDeclaration:
-                case CaseType.TwoWayPivDeclaration:
-                case CaseType.Synchronization:
+                case CaseType.OneWayPivDeclarationCase:
+                case CaseType.TwoWayPivDeclarationCase:
+                case CaseType.TwoWayPivSynchronizationCase:
                     // Synchronization is also cast to AbstractOneWayCase here, so its case class
                     // must derive from it.
                     var declarationCase = (AbstractOneWayCase)abstractCase;
@@ -339,12 +339,12 @@ namespace Quanotra.Brirelio3.Gui.Forms
         {
             switch (substitutedCase.Type)
             {
-                case CaseType.EivDeclaration:
-                case CaseType.OneWayPivDeclaration:
-                case CaseType.TwoWayPivDeclaration:
+                case CaseType.EivDeclarationCase:
+                case CaseType.OneWayPivDeclarationCase:
+                case CaseType.TwoWayPivDeclarationCase:
                     substitutedCase.NotifyThatCaseHasBeenSubstituted();
                     break;
-                case CaseType.Synchronization:
+                case CaseType.TwoWayPivSynchronizationCase:
                     // Substitution is never enabled for Synchronization, so this is not reached
                     // through the dialog.
                     throw new InvalidOperationException();

@@ -241,22 +241,22 @@ namespace Quanotra.Brirelio3.Gui.Forms
         {
             switch (abstractCase.Type)
             {
-                case CaseType.Eiv:
+                case CaseType.EivDeclarationCase:
                 {
                     var eivCase = (EivDeclarationCase) abstractCase;
                     return new EivDeclarationCaseControl(this, eivCase);
                 }
-                case CaseType.OneWayPiv:
+                case CaseType.OneWayPivDeclarationCase:
                 {
                     var oneWayPivCase = (OneWayPivDeclarationCase) abstractCase;
                     return new OneWayPivDeclarationCaseControl(this, oneWayPivCase);
                 }
-                case CaseType.TwoWayPiv:
+                case CaseType.TwoWayPivDeclarationCase:
                 {
                     var twoWayPivCase = (TwoWayPivDeclarationCase)abstractCase;
                     return new TwoWayPivDeclarationCaseControl(this, this.engine, this.manager, twoWayPivCase);
                 }
-                case CaseType.TwoWayPivSynchronization:
+                case CaseType.TwoWayPivSynchronizationCase:
                 {
                     var twoWayPivSynchronizationCase = (TwoWayPivSynchronizationCase)abstractCase;
                     return new TwoWayPivSynchronizationCaseControl(this, this.engine, this.manager, twoWayPivSynchronizationCase);

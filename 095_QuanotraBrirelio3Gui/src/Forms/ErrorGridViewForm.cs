@@ -41,13 +41,13 @@ namespace Quanotra.Brirelio3.Gui.Forms
 			// constructed for it.
 			switch (brirelioException.Code)
 			{
-				case FaultCode.DataNotAccepted:
+				case FaultCode.NotAccepted:
 					text = text + " " + Texts.DataNotAcceptedSentence;
 					break;
-				case FaultCode.DataNotPlausible:
+				case FaultCode.NotPlausible:
 					text = text + " " + Texts.DataNotPlausibleSentence;
 					break;
-				case FaultCode.DataNotValid:
+				case FaultCode.NotValid:
 					text = text + " " + Texts.DataNotValidSentence;
 					break;
 				default:

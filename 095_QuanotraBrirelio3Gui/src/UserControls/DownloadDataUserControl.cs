@@ -168,7 +168,7 @@ namespace Quanotra.Brirelio3.Gui.UserControls
 			// stops the control from being built.
 			switch (result.Type)
 			{
-				case SalaryResultType.DataNotYetReleased:
+				case SalaryResultType.DataReleaseMissing:
 					this.InitializeResults(panel, (SalaryResultDataReleaseMissing) result);
 					break;
 

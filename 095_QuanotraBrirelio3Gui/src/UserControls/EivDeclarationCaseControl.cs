@@ -69,10 +69,10 @@ namespace Quanotra.Brirelio3.Gui.UserControls
 
             // Upload is offered only in exactly the Saved state, while saving the file stays
             // available for Saved and every later state.
-            bool isStateSaved = caseWithoutError && caseState == EivDeclarationCase.State.Saved;
+            bool isStateSaved = caseWithoutError && caseState == EivDeclarationCase.State.EivFileGenerated;
             // Relies on the State enum being ordered so that later states compare greater than
             // Saved.
-            bool isStateFinished = caseWithoutError && caseState >= EivDeclarationCase.State.Saved;
+            bool isStateFinished = caseWithoutError && caseState >= EivDeclarationCase.State.EivFileGenerated;
 
             this.buttonUpload.Enabled = isStateSaved;
             this.buttonSaveEivFile.Enabled = isStateFinished;

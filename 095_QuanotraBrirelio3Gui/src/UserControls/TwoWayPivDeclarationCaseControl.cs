@@ -159,7 +159,7 @@ namespace Quanotra.Brirelio3.Gui.UserControls
 
                 MessageBox.Show(this, message, caption, MessageBoxButtons.OK);
             }
-            else if (this.pivDeclarationCase.CurrentState == TwoWayPivDeclarationCase.State.ResultDownloaded)
+            else if (this.pivDeclarationCase.CurrentState == TwoWayPivDeclarationCase.State.DataDownloaded)
             {
                 action = () =>
                 {

@@ -150,7 +150,7 @@ namespace Quanotra.Brirelio3.Gui.UserControls
 
                 MessageBox.Show(this, message, caption, MessageBoxButtons.OK);
             }
-            else if (this.pivSynchronizationCase.CurrentState == TwoWayPivSynchronizationCase.State.ResultDownloaded)
+            else if (this.pivSynchronizationCase.CurrentState == TwoWayPivSynchronizationCase.State.DataDownloaded)
             {
                 action = () =>
                 {

@@ -60,8 +60,8 @@ namespace Quanotra.Banking.Business.Implementation.Account.Validation
             // The debtor is checked with the same rules as a transfer payment.
             var validationConfig = new ValidationConfig
             (
-                config: config,
-                type: PaymentType.Transfer
+                userConfig: config,
+                paymentType: PaymentType.Domestic
             );
 
             return debtor.ValidateAsDebtor(validationConfig, name);
@@ -80,11 +80,11 @@ namespace Quanotra.Banking.Business.Implementation.Account.Validation
             // service types is missing from the services.
             if (services != null
                 && contracts?.Any() == true
-                && (!services.Any(service => service.Service == ServiceType.CreditTransfer)
-                    || !services.Any(service => service.Service == ServiceType.DirectDebit)
-                    || !services.Any(service => service.Service == ServiceType.InterbankPayment)
-                    || !services.Any(service => service.Service == ServiceType.InterbankDirectDebit)
-                    || !services.Any(service => service.Service == ServiceType.EBillPayment))
+                && (!services.Any(service => service.Service == ServiceType.UploadPaymentOrders)
+                    || !services.Any(service => service.Service == ServiceType.DownloadStatusReports)
+                    || !services.Any(service => service.Service == ServiceType.DownloadNotifications)
+                    || !services.Any(service => service.Service == ServiceType.DownloadStatements)
+                    || !services.Any(service => service.Service == ServiceType.DownloadBvrs))
             )
             {
                 return name

@@ -20,7 +20,7 @@ namespace Quanotra.Banking.Business.Implementation.AccountingPlan.Parsers
         public static IEnumerable<string> ToLines(this IFile file)
         {
             return file.Content
-                .ConvertToWin1252String()
+                .ToWin1252String()
                 .CanonicalizeNewLines()
                 .Split(new[] { "\n" }, StringSplitOptions.RemoveEmptyEntries)
                 .ToList();
@@ -89,16 +89,16 @@ namespace Quanotra.Banking.Business.Implementation.AccountingPlan.Parsers
             var factory = InterfaceProvider
                 .Provide<IAccountingPlanTemplateConfigurationFactory>();
 
-            // Throws when FLAGS is missing or not an integer; reconciliation is always enabled
+            // Throws when FLAGS is missing or not an integer; analytic codes are always handled
             // regardless of the flags.
             var flag = int
                 .Parse(header.ExtractValue("FLAGS"), CultureInfo.InvariantCulture);
 
             return factory.Create
             (
-                taxable: flag.BitSet(29),
-                reconciliation: true,
-                openingBalance: flag.BitSet(19)
+                vatHandled: flag.BitSet(29),
+                analyticHandled: true,
+                isTdfn: flag.BitSet(19)
             );
         }
 

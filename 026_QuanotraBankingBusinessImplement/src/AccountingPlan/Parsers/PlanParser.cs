@@ -17,7 +17,7 @@ namespace Quanotra.Banking.Business.Implementation.AccountingPlan.Parsers
     using Quanotra.Banking.Model.Account.Factories;
     using Quanotra.Banking.Storage.Log;
 
-    using static AccountingPlan.PlanExtensions;
+    using static AccountingPlan.Parsers.PlanExtensions;
 
     /// <summary>
     /// Builds accounting plan templates from export files, one template per readable file.
@@ -41,8 +41,8 @@ namespace Quanotra.Banking.Business.Implementation.AccountingPlan.Parsers
                 }
                 catch (Exception ex)
                 {
-                    // Any exception, whatever its cause, is reported as WrongFormat.
-                    ignoredFiles.Add(new ParsingFileError(file.FileName, ParsingError.WrongFormat.ToString(), false));
+                    // Any exception, whatever its cause, is reported as Invalid.
+                    ignoredFiles.Add(new ParsingFileError(file.FileName, ParsingError.Invalid.ToString(), false));
 
                     InterfaceProvider.Provide<ILogger>().WriteLine(config, "Business::AccountingPlan - File {0} does not have a valid crp format and is ignored", new object[] { file.FileName });
                     InterfaceProvider.Provide<ILogger>().WriteLine(config, ex.GetFullMessage());
@@ -364,26 +364,26 @@ namespace Quanotra.Banking.Business.Implementation.AccountingPlan.Parsers
 
             if (category.BitSet(1))
             {
-                return AccountingAccountCategory.Assert;
+                return AccountingAccountCategory.Assets;
             }
             else if (category.BitSet(2))
             {
-                return AccountingAccountCategory.Liability;
+                return AccountingAccountCategory.Liabilities;
             }
             else if (category.BitSet(3))
             {
-                return AccountingAccountCategory.Expense;
+                return AccountingAccountCategory.Charges;
             }
             else if (category.BitSet(4))
             {
-                return AccountingAccountCategory.Income;
+                return AccountingAccountCategory.Products;
             }
             else if (category.BitSet(5))
             {
-                return AccountingAccountCategory.Result;
+                return AccountingAccountCategory.Fortune;
             }
 
-            return AccountingAccountCategory.Unknown;
+            return AccountingAccountCategory.None;
         }
 
         private string ExtractCurrency(IEnumerable<string> account, string mainCurrency, IDictionary<string, IForeignCurrency> foreignCurrencies)

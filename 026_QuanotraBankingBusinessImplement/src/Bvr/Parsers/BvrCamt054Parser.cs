@@ -136,7 +136,7 @@ namespace Quanotra.Banking.Business.Implementation.Bvr.Parsers
             
             var bvrNotification = InterfaceProvider.Provide<IBvrNotificationFactory>().Create(
                 identification: identification,
-                status: BvrStatuses.Valid,
+                status: BvrStatuses.Unacked,
                 transactionCode: transactionCode,
                 transactionSubCode: transactionSubCode,
                 isCredit: isCredit,

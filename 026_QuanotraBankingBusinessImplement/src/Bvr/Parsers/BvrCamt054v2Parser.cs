@@ -2,7 +2,6 @@ using Quanotra.Banking.Base;
 using Quanotra.Banking.Base.Config;
 using Quanotra.Banking.Base.Crypto;
 using Quanotra.Banking.Base.Extensions;
-using Quanotra.Banking.Business.Implementation.Contracts;
 using Quanotra.Banking.Business.Implementation.Resources.Camt054.V2;
 using Quanotra.Banking.Business.Implementation.Utils;
 using Quanotra.Banking.Business.Utils;
@@ -29,7 +28,7 @@ namespace Quanotra.Banking.Business.Implementation.Bvr.Parsers
         }
         catch (Exception ex)
         {
-          ignoredFiles.Add(new ParsingFileError(doc.FileName, ParsingError.FileNotValid.ToString(), false));
+          ignoredFiles.Add(new ParsingFileError(doc.FileName, ParsingError.Invalid.ToString(), false));
           InterfaceProvider.Provide<ILogger>().WriteLine(config, "Business::Bvr - File {0} does not have a valid camt format and is ignored", doc.FileName);
           InterfaceProvider.Provide<ILogger>().WriteLine(config, ex);
           return;
@@ -125,26 +124,26 @@ namespace Quanotra.Banking.Business.Implementation.Bvr.Parsers
         if ((!string.IsNullOrWhiteSpace(clientBvrNumberStructured) || !string.IsNullOrWhiteSpace(clientQrIban) || !string.IsNullOrWhiteSpace(debtorClientQrIban)) && !string.IsNullOrWhiteSpace(bvrNumberRef))
         {
           IBvrNotification bvrNotification = InterfaceProvider.Provide<IBvrNotificationFactory>().Create(
-          id: bkTxCdCode,
-          status: BvrStatuses.Init,
-          operationCode: transactionCode,
-          operationSubCode: subFamilyCode,
-          isDebitBookingCode: isCredit,
-          isReversalCode: reversalIndicator,
-          clientReference: string.IsNullOrWhiteSpace(debtorClientQrIban) ? clientBvrNumberStructured : null,
-          clientIban: clientQrIban.EnsureNull() ?? debtorClientQrIban.EnsureNull(),
-          bvrNumberRef: bvrNumberRef,
-          currencyCode: currencyCode,
+          identification: bkTxCdCode,
+          status: BvrStatuses.Unacked,
+          transactionCode: transactionCode,
+          bankTransactionCode: subFamilyCode,
+          isCredit: isCredit,
+          reversalIndicator: reversalIndicator,
+          clientBvrNumber: string.IsNullOrWhiteSpace(debtorClientQrIban) ? clientBvrNumberStructured : null,
+          clientQrIban: clientQrIban.EnsureNull() ?? debtorClientQrIban.EnsureNull(),
+          bvrReferenceNumber: bvrNumberRef,
+          currency: currencyCode,
           amount: amount ?? 0.00m,
           debtor: debtor,
           creditor: creditor,
-          booking: bookingDate,
-          importDate: processingDate,
+          submissionDate: bookingDate,
+          processingDate: processingDate,
           comptabilisationDate: comptabilisationDate,
           rejectionCode: rejectionCode,
-          chargesCurrencyCode: chargesCurrencyCode,
-          chargesAmount: chargesAmount,
-          errorCode: null,
+          taxCurrency: chargesCurrencyCode,
+          taxAmount: chargesAmount,
+          bvImageRef: null,
           fileName: fileName);
 
           return new V11Generator().GenerateLine(config, bvrNotification);

@@ -24,7 +24,7 @@ namespace Quanotra.Banking.Business.Implementation.Bvr.Parsers
     {
         /// <summary>
         /// Parses every camt.054 v4 document and never throws for a bad file: a document that fails
-        /// is logged, listed as ignored with UnknownMessageFormat, and the other documents still go
+        /// is logged, listed as ignored with Invalid, and the other documents still go
         /// on.
         /// </summary>
         public IParsingResult<Model.Bvr.IBvrNotification> Parse(IUserConfig config, IEnumerable<DocumentFile> documents, Action<double> onProgression)
@@ -46,7 +46,7 @@ namespace Quanotra.Banking.Business.Implementation.Bvr.Parsers
                 {
                     // The false passed here is kept on the error record as it stands; the
                     // exception itself is logged just below.
-                    ignoredFiles.Add(new ParsingFileError(doc.FileName, ParsingError.UnknownMessageFormat.ToString(), false));
+                    ignoredFiles.Add(new ParsingFileError(doc.FileName, ParsingError.Invalid.ToString(), false));
                     InterfaceProvider.Provide<ILogger>().WriteLine(config, "Business::Bvr - File {0} does not have a valid camt format and is ignored", doc.FileName);
                     InterfaceProvider.Provide<ILogger>().WriteLine(config, ex);
                 }

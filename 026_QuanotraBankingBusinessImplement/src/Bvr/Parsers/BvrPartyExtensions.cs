@@ -36,7 +36,7 @@ namespace Quanotra.Banking.Business.Implementation.Bvr.Parsers
 				{
 					// Lines are joined with the platform newline, so three lines yield one string
 					// holding two line breaks.
-					return addressFactory.CreateUnstructured(string.Join(Environment.NewLine, address.AdrLine));
+					return addressFactory.CreateUnstructured(string.Join(Environment.NewLine, address.AdrLine), address.Ctry);
 				}
 
 				// Structured fallback; each field may be null and is passed to the factory as it
@@ -46,7 +46,7 @@ namespace Quanotra.Banking.Business.Implementation.Bvr.Parsers
 				string country = address.Ctry;
 				string city = address.TwnNm;
 				string zipCode = address.PstCd;
-				return addressFactory.CreateStructured(street, buildingNumber, zipCode, city, country);
+				return addressFactory.CreateStructured(street, buildingNumber, zipCode, city, country, null);
 			}
 
 			return null;
@@ -63,7 +63,7 @@ namespace Quanotra.Banking.Business.Implementation.Bvr.Parsers
 
 				if (address.AdrLine != null)
 				{
-					return addressFactory.CreateUnstructured(string.Join(Environment.NewLine, address.AdrLine));
+					return addressFactory.CreateUnstructured(string.Join(Environment.NewLine, address.AdrLine), address.Ctry);
 				}
 
 				string street = address.StrtNm;
@@ -71,7 +71,7 @@ namespace Quanotra.Banking.Business.Implementation.Bvr.Parsers
 				string country = address.Ctry;
 				string city = address.TwnNm;
 				string zipCode = address.PstCd;
-				return addressFactory.CreateStructured(street, buildingNumber, zipCode, city, country);
+				return addressFactory.CreateStructured(street, buildingNumber, zipCode, city, country, null);
 			}
 
 			return null;
@@ -88,7 +88,7 @@ namespace Quanotra.Banking.Business.Implementation.Bvr.Parsers
 
 				if (address.AdrLine != null)
 				{
-					return addressFactory.CreateUnstructured(string.Join(Environment.NewLine, address.AdrLine));
+					return addressFactory.CreateUnstructured(string.Join(Environment.NewLine, address.AdrLine), address.Ctry);
 				}
 
 				string street = address.StrtNm;
@@ -96,7 +96,7 @@ namespace Quanotra.Banking.Business.Implementation.Bvr.Parsers
 				string country = address.Ctry;
 				string city = address.TwnNm;
 				string zipCode = address.PstCd;
-				return addressFactory.CreateStructured(street, buildingNumber, zipCode, city, country);
+				return addressFactory.CreateStructured(street, buildingNumber, zipCode, city, country, null);
 			}
 
 			return null;

@@ -41,7 +41,7 @@ namespace Quanotra.Banking.Business.Implementation.Bvr.Parsers
 					}
 					catch (Exception ex)
 					{
-						ignoredFiles.Add(new ParsingFileError(file.FileName, ParsingError.FileNotHandled.ToString(), false));
+						ignoredFiles.Add(new ParsingFileError(file.FileName, ParsingError.Invalid.ToString(), false));
 						InterfaceProvider.Provide<ILogger>().WriteLine(config, "Business::Bvr - File {0} does not have a valid v11 format and is ignored", file.FileName);
 						InterfaceProvider.Provide<ILogger>().WriteLine(config, ex);
 					}

@@ -53,9 +53,9 @@ namespace Quanotra.Banking.Business.Implementation.Notification.Parsers
                 }
                 catch (Exception e)
                 {
-                    // Any exception, whatever its cause, is recorded as AmbiguousMapping with the
+                    // Any exception, whatever its cause, is recorded as Invalid with the
                     // non-blocking flag.
-                    ignoredFiles.Add(new ParsingFileError(doc.FileName, ParsingError.AmbiguousMapping.ToString(), false));
+                    ignoredFiles.Add(new ParsingFileError(doc.FileName, ParsingError.Invalid.ToString(), false));
                     InterfaceProvider.Provide<ILogger>().WriteLine(config, "Business::Notification - File {0} does not have a valid camt format and is ignored", doc.FileName);
                     InterfaceProvider.Provide<ILogger>().WriteLine(config, e);
                 }
@@ -180,7 +180,7 @@ namespace Quanotra.Banking.Business.Implementation.Notification.Parsers
                 }
                 catch (Exception e)
                 {
-                    ignoredFiles.Add(new ParsingFileError(doc.FileName, ParsingError.AmbiguousMapping.ToString(), false));
+                    ignoredFiles.Add(new ParsingFileError(doc.FileName, ParsingError.Invalid.ToString(), false));
                     InterfaceProvider.Provide<ILogger>().WriteLine(config, "Business::Notification - File {0} does not have a valid camt format and is ignored", doc.FileName);
                     InterfaceProvider.Provide<ILogger>().WriteLine(config, e);
                 }

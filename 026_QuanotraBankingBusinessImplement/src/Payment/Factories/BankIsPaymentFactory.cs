@@ -36,7 +36,7 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Factories
         {
             // The type is stored as its enum name, and the generator parses it back into
             // PaymentType.
-            var paymentType = PaymentType.External;
+            var paymentType = PaymentType.BankIs;
 
             return InterfaceProvider.Provide<IAtomicPaymentFactory>().Create
             (

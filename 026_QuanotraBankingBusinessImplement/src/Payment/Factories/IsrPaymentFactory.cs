@@ -8,7 +8,7 @@ using Quanotra.Banking.Model.Payment.Factories;
 namespace Quanotra.Banking.Business.Implementation.Payment.Factories
 {
     /// <summary>
-    /// Creates IsrSwiss payments with local instrument Ch01. The ISR number becomes the creditor
+    /// Creates Isr payments with local instrument Ch01. The ISR number becomes the creditor
     /// account number. The generator omits the creditor address for this type, even though one is
     /// passed in.
     /// </summary>
@@ -37,7 +37,7 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Factories
         {
             // The type is stored as its enum name, and the generator parses it back into
             // PaymentType.
-            var paymentType = PaymentType.IsrSwiss;
+            var paymentType = PaymentType.Isr;
 
             return InterfaceProvider.Provide<IAtomicPaymentFactory>().Create
             (

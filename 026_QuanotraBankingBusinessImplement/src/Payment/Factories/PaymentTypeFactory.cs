@@ -52,7 +52,7 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Factories
 
                 // The creditor is split into name, address and account number here because the
                 // postal factory builds its own party and account from the bare number.
-                case PaymentType.IsPost:
+                case PaymentType.PostalIs:
                     return InterfaceProvider.Provide<IPostalIsPaymentFactory>().Create(
                         payment.Identification,
                         payment.CustomIdentification,
@@ -76,7 +76,7 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Factories
 
                 // The bank kind keeps the whole creditor party, so the creditor account stays as
                 // given rather than being rebuilt from a number.
-                case PaymentType.IsBank:
+                case PaymentType.BankIs:
                     return InterfaceProvider.Provide<IBankIsPaymentFactory>().Create(
                         payment.Identification,
                         payment.CustomIdentification,

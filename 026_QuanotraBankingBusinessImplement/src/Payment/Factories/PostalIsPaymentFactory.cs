@@ -10,7 +10,7 @@ using System.Collections.Generic;
 namespace Quanotra.Banking.Business.Implementation.Payment.Factories
 {
     /// <summary>
-    /// Builds an IsPost payment, turning a bare postal account number into a creditor party.
+    /// Builds a PostalIs payment, turning a bare postal account number into a creditor party.
     /// </summary>
     internal sealed class PostalIsPaymentFactory : IPostalIsPaymentFactory
     {
@@ -37,12 +37,12 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Factories
             Dictionary<string, IDynamicField> dynamicFields
             )
         {
-            // The type is stored as the enum name text, so renaming PaymentType.IsPost changes the
+            // The type is stored as the enum name text, so renaming PaymentType.PostalIs changes the
             // stored value.
             return InterfaceProvider.Provide<IAtomicPaymentFactory>().Create(
                 identification,
                 customIdentification,
-                PaymentType.IsPost.ToString(),
+                PaymentType.PostalIs.ToString(),
                 ibanAccountId,
                 isSalary,
                 InterfaceProvider.Provide<IPartyFactory>().Create(

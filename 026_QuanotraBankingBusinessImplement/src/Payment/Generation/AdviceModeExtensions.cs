@@ -12,13 +12,13 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Generation
         {
             switch (mode)
             {
-                case AdviceMode.Noa:
+                case AdviceMode.NoAdvice:
                     return "NOA";
-                case AdviceMode.Sia:
+                case AdviceMode.SingleAdvice:
                     return "SIA";
-                case AdviceMode.Cwd:
+                case AdviceMode.CollectiveAdviceWithDetails:
                     return "CWD";
-                case AdviceMode.Cnd:
+                case AdviceMode.CollectiveAdviceWithNoDetails:
                     return "CND";
                 default:
                     return null;
@@ -39,13 +39,13 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Generation
             switch (mode.ToUpperInvariant())
             {
                 case "NOA":
-                    return AdviceMode.Noa;
+                    return AdviceMode.NoAdvice;
                 case "SIA":
-                    return AdviceMode.Sia;
+                    return AdviceMode.SingleAdvice;
                 case "CWD":
-                    return AdviceMode.Cwd;
+                    return AdviceMode.CollectiveAdviceWithDetails;
                 case "CND":
-                    return AdviceMode.Cnd;
+                    return AdviceMode.CollectiveAdviceWithNoDetails;
                 default:
                     return null;
             }

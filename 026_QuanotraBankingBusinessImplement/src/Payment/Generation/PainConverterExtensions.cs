@@ -114,7 +114,7 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Generation
         /// Leading zeros are trimmed before matching, so "08836" and "8836" give the same BIC;
         /// unknown or blank codes return null.
         /// </summary>
-        public static string GetSpecialBicFromBankCode(string bankCode)
+        public static string GetSpecialBicFromBankCode(this string bankCode)
         {
             if (!string.IsNullOrWhiteSpace(bankCode))
             {

@@ -12,6 +12,7 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Generation
     internal class PaymentFileFactory : IPaymentFileFactory
     {
         private static readonly string TargetNamespace = "urn:iso:std:iso:20022:tech:xsd:pain.001.001.03";
+        private static readonly string SixTargetNamespace = "http://www.six-interbank-clearing.com/de/pain.001.001.03.ch.02.xsd";
 
         public string GetIdentificationFromFileName(string fileName)
         {
@@ -19,8 +20,8 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Generation
         }
 
         /// <summary>
-        /// The XSD resource is chosen by specification, and both are checked against the same
-        /// target namespace. Any failure, including a missing resource, is rethrown as
+        /// The XSD resource and its target namespace are chosen by specification, the namespace
+        /// the generator wrote. Any failure, including a missing resource, is rethrown as
         /// XmlValidationException.
         /// </summary>
         public void ValidatePaymentFile(IUserConfig config, IPaymentFile file, IsoSpecifications? isoSpecifications)
@@ -35,7 +36,9 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Generation
                 InterfaceProvider.Provide<IXmlUtils>().Validate(
                     file.Content,
                     painSchema,
-                    PaymentFileFactory.TargetNamespace);
+                    isoSpecifications.HasValue && isoSpecifications.Value == IsoSpecifications.Epc
+                    ? PaymentFileFactory.TargetNamespace
+                    : PaymentFileFactory.SixTargetNamespace);
             }
             catch (Exception ex)
             {

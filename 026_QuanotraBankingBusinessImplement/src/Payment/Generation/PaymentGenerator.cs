@@ -57,7 +57,7 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Generation
                 isSalary,
                 customPainSettings.Item1,
                 customPainSettings.Item2,
-                hasEuroSpecifications ? IsoSpecifications.Epc : IsoSpecifications.Sic,
+                hasEuroSpecifications ? IsoSpecifications.Epc : IsoSpecifications.Six,
                 customPainSettings.Item3,
                 null,
                 null,

@@ -3,6 +3,7 @@ using Quanotra.Banking.Base;
 using Quanotra.Banking.Business.Implementation.Validation;
 using Quanotra.Banking.Model.Validation;
 using Quanotra.Banking.Model.Validation.Factories;
+using Quanotra.Banking.Business.Payment.Validation;
 
 namespace Quanotra.Banking.Business.Implementation.Payment.Validation
 {

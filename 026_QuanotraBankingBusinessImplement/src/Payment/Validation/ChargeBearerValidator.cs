@@ -14,15 +14,15 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Validation
             var name = parentName.Add("ChargeBearer");
             switch (config.PaymentType)
             {
-                // V1ter accepts a missing charge bearer but rejects any value outside the three
+                // DomesticForeignCurrency accepts a missing charge bearer but rejects any value outside the three
                 // codes.
-                case PaymentType.V1ter:
+                case PaymentType.DomesticForeignCurrency:
                     return factory.Create(
                         chargeBearer.CheckEqual(name, ChargeBearers.BorneByDebtor, ChargeBearers.BorneByCreditor, ChargeBearers.Shared));
 
                 // These types require a charge bearer and limit it to the three codes.
-                case PaymentType.ForeignPostal:
-                case PaymentType.Sic:
+                case PaymentType.Cheque:
+                case PaymentType.International:
                     return factory.Create(
                         chargeBearer.CheckDoesExist(name),
                         chargeBearer.CheckEqual(name, ChargeBearers.BorneByDebtor, ChargeBearers.BorneByCreditor, ChargeBearers.Shared));

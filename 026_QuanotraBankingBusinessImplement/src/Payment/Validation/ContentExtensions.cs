@@ -7,6 +7,7 @@ using Quanotra.Banking.Business.Utils;
 using Quanotra.Banking.Model.Payment;
 using Quanotra.Banking.Model.Validation;
 using Quanotra.Banking.Model.Validation.Factories;
+using Quanotra.Banking.Business.Payment.Validation;
 
 namespace Quanotra.Banking.Business.Implementation.Payment.Validation
 {
@@ -27,7 +28,7 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Validation
             // is an error.
             if (element is not null && string.IsNullOrWhiteSpace(element.Iban) && string.IsNullOrWhiteSpace(element.Number))
             {
-                return factory.CreateWithErrors(messageFactory.Create(name.ToString(), ValidationErrorCodes.AccountIbanOrNumber.ToString()));
+                return factory.CreateWithErrors(messageFactory.Create(name.ToString(), ValidationErrorCodes.AccountIbanXorNumber.ToString()));
             }
             return factory.Empty;
         }

@@ -23,12 +23,12 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Validation
             switch (config.PaymentType)
             {
                 // Postal payment types must carry no creditor account; every other type needs one.
-                case PaymentType.ForeignPostal:
-                case PaymentType.DomesticPostal:
-                    return ExistanceExtensions.CheckDoesNotExist(account, name);
+                case PaymentType.Cheque:
+                case PaymentType.DomesticPostalOrder:
+                    return ExistanceExtensions.CheckDoesNotExist(account, config, name);
 
                 default:
-                    return ExistanceExtensions.CheckDoesExist(account, name);
+                    return ExistanceExtensions.CheckDoesExist(account, config, name);
             }
         }
 
@@ -49,25 +49,25 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Validation
             {
                 // These types require a postal account number instead of an IBAN, and the number
                 // must match the postal account format.
-                case PaymentType.Dtazv:
-                case PaymentType.TaxEsr:
+                case PaymentType.Isr:
+                case PaymentType.PostalIs:
                     return factory.Create(
                         account.Iban.CheckDoesNotExist(name.Add(nameof(account.Iban))),
                         account.Number.CheckDoesExist(name.Add(nameof(account.Number))),
                         account.Number.CheckPostalAccountFormat(config, name.Add(nameof(account.Number))));
 
-                case PaymentType.V1iso:
-                case PaymentType.V1ter:
-                case PaymentType.V1bis:
-                case PaymentType.Sic:
+                case PaymentType.Domestic:
+                case PaymentType.DomesticForeignCurrency:
+                case PaymentType.BankIs:
+                case PaymentType.International:
                     // Either identifier is enough here; neither is format-checked beyond the
                     // common IBAN check.
                     return account.CheckIbanOrNumber(config, name);
 
-                case PaymentType.Dta:
+                case PaymentType.Sepa:
                     return factory.Create(account.Iban.CheckDoesExist(name.Add(nameof(account.Iban))));
 
-                case PaymentType.Iso20022:
+                case PaymentType.DomesticQrIban:
                     // The IBAN must exist and must be a QR-IBAN; both errors are filed under the
                     // Iban field.
                     return factory.Create(account.Iban.CheckDoesExist(name.Add(nameof(account.Iban))), account.CheckQrIban(config, name.Add(nameof(account.Iban))));

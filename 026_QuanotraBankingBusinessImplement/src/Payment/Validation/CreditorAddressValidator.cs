@@ -40,8 +40,8 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Validation
             var factory = InterfaceProvider.Provide<IValidationReportFactory>();
             switch (config.PaymentType)
             {
-                // Dtazv skips all address existence rules; length and SWIFT checks still apply.
-                case PaymentType.Dtazv:
+                // Isr skips all address existence rules; length and SWIFT checks still apply.
+                case PaymentType.Isr:
                     return factory.Empty;
 
                 default:
@@ -69,8 +69,8 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Validation
         private static IValidationReport ValidateOnDomesticPostal(this string? country, ValidationConfig config, IValidationReportFieldName name)
         {
             var factory = InterfaceProvider.Provide<IValidationReportFactory>();
-            // Domestic postal payments only allow a creditor country of CH or LI.
-            if (config.PaymentType == PaymentType.DomesticPostal)
+            // Domestic postal orders only allow a creditor country of CH or LI.
+            if (config.PaymentType == PaymentType.DomesticPostalOrder)
             {
                 return country.CheckEqual(name.Add("Country"), "CH", "LI");
             }

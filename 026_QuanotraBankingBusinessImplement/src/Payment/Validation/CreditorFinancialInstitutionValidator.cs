@@ -9,8 +9,8 @@ using Quanotra.Banking.Business.Payment;
 
 using Quanotra.Banking.Business.Implementation.Validation;
 
-using SwissQrInvoice;
 using SinKien.IBAN4Net;
+using Quanotra.Banking.Business.Payment.Validation;
 
 
 namespace Quanotra.Banking.Business.Implementation.Payment.Validation
@@ -37,7 +37,7 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Validation
 		}
 		
 		/// <summary>
-		/// QR, cash and both DTA types require the institution to be absent, GiroPost accepts
+		/// Cheque, DomesticPostalOrder, Isr and PostalIs require the institution to be absent, BankIs accepts
 		/// either, and every other payment type requires it.
 		/// </summary>
 		static IValidationReport ValidateExistance(this IFinancialInstitution financialInstitution, ValidationConfig config, IValidationReportFieldName name)
@@ -46,12 +46,12 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Validation
 
 			switch (config.PaymentType)
 			{
-				case PaymentType.Qr:
-				case PaymentType.Cash:
-				case PaymentType.Dta_T827:
-				case PaymentType.Dta_T832:
+				case PaymentType.Cheque:
+				case PaymentType.DomesticPostalOrder:
+				case PaymentType.Isr:
+				case PaymentType.PostalIs:
 					return financialInstitution.CheckDoesNotExist (name);
-				case PaymentType.GiroPost:
+				case PaymentType.BankIs:
 					return reportFactory.Empty;
 				default:
 					return financialInstitution.CheckDoesExist (name);
@@ -81,7 +81,7 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Validation
 		}
 
 		/// <summary>
-		/// Only QrOnQr, QrOnQrEsr, Amt and International carry type rules; every other payment type
+		/// Only Domestic, DomesticForeignCurrency, Sepa and International carry type rules; every other payment type
 		/// gets an empty report.
 		/// </summary>
 		static IValidationReport ValidateOnType(this IFinancialInstitution financialInstitution, ValidationConfig config, IValidationReportFieldName name)
@@ -90,19 +90,19 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Validation
 
 			switch (config.PaymentType)
 			{
-				case PaymentType.QrOnQr:
+				case PaymentType.Domestic:
 					return reportFactory.Create
 					(
 						financialInstitution.ValidateOnDomestic (config, name),
-						financialInstitution.BankCodeType.CheckEqual (name.Add (nameof(financialInstitution.BankCodeType)), BankCodeType.IID.ToString ())
+						financialInstitution.BankCodeType.CheckEqual (name.Add (nameof(financialInstitution.BankCodeType)), BankCodeType.CHBCC.ToString ())
 					);
-				case PaymentType.QrOnQrEsr:
+				case PaymentType.DomesticForeignCurrency:
 					return reportFactory.Create
 					(
 						financialInstitution.ValidateOnDomesticForeign (config, name),
-						financialInstitution.BankCodeType.CheckEqual (name.Add (nameof(financialInstitution.BankCodeType)), BankCodeType.IID.ToString ())
+						financialInstitution.BankCodeType.CheckEqual (name.Add (nameof(financialInstitution.BankCodeType)), BankCodeType.CHBCC.ToString ())
 					);
-				case PaymentType.Amt:
+				case PaymentType.Sepa:
 					return reportFactory.Create
 					(
 						financialInstitution.Bic.CheckDoesExist (name.Add (nameof(financialInstitution.Bic)))
@@ -111,7 +111,7 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Validation
 					return reportFactory.Create
 					(
 						financialInstitution.ValidateOnInternational (config, name),
-						financialInstitution.BankCodeType.CheckNotEqual (name.Add (nameof(financialInstitution.BankCodeType)), BankCodeType.IID.ToString ())
+						financialInstitution.BankCodeType.CheckNotEqual (name.Add (nameof(financialInstitution.BankCodeType)), BankCodeType.CHBCC.ToString ())
 					);
 				default:
 					return reportFactory.Empty;

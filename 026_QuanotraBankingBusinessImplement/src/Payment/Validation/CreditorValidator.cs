@@ -9,7 +9,6 @@ using Quanotra.Banking.Business.Payment;
 
 using Quanotra.Banking.Business.Implementation.Validation;
 
-using SwissQrInvoice;
 using SinKien.IBAN4Net;
 
 
@@ -64,7 +63,7 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Validation
 		{
 			var reportFactory = InterfaceProvider.Provide<IValidationReportFactory> ();
 
-			if (config.PaymentType == PaymentType.Dta_T827)
+			if (config.PaymentType == PaymentType.Isr)
 			{
 				return reportFactory.Create
 				(

@@ -9,7 +9,6 @@ using Quanotra.Banking.Business.Payment;
 
 using Quanotra.Banking.Business.Implementation.Validation;
 
-using SwissQrInvoice;
 using SinKien.IBAN4Net;
 
 
@@ -47,18 +46,18 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Validation
 			{
 				switch (config.PaymentType)
 				{
-					case PaymentType.Pains_PAIN001001_R:
-					case PaymentType.QrOnQr:
-					case PaymentType.GiroPost:
-					case PaymentType.Dta_T827:
-					case PaymentType.Dta_T832:
+					case PaymentType.DomesticQrIban:
+					case PaymentType.Domestic:
+					case PaymentType.BankIs:
+					case PaymentType.Isr:
+					case PaymentType.PostalIs:
 						return currency.CheckEqual (name, CurrencyCodes.SwissFranc, CurrencyCodes.Euro);
-					case PaymentType.Amt:
+					case PaymentType.Sepa:
 						return currency.CheckEqual (name, CurrencyCodes.Euro);
-					case PaymentType.Cash:
+					case PaymentType.DomesticPostalOrder:
 						return currency.CheckEqual (name, CurrencyCodes.SwissFranc);
-					// QrOnQrEsr reverses the rule: both francs and euros are rejected.
-					case PaymentType.QrOnQrEsr:
+					// DomesticForeignCurrency reverses the rule: both francs and euros are rejected.
+					case PaymentType.DomesticForeignCurrency:
 						return currency.CheckNotEqual (name, CurrencyCodes.SwissFranc, CurrencyCodes.Euro);
 					// Payment types not listed accept any currency.
 					default:

@@ -9,7 +9,6 @@ using Quanotra.Banking.Business.Payment;
 
 using Quanotra.Banking.Business.Implementation.Validation;
 
-using SwissQrInvoice;
 using SinKien.IBAN4Net;
 
 
@@ -23,7 +22,7 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Validation
 		public static IValidationReport ValidateAsDebtor(this IParty debtor, ValidationConfig config, IValidationReportFieldName parentName)
 		{
 			var reportFactory = InterfaceProvider.Provide<IValidationReportFactory> ();
-			var name		  = parentName.Add (nameof(IAtomicPayment.Debtor));
+			var name		  = parentName.Add ("Debtor");
 
 			return reportFactory.Create
 				(

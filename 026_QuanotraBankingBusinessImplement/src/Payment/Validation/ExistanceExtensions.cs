@@ -19,7 +19,7 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Validation
 
             if (element == null || string.IsNullOrWhiteSpace(element.ToString()))
             {
-                return validationReportFactory.CreateWithErrors(messageFactory.Create(name.ToString(), ValidationErrorCodes.ELEMENT_MUST_BE_SET.ToString()));
+                return validationReportFactory.CreateWithErrors(messageFactory.Create(name.ToString(), ValidationErrorCodes.DoesNotExist.ToString()));
             }
             return validationReportFactory.Empty;
         }
@@ -34,7 +34,7 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Validation
             var messageFactory = InterfaceProvider.Provide<IValidationReportMessageFactory>();
             if (element != null && !string.IsNullOrWhiteSpace(element.ToString()))
             {
-                return validationReportFactory.CreateWithErrors(messageFactory.Create(name.ToString(), ValidationErrorCodes.ELEMENT_MUST_NOT_BE_SET.ToString()));
+                return validationReportFactory.CreateWithErrors(messageFactory.Create(name.ToString(), ValidationErrorCodes.DoesExist.ToString()));
             }
             return validationReportFactory.Empty;
         }
@@ -48,7 +48,7 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Validation
             var messageFactory = InterfaceProvider.Provide<IValidationReportMessageFactory>();
             if (element == null || string.IsNullOrWhiteSpace(element.ToString()))
             {
-                return validationReportFactory.CreateWithWarnings(messageFactory.Create(name.ToString(), ValidationWarningCodes.ELEMENT_SHOULD_BE_SET.ToString()));
+                return validationReportFactory.CreateWithWarnings(messageFactory.Create(name.ToString(), ValidationWarningCodes.ShouldExist.ToString()));
             }
             return validationReportFactory.Empty;
         }
@@ -62,7 +62,7 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Validation
             var messageFactory = InterfaceProvider.Provide<IValidationReportMessageFactory>();
             if (element != null && !string.IsNullOrWhiteSpace(element.ToString()))
             {
-                return validationReportFactory.CreateWithWarnings(messageFactory.Create(name.ToString(), ValidationWarningCodes.ELEMENT_SHOULD_NOT_BE_SET.ToString()));
+                return validationReportFactory.CreateWithWarnings(messageFactory.Create(name.ToString(), ValidationWarningCodes.ShouldNotExist.ToString()));
             }
             return validationReportFactory.Empty;
         }

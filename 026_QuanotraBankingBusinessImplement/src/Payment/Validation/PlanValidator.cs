@@ -10,10 +10,10 @@ using Quanotra.Banking.Business.Payment;
 
 using Quanotra.Banking.Business.Implementation.Validation;
 
-using SwissQrInvoice;
 using SinKien.IBAN4Net;
 
 using System;
+using Quanotra.Banking.Business.Payment.Validation;
 
 namespace Quanotra.Banking.Business.Implementation.Payment.Validation
 {

@@ -36,9 +36,9 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Validation
         {
             var factory = InterfaceProvider.Provide<IValidationReportFactory>();
 
-            // Only cash payments require the remittance block to be present; for every other type
+            // Only ISR payments require the remittance block to be present; for every other type
             // a missing block yields an empty report.
-            if (config.PaymentType == PaymentType.CashPayment)
+            if (config.PaymentType == PaymentType.Isr)
             {
                 return factory.Create(remittanceInformation.CheckDoesExist(name));
             }
@@ -59,20 +59,20 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Validation
             {
                 switch (config.PaymentType)
                 {
-                    // Invoice and cash payments share one rule set: the reference number is
+                    // ISR and QR-IBAN payments share one rule set: the reference number is
                     // mandatory, at most 100 characters and format-checked; communication is
                     // capped at 140 and accounting text at 35.
-                    case PaymentType.InvoicePayment:
-                    case PaymentType.CashPayment:
+                    case PaymentType.DomesticQrIban:
+                    case PaymentType.Isr:
                         return factory.Create(
                             remittanceInformation.ReferenceNumber.CheckDoesExist(name.Add(nameof(IRemittanceInformation.ReferenceNumber))),
                             remittanceInformation.ReferenceNumber.CheckMaxLength(100, name.Add(nameof(IRemittanceInformation.ReferenceNumber))),
                             remittanceInformation.ReferenceNumber.CheckReferenceNumberFormat(config, name.Add(nameof(IRemittanceInformation.ReferenceNumber))),
                             remittanceInformation.Communication.CheckMaxLength(140, name.Add(nameof(IRemittanceInformation.Communication))),
                             remittanceInformation.AccountingText.CheckMaxLength(35, name.Add(nameof(IRemittanceInformation.AccountingText))));
-                    // Refunds carry a creditor reference instead, so reference number and
+                    // SEPA payments carry a creditor reference instead, so reference number and
                     // accounting text must be absent.
-                    case PaymentType.Refund:
+                    case PaymentType.Sepa:
                         return factory.Create(
                             remittanceInformation.CreditorReference.CheckMaxLength(40, name.Add(nameof(IRemittanceInformation.CreditorReference))),
                             remittanceInformation.CreditorReference.CheckCreditorReferenceFormat(config, name.Add(nameof(IRemittanceInformation.CreditorReference))),

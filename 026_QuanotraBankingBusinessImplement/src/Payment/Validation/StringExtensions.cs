@@ -18,7 +18,7 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Validation
             // Length counts UTF-16 code units, e.g. a 36-character value against a limit of 35
             // fails.
             if (element != null && element.Length > maxLength)
-                return GenerateErrorMessage(ValidationErrorCodes.MAX_LENGTH, maxLength, config, name);
+                return GenerateErrorMessage(ValidationErrorCodes.LengthExceeded, maxLength, config, name);
             return validationReportFactory.Empty;
         }
 
@@ -26,7 +26,7 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Validation
         {
             var validationReportFactory = InterfaceProvider.Provide<IValidationReportFactory>();
             if (element != null && element.Length != length)
-                return GenerateErrorMessage(ValidationErrorCodes.EXACT_LENGTH, length, config, name);
+                return GenerateErrorMessage(ValidationErrorCodes.LengthDifferent, length, config, name);
             return validationReportFactory.Empty;
         }
 
@@ -34,7 +34,7 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Validation
         {
             var validationReportFactory = InterfaceProvider.Provide<IValidationReportFactory>();
             if (element != null && element.Length < minLength)
-                return GenerateErrorMessage(ValidationErrorCodes.MIN_LENGTH, minLength, config, name);
+                return GenerateErrorMessage(ValidationErrorCodes.LengthNotReached, minLength, config, name);
             return validationReportFactory.Empty;
         }
 
@@ -46,7 +46,7 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Validation
         {
             var validationReportFactory = InterfaceProvider.Provide<IValidationReportFactory>();
             if (element != null && !possibilities.Contains(element))
-                return GenerateErrorMessage(ValidationErrorCodes.VALUE_MUST_BE_ONE_OF_THE_POSSIBILITIES, string.Join(",", possibilities), config, name);
+                return GenerateErrorMessage(ValidationErrorCodes.Equal, string.Join(",", possibilities), config, name);
             return validationReportFactory.Empty;
         }
 
@@ -57,7 +57,7 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Validation
         {
             var validationReportFactory = InterfaceProvider.Provide<IValidationReportFactory>();
             if (element != null && possibilities.Contains(element))
-                return GenerateErrorMessage(ValidationErrorCodes.VALUE_MUST_NOT_BE_ONE_OF_THE_POSSIBILITIES, string.Join(",", possibilities), config, name);
+                return GenerateErrorMessage(ValidationErrorCodes.NotEqual, string.Join(",", possibilities), config, name);
             return validationReportFactory.Empty;
         }
 

@@ -3,6 +3,7 @@ using Quanotra.Banking.Business.Implementation.Utils;
 using Quanotra.Banking.Model.Payment;
 using Quanotra.Banking.Model.Validation;
 using Quanotra.Banking.Model.Validation.Factories;
+using Quanotra.Banking.Business.Payment.Validation;
 
 namespace Quanotra.Banking.Business.Implementation.Payment.Validation
 {

@@ -49,7 +49,7 @@ namespace Quanotra.Banking.Business.Implementation.Statement.Parsers
 					catch (Exception e)
 					{
 						ignoredFiles.Add(
-							new ParsingFileError(doc.FileName, ParsingError.NotInFormat.ToString(), false)
+							new ParsingFileError(doc.FileName, ParsingError.Invalid.ToString(), false)
 						);
 						Quanotra.Banking.Base
 							.InterfaceProvider.Provide<ILogger>()
@@ -257,7 +257,7 @@ namespace Quanotra.Banking.Business.Implementation.Statement.Parsers
 			return transactionFactory
 				.Create(
 					txnId,
-					TransactionStatus.Unknown,
+					TransactionStatus.Pending,
 					txnType,
 					null,
 					iban,
@@ -436,7 +436,7 @@ namespace Quanotra.Banking.Business.Implementation.Statement.Parsers
 			return transactionDetailFactory
 				.Create(
 					id,
-					TransactionStatus.Unknown,
+					TransactionStatus.Pending,
 					txnType,
 					null,
 					isCredit,

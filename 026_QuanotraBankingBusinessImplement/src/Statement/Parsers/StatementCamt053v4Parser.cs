@@ -32,8 +32,8 @@ internal class StatementCamt053v4Parser
       catch (Exception exception)
       {
         // Any exception, including a non-numeric page number, marks the whole file as ignored with
-        // InvalidFormat; other files still get parsed.
-        ignoredFiles.Add(new ParsingFileError(doc.FileName, ParsingError.InvalidFormat.ToString(), false));
+        // Invalid; other files still get parsed.
+        ignoredFiles.Add(new ParsingFileError(doc.FileName, ParsingError.Invalid.ToString(), false));
         InterfaceProvider.Provide<ILogger>().WriteLine(config, "Business::Statement - File {0} does not have a valid camt format and is ignored", doc.FileName);
         InterfaceProvider.Provide<ILogger>().WriteLine(config, exception);
       }
@@ -158,7 +158,7 @@ internal class StatementCamt053v4Parser
       ParseEntryDetails(config, entryDetails, bvrNumber, qrIban, msgId, stmtId, stmtIndex, entryId, entryRef, entryIndex, index + 1, isCredit, accountingText, transactionCodes, ntryDtlsCount == 1, totalAmount, entry.AmtDtls, entry.Chrgs)).Where(detail => detail != null).ToList()
       : new List<IStatementTransactionDetail>();
 
-    return factory.Create(id, TransactionStatus.Unknown, transactionType, null, iban, bvrNumber, qrIban, isCredit, isReversed, transactionCodes, bookingDate, valueDate, totalAmount, null, accountingText, transactionDetails).HandleCharges(entryIsGrouped, entry.AmtDtls, entry.Chrgs);
+    return factory.Create(id, TransactionStatus.Pending, transactionType, null, iban, bvrNumber, qrIban, isCredit, isReversed, transactionCodes, bookingDate, valueDate, totalAmount, null, accountingText, transactionDetails).HandleCharges(entryIsGrouped, entry.AmtDtls, entry.Chrgs);
   }
 
   private IEnumerable<IStatementTransactionDetail> ParseEntryDetails(IUserConfig config, EntryDetails3 entryDetails, string bvrNumber, string qrIban, string msgId, string stmtId, int stmtIndex, string entryId, string entryRef, int entryIndex, int detailsIndex,
@@ -215,7 +215,7 @@ internal class StatementCamt053v4Parser
 
     // The BVR number is passed only when the own party's IBAN yields no QR-IBAN, so the two
     // references are not both set.
-    var detail = factory.Create(id, TransactionStatus.Unknown, transactionType, null, isCredit, codes, otherParty, selectedAmount,
+    var detail = factory.Create(id, TransactionStatus.Pending, transactionType, null, isCredit, codes, otherParty, selectedAmount,
                               null, string.IsNullOrWhiteSpace(downloadFileIban) ? bvr : null,
                               qrIbanDetail, remittanceInformation, accountingText).WithGroupNumber(correlation);
 

@@ -287,7 +287,7 @@ namespace Quanotra.Banking.Business.Implementation.Statement.Parsers
 				{
 					var communication = string.Join(Environment.NewLine, remittance.Ustrd);
 
-					return factory.Create(communication, endToEndBvrReference);
+					return factory.Create(communication, endToEndBvrReference, null);
 				}
 				if (remittance.Strd != null)
 				{
@@ -296,7 +296,7 @@ namespace Quanotra.Banking.Business.Implementation.Statement.Parsers
 					{
 						var reference = remittance.Strd?[0]?.CdtrRefInf?.Ref;
 
-						return factory.CreateFromCreditorReference(reference);
+						return factory.CreateFromCreditorReference(reference, null);
 					}
 
 					var bvrReference = remittance.Strd?.ExtractBvrReferenceNumber();
@@ -337,7 +337,7 @@ namespace Quanotra.Banking.Business.Implementation.Statement.Parsers
 
 					// At this point the end-to-end reference is null or blank, because a usable
 					// one already returned above.
-					return factory.Create(communication, endToEndBvrReference);
+					return factory.Create(communication, endToEndBvrReference, null);
 				}
 				if (remittance.Strd != null)
 				{
@@ -348,7 +348,7 @@ namespace Quanotra.Banking.Business.Implementation.Statement.Parsers
 					{
 						var reference = remittance.Strd?[0]?.CdtrRefInf?.Ref;
 
-						return factory.CreateFromCreditorReference(reference);
+						return factory.CreateFromCreditorReference(reference, null);
 					}
 
 					// The reference-number search looks at the creditor reference of every

@@ -14,8 +14,8 @@ using Quanotra.Banking.Base.Extensions;
 using static Quanotra.Banking.Base.InterfaceProvider;
 using AccountValidationErrorCodes = Quanotra.Banking.Business.Implementation.Account.Validation.ValidationErrorCodes;
 using AccountValidationWarningCodes = Quanotra.Banking.Business.Implementation.Account.Validation.ValidationWarningCodes;
-using CommonValidationErrorCodes = Quanotra.Banking.Business.Implementation.Validation.ValidationErrorCodes;
-using CommonValidationWarningCodes = Quanotra.Banking.Business.Implementation.Validation.ValidationWarningCodes;
+using CommonValidationErrorCodes = Quanotra.Banking.Business.Payment.Validation.ValidationErrorCodes;
+using CommonValidationWarningCodes = Quanotra.Banking.Business.Payment.Validation.ValidationWarningCodes;
 using ValidationExtensions = Quanotra.Banking.Business.Implementation.Validation.ValidationExtensions;
 
 namespace Quanotra.Banking.Business.Implementation.Statement.Validation
@@ -45,10 +45,10 @@ namespace Quanotra.Banking.Business.Implementation.Statement.Validation
             IValidationReportFieldName name = Provide<IValidationReportFieldNameFactory>()
                 .Create("Transaction");
 
-            // A transaction is validated unless its accounting info is excluded. The DoNotUse
+            // A transaction is validated unless its accounting info is excluded. The Excluded
             // setting forces validation even when IsExcluded reports true. When it is skipped, an
             // empty report under the same field name is returned, so callers never receive null.
-            if (transaction.AccountingInfo.CustomManagement == CustomTransactionManagement.DoNotUse
+            if (transaction.AccountingInfo.CustomManagement == CustomTransactionManagement.Excluded
                 || !transaction.AccountingInfo.IsExcluded())
             {
                 // The template is resolved only when an IBAN plan exists. Without a plan, every
@@ -114,7 +114,7 @@ namespace Quanotra.Banking.Business.Implementation.Statement.Validation
 
             // This uses the same exclusion rule as the transaction overload. A detail also gets a
             // reference number check, and its label can use the remittance communication.
-            if (detail.AccountingInfo.CustomManagement == CustomTransactionManagement.DoNotUse
+            if (detail.AccountingInfo.CustomManagement == CustomTransactionManagement.Excluded
                 || !detail.AccountingInfo.IsExcluded())
             {
                 // The template is looked up the same way as for the transaction. SingleOrDefault
@@ -157,7 +157,7 @@ namespace Quanotra.Banking.Business.Implementation.Statement.Validation
         /// </summary>
         static IValidationReport ValidateBvrNumber(this IStatementTransaction transaction, IIbanAccount ibanAccount, IBvrAccount bvrAccount, IValidationReportFieldName name)
         {
-            if (transaction.Type == TransactionType.BvrCredit && bvrAccount is null)
+            if (transaction.Type == TransactionType.IssuedCredit && bvrAccount is null)
             {
                 // The reported value is the BVR number, or the QR-IBAN when EnsureNull yields null
                 // for the BVR number.
@@ -171,7 +171,7 @@ namespace Quanotra.Banking.Business.Implementation.Statement.Validation
 
         static IValidationReport ValidateBvrNumber(this IStatementTransactionDetail detail, IIbanAccount ibanAccount, IBvrAccount bvrAccount, IValidationReportFieldName name)
         {
-            if (detail.Type == TransactionType.BvrCredit && bvrAccount is null)
+            if (detail.Type == TransactionType.IssuedCredit && bvrAccount is null)
             {
                 return name.WithWarning(AccountValidationWarningCodes.MissingBvrAccount, detail.BvrNumber.EnsureNull() ?? detail.QrIban);
             }
@@ -315,8 +315,8 @@ namespace Quanotra.Banking.Business.Implementation.Statement.Validation
                     // an empty report.
                     switch (transaction.Type)
                     {
-                        case TransactionType.CashDebit:
-                        case TransactionType.CashCredit:
+                        case TransactionType.CashWithdrawal:
+                        case TransactionType.CashDeposit:
                             return name.WithError(ValidationErrorCodes.UndefinedCashAccount, transaction.Iban);
 
                         case TransactionType.UnknownDebit:
@@ -328,7 +328,7 @@ namespace Quanotra.Banking.Business.Implementation.Statement.Validation
                         case TransactionType.IssuedDebit:
                             return name.WithError(ValidationErrorCodes.UndefinedIssuedDebitAccount, transaction.Iban);
 
-                        case TransactionType.IssuedSalaryDebitValidationAmount:
+                        case TransactionType.IssuedSalaryDebit:
                             return name.WithError(ValidationErrorCodes.UndefinedIssuedSalaryDebitAccount, transaction.Iban);
 
                         case TransactionType.Charges:
@@ -343,7 +343,7 @@ namespace Quanotra.Banking.Business.Implementation.Statement.Validation
                         // For BVR credits, the missing BVR account is reported first, then its
                         // missing plan. Only after that is the undefined issued-credits account
                         // reported, so the most basic cause shows.
-                        case TransactionType.BvrCredit:
+                        case TransactionType.IssuedCredit:
                             if (bvrAccount is null)
                             {
                                 return name.WithError(AccountValidationErrorCodes.MissingBvrAccount, transaction.BvrNumber.EnsureNull() ?? transaction.QrIban);
@@ -402,7 +402,7 @@ namespace Quanotra.Banking.Business.Implementation.Statement.Validation
                                                     // transit account must share the assets account's
                                                     // currency. Example: assets in EUR and cash transit
                                                     // in CHF is an error.
-                                                    if (transaction.Type == TransactionType.CashDebit || transaction.Type == TransactionType.CashCredit)
+                                                    if (transaction.Type == TransactionType.CashWithdrawal || transaction.Type == TransactionType.CashDeposit)
                                                     {
                                                         if (matchingAssetsAccount is object && matchingAccount.Currency != matchingAssetsAccount.Currency)
                                                         {
@@ -445,8 +445,8 @@ namespace Quanotra.Banking.Business.Implementation.Statement.Validation
                 {
                     switch (detail.Type)
                     {
-                        case TransactionType.CashDebit:
-                        case TransactionType.CashCredit:
+                        case TransactionType.CashWithdrawal:
+                        case TransactionType.CashDeposit:
                             return name.WithError(ValidationErrorCodes.UndefinedCashAccount, transactionIban);
 
                         case TransactionType.UnknownDebit:
@@ -458,7 +458,7 @@ namespace Quanotra.Banking.Business.Implementation.Statement.Validation
                         case TransactionType.IssuedDebit:
                             return name.WithError(ValidationErrorCodes.UndefinedIssuedDebitAccount, transactionIban);
 
-                        case TransactionType.IssuedSalaryDebitValidationAmount:
+                        case TransactionType.IssuedSalaryDebit:
                             return name.WithError(ValidationErrorCodes.UndefinedIssuedSalaryDebitAccount, transactionIban);
 
                         case TransactionType.Charges:
@@ -470,7 +470,7 @@ namespace Quanotra.Banking.Business.Implementation.Statement.Validation
                         case TransactionType.NegativeInterests:
                             return name.WithError(ValidationErrorCodes.UndefinedNegativeInterestsAccount, transactionIban);
 
-                        case TransactionType.BvrCredit:
+                        case TransactionType.IssuedCredit:
                             if (bvrAccount is null)
                             {
                                 return name.WithError(AccountValidationErrorCodes.MissingBvrAccount, detail.BvrNumber.EnsureNull() ?? detail.QrIban);
@@ -523,7 +523,7 @@ namespace Quanotra.Banking.Business.Implementation.Statement.Validation
                                                     // Cash transit and assets accounts must share a
                                                     // currency. For other types, the template currency
                                                     // is also accepted.
-                                                    if (detail.Type == TransactionType.CashDebit || detail.Type == TransactionType.CashCredit)
+                                                    if (detail.Type == TransactionType.CashWithdrawal || detail.Type == TransactionType.CashDeposit)
                                                     {
                                                         if (matchingAssetsAccount is object && matchingAccount.Currency != matchingAssetsAccount.Currency)
                                                         {
@@ -716,7 +716,7 @@ namespace Quanotra.Banking.Business.Implementation.Statement.Validation
                 {
                     // BVR credits are identified by BVR number or QR-IBAN; all other types by
                     // IBAN.
-                    return name.WithError(unknownTemplateAccountCodeFunc(), transactionType == TransactionType.BvrCredit ? bvrNumber.EnsureNull() ?? qrIban : iban);
+                    return name.WithError(unknownTemplateAccountCodeFunc(), transactionType == TransactionType.IssuedCredit ? bvrNumber.EnsureNull() ?? qrIban : iban);
                 }
 
                 // An account without a currency skips the currency rule entirely.
@@ -726,7 +726,7 @@ namespace Quanotra.Banking.Business.Implementation.Statement.Validation
 
                     if (validationErrorCode is not null)
                     {
-                        return name.WithError(validationErrorCode.Value, transactionType == TransactionType.BvrCredit ? bvrNumber.EnsureNull() ?? qrIban : iban);
+                        return name.WithError(validationErrorCode.Value, transactionType == TransactionType.IssuedCredit ? bvrNumber.EnsureNull() ?? qrIban : iban);
                     }
                 }
             }
@@ -745,8 +745,8 @@ namespace Quanotra.Banking.Business.Implementation.Statement.Validation
         {
             switch (transactionType)
             {
-                case TransactionType.CashDebit:
-                case TransactionType.CashCredit:
+                case TransactionType.CashWithdrawal:
+                case TransactionType.CashDeposit:
                     if (!isCustomValueUsed)
                     {
                         return ValidationErrorCodes.UnknownCashAccount;
@@ -774,7 +774,7 @@ namespace Quanotra.Banking.Business.Implementation.Statement.Validation
                     }
                     return ValidationErrorCodes.UnknownCustomIssuedDebitAccount;
 
-                case TransactionType.IssuedSalaryDebitValidationAmount:
+                case TransactionType.IssuedSalaryDebit:
                     if (!isCustomValueUsed)
                     {
                         return ValidationErrorCodes.UnknownIssuedSalaryDebitAccount;
@@ -802,7 +802,7 @@ namespace Quanotra.Banking.Business.Implementation.Statement.Validation
                     }
                     return ValidationErrorCodes.UnknownCustomNegativeInterestsAccount;
 
-                case TransactionType.BvrCredit:
+                case TransactionType.IssuedCredit:
                     if (!isCustomValueUsed)
                     {
                         return ValidationErrorCodes.UnknownIssuedCreditsAccount;
@@ -825,8 +825,8 @@ namespace Quanotra.Banking.Business.Implementation.Statement.Validation
         {
             switch (transactionType)
             {
-                case TransactionType.CashDebit:
-                case TransactionType.CashCredit:
+                case TransactionType.CashWithdrawal:
+                case TransactionType.CashDeposit:
                     if (!isCustomValueUsed)
                     {
                         return ValidationErrorCodes.CurrencyMissmatchCashAccount;
@@ -854,7 +854,7 @@ namespace Quanotra.Banking.Business.Implementation.Statement.Validation
                     }
                     return ValidationErrorCodes.CurrencyMissmatchCustomIssuedDebitAccount;
 
-                case TransactionType.IssuedSalaryDebitValidationAmount:
+                case TransactionType.IssuedSalaryDebit:
                     if (!isCustomValueUsed)
                     {
                         return ValidationErrorCodes.CurrencyMissmatchIssuedSalaryDebitAccount;
@@ -882,7 +882,7 @@ namespace Quanotra.Banking.Business.Implementation.Statement.Validation
                     }
                     return ValidationErrorCodes.CurrencyMissmatchCustomNegativeInterestsAccount;
 
-                case TransactionType.BvrCredit:
+                case TransactionType.IssuedCredit:
                     if (!isCustomValueUsed)
                     {
                         return ValidationErrorCodes.CurrencyMissmatchIssuedCreditsAccount;

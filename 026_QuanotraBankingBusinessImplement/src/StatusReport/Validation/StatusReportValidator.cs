@@ -1,6 +1,6 @@
 using Quanotra.Banking.Base;
 using Quanotra.Banking.Base.Extensions;
-using Quanotra.Banking.Business.Implementation.Integration.GPA;
+using Quanotra.Banking.Model.StatusReport;
 using Quanotra.Banking.Business.Implementation.Validation;
 using Quanotra.Banking.Model.Validation;
 using Quanotra.Banking.Model.Validation.Factories;
@@ -69,7 +69,7 @@ namespace Quanotra.Banking.Business.Implementation.StatusReport.Validation
 
         /// <summary>
         /// Codes listed explicitly map to a fixed field and code whatever the report type; only
-        /// NARR and unlisted codes depend on whether the report is a control report.
+        /// NARR and unlisted codes depend on whether the report is a accepted report.
         /// </summary>
         private (ValidationMessageType messageType, IValidationReportMessage message) Validate(StatusReportMessage message, StatusReportTypes reportType, IValidationReportFieldName name, Dictionary<string, string> fields)
         {
@@ -100,11 +100,10 @@ namespace Quanotra.Banking.Business.Implementation.StatusReport.Validation
                 case "AG04":
                     return name.Add("Creditor.FinancialInstitution.Address.Country").GenerateError(ValidationErrorCodes.InvalidUnknown, message);
                 case "AG06":
-                    // The fully qualified name picks Invalid from the Validation namespace, which
-                    // is also where the status codes below are taken from.
-                    return name.Add("Creditor.FinancialInstitution.Address.Country").GenerateError(Quanotra.Banking.Business.Implementation.Validation.ValidationErrorCodes.Invalid, message);
+                    // The fully qualified name picks Invalid from the shared payment codes.
+                    return name.Add("Creditor.FinancialInstitution.Address.Country").GenerateError(Quanotra.Banking.Business.Payment.Validation.ValidationErrorCodes.Invalid, message);
                 case "AG05":
-                    return name.Add("Debtor.FinancialInstitution.Address.Country").GenerateError(Quanotra.Banking.Business.Implementation.Validation.ValidationErrorCodes.Invalid, message);
+                    return name.Add("Debtor.FinancialInstitution.Address.Country").GenerateError(Quanotra.Banking.Business.Payment.Validation.ValidationErrorCodes.Invalid, message);
                 case "AM02":
                 case "AM13":
                 case "AM14":
@@ -119,30 +118,30 @@ namespace Quanotra.Banking.Business.Implementation.StatusReport.Validation
                     return name.Add("Creditor.Account").GenerateError(ValidationErrorCodes.InsufficientFunds, message);
                 case "AM12":
                 case "CH20":
-                    return name.Add("Amount").GenerateError(Quanotra.Banking.Business.Implementation.Validation.ValidationErrorCodes.Invalid, message);
+                    return name.Add("Amount").GenerateError(Quanotra.Banking.Business.Payment.Validation.ValidationErrorCodes.Invalid, message);
                 case "BE04":
                 case "RR03":
-                    return name.Add("Creditor.Address").GenerateError(Quanotra.Banking.Business.Implementation.Validation.ValidationErrorCodes.DoesNotExist, message);
+                    return name.Add("Creditor.Address").GenerateError(Quanotra.Banking.Business.Payment.Validation.ValidationErrorCodes.DoesNotExist, message);
                 case "BE05":
                     return name.Add("Debtor.Name").GenerateError(ValidationErrorCodes.Unrecognized, message);
                 case "BE06":
                     return name.Add("Creditor.Name").GenerateError(ValidationErrorCodes.Unrecognized, message);
                 case "BE07":
                 case "RR02":
-                    return name.Add("Debtor.Address").GenerateError(Quanotra.Banking.Business.Implementation.Validation.ValidationErrorCodes.DoesNotExist, message);
+                    return name.Add("Debtor.Address").GenerateError(Quanotra.Banking.Business.Payment.Validation.ValidationErrorCodes.DoesNotExist, message);
                 case "BE08":
-                    return name.Add("Debtor.Name").GenerateError(Quanotra.Banking.Business.Implementation.Validation.ValidationErrorCodes.DoesNotExist, message);
+                    return name.Add("Debtor.Name").GenerateError(Quanotra.Banking.Business.Payment.Validation.ValidationErrorCodes.DoesNotExist, message);
                 case "BE09":
                 case "BE12":
                     return name.Add("Creditor.Address.Country").GenerateError(ValidationErrorCodes.InvalidUnknown, message);
                 case "BE11":
                 case "BE14":
-                    return name.Add("Creditor.Address.Country").GenerateError(Quanotra.Banking.Business.Implementation.Validation.ValidationErrorCodes.Invalid, message);
+                    return name.Add("Creditor.Address.Country").GenerateError(Quanotra.Banking.Business.Payment.Validation.ValidationErrorCodes.Invalid, message);
                 case "BE10":
                 case "BE13":
-                    return name.Add("Debtor.Address.Country").GenerateError(Quanotra.Banking.Business.Implementation.Validation.ValidationErrorCodes.Invalid, message);
+                    return name.Add("Debtor.Address.Country").GenerateError(Quanotra.Banking.Business.Payment.Validation.ValidationErrorCodes.Invalid, message);
                 case "BE22":
-                    return name.Add("Creditor.Name").GenerateError(Quanotra.Banking.Business.Implementation.Validation.ValidationErrorCodes.DoesNotExist, message);
+                    return name.Add("Creditor.Name").GenerateError(Quanotra.Banking.Business.Payment.Validation.ValidationErrorCodes.DoesNotExist, message);
                 case "CH03":
                 case "DT04":
                     return name.Add("RequestedExecutionDate").GenerateError(ValidationErrorCodes.TooFarInFuture, message);
@@ -151,7 +150,7 @@ namespace Quanotra.Banking.Business.Implementation.StatusReport.Validation
                 case "DS02":
                     return name.Add("Status").GenerateWarning(ValidationErrorCodes.Cancelled, message);
                 case "DT01":
-                    return name.Add("RequestedExecutionDate").GenerateWarning(Quanotra.Banking.Business.Implementation.Validation.ValidationErrorCodes.Invalid, message);
+                    return name.Add("RequestedExecutionDate").GenerateWarning(Quanotra.Banking.Business.Payment.Validation.ValidationErrorCodes.Invalid, message);
                 case "DT06":
                     return name.Add("RequestedExecutionDate").GenerateWarning(ValidationWarningCodes.ToNextWorkingDay, message);
                 case "MD07":
@@ -161,37 +160,37 @@ namespace Quanotra.Banking.Business.Implementation.StatusReport.Validation
                 case "RC04":
                 case "RC05":
                 case "RC07":
-                    return name.Add("Creditor.FinancialInstitution.Bic").GenerateError(Quanotra.Banking.Business.Implementation.Validation.ValidationErrorCodes.Invalid, message);
+                    return name.Add("Creditor.FinancialInstitution.Bic").GenerateError(Quanotra.Banking.Business.Payment.Validation.ValidationErrorCodes.Invalid, message);
                 case "RC06":
-                    return name.Add("Debtor.FinancialInstitution.Bic").GenerateError(Quanotra.Banking.Business.Implementation.Validation.ValidationErrorCodes.Invalid, message);
+                    return name.Add("Debtor.FinancialInstitution.Bic").GenerateError(Quanotra.Banking.Business.Payment.Validation.ValidationErrorCodes.Invalid, message);
                 case "RC08":
                 case "RC10":
-                    return name.Add("Creditor.FinancialInstitution.BankCode").GenerateError(Quanotra.Banking.Business.Implementation.Validation.ValidationErrorCodes.Invalid, message);
+                    return name.Add("Creditor.FinancialInstitution.BankCode").GenerateError(Quanotra.Banking.Business.Payment.Validation.ValidationErrorCodes.Invalid, message);
                 case "RC09":
-                    return name.Add("Debtor.FinancialInstitution.BankCode").GenerateError(Quanotra.Banking.Business.Implementation.Validation.ValidationErrorCodes.Invalid, message);
+                    return name.Add("Debtor.FinancialInstitution.BankCode").GenerateError(Quanotra.Banking.Business.Payment.Validation.ValidationErrorCodes.Invalid, message);
                 case "RR07":
                 case "RR08":
-                    return name.Add("RemittanceInformation").GenerateError(Quanotra.Banking.Business.Implementation.Validation.ValidationErrorCodes.Invalid, message);
+                    return name.Add("RemittanceInformation").GenerateError(Quanotra.Banking.Business.Payment.Validation.ValidationErrorCodes.Invalid, message);
                 case "RR09":
-                    return name.Add("RemittanceInformation.CreditorReference").GenerateError(Quanotra.Banking.Business.Implementation.Validation.ValidationErrorCodes.Invalid, message);
+                    return name.Add("RemittanceInformation.CreditorReference").GenerateError(Quanotra.Banking.Business.Payment.Validation.ValidationErrorCodes.Invalid, message);
                 // Five-character codes are matched exactly as written, so they never collide with
                 // the four-letter codes above.
                 case "CH006":
-                    return name.Add("Creditor.Account.Iban").GenerateError(Quanotra.Banking.Business.Implementation.Validation.ValidationErrorCodes.Invalid, message);
+                    return name.Add("Creditor.Account.Iban").GenerateError(Quanotra.Banking.Business.Payment.Validation.ValidationErrorCodes.Invalid, message);
                 case "CH056":
                     return name.Add("Currency").GenerateWarning(ValidationWarningCodes.CurrencyChanged, message);
                 case "NARR":
-                    // On a control report a NARR code produces no message; on any other report
+                    // On a accepted report a NARR code produces no message; on any other report
                     // type it becomes a status error.
-                    if (reportType != StatusReportTypes.Control)
+                    if (reportType != StatusReportTypes.Accepted)
                     {
                         return name.Add("Status").GenerateError(GenerateStatusValidationCode(message, reportType), message);
                     }
                     return name.Add("Status").GenerateEmpty();
-                // Unlisted codes become a status error, except on control reports where they are
+                // Unlisted codes become a status error, except on accepted reports where they are
                 // only a warning.
                 default:
-                    if (reportType != StatusReportTypes.Control)
+                    if (reportType != StatusReportTypes.Accepted)
                     {
                         return name.Add("Status").GenerateError(GenerateStatusValidationCode(message, reportType), message);
                     }
@@ -200,23 +199,23 @@ namespace Quanotra.Banking.Business.Implementation.StatusReport.Validation
         }
 
         /// <summary>
-        /// Returns a warning code for control reports and an error code otherwise; when the bank
+        /// Returns a warning code for accepted reports and an error code otherwise; when the bank
         /// supplied free text, the code is KnownByBank, otherwise Unknown.
         /// </summary>
         private object GenerateStatusValidationCode(StatusReportMessage message, StatusReportTypes reportType)
         {
             if (string.IsNullOrWhiteSpace(message.Information))
             {
-                if (reportType == StatusReportTypes.Control)
+                if (reportType == StatusReportTypes.Accepted)
                 {
-                    return Quanotra.Banking.Business.Implementation.Validation.ValidationWarningCodes.Unknown;
+                    return Quanotra.Banking.Business.Payment.Validation.ValidationWarningCodes.Unknown;
                 }
 
-                return Quanotra.Banking.Business.Implementation.Validation.ValidationErrorCodes.Unknown;
+                return Quanotra.Banking.Business.Payment.Validation.ValidationErrorCodes.Unknown;
             }
             else
             {
-                if (reportType == StatusReportTypes.Control)
+                if (reportType == StatusReportTypes.Accepted)
                 {
                     return ValidationWarningCodes.KnownByBank;
                 }
@@ -247,11 +246,11 @@ namespace Quanotra.Banking.Business.Implementation.StatusReport.Validation
         {
             if (fields.ContainsKey("CdtrAcct.Id"))
             {
-                return name.Add("Creditor.Account").GenerateError(knownCode, StringExtensions.CombineTexts(" ", new[] { message?.Information, $"({fields["CdtrAcct.Id"]})" }));
+                return name.Add("Creditor.Account").GenerateError(knownCode, Quanotra.Banking.Base.Extensions.StringExtensions.CombineTexts(" ", new[] { message?.Information, $"({fields["CdtrAcct.Id"]})" }));
             }
             if (fields.ContainsKey("DbtrAcct.Id"))
             {
-                return name.Add("Debtor.Account").GenerateError(knownCode, StringExtensions.CombineTexts(" ", new[] { message?.Information, $"({fields["DbtrAcct.Id"]})" }));
+                return name.Add("Debtor.Account").GenerateError(knownCode, Quanotra.Banking.Base.Extensions.StringExtensions.CombineTexts(" ", new[] { message?.Information, $"({fields["DbtrAcct.Id"]})" }));
             }
             return name.Add("Creditor.Account").GenerateError(unknownCode, message);
         }

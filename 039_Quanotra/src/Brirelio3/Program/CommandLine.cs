@@ -18,13 +18,13 @@ namespace Quanotra.Brirelio3.Program
 		public static BrirelioEngineMode GetMode()
 		{
 			var mapping = new Dictionary<string, BrirelioEngineMode>() {
-				{ "production",	BrirelioEngineMode.Real },
+				{ "production",	BrirelioEngineMode.Production },
 				{ "test",		BrirelioEngineMode.Test },
 			};
 
 			// Production is the default when -mode is absent, so test mode must be asked for
 			// explicitly.
-			return GetEnum(CommandLine.optionMode, mapping, BrirelioEngineMode.Real);
+			return GetEnum(CommandLine.optionMode, mapping, BrirelioEngineMode.Production);
 		}
 
 		public static Language GetLanguage()

@@ -199,7 +199,7 @@ namespace Quanotra.Brirelio3.Program
 		{
 			var cases = manager
 				.GetCases ()
-				.Where (c => c.Type == Quanotra.Brirelio3.Engine.Case.CaseType.PivWithAcknowledgement)
+				.Where (c => c.Type == Quanotra.Brirelio3.Engine.Case.CaseType.TwoWayPivDeclarationCase)
 				.Cast<TwoWayPivDeclarationCase> ()
 				.Where (c => c.IsStateValidForDownload ());
 
@@ -216,7 +216,7 @@ namespace Quanotra.Brirelio3.Program
 				// A case counts as updated when it reached Acknowledged, or when it was in error
 				// both before and after the download. A case that was fine and is now in error is
 				// not counted.
-				if (brirelioCase.CurrentState == TwoWayPivDeclarationCase.State.Acknowledged || (isError && isErrorNow))
+				if (brirelioCase.CurrentState == TwoWayPivDeclarationCase.State.DataDownloaded || (isError && isErrorNow))
 					numberOfUpdatedCases++;
 				
 				// Cached case data is cleared after each download so the next pass reads the
@@ -231,7 +231,7 @@ namespace Quanotra.Brirelio3.Program
 		{
 			var cases = manager
 				.GetCases ()
-				.Where (c => c.Type == Quanotra.Brirelio3.Engine.Case.CaseType.PivSynchronization)
+				.Where (c => c.Type == Quanotra.Brirelio3.Engine.Case.CaseType.TwoWayPivSynchronizationCase)
 				.Cast<TwoWayPivSynchronizationCase> ()
 				.Where (c => c.IsStateValidForDownload ());
 
@@ -245,7 +245,7 @@ namespace Quanotra.Brirelio3.Program
 				brirelioCase.DownloadData (engine);
 				bool isErrorNow = brirelioCase.IsError;
 
-				if (brirelioCase.CurrentState == TwoWayPivSynchronizationCase.State.Acknowledged || (isError && isErrorNow))
+				if (brirelioCase.CurrentState == TwoWayPivSynchronizationCase.State.DataDownloaded || (isError && isErrorNow))
 					numberOfUpdatedCases++;
 				
 				brirelioCase.ClearCache ();
@@ -313,19 +313,19 @@ namespace Quanotra.Brirelio3.Program
 				switch (optionCaseType)
 				{
 					case CaseType.EivDeclaration:
-						caseType = Quanotra.Brirelio3.Engine.Case.CaseType.EivDeclaration;
+						caseType = Quanotra.Brirelio3.Engine.Case.CaseType.EivDeclarationCase;
 						break;
 					case CaseType.PivDeclaration:
 						// A PIV declaration gets an acknowledgement case only when it has an Eiv
 						// insurance receiver; otherwise no reply is expected.
 						bool isTwoWayCase = Program.IsTwoWayCase (request);
 						if (isTwoWayCase)
-							caseType = Quanotra.Brirelio3.Engine.Case.CaseType.PivWithAcknowledgement;
+							caseType = Quanotra.Brirelio3.Engine.Case.CaseType.TwoWayPivDeclarationCase;
 						else
-							caseType = Quanotra.Brirelio3.Engine.Case.CaseType.PivWithoutAcknowledgement;
+							caseType = Quanotra.Brirelio3.Engine.Case.CaseType.OneWayPivDeclarationCase;
 						break;
 					case CaseType.PivSynchronization:
-						caseType = Quanotra.Brirelio3.Engine.Case.CaseType.PivSynchronization;
+						caseType = Quanotra.Brirelio3.Engine.Case.CaseType.TwoWayPivSynchronizationCase;
 						break;
 					default:
 						throw new NotImplementedException ();
@@ -348,7 +348,7 @@ namespace Quanotra.Brirelio3.Program
 				.GetEndReceivers ()
 				.Where (er => er.Type == EndReceiverType.Insurance)
 				.Cast<EndReceiverInsurance> ()
-				.Where (er => er.Kind == EndReceiverInsuranceKind.Eiv)
+				.Where (er => er.Kind == EndReceiverInsuranceKind.BVGLPP)
 				.Any ();
 		}
 
@@ -440,14 +440,14 @@ namespace Quanotra.Brirelio3.Program
 				// to the exception, which TryExecution reports as "error".
 				switch (brirelioCase.Type)
 				{
-					case Quanotra.Brirelio3.Engine.Case.CaseType.PivWithAcknowledgement:
+					case Quanotra.Brirelio3.Engine.Case.CaseType.TwoWayPivDeclarationCase:
 						((TwoWayPivDeclarationCase)brirelioCase).GenerateSummaryFile (manager, employees);
 						break;
-					case Quanotra.Brirelio3.Engine.Case.CaseType.PivSynchronization:
+					case Quanotra.Brirelio3.Engine.Case.CaseType.TwoWayPivSynchronizationCase:
 						((TwoWayPivSynchronizationCase)brirelioCase).GenerateSummaryFile (manager, employees);
 						break;
-					case Quanotra.Brirelio3.Engine.Case.CaseType.PivWithoutAcknowledgement:
-					case Quanotra.Brirelio3.Engine.Case.CaseType.EivDeclaration:
+					case Quanotra.Brirelio3.Engine.Case.CaseType.OneWayPivDeclarationCase:
+					case Quanotra.Brirelio3.Engine.Case.CaseType.EivDeclarationCase:
 					default:
 						throw new Exception("Invalid case type");
 				}

@@ -6,7 +6,6 @@ using Quanotra.Mandate.Model;
 using Quanotra.Mandate.Model.Date;
 using Quanotra.Mandate.Model.Structure;
 using Quanotra.Sync.Client.Cresus.Extractor;
-using Quanotra.Sync.Client.Cresus.Processors.BackSync;
 using Quanotra.Sync.Client.Cresus.Processors.Model;
 using Quanotra.Sync.Client.Exception;
 using Quanotra.Sync.Common;

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using Quanotra.Mandate.Model;
 using Quanotra.Mandate.Model.Structure;
 using Quanotra.Sync.Client.Cresus.Folder;
-using Quanotra.Sync.Client.Cresus.Processors.BackSync;
 using Quanotra.Sync.Client.Cresus.Processors.Model;
 
 namespace Quanotra.Sync.Client.Cresus.Processors.Bacchus

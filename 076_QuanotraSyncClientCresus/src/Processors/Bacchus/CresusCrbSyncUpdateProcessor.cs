@@ -1,6 +1,5 @@
 using Quanotra.Mandate.Model;
 using Quanotra.Mandate.Model.Structure;
-using Quanotra.Sync.Client.Cresus.Processors.BackSync;
 using Quanotra.Sync.Client.Cresus.Processors.Compta;
 using Quanotra.Sync.Client.Cresus.Processors.Model;
 using Quanotra.Utility.IO.Model.FileSystem;

@@ -96,7 +96,7 @@ namespace Quanotra.Sync.Client.Cresus.Processors.Compta
 			// A null shared state has no folders to compare, so any period is accepted.
 			if (shared != null)
 			{
-				foreach (var item in shared.Folders.Where(x => x.ProcessorType == ProcessorType.Cresus || x.ProcessorType == ProcessorType.CreZip))
+				foreach (var item in shared.Folders.Where(x => x.ProcessorType == ProcessorType.Cre || x.ProcessorType == ProcessorType.Mch))
 				{
 					if (DateRange.Overlap(range, item.DateRange))
 					{
@@ -151,7 +151,7 @@ namespace Quanotra.Sync.Client.Cresus.Processors.Compta
 		private ArgumentException ThrowException(string cresusFileName)
 		{
 			throw new SyncException(CresusCreSetupProcessor.Catalog.GetString("Compta {0} missing .crp file", cresusFileName),
-				ErrorCode.InvalidArgument);
+				ErrorCode.NoCrp);
 		}
 	}
 }

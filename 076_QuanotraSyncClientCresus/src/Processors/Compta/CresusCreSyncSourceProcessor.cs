@@ -103,7 +103,7 @@ namespace Quanotra.Sync.Client.Cresus.Processors.Compta
 							uint remoteCrcTcc;
 							using (var stream = new FileStream(tmptccFileConverted, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
 							{
-								remoteCrcTcc = await stream.ComputeChecksum().ConfigureAwait(false);
+								remoteCrcTcc = await Quanotra.Utility.Crc32.Crc32.ComputeChecksum(stream).ConfigureAwait(false);
 							}
 							if (remoteCrcTcc != folderTcc.Crc32)
 							{
@@ -150,7 +150,7 @@ namespace Quanotra.Sync.Client.Cresus.Processors.Compta
 		{
 			if (shared != null)
 			{
-				foreach (var folder in shared.Folders.Where(x => x.ProcessorType == ProcessorType.Cresus || x.ProcessorType == ProcessorType.CreZip))
+				foreach (var folder in shared.Folders.Where(x => x.ProcessorType == ProcessorType.Cre || x.ProcessorType == ProcessorType.Mch))
 				{
 					// folderId is not used to exclude this folder from the comparison.
 					if (DateRange.Overlap(range, folder.DateRange))

@@ -6,7 +6,6 @@ using Quanotra.Mandate.Model;
 using Quanotra.Mandate.Model.Structure;
 using Quanotra.Sync.Client.Cresus.Processors.Model;
 using Quanotra.Sync.Client.ExchangeFiles;
-using Quanotra.Sync.Common.Transferable;
 using Quanotra.Sync.Storage;
 using Quanotra.Utility;
 using Quanotra.Utility.Crc32;
@@ -43,9 +42,9 @@ namespace Quanotra.Sync.Client.Cresus.Processors.Compta
 
             foreach (var folder in machine.Folders)
             {
-                // Cre and Crf folders are skipped here; only the other local folders receive
+                // Cre and Mch folders are skipped here; only the other local folders receive
                 // exchange files from a cre.
-                if (folder.ProcessorType == ProcessorType.Cre || folder.ProcessorType == ProcessorType.Crf)
+                if (folder.ProcessorType == ProcessorType.Cre || folder.ProcessorType == ProcessorType.Mch)
                 {
                     continue;
                 }

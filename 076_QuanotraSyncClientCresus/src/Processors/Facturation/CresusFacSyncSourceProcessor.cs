@@ -9,7 +9,6 @@ using Quanotra.Mandate.Model.Structure;
 using Quanotra.Sync.Client.Cresus.Processors.Model;
 using Quanotra.Sync.Client.ExchangeFiles;
 using Quanotra.Sync.Client.ExchangeFiles.CresusFileIO;
-using ErrorDetectedExtension = Quanotra.Sync.Client.Cresus.Extractor.ErrorDetectedExtension;
 using FileSystem = Quanotra.Utility.IO.Platform.Win32.FileSystem;
 using FileInfo = Quanotra.Mandate.Model.Structure.FileInfo;
 

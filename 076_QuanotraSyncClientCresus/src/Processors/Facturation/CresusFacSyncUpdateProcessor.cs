@@ -3,7 +3,6 @@ using Quanotra.Mandate.Model.Date;
 using Quanotra.Mandate.Model.Structure;
 using Quanotra.Sync.Client.Cresus.Processors.Model;
 using Quanotra.Sync.Client.ExchangeFiles;
-using Quanotra.Sync.Client.ExchangeFiles.MandateFileIO;
 using Quanotra.Sync.Client.ExchangeFiles.SynthesizedFile;
 using Quanotra.Utility;
 using Quanotra.Utility.IO.Model.FileSystem;
@@ -22,7 +21,7 @@ namespace Quanotra.Sync.Client.Cresus.Processors.Facturation
             // the periods known anywhere.
             var crpInfos = UpdateProcessor.GetCrpInfos(shared.Machines, facFolder, mandateId, fileSystem, out var uniqueValue, out var dateTime);
             var ecxManager = new EcxManager(
-                Mandate.Model.ProcessorType.Facturation,
+                Mandate.Model.ProcessorType.Fac,
                 facFolder.FileName,
                 facFolder.Path,
                 null,

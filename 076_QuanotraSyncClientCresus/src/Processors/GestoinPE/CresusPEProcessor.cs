@@ -9,13 +9,11 @@ using Quanotra.Mandate.Model.Structure;
 using Quanotra.Sync.Client.Cresus.Extractor;
 using Quanotra.Sync.Client.ExchangeFiles;
 using Quanotra.Sync.Client.ExchangeFiles.CresusFileIO;
-using Quanotra.Sync.Client.ExchangeFiles.MandateFileIO;
 using Quanotra.Sync.Client.ExchangeFiles.SynthesizedFile;
 using Quanotra.Sync.Client.Exception;
 using Quanotra.Utility;
 using Quanotra.Utility.IO.Model.FileSystem;
 using Quanotra.Utility.IO.Platform.Win32;
-using ErrorDetectedExtension = Quanotra.Sync.Client.Cresus.Extractor.ErrorDetectedExtension;
 
 namespace Quanotra.Sync.Client.Cresus.Processors.GestoinPE
 {
@@ -136,10 +134,10 @@ namespace Quanotra.Sync.Client.Cresus.Processors.GestoinPE
             {
                 // Only the ".crp" whose name matches the main file sets the period; with none,
                 // FirstOrDefault passes null and period stays default.
-                ComptaFileReader.ExtractSetupInformation(exchangeFiles.Where(f => Path.GetExtension(f) == ".crp" && Path.GetFileNameWithoutExtension(f) == mainName).FirstOrDefault(), ref period, ref _);
+                ComptaFileReader.ExtractSetupInformation(exchangeFiles.Where(f => Path.GetExtension(f) == ".crp" && Path.GetFileNameWithoutExtension(f) == mainName).FirstOrDefault(), out period, out _);
                 
                 var ecxManager = new EcxManager(
-                    ProcessorType.Compta,
+                    ProcessorType.Cre,
                     mainName,
                     mainDirectory,
                     ecfs,
@@ -171,7 +169,7 @@ namespace Quanotra.Sync.Client.Cresus.Processors.GestoinPE
             string fileName = Path.GetFileName(exchangeFile);
             var period = fileName.ExtractDate();
 
-            var ecxInfo = new EcxInfo(fileName, code, period, now, index, 0, FileStatus.Synchronized, false);
+            var ecxInfo = new EcxInfo(fileName, code, period, now, index, 0, FileStatus.Nominal, false);
 
             Trace.WriteLine(
                 $"-> Sync.CreUpdateProcessor(linked file {ecxInfo})");
@@ -196,7 +194,7 @@ namespace Quanotra.Sync.Client.Cresus.Processors.GestoinPE
 
             var mainDirectory = Path.GetDirectoryName(mainFile);
             var ecxManager = new EcxManager(
-                ProcessorType.Salaries,
+                ProcessorType.Salx,
                 mainName,
                 mainDirectory,
                 null,
@@ -223,7 +221,7 @@ namespace Quanotra.Sync.Client.Cresus.Processors.GestoinPE
             var crpInfos = GetCrpInfos(longFiles, crpFiles, out var uniqueValue, out var dateTime);
             var mainDirectory = Path.GetDirectoryName(mainFile);
             var ecxManager = new EcxManager(
-                ProcessorType.Facturation,
+                ProcessorType.Fac,
                 mainName,
                 mainDirectory,
                 null,
@@ -260,9 +258,7 @@ namespace Quanotra.Sync.Client.Cresus.Processors.GestoinPE
 
             foreach (string crpFile in crpFiles)
             {
-                // period is reused across iterations, so a ".crp" that sets nothing would carry
-                // over the previous file's period.
-                ComptaFileReader.ExtractSetupInformation(crpFile, ref period, ref _);
+                ComptaFileReader.ExtractSetupInformation(crpFile, out period, out _);
                 // Each ".crp" is paired with the ".cre" of the same base name, with no check that
                 // this file exists.
                 string creName = Path.GetFileName(Path.ChangeExtension(crpFile, ".cre"));

@@ -15,7 +15,7 @@ namespace Quanotra.Sync.Client.Cresus.Processors.Salaire
         {
             var crpInfo = UpdateProcessor.GetCrpInfos(shared.Machines, info, mandateId, fileSystem, out long uniqueValue, out var dateTime);
 
-            new EcxManager(Mandate.Model.ProcessorType.CresusSalaires, info.FileName, info.Path, null, null, null, crpInfo, info.DateRange, uniqueValue, dateTime, fileSystem).EcxFile();
+            new EcxManager(Mandate.Model.ProcessorType.Salx, info.FileName, info.Path, null, null, null, crpInfo, info.DateRange, uniqueValue, dateTime, fileSystem).EcxFile();
         }
     }
 }

@@ -8,6 +8,7 @@ namespace Quanotra.Banking.Business.Payment.Validation
 	public enum ValidationErrorCodes
 	{
 		AccountIbanXorNumber = 0,
+		AccountQrIban = 27,
 		AccountUnique = 1,
 		AddressStreetOrBoxDoesNotExist = 2,
 		Amount = 3,
@@ -22,17 +23,25 @@ namespace Quanotra.Banking.Business.Payment.Validation
 		Equal = 12,
 		FinancialInstitutionBankCodeType = 13,
 		FinancialInstitutionBankCodeOrBic = 14,
+		FinancialInstitutionBankCodeOrBicOrBankName = 28,
 		FinancialInstitutionBankOrPost = 15,
 		FinancialInstitutionBankOrPostForeign = 16,
+		FinancialInstitutionBicOrBankName = 29,
 		FinancialInstitutionBvr = 17,
 		FinancialInstitutionSwift = 18,
 		IbanFormat = 19,
+		Invalid = 34,
 		LengthDifferent = 20,
 		LengthExceeded = 21,
 		LengthNotReached = 22,
+		MissingPaymentAssetsAccount = 30,
+		MissingPaymentIssuedDebitAccount = 31,
+		MustBeNumeric = 32,
+		MustNotBeNumeric = 33,
 		NotEqual = 23,
 		PostalAccountFormat = 24,
 		ReferenceNumberFormat = 25,
-		SwiftFormat = 26
+		SwiftFormat = 26,
+		Unknown = 35
 	}
 }

@@ -8,6 +8,15 @@ namespace Quanotra.Banking.Business.Payment.Validation
 	{
 		ShouldExist = 0,
 		ShouldNotExist = 1,
-		AddressStreetOrBoxShouldExist = 2
+		AddressStreetOrBoxShouldExist = 2,
+		MissingAccountingPlan = 3,
+		UndefinedPaymentAssetsAccount = 4,
+		UndefinedPaymentIssuedDebitAccount = 5,
+		Equal = 6,
+		LengthDifferent = 7,
+		LengthExceeded = 8,
+		LengthNotReached = 9,
+		NotEqual = 10,
+		Unknown = 11
 	}
 }

@@ -82,7 +82,7 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Generation.Generators
 			bool batchBooking = salaryBehavior || generationOptions.BatchBooking.ToValue();
 			// Without salary behaviour and without an explicit choice, the advice mode falls back
 			// to NoAdvice.
-			AdviceMode adviceMode = salaryBehavior ? AdviceMode.NotifyReceived : generationOptions.AdviceMode ?? AdviceMode.NoAdvice;
+			AdviceMode adviceMode = salaryBehavior ? AdviceMode.CollectiveAdviceWithNoDetails : generationOptions.AdviceMode ?? AdviceMode.NoAdvice;
 
 			// The index is 1-based and feeds the three-digit PmtInfId suffix, so the first order
 			// becomes 001. A 1000th order throws in GeneratePaymentInformationIdentification.

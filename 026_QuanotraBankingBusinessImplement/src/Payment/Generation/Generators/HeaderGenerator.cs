@@ -108,10 +108,10 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Generation.Generators
 		#region Utils
 		private static String GetText(this DateTime dateTime, IsoSpecifications? isoSpecifications)
 		{
-			// The 2009 variant gets seconds only with no offset. Other versions add milliseconds
+			// The SIX (2009 schema) variant gets seconds only with no offset. Other versions add milliseconds
 			// and the local UTC offset, for example 2024-01-02T03:04:05.678+01:00.
 			string format =
-				isoSpecifications.HasValue && (isoSpecifications.Value == IsoSpecifications.Iso20022_2009) ?
+				isoSpecifications.HasValue && (isoSpecifications.Value == IsoSpecifications.Six) ?
 				@"yyyy'-'MM'-'dd'T'HH':'mm':'ss" :
 				@"yyyy'-'MM'-'dd'T'HH':'mm':'ss'.'fffzzz";
 			return dateTime.ToString(format, CultureInfo.InvariantCulture);

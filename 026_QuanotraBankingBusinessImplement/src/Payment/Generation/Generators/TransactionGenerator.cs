@@ -74,7 +74,7 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Generation.Generators
                         payment.Amount!.Value.ToString(CultureInfo.InvariantCulture)
                      )
                 ),
-                XmlExtensions.GetXElement("ChrgBr", paymentType == PaymentType.Slev ? ChargeBearers.Slev : (overrideChargeBearer.EnsureNull() ?? payment.ChargeBearer)),
+                XmlExtensions.GetXElement("ChrgBr", paymentType == PaymentType.Sepa ? ChargeBearers.Slev : (overrideChargeBearer.EnsureNull() ?? payment.ChargeBearer)),
                 payment.Creditor.Generate(config, paymentType),
                 payment.RemittanceInformation.Generate(config, payment.Creditor!.Name, paymentType, debtorIban)
             );
@@ -135,7 +135,7 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Generation.Generators
                     "Cdtr",
                     XmlExtensions.GetXElement("Nm", creditor.Name),
                     // Address:StrtNm, BldgNb, Pstcd, TwnNm, Country, AdrLine
-                    type != PaymentType.IsrSwiss ? creditor.Address.Generate(config) : null
+                    type != PaymentType.Isr ? creditor.Address.Generate(config) : null
                 )
             );
 
@@ -383,8 +383,8 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Generation.Generators
                 XmlExtensions.GetXElement
                 (
                     "CdOrPrtry",
-                    XmlExtensions.GetXElement("Cd", type != PaymentType.IsrQrIban && !String.IsNullOrWhiteSpace(remittanceInfo.CreditorReference) ? "SCOR" : null),
-                    XmlExtensions.GetXElement("Prtry", type == PaymentType.IsrQrIban && !String.IsNullOrWhiteSpace(remittanceInfo.ReferenceNumber) ? "QRR" : null)
+                    XmlExtensions.GetXElement("Cd", type != PaymentType.DomesticQrIban && !String.IsNullOrWhiteSpace(remittanceInfo.CreditorReference) ? "SCOR" : null),
+                    XmlExtensions.GetXElement("Prtry", type == PaymentType.DomesticQrIban && !String.IsNullOrWhiteSpace(remittanceInfo.ReferenceNumber) ? "QRR" : null)
                 )
             );
         }
@@ -415,21 +415,21 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Generation.Generators
                 return XmlExtensions.GetXElement
                 (
                     "Ref",
-                    type == PaymentType.IsrQrIban && !String.IsNullOrWhiteSpace(canonicalized) && canonicalized.Length < 27
+                    type == PaymentType.DomesticQrIban && !String.IsNullOrWhiteSpace(canonicalized) && canonicalized.Length < 27
                         ? canonicalized?.PadLeftZeroes(27)
                         : canonicalized
                 );
             }
 
-            // A creditor reference is never written for IsrSwiss or QR-IBAN payments.
-            return !String.IsNullOrWhiteSpace(remittanceInfo.CreditorReference) && type != PaymentType.IsrSwiss && type != PaymentType.IsrQrIban
+            // A creditor reference is never written for Isr or QR-IBAN payments.
+            return !String.IsNullOrWhiteSpace(remittanceInfo.CreditorReference) && type != PaymentType.Isr && type != PaymentType.DomesticQrIban
                 ? XmlExtensions.GetXElement("Ref", finance.CreateCreditorReferenceUtils().Canonicalize(remittanceInfo.CreditorReference))
                 : null;
         }
 
         private static bool CommunicationAsAdditionalInfo(this IRemittanceInformation remittanceInformation, PaymentType paymentType)
         {
-            return paymentType == PaymentType.IsrQrIban || !String.IsNullOrWhiteSpace(remittanceInformation.CreditorReference);
+            return paymentType == PaymentType.DomesticQrIban || !String.IsNullOrWhiteSpace(remittanceInformation.CreditorReference);
         }
 
         private static string? ValidCountry(this IAddress? address)
