@@ -77,7 +77,7 @@ namespace SalaryDistributor
 			var sdc = Operations.Sdc (ns);
 			var states = job.Addressees.Select (addressee => new XElement (sdc + addressee.Name.LocalName,
 				new XAttribute ("institutionIDRef", (string) addressee.Attribute ("institutionID") ?? ""),
-				new XElement (sdc + "Success", addressee.Name.LocalName == "BVG-LPP" ? this.Completion (job, sdc, Operations.IsVersion3 (ns)) : null)));
+				new XElement (sdc + "Success", new XElement (sdc + "ResponseState", new XElement (sdc + "Code", "accepted")), addressee.Name.LocalName == "BVG-LPP" ? this.Completion (job, sdc, Operations.IsVersion3 (ns)) : null)));
 
 			return new XElement (ns + responseName,
 				Operations.ResponseContext (job),
@@ -99,13 +99,14 @@ namespace SalaryDistributor
 			var sdc = job.Sdc;
 			var sd = Operations.Sd (ns);
 			var declaration = job.Request.Element (sdc + "SalaryDeclaration").Element (sd + "Company");
-			var insurance = declaration.Element (sd + "Institutions").Elements (sd + "BVG-LPP").First ();
+			var institutions = declaration.Element (sd + "Institutions");
+			var insurance = (institutions ?? declaration.Element (sd + "Insurances")).Elements (sd + "BVG-LPP").First ();
 			var persons = declaration.Element (sd + "Staff").Elements (sd + "Person").Select (person => Operations.ResultPerson (person, sd)).ToArray ();
 			var codes = persons.SelectMany (p => p.Descendants (sd + "BVG-LPP-Code")).Select (c => c.Value).Distinct ().ToArray ();
 			var total = new Func<int, XElement[]> (count => new[] { new XElement (sd + "Total", count), new XElement (sd + "DetailsAvailable", count) });
 
 			var success = new XElement (sdc + "Success",
-				new XElement (sdc + "Institution", insurance.Attributes (), insurance.Elements (), new XElement (sd + "GeneralValidAsOf", Operations.Now ())),
+				new XElement (sdc + (institutions == null ? "Insurance" : "Institution"), insurance.Attributes (), insurance.Elements (), new XElement (sd + "GeneralValidAsOf", Operations.Now ())),
 				new XElement (sdc + "ChangesConsideredUpTo", Operations.Now ()),
 				new XElement (sdc + "CodeDescriptions", codes.Select (code => new XElement (sd + "CodeDescription", new XElement (sd + "BVG-LPP-Code", code), new XElement (sd + "Description", "BVG-LPP " + code)))),
 				new XElement (sdc + "Staff", new XElement (sd + "Identified", persons), new XElement (sd + "Unknown"), new XElement (sd + "Missing")),

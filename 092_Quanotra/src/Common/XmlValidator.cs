@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Reflection;
+using System.Xml;
+using System.Xml.Linq;
 using System.Xml.Schema;
 
 namespace Quanotra.Common.Support
@@ -31,6 +33,28 @@ namespace Quanotra.Common.Support
 			}
 			schemaSet.Compile ();
 			return new XmlValidator (schemaSet);
+		}
+
+		/// <summary>
+		/// Throws XmlSchemaValidationException at the first schema error; warnings pass.
+		/// </summary>
+		public void Validate(XmlDocument document)
+		{
+			document.Schemas = this.SchemaSet;
+			document.Validate (XmlValidator.ThrowOnError);
+		}
+
+		public void Validate(XDocument document)
+		{
+			document.Validate (this.SchemaSet, XmlValidator.ThrowOnError);
+		}
+
+		private static void ThrowOnError(object sender, ValidationEventArgs e)
+		{
+			if (e.Severity == XmlSeverityType.Error)
+			{
+				throw e.Exception;
+			}
 		}
 	}
 }

@@ -1,0 +1,48 @@
+using Quanotra.Brirelio3.Gui.Resources;
+using System;
+using System.Diagnostics;
+using System.Windows.Forms;
+
+namespace Quanotra.Brirelio3.Gui.UserControls
+{
+	/// <summary>
+	/// A link that opens Url in the browser, with the date up to which the link is valid.
+	/// </summary>
+	public class HyperLinkUserControl : UserControl
+	{
+		public HyperLinkUserControl()
+		{
+			this.link = new LinkLabel { AutoSize = true };
+			this.labelExpiry = new System.Windows.Forms.Label { AutoSize = true };
+			this.link.LinkClicked += (sender, e) => Process.Start(this.Url);
+			var layout = new FlowLayoutPanel { AutoSize = true, Dock = DockStyle.Fill, WrapContents = false };
+			layout.Controls.Add(this.link);
+			layout.Controls.Add(this.labelExpiry);
+			this.Controls.Add(layout);
+			this.AutoSize = true;
+			this.AutoSizeMode = AutoSizeMode.GrowAndShrink;
+		}
+
+		public string Url { get; set; }
+
+		public string UrlText
+		{
+			get { return this.link.Text; }
+			set { this.link.Text = value; }
+		}
+
+		public DateTime ExpiryDate
+		{
+			get { return this.expiryDate; }
+			set
+			{
+				this.expiryDate = value;
+				this.labelExpiry.Text = Texts.LinkValidUpTo + " " + value.ToString("g");
+			}
+		}
+
+		private readonly LinkLabel link;
+		private readonly System.Windows.Forms.Label labelExpiry;
+		private DateTime expiryDate;
+	}
+}
