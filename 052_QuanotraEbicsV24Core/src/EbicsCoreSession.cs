@@ -18,7 +18,7 @@ namespace Quanotra.Ebics.V24.Core
         /// Builds a session from ready-made user, partner and bank objects; no key store or bank
         /// keys are loaded here.
         /// </summary>
-        public EbicsCoreSession(Product product, EbicsUser user, IEbicsPartner partner, IEbicsBank bank, EbicsTracing tracing = EbicsTracing.Default)
+        public EbicsCoreSession(Product product, EbicsUser user, IEbicsPartner partner, IEbicsBank bank, EbicsTracing tracing = EbicsTracing.Off)
             : this(new DefaultEbicsConfiguration(product, tracing))
         {
             this.User = user;
@@ -30,7 +30,7 @@ namespace Quanotra.Ebics.V24.Core
         /// Builds a session from plain parameters, optionally loading the user's key store and the
         /// bank keys.
         /// </summary>
-        public EbicsCoreSession(Product product, UserParams userParams, PartnerParams partnerParams, BankParams bankParams, string password, byte[] keyStoreBlob, BankKeys bankKeys, EbicsTracing tracing = EbicsTracing.Default)
+        public EbicsCoreSession(Product product, UserParams userParams, PartnerParams partnerParams, BankParams bankParams, string password, byte[] keyStoreBlob, BankKeys bankKeys, EbicsTracing tracing = EbicsTracing.Off)
             : this(new DefaultEbicsConfiguration(product, tracing))
         {
             this.User = new EbicsUser(userParams, password);

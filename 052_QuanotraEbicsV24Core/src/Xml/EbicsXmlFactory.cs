@@ -6,11 +6,16 @@ using System.Text;
 using System.Xml;
 using System.Xml.Linq;
 using Quanotra.Ebics.Core.Helpers;
-using Quanotra.Ebics.V24.Core.Converter;
+#if H003
 using Quanotra.Ebics.V24.Core.Xml.Sig;
+#endif
 using System.Xml.Serialization;
 
+#if H003
 namespace Quanotra.Ebics.V24.Core.Xml
+#else
+namespace Quanotra.Ebics.Core.Xml
+#endif
 {
 	/// <summary>
 	/// Static builders for the protocol's XML-serializable types, plus helpers that move order
@@ -99,14 +104,14 @@ namespace Quanotra.Ebics.V24.Core.Xml
 		{
 			var orderDetailsType = new OrderDetailsType
 			{
-				OrderAttribute = Converter.Converter.ToOrderAttributeType(orderAttribute)
+				OrderAttribute = Converter.ToOrderAttributeType(orderAttribute)
 			};
 			// A null or empty order id leaves OrderID unset so the element is not written at all.
 			if (!string.IsNullOrEmpty(orderId))
 			{
 				orderDetailsType.OrderID = orderId;
 			}
-			orderDetailsType.OrderType = Converter.Converter.ToOrderType(orderType);
+			orderDetailsType.OrderType = Converter.ToOrderType(orderType);
 
 			return orderDetailsType;
 		}
@@ -695,7 +700,7 @@ namespace Quanotra.Ebics.V24.Core.Xml
 			{
 				orderDetails.OrderID = orderId;
 			}
-			orderDetails.OrderAttribute = Converter.Converter.ToOrderAttributeType(orderAttribute);
+			orderDetails.OrderAttribute = Converter.ToOrderAttributeType(orderAttribute);
 			orderDetails.OrderType = orderType;
 			// The parameters are deserialized back into an object before being stored as the
 			// details' Item.

@@ -2,7 +2,11 @@ using System;
 using System.Security.Cryptography.X509Certificates;
 using Quanotra.Ebics.Core.Configuration;
 
+#if H003
 namespace Quanotra.Ebics.V24.Core.Xml
+#else
+namespace Quanotra.Ebics.Core.Xml
+#endif
 {
 	/// <summary>
 	/// Builds the HIA order data: the encryption key (E002) and authentication key (X002), each

@@ -1,6 +1,12 @@
+#if H003
 using Quanotra.Ebics.V24.Core.Xml.Sig;
+#endif
 
+#if H003
 namespace Quanotra.Ebics.V24.Core.Xml
+#else
+namespace Quanotra.Ebics.Core.Xml
+#endif
 {
 	/// <summary>
 	/// HPB fetches the bank's keys; the request is signed, as it carries no bank key digests.

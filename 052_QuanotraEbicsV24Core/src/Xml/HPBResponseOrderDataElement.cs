@@ -2,9 +2,15 @@ using System;
 using System.Text;
 using System.Xml.Serialization;
 using Quanotra.Ebics.Core.Interfaces;
+#if H003
 using Quanotra.Ebics.V24.Core.Xml;
+#endif
 
+#if H003
 namespace Quanotra.Ebics.V24.Core.Xml
+#else
+namespace Quanotra.Ebics.Core.Xml
+#endif
 {
 	/// <summary>
 	/// Parses the HPBData response payload and exposes the bank's authentication (X002) and

@@ -1,7 +1,11 @@
 using Quanotra.Ebics.Core.Configuration;
 using System.Linq;
 
+#if H003
 namespace Quanotra.Ebics.V24.Core.Xml
+#else
+namespace Quanotra.Ebics.Core.Xml
+#endif
 {
 	/// <summary>
 	/// INI sends the user's signature public key as zipped order data inside an unsecured request.

@@ -1,5 +1,7 @@
 using Quanotra.Ebics.Core.Exceptions;
+#if H003
 using Quanotra.Ebics.V24.Core.Xml.Sig;
+#endif
 using Org.BouncyCastle.Crypto.Digests;
 using Org.BouncyCastle.Crypto.Parameters;
 using Org.BouncyCastle.Security;
@@ -7,7 +9,11 @@ using System;
 using System.Text;
 using CC = Quanotra.Ebics.Core.Certificates;
 
+#if H003
 namespace Quanotra.Ebics.V24.Core.Xml
+#else
+namespace Quanotra.Ebics.Core.Xml
+#endif
 {
 	/// <summary>
 	/// Base for transaction initialization requests: subclasses fill Document in

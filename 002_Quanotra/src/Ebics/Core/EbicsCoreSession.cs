@@ -9,7 +9,7 @@ namespace Quanotra.Ebics.Core
     /// <summary>
     /// Gere la creation et initialisation des parametres de la session
     /// </summary>
-    public sealed class EbicsCoreSession
+    public sealed class EbicsCoreSession : IEbicsCoreSession
     {
         /// <summary>
         /// The keys are case-sensitive strings. Writing a key again replaces its earlier value.

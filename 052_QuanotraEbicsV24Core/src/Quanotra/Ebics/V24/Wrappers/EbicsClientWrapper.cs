@@ -10,6 +10,8 @@ using Quanotra.Ebics.Entities;
 using Quanotra.Ebics.Interfaces;
 using Quanotra.Ebics.V24.Core;
 using Quanotra.Ebics.V24.Core.Client;
+using EbicsCoreClient = Quanotra.Ebics.V24.Core.Client.EbicsCoreClient;
+using EbicsCoreSession = Quanotra.Ebics.V24.Core.EbicsCoreSession;
 
 namespace Quanotra.Ebics.V24.Wrappers
 {
