@@ -251,7 +251,7 @@ namespace Quanotra.Banking.Infrastructure.Implementation
                                 {
                                 }
 
-                                throw new RestoreException("Save archive is corrupted", RestoreException.Errors.BadArchive, ex);
+                                throw new RestoreException("Save archive is corrupted", RestoreException.Errors.CorruptedArchive, ex);
                             }
 
                             observer.OnNext(0.08);
@@ -264,7 +264,7 @@ namespace Quanotra.Banking.Infrastructure.Implementation
 
                             if (!force && this.IsSaveEmpty(config, saveStoreVersion, tempFolder))
                             {
-                                throw new RestoreException("The save is empty. Do you really want to restore it ?", RestoreException.Errors.Empty);
+                                throw new RestoreException("The save is empty. Do you really want to restore it ?", RestoreException.Errors.EmptySave);
                             }
 
                             observer.OnNext(0.1);
@@ -294,7 +294,7 @@ namespace Quanotra.Banking.Infrastructure.Implementation
                             return list.AggregateProgressions(0.1, weights).Subscribe(
                                 value => observer.OnNext(value),
 
-                                ex => observer.OnError(new RestoreException("Could not restore", RestoreException.Errors.Unknown, ex)),
+                                ex => observer.OnError(new RestoreException("Could not restore", RestoreException.Errors.UnknownError, ex)),
 
                                 () =>
                                 {
@@ -327,7 +327,7 @@ namespace Quanotra.Banking.Infrastructure.Implementation
                                     }
                                     catch (Exception ex)
                                     {
-                                        observer.OnError(new RestoreException("Could not restore", RestoreException.Errors.Unknown, ex));
+                                        observer.OnError(new RestoreException("Could not restore", RestoreException.Errors.UnknownError, ex));
                                     }
                                 }
                             );
@@ -339,7 +339,7 @@ namespace Quanotra.Banking.Infrastructure.Implementation
 
                         catch (Exception ex)
                         {
-                            observer.OnError(new RestoreException("Could not restore", RestoreException.Errors.Unknown, ex));
+                            observer.OnError(new RestoreException("Could not restore", RestoreException.Errors.UnknownError, ex));
                         }
 
                         return Disposable.Empty;
@@ -461,12 +461,12 @@ namespace Quanotra.Banking.Infrastructure.Implementation
 
             if (saveStoreVersion > Migration.Versioning.Instance.SupportedStoreVersion)
             {
-                throw new RestoreException(string.Format(CultureInfo.InvariantCulture, "Save store version ({0}) is not compatible with the supported version ({1})", saveStoreVersion, Migration.Versioning.Instance.SupportedStoreVersion), RestoreException.Errors.BadVersion);
+                throw new RestoreException(string.Format(CultureInfo.InvariantCulture, "Save store version ({0}) is not compatible with the supported version ({1})", saveStoreVersion, Migration.Versioning.Instance.SupportedStoreVersion), RestoreException.Errors.UnsupportedArchiveVersion);
             }
 
             if (saveModelVersion > Migration.Versioning.Instance.SupportedModelVersion)
             {
-                throw new RestoreException(string.Format(CultureInfo.InvariantCulture, "Save model version ({0}) is not compatible with the supported version ({1})", saveModelVersion, Migration.Versioning.Instance.SupportedModelVersion), RestoreException.Errors.BadVersion);
+                throw new RestoreException(string.Format(CultureInfo.InvariantCulture, "Save model version ({0}) is not compatible with the supported version ({1})", saveModelVersion, Migration.Versioning.Instance.SupportedModelVersion), RestoreException.Errors.UnsupportedArchiveVersion);
             }
 
             return saveStoreVersion;

@@ -1,6 +1,6 @@
 using Quanotra.Banking.Base;
 using Quanotra.Banking.Storage.Log;
-using LiteDB;
+using Quanotra.Banking.Storage.Database;
 using System;
 
 namespace Quanotra.Banking.Infrastructure.Implementation

@@ -79,7 +79,7 @@ namespace Quanotra.Banking.Infrastructure.Implementation
             // A data path containing ';' is rejected outright.
             if ((config.DataPath?.Contains(";")).ToValue())
             {
-                throw new ConfigException("Datapath contains ';' characters", ConfigException.Errors.ContainsSemicolon);
+                throw new ConfigException("Datapath contains ';' characters", ConfigException.Errors.InvalidDataPath);
             }
 
             var fileSystem = InterfaceProvider.Provide<IFileSystem>();

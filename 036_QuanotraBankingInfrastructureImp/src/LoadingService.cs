@@ -67,7 +67,7 @@ namespace Quanotra.Banking.Infrastructure.Implementation
                     // Reached after OnCompleted or OnError, when nothing is left to cancel.
                     return Disposable.Empty;
                 })
-                .ThrottleEx(value: TimeSpan.FromMilliseconds(200));
+                .ThrottleEx(TimeSpan.FromMilliseconds(200));
         }
 
         /// <summary>
@@ -128,7 +128,7 @@ namespace Quanotra.Banking.Infrastructure.Implementation
                     }
                     return Disposable.Empty;
                 })
-                .ThrottleEx(value: TimeSpan.FromMilliseconds(200));
+                .ThrottleEx(TimeSpan.FromMilliseconds(200));
         }
 
         /// <summary>

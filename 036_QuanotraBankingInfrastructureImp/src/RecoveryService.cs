@@ -17,6 +17,7 @@ using Quanotra.Banking.Infrastructure.Implementation.Migration;
 using Quanotra.Banking.Storage.File;
 using Quanotra.Banking.Storage.Log;
 using LiteDB;
+using Quanotra.Banking.Storage.Database;
 using Newtonsoft.Json;
 
 namespace Quanotra.Banking.Infrastructure.Implementation
@@ -352,7 +353,7 @@ namespace Quanotra.Banking.Infrastructure.Implementation
 
                     return Disposable.Empty;
                 })
-                .ThrottleEx(value: TimeSpan.FromMilliseconds(RecoveryService.MaxCommitsBeforeBackup));
+                .ThrottleEx(TimeSpan.FromMilliseconds(RecoveryService.MaxCommitsBeforeBackup));
         }
 
         /// <summary>
@@ -444,7 +445,7 @@ namespace Quanotra.Banking.Infrastructure.Implementation
 
                     return Disposable.Empty;
                 })
-                .ThrottleEx(value: TimeSpan.FromMilliseconds(RecoveryService.MaxCommitsBeforeBackup))
+                .ThrottleEx(TimeSpan.FromMilliseconds(RecoveryService.MaxCommitsBeforeBackup))
                 .CombineWithMemoryRelease(
                     ex => InterfaceProvider.Provide<ILogger>().WriteCrash(ex, "Could not force async memory release"),
                     5000);
@@ -557,8 +558,8 @@ namespace Quanotra.Banking.Infrastructure.Implementation
                         if (!forceReplay)
                         {
                             var comps = EventStoreIdExtensions.DecomposeEvtId(lastCommonCommittedEventId);
-                            eventNo = (int)comps.evtNo;
-                            committedEventNo = comps.committedEventNo;
+                            eventNo = (int)comps.commitNo;
+                            committedEventNo = comps.evtNo;
                         }
 
                         var observables = this.Context.EventStore
@@ -566,7 +567,7 @@ namespace Quanotra.Banking.Infrastructure.Implementation
                             .Select(item => this.ReplayEvent(config, item.Item1, item.Item2, forceReplay));
 
                         return observables
-                            .AggregateProgressions()
+                            .AggregateProgressions(0)
                             .Subscribe(
                                 value => observer.OnNext(value),
                                 ex =>
@@ -871,7 +872,7 @@ namespace Quanotra.Banking.Infrastructure.Implementation
             IFileWriter fileWriter = InterfaceProvider.Provide<IFileWriter>();
 
             // Stored as decimal text, read back by GetCommitsNumber through int.Parse.
-            fileWriter.Write(config, this.CommitsPath, commitsNumber.ToString(), overwrite: false);
+            fileWriter.Write(config, this.CommitsPath, commitsNumber.ToString(), append: false);
         }
 
         private void ResetLastSave(IUserConfig config)

@@ -17,7 +17,7 @@ using System.Linq;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Threading;
-using static Quanotra.Banking.Base.LoggerExtensions;
+using ILiteDatabase = Quanotra.Banking.Storage.Database.ILiteDatabase;
 
 namespace Quanotra.Banking.Views.Implementation
 {
@@ -93,7 +93,7 @@ namespace Quanotra.Banking.Views.Implementation
 
             return new List<IObservable<double>>() { saveFileProgress }
                 .Concat(aggregatesProgress)
-                .AggregateProgressions();
+                .AggregateProgressions(0);
         }
 
         /// <summary>
@@ -118,7 +118,7 @@ namespace Quanotra.Banking.Views.Implementation
                             .Concat(loadProgress);
 
                         return recoverProgress
-                            .AggregateProgressions()
+                            .AggregateProgressions(0)
                             .Subscribe
                             (
                                 value => observer.OnNext(value),
@@ -156,7 +156,7 @@ namespace Quanotra.Banking.Views.Implementation
 
             var aggregatesProgress                      = this.Aggregates.Select(aggregate => aggregate.Save(config, folder, saveContent));
 
-            return aggregatesProgress.AggregateProgressions();
+            return aggregatesProgress.AggregateProgressions(0);
         }
 
         /// <summary>
@@ -200,7 +200,7 @@ namespace Quanotra.Banking.Views.Implementation
                             .Concat(restoreProgressions)
                             .Concat(loadProgressions);
 
-                        return resultProgressions.AggregateProgressions()
+                        return resultProgressions.AggregateProgressions(0)
                             .Subscribe
                             (
                                 value => observer.OnNext(value),
@@ -249,7 +249,7 @@ namespace Quanotra.Banking.Views.Implementation
                         var aggregatesProgress                  = this.Aggregates.Select(aggregate => aggregate.Clear(config));
                         var resultProgressions = new[] { clearProgress}.Concat(aggregatesProgress);
 
-                        return resultProgressions.AggregateProgressions()
+                        return resultProgressions.AggregateProgressions(0)
                             .Subscribe
                             (
                                 value => observer.OnNext(value),

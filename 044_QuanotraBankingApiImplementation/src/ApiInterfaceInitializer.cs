@@ -6,6 +6,7 @@ using Quanotra.Banking.Api.Implementation.Commands;
 using Quanotra.Banking.Api.Implementation.Queries;
 using Quanotra.Banking.Api.Implementation.Responses;
 using Quanotra.Banking.Base;
+using Quanotra.Banking.Api.Commands.Internals;
 
 namespace Quanotra.Banking.Api.Implementation
 {

@@ -1,6 +1,5 @@
 using Quanotra.Banking.Base;
 using Quanotra.Banking.Base.Crypto;
-using Quanotra.Banking.Base.Frontend;
 using Quanotra.Banking.Base.Config;
 using Quanotra.Banking.Storage.Security;
 using Quanotra.Banking.Api.Commands.Internals;

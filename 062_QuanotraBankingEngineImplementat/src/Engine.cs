@@ -6,6 +6,7 @@ using Quanotra.Banking.Model.Save;
 using Quanotra.Banking.Storage.Database;
 using Quanotra.Banking.Storage.Log;
 using LiteDB;
+using ILiteDatabase = Quanotra.Banking.Storage.Database.ILiteDatabase;
 using System;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
@@ -184,7 +185,7 @@ namespace Quanotra.Banking.Engine.Implementation
         /// <summary>
         /// Exposes collection for common operations
         /// </summary>
-        public LiteCollection<BsonDocument> Collection => TableName == null ? null : Context.Database.Db.GetCollection(TableName);
+        public ILiteCollection<BsonDocument> Collection => TableName == null ? null : Context.Database.Db.GetCollection(TableName);
 
         /// <summary>
         /// Config fixed when the context was built, not the one passed to the snapshot, save or

@@ -158,7 +158,7 @@ namespace Quanotra.Banking.Engine.Implementation
                 Settings.Backup(config, folder),
                 }
                 .Concat(this.Engines.Select(engine => (engine.Value as Engine)!.TakeSnapshot(config, folder)))
-                .AggregateProgressions();
+                .AggregateProgressions(0);
         }
 
         /// <summary>
@@ -171,7 +171,7 @@ namespace Quanotra.Banking.Engine.Implementation
                     Settings.Recover(config, folder),
                 }
                 .Concat(this.Engines.Select(engine => (engine.Value as Engine)!.RecoverLastSnapshot(config, folder)))
-                .AggregateProgressions();
+                .AggregateProgressions(0);
         }
 
         /// <summary>
@@ -181,7 +181,7 @@ namespace Quanotra.Banking.Engine.Implementation
         {
             return new List<IObservable<double>> { Settings.Save(config, folder, saveContent) }
                     .Concat(this.Engines.Select(engine => (engine.Value as Engine)!.Save(config, folder, saveContent)))
-                    .AggregateProgressions();
+                    .AggregateProgressions(0);
         }
 
         /// <summary>
@@ -207,7 +207,7 @@ namespace Quanotra.Banking.Engine.Implementation
             return tasks.Concat(clearObservables)
                     .Concat(this.Engines.Select(engine => (engine.Value as Engine)!.Restore(config, folder, storeVersion)))
                     .Concat(new List<IObservable<double>> { Settings.Restore(config, folder, storeVersion) })
-                    .AggregateProgressions();
+                    .AggregateProgressions(0);
         }
 
         /// <summary>
@@ -221,7 +221,7 @@ namespace Quanotra.Banking.Engine.Implementation
                     Database.ClearTables(config),
                 }
                 .Concat(this.Engines.Select(engine => (engine.Value as Engine)!.Clear(config)))
-                .AggregateProgressions();
+                .AggregateProgressions(0);
         }
 
 
@@ -276,7 +276,7 @@ namespace Quanotra.Banking.Engine.Implementation
         private void ApplyEvent(string evtId, IDomainEvent evt, string sourceEndpoint,
             Dictionary<string, string> userData)
         {
-            LiteDB.LiteTransaction? transaction = null;
+            LiteTransaction? transaction = null;
             try
             {
                 transaction = GetDb().BeginTransaction();

@@ -49,7 +49,7 @@ namespace Quanotra.Banking.Storage.Implementation.File
 
         public static string GetDirectoryName(string path) => Path.GetDirectoryName(NormalizePathSeparators(path));
 
-        public static string GetExtension(string path) => Path.GetExtension(NormalizePathSeparators(path));
+        public static string GetExtension(string path) => Path.GetExtension(NormalizePathSeparators(path))?.TrimStart('.');
 
         public static string GetFileName(string path) => Path.GetFileName(NormalizePathSeparators(path));
 

@@ -18,5 +18,6 @@ namespace Quanotra.Banking.Api.Responses
         Setting,
         UpdatesSubscriptionState,
         Url,
+        BvrsNotifications,
     }
 }

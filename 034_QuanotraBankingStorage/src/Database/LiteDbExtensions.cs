@@ -567,7 +567,7 @@ namespace Quanotra.Banking.Storage.Database
         /// Index names by the field each one indexes. LiteDB 5 lists them in its "$indexes"
         /// system collection, which only the collection's engine reaches.
         /// </summary>
-        private static IEnumerable<KeyValuePair<string, string>> GetIndexes(this LiteDB.ILiteCollection<LiteDB.BsonDocument> col)
+        public static IEnumerable<KeyValuePair<string, string>> GetIndexes(this LiteDB.ILiteCollection<LiteDB.BsonDocument> col)
         {
             var engine = (LiteDB.Engine.ILiteEngine)col.GetType().GetField("_engine", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(col);
             var query = new LiteDB.Query();

@@ -104,7 +104,7 @@ namespace Quanotra.Banking.Infrastructure.Implementation.Migration
                         "Store version ({0}) is newer than supported version ({1})",
                         currentStoreVersion,
                         this.SupportedStoreVersion),
-                    VersionException.Errors.Newer);
+                    VersionException.Errors.UnsupportedStoreVersion);
             }
 
             // After the equality and newer checks, this condition is always true, so the method
@@ -117,7 +117,7 @@ namespace Quanotra.Banking.Infrastructure.Implementation.Migration
                         "Store version ({0}) is older than supported version ({1})",
                         currentStoreVersion,
                         this.SupportedStoreVersion),
-                    VersionException.Errors.Older);
+                    VersionException.Errors.OldStoreVersion);
             }
         }
 
@@ -171,7 +171,7 @@ namespace Quanotra.Banking.Infrastructure.Implementation.Migration
                         "Model version ({0}) is newer than supported version ({1})",
                         currentModelVersion,
                         this.SupportedModelVersion),
-                    VersionException.Errors.Newer);
+                    VersionException.Errors.UnsupportedStoreVersion);
             }
 
             if (currentModelVersion < this.SupportedModelVersion)
@@ -182,7 +182,7 @@ namespace Quanotra.Banking.Infrastructure.Implementation.Migration
                         "Model version ({0}) is older than supported version ({1})",
                         currentModelVersion,
                         this.SupportedModelVersion),
-                    VersionException.Errors.Older);
+                    VersionException.Errors.OldStoreVersion);
             }
         }
 

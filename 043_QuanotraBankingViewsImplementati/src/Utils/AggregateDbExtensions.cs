@@ -10,7 +10,7 @@ namespace Quanotra.Banking.Views.Implementation.Utils
     /// </summary>
     static internal class AggregateDbExtensions
     {
-        public static LiteCollection<BsonDocument> Table(this Aggregate aggregate, string tableName)
+        public static ILiteCollection<BsonDocument> Table(this Aggregate aggregate, string tableName)
         {
             return aggregate.Db.GetCollection(tableName);
         }

@@ -25,7 +25,7 @@ namespace Quanotra.Banking.Views.Implementation.Utils
     /// by ValueType and Value_lower as the search copy.
     /// </summary>
     public static Dictionary<string, BsonValue> Integrate(this Dictionary<string, IDynamicField> fields,
-                                                          LiteCollection<BsonDocument> col,
+                                                          ILiteCollection<BsonDocument> col,
                                                           string dictFieldName,
                                                           IEnumerable<string> defaultIndexes)
     {
@@ -63,15 +63,15 @@ namespace Quanotra.Banking.Views.Implementation.Utils
             {
               // The first EnsureIndex failed, so drop every index that is neither a default nor
               // wanted by a current indexed field, then retry once. "_id" is never dropped.
-              var currentIndexes = col.GetIndexes().Select(index => index.Field);
-
-              List<string> obsoleteIndexes = currentIndexes.Except(defaultIndexes).Except(desiredIndexes.Select(index => index.Value)).ToList();
+              var obsoleteIndexes = col.GetIndexes()
+                                       .Where(index => !defaultIndexes.Contains(index.Value) && !desiredIndexes.ContainsValue(index.Value))
+                                       .ToList();
 
               foreach (var indexToDrop in obsoleteIndexes)
               {
-                if (indexToDrop != "_id")
+                if (indexToDrop.Value != "_id")
                 {
-                  col.DropIndex(indexToDrop);
+                  col.DropIndex(indexToDrop.Key);
                 }
               }
 
@@ -83,7 +83,7 @@ namespace Quanotra.Banking.Views.Implementation.Utils
               {
                 // The second failure is wrapped with the index name and the current index list.
                 throw new DatabaseException($"Could not ensure index {desiredIndexes[field.Key]} in table {col.Name}." +
-                                            $" Current indexes are {string.Join(", ", col.GetIndexes().Select(index => index.Field))}",
+                                            $" Current indexes are {string.Join(", ", col.GetIndexes().Select(index => index.Value))}",
                                             e2);
               }
             }
@@ -111,13 +111,13 @@ namespace Quanotra.Banking.Views.Implementation.Utils
                       .SelectMany(_fields => _fields.Select(field => BsonMapper.Global.ToDocument(new
                       {
                         Field = fieldsName + "." + field.Key,
-                        Labels = field.Value.Get("Labels"),
-                        FieldType = field.Value.Get("FieldType"),
-                        ValueType = field.Value.Get("ValueType"),
-                        Options = field.Value.Get("Options"),
-                        Position = field.Value.Get("Position"),
-                        Verbosity = field.Value.Get("Verbosity"),
-                        Indexed = field.Value.Get("Indexed")
+                        Labels = field.Value.Field("Labels"),
+                        FieldType = field.Value.Field("FieldType"),
+                        ValueType = field.Value.Field("ValueType"),
+                        Options = field.Value.Field("Options"),
+                        Position = field.Value.Field("Position"),
+                        Verbosity = field.Value.Field("Verbosity"),
+                        Indexed = field.Value.Field("Indexed")
                       }))
 
                       );
@@ -148,7 +148,7 @@ namespace Quanotra.Banking.Views.Implementation.Utils
       {
         // The two lists match only when Field values agree position by position, so the same
         // headers in a different order compare unequal.
-        if (_source[i].Get("Field") != _headers[i].Get("Field"))
+        if (_source[i].Field("Field") != _headers[i].Field("Field"))
         {
           return false;
         }

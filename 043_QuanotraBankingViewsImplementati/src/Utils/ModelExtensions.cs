@@ -65,12 +65,12 @@ internal static class ModelExtensions
             // documents to tell which shape a reader is looking at.
             case BankAccountType.Iban:
                 // Reaching this case means Type was read, so plan is not null here. That is why
-                // plan.Id below needs no null check.
+                // plan.TemplateIdentification below needs no null check.
                 var ibanPlan = plan as IIbanAccountingPlan;
 
                 return BsonMapper.Global.ToDocument(new
                 {
-                    Id = plan.Id,
+                    Id = plan.TemplateIdentification,
                     Type = plan.Type,
                     Assets = ibanPlan.Assets?.Print(),
                     Cash = ibanPlan.Cash?.Print(),
@@ -89,7 +89,7 @@ internal static class ModelExtensions
 
                 return BsonMapper.Global.ToDocument(new
                 {
-                    Id = plan.Id,
+                    Id = plan.TemplateIdentification,
                     Type = plan.Type,
                     TransitIssuedCredits = bvrPlan.TransitIssuedCredits?.Print()
                 });

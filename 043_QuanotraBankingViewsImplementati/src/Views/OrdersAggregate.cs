@@ -88,7 +88,7 @@ internal class OrdersAggregate : Aggregate
     {
         switch (evt.Type)
         {
-            case nameof(PaymentsAccepted):
+            case "PaymentsAccepted":
                 var acceptEvt = evt as IPaymentsAccepted;
                 // Accepted payment ids come straight from the event. The order may be in any
                 // table, so the target is looked up.
@@ -100,7 +100,7 @@ internal class OrdersAggregate : Aggregate
                 );
                 break;
 
-            case nameof(PaymentsRejected):
+            case "PaymentsRejected":
                 var rejectEvt = evt as IPaymentsRejected;
                 // Rejected payments arrive as objects and are reshaped into (id, custom
                 // identification) tuples to share the status-change path.
@@ -117,7 +117,7 @@ internal class OrdersAggregate : Aggregate
                 );
                 break;
 
-            case nameof(PaymentsExecuted):
+            case "PaymentsExecuted":
                 var executeEvt = evt as IPaymentsExecuted;
                 this.SetOrderPaymentsAsExecuted(
                     executeEvt.OrderId,
@@ -126,11 +126,11 @@ internal class OrdersAggregate : Aggregate
                 );
                 break;
 
-            case nameof(OrderCreated):
+            case "OrderCreated":
                 this.InsertOrder((evt as IOrderCreated).Info);
                 break;
 
-            case nameof(OrderPaymentsAdded):
+            case "OrderPaymentsAdded":
                 var addedEvt = evt as IOrderPaymentsAdded;
                 this.MovePaymentsToOrder(addedEvt.OrderId, addedEvt.PaymentIds);
                 // Adding or removing payments only happens on pending orders, so only that feed is
@@ -138,18 +138,18 @@ internal class OrdersAggregate : Aggregate
                 Context.ChangeFeeds.Feed("PendingOrders");
                 break;
 
-            case nameof(OrderPaymentsRemoved):
+            case "OrderPaymentsRemoved":
                 var removedEvt = evt as IOrderPaymentsRemoved;
                 this.MovePaymentsFromOrder(removedEvt.OrderId, removedEvt.PaymentIds);
                 Context.ChangeFeeds.Feed("PendingOrders");
                 break;
 
-            case nameof(OrderDeleted):
+            case "OrderDeleted":
                 var deletedEvt = evt as IOrderDeleted;
                 this.DeleteOrder(deletedEvt.OrderId);
                 break;
 
-            case nameof(OrderAutomaticallyTransmitted):
+            case "OrderAutomaticallyTransmitted":
                 var autoEvt = evt as IOrderAutomaticallyTransmitted;
                 this.MoveOrder("PendingOrders", "TransmittedOrders", autoEvt.OrderId);
                 // After the move, the transmission mode and date are set on the order in its new
@@ -161,7 +161,7 @@ internal class OrdersAggregate : Aggregate
                         autoEvt.OrderId.ToString(),
                         new
                         {
-                            TransmissionStatus = TransmissionStatus.Automatically,
+                            TransmissionStatus = TransmissionStatus.AutomaticallyTransmitted,
                             Dates = new
                             {
                                 TransmissionDate = autoEvt.Date.Print()
@@ -172,7 +172,7 @@ internal class OrdersAggregate : Aggregate
                 Context.ChangeFeeds.Feed("TransmittedOrders");
                 break;
 
-            case nameof(OrderManuallyTransmitted):
+            case "OrderManuallyTransmitted":
                 var manuEvt = evt as IOrderManuallyTransmitted;
                 this.MoveOrder("PendingOrders", "TransmittedOrders", manuEvt.OrderId);
                 this.Table("TransmittedOrders")
@@ -181,7 +181,7 @@ internal class OrdersAggregate : Aggregate
                         manuEvt.OrderId.ToString(),
                         new
                         {
-                            TransmissionStatus = TransmissionStatus.Manually,
+                            TransmissionStatus = TransmissionStatus.ManuallyTransmitted,
                             Dates = new
                             {
                                 TransmissionDate = manuEvt.Date.Print()
@@ -192,12 +192,12 @@ internal class OrdersAggregate : Aggregate
                 Context.ChangeFeeds.Feed("TransmittedOrders");
                 break;
 
-            case nameof(OrderUntransmitted):
+            case "OrderUntransmitted":
                 var untransEvt = evt as IOrderUntransmitted;
                 this.ChangeOrderPaymentsStatus(
                     untransEvt.OrderId,
                     null,
-                    PaymentStatus.Pending,
+                    PaymentStatus.Released,
                     new List<string>()
                 );
                 // The order is still in TransmittedOrders here, so its groups must be recounted
@@ -217,7 +217,7 @@ internal class OrdersAggregate : Aggregate
                 Context.ChangeFeeds.Feed("TransmittedOrders");
                 break;
 
-            case nameof(OrderArchived):
+            case "OrderArchived":
                 var arcEvt = evt as IOrderArchived;
                 this.MoveOrder("TransmittedOrders", "ArchivedOrders", arcEvt.OrderId);
                 // Archiving stamps both the archiving date and the last modification date with the
@@ -239,7 +239,7 @@ internal class OrdersAggregate : Aggregate
                 Context.ChangeFeeds.Feed("ArchivedOrders");
                 break;
 
-            case nameof(OrderUnarchived):
+            case "OrderUnarchived":
                 var unarcEvt = evt as IOrderUnarchived;
                 this.MoveOrder("ArchivedOrders", "TransmittedOrders", unarcEvt.OrderId);
                 // Unarchiving keeps the stored ArchivingDate and only refreshes the last
@@ -254,7 +254,7 @@ internal class OrdersAggregate : Aggregate
                 Context.ChangeFeeds.Feed("TransmittedOrders");
                 break;
 
-            case nameof(OrderModified):
+            case "OrderModified":
                 var modEvt = evt as IOrderModified;
                 this.ModifyOrder(
                     modEvt.OrderId,
@@ -273,12 +273,12 @@ internal class OrdersAggregate : Aggregate
                 );
                 break;
 
-            case nameof(RawPaymentFileCreated):
+            case "RawPaymentFileCreated":
                 var creaEvt = evt as IRawPaymentFileCreated;
                 this.SetOrderPaymentFile(creaEvt.OrderId, creaEvt.Content);
                 break;
 
-            case nameof(RawPaymentFileUpdated):
+            case "RawPaymentFileUpdated":
                 var updEvt = evt as IRawPaymentFileUpdated;
                 this.SetOrderPaymentFile(updEvt.OrderId, updEvt.Content);
                 break;
@@ -389,17 +389,17 @@ internal class OrdersAggregate : Aggregate
                         payments
                             .Select(payment => new
                             {
-                                Identification = payment.Get("Identification"),
-                                Status = payment.Get("Status"),
-                                Amount = payment.Get("Amount"),
-                                Currency = payment.Get("Currency"),
+                                Identification = payment.Field("Identification"),
+                                Status = payment.Field("Status"),
+                                Amount = payment.Field("Amount"),
+                                Currency = payment.Field("Currency"),
                             })
                             .Select(payment => BsonMapper.Global.ToDocument(payment))
                     );
 
                     // Dynamic headers of the added payments are merged into the headers the order
                     // already has.
-                    var headers = doc["DynamicHeaders"].AsDocuments
+                    var headers = doc["DynamicHeaders"].AsDocuments()
                         .MergeHeaders(
                             payments
                                 .Select(message => message.Field("DynamicFields").AsDictionary())
@@ -681,7 +681,7 @@ internal class OrdersAggregate : Aggregate
         {
             tableName = this.FindOrderTable(orderId) + "Orders";
         }
-        else if (status.Value == TransmissionStatus.Pending)
+        else if (status.Value == TransmissionStatus.Untransmitted)
         {
             tableName = "PendingOrders";
         }

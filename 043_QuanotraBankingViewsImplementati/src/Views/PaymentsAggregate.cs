@@ -122,7 +122,7 @@ namespace Quanotra.Banking.Views.Implementation.Views
                     }
                     else
                     {
-                        Table("PendingPayments")
+                        this.Table("PendingPayments")
                         .UpdateElement("Identification", pvEvt.PaymentId, doc =>
                         doc.AsDocument.Update(new
                         {
@@ -134,7 +134,7 @@ namespace Quanotra.Banking.Views.Implementation.Views
 
                     break;
                 case "PaymentsExecutionDateChanged":
-                    Table("PendingPayments")
+                    this.Table("PendingPayments")
                     .UpdateElements("Identification",
                         (evt as IPaymentsExecutionDateChanged).PaymentIds.Select(tuple => tuple.Item1).ToArray(),
                         new
@@ -148,10 +148,10 @@ namespace Quanotra.Banking.Views.Implementation.Views
                 case "PaymentsIbanAccountChanged":
                     var piaEvt = evt as IPaymentsIbanAccountChanged;
                     // The account row must exist. Indexing a missing document for "Title" throws.
-                    var ibanAccount = Table("IbanAccounts")
+                    var ibanAccount = this.Table("IbanAccounts")
                         .FindOne(Query.EQ("Identification", piaEvt.IbanAccountId.ToString()));
 
-                    Table("PendingPayments")
+                    this.Table("PendingPayments")
                     .UpdateElements("Identification",
                         piaEvt.PaymentIds.Select(tuple => tuple.Item1).ToArray(),
                         new
@@ -165,7 +165,7 @@ namespace Quanotra.Banking.Views.Implementation.Views
 
                     break;
                 case "PaymentsDeleted":
-                    Table("PendingPayments")
+                    this.Table("PendingPayments")
                     .DeleteElements("Identification",
                         (evt as IPaymentsDeleted).PaymentIds.Select(tuple => tuple.Item1).ToArray());
 
@@ -218,7 +218,7 @@ namespace Quanotra.Banking.Views.Implementation.Views
                     MoveOrderPayments("TransmittedPayments", "ReleasedPayments", (evt as IOrderUntransmitted).OrderId);
                     // The Open status sends this call down the refresh path. With no account
                     // given, the debtor is taken from the first released payment of the order.
-                    SetOrderPaymentsDebtor((evt as IOrderUntransmitted).OrderId, TransmissionStatus.Open, false, null);
+                    SetOrderPaymentsDebtor((evt as IOrderUntransmitted).OrderId, TransmissionStatus.Untransmitted, false, null);
                     Context.ChangeFeeds.Feed("ReleasedPayments");
                     Context.ChangeFeeds.Feed("TransmittedPayments");
                     break;
@@ -256,11 +256,11 @@ namespace Quanotra.Banking.Views.Implementation.Views
         /// </summary>
         private void InsertPayments(IAtomicPayment[] payments)
         {
-            Table("PendingPayments")
+            this.Table("PendingPayments")
             .InsertElements(
                 payments.Select(payment =>
                 {
-                    var ibanAccount = Table("IbanAccounts")
+                    var ibanAccount = this.Table("IbanAccounts")
                     .FindOne(Query.EQ("Identification", payment.IbanAccountId.ToString()));
 
                     return new
@@ -293,7 +293,7 @@ namespace Quanotra.Banking.Views.Implementation.Views
                         },
                         AccountingAccount = payment.AccountingAccount,
                         CustomAccountingAccount = payment.CustomAccountingAccount,
-                        DynamicFields = payment.DynamicFields.Integrate(Table("PendingPayments"),
+                        DynamicFields = payment.DynamicFields.Integrate(this.Table("PendingPayments"),
                                                                         "DynamicFields",
                                                                         PendingPaymentsIndexes),
                         Validation = payment.Validation?.Print(),
@@ -311,14 +311,14 @@ namespace Quanotra.Banking.Views.Implementation.Views
         /// </summary>
         private void MovePayments(string oldTableName, string newTableName, string[] paymentIds)
         {
-            var payments = Table(oldTableName)
+            var payments = this.Table(oldTableName)
             .GetElements("Identification", paymentIds)
             .ToArray();
 
-            Table(newTableName)
+            this.Table(newTableName)
             .InsertElements(payments);
 
-            Table(oldTableName)
+            this.Table(oldTableName)
             .DeleteElements("Identification", paymentIds);
 
             // Space is reclaimed once per move, after the deletions.
@@ -349,7 +349,7 @@ namespace Quanotra.Banking.Views.Implementation.Views
         /// </summary>
         private void MovePaymentsToOrder(Guid orderId, string[] paymentIds)
         {
-            Table("PendingPayments")
+            this.Table("PendingPayments")
             .UpdateElements("Identification", paymentIds,
                             new
                             {
@@ -366,7 +366,7 @@ namespace Quanotra.Banking.Views.Implementation.Views
         {
             // OrderId is cleared before the move back, so queries for this order stop matching the
             // returned payments.
-            Table("ReleasedPayments")
+            this.Table("ReleasedPayments")
             .UpdateElements("Identification", paymentIds,
                             new
                             {
@@ -386,7 +386,7 @@ namespace Quanotra.Banking.Views.Implementation.Views
             // follow the order across stages.
             var orderTableName = FindOrderTable(orderId) + "Payments";
 
-            Table(orderTableName)
+            this.Table(orderTableName)
             .UpdateElements("Identification", paymentIds,
                             new
                             {
@@ -403,7 +403,7 @@ namespace Quanotra.Banking.Views.Implementation.Views
             var paymentIds = payments.Select(info => info.PaymentId).ToArray();
             var orderTableName = FindOrderTable(orderId) + "Payments";
 
-            Table(orderTableName)
+            this.Table(orderTableName)
             .UpdateElements("Identification", paymentIds,
             doc =>
             {
@@ -438,7 +438,7 @@ namespace Quanotra.Banking.Views.Implementation.Views
         {
             var orderTableName = FindOrderTable(orderId) + "Payments";
 
-            Table(orderTableName)
+            this.Table(orderTableName)
             .UpdateElement("Identification", paymentId,
                             new
                             {
@@ -460,12 +460,12 @@ namespace Quanotra.Banking.Views.Implementation.Views
             // the order's payments are still in ReleasedPayments, or the status is explicitly
             // Open. Any other combination leaves the debtors as they are.
             if (!((!status.HasValue && !isArchived.HasValue && orderStatus == "Released") ||
-                    (status.HasValue && status.Value == TransmissionStatus.Open)))
+                    (status.HasValue && status.Value == TransmissionStatus.Untransmitted)))
             {
                 return;
             }
 
-            var payments = Table("ReleasedPayments")
+            var payments = this.Table("ReleasedPayments")
             .Find(Query.EQ("OrderId", orderId.ToString()))
             .ToArray();
 
@@ -473,12 +473,12 @@ namespace Quanotra.Banking.Views.Implementation.Views
             // every payment in the order. First throws when the order has no released payments.
             var debtorAccountId = ibanAccountId != null ? ibanAccountId!.Value.ToString()
                 : payments.First()["IbanAccountId"].AsString;
-            var debtor = Table("IbanAccounts")
+            var debtor = this.Table("IbanAccounts")
                 .FindOne(Query.EQ("Identification", debtorAccountId))
                 .AsDocument["Party"]
                 .AsDocument;
 
-            Table("ReleasedPayments")
+            this.Table("ReleasedPayments")
             .Update(payments.Select(payment => payment.Update("Debtor", debtor)));
 
             Context.ChangeFeeds.Feed("ReleasedPayments");
@@ -490,7 +490,7 @@ namespace Quanotra.Banking.Views.Implementation.Views
         {
             // Only pending and released rows receive the new title and debtor. Transmitted and
             // archived rows keep the values they had when they left the released stage.
-            Table("PendingPayments")
+            this.Table("PendingPayments")
             .UpdateElements(Query.EQ("IbanAccountId", ibanAccountId.ToString()),
             new
             {
@@ -498,7 +498,7 @@ namespace Quanotra.Banking.Views.Implementation.Views
                 Debtor = debtor,
             });
 
-            Table("ReleasedPayments")
+            this.Table("ReleasedPayments")
             .UpdateElements(Query.EQ("IbanAccountId", ibanAccountId.ToString()),
             new
             {
@@ -517,12 +517,12 @@ namespace Quanotra.Banking.Views.Implementation.Views
         /// </summary>
         private string FindOrderTable(Guid orderId)
         {
-            if (Table("TransmittedPayments")
+            if (this.Table("TransmittedPayments")
             .Exists(Query.EQ("OrderId", orderId.ToString())))
             {
                 return "Transmitted";
             }
-            else if (Table("ArchivedPayments")
+            else if (this.Table("ArchivedPayments")
             .Exists(Query.EQ("OrderId", orderId.ToString())))
             {
                 return "Archived";
@@ -533,7 +533,7 @@ namespace Quanotra.Banking.Views.Implementation.Views
 
         private string[] GetOrderPaymentIds(string tableName, Guid orderId)
         {
-            return Table(tableName)
+            return this.Table(tableName)
                 .Find(Query.EQ("OrderId", orderId.ToString()))
                 .Select(payment => payment.Field("Identification").AsString)
                 .ToArray();
@@ -541,14 +541,14 @@ namespace Quanotra.Banking.Views.Implementation.Views
 
         private void ModifyPayment(IPaymentModified pmEvt)
         {
-            var ibanAccount = Table("IbanAccounts")
+            var ibanAccount = this.Table("IbanAccounts")
                 .FindOne(Query.EQ("Identification", pmEvt.IbanAccountId.ToString()));
 
             // Without Fields, the existing DynamicFields are left as they are. With Fields, they
             // are merged through Integrate against the pending table's indexes.
             if (pmEvt.Fields != null)
             {
-                Table("PendingPayments")
+                this.Table("PendingPayments")
                     .UpdateElement("Identification", pmEvt.PaymentId,
                     doc =>
                         doc.AsDocument
@@ -565,7 +565,7 @@ namespace Quanotra.Banking.Views.Implementation.Views
                             AccountingAccount = pmEvt.AccountingAccount,
                             CustomAccountingAccount = pmEvt.CustomAccountingAccount,
                             DynamicFields = pmEvt.Fields.Integrate(
-                                                Table("PendingPayments"),
+                                                this.Table("PendingPayments"),
                                                 "DynamicFields",
                                                 PendingPaymentsIndexes
                                             )
@@ -575,7 +575,7 @@ namespace Quanotra.Banking.Views.Implementation.Views
             }
             else
             {
-                Table("PendingPayments")
+                this.Table("PendingPayments")
                     .UpdateElement("Identification", pmEvt.PaymentId,
                     doc =>
                         doc.AsDocument

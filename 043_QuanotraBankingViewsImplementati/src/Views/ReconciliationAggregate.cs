@@ -40,17 +40,17 @@ namespace Quanotra.Banking.Views.Implementation.Views
                         this.TryCreateTable ("PendingTransactions", "Identification", new[]
                         {
                             "TransactionIdentification",
-                            nameof (Transactions.Type),
-                            nameof (Transactions.MatchingRule),
-                            nameof (Transactions.BookingDate),
-                            nameof (Transactions.Iban),
-                            nameof (Transactions.BvrNumber),
-                            nameof (Transactions.GroupNumber_lower),
-                            nameof (Transactions.Currency),
-                            nameof (Transactions.Amount),
+                            "Type",
+                            "MatchingRule",
+                            "BookingDate",
+                            "Iban",
+                            "BvrNumber",
+                            "GroupNumber_lower",
+                            "Currency",
+                            "Amount",
                             "CounterParty.Name_lower",
-                            nameof (Transactions.ToBeCompleted),
-                            nameof (Transactions.FileName_lower),
+                            "ToBeCompleted",
+                            "FileName_lower",
                         });
 
                         observer.OnNext (0.33);
@@ -59,17 +59,17 @@ namespace Quanotra.Banking.Views.Implementation.Views
                         this.TryCreateTable ("ReconciliatedTransactions", "Identification", new[]
                         {
                             "TransactionIdentification",
-                            nameof (Transactions.Type),
-                            nameof (Transactions.MatchingRule),
-                            nameof (Transactions.BookingDate),
-                            nameof (Transactions.Iban),
-                            nameof (Transactions.BvrNumber),
-                            nameof (Transactions.GroupNumber_lower),
-                            nameof (Transactions.Currency),
-                            nameof (Transactions.Amount),
+                            "Type",
+                            "MatchingRule",
+                            "BookingDate",
+                            "Iban",
+                            "BvrNumber",
+                            "GroupNumber_lower",
+                            "Currency",
+                            "Amount",
                             "CounterParty.Name_lower",
-                            nameof (Transactions.TemplateIdentification),
-                            nameof (Transactions.FileName_lower),
+                            "TemplateIdentification",
+                            "FileName_lower",
                         });
 
                         observer.OnNext (0.67);
@@ -78,17 +78,17 @@ namespace Quanotra.Banking.Views.Implementation.Views
                         this.TryCreateTable ("RemovedTransactions", "Identification", new[]
                         {
                             "TransactionIdentification",
-                            nameof (Transactions.Type),
-                            nameof (Transactions.MatchingRule),
-                            nameof (Transactions.BookingDate),
-                            nameof (Transactions.Iban),
-                            nameof (Transactions.BvrNumber),
-                            nameof (Transactions.GroupNumber_lower),
-                            nameof (Transactions.Currency),
-                            nameof (Transactions.Amount),
+                            "Type",
+                            "MatchingRule",
+                            "BookingDate",
+                            "Iban",
+                            "BvrNumber",
+                            "GroupNumber_lower",
+                            "Currency",
+                            "Amount",
                             "CounterParty.Name_lower",
-                            nameof (Transactions.ToBeCompleted),
-                            nameof (Transactions.FileName_lower),
+                            "ToBeCompleted",
+                            "FileName_lower",
                         });
 
                         observer.OnNext (1.0);
@@ -371,11 +371,11 @@ namespace Quanotra.Banking.Views.Implementation.Views
             // OriginalType is read before the update, and the update below never writes it. It
             // therefore always holds the type set at import, which is what IsModified compares the
             // new type against.
-            var originalType = this.Table ("PendingTransactions").PluckElement (nameof (Transactions.Identification), identification, "OriginalType").AsString.ToEnum<TransactionType> ();
+            var originalType = this.Table ("PendingTransactions").PluckElement ("Identification", identification, "OriginalType").AsString.ToEnum<TransactionType> ();
 
             // This updates only PendingTransactions. An edit to a row in another table finds
             // nothing to update there.
-            this.Table ("PendingTransactions").UpdateElement (nameof (Transactions.Identification), identification, new
+            this.Table ("PendingTransactions").UpdateElement ("Identification", identification, new
             {
                 Type = transactionType,
                 MatchingRule = matchingRule,
@@ -424,10 +424,10 @@ namespace Quanotra.Banking.Views.Implementation.Views
         {
             // A row counts as unmodified only when its type still equals the imported type and
             // every custom value is unset. A custom VAT rate of 0 is treated the same as no rate.
-            // The text type must be Match and the accounting period must be blank. Any single
+            // The text type must be Communication and the accounting period must be blank. Any single
             // difference marks the row as modified.
             if (originalType == transactionType
-                && customManagement == CustomTransactionManagement.None
+                && customManagement == CustomTransactionManagement.Automatic
                 && string.IsNullOrWhiteSpace (customTransitAccount)
                 && string.IsNullOrWhiteSpace (customAssetsAccount)
                 && string.IsNullOrWhiteSpace (customGroupNumber)
@@ -435,7 +435,7 @@ namespace Quanotra.Banking.Views.Implementation.Views
                 && (!customVatRate.HasValue || customVatRate == 0.0m)
                 && string.IsNullOrWhiteSpace (customAnalyticCode)
                 && string.IsNullOrWhiteSpace(customAccountingLabel)
-                && accountingTextType == AccountingTextType.Match
+                && accountingTextType == AccountingTextType.Communication
                 && string.IsNullOrWhiteSpace(accountingPeriod))
             {
                 return false;
@@ -453,7 +453,7 @@ namespace Quanotra.Banking.Views.Implementation.Views
                 // Only ReconciliatedTransactions is rewritten, and that is the table that indexes
                 // TemplateIdentification. Rows whose TemplateIdentification equals Item1 get the
                 // Identification of Item2, one update per migration.
-                this.Table ("ReconciliatedTransactions").UpdateElements (nameof (Transactions.TemplateIdentification), new [] { migration.Item1 }, new
+                this.Table ("ReconciliatedTransactions").UpdateElements ("TemplateIdentification", new [] { migration.Item1 }, new
                 {
                     TemplateIdentification = migration.Item2.Identification,
                 });

@@ -1,13 +1,10 @@
 using Quanotra.Banking.Base;
 using Quanotra.Banking.Api.Implementation.Commands.Helpers;
 using Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation;
-using Quanotra.Banking.Api.Models;
 using Quanotra.Banking.Engine.Account;
-using Quanotra.Banking.Engine.Accounting.Reconciliation;
 using Quanotra.Banking.Engine.Payment;
 using Quanotra.Banking.Model.Account;
 using Quanotra.Banking.Model.Account.Factories;
-using Quanotra.Banking.Model.Extensions;
 
 namespace Quanotra.Banking.Api.Implementation.Commands
 {

@@ -11,6 +11,7 @@ using System;
 using System.Linq;
 using System.Reactive.Linq;
 using Quanotra.Banking.Base;
+using Quanotra.Banking.Api.Commands.Internals;
 
 namespace Quanotra.Banking.Api.Implementation.Commands
 {

@@ -1,7 +1,6 @@
 using Quanotra.Banking.Api.Commands;
 using Quanotra.Banking.Api.Implementation.Commands.Helpers;
 using Quanotra.Banking.Api.Implementation.Responses;
-using Quanotra.Banking.Models;
 using Quanotra.Banking.Transmission.Clx;
 using System.Reactive.Linq;
 using Quanotra.Banking.Base;

@@ -1,10 +1,10 @@
 using Quanotra.Banking.Api.Commands;
+using Quanotra.Banking.Model.Account;
 using Quanotra.Banking.Api.Implementation.Commands.Helpers;
 using Quanotra.Banking.Api.Implementation.Responses;
 using Quanotra.Banking.Api.Responses.Enumerations;
 using Quanotra.Banking.Base.Extensions;
 using Quanotra.Banking.Engine.Account;
-using Quanotra.Banking.Models;
 using Quanotra.Banking.Transmission.Clx;
 using System.Reactive.Linq;
 using Quanotra.Banking.Base;
@@ -35,7 +35,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 			if (session == null)
 			{
 				var server = ClxHelper.Instance.GetBankClxServer(context, contract.BankId, contract.Platform);
-				var version = InterfaceProvider.Provide<IServiceFactory>().GetApiVersion(Service.Money);
+				var version = InterfaceProvider.Provide<IServiceFactory>().GetApiVersion(3);
 
 				try
 				{
@@ -48,7 +48,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 				{
 					Logger.WriteLine(context.Config, "Api::CommandProcessor - The pin is incorrect");
 
-					this.DispatchWarning(WarningCode.LoginFailed, "The pin is incorrect");
+					this.DispatchWarning(WarningCode.IncorrectPassword, "The pin is incorrect");
 				}
 				catch (SessionExpiredException)
 				{
@@ -68,7 +68,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 				}
 				else
 				{
-					this.DispatchWarning(WarningCode.ClxConnectionTimedOut, "The Clx connection timeout has expired. Please try it again.");
+					this.DispatchWarning(WarningCode.UserConnectionTimeout, "The Clx connection timeout has expired. Please try it again.");
 				}
 			}
 		}

@@ -58,12 +58,12 @@ namespace Quanotra.Banking.Api.Implementation.Commands
             this.DispatchProgressionEvent(percentage);
         }
         
-        public void DispatchProgressionEvent(double percentage, OperationType operationType = OperationType.Unknown)
+        public void DispatchProgressionEvent(double percentage, OperationType operationType = OperationType.Command)
         {
             this.Observer.OnNext(ProgressionEvent(this.Command, percentage, operationType));
         }
 
-        public static IApiResponse ProgressionEvent(ICommand command, double percentage, OperationType operationType = OperationType.Unknown)
+        public static IApiResponse ProgressionEvent(ICommand command, double percentage, OperationType operationType = OperationType.Command)
         {
             return ResponseConstructor.GenerateEvent(command.UserConfig, command.Identification, new CompletionPercentageEvent(percentage, operationType), false);
         }

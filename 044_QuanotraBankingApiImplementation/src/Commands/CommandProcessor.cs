@@ -13,7 +13,6 @@ using Quanotra.Banking.Base;
 using Quanotra.Banking.Base.Crypto;
 using Quanotra.Banking.Base.Exceptions;
 using Quanotra.Banking.Base.Extensions;
-using Quanotra.Banking.Business.Extensions;
 using Quanotra.Banking.Infrastructure;
 using Quanotra.Banking.Infrastructure.Exceptions;
 using Quanotra.Banking.Storage;
@@ -204,7 +203,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
                 // run inside a transaction.
                 if (command.IsAsync())
                 {
-                    runner.SetContext(command, infrastructure, null, securityInfo);
+                    runner.SetContext(command, infrastructure, null, securityInfo, CancellationToken.None);
 
                     return runner.RunAsync()
                         .Subscribe(
@@ -384,7 +383,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 
             if (configuration.GetString("TestShellKnownErrorCommandName") == commandType)
             {
-                throw new CommandOperationException("Test known error", CommandOperationException.Errors.KnownError);
+                throw new CommandOperationException("Test known error", CommandOperationException.Errors.TestError);
             }
 
             if (configuration.GetString("TestShellDelayCommandName") == commandType)

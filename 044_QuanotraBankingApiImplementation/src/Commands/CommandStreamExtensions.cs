@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reactive.Linq;
+using System.Reactive.Threading.Tasks;
 using System.Threading;
+using System.Threading.Tasks;
 
 namespace Quanotra.Banking.Api.Implementation.Commands
 {
@@ -30,6 +33,23 @@ namespace Quanotra.Banking.Api.Implementation.Commands
         public static void ChunkifyAndDispatchProgression<T>(this IEnumerable<T> elements, CommandCompletion completion, Action<IEnumerable<T>> onChunk, int chunkSize = 0)
         {
             elements.ChunkifyAndDispatchProgression(completion, onChunk, CancellationToken.None, chunkSize);
+        }
+
+        /// <summary>
+        /// A stream cannot be counted ahead, so the caller sets the total operations first.
+        /// </summary>
+        public static Task ChunkifyAndDispatchProgression<T>(this IObservable<T> elements, CommandCompletion completion, Action<IEnumerable<T>> onChunk, CancellationToken token, int chunkSize = 0)
+        {
+            return elements
+                .Buffer(chunkSize > 0 ? chunkSize : completion.DefaultItemsRange)
+                .Where(chunk => chunk.Count > 0)
+                .Do(chunk =>
+                {
+                    onChunk(chunk);
+                    completion.DispatchProgression(chunk.Count);
+                })
+                .LastOrDefaultAsync()
+                .ToTask(token);
         }
     }
 }

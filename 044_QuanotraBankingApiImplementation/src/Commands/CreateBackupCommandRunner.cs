@@ -20,7 +20,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 					// disposing the returned subscription stops forwarding them.
 					return this.Infrastructure
 						.RecoveryService
-						.Backup(this.Command.UserConfig, dev: true)
+						.Backup(this.Command.UserConfig, force: true)
 						.Select(value => CommandCompletion.ProgressionEvent(this.Command, value, OperationType.Backup))
 						.Subscribe(observer);
 				}

@@ -13,8 +13,7 @@ using Quanotra.Banking.Model.Ebics;
 using Quanotra.Banking.Transmission.Ebics;
 using Quanotra.Banking.Transmission.Login;
 using System;
-using static Quanotra.Banking.Api.Implementation.Exceptions.ApiExceptions;
-using static Quanotra.Banking.Api.Implementation.Properties.Messages;
+using Quanotra.Banking.Api.Commands.Internals;
 
 /// <summary>
 /// Creates an EBICS contract, reusing a known EBICS user or registering a new one with the bank,

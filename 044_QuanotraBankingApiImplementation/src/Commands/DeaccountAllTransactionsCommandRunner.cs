@@ -1,6 +1,5 @@
 using Quanotra.Banking.Api.Implementation.Commands.Helpers;
 using Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation;
-using Quanotra.Banking.Api.Requests.Commands;
 using Quanotra.Banking.Base.Utils;
 using Quanotra.Banking.Model.Statement;
 
@@ -20,7 +19,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
             // command ends without touching any transaction.
             if (mandate == null)
             {
-                this.DispatchWarning(Api.Responses.Enumerations.WarningCode.MandateDoesNotExist, "No mandate has been found");
+                this.DispatchWarning(Api.Responses.Enumerations.WarningCode.SynchroNoMandate, "No mandate has been found");
                 return;
             }
             MandateHelper.Instance.DeaccountAll(context, this.Command.SynchroUrl, mandate);

@@ -1,11 +1,8 @@
 using System.Linq;
-using Quanotra.Banking.Engine.Accounting.Reconciliation;
 using Quanotra.Banking.Model.Account;
 using Quanotra.Banking.Api.Implementation.Commands.Helpers;
 using Quanotra.Banking.Model.Bvr;
-using Quanotra.Banking.Base.Progression;
 using Quanotra.Banking.Engine.Bvr;
-using Quanotra.Banking.Extensions.LinqExpressions;
 
 namespace Quanotra.Banking.Api.Implementation.Commands
 {

@@ -19,7 +19,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
             var notificationEngine = EngineProvider.Get<INotificationEngine>();
             // Payments are read before deletion because they are needed afterwards for
             // notifications and validation.
-            var payments = orderEngine.GetPaymentsFromOrder(this.Command.UserConfig, this.Command.OrderId, PaymentStatus.All);
+            var payments = Enum.GetValues<PaymentStatus>().SelectMany(status => orderEngine.GetPaymentsFromOrder(this.Command.UserConfig, this.Command.OrderId, status)).ToList();
 
             orderEngine.DeleteOrder(this.Command.UserConfig, this.Command.OrderId);
             // Notifies about every affected payment id under the "Orders-Payments" key; an order

@@ -1,5 +1,4 @@
 using Quanotra.Banking.Api.Implementation.Commands.Helpers;
-using Quanotra.Banking.Api.Requests.Commands;
 using System.Linq;
 
 namespace Quanotra.Banking.Api.Implementation.Commands

@@ -25,7 +25,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 				var actions = this.Command.Payload.Split(',');
 				if (actions.Contains("event"))
 				{
-					this.Completion.DispatchProgressionEvent(1, OperationType.Dummy);
+					this.Completion.DispatchProgressionEvent(1, OperationType.Command);
 				}
 
 				if (actions.Contains("error"))

@@ -9,6 +9,7 @@ using Quanotra.Banking.Model.Account;
 using Quanotra.Banking.Transmission.Exceptions;
 using Quanotra.Banking.Transmission.Login;
 using Quanotra.Banking.Transmission.PostFinance;
+using Quanotra.Banking.Api.Commands.Internals;
 
 namespace Quanotra.Banking.Api.Implementation.Commands
 {

@@ -27,12 +27,12 @@ namespace Quanotra.Banking.Api.Implementation.Commands
             catch (LoginException)
             {
                 Logger.WriteLine(this.Command.UserConfig, "Api::CommandProcessor - The pin is incorrect");
-                this.DispatchWarning(WarningCode.LoginPinIncorrect, "The pin is incorrect");
+                this.DispatchWarning(WarningCode.IncorrectPassword, "The pin is incorrect");
             }
             catch (SessionExpiredException)
             {
                 Logger.WriteLine(this.Command.UserConfig, "Api::CommandProcessor - The session has expired");
-                this.DispatchWarning(WarningCode.LoginSessionExpired, "The session has expired");
+                this.DispatchWarning(WarningCode.SessionExpired, "The session has expired");
             }
 
             // A null session is reported as a timeout, which also happens after a pin or expiry
@@ -43,7 +43,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
             }
             else
             {
-                this.DispatchWarning(WarningCode.LoginTimeout, "The PostFinance Mobile connection timeout has expired. Please try it again.");
+                this.DispatchWarning(WarningCode.UserConnectionTimeout, "The PostFinance Mobile connection timeout has expired. Please try it again.");
             }
         }
     }

@@ -29,12 +29,12 @@ namespace Quanotra.Banking.Api.Implementation.Commands
             {
                 Logger.WriteLine(this.Command.UserConfig, "Api::CommandProcessor - The passcode is incorrect");
                 // Reuses the pin warning code for a wrong passcode.
-                this.DispatchWarning(WarningCode.LoginPinIncorrect, "The passcode is incorrect");
+                this.DispatchWarning(WarningCode.IncorrectPassword, "The passcode is incorrect");
             }
             catch (SessionExpiredException)
             {
                 Logger.WriteLine(this.Command.UserConfig, "Api::CommandProcessor - The session has expired");
-                this.DispatchWarning(WarningCode.LoginSessionExpired, "The session has expired");
+                this.DispatchWarning(WarningCode.SessionExpired, "The session has expired");
             }
         }
     }

@@ -36,7 +36,7 @@ internal class EbicsLoginCommandRunner
         }
         else
         {
-            this.DispatchWarning(WarningCode.PasswordNeeded, contract.Identification.ToString());
+            this.DispatchWarning(WarningCode.IncorrectPassword, contract.Identification.ToString());
         }
     }
 }

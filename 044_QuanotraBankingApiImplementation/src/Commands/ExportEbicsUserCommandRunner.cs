@@ -31,7 +31,7 @@ internal class ExportEbicsUserCommandRunner
         // Without a host id for the contract's platform, no export event is raised.
         if (hostId != null)
         {
-            this.DispatchEvent (new EbicsExportEvent (user.Identification, user.PartnerId, hostId, contract.Platform, contract.UseBankSigningService, data), eventLog: true);
+            this.DispatchEvent (new EbicsExportEvent (user.Identification, user.PartnerId, hostId, contract.Platform, contract.UseBankSigningService, data), blocking: true);
         }
     }
 

@@ -52,14 +52,14 @@ namespace Quanotra.Banking.Api.Implementation.Commands
                     {
                         Logger.WriteLine(this.Command.UserConfig, "Cannot export ebics user with id {0} (probably because unactivated)", id);
                         Logger.WriteLine(this.Command.UserConfig, e);
-                        this.DispatchWarning(WarningCode.CannotExportUnactivatedEbicsUser, contract.Title);
+                        this.DispatchWarning(WarningCode.InvalidEbicsUserExport, contract.Title);
                     }
                 }
             }
             else
             {
                 // Raised when no bank or no unique bank matches MainBankCode.
-                throw new Quanotra.Banking.Api.Exceptions.EbicsException("No bank is associated with the exported Ebics users", Quanotra.Banking.Api.Exceptions.EbicsException.Errors.InvalidParameter);
+                throw new Quanotra.Banking.Api.Exceptions.EbicsException("No bank is associated with the exported Ebics users", Quanotra.Banking.Api.Exceptions.EbicsException.Errors.MissingBank);
             }
         }
 

@@ -15,7 +15,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
         /// Dpi is taken as a string; Locale, RenderingMode and Dpi may all be left unset.
         /// </summary>
         public GenerateQRInvoicesCommand(Guid identification, IUserConfig userConfig, IContext context, string destinationFolder, IEnumerable<string> jsonInvoices, IEnumerable<string> rawInvoices, string locale, QRBillRenderingMode? renderingMode, string dpi)
-            : base(identification, userConfig, context, CommandType.GenerateQRInvoice)
+            : base(identification, userConfig, context, CommandType.GenerateQRInvoices)
         {
             this.DestinationFolder = destinationFolder;
             this.JsonInvoices = jsonInvoices;

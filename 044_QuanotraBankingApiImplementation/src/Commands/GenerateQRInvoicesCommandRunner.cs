@@ -1,7 +1,4 @@
 using Quanotra.Banking.Api.Implementation.Commands.Helpers;
-using Quanotra.Banking.Api.Infrastructure;
-using Quanotra.Banking.Api.Requests.Commands;
-using Quanotra.Banking.Api.Responses.Observers;
 using Quanotra.Banking.Base;
 using Quanotra.Banking.Base.Config;
 using Quanotra.Banking.Base.Crypto;
@@ -54,7 +51,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
                 var toSave = files.Where(file => file.Content != null).ToList();
                 foreach (var file in existing)
                 {
-                    context.DispatchWarning(Api.Responses.Enumerations.WarningCode.InvoiceAlreadyExists, fileSystem.CombinePath(this.Command.DestinationFolder, file.FileName));
+                    context.DispatchWarning(Api.Responses.Enumerations.WarningCode.FileAlreadyProcessed, fileSystem.CombinePath(this.Command.DestinationFolder, file.FileName));
                 }
                 FilesHelper.Instance.SaveFilesOnDisk(context, toSave, this.Command.DestinationFolder, "QRInvoices");
             }

@@ -8,7 +8,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
         Command
     {
         public GetBvrsCommand(Guid identification, IUserConfig userConfig, IContext context)
-            : base(identification, userConfig, context, CommandType.BvrsNotifications)
+            : base(identification, userConfig, context, CommandType.GetBvrs)
         {
         }
 

@@ -5,7 +5,6 @@ using Quanotra.Banking.Base.Extensions;
 using Quanotra.Banking.Base.Json;
 using Quanotra.Banking.Model.Bvr;
 using Quanotra.Banking.Storage.Log;
-using Quanotra.Banking.Store;
 using LiteDB;
 using System;
 using System.Linq;
@@ -21,9 +20,9 @@ namespace Quanotra.Banking.Api.Implementation.Commands
     /// </summary>
     class GetBvrsCommandRunner : CommandRunner<GetBvrsCommand>
     {
-        public override async Task Run()
+        public override void Run()
         {
-            await this.GetBvrs();
+            this.GetBvrs().GetAwaiter().GetResult();
         }
 
         private async Task GetBvrs()

@@ -61,7 +61,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
                 return bank.Identification;
             }
             
-            throw new Quanotra.Banking.Api.Exceptions.EbicsException("No bank is associated with the imported Ebics user", Quanotra.Banking.Api.Exceptions.EbicsException.Errors.InvalidParameter);
+            throw new Quanotra.Banking.Api.Exceptions.EbicsException("No bank is associated with the imported Ebics user", Quanotra.Banking.Api.Exceptions.EbicsException.Errors.MissingBank);
         }
 
         private bool HasCompatibleEbicsServers(IBank bank, string hostId)

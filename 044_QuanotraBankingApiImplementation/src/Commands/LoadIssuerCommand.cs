@@ -5,12 +5,12 @@ using Quanotra.Banking.Base.Config;
 namespace Quanotra.Banking.Api.Implementation.Commands
 {
     /// <summary>
-    /// Command with no parameters that uses CommandType.Load.
+    /// Command with no parameters that uses CommandType.LoadIssuer.
     /// </summary>
     internal sealed class LoadIssuerCommand : Command
     {
         public LoadIssuerCommand(Guid identification, IUserConfig userConfig, IContext context)
-            : base(identification, userConfig, context, CommandType.Load)
+            : base(identification, userConfig, context, CommandType.LoadIssuer)
         {
         }
 

@@ -1,6 +1,6 @@
 namespace Quanotra.Banking.Api.Implementation.Commands
 {
-	using Quanotra.Banking.Api.Core.Exceptions;
+	using Quanotra.Banking.Api.Commands.Internals;
 	using Quanotra.Banking.Api.Implementation.Commands.Helpers;
 	using Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation;
 	using Quanotra.Banking.Api.Responses;
@@ -12,11 +12,9 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 	using Quanotra.Banking.Infrastructure.Exceptions;
 	using Quanotra.Banking.Model.Account;
 	using Quanotra.Banking.Model.Account.Factories;
-	using Quanotra.Banking.Model.Account.Infrastructure;
 	using Quanotra.Banking.Model.Pay;
 	using System;
 	using System.Linq;
-	using Ioc = Quanotra.Banking.Base.Ioc;
 
 	/// <summary>
 	/// Run the LoadIssuerCommand.
@@ -34,16 +32,16 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 			this.CheckDropbox();
 			this.CheckStoredPasswords();
 			this.CheckBankUpdates();
-			// These four new-plan warnings are suppressed while updating the templates; other
+			// The accounting plan warnings are suppressed while updating the templates; other
 			// warnings are still dispatched.
 			AccountingPlansHelper
 				.Instance
 				.UpdateAccountingPlanTemplates(
 					context.WithNoDispatchWarning(
-						(code, msg) => code == WarningCode.NewAccountingPlanRefundFee
-							|| code == WarningCode.NewAccountingPlanCollectableVatCode
-							|| code == WarningCode.NewAccountingPlanDeductibleVatCode
-							|| code == WarningCode.NewAccountingPlanCodePaulAussenseifer));
+						(code, msg) => code == WarningCode.AccountingPlansUndefinedCurrency
+							|| code == WarningCode.AccountingPlansOverlappingPeriods
+							|| code == WarningCode.AccountingPlansSameTemplateId
+							|| code == WarningCode.AccountingPlansObsolete));
 			pieceCounter.Save();
 		}
 
@@ -53,7 +51,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 			// data path.
 			if (this.Command.UserConfig.DataPath != null && this.Command.UserConfig.DataPath.ToLowerInvariant().Contains("dropbox"))
 			{
-				this.DispatchWarning(WarningCode.UsingDropbox, "Dropbox has been detected");
+				this.DispatchWarning(WarningCode.DropboxDetected, "Dropbox has been detected");
 			}
 		}
 
@@ -95,7 +93,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 					// unchanged.
 					if (updatesResponse is null)
 					{
-						DispatchWarning(WarningCode.BankVersionMismatch, $"Supported bank version is {SupportedBankVersion} but is different from received. Please update your software.");
+						DispatchWarning(WarningCode.PayServerUnsupportedBankVersion, $"Supported bank version is {SupportedBankVersion} but is different from received. Please update your software.");
 						continue;
 					}
 
@@ -104,7 +102,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 					var receivedVersion = int.Parse(updatesResponse.FormatVersion, System.Globalization.CultureInfo.InvariantCulture);
 					if (receivedVersion != SupportedBankVersion)
 					{
-						DispatchWarning(WarningCode.BankVersionMismatch, $"Supported bank version is {SupportedBankVersion} but received {receivedVersion}. Please update your software.");
+						DispatchWarning(WarningCode.PayServerUnsupportedBankVersion, $"Supported bank version is {SupportedBankVersion} but received {receivedVersion}. Please update your software.");
 						continue;
 					}
 

@@ -1,5 +1,4 @@
 using Quanotra.Banking.Api.Implementation.Commands.Helpers;
-using static Quanotra.Banking.Tools.Helpers.ActivityHelper;
 
 
 namespace Quanotra.Banking.Api.Implementation.Commands

@@ -1,6 +1,5 @@
 namespace Quanotra.Banking.Api.Implementation.Commands
 {
-	using Quanotra.Banking.Api.Records;
 
 	/// <summary>
 	/// Run the MigrateCommand.

@@ -1,7 +1,6 @@
 using Quanotra.Banking.Api.Commands;
 using Quanotra.Banking.Api.Implementation.Commands.Helpers;
 using Quanotra.Banking.Api.Implementation.Responses;
-using Quanotra.Banking.Epsicrypt;
 using System.Reactive.Linq;
 using Quanotra.Banking.Engine.Account;
 using Quanotra.Banking.Model.Account;

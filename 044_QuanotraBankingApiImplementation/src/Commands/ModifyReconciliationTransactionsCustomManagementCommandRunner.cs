@@ -1,6 +1,5 @@
 using Quanotra.Banking.Api.Implementation.Commands.Helpers;
 using Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation;
-using Quanotra.Banking.Api.Requests.Commands;
 using Quanotra.Banking.Model.Statement;
 using System.Linq;
 

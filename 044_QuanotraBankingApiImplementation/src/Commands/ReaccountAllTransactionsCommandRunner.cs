@@ -1,5 +1,4 @@
 using Quanotra.Banking.Api.Implementation.Commands.Helpers;
-using Quanotra.Banking.Api.Requests.Commands;
 using Quanotra.Banking.Base.Utils;
 using Quanotra.Banking.Model.Statement;
 
@@ -19,7 +18,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
             // is changed.
             if (mandate == null)
             {
-                this.DispatchWarning(Api.Responses.Enumerations.WarningCode.MandateDoesNotExist, "No mandate has been found");
+                this.DispatchWarning(Api.Responses.Enumerations.WarningCode.SynchroNoMandate, "No mandate has been found");
                 return;
             }
             MandateHelper.Instance.ReaccountAll(context, this.Command.SynchroUrl, mandate);

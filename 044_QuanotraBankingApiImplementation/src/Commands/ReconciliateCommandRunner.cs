@@ -37,7 +37,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
             var mandate = MandateHelper.Instance.LoadMandate(processingContext, this.Command.UserConfig.Issuer, true);
             if (mandate is null)
             {
-                throw new SynchroException("No mandate has been found", SynchroException.Errors.NoMandateFound);
+                throw new SynchroException("No mandate has been found", SynchroException.Errors.NoMandate);
             }
 
             // Each returned pair is (transaction or detail id, parent transaction id); the parent
@@ -52,7 +52,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
             // skipped items give "3".
             if (uncompleted > 0)
             {
-                this.DispatchWarning(WarningCode.ReconciliateFailedTransaction, uncompleted.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                this.DispatchWarning(WarningCode.TransactionsWithErrors, uncompleted.ToString(System.Globalization.CultureInfo.InvariantCulture));
             }
         }
 
@@ -85,7 +85,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
                     
                     // Items whose custom management is disabled are neither counted nor
                     // reconciled.
-                    if (transaction.AccountingInfo.CustomManagement != CustomTransactionManagement.Disabled)
+                    if (transaction.AccountingInfo.CustomManagement != CustomTransactionManagement.Excluded)
                     {
                         transactionsIds.Add(new Tuple<string, string>(transaction.Identification, null));
                         
@@ -95,7 +95,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
                 {
                     // Only unlinked details are taken; details in any other status are left out
                     // silently.
-                    foreach (var detail in transaction.Details.Where(detail => detail.Status == TransactionStatus.Unlinked).ToList())
+                    foreach (var detail in transaction.Details.Where(detail => detail.Status == TransactionStatus.Pending).ToList())
                     {
                         if (detail.Validation?.Errors?.Any() == true && !detail.AccountingInfo.IsExcludedOrKeeped())
                         {
@@ -103,7 +103,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
                             continue;
                         }
                         
-                        if (detail.AccountingInfo.CustomManagement != CustomTransactionManagement.Disabled)
+                        if (detail.AccountingInfo.CustomManagement != CustomTransactionManagement.Excluded)
                         {
                             transactionsIds.Add(new Tuple<string, string>(detail.Identification, transaction.Identification));
                         }
@@ -141,7 +141,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
                         continue;
                     }
                     
-                    if (transaction.AccountingInfo.CustomManagement != CustomTransactionManagement.Disabled)
+                    if (transaction.AccountingInfo.CustomManagement != CustomTransactionManagement.Excluded)
                     {
                         transactionsIds.Add(new Tuple<string, string>(transaction.Identification, null));
                     }
@@ -158,7 +158,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
                             continue;
                         }
                         
-                        if (detail.AccountingInfo.CustomManagement != CustomTransactionManagement.Disabled)
+                        if (detail.AccountingInfo.CustomManagement != CustomTransactionManagement.Excluded)
                         {
                             transactionsIds.Add(new Tuple<string, string>(detail.Identification, transaction.Identification));
                         }

@@ -56,12 +56,12 @@ namespace Quanotra.Banking.Api.Implementation.Commands
             {
                 if (orderEngine.UnarchivedOrdersWithIbanAccountIdExist(this.Command.UserConfig, accountId))
                 {
-                    throw new AccountException("Could not delete bank account because an unarchived order is linked with", AccountException.Errors.OrderReference);
+                    throw new AccountException("Could not delete bank account because an unarchived order is linked with", AccountException.Errors.LinkedToOrder);
                 }
 
                 if (paymentEngine.UnterminatedPaymentsWithIbanAccountIdExist(this.Command.UserConfig, accountId))
                 {
-                    throw new AccountException("Could not delete bank account because an unterminated (accepted or released) payment is linked with", AccountException.Errors.PaymentReference);
+                    throw new AccountException("Could not delete bank account because an unterminated (accepted or released) payment is linked with", AccountException.Errors.LinkedToPayment);
                 }
 
                 // The recursive calls receive bvrAccount as an accountId, so each BVR account goes

@@ -1,10 +1,8 @@
 using Quanotra.Banking.Base;
 using Quanotra.Banking.Base.Extensions;
 using Quanotra.Banking.Engine.Account;
-using Quanotra.Banking.Error;
 using Quanotra.Banking.Model.Account;
-using static Quanotra.Banking.Tools.Helpers.ActivityHelper;
-using static Quanotra.Banking.Tools.Helpers.ContractValidationHelper;
+using Quanotra.Banking.Api.Commands.Internals;
 
 
 namespace Quanotra.Banking.Api.Implementation.Commands

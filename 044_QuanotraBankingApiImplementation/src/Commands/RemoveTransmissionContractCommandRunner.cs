@@ -14,6 +14,7 @@ using Quanotra.Banking.Storage;
 using Quanotra.Banking.Transmission.Ebics;
 using Quanotra.Banking.Transmission.Exceptions;
 using Quanotra.Banking.Transmission.Login;
+using Quanotra.Banking.Api.Commands.Internals;
 
 namespace Quanotra.Banking.Api.Implementation.Commands
 {
@@ -35,13 +36,13 @@ namespace Quanotra.Banking.Api.Implementation.Commands
             var contract = this.EngineProvider.Get<ITransmissionContractEngine>()
                 .GetContract(this.Command.UserConfig, this.Command.ContractId);
 
-            if (contract.Type == ContractType.EbicsContract)
+            if (contract.Type == ContractType.Ebics)
             {
                 // A contract of another type, or a failed cast to null, is not matched here. Any
                 // other contract type keeps canDelete true.
                 canDelete = this.RemoveEbicsUser(contract as IEbicsContract);
             }
-            else if (contract.Type == ContractType.ClxContract)
+            else if (contract.Type == ContractType.Clx)
             {
                 canDelete = this.RemoveClxAccess(contract as IClxContract);
             }

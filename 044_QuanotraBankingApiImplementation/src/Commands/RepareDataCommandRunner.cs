@@ -23,7 +23,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 					var operations = new List<IObservable<double>>
 						{
 							this.TryReload(),
-							this.Infrastructure.RecoveryService.Recover(this.Command.UserConfig, dev: true),
+							this.Infrastructure.RecoveryService.Recover(this.Command.UserConfig, forceReplayAllEvents: true),
 						};
 					
 					return
@@ -51,7 +51,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 					// complete at 1, so the aggregated progress still advances.
 					if (this.Command.RemoveDatabases)
 					{
-						this.Infrastructure.LoadingService.Reload(this.Command.UserConfig, exception: null)
+						this.Infrastructure.LoadingService.Reload(this.Command.UserConfig, ex: null)
 							.Subscribe(observer);
 					}
 					else

@@ -51,7 +51,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 								.AggregateProgressions(0, 1)
 								.Subscribe(value =>
 								{
-									observer.OnNext(CommandCompletion.ProgressionEvent(this.Command, value, OperationType.RestoreData));
+									observer.OnNext(CommandCompletion.ProgressionEvent(this.Command, value, OperationType.Restore));
 								}, ex =>
 								{
 									observer.OnError(ex);

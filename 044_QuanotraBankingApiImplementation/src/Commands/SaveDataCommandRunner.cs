@@ -33,7 +33,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
                     // null flag counts as not excluded.
                     if (!this.Command.ExcludeEbicsCertificates.ToValue())
                     {
-                        saveContent.WithKind(Quanotra.Banking.Model.Save.SaveContentKind.Certificates);
+                        saveContent.WithKind(Quanotra.Banking.Model.Save.SaveContentKind.EbicsCertificates);
                     }
 
 					return
@@ -44,7 +44,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 							.AggregateProgressions(0, 1)
 						.Select(value =>
 						{
-							return CommandCompletion.ProgressionEvent(this.Command, value, OperationType.SaveData);
+							return CommandCompletion.ProgressionEvent(this.Command, value, OperationType.Save);
 						}).Subscribe(observer);
 				}
 				catch (Exception ex)

@@ -6,7 +6,6 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 	using Quanotra.Banking.Base;
 	using Quanotra.Banking.Base.Utils.Archive;
 	using Quanotra.Banking.Base.Extensions;
-	using Quanotra.Banking.Base.Services;
 	using Quanotra.Banking.Infrastructure;
 	using Quanotra.Banking.Infrastructure.Exceptions;
 	using System;
@@ -44,7 +43,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 					var saveContent = InterfaceProvider.Provide<Quanotra.Banking.Model.Save.Factories.ISaveContentFactory>().CreateDefault();
                     if (!this.Command.ExcludeEbicsCertificates.ToValue())
                     {
-                        saveContent.WithKind(Quanotra.Banking.Model.Save.SaveContentKind.Certificates);
+                        saveContent.WithKind(Quanotra.Banking.Model.Save.SaveContentKind.EbicsCertificates);
                     }
 
 					var operations = new List<IObservable<double>>()
@@ -57,7 +56,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 							.AggregateProgressions(0, 1)
 						.Select(value =>
 						{
-							return CommandCompletion.ProgressionEvent(this.Command, value, OperationType.SaveData);
+							return CommandCompletion.ProgressionEvent(this.Command, value, OperationType.Save);
 						}).Subscribe(observer);
 				}
 				catch (Exception ex)
@@ -137,16 +136,16 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 					if (storeVersion > SupportedStoreVersion)
 					{
 						var message = string.Format(CultureInfo.InvariantCulture, "Store version ({0}) is newer than supported version ({1})", storeVersion, SupportedStoreVersion);
-						throw new VersionException(message, VersionException.Errors.NewerVersion);
+						throw new VersionException(message, VersionException.Errors.UnsupportedStoreVersion);
 					}
 					else if (storeVersion < SupportedStoreVersion)
 					{
 						var message = string.Format(CultureInfo.InvariantCulture, "Store version ({0}) is older than supported version ({1})", storeVersion, SupportedStoreVersion);
-						throw new VersionException(message, VersionException.Errors.OlderVersion);
+						throw new VersionException(message, VersionException.Errors.OldStoreVersion);
 					}
 
 					//// Put a file with the current backup version inside the zip
-					fileWriter.Write(context.Config, fileSystem.CombinePath(tempFolder, "version"), SupportedStoreVersion.ToString(CultureInfo.InvariantCulture), compress: false);
+					fileWriter.Write(context.Config, fileSystem.CombinePath(tempFolder, "version"), SupportedStoreVersion.ToString(CultureInfo.InvariantCulture));
 
 					if (fileSystem.FileExists(context.Config, "model-version"))
 					{
@@ -164,7 +163,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 					observer.OnNext(0.3);
 
 					//// Save certificate database
-					if (saveContent.Content.Contains(Quanotra.Banking.Model.Save.SaveContentKind.Certificates))
+					if (saveContent.Content.Contains(Quanotra.Banking.Model.Save.SaveContentKind.EbicsCertificates))
 					{
 						var modelFile = fileSystem.CombinePath("Model", "Certificates", "Database.db");
 						var tempModelFile = fileSystem.CombinePath(tempFolder, "Model_Certificates_Database.db");

@@ -5,11 +5,9 @@ using System.Linq;
 using Quanotra.Banking.Api.Exceptions;
 using Quanotra.Banking.Api.Implementation.Commands.Helpers;
 using Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation;
-using Quanotra.Banking.Api.Models;
 using Quanotra.Banking.Base;
 using Quanotra.Banking.Base.Extensions;
 using Quanotra.Banking.Engine.Account;
-using Quanotra.Banking.Engine.Accounting.Reconciliation;
 using Quanotra.Banking.Model.Account;
 using Quanotra.Banking.Model.Account.Factories;
 using Quanotra.Banking.Model.Bvr;
@@ -124,12 +122,12 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 		/// </summary>
 		private void UpdateTransmissionContracts(ProcessingContext context)
 		{
-			BankingHelper.Instance.UpdateServiceTransmissionContracts(context, this.Command.Account.Identification, this.Command.UploadPaymentsContractId, ServiceType.Payments);
-			BankingHelper.Instance.UpdateServiceTransmissionContracts(context, this.Command.Account.Identification, this.Command.DownloadBvrsContractId, ServiceType.Control);
-			BankingHelper.Instance.UpdateServiceTransmissionContracts(context, this.Command.Account.Identification, this.Command.DownloadStatusReportsContractId, ServiceType.Status);
-			BankingHelper.Instance.UpdateServiceTransmissionContracts(context, this.Command.Account.Identification, this.Command.DownloadNotificationsContractId, ServiceType.Notifications);
-			BankingHelper.Instance.UpdateServiceTransmissionContracts(context, this.Command.Account.Identification, this.Command.DownloadStatementsContractId, ServiceType.CamtStatements);
-			BankingHelper.Instance.UpdateServiceTransmissionContracts(context, this.Command.Account.Identification, this.Command.DownloadEDocumentsContractId, ServiceType.EDocuments);
+			BankingHelper.Instance.UpdateServiceTransmissionContracts(context, this.Command.Account.Identification, this.Command.UploadPaymentsContractId, ServiceType.UploadPaymentOrders);
+			BankingHelper.Instance.UpdateServiceTransmissionContracts(context, this.Command.Account.Identification, this.Command.DownloadBvrsContractId, ServiceType.DownloadBvrs);
+			BankingHelper.Instance.UpdateServiceTransmissionContracts(context, this.Command.Account.Identification, this.Command.DownloadStatusReportsContractId, ServiceType.DownloadStatusReports);
+			BankingHelper.Instance.UpdateServiceTransmissionContracts(context, this.Command.Account.Identification, this.Command.DownloadNotificationsContractId, ServiceType.DownloadNotifications);
+			BankingHelper.Instance.UpdateServiceTransmissionContracts(context, this.Command.Account.Identification, this.Command.DownloadStatementsContractId, ServiceType.DownloadStatements);
+			BankingHelper.Instance.UpdateServiceTransmissionContracts(context, this.Command.Account.Identification, this.Command.DownloadEDocumentsContractId, ServiceType.DownloadEDocuments);
 		}
 
 		/// <summary>
@@ -190,14 +188,14 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 				// mismatch.
 				if (updates is null)
 				{
-					throw new NetworkException("Supported bank format version is 5 but is different from received. Please update your software.", NetworkException.Errors.BankFormatVersionNotSupported);
+					throw new NetworkException("Supported bank format version is 5 but is different from received. Please update your software.", NetworkException.Errors.PayServerUnsupportedBankFormatVersion);
 				}
 
 				// Throws on a missing or non-numeric format version before the version check runs.
 				var requestFormatVersion = int.Parse(updates.FormatVersion, CultureInfo.InvariantCulture);
 				if (requestFormatVersion != 5)
 				{
-					throw new NetworkException($"Supported bank format version is 5 but received {requestFormatVersion}. Please update your software.", NetworkException.Errors.BankFormatVersionNotSupported);
+					throw new NetworkException($"Supported bank format version is 5 but received {requestFormatVersion}. Please update your software.", NetworkException.Errors.PayServerUnsupportedBankFormatVersion);
 				}
 
 				// Null channels become an empty list; a channel name that does not map to

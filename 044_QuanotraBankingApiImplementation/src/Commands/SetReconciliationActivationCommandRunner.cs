@@ -36,10 +36,10 @@ namespace Quanotra.Banking.Api.Implementation.Commands
                     .Instance.UpdateAccountingPlanTemplates(
                         context.WithNoDispatchWarning(
                             (code, msg) => 
-                                code == WarningCode.AccountingPlansPlanPartyNotFound ||
-                                code == WarningCode.AccountingPlansPlanAccountNotFound ||
-                                code == WarningCode.AccountingPlansPlanInconsistency ||
-                                code == WarningCode.AccountingPlansPlanSettingError));
+                                code == WarningCode.AccountingPlansUndefinedCurrency ||
+                                code == WarningCode.AccountingPlansOverlappingPeriods ||
+                                code == WarningCode.AccountingPlansSameTemplateId ||
+                                code == WarningCode.AccountingPlansObsolete));
             }
             else
             {
@@ -84,7 +84,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
                 // A synchro URL is required unless the mandate is a "GestionPE" one.
                 if (!MandateHelper.Instance.IsGestionPE(mandate) && string.IsNullOrWhiteSpace(this.Command.SynchroUrl))
                 {
-                    throw new SynchroException("No Synchro url has been provided", SynchroException.Errors.UrlMissing);
+                    throw new SynchroException("No Synchro url has been provided", SynchroException.Errors.Unavailable);
                 }
 
                 var fileSystem = InterfaceProvider.Provide<IFileSystem>();
@@ -100,7 +100,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
                 // refused before anything is written.
                 if (MandateHelper.Instance.IsAnotherCrbAlreadyAttached(context, mandate, crbFileName))
                 {
-                    throw new SynchroException("Another crb file is already attached", SynchroException.Errors.MandateAlreadyAttachedToAnotherCrb);
+                    throw new SynchroException("Another crb file is already attached", SynchroException.Errors.CrbAlreadyAttached);
                 }
 
                 // A missing or unreadable exchange file is replaced by a new one, reusing the
@@ -150,7 +150,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
             }
             else
             {
-                throw new SynchroException("No mandate has been found", SynchroException.Errors.NoMandateFound);
+                throw new SynchroException("No mandate has been found", SynchroException.Errors.NoMandate);
             }
         }
 
@@ -175,7 +175,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
             {
                 if (!MandateHelper.Instance.IsGestionPE(mandate) && string.IsNullOrWhiteSpace(this.Command.SynchroUrl))
                 {
-                    throw new SynchroException("No Synchro url has been provided", SynchroException.Errors.UrlMissing);
+                    throw new SynchroException("No Synchro url has been provided", SynchroException.Errors.Unavailable);
                 }
 
                 // Accounting entries are withdrawn before the exchange file is detached, and the
@@ -186,7 +186,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
             }
             else
             {
-                throw new SynchroException("No mandate has been found", SynchroException.Errors.NoMandateFound);
+                throw new SynchroException("No mandate has been found", SynchroException.Errors.NoMandate);
             }
         }
     }

@@ -13,7 +13,6 @@ using Quanotra.Banking.Base.Core;
 using Quanotra.Banking.Base.Exceptions;
 using Quanotra.Banking.Base.Extensions;
 using Quanotra.Banking.Base.Utils;
-using Quanotra.Banking.Base.Xml;
 using Quanotra.Banking.Business.Utils;
 using Quanotra.Banking.Engine;
 using Quanotra.Banking.Engine.Account;
@@ -127,7 +126,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 
 				if (accountContracts.Any() && !accountContractIDs.Any())
 				{
-					this.DispatchWarning(WarningCode.AutomaticSynchronizationNotAvailable, account.Identification.ToString());
+					this.DispatchWarning(WarningCode.ManualSynchronizationNoDownloadAttached, account.Identification.ToString());
 				}
 
 				foreach (var contractId in accountContractIDs)
@@ -157,7 +156,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 					{
 						// This warning is sent for any contract type. The EBICS-only checks come
 						// after it.
-						this.DispatchWarning(WarningCode.ContractNotOperational, account.Identification.ToString() + ";" + contractId.ToString());
+						this.DispatchWarning(WarningCode.ManualSynchronizationContractNotOperational, account.Identification.ToString() + ";" + contractId.ToString());
 					}
 
 					if (contract.Type != ContractType.Ebics)
@@ -181,17 +180,17 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 
 					var server = EbicsHelper.Instance.ExtractEbicsServer(bank, ((IEbicsContract)contract).Platform);
 
-					// If the server supports PTK, no per-service warnings are sent for that
+					// If the server supports the all-results download, no per-service warnings are sent for that
 					// contract. A server that cannot be resolved is skipped as well.
-					if (server == null || server.SupportedOrderTypes.ContainsKey(EbicsOrderType.PTK))
+					if (server == null || server.SupportedOrderTypes.ContainsKey(EbicsOrderType.Archive_AllPaymentResults))
 					{
 						continue;
 					}
 
-					this.DispatchManualSynchronizationWarning(account.Identification, contract.Identification, accountServices, server, WarningCode.StatementRetrievalNotAvailable, ServiceType.DownloadStatements);
-					this.DispatchManualSynchronizationWarning(account.Identification, contract.Identification, accountServices, server, WarningCode.BvrRetrievalNotAvailable, ServiceType.DownloadBvr);
-					this.DispatchManualSynchronizationWarning(account.Identification, contract.Identification, accountServices, server, WarningCode.NotificationsRetrievalNotAvailable, ServiceType.DownloadNotifications);
-					this.DispatchManualSynchronizationWarning(account.Identification, contract.Identification, accountServices, server, WarningCode.StatusReportsRetrievalNotAvailable, ServiceType.DownloadStatusReports);
+					this.DispatchManualSynchronizationWarning(account.Identification, contract.Identification, accountServices, server, WarningCode.ManualSynchronizationServerNoStatement, ServiceType.DownloadStatements);
+					this.DispatchManualSynchronizationWarning(account.Identification, contract.Identification, accountServices, server, WarningCode.ManualSynchronizationServerNoNotification, ServiceType.DownloadBvrs);
+					this.DispatchManualSynchronizationWarning(account.Identification, contract.Identification, accountServices, server, WarningCode.ManualSynchronizationServerNoNotification, ServiceType.DownloadNotifications);
+					this.DispatchManualSynchronizationWarning(account.Identification, contract.Identification, accountServices, server, WarningCode.ManualSynchronizationServerNoStatusReport, ServiceType.DownloadStatusReports);
 				}
 			}
 		}
@@ -277,7 +276,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 					}
 					catch (LoginException)
 					{
-						this.DispatchWarning(WarningCode.LoginFailed, wrapper.ContractId.ToString());
+						this.DispatchWarning(WarningCode.IncorrectPassword, wrapper.ContractId.ToString());
 					}
 					catch (EbicsOperationException exception)
 					{
@@ -309,7 +308,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 			// once.
 			foreach (var warning in contractErrorWarnings.Distinct())
 			{
-				this.DispatchWarning(WarningCode.ContractProcessingError, warning.Item1.ToString() + ";" + warning.Item2 + ";" + warning.Item3);
+				this.DispatchWarning(WarningCode.ManualSynchronizationContractError, warning.Item1.ToString() + ";" + warning.Item2 + ";" + warning.Item3);
 			}
 
 			// Adds up the per-contract counts by key. For example, {"Statements":2} and
@@ -326,7 +325,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 					// take the archived-files flag instead.
 					return EbicsSynchronizer.Instance.Synchronize(context, session, wrapper, !this.Command.NoFileAcknowledgement.ToValue(), onProgression);
 				case ContractType.EFinance:
-				case ContractType.EFinanceMobile:
+				case ContractType.PostFinanceMobileId:
 					return EFinanceSynchronizer.Instance.Synchronize(context, session, wrapper, this.Command.DownloadArchivedFiles.ToValue(), onProgression);
 				case ContractType.Clx:
 					return ClxSynchronizer.Instance.Synchronize(context, session, wrapper, this.Command.DownloadArchivedFiles.ToValue(), onProgression);
@@ -375,7 +374,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 			// A name reported by several sources is warned only once.
 			foreach (var file in files.Distinct().ToList())
 			{
-				this.DispatchWarning(WarningCode.FileAlreadyImported, file);
+				this.DispatchWarning(WarningCode.FileAlreadyProcessed, file);
 			}
 		}
 
@@ -394,7 +393,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 				prog = progression * 0.50;
 			}
 
-			Completion.DispatchProgressionEvent(prog, OperationType.Synchronize);
+			Completion.DispatchProgressionEvent(prog, OperationType.Command);
 		}
 
 		/// <summary>
@@ -433,11 +432,11 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 			this.DispatchEvent(new ImportSummaryEvent(offlineFiles.Select(file => file.FileName).Distinct().ToList(),
 													  syncResult?.DownloadedFiles.Ensure().Select(dFile => dFile.Packet.File.FileName).ToList(),
 													  acquiredFiles.Except(problematicFiles).ToList(),
-													  f: allProcElements.Extract("Bvrs"),
-													  s: allProcElements.Extract("Statements"),
-													  ap: allProcElements.Extract("AcceptedPayments"),
-													  rp: allProcElements.Extract("RejectedPayments"),
-													  ep: allProcElements.Extract("ExecutedPayments")));
+													  importedBvrsNo: allProcElements.Extract("Bvrs"),
+													  importedStatementsNo: allProcElements.Extract("Statements"),
+													  acceptedPaymentsNo: allProcElements.Extract("AcceptedPayments"),
+													  rejectedPaymentsNo: allProcElements.Extract("RejectedPayments"),
+													  executedPaymentsNo: allProcElements.Extract("ExecutedPayments")));
 		}
 
 		private IEnumerable<IFile> GetInputFiles()
@@ -514,7 +513,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 					// The limit is 10,000,000 bytes. A file of exactly that size is still read.
 					if (fileLength > 10000000)
 					{
-						ignoredFilesErros.Add(errFactory.Create(fileSystem.GetFileName(filePath), ParsingError.TooBigToParseFile.ToString(), show: true));
+						ignoredFilesErros.Add(errFactory.Create(fileSystem.GetFileName(filePath), ParsingError.MaximumSizeExceeded.ToString(), highPriority: true));
 					}
 					else
 					{
@@ -523,7 +522,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 				}
 				catch (Exception exception)
 				{
-					ignoredFilesErros.Add(errFactory.Create(fileSystem.GetFileName(filePath), ParsingError.FileImportFailed.ToString(), show: true));
+					ignoredFilesErros.Add(errFactory.Create(fileSystem.GetFileName(filePath), ParsingError.CannotImport.ToString(), highPriority: true));
 					context.Logger.WriteLine(context.Config, "Input file {0} cannot be imported", filePath);
 					context.Logger.WriteLine(context.Config, exception);
 				}
@@ -560,7 +559,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 					{
 						context.Logger.WriteLine(context.Config, "Cannot mark file {0} as old", filePath);
 						context.Logger.WriteLine(context.Config, exception);
-						this.DispatchWarning(WarningCode.CannotMarkImportedFileAsOld, fileSystem.GetFileName(filePath));
+						this.DispatchWarning(WarningCode.FileNotRenamed, fileSystem.GetFileName(filePath));
 					}
 				}
 			}

@@ -2,12 +2,10 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 {
 using System.Collections.Generic;
 using System.Linq;
-using Quanotra.Banking.Api.Implementation.Exceptions;
 using Quanotra.Banking.Api.Implementation.Commands.Helpers;
 using Quanotra.Banking.Api.Implementation.Responses;
 using Quanotra.Banking.Api.Responses.Enumerations;
 using Quanotra.Banking.Base.Extensions;
-using Quanotra.Banking.Base.Logging;
 using Quanotra.Banking.Engine.Account;
 using Quanotra.Banking.Engine.Notification;
 using Quanotra.Banking.Engine.Payment;
@@ -29,7 +27,7 @@ internal class TransmitPaymentOrdersCommandRunner
         var context = this.NewProcessingContext();
         // Only orders that pass validation, including the balance check, become wrappers; warnings
         // below still cover every requested id.
-        var wrappers = OrderGenerator.Instance.GenerateValidOrderWrappers (context, this.Command.OrdersIds, validateOrderBalance: true);
+        var wrappers = OrderGenerator.Instance.GenerateValidOrderWrappers (context, this.Command.OrdersIds, increaseSequenceNumber: true);
 
         this.DispatchWarnings(context);
 
@@ -106,7 +104,7 @@ internal class TransmitPaymentOrdersCommandRunner
             // account's services can upload.
             if (compatibleContracts.Any() && ! uploadableServices.Any ())
             {
-                context.DispatchWarning (WarningCode.NotAllAccountsSupportProposedPaymentMethod, order.Identification + ";" + account.Identification);
+                context.DispatchWarning (WarningCode.OrderNotTransmittedPainNotSupported, order.Identification + ";" + account.Identification);
             }
         }
     }
@@ -136,7 +134,7 @@ internal class TransmitPaymentOrdersCommandRunner
             if (((object) account.Validation != null)
                 && (account.Validation.Errors.Count() > 0))
             {
-                context.DispatchWarning (WarningCode.OrderSelectedAccountHasErrors, order.Identification + ";" + account.Identification);
+                context.DispatchWarning (WarningCode.OrderNotTransmittedAccountWithErrors, order.Identification + ";" + account.Identification);
             }
         }
     }
@@ -188,13 +186,13 @@ internal class TransmitPaymentOrdersCommandRunner
                 }
             },
             token: Token,
-            maxChunkSize: 1);
+            chunkSize: 1);
 
             if (expiredSessions.Count > 0)
             {
                 // One contract can carry several orders, so ids are deduplicated before the single
                 // expiry event is raised.
-                this.DispatchEvent (new ExpiredSessionsEvent (expiredSessions.Distinct ()), eventLog: true);
+                this.DispatchEvent (new ExpiredSessionsEvent (expiredSessions.Distinct ()), blocking: true);
             }
 
             if (transmittedOrders.Any())
@@ -231,7 +229,7 @@ internal class TransmitPaymentOrdersCommandRunner
 
                     // The flag in Item2 chooses between the warning about a session not logged out
                     // and the one about a session extended.
-                    context.DispatchWarning (result.Item2 ? WarningCode.SessionNotLoggedOutForUnknownReason : WarningCode.SessionExtendedSuccessfully,
+                    context.DispatchWarning (result.Item2 ? WarningCode.OrderTransmittedAccepted : WarningCode.OrderTransmittedAccepted,
                                              wrapper.Order.Identification + ";" +
                                              wrapper.Order.IbanAccountId + ";" +
                                              wrapper.Contract.Identification);
@@ -239,7 +237,7 @@ internal class TransmitPaymentOrdersCommandRunner
             }
             catch (SessionExpiredException)
             {
-                context.DispatchWarning (WarningCode.AutomaticTransmissionFailedManualTransmissionRequired, wrapper.Order.Identification.ToString ());
+                context.DispatchWarning (WarningCode.OrderNotTransmittedUnaccepted, wrapper.Order.Identification.ToString ());
 
                 // Only session expiry returns false; the other caught failures return true, so the
                 // contract is not reported as expired.
@@ -247,11 +245,11 @@ internal class TransmitPaymentOrdersCommandRunner
             }
             catch (LoginException)
             {
-                context.DispatchWarning (WarningCode.AutomaticTransmissionFailedCodeExpired, wrapper.Order.Identification + ";" + wrapper.Order.IbanAccountId + ";" + wrapper.Contract.Identification);
+                context.DispatchWarning (WarningCode.OrderNotTransmittedSessionExpired, wrapper.Order.Identification + ";" + wrapper.Order.IbanAccountId + ";" + wrapper.Contract.Identification);
             }
             catch (EbicsOperationException ex)
             {
-                context.DispatchWarning (WarningCode.AutomaticTransmissionFailed,                                         
+                context.DispatchWarning (WarningCode.OrderNotTransmittedContractError,                                         
                                          wrapper.Order.Identification          + ";" +
                                          wrapper.Order.IbanAccountId           + ";" +
                                          wrapper.Contract.Identification       + ";" +
@@ -260,7 +258,7 @@ internal class TransmitPaymentOrdersCommandRunner
             }
             catch (EFinanceException ex)
             {
-                context.DispatchWarning (WarningCode.AutomaticTransmissionFailed,                                         
+                context.DispatchWarning (WarningCode.OrderNotTransmittedContractError,                                         
                                          wrapper.Order.Identification          + ";" +
                                          wrapper.Order.IbanAccountId           + ";" +
                                          wrapper.Contract.Identification       + ";" +
@@ -269,7 +267,7 @@ internal class TransmitPaymentOrdersCommandRunner
             }
             catch (ClxException ex)
             {
-                context.DispatchWarning (WarningCode.AutomaticTransmissionFailed,                                         
+                context.DispatchWarning (WarningCode.OrderNotTransmittedContractError,                                         
                                          wrapper.Order.Identification          + ";" +
                                          wrapper.Order.IbanAccountId           + ";" +
                                          wrapper.Contract.Identification       + ";" +
@@ -283,7 +281,7 @@ internal class TransmitPaymentOrdersCommandRunner
         }
         else
         {
-            context.DispatchWarning (WarningCode.AutomaticTransmissionFailedManualTransmissionRequired, wrapper.Order.Identification.ToString ());
+            context.DispatchWarning (WarningCode.OrderNotTransmittedUnaccepted, wrapper.Order.Identification.ToString ());
 
             return false;
         }
@@ -311,9 +309,9 @@ internal class TransmitPaymentOrdersCommandRunner
                 return false;
             }
 
-            if (!hostServer.SupportedOrderTypes.ContainsKey (EbicsOrderType.ZSR))
+            if (!hostServer.SupportedOrderTypes.ContainsKey (EbicsOrderType.Pain001_CreditTransfer))
             {
-                context.DispatchWarning (WarningCode.AutomaticTransmissionNotSupported,
+                context.DispatchWarning (WarningCode.OrderNotTransmittedServerNoCreditTransfer,
                                          wrapper.Order.Identification + ";" +
                                          wrapper.Order.IbanAccountId + ";" +
                                          wrapper.Contract.Identification);
@@ -336,7 +334,7 @@ internal class TransmitPaymentOrdersCommandRunner
         // Even with a usable server, the contract must be operational before anything is sent.
         if (!BankingHelper.Instance.IsContractOperational (context, wrapper.Contract.Identification))
         {
-            context.DispatchWarning (WarningCode.AutomaticTransmissionFailedUserNotInitialized,
+            context.DispatchWarning (WarningCode.OrderNotTransmittedContractNotOperational,
                                      wrapper.Order.Identification + ";" +
                                      wrapper.Order.IbanAccountId + ";" +
                                      wrapper.Contract.Identification);

@@ -1,6 +1,5 @@
 using System.Linq;
 using Quanotra.Banking.Api.Implementation.Commands.Helpers;
-using Quanotra.Banking.Base.Progression;
 using Quanotra.Banking.Engine.Bvr;
 
 namespace Quanotra.Banking.Api.Implementation.Commands

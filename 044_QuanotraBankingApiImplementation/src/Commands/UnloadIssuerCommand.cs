@@ -5,12 +5,12 @@ using Quanotra.Banking.Base.Config;
 namespace Quanotra.Banking.Api.Implementation.Commands
 {
     /// <summary>
-    /// Command with no parameters that uses CommandType.Unload.
+    /// Command with no parameters that uses CommandType.UnloadIssuer.
     /// </summary>
     internal sealed class UnloadIssuerCommand : Command
     {
         public UnloadIssuerCommand(Guid identification, IUserConfig userConfig, IContext context)
-            : base(identification, userConfig, context, CommandType.Unload)
+            : base(identification, userConfig, context, CommandType.UnloadIssuer)
         {
         }
 

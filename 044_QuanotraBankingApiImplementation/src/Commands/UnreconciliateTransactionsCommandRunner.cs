@@ -32,7 +32,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
             var mandate = MandateHelper.Instance.LoadMandate(context, this.Command.UserConfig.Issuer, true);
             if (mandate is null)
             {
-                throw new SynchroException("No mandate has been found", SynchroException.Errors.NoMandateFound);
+                throw new SynchroException("No mandate has been found", SynchroException.Errors.NoMandate);
             }
 
             this.WriteToStore(context);

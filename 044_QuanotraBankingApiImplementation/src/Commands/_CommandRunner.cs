@@ -144,7 +144,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 
 		protected ProcessingContext NewProcessingContext()
         {
-			var command = (this.Command as Models.Command);
+			var command = (this.Command as Implementation.Commands.Command);
 
 			// UserConfig is read by reflection, including non-public properties. A command without
 			// that property yields a null config.

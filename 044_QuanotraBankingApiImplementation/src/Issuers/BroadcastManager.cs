@@ -90,15 +90,15 @@ namespace Quanotra.Banking.Api.Implementation.Issuers
         /// Pings never change the broadcast list, and redirected commands are skipped so a URL is
         /// counted once; remove commands drop the URL, every other command adds it.
         /// </summary>
-        public async Task SignalCommand(Commands.ICommand command)
+        public async Task SignalCommand(Api.Commands.ICommand command)
         {
             try
             {
-                if (command.Type != Commands.CommandType.PingIssuer)
+                if (command.Type != Api.Commands.CommandType.PingIssuer)
                 {
                     if (command.Context?.Redirected.ToValue() != true)
                     {
-                        await this.UrlOperations.Feed(new Tuple<string, BroadcastOperation>(command.UserConfig.Url, command.Type == Commands.CommandType.RemoveEndpoint || command.Type == Commands.CommandType.RemoveBroadcastEndpoint ? BroadcastOperation.RemoveUrl : BroadcastOperation.AddUrl));
+                        await this.UrlOperations.Feed(new Tuple<string, BroadcastOperation>(command.UserConfig.Url, command.Type == Api.Commands.CommandType.RemoveEndpoint || command.Type == Api.Commands.CommandType.RemoveBroadcastEndpoint ? BroadcastOperation.RemoveUrl : BroadcastOperation.AddUrl));
                     }
                 }
             }

@@ -2,7 +2,6 @@ using System;
 
 using Quanotra.Banking.Base;
 using Quanotra.Banking.Base.Extensions;
-using Quanotra.Banking.Store.LiteDB;
 
 namespace Quanotra.Banking.Api.Implementation.Issuers
 {
@@ -20,7 +19,7 @@ namespace Quanotra.Banking.Api.Implementation.Issuers
                 _ex.IsUnknownNetworkError());
         }
 
-        public static bool IsDropboxDetected(this Exception ex, Commands.ICommand command)
+        public static bool IsDropboxDetected(this Exception ex, Api.Commands.ICommand command)
         {
             // Only applies when the data path contains "dropbox" in any case; a null config or
             // path yields false.

@@ -35,7 +35,7 @@ namespace Quanotra.Banking.Api.Implementation.Issuers
         /// Redirected commands are ignored so they do not register the forwarding side as a user;
         /// remove commands drop the key and all others add it.
         /// </summary>
-        public bool SignalCommand(Commands.ICommand command)
+        public bool SignalCommand(Api.Commands.ICommand command)
         {
             try
             {
@@ -43,7 +43,7 @@ namespace Quanotra.Banking.Api.Implementation.Issuers
                 {
                     var key = this.ExtractKeyFromUrl(command.UserConfig.Url);
 
-                    if (command.Type != Commands.CommandType.RemoveEndpoint && command.Type != Commands.CommandType.RemoveBroadcastEndpoint)
+                    if (command.Type != Api.Commands.CommandType.RemoveEndpoint && command.Type != Api.Commands.CommandType.RemoveBroadcastEndpoint)
                     {
                         if (!this.Endpoints.Contains(key))
                         {

@@ -145,18 +145,18 @@ namespace Quanotra.Banking.Api.Implementation.Issuers
 					{
 						try
 						{
-							// Until OpenIssuer or DataRestoringDone has passed, every other
+							// Until LoadIssuer or RestoreData has passed, every other
 							// command gets an error reply instead of reaching the handler;
-							// CloseIssuer makes this apply again.
-							if (this.IssuerOpened || command.Type == CommandType.OpenIssuer || command.Type == CommandType.DataRestoringDone)
+							// UnloadIssuer makes this apply again.
+							if (this.IssuerOpened || command.Type == CommandType.LoadIssuer || command.Type == CommandType.RestoreData)
 							{
-								if (command.Type == CommandType.OpenIssuer ||
-										command.Type == CommandType.DataRestoringDone)
+								if (command.Type == CommandType.LoadIssuer ||
+										command.Type == CommandType.RestoreData)
 								{
 									this.IssuerOpened = true;
 								}
 
-								if (command.Type == CommandType.CloseIssuer)
+								if (command.Type == CommandType.UnloadIssuer)
 								{
 									this.IssuerOpened = false;
 								}
@@ -292,7 +292,7 @@ namespace Quanotra.Banking.Api.Implementation.Issuers
 												// maximum, for example 6 gives 30 percent; it can go
 												// past 100 on the last retry.
 												return Observable
-													.Return(Implementation.Responses.ResponseConstructor.GenerateEvent(command.UserConfig, command.Identification, new Implementation.Responses.CompletionPercentageEvent((nextTimeout * 100d) / Issuer.MaxRetryTimeout, Api.Responses.Enumerations.OperationType.RetryAwaiting), false))
+													.Return(Implementation.Responses.ResponseConstructor.GenerateEvent(command.UserConfig, command.Identification, new Implementation.Responses.CompletionPercentageEvent((nextTimeout * 100d) / Issuer.MaxRetryTimeout, Api.Responses.Enumerations.OperationType.Retry), false))
 													.Concat(this.HandleRetriesAndGetResponses(command, token, nextTimeout, nextIsPartial, retryCount + 1, cex.OriginalException));
 											}
 											else
@@ -308,7 +308,7 @@ namespace Quanotra.Banking.Api.Implementation.Issuers
 											// A cancelled delay becomes a Cancelled error reply
 											// rather than a stream error, so the command queue
 											// keeps running.
-											return Observable.Return(Implementation.Responses.ResponseConstructor.GenerateError(command, new CommandOperationException("Command has been canceled", CommandOperationException.Errors.Cancelled), true));
+											return Observable.Return(Implementation.Responses.ResponseConstructor.GenerateError(command, new CommandOperationException("Command has been canceled", CommandOperationException.Errors.CommandCanceled), true));
 										}
 
 										return Observable.Throw<IApiResponse>(ex);
@@ -353,12 +353,12 @@ namespace Quanotra.Banking.Api.Implementation.Issuers
 										// Internal control signals are kept from the caller; they
 										// only decide, on completion, whether the handler is torn
 										// down.
-										if (response.Response.Type == Api.Responses.Types.ResponseType.IssuerCommandStarted)
+										if (response.Response.Type == Api.Responses.Types.ResponseType.Dispose)
 										{
 											shouldDispose = true;
 											return;
 										}
-										else if (response.Response.Type == Api.Responses.Types.ResponseType.IssuerCommandRetrying)
+										else if (response.Response.Type == Api.Responses.Types.ResponseType.Retry)
 										{
 											shouldRetry = true;
 											retryException = (response.Response as Implementation.Responses.Types.RetryResponse).Exception;

@@ -127,7 +127,7 @@ namespace Quanotra.Banking.Api.Implementation.Issuers
         {
           // A Dispose command yields a dispose response followed by a completed response, even
           // when no infrastructure was ever created.
-          if (command.Type == CommandType.Dispose)
+          if (command.Type == CommandType.DisposeIssuer)
           {
             observer.OnNext(ResponseConstructor.GenerateDispose(command));
             observer.OnNext(ResponseConstructor.GenerateCompleted(command.UserConfig, command.Identification, true));
@@ -332,7 +332,7 @@ namespace Quanotra.Banking.Api.Implementation.Issuers
       {
         try
         {
-          if (command.Type == CommandType.Initialize || command.Type == CommandType.Restore)
+          if (command.Type == CommandType.Initialize || command.Type == CommandType.RestoreData)
           {
             return Observable.Empty<IApiResponse>().Subscribe(observer);
           }
@@ -398,13 +398,13 @@ namespace Quanotra.Banking.Api.Implementation.Issuers
         {
           // A second data path for the same issuer would put two data sets behind one
           // infrastructure, so the command is rejected instead.
-          throw new CommandOperationException(String.Format(CultureInfo.InvariantCulture, "Are multiple files with same GUID opened? This is not permitted as last datapath ({0}) is different from the original ({1})", this.DataPath, command.UserConfig.DataPath));
+          throw new CommandOperationException(String.Format(CultureInfo.InvariantCulture, "Are multiple files with same GUID opened? This is not permitted as last datapath ({0}) is different from the original ({1})", this.DataPath, command.UserConfig.DataPath), CommandOperationException.Errors.DataPathMissmatch);
         }
       }      
 
       // Migrate and Restore skip the version check, because they are what bring the data to the
       // right version.
-      if (command.Type != CommandType.Migrate && command.Type != CommandType.Restore)
+      if (command.Type != CommandType.Migrate && command.Type != CommandType.RestoreData)
       {
         try
         {
@@ -437,7 +437,7 @@ namespace Quanotra.Banking.Api.Implementation.Issuers
 
       if (ex.IsDataNotFound())
       {
-        this.GenerateRetryingError(new StorageException("Data could not be found", StorageException.Errors.DataCouldNotBeFound, ex), command, canRetry, observer);
+        this.GenerateRetryingError(new StorageException("Data could not be found", StorageException.Errors.DataNotFound, ex), command, canRetry, observer);
       }
       else if (ex.IsDropboxDetected(command.UserConfig?.DataPath))
       {
@@ -461,7 +461,7 @@ namespace Quanotra.Banking.Api.Implementation.Issuers
       }
       else if (ex.IsFullDiskError())
       {
-        this.GenerateDisposingError(new StorageException("Disk is full", StorageException.Errors.DiskIsFull, ex), command, observer);
+        this.GenerateDisposingError(new StorageException("Disk is full", StorageException.Errors.FullDisk, ex), command, observer);
       }
       else
       {

@@ -41,7 +41,7 @@ namespace Quanotra.Banking.Api.Implementation.Proxy
             {
                 return new Result(
                     result.QueryId,
-                    ResultType.Complete,
+                    ResultType.QueryCompleted,
                     result.Url,
                     "",
                     new Dictionary<string, string>(),

@@ -237,7 +237,7 @@ namespace Quanotra.Banking.Api.Implementation.Proxy
                 observer.OnNext(
                     new Result(
                         query.QueryId,
-                        ResultType.Complete,
+                        ResultType.QueryCompleted,
                         query.ResultUrl,
                         "",
                         new Dictionary<string, string>()
@@ -504,7 +504,7 @@ namespace Quanotra.Banking.Api.Implementation.Proxy
                                 return Observable.Return(
                                     new Result(
                                         query.QueryId,
-                                        ResultType.Complete,
+                                        ResultType.QueryCompleted,
                                         query.ResultUrl,
                                         "",
                                         new Dictionary<string, string>()

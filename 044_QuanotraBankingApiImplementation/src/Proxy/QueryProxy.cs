@@ -119,7 +119,7 @@ namespace Quanotra.Banking.Api.Implementation.Proxy
 		public IObservable<IResult> GetResults()
 		{
 			// Caps at five processors running their subscriptions at the same time.
-			const uint maxThreads = 5;
+			const int maxThreads = 5;
 			return ProcessorsQueue.Get()
 				.AsParallel(maxThreads)
 				.Select(queryProcessor => ExecuteProcessorAndHandleLifetime(queryProcessor))
@@ -199,7 +199,7 @@ namespace Quanotra.Banking.Api.Implementation.Proxy
 					return queryProcessor.Execute(cts.Token)
 					.Subscribe(result =>
 					{
-						if (result.Type == ResultType.Aborted)
+						if (result.Type == ResultType.QueryAborted)
 						{
 							abortedSent = true;
 						}
@@ -218,7 +218,7 @@ namespace Quanotra.Banking.Api.Implementation.Proxy
 						// issuer went away.
 						if (queryProcessor.Query.IsContinuous() && !abortedSent)
 						{
-							observer.OnNext(new Result(queryProcessor.Query.QueryId, ResultType.Aborted, queryProcessor.Query.ResultUrl, String.Empty, new Dictionary<string, string>(), "Issuer disposed"));
+							observer.OnNext(new Result(queryProcessor.Query.QueryId, ResultType.QueryAborted, queryProcessor.Query.ResultUrl, String.Empty, new Dictionary<string, string>(), "Issuer disposed"));
 						}
 
 						AbortingQueriesQueue.Feed(new Tuple<Guid, bool>(queryProcessor.Query.QueryId, false));

@@ -64,7 +64,7 @@ namespace Quanotra.Banking.Api.Implementation.Proxy
                     observer.OnNext(
                         new Result(
                             query.QueryId,
-                            ResultType.End,
+                            ResultType.QueryCompleted,
                             query.ResultUrl,
                             "",
                             new Dictionary<string, string>()
@@ -126,7 +126,7 @@ namespace Quanotra.Banking.Api.Implementation.Proxy
                         observer.OnNext(
                             new Result(
                                 query.QueryId,
-                                ResultType.InitialComplete,
+                                ResultType.EndInitials,
                                 query.ResultUrl,
                                 "",
                                 new Dictionary<string, string>()
@@ -171,7 +171,7 @@ namespace Quanotra.Banking.Api.Implementation.Proxy
                         observer.OnNext(
                             new Result(
                                 query.QueryId,
-                                ResultType.Change,
+                                ResultType.Changes,
                                 query.ResultUrl,
                                 id,
                                 tags ?? new(),

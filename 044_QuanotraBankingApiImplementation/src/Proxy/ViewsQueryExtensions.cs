@@ -1,6 +1,8 @@
 using Quanotra.Banking.Api.Implementation.Queries;
 using Quanotra.Banking.Storage.Database;
 using LiteDB;
+using ILiteDatabase = Quanotra.Banking.Storage.Database.ILiteDatabase;
+using Query = LiteDB.Query;
 using System.Collections.Generic;
 using System.Linq;
 using System;
@@ -48,25 +50,25 @@ namespace Quanotra.Banking.Api.Implementation.Proxy
 
     static int ComputeComplexCount(this ViewsQuery query, ILiteDatabase db)
     {
-      var compiled = query.Compile();
+      var compiled = query.Compile(db);
       var entriesToSkip = query.ComputeEntriesToSkip();
 
       // Paged count is what is left after skipping earlier pages, capped at one page and never
       // negative. Example: 25 matches, page 3 of 10 gives min(25 - 20, 10) = 5; page 4 gives
       // max(0, -5) = 0.
       return entriesToSkip.HasValue
-        ? Math.Max(0, Math.Min(db.Db.GetCollection(query.Table).Count(compiled) - entriesToSkip.Value, query.ItemsPerPage.Value))
-        : db.Db.GetCollection(query.Table).Count(compiled);
+        ? Math.Max(0, Math.Min(compiled.Count() - entriesToSkip.Value, query.ItemsPerPage.Value))
+        : compiled.Count();
     }
 
     static IEnumerable<BsonDocument> RunAsComplex(this ViewsQuery query, ILiteDatabase db)
     {
-      var compiled = query.Compile();
+      var compiled = query.Compile(db);
       var entriesToSkip = query.ComputeEntriesToSkip();
 
       return entriesToSkip.HasValue
-        ? db.Db.GetCollection(query.Table).Find(compiled, entriesToSkip.Value, query.ItemsPerPage.Value)
-        : db.Db.GetCollection(query.Table).Find(compiled, 0, int.MaxValue);
+        ? compiled.Skip(entriesToSkip.Value).Limit(query.ItemsPerPage.Value).ToEnumerable()
+        : compiled.ToEnumerable();
     }
 
     /// <summary>
@@ -80,24 +82,16 @@ namespace Quanotra.Banking.Api.Implementation.Proxy
 
     #region Compile
 
-    static Query Compile(this ViewsQuery query)
+    static ILiteQueryable<BsonDocument> Compile(this ViewsQuery query, ILiteDatabase db)
     {
       var filtering = query.Filtering.Compile();
-      var ordering = query.CompileSorting();
+      var compiled = db.Db.GetCollection(query.Table).Query();
 
-      // Sorting is expressed as an index-ordered All query and combined with the filter by And;
-      // with neither, all records match.
-      return filtering != null && ordering != null
-      ? Query.And(ordering, filtering)
-      : filtering == null && ordering != null
-      ? ordering
-      : filtering != null && ordering == null
-      ? filtering
-      : Query.All();
+      // The filter selects the records and the sort key orders them; with neither, all records
+      // match in their stored order.
+      compiled = filtering != null ? compiled.Where(filtering) : compiled;
+      return query.SortDir.HasValue ? compiled.OrderBy(query.SortKey, query.SortDir.Value.Compile()) : compiled;
     }
-
-    static Query CompileSorting(this ViewsQuery query)
-      => query.SortDir.HasValue ? Query.All(query.SortKey, query.SortDir.Value.Compile()) : Query.All();
 
     static int Compile(this SortDir sortDir)
     {
@@ -109,7 +103,7 @@ namespace Quanotra.Banking.Api.Implementation.Proxy
       }
     }
 
-    static Query Compile(this QueryFiltering filtering)
+    static BsonExpression Compile(this QueryFiltering filtering)
     {
       if (filtering == null || filtering.Filters == null)
       {
@@ -132,7 +126,7 @@ namespace Quanotra.Banking.Api.Implementation.Proxy
     /// aggregate of the remaining filters decide the shape; a missing or unknown aggregate is
     /// treated as And.
     /// </summary>
-    static Query Compile(this IEnumerable<Filter> filters, FilterAggregate? aggregate)
+    static BsonExpression Compile(this IEnumerable<Filter> filters, FilterAggregate? aggregate)
       => filters.Count() == 0 ? null : filters.Count() == 1 ? filters.First().Compile(): aggregate switch {
         FilterAggregate.And => Query.And(filters.First().Compile(), filters.Skip(1).Compile(aggregate)),
         FilterAggregate.Or => Query.Or(filters.First().Compile(), filters.Skip(1).Compile(aggregate)),
@@ -143,7 +137,7 @@ namespace Quanotra.Banking.Api.Implementation.Proxy
     /// Unknown predicates fall back to Contains on the raw value, without the &lt;NO-CONTENT&gt;
     /// mapping applied to the other predicates.
     /// </summary>
-    static Query Compile(this Filter filter)
+    static BsonExpression Compile(this Filter filter)
      => filter.Predicate switch
      {
        FilterPredicate.Contains => Query.Contains(filter.Field, (string)filter.Value.CompileAsValue()),
@@ -222,11 +216,11 @@ namespace Quanotra.Banking.Api.Implementation.Proxy
     }
 
     /// <summary>
-    /// Only a LiteDB collection result is passed through as records; any other non-null result,
+    /// Only a LiteDB result of documents is passed through as records; any other non-null result,
     /// such as a count, is wrapped as a single item.
     /// </summary>
     static IEnumerable<object> Enumerate(this object results)
-      => results == null ? null : (results.GetType().FullName.Contains("LiteCollection") ? results as IEnumerable<BsonDocument> : new List<object>() { results });
+      => results == null ? null : (results is IEnumerable<BsonDocument> records ? records : new List<object>() { results });
 
     #endregion
   }

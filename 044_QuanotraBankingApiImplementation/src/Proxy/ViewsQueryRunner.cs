@@ -6,10 +6,8 @@ using System.Threading;
 using Quanotra.Banking.Api.Implementation.Issuers;
 using Quanotra.Banking.Api.Implementation.Queries;
 using Quanotra.Banking.Api.Implementation.Results;
-using Quanotra.Banking.Api.Transport;
 using Quanotra.Banking.Infrastructure;
 using Quanotra.Banking.Base.Extensions;
-using Quanotra.Banking.Api.Implementation.Channels;
 using Quanotra.Banking.Storage.Extensions;
 using System.Reactive.Disposables;
 using Newtonsoft.Json.Linq;
@@ -39,14 +37,14 @@ namespace Quanotra.Banking.Api.Implementation.Proxy
     {
       try
       {
-        // A reattached query skips rerunning the data and only signals Ended.
+        // A reattached query skips rerunning the data and only signals QueryCompleted.
         if (!query.Reattached.ToValue())
         {
           var result = query.CompileAndRun(issuer.Infrastructure.GetViewsManager().GetDb());
           this.DispatchResults(observer, query, result);
         }
 
-        observer.OnNext(new Result(query.QueryId, ResultType.Ended, query.ResultUrl, "", new Dictionary<string, string>(), null));
+        observer.OnNext(new Result(query.QueryId, ResultType.QueryCompleted, query.ResultUrl, "", new Dictionary<string, string>(), null));
         observer.OnCompleted();
       }
       catch (Exception e)
@@ -79,12 +77,12 @@ namespace Quanotra.Banking.Api.Implementation.Proxy
             {
               var result = query.CompileAndRun(issuer.Infrastructure.GetViewsManager().GetDb());
 
-              // Null means no initial records were requested, so no Initialed marker is sent
+              // Null means no initial records were requested, so no EndInitials marker is sent
               // either.
               if (result != null)
               {
                 this.DispatchResults(observer, query, result);
-                observer.OnNext(new Result(query.QueryId, ResultType.Initialed, query.ResultUrl, "", new Dictionary<string, string>(), null));
+                observer.OnNext(new Result(query.QueryId, ResultType.EndInitials, query.ResultUrl, "", new Dictionary<string, string>(), null));
               }
             }
             
@@ -108,7 +106,7 @@ namespace Quanotra.Banking.Api.Implementation.Proxy
            return issuer.Infrastructure.GetViewsManager().Changes(query.Table, token)
                       .Subscribe(change =>
                       {
-                        observer.OnNext(new Result(query.QueryId, ResultType.Changed, query.ResultUrl, change.Item1, change.Item2 ?? new Dictionary<string, string>(), null, change.Item3, change.Item4));
+                        observer.OnNext(new Result(query.QueryId, ResultType.Changes, query.ResultUrl, change.Item1, change.Item2 ?? new Dictionary<string, string>(), null, change.Item3, change.Item4));
                       },
                       ex =>
                       {
@@ -134,7 +132,7 @@ namespace Quanotra.Banking.Api.Implementation.Proxy
     private void DispatchResults(IObserver<IResult> observer, ViewsQuery query, IEnumerable<object> results)
       => results.ToList()
                 .ForEach(result => observer.OnNext(
-                  new Result(query.QueryId, ResultType.Content, query.ResultUrl, "", new Dictionary<string, string>(), result.ToString())
+                  new Result(query.QueryId, ResultType.Data, query.ResultUrl, "", new Dictionary<string, string>(), result.ToString())
                     ));
   }
 }

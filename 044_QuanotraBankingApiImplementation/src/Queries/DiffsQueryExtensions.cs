@@ -4,7 +4,6 @@ using Quanotra.Banking.Api.Queries;
 using Quanotra.Banking.Api.Results;
 using Quanotra.Banking.Base.Extensions;
 using Quanotra.Banking.EventStore.ES;
-using Quanotra.Banking.Infrastructure.CQRS;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,4 +1,5 @@
 using Quanotra.Banking.Api.Implementation.Issuers;
+using Quanotra.Banking.Api.Implementation.Proxy;
 using Quanotra.Banking.Api.Implementation.Results;
 using Quanotra.Banking.Api.Queries;
 using Quanotra.Banking.Api.Results;
@@ -73,8 +74,7 @@ namespace Quanotra.Banking.Api.Implementation.Queries
 									language = diff.Item4,
 									oldData = diff.Item5,
 									newData = diff.Item6
-								}, SerializationSettings),
-							eventNumber: diff.Item4
+								}, SerializationSettings)
 							));
 					},
 					ex =>

@@ -14,7 +14,7 @@ namespace Quanotra.Banking.Api.Implementation.Responses
         /// </summary>
         /// <param name="percentage">The percentage of completion.</param>
         /// <param name="operationType">The type of the operation.</param>
-        public CompletionPercentageEvent(double percentage, OperationType operationType = OperationType.AllOperations) : base(EventType.Completion)
+        public CompletionPercentageEvent(double percentage, OperationType operationType = OperationType.Command) : base(EventType.CompletionPercentage)
         {
             // The value is stored as given, with no range check.
             Percentage = percentage;

@@ -7,7 +7,7 @@ namespace Quanotra.Banking.Api.Implementation.Responses
         /// <summary>
         /// Wraps a single setting value in a SettingValue event.
         /// </summary>
-        public SettingEvent(string value) : base(EventType.SettingValue)
+        public SettingEvent(string value) : base(EventType.Setting)
         {
             Value = value;
         }

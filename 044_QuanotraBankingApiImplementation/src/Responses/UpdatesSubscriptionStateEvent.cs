@@ -8,7 +8,7 @@ namespace Quanotra.Banking.Api.Implementation.Responses
         /// <summary>
         /// Carries the subscription state exactly as given inside an UpdateSubscriptionState event.
         /// </summary>
-        public UpdatesSubscriptionStateEvent(UpdatesSubscriptionState state) : base(EventType.UpdateSubscriptionState)
+        public UpdatesSubscriptionStateEvent(UpdatesSubscriptionState state) : base(EventType.UpdatesSubscriptionState)
         {
             State = state;
         }

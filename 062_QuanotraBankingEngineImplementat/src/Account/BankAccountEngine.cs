@@ -168,7 +168,7 @@ namespace Quanotra.Banking.Engine.Implementation.Account
                 // international account per IBAN can be created through this path.
                 if (ibanAccount.Count() >= 1)
                 {
-                    throw new AccountException(string.Format(CultureInfo.InvariantCulture, "Multiple identical bank accounts for iban {0} have been found", iban.Iban), AccountException.Errors.DuplicateAccount);
+                    throw new AccountException(string.Format(CultureInfo.InvariantCulture, "Multiple identical bank accounts for iban {0} have been found", iban.Iban), AccountException.Errors.MultipleIdenticalIbanAccounts);
                 }
 
                 EmitEvent(config, this.EventFactory.IbanAccountCreated(iban));
@@ -188,7 +188,7 @@ namespace Quanotra.Banking.Engine.Implementation.Account
 
                 if (bvrAccounts.Any())
                 {
-                    throw new AccountException(string.Format(CultureInfo.InvariantCulture, "Multiple identical bank accounts for bvr number {0} have been found", bvr.BvrNumber), AccountException.Errors.DuplicateBvrAccount);
+                    throw new AccountException(string.Format(CultureInfo.InvariantCulture, "Multiple identical bank accounts for bvr number {0} have been found", bvr.BvrNumber), AccountException.Errors.MultipleIdenticalBvrAccounts);
                 }
 
                 EmitEvent(config, this.EventFactory.BvrAccountCreated(bvr));
@@ -245,7 +245,7 @@ namespace Quanotra.Banking.Engine.Implementation.Account
 
             if (bvrAccounts.Any())
             {
-                throw new AccountException(string.Format(CultureInfo.InvariantCulture, "Multiple identical bank accounts for bvr account {0} have been found", title), AccountException.Errors.DuplicateBvrAccount);
+                throw new AccountException(string.Format(CultureInfo.InvariantCulture, "Multiple identical bank accounts for bvr account {0} have been found", title), AccountException.Errors.MultipleIdenticalBvrAccounts);
             }
 
             EmitEvent(config, this.EventFactory.BvrAccountModified(accountId, title, description, qrIban, bankBranch, cresusFilePrefix, referenceFormat, party, beneficiaryName, beneficiaryAddress, importPath, accountingPlans, defaultAccountingPlan, report));
@@ -280,14 +280,14 @@ namespace Quanotra.Banking.Engine.Implementation.Account
                 // PaymentLinked.
                 if (engine.UnterminatedPaymentsWithIbanAccountIdExist(config, accountId))
                 {
-                    throw new AccountException("Could not delete bank account because an unterminated (accepted or released) payment is linked with", AccountException.Errors.PaymentLinked);
+                    throw new AccountException("Could not delete bank account because an unterminated (accepted or released) payment is linked with", AccountException.Errors.LinkedToPayment);
                 }
                 
                 var orderEngine = this.EngineProvider.Get<IOrderEngine>();
 
                 if (orderEngine.UnarchivedOrdersWithIbanAccountIdExist(config, accountId))
                 {
-                    throw new AccountException("Could not delete bank account because an unarchived order is linked with", AccountException.Errors.OrderLinked);
+                    throw new AccountException("Could not delete bank account because an unarchived order is linked with", AccountException.Errors.LinkedToOrder);
                 }
                 
                 EmitEvent(config, this.EventFactory.IbanAccountDeleted(accountId));
@@ -401,7 +401,7 @@ namespace Quanotra.Banking.Engine.Implementation.Account
 
             try
             {
-                Query query = null;
+                BsonExpression query = null;
 
                 // With both values present the match is on either one, not both. If both
                 // canonicalize to blank the method throws, and that exception is wrapped like any

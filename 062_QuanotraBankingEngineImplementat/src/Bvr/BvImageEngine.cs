@@ -1,3 +1,4 @@
+using Quanotra.Banking.Base;
 using Quanotra.Banking.Base.Config;
 using Quanotra.Banking.Base.Extensions;
 using Quanotra.Banking.Base.Utils;

@@ -1,3 +1,4 @@
+using Quanotra.Banking.Base;
 using Quanotra.Banking.Base.Config;
 using Quanotra.Banking.Engine.Implementation.Utils;
 using Quanotra.Banking.EventStore.Events;
@@ -292,7 +293,7 @@ namespace Quanotra.Banking.Engine.Implementation.Bvr
             var factory = InterfaceProvider.Provide<IBvrNotificationFactory>();
             var cleanBvrNumber = FormatUtils.Instance.CanonicalizeBvrNumber(clientBvrNumber);
             var cleanQrIban    = FormatUtils.Instance.CanonicalizeIban(clientQrIban);
-            Query query = null;
+            BsonExpression query = null;
 
             // With both values present, a notification matching either one is returned.
             if (!string.IsNullOrWhiteSpace(cleanBvrNumber) && !string.IsNullOrWhiteSpace(cleanQrIban))

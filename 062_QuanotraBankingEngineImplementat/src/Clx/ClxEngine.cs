@@ -1,3 +1,4 @@
+using Quanotra.Banking.Base;
 using Quanotra.Banking.Base.Config;
 using Quanotra.Banking.Engine.Implementation.Utils;
 using Quanotra.Banking.EventStore.Events;

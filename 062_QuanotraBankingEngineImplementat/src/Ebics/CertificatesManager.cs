@@ -79,7 +79,7 @@ namespace Quanotra.Banking.Engine.Implementation.Ebics
 
                         // The certificate database is backed up only when configuration is part of
                         // the save; otherwise the save reports completion straight away.
-                        if (saveContent.Content.Contains(Model.Save.SaveContentKind.Config))
+                        if (saveContent.Content.Contains(Model.Save.SaveContentKind.EbicsCertificates))
                         {
                             Database
                                 .SaveTo(
@@ -232,7 +232,7 @@ namespace Quanotra.Banking.Engine.Implementation.Ebics
                 Database.Load(true, false);
                 // Deleting an identification that is not stored removes nothing and raises no
                 // error.
-                Collection.Delete(
+                Collection.DeleteMany(
                     LiteDB.Query.EQ(
                             nameof(Certificate.Identification),
                             identification
@@ -255,7 +255,7 @@ namespace Quanotra.Banking.Engine.Implementation.Ebics
             
         }
 
-        private LiteDB.LiteCollection<Certificate> Collection
+        private LiteDB.ILiteCollection<Certificate> Collection
         {
             get
             {

@@ -173,7 +173,7 @@ namespace Quanotra.Banking.Engine.Implementation.Ebics
 			}
 			catch (Exception e)
 			{
-				throw new EbicsException("Invalid Ebics archive file", EbicsException.Errors.Unknown, e);
+				throw new EbicsException("Invalid Ebics archive file", EbicsException.Errors.InvalidFile, e);
 			}
 
 			IEbicsUser user = null;
@@ -232,7 +232,7 @@ namespace Quanotra.Banking.Engine.Implementation.Ebics
 			}
 			catch (Exception e)
 			{
-				throw new EbicsException("Ebics user state is invalid", EbicsException.Errors.Unknown, e);
+				throw new EbicsException("Ebics user state is invalid", EbicsException.Errors.InvalidFile, e);
 			}
 
 			// Creation must come first. SaveKeyStore checks UserExists, and the update events need
@@ -260,7 +260,7 @@ namespace Quanotra.Banking.Engine.Implementation.Ebics
 		/// </summary>
 		public IFile ExportUser(IUserConfig config, Guid ebicsId)
 		{
-			var archiver = InterfaceProvider.Provide<IArchiverFactory>().Create(ArchiveFormats.ZIP);
+			var archiver = InterfaceProvider.Provide<IArchiverFactory>().Create(ArchiveFormats.Zip);
 			var fileFactory = InterfaceProvider.Provide<IFileFactory>();
 
 			var files = new List<IFile>();

@@ -223,7 +223,7 @@ namespace Quanotra.Banking.Engine.Implementation.Notification
             var namespacesString = String.Join(")|(", namespaces);
             var namespacePattern = new System.Text.RegularExpressions.Regex(removeChildren ? "^(" + namespacesString + ")" : "^(" + namespacesString + ")$");
 
-            bool existing = this.Collection.Count(Query.Where("Namespace", (ns) => namespacePattern.Match(ns.AsString).Success)) > 0;
+            bool existing = this.Collection.FindAll().Any(doc => namespacePattern.Match(doc["Namespace"].AsString).Success);
 
             if (existing)
             {
@@ -249,8 +249,8 @@ namespace Quanotra.Banking.Engine.Implementation.Notification
         private void InsertElementsNotifications(string nameSpace, params string[] elementsIds)
         {
             // Add the new notification
-            List<(string, string)> notifications = elementsIds.Select(
-                elementId => (System.Guid.NewGuid().ToString(), $"Elements-{nameSpace}-{elementId}")
+            var notifications = elementsIds.Select(
+                elementId => new { Identification = System.Guid.NewGuid().ToString(), Namespace = $"Elements-{nameSpace}-{elementId}" }
             ).ToList();
 
             // An empty id list leaves the collection untouched. Otherwise every existing entry
@@ -260,7 +260,7 @@ namespace Quanotra.Banking.Engine.Implementation.Notification
             if (notifications.Any())
             {
                 var namespacePattern = new System.Text.RegularExpressions.Regex($"^(Elements-{nameSpace})");
-                this.Collection.Delete(Query.Where("Namespace", (value) => namespacePattern.Match(value.AsString).Success));
+                this.DeleteWhere("Namespace", (value) => namespacePattern.Match(value.AsString).Success);
 
                 this.InsertElements(notifications.ToArray());
             }
@@ -274,7 +274,7 @@ namespace Quanotra.Banking.Engine.Implementation.Notification
         {
             if (this.Collection.Count(Query.EQ("Namespace", new BsonValue(nameSpace))) == 0)
             {
-                this.InsertElements((System.Guid.NewGuid(), nameSpace));
+                this.InsertElements(new { Identification = System.Guid.NewGuid(), Namespace = nameSpace });
             }
         }
 
@@ -298,7 +298,7 @@ namespace Quanotra.Banking.Engine.Implementation.Notification
         private void DeleteNotification(string nameSpace, bool deleteChildren = true)
         {
             var namespacePattern = new System.Text.RegularExpressions.Regex(deleteChildren ? $"^(Elements-{nameSpace})" : $"^(Elements-{nameSpace})$");
-            this.Collection.Delete(Query.Where("Namespace", (ns) => namespacePattern.Match(ns.AsString).Success));
+            this.DeleteWhere("Namespace", (ns) => namespacePattern.Match(ns.AsString).Success);
         }
 
         /// <summary>
@@ -309,7 +309,7 @@ namespace Quanotra.Banking.Engine.Implementation.Notification
         {
             var namespacesString = string.Join(")|(", namespaces);
             var namespacePattern = new System.Text.RegularExpressions.Regex(deleteChildren ? "^(" + namespacesString + ")" : "^(" + namespacesString + ")$");
-            this.Collection.Delete(Query.Where("Namespace", (ns) => namespacePattern.Match(ns.AsString).Success));
+            this.DeleteWhere("Namespace", (ns) => namespacePattern.Match(ns.AsString).Success);
         }
     }
 }

@@ -67,7 +67,7 @@ namespace Quanotra.Banking.Engine.Implementation.Payment
 				case "OrderAutomaticallyTransmitted":
 					this.UpdateElement(new
 					{
-						Status = TransmissionStatus.Transmitted,
+						Status = TransmissionStatus.AutomaticallyTransmitted,
 						Dates = new
 						{
 							TransmissionDate = ((IOrderAutomaticallyTransmitted) evt).Date
@@ -78,7 +78,7 @@ namespace Quanotra.Banking.Engine.Implementation.Payment
 				case "OrderManuallyTransmitted":
 					this.UpdateElement(new
 					{
-						Status = TransmissionStatus.RequestedManualTransmission,
+						Status = TransmissionStatus.ManuallyTransmitted,
 						Dates = new
 						{
 							TransmissionDate = ((IOrderManuallyTransmitted) evt).Date
@@ -279,7 +279,7 @@ namespace Quanotra.Banking.Engine.Implementation.Payment
 				throw new EngineOperationException($"Cannot set to Untransmitted state the order with id {orderId} because there are payments in a state other than Released");
 			}
 
-			if (newStatus == TransmissionStatus.Untransmitted && (orderInfo.Status.HasValue && orderInfo.Status.Value == TransmissionStatus.Transmitted))
+			if (newStatus == TransmissionStatus.Untransmitted && (orderInfo.Status.HasValue && orderInfo.Status.Value == TransmissionStatus.AutomaticallyTransmitted))
 			{
 				throw new EngineOperationException($"Cannot set to Untransmitted state the order with id {orderId} because it has been transmitted automatically");
 			}
@@ -289,12 +289,12 @@ namespace Quanotra.Banking.Engine.Implementation.Payment
 
 			switch (newStatus)
 			{
-				case TransmissionStatus.Transmitted:
+				case TransmissionStatus.AutomaticallyTransmitted:
 					
 					EmitEvent(config, EventFactory.OrderAutomaticallyTransmitted(orderId, paymentTuples, DateTime.Now));
 					break;
 
-				case TransmissionStatus.RequestedManualTransmission:
+				case TransmissionStatus.ManuallyTransmitted:
 					EmitEvent(config, EventFactory.OrderManuallyTransmitted(orderId, paymentTuples, DateTime.Now));
 					break;
 
@@ -330,9 +330,9 @@ namespace Quanotra.Banking.Engine.Implementation.Payment
 			// An untransmitted order can always be archived. A transmitted one only when none of
 			// its payments is still Pending or Accepted.
 			if (GetOrderTransmissionStatus(config, orderId) != TransmissionStatus.Untransmitted &&
-				paymentEngine.PaymentsWithStatusesExist(config, paymentsIds, new[] { PaymentStatus.Pending, PaymentStatus.Accepted }))
+				paymentEngine.PaymentsWithStatusesExist(config, paymentsIds, new[] { PaymentStatus.Released, PaymentStatus.Accepted }))
 			{
-				throw new OrderException($"Cannot archive the order with id {orderId} because there are payments in a state other than Rejected or Executed", OrderException.Errors.Undefined);
+				throw new OrderException($"Cannot archive the order with id {orderId} because there are payments in a state other than Rejected or Executed", OrderException.Errors.ArchiveNoCompletedPayments);
 			}
 
 			var paymentIds = paymentsIds.Select(paymentId =>
@@ -430,7 +430,7 @@ namespace Quanotra.Banking.Engine.Implementation.Payment
 				var payments = 0;
 				var infos = paymentsIds
 					.Where(paymentId => paymentEngine.PaymentExists(config, paymentId)) // The payment exists
-					.Where(paymentId => paymentEngine.GetPaymentStatus(config, paymentId) != PaymentStatus.Failed) // Not already rejected
+					.Where(paymentId => paymentEngine.GetPaymentStatus(config, paymentId) != PaymentStatus.Rejected) // Not already rejected
 					.Select(paymentId =>
 					{
 						var payment = paymentEngine.GetPayment(config, paymentId);
@@ -490,7 +490,7 @@ namespace Quanotra.Banking.Engine.Implementation.Payment
 									return null;
 								}
 
-								return infoFactory.Create(paymentId.Item1, customIdentification, payment.RequestedExecutionDate, iban, ibanTitle, payment.RemittanceInformation?.Communication, payment.AccountingAccount, ibanReconciliationEnabled, paymentId.Item2, ExecutionChangeType.None);
+								return infoFactory.Create(paymentId.Item1, customIdentification, payment.RequestedExecutionDate, iban, ibanTitle, payment.RemittanceInformation?.Communication, payment.AccountingAccount, ibanReconciliationEnabled, paymentId.Item2, null);
 							}
 							else
 							{
@@ -498,7 +498,7 @@ namespace Quanotra.Banking.Engine.Implementation.Payment
 								{
 									if (payment.RequestedExecutionDate != paymentId.Item2.Value)
 									{
-										return infoFactory.Create(paymentId.Item1, payment.CustomIdentification, payment.RequestedExecutionDate, iban, ibanTitle, payment.RemittanceInformation?.Communication, payment.AccountingAccount, ibanReconciliationEnabled, paymentId.Item2, ExecutionChangeType.Update);
+										return infoFactory.Create(paymentId.Item1, payment.CustomIdentification, payment.RequestedExecutionDate, iban, ibanTitle, payment.RemittanceInformation?.Communication, payment.AccountingAccount, ibanReconciliationEnabled, paymentId.Item2, ExecutionChangeType.ExecutionDateChanged);
 									}
 								}
 
@@ -506,7 +506,7 @@ namespace Quanotra.Banking.Engine.Implementation.Payment
 								{
 									if (payment.RequestedExecutionDate == paymentId.Item2.Value)
 									{
-										return infoFactory.Create(paymentId.Item1, payment.CustomIdentification, payment.RequestedExecutionDate, iban, ibanTitle, payment.RemittanceInformation?.Communication, payment.AccountingAccount, ibanReconciliationEnabled, paymentId.Item2, ExecutionChangeType.None);
+										return infoFactory.Create(paymentId.Item1, payment.CustomIdentification, payment.RequestedExecutionDate, iban, ibanTitle, payment.RemittanceInformation?.Communication, payment.AccountingAccount, ibanReconciliationEnabled, paymentId.Item2, null);
 									}
 								}
 
@@ -514,7 +514,7 @@ namespace Quanotra.Banking.Engine.Implementation.Payment
 								{
 									if (payment.RequestedExecutionDate != paymentId.Item2.Value)
 									{
-										return infoFactory.Create(paymentId.Item1, payment.CustomIdentification, payment.RequestedExecutionDate, iban, ibanTitle, payment.RemittanceInformation?.Communication, payment.AccountingAccount, ibanReconciliationEnabled, paymentId.Item2, ExecutionChangeType.Insert);
+										return infoFactory.Create(paymentId.Item1, payment.CustomIdentification, payment.RequestedExecutionDate, iban, ibanTitle, payment.RemittanceInformation?.Communication, payment.AccountingAccount, ibanReconciliationEnabled, paymentId.Item2, ExecutionChangeType.StatusAndExecutionDateChanged);
 									}
 								}
 

@@ -214,8 +214,8 @@ namespace Quanotra.Banking.Engine.Implementation.Payment
 			{
 				return this.Collection.Exists(
 					Query.And(
-						Query.Where("Identification", (id) => paymentsIds.Contains(id.AsString), Query.Ascending),
-						Query.Where("Status", (status) => statuses.Contains(status.AsString.ToEnum<PaymentStatus>()), Query.Ascending)
+						Query.In("Identification", paymentsIds.Select(id => new BsonValue(id))),
+						Query.In("Status", statuses.Select(status => new BsonValue(status.ToString())))
 					)
 				);
 			}
@@ -241,7 +241,7 @@ namespace Quanotra.Banking.Engine.Implementation.Payment
 				return this.Collection
 					.Find(
 						Query.And(
-							Query.Where("Identification", (id) => paymentsIds.Contains(id.AsString), Query.Ascending),
+							Query.In("Identification", paymentsIds.Select(id => new BsonValue(id))),
 							Query.EQ("Status", status.ToString())
 						)
 					)

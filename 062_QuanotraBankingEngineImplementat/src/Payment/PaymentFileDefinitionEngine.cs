@@ -83,7 +83,7 @@ namespace Quanotra.Banking.Engine.Implementation.Payment
 
 			// Filters by membership in the unarchived order ids, so a definition whose order is
 			// archived or missing is left out.
-			var unarchivedDefinitions = Collection.Find(Query.Where("OrderId", orderId => unarchivedOrderIds.Contains(orderId.AsGuid)))
+			var unarchivedDefinitions = Collection.Find(Query.In("OrderId", unarchivedOrderIds.Select(orderId => new BsonValue(orderId))))
 				                                  .ToList(factory.CreateFromJson);
 
 		    return unarchivedDefinitions;

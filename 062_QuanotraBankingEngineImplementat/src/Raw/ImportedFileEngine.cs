@@ -31,7 +31,7 @@ namespace Quanotra.Banking.Engine.Implementation.Raw
     /// <summary>
     /// Every other event type is ignored.
     /// </summary>
-    public override void OnEvent(IDomainEvent evt)
+    public override void OnEvent(string evtId, IDomainEvent evt)
     {
       //Nur Relevante Events behandeln
       if (evt.Type != "FilesImported")

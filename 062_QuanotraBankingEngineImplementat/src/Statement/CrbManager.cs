@@ -469,7 +469,7 @@ namespace Quanotra.Banking.Engine.Implementation.Statement
             // Guid.Parse throws.
             var documentIdGuid = !string.IsNullOrWhiteSpace (documentId) ? Guid.Parse (documentId) : Guid.NewGuid ();
 
-            var accountingEntryDir = new AccountingEntryDir (fileName, "", documentIdGuid, null, null);
+            var accountingEntryDir = new AccountingEntryDir (fileName, "", documentIdGuid, Array.Empty<AccountingEntryFileInfo> (), null);
             var bytes        = SerializeBacchusObject (accountingEntryDir);
 
             return factory.Create(accountingEntryDir.DocumentId.ToString ("N"), bytes);
@@ -655,20 +655,20 @@ namespace Quanotra.Banking.Engine.Implementation.Statement
 
         /// <summary>
         /// Each text type sets the order in which label sources are tried; the default order is the
-        /// same as AdditionnalInfoAndCommunication.
+        /// same as AdditionalInformation.
         /// </summary>
         private string GetAccountingText(IAccountingInfo accountingInfo, string additionalInformation, string communication) {
             switch (accountingInfo.AccountingTextType) {
-                case AccountingTextType.AdditionnalInfoAndCommunication :
+                case AccountingTextType.AdditionalInformation :
                     return this.ProcessAccountingText (this.GetDefinedString (additionalInformation, accountingInfo.CustomAccountingLabel, accountingInfo.SynthesizedAccountingLabel, communication));
 
-                case AccountingTextType.CommunicationAndAdditionnalInfo :
+                case AccountingTextType.Communication :
                     return this.ProcessAccountingText (this.GetDefinedString (communication, accountingInfo.CustomAccountingLabel, accountingInfo.SynthesizedAccountingLabel, additionalInformation));
 
-                case AccountingTextType.NomenclatureComAddInfo:
+                case AccountingTextType.CustomAccountingLabel:
                     return this.ProcessAccountingText (this.GetDefinedString (accountingInfo.CustomAccountingLabel, accountingInfo.SynthesizedAccountingLabel, communication, additionalInformation));
 
-                case AccountingTextType.NomenclatureAddInfoCom:
+                case AccountingTextType.SynthesizedAccountingLabel:
                     return this.ProcessAccountingText (this.GetDefinedString (accountingInfo.SynthesizedAccountingLabel, accountingInfo.CustomAccountingLabel, communication, additionalInformation));
 
                 default:

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Bacchus.Core;
-using Bacchus.Model;
 using Quanotra.Banking.Base;
 using Quanotra.Banking.Base.Config;
 using Quanotra.Banking.Base.Json;
@@ -11,7 +9,6 @@ using Quanotra.Banking.Engine.Statement;
 using Quanotra.Banking.EventStore.Events;
 using Quanotra.Banking.Model.Account;
 using Quanotra.Banking.Model.Save;
-using Quanotra.Banking.Model.Save.Operations;
 using Quanotra.Banking.Model.Statement;
 using Quanotra.Banking.Model.Statement.Factories;
 using Quanotra.Banking.Model.Validation;

@@ -38,7 +38,7 @@ namespace Quanotra.Banking.Engine.Implementation.StatusReport
         /// Changes to storage happen only here, when events arrive; the public methods just emit
         /// events. Event types not listed are ignored.
         /// </summary>
-        public override void OnEvent(IDomainEvent evt)
+        public override void OnEvent(string evtId, IDomainEvent evt)
         {
             switch (evt.Type)
             {
@@ -54,7 +54,7 @@ namespace Quanotra.Banking.Engine.Implementation.StatusReport
                 case "OrderDeleted":
                     // Deletes by the OrderId field, so every report of the deleted order goes in
                     // one call.
-                    this.Collection.Delete(Query.EQ("OrderId", (evt as IOrderDeleted).OrderId));
+                    this.Collection.DeleteMany(Query.EQ("OrderId", (evt as IOrderDeleted).OrderId));
                     break;
             }
         }
@@ -83,11 +83,11 @@ namespace Quanotra.Banking.Engine.Implementation.StatusReport
             }
             if(createList.Count > 0)
             {
-                this.EmitEvent(EventFactory.StatusReportsCreated(createList.ToArray()));
+                this.EmitEvent(config, EventFactory.StatusReportsCreated(createList.ToArray()));
             }
             if(updateList.Count > 0)
             {
-                this.EmitEvent(EventFactory.StatusReportsUpdated(updateList.ToArray()));
+                this.EmitEvent(config, EventFactory.StatusReportsUpdated(updateList.ToArray()));
             }
         }
 
@@ -98,7 +98,7 @@ namespace Quanotra.Banking.Engine.Implementation.StatusReport
         {
             if (this.StatusReportExists(config, paymentId))
             {
-                this.EmitEvent(EventFactory.StatusReportDeleted(paymentId));
+                this.EmitEvent(config, EventFactory.StatusReportDeleted(paymentId));
             }
         }
 

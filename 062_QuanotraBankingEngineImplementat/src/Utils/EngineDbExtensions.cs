@@ -1,6 +1,7 @@
 using Quanotra.Banking.Storage.Database;
 using LiteDB;
 using System;
+using System.Linq;
 
 namespace Quanotra.Banking.Engine.Implementation.Utils
 {
@@ -41,7 +42,7 @@ namespace Quanotra.Banking.Engine.Implementation.Utils
         /// <summary>
         /// Replaces some element in database table, using a filter function
         /// </summary>
-        public static void UpdateElements(this Engine engine, object element, Query filterFunc)
+        public static void UpdateElements(this Engine engine, object element, BsonExpression filterFunc)
         {
             engine.Collection.UpdateElements(filterFunc, element);
         }
@@ -113,12 +114,12 @@ namespace Quanotra.Banking.Engine.Implementation.Utils
         /// <param name="indexValue"></param>
         /// <param name="filterQuery"></param>
         /// <returns></returns>
-        public static bool FilteredElementExists(this Engine engine, string indexValue, Query filterQuery)
+        public static bool FilteredElementExists(this Engine engine, string indexValue, BsonExpression filterQuery)
         {
             return engine.Collection.FilteredElementExists(engine.IndexName, indexValue, filterQuery);
         }
 
-        public static bool FilteredElementExists(this Engine engine, Guid indexValue, Query filterQuery)
+        public static bool FilteredElementExists(this Engine engine, Guid indexValue, BsonExpression filterQuery)
         {
             return engine.Collection.FilteredElementExists(engine.IndexName, indexValue, filterQuery);
         }
@@ -129,9 +130,20 @@ namespace Quanotra.Banking.Engine.Implementation.Utils
         /// <param name="engine"></param>
         /// <param name="filterQuery"></param>
         /// <returns></returns>
-        public static bool FilteredElementsExist(this Engine engine, Query filterQuery)
+        public static bool FilteredElementsExist(this Engine engine, BsonExpression filterQuery)
         {
             return engine.Collection.FilteredElementsExist(filterQuery);
+        }
+
+        /// <summary>
+        /// Deletes the elements whose field value passes the predicate
+        /// </summary>
+        public static void DeleteWhere(this Engine engine, string field, Func<BsonValue, bool> predicate)
+        {
+            foreach (var id in engine.Collection.FindAll().Where(doc => predicate(doc[field])).Select(doc => doc["_id"]).ToList())
+            {
+                engine.Collection.Delete(id);
+            }
         }
 
         /// <summary>

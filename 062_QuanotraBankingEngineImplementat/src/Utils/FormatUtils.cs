@@ -41,7 +41,7 @@ namespace Quanotra.Banking.Engine.Implementation.Utils
                         "The IBAN {0} is not valid",
                         iban
                     ),
-                    FormatException.Errors.IbanNotValid
+                    FormatException.Errors.InvalidIban
                 );
             }
         }
@@ -61,7 +61,7 @@ namespace Quanotra.Banking.Engine.Implementation.Utils
                         "The BVR number {0} is not valid",
                         bvrNumber
                     ),
-                    FormatException.Errors.BvrNumberNotValid
+                    FormatException.Errors.InvalidBvrNumber
                 );
             }
         }

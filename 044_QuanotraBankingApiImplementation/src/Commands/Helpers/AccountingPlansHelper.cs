@@ -37,14 +37,14 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
             var accountingPlanTemplateEngine = context.Provider.Get<IAccountingPlanTemplateEngine>();
             var newTemplates = RetrieveAccountingPlanTemplates(context.WithDispatchWarningAction((code, message) =>
             {
-                if (code == WarningCode.AccountingPlanFileNotFound)
+                if (code == WarningCode.FileNotFound)
                 {
                     // A missing or unparsable plan file is recorded here so that its current
                     // template is not marked obsolete later only because it could not be read this
                     // time.
                     unretrievableAccountingPlans.Add(fileSystem.GetFileNameWithoutExtension(message));
                 }
-                else if (code == WarningCode.AccountingPlanParsingError)
+                else if (code == WarningCode.FileIgnored)
                 {
                     // Parsing-error messages carry a prefix before the first dash, so the file
                     // name is taken from the text after it. With no dash, IndexOf returns -1 and
@@ -144,7 +144,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
             {
                 // ETII - ETLT - Obsolete template
                 context.DispatchWarning(
-                    WarningCode.ObsoleteTemplates,
+                    WarningCode.AccountingPlansObsolete,
                     string.Join("/",
                         removedTemplates.Select(template => fileSystem.GetFileNameWithoutExtension(template.FilePath)).ToList()
                     )
@@ -246,7 +246,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
                 {
                     // ETCI - ETCC - Identique CI
                     context.DispatchWarning(
-                        WarningCode.TemplatesSharingSameCode,
+                        WarningCode.AccountingPlansSameTemplateId,
                         string.Join("/",
                             templatesWithSameId.Select(template => fileSystem.GetFileNameWithoutExtension(template.FilePath)).ToList()
                         )
@@ -279,7 +279,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
                     {
                         // ETCI - ETCC - Dates conflict CI
 
-                        context.DispatchWarning(WarningCode.TemplatesSharingUsageOverTime, string.Join("/", fileSystem.GetFileNameWithoutExtension(template.FilePath), fileSystem.GetFileNameWithoutExtension(currTemplate.FilePath)));
+                        context.DispatchWarning(WarningCode.AccountingPlansOverlappingPeriods, string.Join("/", fileSystem.GetFileNameWithoutExtension(template.FilePath), fileSystem.GetFileNameWithoutExtension(currTemplate.FilePath)));
                         isConsistent = false;
                     }
                 }
@@ -299,7 +299,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
                 if (miscodedTemplates.Any())
                 {
                     // ETII - ETLT - Ecart MDP non spécifique
-                    context.DispatchWarning(WarningCode.TemplateDroppedForMissingCurrency, string.Join("/", miscodedTemplates.ToArray()));
+                    context.DispatchWarning(WarningCode.AccountingPlansUndefinedCurrency, string.Join("/", miscodedTemplates.ToArray()));
                 }
             }
 
@@ -603,7 +603,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
                     }
                     else
                     {
-                        context.DispatchWarning(WarningCode.AccountingPlanFileNotFound, crpFilePath);
+                        context.DispatchWarning(WarningCode.FileNotFound, crpFilePath);
                         return null;
                     }
                 }
@@ -627,7 +627,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
                         {
                             context.Logger.WriteLine(context.Config, "Could not access CRE (nor NMC) file at {0}", crpFilePath.Replace(".crp", ".cre"));
                             context.Logger.WriteLine(context.Config, "Could not parse guid {0}", name);
-                            context.DispatchWarning(WarningCode.AccountingPlanFileNotFound, crpFilePath.Replace(".crp", ".cre"));
+                            context.DispatchWarning(WarningCode.FileNotFound, crpFilePath.Replace(".crp", ".cre"));
                             return null;
                         }
                     }
@@ -662,7 +662,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
                 {
                     context.Logger.WriteLine(context.Config, "Could not access CRE (nor NMC) file at {0}", crpFilePath.Replace(".crp", ".cre"));
                     context.Logger.WriteLine(context.Config, ex);
-                    context.DispatchWarning(WarningCode.AccountingPlanFileNotFound, crpFilePath.Replace(".crp", ".cre"));
+                    context.DispatchWarning(WarningCode.FileNotFound, crpFilePath.Replace(".crp", ".cre"));
                     return null;
                 }
 
@@ -678,7 +678,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
             {
                 context.Logger.WriteLine(context.Config, "Could not access CRP file at {0}", crpFilePath);
                 context.Logger.WriteLine(context.Config, ex);
-                context.DispatchWarning(WarningCode.AccountingPlanFileNotFound, crpFilePath);
+                context.DispatchWarning(WarningCode.FileNotFound, crpFilePath);
                 return null;
             }
         }

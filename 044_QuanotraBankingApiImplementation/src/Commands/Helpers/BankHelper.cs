@@ -8,7 +8,6 @@ using Quanotra.Banking.Base;
 using Quanotra.Banking.Base.Extensions;
 using Quanotra.Banking.Base.Json;
 using Quanotra.Banking.Base.Network;
-using Quanotra.Banking.Base.Service;
 using Quanotra.Banking.Business.Utils;
 using Quanotra.Banking.Engine.Account;
 using Quanotra.Banking.Model.Pay;
@@ -77,7 +76,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
 			// Check if iban is valid
 			if (!finance.IsValid(iban))
 			{
-				throw new AccountException("Iban is invalid", AccountException.Errors.IbanError);
+				throw new AccountException("Iban is invalid", AccountException.Errors.InvalidIban);
 			}
 
 			// The canonical form is appended directly to the base address, so the request path
@@ -91,7 +90,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
 			{
 				throw new NetworkException(
 					$"Pay server sent http status code {httpStatus} and message {result.Item2}",
-					NetworkException.Errors.Unknown);
+					NetworkException.Errors.PayServerInternalError);
 			}
 
 			var obj = factory.CreateFromJson(result.Item2);
@@ -121,7 +120,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
 			{
 				throw new NetworkException(
 					$"Pay server sent http status code {httpStatus} and message {result.Item2}",
-					NetworkException.Errors.Unknown);
+					NetworkException.Errors.PayServerInternalError);
 			}
 
 			// A body that does not parse yields null rather than an exception; only a non-OK HTTP
@@ -160,7 +159,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
 			{
 				throw new NetworkException(
 					$"Pay server sent http status code {httpStatus} and message {result.Item2}",
-					NetworkException.Errors.Unknown);
+					NetworkException.Errors.PayServerInternalError);
 			}
 
 			var obj = factory.CreateFromJson(result.Item2);

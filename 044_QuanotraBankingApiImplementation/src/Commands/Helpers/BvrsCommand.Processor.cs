@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Quanotra.Banking.Api.Implementation.Commands.Results;
 using Quanotra.Banking.Base;
 using Quanotra.Banking.Base.Extensions;
 using Quanotra.Banking.Base.Utils;
@@ -93,7 +92,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
             // Parsing progress in the range 0 to 1 is mapped onto 0.1 to 0.8 of the overall
             // progression; for example, half-way parsing reports 0.1 + 0.5 * 0.7 = 0.45.
             var bvrs_parsingResult = bvrParser.Parse(config, classification, ignoreCamt53,
-                onPartialProgression: value => onProgression?.Invoke(0.1 + value * 0.7));
+                onProgression: value => onProgression?.Invoke(0.1 + value * 0.7));
 
             //Combine all the ignored files.
             var allIgnoredFiles = classification.UnsupportedFiles.Concat(bvrs_parsingResult.IgnoredFiles).ToList();
@@ -189,7 +188,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
                     {
                         // Without a BVR number no account can be matched, so validation runs
                         // without one and no creditor is added.
-                        var validationReport = bvrValidator.Validate(config, bvrWithNumber);
+                        var validationReport = bvrValidator.Validate(config, bvrWithNumber, null);
                         return bvrWithNumber.WithValidation(validationReport);
                     }
                 }).ToList();

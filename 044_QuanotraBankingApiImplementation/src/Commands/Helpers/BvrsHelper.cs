@@ -8,6 +8,7 @@ using Quanotra.Banking.Business.Bvr;
 using Quanotra.Banking.Business.Utils;
 using Quanotra.Banking.Engine.Account;
 using Quanotra.Banking.Engine.Bvr;
+using Quanotra.Banking.Model.Account;
 using Quanotra.Banking.Model.Bvr;
 using Quanotra.Banking.Model.Validation;
 

@@ -11,6 +11,7 @@ using Quanotra.Banking.Model.Clx;
 using Quanotra.Banking.Transmission.Clx;
 using Quanotra.Banking.Transmission.Login;
 using PlatformType=Quanotra.Banking.Model.Account.PlatformType;
+using Quanotra.Banking.Api.Commands.Internals;
 
 namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
 {
@@ -90,7 +91,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
 
 				if (clxAccess.ContractNumber == contractNumber)
 				{
-					throw new ClxException("Clx access already exists", ClxException.Errors.ClxAccessExists);
+					throw new ClxException("Clx access already exists", ClxException.Errors.AccessAlreadyExists);
 				}
 			}			
 		}
@@ -121,7 +122,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
 				return null;
 			}
 
-			var apiVersion = InterfaceProvider.Provide<IServiceFactory>().GetApiVersion(ApiService.LoginService);
+			var apiVersion = InterfaceProvider.Provide<IServiceFactory>().GetApiVersion(3);
 
 			var session = clxSigner.CreateSessionFromRefreshToken(context.Config, server.Urls, server.ApiVersions, previousToken,
 			                                                      server.ClientId, server.PublicClientSecret,

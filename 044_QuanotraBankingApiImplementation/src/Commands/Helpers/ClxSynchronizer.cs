@@ -111,7 +111,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
 
 			// Notifications are never downloaded on their own, so the Notifications case in the
 			// switch below is never reached from this loop.
-			foreach (var service in services.Where(service => service != ServiceType.Notifications).ToList())
+			foreach (var service in services.Where(service => service != ServiceType.DownloadNotifications).ToList())
 			{
 				try
 				{
@@ -127,20 +127,20 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
 				{
 					switch (service)
 					{
-						case ServiceType.Bvrs:
-							exceptions.Add(new ClxException("Unauthorized bvrs download", ClxException.Errors.BvrsForbiddenAccess, x));
+						case ServiceType.DownloadBvrs:
+							exceptions.Add(new ClxException("Unauthorized bvrs download", ClxException.Errors.UnauthorizedBvrsDownload, x));
 							break;
-						case ServiceType.Notifications:
-							exceptions.Add(new ClxException("Unauthorized notifications download", ClxException.Errors.NotificationsForbiddenAccess, x));
+						case ServiceType.DownloadNotifications:
+							exceptions.Add(new ClxException("Unauthorized notifications download", ClxException.Errors.UnauthorizedNotificationsDownload, x));
 							break;
-						case ServiceType.Statements:
-							exceptions.Add(new ClxException("Unauthorized statements download", ClxException.Errors.StatementsForbiddenAccess, x));
+						case ServiceType.DownloadStatements:
+							exceptions.Add(new ClxException("Unauthorized statements download", ClxException.Errors.UnauthorizedStatementsDownload, x));
 							break;
-						case ServiceType.Documents:
-							exceptions.Add(new ClxException("Unauthorized e-documents download", ClxException.Errors.EDocumentsForbiddenAccess, x));
+						case ServiceType.DownloadEDocuments:
+							exceptions.Add(new ClxException("Unauthorized e-documents download", ClxException.Errors.UnauthorizedEDocumentsDownload, x));
 							break;
-						case ServiceType.StatusReports:
-							exceptions.Add(new ClxException("Unauthorized status reports download", ClxException.Errors.StatusReportsForbiddenAccess, x));
+						case ServiceType.DownloadStatusReports:
+							exceptions.Add(new ClxException("Unauthorized status reports download", ClxException.Errors.UnauthorizedStatusReportsDownload, x));
 							break;
 						// A service type outside this list throws, aborting every service still
 						// left to download.

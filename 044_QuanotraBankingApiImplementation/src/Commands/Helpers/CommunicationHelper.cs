@@ -57,8 +57,8 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
                         {
                             // Only Postfinance sessions get a server-side logout; every other type
                             // is just removed locally.
-                            case ContractType.Postfinance_Finance:
-                            case ContractType.Postfinance_Logistic:
+                            case ContractType.PostFinanceEFinance:
+                            case ContractType.EFinance:
                             {
                                 InterfaceProvider.Provide<IEFinanceSigner>()
                                                  .Logout(context.Config, session, context.Token)
@@ -91,11 +91,11 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
             context.Provider.Get<ITransmissionContractEngine>()
                 .SaveSession(context.Config, contractId, session);
 
-            // SCORad sessions also store their refresh token and clear the other stored ones, so
-            // only the newest stays.
-            if (session.Type == ContractType.SCORad)
+            // Clx sessions also refresh their stored token; a token that was never stored is not
+            // created here.
+            if (session.Type == ContractType.Clx)
             {
-                ClxHelper.Instance.SaveRefreshToken(context, contractId, session, clearOtherRefreshTokens: true);
+                ClxHelper.Instance.SaveRefreshToken(context, contractId, session, avoidIfNotAlreadySaved: true);
             }
         }
         
@@ -104,16 +104,16 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
             context.Provider.Get<ITransmissionContractEngine>()
                 .SaveSession(context.Config, contract.Identification, session);
 
-            if (session.Type == ContractType.SCORad)
+            if (session.Type == ContractType.Clx)
             {
                 // A contract that is not an IClxContract is passed on as null.
-                ClxHelper.Instance.SaveRefreshToken(context, contract as IClxContract, session, clearOtherRefreshTokens: true);
+                ClxHelper.Instance.SaveRefreshToken(context, contract as IClxContract, session, avoidIfNotAlreadySaved: true);
             }
         }
 
         /// <summary>
-        /// Unlike SaveSession, the caller chooses whether to store the refresh token, and the other
-        /// stored tokens are kept.
+        /// Unlike SaveSession, the caller chooses whether to store the refresh token, and it is
+        /// written even when none was stored before.
         /// </summary>
         public void SaveClxSession(ProcessingContext context, ITransmissionContract contract, ILoginSession session, bool saveRefreshToken)
         {
@@ -122,7 +122,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
 
             if (saveRefreshToken)
             {
-                ClxHelper.Instance.SaveRefreshToken(context, contract as IClxContract, session, clearOtherRefreshTokens: false);
+                ClxHelper.Instance.SaveRefreshToken(context, contract as IClxContract, session, avoidIfNotAlreadySaved: false);
             }
         }
     }

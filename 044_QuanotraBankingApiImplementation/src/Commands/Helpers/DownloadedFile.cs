@@ -7,7 +7,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
 {
     internal class DownloadedFile
     {
-        public DownloadedFile(ITransmissionPacket packet, Guid contractId, ServiceType? service)
+        public DownloadedFile(ITransmissionPacket packet, Guid contractId, ServiceType? service = null)
         {
             Packet = packet;
             ContractId = contractId;

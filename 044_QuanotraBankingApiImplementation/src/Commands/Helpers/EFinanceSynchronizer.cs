@@ -80,20 +80,20 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
         {
             switch (service)
             {
-                case ServiceType.B2BCreditTransfer: // aka - Payment ack
-                    return PostFinanceFileType.PaymentStatus;
+                case ServiceType.UploadPaymentOrders: // aka - Payment ack
+                    return PostFinanceFileType.StatusReport;
 
-                case ServiceType.CreditAdvice:
-                    return PostFinanceFileType.Intraday;
+                case ServiceType.DownloadNotifications:
+                    return PostFinanceFileType.Notification;
 
-                case ServiceType.DirectDebitDownload: // LSV
-                    return PostFinanceFileType.LSV;
+                case ServiceType.DownloadBvrs:
+                    return PostFinanceFileType.Bvr;
 
-                case ServiceType.PainCreditAdvice:
-                    return PostFinanceFileType.PainCreditAdvice;
+                case ServiceType.DownloadStatusReports:
+                    return PostFinanceFileType.StatusReport;
 
-                case ServiceType.Statement:
-                    return PostFinanceFileType.Intraday;
+                case ServiceType.DownloadStatements:
+                    return PostFinanceFileType.Statement;
 
                 default:
                     throw new ArgumentException(string.Format(CultureInfo.InvariantCulture, "The service {0} is not supported", service));

@@ -13,6 +13,7 @@ using Quanotra.Banking.Transmission.Login;
 using Quanotra.Banking.Transmission.Ebics;
 using Quanotra.Banking.Transmission.Exceptions;
 using Quanotra.Banking.Base.Extensions;
+using Quanotra.Banking.Api.Commands.Internals;
 
 namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
 {
@@ -108,7 +109,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
             var contractId = contract.Identification.ToString();
             
             var passwordsStore = InterfaceProvider.Provide<IPasswordsStore>();
-            var loadedPassword = passwordsStore.GetIdentity(context.Config, keyName: contractId).RunSync();
+            var loadedPassword = passwordsStore.GetIdentity(context.Config, identity: contractId).RunSync();
 
             var realPassword = password ?? loadedPassword ?? "";
 
@@ -120,9 +121,9 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
                 context.Logger.WriteLine(context.Config, "Api::CommandProcessor - The password is incorrect");
                 // A wrong stored password is removed and the contract flag is cleared, so the next
                 // call does not retry it.
-                if (loadedPassword != null && passwordsStore.RemovePassword(context.Config, keyName: contractId).RunSync())
+                if (loadedPassword != null && passwordsStore.RemovePassword(context.Config, identity: contractId).RunSync())
                 {
-                    contractEngine.ModifyContract(context.Config, contract.Identification, hasStoredPassword: false);
+                    contractEngine.ModifyContract(context.Config, contract.Identification, passwordStored: false);
                 }
                 return null;
             }
@@ -133,9 +134,9 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
             {
                 // This stores the caller's password, not realPassword, so a null argument is
                 // passed on when the check passed on the stored value.
-                if (passwordsStore.SetPassword(context.Config, keyName: contractId, password: password).RunSync())
+                if (passwordsStore.SetPassword(context.Config, identity: contractId, password: password).RunSync())
                 {
-                    contractEngine.ModifyContract(context.Config, contract.Identification, hasStoredPassword: true);
+                    contractEngine.ModifyContract(context.Config, contract.Identification, passwordStored: true);
                 }
             }
 
@@ -173,7 +174,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
                 
                 if (user.Identification == userId && user.PartnerId == partnerId)
                 {
-                    throw new EbicsException("Ebics user already exists");
+                    throw new EbicsException("Ebics user already exists", EbicsException.Errors.UserAlreadyExists);
                 }
             }
         }
@@ -235,21 +236,20 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
         {
             switch (service)
             {
-                case ServiceType.Financial:
-                    yield return EbicsOrderType.Fdl;
-                    yield return EbicsOrderType.Esr;
+                case ServiceType.DownloadStatusReports:
+                    yield return EbicsOrderType.Pain002_StatusReport;
                     break;
-                case ServiceType.GiroCredit:
-                    yield return EbicsOrderType.Esr;
+                case ServiceType.DownloadBvrs:
+                    yield return EbicsOrderType.V11_Bvr;
                     break;
-                case ServiceType.DirectDebit:
-                    yield return EbicsOrderType.Xde;
+                case ServiceType.DownloadNotifications:
+                    yield return EbicsOrderType.Camt054_Notification;
                     break;
-                case ServiceType.eBill9:
-                    yield return EbicsOrderType.Xw9;
+                case ServiceType.DownloadEDocuments:
+                    yield return EbicsOrderType.PDF_EDocument;
                     break;
-                case ServiceType.Camt:
-                    yield return EbicsOrderType.C53;
+                case ServiceType.DownloadStatements:
+                    yield return EbicsOrderType.Camt053_Statement;
                     break;
                 default:
                     throw new ArgumentException(string.Format(CultureInfo.InvariantCulture, "The service {0} is not supported", service));

@@ -72,7 +72,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
 
             // When the server supports HVU, a single HVU download replaces the per-service
             // downloads and the services in the wrapper are ignored.
-            if (!server.SupportedOrderTypes.ContainsKey(EbicsOrderType.HVU))
+            if (!server.SupportedOrderTypes.ContainsKey(EbicsOrderType.Archive_AllPaymentResults))
             {
                 // The closure reads and fills alreadySentOrderTypeCodes, so the order of the
                 // services decides which one gets a shared code; the trailing ToList forces it to
@@ -106,28 +106,28 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
                         // caller can tell which service needs signing.
                         switch (service)
                         {
-                            case ServiceType.B2BCreditTransfer:
-                                exceptions.Add(new EbicsOperationException(orderCodes, Errors.OrderSignatureB2BCreditTransferMissing, e));
+                            case ServiceType.UploadPaymentOrders:
+                                exceptions.Add(new EbicsOperationException(orderCodes, Errors.UnauthorizedPaymentsUpload, e));
 
                                 break;
 
-                            case ServiceType.CreditAdvice:
-                                exceptions.Add(new EbicsOperationException(orderCodes, Errors.OrderSignatureCreditAdviceMissing, e));
+                            case ServiceType.DownloadNotifications:
+                                exceptions.Add(new EbicsOperationException(orderCodes, Errors.UnauthorizedNotificationsDownload, e));
 
                                 break;
 
-                            case ServiceType.DirectDebitDownload:
-                                exceptions.Add(new EbicsOperationException(orderCodes, Errors.OrderSignatureDirectDebitDownloadMissing, e));
+                            case ServiceType.DownloadBvrs:
+                                exceptions.Add(new EbicsOperationException(orderCodes, Errors.UnauthorizedBvrsDownload, e));
 
                                 break;
 
-                            case ServiceType.PainCreditAdvice:
-                                exceptions.Add(new EbicsOperationException(orderCodes, Errors.OrderSignaturePainCreditAdviceMissing, e));
+                            case ServiceType.DownloadStatusReports:
+                                exceptions.Add(new EbicsOperationException(orderCodes, Errors.UnauthorizedStatusReportsDownload, e));
 
                                 break;
 
-                            case ServiceType.Statement:
-                                exceptions.Add(new EbicsOperationException(orderCodes, Errors.OrderSignatureStatementMissing, e));
+                            case ServiceType.DownloadStatements:
+                                exceptions.Add(new EbicsOperationException(orderCodes, Errors.UnauthorizedStatementsDownload, e));
 
                                 break;
 
@@ -183,13 +183,13 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
             var fileDownloadEndDate = DateTime.Now;
             try
             {
-                return transmitter.DownloadFiles(context.Config, session, EbicsOrderType.HVU, supportedOrderTypes[EbicsOrderType.HVU], fileDownloadStartDate, fileDownloadEndDate, !ackFiles).RunSync().ToList();
+                return transmitter.DownloadFiles(context.Config, session, EbicsOrderType.Archive_AllPaymentResults, supportedOrderTypes[EbicsOrderType.Archive_AllPaymentResults], fileDownloadStartDate, fileDownloadEndDate, !ackFiles).RunSync().ToList();
             }
             catch (UnauthorizedOperationException e)
             {
                 // Uses the HVU code from supportedOrderTypes, which the caller only reaches after
                 // checking that HVU is a key.
-                throw new EbicsOperationException(supportedOrderTypes[EbicsOrderType.HVU], Errors.UserNotAuthorizedToDownloadFile, e);
+                throw new EbicsOperationException(supportedOrderTypes[EbicsOrderType.Archive_AllPaymentResults], Errors.UnauthorizedDownload, e);
             }
         }
 
@@ -225,9 +225,9 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
 
                         // SingleOrDefault throws if two configurations share the same code.
                         var conf = orderTypeConfigurations.Ensure().Select(pair => pair.Value).SingleOrDefault(conf => conf.Code == orderType.Item2);
-                        // For order types the bank only supports as a last download, a refusal
+                        // For order types the bank supports only optionally, a refusal
                         // does not count as a signature failure.
-                        if (conf?.Support == EbicsOrderTypeBankSupport.LastDownload)
+                        if (conf?.Support == EbicsOrderTypeBankSupport.Optional)
                         {
                             // Last file was downloaded by someone else. No need to continue
                             continue;

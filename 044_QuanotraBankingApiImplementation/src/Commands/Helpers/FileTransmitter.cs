@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Quanotra.Banking.Api.Extensions;
 using Quanotra.Banking.Api.Responses.Enumerations;
 using Quanotra.Banking.Engine.Account;
 using Quanotra.Banking.Engine.Clx;
@@ -27,7 +26,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
             // order is marked as transmitted only after the bank accepts the file.
             if (login.Item2)
             {
-                wrapper.Order.UpdateAsTransmitted(context, Model.Payment.TransmissionStatus.Automatic);
+                wrapper.Order.UpdateAsTransmitted(context, Model.Payment.TransmissionStatus.AutomaticallyTransmitted);
                 context.Logger.WriteLine(context.Config, "Api::CommandProcessor - Transmission of payment file {0} correctly executed", file.FileName);
                 return login;
             }
@@ -45,12 +44,11 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
             // through and reports failure without trying an upload.
             switch (session.Type)
             {
-                case ContractType.EFinanceInstant:
-                case ContractType.EFinanceBatch:
+                case ContractType.EFinance:
                     return TransmitEFinanceFile(context, session, order, file);
                 case ContractType.Ebics:
                     return TransmitEbicsFile(context, session, contractId, order, file);
-                case ContractType.CLX:
+                case ContractType.Clx:
                     return TransmitClxFile(context, session, contractId, order, file);
             }
 
@@ -81,7 +79,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
             var ebicsServer = EbicsHelper.Instance.ExtractEbicsServer(bank, ((Model.Account.IEbicsContract)contract).Platform);
             // Payment files always go up as CCT; the order type the server expects is read from
             // its SupportedOrderTypes map with this key.
-            var type = Model.Account.EbicsOrderType.CCT;
+            var type = Model.Account.EbicsOrderType.Pain001_CreditTransfer;
 
             // With no matching server for the bank and platform there is nothing to upload to, so
             // this logs and reports failure instead of throwing.
@@ -97,7 +95,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
             }
             catch (UnauthorizedOperationException ex)
             {
-                throw new EbicsOperationException(ebicsServer.SupportedOrderTypes[type], Transmission.Exceptions.EbicsOperationException.Errors.UnauthorizedOperation, ex);
+                throw new EbicsOperationException(ebicsServer.SupportedOrderTypes[type], Transmission.Exceptions.EbicsOperationException.Errors.UnauthorizedPaymentsUpload, ex);
             }
         }
 
@@ -142,7 +140,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
             }
             catch (UnauthorizedOperationException ex)
             {
-                throw new ClxException("Unauthorized payment upload", ClxException.Errors.Unauthorized, ex);
+                throw new ClxException("Unauthorized payment upload", ClxException.Errors.UnauthorizedPaymentsUpload, ex);
             }
         }
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Quanotra.Banking.Base.Extensions;
 using System.Linq;
 using Quanotra.Banking.Api.Responses.Enumerations;
-using Quanotra.Banking.Api.Responses.General;
 using Quanotra.Banking.Base;
 using Quanotra.Banking.Base.Config;
 using Quanotra.Banking.Base.Utils;
@@ -40,7 +39,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
         {
             foreach (var file in ignoredFiles.DistinctifyBy(file => file.FileName).ToList())
             {
-                dispatchWarning.Invoke(WarningCode.FileWithErrors, file.ErrorCode + "-" + file.FileName);
+                dispatchWarning.Invoke(WarningCode.FileIgnored, file.ErrorCode + "-" + file.FileName);
             }
         }
         
@@ -58,7 +57,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
                 }
                 else
                 {
-                    dispatchWarning.Invoke(WarningCode.FileWithErrors, ParsingError.UnsupportedFileFormat + "-" + file.FileName);
+                    dispatchWarning.Invoke(WarningCode.FileIgnored, ParsingError.Unsupported + "-" + file.FileName);
                 }
             }
         }
@@ -94,7 +93,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
                     fileSystem.CreateFolder(context.Config, absoluteSaveFolder);
                     var path = fileSystem.CombinePath(absoluteSaveFolder, file.FileName);
                     fileWriter.Write(context.Config, path, file.Content);
-                    context.DispatchWarning(WarningCode.FileSavedAtUri, path);
+                    context.DispatchWarning(WarningCode.FileSaved, path);
                 }
                 catch (Exception ex)
                 {
@@ -118,7 +117,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
                             fileSystem.CreateFolder(context.Config, fallbackAbsoluteSaveFolder);
                             var path = fileSystem.CombinePath(fallbackAbsoluteSaveFolder, file.FileName);
                             fileWriter.Write(context.Config, path, file.Content);
-                            context.DispatchWarning(WarningCode.FileSavedAtOtherUri, path);
+                            context.DispatchWarning(WarningCode.FileSavedFallbackPath, path);
                             isFallbackSaveSuccess = true;
                             break;
                         }
@@ -130,7 +129,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
                     }
                     if (!isFallbackSaveSuccess)
                     {
-                        context.DispatchWarning(WarningCode.FileNotSaved, file.FileName);
+                        context.DispatchWarning(WarningCode.FileUnsaved, file.FileName);
                     }
                 }
             }

@@ -1,6 +1,5 @@
 using Quanotra.Amandine.Mandate.Editor;
 using Quanotra.Banking.Api.Exceptions;
-using Quanotra.Banking.Api.Helpers;
 using Quanotra.Synchro.Exception;
 using Quanotra.Banking.Api.Responses.Enumerations;
 using Quanotra.Banking.Base;
@@ -10,18 +9,15 @@ using Quanotra.Banking.Base.Extensions;
 using Quanotra.Banking.Base.Utils;
 using Quanotra.Banking.Engine;
 using Quanotra.Banking.Engine.Account;
-using Quanotra.Banking.Engine.Log;
 using Quanotra.Banking.Engine.Payment;
 using Quanotra.Banking.Engine.Statement;
 using Quanotra.Banking.Model.Account;
 using Quanotra.Banking.Model.Payment;
 using Quanotra.Banking.Storage.File;
 using Quanotra.Banking.Storage.Log;
-using Quanotra.Schemas.SystA.TransactionMessage;
 using Quanotra.Synchro.ExchangeFile;
 using Quanotra.Synchro.Mandatheque.Store.Storage;
 using Obretec.Synchro.Model;
-using Login.Accounting;
 using Login.Client;
 using System;
 using System.Collections.Generic;
@@ -254,27 +250,27 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
                     switch (syncError)
                     {
                         case Quanotra.Synchro.Exception.ErrorCode.WithoutMandate:
-                            dispatchWarning(WarningCode.SynchroMandateIsNotProtected, mandate?.Name ?? "");
+                            dispatchWarning(WarningCode.SynchroLocalMandate, mandate?.Name ?? "");
                             return;
 
                         case Quanotra.Synchro.Exception.ErrorCode.Mandate:
-                            dispatchWarning(WarningCode.SynchroMandateMismatched, mandate?.Name ?? "");
+                            dispatchWarning(WarningCode.SynchroFileMoved, mandate?.Name ?? "");
                             return;
 
                         case Quanotra.Synchro.Exception.ErrorCode.Dot7ZipNotAvailable:
                         case Quanotra.Synchro.Exception.ErrorCode.NetworkProblem:
-                            dispatchWarning(WarningCode.SynchroNetworkError, "");
+                            dispatchWarning(WarningCode.SynchroUnavailable, "");
                             return;
 
                         case Quanotra.Synchro.Exception.ErrorCode.UserNotLoggedIn:
-                            dispatchWarning(WarningCode.SynchroAuthenticationError, "");
+                            dispatchWarning(WarningCode.SynchroUnloggedAccount, "");
                             return;
                     }
                 }
 
                 // Unmapped errors include the full message and stack trace so the warning is
                 // diagnosable.
-                dispatchWarning(WarningCode.SynchroErrorNotMapped, ex.GetFullMessage() + System.Environment.NewLine + ex.StackTrace);
+                dispatchWarning(WarningCode.SynchroUnknownError, ex.GetFullMessage() + System.Environment.NewLine + ex.StackTrace);
             }
             else
             {
@@ -287,19 +283,19 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
                             throw new SynchroException("Mandate is local", SynchroException.Errors.LocalMandate, ex);
 
                         case Quanotra.Synchro.Exception.ErrorCode.Mandate:
-                            throw new SynchroException("File has been moved an needs to be migrated", SynchroException.Errors.MandateChanged, ex);
+                            throw new SynchroException("File has been moved an needs to be migrated", SynchroException.Errors.FileMoved, ex);
 
                         case Quanotra.Synchro.Exception.ErrorCode.Dot7ZipNotAvailable:
                         case Quanotra.Synchro.Exception.ErrorCode.NetworkProblem:
-                            throw new NetworkException("No internet connection", NetworkException.Errors.ConnectionError, ex);
+                            throw new NetworkException("No internet connection", NetworkException.Errors.MissingConnection, ex);
 
                         case Quanotra.Synchro.Exception.ErrorCode.UserNotLoggedIn:
-                            throw new SynchroException("User in not logged in", SynchroException.Errors.UserNotLogged, ex);
+                            throw new SynchroException("User in not logged in", SynchroException.Errors.UnloggedAccount, ex);
                     }
                 }
 
                 // Also reached for any exception that is not a SyncException.
-                throw new SynchroException("An unknown error has been received from Synchro", SynchroException.Errors.UnmappedError, ex);
+                throw new SynchroException("An unknown error has been received from Synchro", SynchroException.Errors.UnknownError, ex);
             }
         }
     }

@@ -1,12 +1,10 @@
 using System.Collections.Generic;
-using Quanotra.Banking.Api.Extensions;
 using Quanotra.Banking.Api.Responses;
 using Quanotra.Banking.Api.Responses.Enumerations;
 using Quanotra.Banking.Model.Account;
 using Quanotra.Banking.Engine.Account;
 using Quanotra.Banking.Model.Payment;
 using Quanotra.Banking.Storage.File;
-using Quanotra.Banking.Api.Implementation.Extensions;
 using Quanotra.Banking.Base;
 using Quanotra.Banking.Base.Extensions;
 
@@ -24,25 +22,25 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
             // pain.001 is refused before anything is written.
             if (wrapper.Bank.EBankingPlatform != null && !wrapper.Bank.EBankingPlatform.UploadableFiles.HasFlag(UploadableFiles.Pain001))
             {
-                context.DispatchWarning(WarningCode.PaymentFileCannotBeTransmittedOnBank, wrapper.Order.Identification.ToString() + ";" + wrapper.Order.IbanAccountId.ToString());
+                context.DispatchWarning(WarningCode.OrderNotTransmittedPainNotSupported, wrapper.Order.Identification.ToString() + ";" + wrapper.Order.IbanAccountId.ToString());
                 return false;
             }
 
-            // Save warnings are relayed under order-level codes (48→18, 49→19, 50→20) with order
+            // Save warnings are relayed under manual-transmission codes with order
             // id and account id in front, joined by ";". Any other code passes through unchanged.
             SaveOrderOnDisk(context.WithDispatchWarning((code, message) => {
                 switch (code)
                 {
-                    case WarningCode.TransmitWarning48:
-                        context.DispatchWarning(WarningCode.TransmitWarning18, wrapper.Order.Identification.ToString() + ";" + wrapper.Order.IbanAccountId.ToString() + ";" + message);
+                    case WarningCode.FileSaved:
+                        context.DispatchWarning(WarningCode.ManualTransmissionFileSaved, wrapper.Order.Identification.ToString() + ";" + wrapper.Order.IbanAccountId.ToString() + ";" + message);
                         break;
 
-                    case WarningCode.TransmitWarning49:
-                        context.DispatchWarning(WarningCode.TransmitWarning19, wrapper.Order.Identification.ToString() + ";" + wrapper.Order.IbanAccountId.ToString() + ";" + message);
+                    case WarningCode.FileSavedFallbackPath:
+                        context.DispatchWarning(WarningCode.ManualTransmissionFileSavedFallbackPath, wrapper.Order.Identification.ToString() + ";" + wrapper.Order.IbanAccountId.ToString() + ";" + message);
                         break;
 
-                    case WarningCode.TransmitWarning50:
-                        context.DispatchWarning(WarningCode.TransmitWarning20, wrapper.Order.Identification.ToString() + ";" + wrapper.Order.IbanAccountId.ToString() + ";" + message);
+                    case WarningCode.FileUnsaved:
+                        context.DispatchWarning(WarningCode.ManualTransmissionFileUnsaved, wrapper.Order.Identification.ToString() + ";" + wrapper.Order.IbanAccountId.ToString() + ";" + message);
                         fileSaved = false;
                         break;
 
@@ -53,10 +51,10 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
             }), wrapper, defaultFolderPath);
 
             // The order is marked as manually transmitted only if the file was saved; a
-            // TransmitWarning50 leaves it untouched and returns false.
+            // FileUnsaved warning leaves it untouched and returns false.
             if (fileSaved)
             {
-                wrapper.Order.UpdateAsTransmitted(context, Model.Payment.TransmissionStatus.Manual);
+                wrapper.Order.UpdateAsTransmitted(context, Model.Payment.TransmissionStatus.ManuallyTransmitted);
                 return true;
             }
             
@@ -75,7 +73,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
             // directly and a warning gives its absolute path.
             if (string.IsNullOrWhiteSpace(defaultFolderPath) && string.IsNullOrWhiteSpace(account.GenerationOptions?.ExportPath))
             {
-                context.DispatchWarning(WarningCode.FallbackPathDirectoryUsed21, wrapper.Order.Identification.ToString() + ";" + account.Identification.ToString() + ";" + FilesHelper.Instance.GetAbsoluteDefaultPath(context.Config, fallbackPath));
+                context.DispatchWarning(WarningCode.ManualTransmissionDefaultExportPath, wrapper.Order.Identification.ToString() + ";" + account.Identification.ToString() + ";" + FilesHelper.Instance.GetAbsoluteDefaultPath(context.Config, fallbackPath));
                 FilesHelper.Instance.SaveFilesOnDisk(context, new List<Base.Utils.IFile>() { file }, fallbackPath);
             }
             else

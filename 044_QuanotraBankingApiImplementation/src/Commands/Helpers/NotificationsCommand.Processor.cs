@@ -1,5 +1,5 @@
-using Quanotra.Banking.Api.Implementation.Commands.Results;
 using Quanotra.Banking.Base;
+using Quanotra.Banking.Base.Utils;
 using Quanotra.Banking.Business.Notification;
 using Quanotra.Banking.Business.Utils;
 using Quanotra.Banking.Engine.Account;

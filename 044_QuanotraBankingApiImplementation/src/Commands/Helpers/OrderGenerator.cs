@@ -1,5 +1,6 @@
 using Quanotra.Banking.Api.Responses.Enumerations;
 using Quanotra.Banking.Base;
+using Quanotra.Banking.Base.Config;
 using Quanotra.Banking.Base.Crypto;
 using Quanotra.Banking.Base.Extensions;
 using Quanotra.Banking.Base.Utils;
@@ -52,14 +53,14 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
             var validDebtors = this.GenerateValidDebtors(context, orders);
             // ToList forces generation here. Without it, files would be generated and persisted
             // again each time the result is enumerated.
-            return orders.Where(order => order.Status == TransmissionStatus.Unsent && validDebtors.ContainsKey(order.IbanAccountId)).Select(order =>
+            return orders.Where(order => order.Status == TransmissionStatus.Untransmitted && validDebtors.ContainsKey(order.IbanAccountId)).Select(order =>
             {
                 try
                 {
                     var debtor = validDebtors[order.IbanAccountId];
                     var generationResult = this.GenerateOrder(context, order, debtor.Item2, increaseSequenceNumber);
 
-                    var contractId = bServiceEngine.GetContract(context.Config, order.IbanAccountId, ServiceType.PaymentOrders);
+                    var contractId = bServiceEngine.GetContract(context.Config, order.IbanAccountId, ServiceType.UploadPaymentOrders);
                     // An empty Guid is treated the same as no contract.
                     var contract = (contractId.HasValue && contractId.Value != System.Guid.Empty) ? contractEngine.GetContract(context.Config, contractId.Value) : null;
 
@@ -68,7 +69,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
                 catch (MaximumTransmissionsException)
                 {
                     // The warning payload is "orderId;accountId", separated by a semicolon.
-                    context.DispatchWarning(WarningCode.MaximumTransmissionsReached, order.Identification.ToString() + ";" + order.IbanAccountId.ToString());
+                    context.DispatchWarning(WarningCode.OrderNotTransmittedMaximumTransmissionsExceeded, order.Identification.ToString() + ";" + order.IbanAccountId.ToString());
                     return null;
                 }
             }).Where(wrapper => wrapper != null).ToList();
@@ -91,7 +92,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
 
                 // When the account has no bank id, a placeholder bank is built from the branch.
                 // When the bank id is not among the known banks, the bank is null.
-                var bank = iBankAccount.BankId.HasValue ? banks.SingleOrDefault(bnk => bnk.Identification == iBankAccount.BankId.Value) : factory.Create(System.Guid.NewGuid(), UidCategoryType.Bank, 1, iBankAccount.BankBranch, new List<ContractType>());
+                var bank = iBankAccount.BankId.HasValue ? banks.SingleOrDefault(bnk => bnk.Identification == iBankAccount.BankId.Value) : factory.Create(System.Guid.NewGuid(), 1, 1, iBankAccount.BankBranch, new List<ContractType>());
 
                 if (iBankAccount.Validation != null && iBankAccount.Validation.Errors.Count() == 0)
                 {
@@ -140,7 +141,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
             var sequenceNumber = paymentFileDefinition?.GenerationSequenceNumber == null ? 1 : paymentFileDefinition.GenerationSequenceNumber.Value + ((increaseSequenceNumber && !avoidPersistance) ? 1 : 0);
 
             var apiVersion = InterfaceProvider.Provide<IServiceFactory>().GetCompleteApiVersion();
-            var orderPayments = orderEngine.GetPaymentsFromOrder(context.Config, orderInfo.Identification).Select(payment => payment.GenerateTypeInformation()).ToList();
+            var orderPayments = System.Enum.GetValues<PaymentStatus>().SelectMany(status => orderEngine.GetPaymentsFromOrder(context.Config, orderInfo.Identification, status)).Select(payment => payment.GenerateTypeInformation()).ToList();
             // The file is not persisted when the definition forbids it, or when an existing
             // definition is regenerated without increasing. The second case keeps the stored
             // number and file unchanged.
@@ -166,7 +167,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
                 "",
                 executionStatusStrategy: null,
                 expressExecution: orderInfo.GenerationOptions?.ExpressExecution ?? account.GenerationOptions?.ExpressExecution,
-                useLowerCamelCase: false);
+                loadedFromLegacyConfig: false);
         }
 
         private void ValidatePaymentFile(IUserConfig config, IPaymentFile file, System.Nullable<IsoSpecifications> isoSpecifications)

@@ -7,7 +7,6 @@ using Quanotra.Banking.Base.Extensions;
 using Quanotra.Banking.Business.Payment;
 using Quanotra.Banking.Business.Payment.Factories;
 using Quanotra.Banking.Business.Payment.Validation;
-using Quanotra.Banking.Business.Reconciliation;
 using Quanotra.Banking.Engine;
 using Quanotra.Banking.Engine.Account;
 using Quanotra.Banking.Engine.Payment;
@@ -23,9 +22,9 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
     {
         public static IFinancialInstitution GuessBankCodeType(
             this IFinancialInstitution institution,
-            Config.IUserConfig config,
+            Base.Config.IUserConfig config,
             string iban,
-            PaymentType? paymentType)
+            PaymentType? paymentType = null)
         {
             return InterfaceProvider
                 .Provide<IPaymentGuesser>()
@@ -107,7 +106,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
                 throw new Exception($"Iban account id {payment.IbanAccountId} does not exist in store");
             }
 
-            var reconciliationSending = context.Settings.Get<string>("Reconciliation.Enabled", false);
+            var reconciliationSending = context.Settings.Get("Reconciliation.Enabled", false);
             // Only the exact text "true" in any letter case turns reconciliation on; an absent,
             // blank or other value means off.
             var reconciliationEnabled = !string.IsNullOrWhiteSpace(reconciliationSending) && reconciliationSending.ToLowerInvariant() == "true";
@@ -174,15 +173,15 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
                         transmissionStatus);
                 }).ToArray());
 
-            var reconciliationSending = context.Settings.Get<string>("Reconciliation.Enabled", false);
+            var reconciliationSending = context.Settings.Get("Reconciliation.Enabled", false);
             // Same setting rule as elsewhere, kept as 1 or 0.
             var reconciliationEnabled = !string.IsNullOrWhiteSpace(reconciliationSending) && reconciliationSending.ToLowerInvariant() == "true" ? 1 : 0;
-            var defaultStrategy = ibanAccount.GenerationOptions?.ExecutionStatusStrategy ?? ExecutionStatusStrategy.DoNothing;
+            var defaultStrategy = ibanAccount.GenerationOptions?.ExecutionStatusStrategy ?? ExecutionStatusStrategy.WhenTransmitted;
 
             // Payments are marked as executed right away only when reconciliation is off and the
             // account's strategy is DoNothing, which is also the default when no generation
             // options exist. Otherwise execution is left to a later step.
-            if (reconciliationEnabled == 0 && defaultStrategy == ExecutionStatusStrategy.DoNothing)
+            if (reconciliationEnabled == 0 && defaultStrategy == ExecutionStatusStrategy.WhenTransmitted)
             {
                 orderEngine.SetPaymentsExecuted(
                     context.Config,
@@ -202,7 +201,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
         /// </summary>
         public static bool IsReconciliationEnabled(this IIbanAccount ibanAccount, ProcessingContext context)
         {
-            var reconciliationSending = context.Settings.Get<string>("Reconciliation.Enabled", false);
+            var reconciliationSending = context.Settings.Get("Reconciliation.Enabled", false);
             var reconciliationEnabled = !string.IsNullOrWhiteSpace(reconciliationSending) && reconciliationSending.ToLowerInvariant() == "true";
 
             if (reconciliationEnabled)
@@ -224,7 +223,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
         /// Rebuilds the creditor so the institution carries a guessed bank code type. When there is
         /// no creditor or institution, the institution stays null.
         /// </summary>
-        private static IAtomicPayment GuessBankCodeType(this IAtomicPayment payment, Config.IUserConfig config)
+        private static IAtomicPayment GuessBankCodeType(this IAtomicPayment payment, Base.Config.IUserConfig config)
         {
             var factory = InterfaceProvider.Provide<IPartyFactory>();
             return payment.WithCreditor(
@@ -235,7 +234,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
                     payment.Creditor?.FinancialInstitution?.GuessBankCodeType(config, payment.Creditor?.Account?.Iban, payment.Type.ToEnum<PaymentType>())));
         }
 
-        private static IAtomicPayment GuessCreditorCountry(this IAtomicPayment payment, Config.IUserConfig config) =>
+        private static IAtomicPayment GuessCreditorCountry(this IAtomicPayment payment, Base.Config.IUserConfig config) =>
             payment.WithCreditor(
                 InterfaceProvider
                 .Provide<IPaymentGuesser>()
@@ -245,7 +244,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
         /// A type that is already present and not blank is kept as sent; the guesser only fills in
         /// missing ones.
         /// </summary>
-        private static IAtomicPayment GuessType(this IAtomicPayment payment, Config.IUserConfig config)
+        private static IAtomicPayment GuessType(this IAtomicPayment payment, Base.Config.IUserConfig config)
         {
             // do not override type if sent in the original payment
             if (!string.IsNullOrWhiteSpace(payment.Type))

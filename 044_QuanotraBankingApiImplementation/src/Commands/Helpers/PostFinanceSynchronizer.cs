@@ -60,21 +60,21 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
 
 			switch (service)
 			{
-				case ServiceType.Bvr:
+				case ServiceType.DownloadBvrs:
 					// ToEnumerable blocks per enumeration, and the packets are enumerated twice
 					// below, so the download query runs once per enumeration.
 					downloadPackets = transmitter.DownloadFiles(context.Config, session, FileType.CustomerBvr).ToEnumerable();
 					return new SynchronizationResult(downloadPackets.Select(packet => packet.File).ToList(), BvrsProcessor.Instance.Process(context, downloadPackets.Select(packet => packet.File), onProgression));
 
-				case ServiceType.Notifications:
+				case ServiceType.DownloadNotifications:
 					downloadPackets = transmitter.DownloadFiles(context.Config, session, FileType.CustomerDirectDebit).ToEnumerable();
 					return new SynchronizationResult(downloadPackets.Select(packet => packet.File).ToList(), NotificationsProcessor.Instance.Process(context, downloadPackets.Select(packet => packet.File), onProgression));
 
-				case ServiceType.Statements:
+				case ServiceType.DownloadStatements:
 					downloadPackets = transmitter.DownloadFiles(context.Config, session, FileType.CustomerStat).ToEnumerable();
 					return new SynchronizationResult(downloadPackets.Select(packet => packet.File).ToList(), StatementsProcessor.Instance.Process(context, downloadPackets.Select(packet => packet.File), onProgression));
 
-				case ServiceType.StatusReports:
+				case ServiceType.DownloadStatusReports:
 					// Status reports download the same file type as notifications, so both
 					// services process the same files.
 					downloadPackets = transmitter.DownloadFiles(context.Config, session, FileType.CustomerDirectDebit).ToEnumerable();

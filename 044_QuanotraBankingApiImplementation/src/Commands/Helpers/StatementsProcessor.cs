@@ -67,7 +67,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
                 return new ProcessingResult(files.Select(file =>
                     factory.Create(
                         file.FileName,
-                        ParsingError.Ignored.ToString(),
+                        ParsingError.CannotImport.ToString(),
                         false)),
                         new List<string>(),
                         new Dictionary<string, int>());
@@ -95,7 +95,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
 
             var augmentedStatements = reports.Where(report => !string.IsNullOrWhiteSpace(report.Owner?.Account?.Iban)).ToList();
             var unparsedAccountNumbers = reports.Where(report => string.IsNullOrWhiteSpace(report.Owner?.Account?.Iban)).ToList();
-            var performedParsingErrors = unparsedAccountNumbers.Where(report => string.IsNullOrWhiteSpace(report.Owner?.Account?.Number) || string.IsNullOrWhiteSpace(GetInstitutionCode(report))).Select(report => factory.Create(report.FileName, ProcessingError.MissingIban.ToString(), true)).ToList();
+            var performedParsingErrors = unparsedAccountNumbers.Where(report => string.IsNullOrWhiteSpace(report.Owner?.Account?.Number) || string.IsNullOrWhiteSpace(GetInstitutionCode(report))).Select(report => factory.Create(report.FileName, ParsingError.Invalid.ToString(), true)).ToList();
 
             var groupedReports = unparsedAccountNumbers.Where(report => !string.IsNullOrWhiteSpace(report.Owner?.Account?.Number) && !string.IsNullOrWhiteSpace(GetInstitutionCode(report))).GroupBy(report => report.Owner?.Account?.Number + ";" + GetInstitutionCode(report)).ToList();
 
@@ -121,7 +121,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
                     {
                         foreach (var report in group)
                         {
-                            performedParsingErrors.Add(factory.Create(report.FileName, ProcessingError.MissingIban.ToString(), true));
+                            performedParsingErrors.Add(factory.Create(report.FileName, ParsingError.Invalid.ToString(), true));
                         }
                     }
                 }
@@ -140,7 +140,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
 
                     foreach (var report in group)
                     {
-                        performedParsingErrors.Add(factory.Create(report.FileName, ProcessingError.MissingIban.ToString(), true));
+                        performedParsingErrors.Add(factory.Create(report.FileName, ParsingError.Invalid.ToString(), true));
                     }
                 }
             }

@@ -30,10 +30,10 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
                     // order with only such reports yields an empty summary.
                     switch (statusReport.Type)
                     {
-                        case StatusReportTypes.Paid:
+                        case StatusReportTypes.Accepted:
                             summary.AddAcceptedPayments(statusReport.PaymentIdentification);
                             break;
-                        case StatusReportTypes.NoFund:
+                        case StatusReportTypes.Rejected:
                             summary.AddRejectedPayments(statusReport.PaymentIdentification);
                             break;
                     }

@@ -65,10 +65,10 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
 
 				if (throwException)
 				{
-					throw new SynchroException(message, SynchroException.Errors.SynchroUnreachable);
+					throw new SynchroException(message, SynchroException.Errors.Unavailable);
 				}
 
-				context.DispatchWarning(WarningCode.OperationFailed, message);
+				context.DispatchWarning(WarningCode.SynchroUnavailable, message);
 				InterfaceProvider.Provide<ILogger>().WriteLine(context.Config, "Error attaching file {0}", filePath);
 				InterfaceProvider.Provide<ILogger>().WriteLine(context.Config, message);
 
@@ -113,10 +113,10 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
 
 				if (throwException)
 				{
-					throw new SynchroException(message, SynchroException.Errors.SynchroUnreachable);
+					throw new SynchroException(message, SynchroException.Errors.Unavailable);
 				}
 
-				context.DispatchWarning(WarningCode.OperationFailed, message);
+				context.DispatchWarning(WarningCode.SynchroUnavailable, message);
 				InterfaceProvider.Provide<ILogger>().WriteLine(context.Config, "Error detaching file {0}", fileName);
 				InterfaceProvider.Provide<ILogger>().WriteLine(context.Config, message);
 
@@ -153,13 +153,13 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
 
 					if (!throwException)
 					{
-						context.DispatchWarning(WarningCode.SynchronizationFailed, message);
+						context.DispatchWarning(WarningCode.SynchroUnknownError, message);
 						InterfaceProvider.Provide<ILogger>().WriteLine(context.Config, "Error synchronizing mandate");
 						InterfaceProvider.Provide<ILogger>().WriteLine(context.Config, message);
 					}	
 					else
 					{
-						throw new SynchroException(message, SynchroException.Errors.IntegratorError);
+						throw new SynchroException(message, SynchroException.Errors.UnknownError);
 					}
 				}
 			}
@@ -176,14 +176,14 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
 					if (!throwException)
 					{
 
-						context.DispatchWarning(WarningCode.OperationFailed, "No Synchro url has been provided");
+						context.DispatchWarning(WarningCode.SynchroUnavailable, "No Synchro url has been provided");
 						InterfaceProvider.Provide<ILogger>().WriteLine(context.Config, "Error synchronizing mandate");
 						InterfaceProvider.Provide<ILogger>().WriteLine(context.Config, "No Synchro url has been provided");
 						return;
 					}
 					else
 					{
-						throw new SynchroException("No Synchro url has been provided", SynchroException.Errors.SynchroUnreachable);
+						throw new SynchroException("No Synchro url has been provided", SynchroException.Errors.Unavailable);
 
 					}
 				}
@@ -207,14 +207,14 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
 
 					if (!throwException)
 					{
-						context.DispatchWarning(WarningCode.OperationFailed, message);
+						context.DispatchWarning(WarningCode.SynchroUnavailable, message);
 						InterfaceProvider.Provide<ILogger>().WriteLine(context.Config, "Error synchronizing mandate");
 						InterfaceProvider.Provide<ILogger>().WriteLine(context.Config, message);
 						return;
 					}
 					else
 					{
-						throw new SynchroException(message, SynchroException.Errors.SynchroUnreachable);
+						throw new SynchroException(message, SynchroException.Errors.Unavailable);
 
 					}
 				}
@@ -235,14 +235,14 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
 			{
 				if (!throwException)
 				{
-					context.DispatchWarning(WarningCode.OperationFailed, "No Synchro url has been provided");
+					context.DispatchWarning(WarningCode.SynchroUnavailable, "No Synchro url has been provided");
 					InterfaceProvider.Provide<ILogger>().WriteLine(context.Config, "Error migrating file {0} to {1}", oldFilePath, newFilePath);
 					InterfaceProvider.Provide<ILogger>().WriteLine(context.Config, "No Synchro url has been provided");
 					return;
 				}
 				else
 				{
-					throw new SynchroException("No Synchro url has been provided", SynchroException.Errors.SynchroUnreachable);
+					throw new SynchroException("No Synchro url has been provided", SynchroException.Errors.Unavailable);
 
 				}
 			}
@@ -264,14 +264,14 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
 
 				if (!throwException)
 				{
-					context.DispatchWarning(WarningCode.OperationFailed, message);
+					context.DispatchWarning(WarningCode.SynchroUnavailable, message);
 					InterfaceProvider.Provide<ILogger>().WriteLine(context.Config, "Error migrating file {0} to {1}", oldFilePath, newFilePath);
 					InterfaceProvider.Provide<ILogger>().WriteLine(context.Config, message);
 					return;
 				}
 				else
 				{
-					throw new SynchroException(message, SynchroException.Errors.SynchroUnreachable);
+					throw new SynchroException(message, SynchroException.Errors.Unavailable);
 
 				}
 			}

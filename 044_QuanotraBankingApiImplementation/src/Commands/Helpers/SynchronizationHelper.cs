@@ -60,7 +60,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
                 {
                     try
                     {
-                        if (contract.Type == Model.Account.ContractType.PostFinance_DD || contract.Type == Model.Account.ContractType.PostFinance_DT)
+                        if (contract.Type == Model.Account.ContractType.PostFinanceEFinance || contract.Type == Model.Account.ContractType.PostFinanceEFinance)
                         {
                             foreach (var download in downloads)
                             {
@@ -128,7 +128,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
                     catch (LoginException)
                     {
                         // A login failure becomes a warning for the caller instead of a log line.
-                        context.DispatchWarning.Invoke(WarningCode.LoginFailed, contractId.ToString());
+                        context.DispatchWarning.Invoke(WarningCode.IncorrectPassword, contractId.ToString());
                     }
                     catch (Exception exception)
                     {
@@ -199,7 +199,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
         private void SaveFilesInDefaultPath(ProcessingContext context, Guid accountId, Guid contractId, IEnumerable<DownloadedFile> files, IEnumerable<string> ignoredFiles)
         {
             var directoryPath = this.GetFallbackPath(context, "ISO-camt", contractId);
-            context.DispatchWarning.Invoke(WarningCode.FallbackImportPath, $"{accountId.ToString()};{contractId.ToString()};{FilesHelper.Instance.GetAbsoluteDefaultPath(context.Config, directoryPath)}");
+            context.DispatchWarning.Invoke(WarningCode.AutoSynchronizationFilesSavedFallbackPath, $"{accountId.ToString()};{contractId.ToString()};{FilesHelper.Instance.GetAbsoluteDefaultPath(context.Config, directoryPath)}");
             // Same naming rule as the import-path case: supported, not-ignored files get "old"
             // added, everything else keeps its name.
             var filesList = files.Select(dFile => dFile.FormatSupported && !ignoredFiles.Contains(dFile.Packet.File.FileName)? dFile.Packet.File.AddExt("old") : dFile.Packet.File).ToList();
@@ -236,16 +236,16 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
                 var filesSaved = warnings.Where(tuple => tuple.Item1 == WarningCode.FileSaved).ToList();
                 // One ImportPath warning per distinct folder, not per file, e.g. three files in
                 // one folder give one warning.
-                foreach (string path in warnings.Where(tuple => tuple.Item1 == WarningCode.FileSavedInImportPath).Select(fileSaved => fileSystem.GetDirectoryName(fileSaved.Item2)).Distinct().ToList())
+                foreach (string path in warnings.Where(tuple => tuple.Item1 == WarningCode.FileSavedFallbackPath).Select(fileSaved => fileSystem.GetDirectoryName(fileSaved.Item2)).Distinct().ToList())
                 {
-                    context.DispatchWarning.Invoke(WarningCode.ImportPath, $"{contractId};{path}");
+                    context.DispatchWarning.Invoke(WarningCode.AutoSynchronizationFilesSavedFallbackPath, $"{contractId};{path}");
                 }
 
                 // A single DownloadsPath warning covers any number of files saved outside the
                 // import path.
                 if (filesSaved.Any())
                 {
-                    context.DispatchWarning.Invoke(WarningCode.DownloadsPath, contractId.ToString());
+                    context.DispatchWarning.Invoke(WarningCode.AutoSynchronizationDefaultDownloadsPath, contractId.ToString());
                 }
             }
         }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Alririo.Linq;
 using Quanotra.Banking.Base.Extensions;
 using Quanotra.Banking.Transmission.Login;
 using Quanotra.Banking.Transmission.Communication;
@@ -35,7 +34,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
             var processingResults = results.Select(result => result.Processing).ToArray();
             // Drops trailing results without a session, so the last non-null renewed session wins;
             // null if none has one.
-            var renewedSession = results.SkipLastWhile(result => result.RenewedSession == null).FirstOrDefault()?.RenewedSession;
+            var renewedSession = results.SkipLastWhile(result => result.RenewedSession == null).LastOrDefault()?.RenewedSession;
             
             return new SynchronizationResult(downloadedFiles, ProcessingResult.Merge(processingResults), renewedSession);
         }

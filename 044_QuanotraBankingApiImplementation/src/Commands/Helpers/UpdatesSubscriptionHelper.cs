@@ -9,15 +9,14 @@ using System.Diagnostics.CodeAnalysis;
 using System.Net.Http;
 using Quanotra.Banking.Base.Config;
 using Quanotra.Banking.Storage;
-using Quanotra.Banking.Api.Helpers;
 using Quanotra.Cid;
-using Quanotra.Banking.Api.Implementation.Commands.Scheduling;
 using Quanotra.Banking.Base;
 using Quanotra.Banking.Base.Extensions;
 using Quanotra.Banking.Base.Network;
 using Quanotra.Banking.Engine;
 using Quanotra.Banking.Storage.File;
 using Newtonsoft.Json;
+using Quanotra.Banking.Api.Commands.Internals;
 
 namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
 {

@@ -114,7 +114,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation
             {
                 // A corrupt stored value fails construction rather than silently restarting the
                 // numbering at 0.
-                throw new StorageException("Cannot retrieve piece number counter from settings", StorageException.Errors.InvalidOperation, exception);
+                throw new StorageException("Cannot retrieve piece number counter from settings", StorageException.Errors.DataCorrupted, exception);
             }
         }
     }

@@ -289,10 +289,10 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation
                 case RuleMatcherFieldName.Currency:
                     return matcher.MatchString(currency);
 
-                case RuleMatcherFieldName.Direction:
+                case RuleMatcherFieldName.IsCredit:
                     return matcher.MatchBool(isCredit);
 
-                case RuleMatcherFieldName.DebtorCreditorAccountNumber:
+                case RuleMatcherFieldName.OtherPartyAccount:
                     // The criterion matches if either the canonicalized IBAN or the raw account
                     // number satisfies it. With a negated predicate, a value that fails on one
                     // side can still succeed through the other.
@@ -300,7 +300,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation
                         matcher.MatchString(partyAccount?.Iban, InterfaceProvider.Provide<IFinanceUtilsFactory>().CreateIbanUtils()) ||
                         matcher.MatchString(partyAccount?.Number);
 
-                case RuleMatcherFieldName.DebtorCreditorName:
+                case RuleMatcherFieldName.OtherPartyName:
                     // Name and prettified address are joined with a space. A null name leaves a
                     // leading space, which CanonicalizeForMatch trims before comparing.
                     return matcher.MatchString
@@ -338,16 +338,16 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation
                 case RuleMatcherPredicate.Contains:
                     return !string.IsNullOrEmpty(valueToMatch1) && valueToMatch1.CanonicalizeForMatch().Contains(valueToMatch2.CanonicalizeForMatch());
 
-                case RuleMatcherPredicate.ContainsNot:
+                case RuleMatcherPredicate.DoesNotContain:
                     return !string.IsNullOrEmpty(valueToMatch1) && !valueToMatch1.CanonicalizeForMatch().Contains(valueToMatch2.CanonicalizeForMatch());
 
-                case RuleMatcherPredicate.Equals:
+                case RuleMatcherPredicate.IsEqualTo:
                     return !string.IsNullOrEmpty(valueToMatch1) && valueToMatch1.CanonicalizeForMatch() == valueToMatch2.CanonicalizeForMatch();
 
-                case RuleMatcherPredicate.EqualsNot:
+                case RuleMatcherPredicate.IsDifferentThan:
                     return !string.IsNullOrEmpty(valueToMatch1) && valueToMatch1.CanonicalizeForMatch() != valueToMatch2.CanonicalizeForMatch();
 
-                case RuleMatcherPredicate.RegularExpression:
+                case RuleMatcherPredicate.Matches:
                     // The pattern runs on the raw value and the raw rule text. It does not use the
                     // canonicalized, lowercased forms, so case and diacritics matter here.
                     return !string.IsNullOrEmpty(valueToMatch1) && new Regex(matcher.Value).IsMatch(value);
@@ -371,10 +371,10 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation
 
             switch (matcher.Predicate)
             {
-                case RuleMatcherPredicate.Equals:
+                case RuleMatcherPredicate.IsEqualTo:
                     return value != null && value == valueToMatch;
 
-                case RuleMatcherPredicate.EqualsNot:
+                case RuleMatcherPredicate.IsDifferentThan:
                     return value != null && value != valueToMatch;
 
                 case RuleMatcherPredicate.IsEmpty:
@@ -407,22 +407,22 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation
 
             switch (matcher.Predicate)
             {
-                case RuleMatcherPredicate.Equals:
+                case RuleMatcherPredicate.IsEqualTo:
                     return value != null && value.Value == valueToMatch;
 
-                case RuleMatcherPredicate.EqualsNot:
+                case RuleMatcherPredicate.IsDifferentThan:
                     return value != null && value.Value != valueToMatch;
 
-                case RuleMatcherPredicate.GreaterThan:
+                case RuleMatcherPredicate.IsGreaterThan:
                     return value != null && value > valueToMatch;
 
-                case RuleMatcherPredicate.GreaterThanOrEquals:
+                case RuleMatcherPredicate.IsGreaterOrEqualThan:
                     return value != null && value >= valueToMatch;
 
-                case RuleMatcherPredicate.LessThan:
+                case RuleMatcherPredicate.IsLessThan:
                     return value != null && value < valueToMatch;
 
-                case RuleMatcherPredicate.LessThanOrEquals:
+                case RuleMatcherPredicate.IsLessOrEqualThan:
                     return value != null && value <= valueToMatch;
 
                 case RuleMatcherPredicate.IsEmpty:
@@ -462,12 +462,12 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation
                     //  Assume there's only one leaf concerning direction, just like the user interface
                     //  is supposed to limit the number of direction criteria to 1
                     ITransactionRuleMatcher subMatcherDirection = node.SubMatchers
-                        .Single(_matcher => _matcher.Type == RuleMatcherType.Leaf && (_matcher as ITransactionRuleMatcherLeaf).FieldName == RuleMatcherFieldName.Direction);
+                        .Single(_matcher => _matcher.Type == RuleMatcherType.Leaf && (_matcher as ITransactionRuleMatcherLeaf).FieldName == RuleMatcherFieldName.IsCredit);
 
                     // Only direct children are inspected. A direction leaf nested deeper stays
                     // inside the Or group.
                     List<ITransactionRuleMatcher> otherSubMatchers = node.SubMatchers
-                        .Where(_matcher => _matcher.Type != RuleMatcherType.Leaf || (_matcher as ITransactionRuleMatcherLeaf).FieldName != RuleMatcherFieldName.Direction)
+                        .Where(_matcher => _matcher.Type != RuleMatcherType.Leaf || (_matcher as ITransactionRuleMatcherLeaf).FieldName != RuleMatcherFieldName.IsCredit)
                         .ToList();
 
                     return ruleMatcherFactory.CreateNode(RuleMatcherOperator.And, new List<ITransactionRuleMatcher>

@@ -64,7 +64,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation
     public static IStatementTransactionDetail UpdateAndValidate(this IStatementTransactionDetail detail, ProcessingContext context, string transactionIban, IIbanAccount ibanAccount, IEnumerable<IBvrAccount> bvrAccounts, string startingDate, IEnumerable<IAccountingPlanTemplate> templates, DateTime? bookingDate, DateTime? valueDate, IEnumerable<IBvrNotification> newBvrs)
     {
       // Details with any other status are returned without changes, validation included.
-      if (detail.Status != TransactionStatus.Transaction)
+      if (detail.Status != TransactionStatus.Pending)
       {
         return detail;
       }
@@ -134,14 +134,14 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation
     /// </summary>
     private static IStatementTransaction UpdateMatchingRule(this IStatementTransaction transaction, IUserConfig config, IIbanAccount ibanAccount, IIbanAccountingPlan ibanPlan)
     {
-      return ibanAccount != null && ibanPlan != null && transaction.Type != TransactionType.TransitIssuedCredit && transaction.Type != TransactionType.TransitIssuedDebit && transaction.Type != TransactionType.TransitIssuedSalaryDebit
+      return ibanAccount != null && ibanPlan != null && transaction.Type != TransactionType.IssuedCredit && transaction.Type != TransactionType.IssuedDebit && transaction.Type != TransactionType.IssuedSalaryDebit
         ? transaction.IdentifyMatchingRule(config, ibanPlan)
         : transaction.WithMatchingRule("");
     }
 
     private static IStatementTransactionDetail UpdateMatchingRule(this IStatementTransactionDetail detail, IUserConfig config, IIbanAccount ibanAccount, IIbanAccountingPlan ibanPlan)
     {
-      return ibanAccount != null && ibanPlan != null && detail.Type != TransactionType.TransitIssuedCredit && detail.Type != TransactionType.TransitIssuedDebit && detail.Type != TransactionType.TransitIssuedSalaryDebit
+      return ibanAccount != null && ibanPlan != null && detail.Type != TransactionType.IssuedCredit && detail.Type != TransactionType.IssuedDebit && detail.Type != TransactionType.IssuedSalaryDebit
         ? detail.IdentifyMatchingRule(config, ibanPlan)
         : detail.WithMatchingRule("");
     }
@@ -169,18 +169,18 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation
 
         switch (transaction.Type)
         {
-          case TransactionType.TransitUnknownDebit:
+          case TransactionType.UnknownDebit:
             return transaction
                  .WithAccountingNumbers(plan.TransitUnknownDebits.AccountNumber, plan.Assets.AccountNumber);
 
-          case TransactionType.TransitUnknownCredit:
+          case TransactionType.UnknownCredit:
             return transaction
                  .WithAccountingNumbers(plan.TransitUnknownCredits.AccountNumber, plan.Assets.AccountNumber);
 
-          case TransactionType.TransitIssuedDebit:
+          case TransactionType.IssuedDebit:
             return transaction
                  .WithAccountingNumbers(plan.TransitIssuedDebits.AccountNumber, plan.Assets.AccountNumber);
-          case TransactionType.TransitIssuedSalaryDebit:
+          case TransactionType.IssuedSalaryDebit:
             return transaction
                  .WithAccountingNumbers(plan.TransitIssuedSalaryDebits.AccountNumber, plan.Assets.AccountNumber);
 
@@ -203,7 +203,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation
 
           // Issued credits take their transit account from the BVR plan, not the IBAN plan.
           // Without a BVR account and plan, the transit account is left empty.
-          case TransactionType.TransitIssuedCredit:
+          case TransactionType.IssuedCredit:
             return bvrAccount is not null && bvrPlan is not null
               ? transaction.WithAccountingNumbers(bvrPlan.TransitIssuedCredits.AccountNumber, plan.Assets.AccountNumber)
               : transaction.WithAccountingNumbers("", plan.Assets.AccountNumber);
@@ -234,18 +234,18 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation
 
         switch (detail.Type)
         {
-          case TransactionType.TransitUnknownDebit:
+          case TransactionType.UnknownDebit:
             return detail
                  .WithAccountingNumbers(plan.TransitUnknownDebits.AccountNumber, plan.Assets.AccountNumber);
 
-          case TransactionType.TransitUnknownCredit:
+          case TransactionType.UnknownCredit:
             return detail
                  .WithAccountingNumbers(plan.TransitUnknownCredits.AccountNumber, plan.Assets.AccountNumber);
 
-          case TransactionType.TransitIssuedDebit:
+          case TransactionType.IssuedDebit:
             return detail
                  .WithAccountingNumbers(plan.TransitIssuedDebits.AccountNumber, plan.Assets.AccountNumber);
-          case TransactionType.TransitIssuedSalaryDebit:
+          case TransactionType.IssuedSalaryDebit:
             return detail
                  .WithAccountingNumbers(plan.TransitIssuedSalaryDebits.AccountNumber, plan.Assets.AccountNumber);
 
@@ -266,7 +266,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation
             return detail
                  .WithAccountingNumbers(plan.Cash.AccountNumber, plan.Assets.AccountNumber);
 
-          case TransactionType.TransitIssuedCredit:
+          case TransactionType.IssuedCredit:
             return bvrAccount is not null && bvrPlan is not null
               ? detail.WithAccountingNumbers(bvrPlan.TransitIssuedCredits.AccountNumber, plan.Assets.AccountNumber)
               : detail.WithAccountingNumbers("", plan.Assets.AccountNumber);
@@ -282,7 +282,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation
     /// </summary>
     private static IStatementTransaction UpdateGroupedBvr(this IStatementTransaction transaction, IUserConfig config, IBvrAccount bvrAccount)
     {
-      if (transaction.Type == TransactionType.TransitUnknownCredit || transaction.Type == TransactionType.TransitIssuedCredit)
+      if (transaction.Type == TransactionType.UnknownCredit || transaction.Type == TransactionType.IssuedCredit)
       {
         // At least one BVR hint is needed: a matched BVR account, a BVR number on the entry, or a
         // QR IBAN.
@@ -291,7 +291,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation
           if (transaction.TransactionCodes.IsGroupedBvr(transaction.AdditionalInformation))
           {
             return transaction
-              .WithType(TransactionType.TransitIssuedCredit)
+              .WithType(TransactionType.IssuedCredit)
               .WithBvrNumber(!string.IsNullOrWhiteSpace(transaction.QrIban)
                   ? (!string.IsNullOrWhiteSpace(bvrAccount?.BvrNumber)
                       ? (bvrAccount?.BvrNumber)
@@ -303,7 +303,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation
         }
       }
 
-      return transaction.Type == TransactionType.TransitUnknownCredit || transaction.Type == TransactionType.TransitIssuedCredit
+      return transaction.Type == TransactionType.UnknownCredit || transaction.Type == TransactionType.IssuedCredit
         ? transaction
         : transaction.WithBvrNumber("");
     }
@@ -318,7 +318,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation
         && !string.IsNullOrWhiteSpace(detail.RemittanceInformation?.ReferenceNumber) && bvrAccount is not null)
       {
         return detail
-          .WithType(TransactionType.TransitIssuedCredit)
+          .WithType(TransactionType.IssuedCredit)
           .WithBvrNumber(bvrAccount.BvrNumber);
       }
 
@@ -333,14 +333,14 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation
     {
       if ((ibanAccount?.AccountingOptions?.IgnoreReconciliation).ToValue() == true)
       {
-        return transaction.WithManagement(TransactionManagement.Disabled);
+        return transaction.WithManagement(TransactionManagement.ExcludedIbanIgnored);
       }
 
       // Only a booking date strictly before the starting date is Outdated. A missing booking date
       // is never Outdated.
       if (transaction.BookingDate.HasValue && transaction.BookingDate.Value.CompareTo(startingDate) < 0)
       {
-        return transaction.WithManagement(TransactionManagement.Outdated);
+        return transaction.WithManagement(TransactionManagement.ExcludedStartingDate);
       }
 
       if (ibanPlan != null)
@@ -357,18 +357,18 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation
 
         switch (transaction.Type)
         {
-          case TransactionType.TransitUnknownDebit:
+          case TransactionType.UnknownDebit:
             return transaction
               .WithUpdatedManagement((ibanPlan.TransitUnknownDebits as IDefaultAccountingSettings).Ignore);
 
-          case TransactionType.TransitUnknownCredit:
+          case TransactionType.UnknownCredit:
             return transaction
               .WithUpdatedManagement((ibanPlan.TransitUnknownCredits as IDefaultAccountingSettings).Ignore);
 
-          case TransactionType.TransitIssuedDebit:
+          case TransactionType.IssuedDebit:
             return transaction
               .WithUpdatedManagement((ibanPlan.TransitIssuedDebits as IDefaultAccountingSettings).Ignore);
-          case TransactionType.TransitIssuedSalaryDebit:
+          case TransactionType.IssuedSalaryDebit:
             return transaction
               .WithUpdatedManagement((ibanPlan.TransitIssuedSalaryDebits as IDefaultAccountingSettings).Ignore);
 
@@ -398,7 +398,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation
 
       // Reached for issued credits, which have no case above, and whenever the IBAN plan is
       // missing.
-      if (bvrPlan != null && transaction.Type == TransactionType.TransitIssuedCredit)
+      if (bvrPlan != null && transaction.Type == TransactionType.IssuedCredit)
       {
         return transaction
           .WithUpdatedManagement((bvrPlan.TransitIssuedCredits as IDefaultAccountingSettings).Ignore);
@@ -416,12 +416,12 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation
     {
       if ((ibanAccount?.AccountingOptions?.IgnoreReconciliation).ToValue() == true)
       {
-        return detail.WithManagement(TransactionManagement.Disabled);
+        return detail.WithManagement(TransactionManagement.ExcludedIbanIgnored);
       }
 
       if (bookingDate.HasValue && bookingDate.Value.CompareTo(startingDate) < 0)
       {
-        return detail.WithManagement(TransactionManagement.Outdated);
+        return detail.WithManagement(TransactionManagement.ExcludedStartingDate);
       }
 
       if (ibanPlan != null)
@@ -436,18 +436,18 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation
 
         switch (detail.Type)
         {
-          case TransactionType.TransitUnknownDebit:
+          case TransactionType.UnknownDebit:
             return detail
               .WithUpdatedManagement((ibanPlan.TransitUnknownDebits as IDefaultAccountingSettings).Ignore);
 
-          case TransactionType.TransitUnknownCredit:
+          case TransactionType.UnknownCredit:
             return detail
               .WithUpdatedManagement((ibanPlan.TransitUnknownCredits as IDefaultAccountingSettings).Ignore);
 
-          case TransactionType.TransitIssuedDebit:
+          case TransactionType.IssuedDebit:
             return detail
               .WithUpdatedManagement((ibanPlan.TransitIssuedDebits as IDefaultAccountingSettings).Ignore);
-          case TransactionType.TransitIssuedSalaryDebit:
+          case TransactionType.IssuedSalaryDebit:
             return detail
               .WithUpdatedManagement((ibanPlan.TransitIssuedSalaryDebits as IDefaultAccountingSettings).Ignore);
 
@@ -473,7 +473,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation
         }
       }
 
-      if (bvrPlan != null && detail.Type == TransactionType.TransitIssuedCredit)
+      if (bvrPlan != null && detail.Type == TransactionType.IssuedCredit)
       {
         return detail
           .WithUpdatedManagement((bvrPlan.TransitIssuedCredits as IDefaultAccountingSettings).Ignore);
@@ -534,7 +534,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation
       // Issued debits and credits take their voucher number from the group number; a custom group
       // number overrides the computed one. For example, "D000001234" gives piece number "1234".
       // Other types draw the next counter value only when they have none yet.
-      if (detail.Type == TransactionType.TransitIssuedDebit || detail.Type == TransactionType.TransitIssuedCredit)
+      if (detail.Type == TransactionType.IssuedDebit || detail.Type == TransactionType.IssuedCredit)
       {
         var number = string.IsNullOrWhiteSpace(detail.AccountingInfo?.CustomGroupNumber) ? detail.AccountingInfo?.GroupNumber ?? "" : detail.AccountingInfo?.CustomGroupNumber;
 
@@ -686,18 +686,18 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation
 
       switch (transaction.Type)
       {
-        case TransactionType.TransitUnknownDebit:
+        case TransactionType.UnknownDebit:
           return transaction
             .SynthesizeLabel(config, (ibanPlan?.TransitUnknownDebits as IDefaultAccountingSettings)?.LabelTemplate ?? "");
 
-        case TransactionType.TransitUnknownCredit:
+        case TransactionType.UnknownCredit:
           return transaction
             .SynthesizeLabel(config, (ibanPlan?.TransitUnknownCredits as IDefaultAccountingSettings)?.LabelTemplate ?? "");
 
-        case TransactionType.TransitIssuedDebit:
+        case TransactionType.IssuedDebit:
           return transaction
             .SynthesizeLabel(config, (ibanPlan?.TransitIssuedDebits as IDefaultAccountingSettings)?.LabelTemplate ?? "");
-        case TransactionType.TransitIssuedSalaryDebit:
+        case TransactionType.IssuedSalaryDebit:
           return transaction
             .SynthesizeLabel(config, (ibanPlan?.TransitIssuedSalaryDebits as IDefaultAccountingSettings)?.LabelTemplate ?? "");
 
@@ -721,7 +721,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation
           return transaction
             .SynthesizeLabel(config, (ibanPlan?.Cash as ICashAccountingSettings)?.WithdrawalLabelTemplate ?? "");
 
-        case TransactionType.TransitIssuedCredit:
+        case TransactionType.IssuedCredit:
           return transaction
             .SynthesizeLabel(config, (bvrPlan?.TransitIssuedCredits as IDefaultAccountingSettings)?.LabelTemplate ?? "");
       }
@@ -742,18 +742,18 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation
 
       switch (detail.Type)
       {
-        case TransactionType.TransitUnknownDebit:
+        case TransactionType.UnknownDebit:
           return detail
             .SynthesizeLabel(config, (ibanPlan?.TransitUnknownDebits as IDefaultAccountingSettings)?.LabelTemplate ?? "", bookingDate, valueDate, transactionIban);
 
-        case TransactionType.TransitUnknownCredit:
+        case TransactionType.UnknownCredit:
           return detail
             .SynthesizeLabel(config, (ibanPlan?.TransitUnknownCredits as IDefaultAccountingSettings)?.LabelTemplate ?? "", bookingDate, valueDate, transactionIban);
 
-        case TransactionType.TransitIssuedDebit:
+        case TransactionType.IssuedDebit:
           return detail
             .SynthesizeLabel(config, (ibanPlan?.TransitIssuedDebits as IDefaultAccountingSettings)?.LabelTemplate ?? "", bookingDate, valueDate, transactionIban);
-        case TransactionType.TransitIssuedSalaryDebit:
+        case TransactionType.IssuedSalaryDebit:
           return detail
             .SynthesizeLabel(config, (ibanPlan?.TransitIssuedSalaryDebits as IDefaultAccountingSettings)?.LabelTemplate ?? "", bookingDate, valueDate, transactionIban);
 
@@ -777,7 +777,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation
           return detail
             .SynthesizeLabel(config, (ibanPlan?.Cash as ICashAccountingSettings)?.WithdrawalLabelTemplate ?? "", bookingDate, valueDate, transactionIban);
 
-        case TransactionType.TransitIssuedCredit:
+        case TransactionType.IssuedCredit:
           return detail
             .SynthesizeLabel(config, (bvrPlan?.TransitIssuedCredits as IDefaultAccountingSettings)?.LabelTemplate ?? "", bookingDate, valueDate, transactionIban);
       }
@@ -1034,15 +1034,15 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation
     private static IStatementTransaction WithUpdatedManagement(this IStatementTransaction transaction, bool ignore)
     {
       return ignore
-        ? transaction.WithManagement(TransactionManagement.Ignored)
-        : transaction.WithManagement(TransactionManagement.Managed);
+        ? transaction.WithManagement(TransactionManagement.ExcludedIgnored)
+        : transaction.WithManagement(TransactionManagement.Accounted);
     }
 
     private static IStatementTransactionDetail WithUpdatedManagement(this IStatementTransactionDetail detail, bool ignore)
     {
       return ignore
-        ? detail.WithManagement(TransactionManagement.Ignored)
-        : detail.WithManagement(TransactionManagement.Managed);
+        ? detail.WithManagement(TransactionManagement.ExcludedIgnored)
+        : detail.WithManagement(TransactionManagement.Accounted);
     }
 
     /// <summary>
