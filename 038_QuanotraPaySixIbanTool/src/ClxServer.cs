@@ -8,7 +8,7 @@ namespace Quanotra.Pay.SixIbanTool
     /// Describes one cloud banking server; the client secret is held only in encrypted,
     /// Base64-encoded form.
     /// </summary>
-    public sealed class ClxServer : IClxServer
+    public sealed class ClxServer
     {
         public ClxServer(
             string name,

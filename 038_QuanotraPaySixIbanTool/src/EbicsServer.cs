@@ -11,7 +11,7 @@ namespace Quanotra.Pay.SixIbanTool
     /// Describes one banking file-transfer server; the order types and their configurations are
     /// frozen into immutable collections when it is built.
     /// </summary>
-    public sealed class EbicsServer : IEbicsServer
+    public sealed class EbicsServer
     {
         public EbicsServer(
             string name,

@@ -30,7 +30,7 @@ namespace Quanotra.Pay.SixIbanTool
         /// Builds an entry with no IBAN and no banks; a null format version gives null ISO
         /// information, and an unknown version throws from DefaultIsoInformation.
         /// </summary>
-        public static IbanEntry Empty(int? formatVersion)
+        public static IbanEntry Empty(int? formatVersion = null)
         {
             return new IbanEntry(null, null, null, null, formatVersion?.DefaultIsoInformation());
         }

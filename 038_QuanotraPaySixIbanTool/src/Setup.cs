@@ -19,7 +19,11 @@ namespace Quanotra.Pay.SixIbanTool
             if (Setup.rootPath == null)
             {
                 Setup.rootPath = rootPath;
-                Interop.SetDllDirectory(GetDllsPath());
+                // kernel32 exists on Windows only; elsewhere the kernel stand-in lies beside the assembly.
+                if (OperatingSystem.IsWindows())
+                {
+                    Interop.SetDllDirectory(GetDllsPath());
+                }
             }
         }
 

@@ -20,6 +20,7 @@ using Quanotra.Configuration.Model;
 using Quanotra.Utility.Compression.Model;
 using Quanotra.Utility.Crypto.Model;
 using Quanotra.Utility.Ioc;
+using Quanotra.Utility.IO.Model.FileSystem;
 using Xunit;
 
 namespace Quanotra.Bucket.Agent.Tests
@@ -54,6 +55,7 @@ namespace Quanotra.Bucket.Agent.Tests
             resolver.Services[typeof(IEncryptor)] = encryptor;
             resolver.Services[typeof(IDecryptor)] = new GenericDecryptor(key);
             resolver.Services[typeof(IBucketService)] = service;
+            resolver.Services[typeof(IFileSystem)] = new Quanotra.Utility.IO.Platform.Win32.FileSystem();
             return new BucketAgent(resolver);
         }
 
@@ -108,11 +110,11 @@ namespace Quanotra.Bucket.Agent.Tests
         }
 
         [Fact]
-        public async Task RemoteBucket_UploadsAndDownloadsItemsUnderPrefix()
+        public async Task RemoteBucket_UploadsAndDownloadsItemsAndFilesUnderPrefix()
         {
             var (server, root) = await StartServer();
             await using var _ = server;
-            var agent = Agent(await CreateRemoteBucket(root), new DeflateCompressor(), new ZeroEncryptor());
+            var agent = Agent(await CreateRemoteBucket(root), new DeflateCompressor(), new BouncyEncryptor("secret"));
 
             var first = await agent.UploadMultipleData(new Dictionary<string, byte[]> { ["a"] = new byte[] { 1, 2 }, ["b"] = new byte[0] }, "syn", ct);
             await agent.UploadMultipleData(new Dictionary<string, byte[]> { ["c"] = new byte[] { 3 } }, "oth", ct);
@@ -126,6 +128,36 @@ namespace Quanotra.Bucket.Agent.Tests
             Assert.Equal(new[] { "a:9" }, Describe(newer.Data));
 
             Assert.Throws<Exception>(() => agent.UploadMultipleData(new Dictionary<string, byte[]>(), "sync", ct).GetAwaiter().GetResult());
+
+            var folder = await UploadAndDownloadFile(agent, "fld-report.txt");
+            await Assert.ThrowsAsync<RequestException>(() => agent.DownloadFile("fld-missing.txt", Path.Combine(folder, "missing.txt"), ct));
+        }
+
+        /// <summary>
+        /// Uploads a dated, read-only file under the "fil" prefix, then fetches it alone and with its
+        /// prefix: both copies carry its content, date and attribute. Returns the file's folder.
+        /// </summary>
+        static async Task<string> UploadAndDownloadFile(BucketAgent agent, string listedName)
+        {
+            var folder = Directory.CreateTempSubdirectory().FullName;
+            var source = Path.Combine(folder, "report.txt");
+            File.WriteAllText(source, "report " + new string('y', 40000));
+            var written = new DateTime(2020, 5, 4, 3, 2, 1, DateTimeKind.Utc);
+            File.SetLastWriteTimeUtc(source, written);
+            File.SetAttributes(source, FileAttributes.ReadOnly);
+
+            await agent.UploadMultipleFiles(new Dictionary<string, string> { ["fld-report.txt"] = source }, "fil", ct);
+            var copy = Path.Combine(folder, "copy", "report.txt");
+            await agent.DownloadFile("fld-report.txt", copy, ct);
+            var listed = Assert.Single((await agent.DownloadMultipleFiles(ct, "fil", 0, -1, -1)).Files);
+            Assert.Equal(listedName, listed.Key.itemName);
+            foreach (var path in new[] { copy, listed.Value })
+            {
+                Assert.Equal(File.ReadAllText(source), File.ReadAllText(path));
+                Assert.Equal(written, File.GetLastWriteTimeUtc(path));
+                Assert.True(File.GetAttributes(path).HasFlag(FileAttributes.ReadOnly));
+            }
+            return folder;
         }
 
         static string[] Describe(Dictionary<ItemNameDecomposed, byte[]> data)
@@ -140,7 +172,7 @@ namespace Quanotra.Bucket.Agent.Tests
         }
 
         [Fact]
-        public async Task LocalBucket_UploadsAndDownloadsSettings()
+        public async Task LocalBucket_UploadsAndDownloadsSettingsAndFiles()
         {
             var created = await new LocalBucketStoreService(new Uri("http://localhost:4321/"), null, new Configuration())
                 .CreateBucket(new BucketDescription(null, "local", "", "", BucketStatus.Enabled, 0), ct).GetResult(ct);
@@ -149,6 +181,9 @@ namespace Quanotra.Bucket.Agent.Tests
             // A missing settings item is an empty file, any other missing item an error.
             Assert.Equal(ResultCode.EmptyFile, (await agent.DownloadData("settings", ct)).ResultCode);
             await Assert.ThrowsAsync<RequestException>(() => agent.DownloadData("abc-missing", ct));
+
+            // Files are listed under their name past the prefix.
+            await UploadAndDownloadFile(agent, "report.txt");
 
             await agent.UploadData("abc-data", Encoding.UTF8.GetBytes("first, longer content"), 0, ct);
             await agent.UploadData("abc-data", Encoding.UTF8.GetBytes("second"), 0, ct);

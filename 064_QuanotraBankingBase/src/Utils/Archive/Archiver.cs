@@ -45,9 +45,14 @@ namespace Quanotra.Banking.Base.Utils.Archive
         /// </summary>
         public void Archive(string folder, string archivePath)
         {
+            using var outStream = File.Create(archivePath);
+            Archive(folder, outStream);
+        }
+
+        public void Archive(string folder, Stream outStream)
+        {
             var fileNames = Directory.GetFiles(folder, "*", SearchOption.AllDirectories)
                 .Select(path => Path.GetRelativePath(folder, path).Replace('\\', '/'));
-            using var outStream = File.Create(archivePath);
             Archive(fileNames, name => File.OpenRead(Path.Combine(folder, name)), outStream);
         }
 

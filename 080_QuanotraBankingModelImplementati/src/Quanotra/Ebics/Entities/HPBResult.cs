@@ -6,7 +6,7 @@ namespace Quanotra.Ebics.Entities
     /// Pairs the fetched bank keys with the key store they came with. Both are kept as given, even
     /// if null.
     /// </summary>
-    internal class HPBResult : IHPBResult
+    public class HPBResult : IHPBResult
     {
         public HPBResult(IBankKeys bankKeys, IKeyStore keyStore)
         {
