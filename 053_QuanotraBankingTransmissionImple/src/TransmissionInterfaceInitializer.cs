@@ -34,6 +34,8 @@ namespace Quanotra.Banking.Transmission.Implementation
 
 			InterfaceProvider.Register<IEFinanceSigner> (() => new EFinanceSigner ());
 			InterfaceProvider.Register<IEFinanceTransmitter> (() => new EFinanceTransmitter ());
+			InterfaceProvider.Register<IPostFinanceSigner> (() => new PostFinanceSigner ());
+			InterfaceProvider.Register<IPostFinanceTransmitter> (() => new PostFinanceTransmitter ());
 
 			// The three login flows (passcode challenge, app push, mobile signature) each have
 			// their own factory registered here.

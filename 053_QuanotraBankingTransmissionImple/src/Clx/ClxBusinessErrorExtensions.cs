@@ -27,7 +27,7 @@ namespace Quanotra.Banking.Transmission.Implementation.Clx
                                     businessError.developerMessage,
                                     businessError.code,
                                     businessError.status.HasValue ? businessError.status.Value.ToString(CultureInfo.InvariantCulture) : ""),
-                    ClxException.Errors.ErrorJSON,
+                    ClxException.Errors.UnknownBusinessError,
                     null);
         }
 

@@ -20,7 +20,7 @@ internal class ClxLoginSession
         string tenantId,
         IClxServerUrls urls,
         IClxApiVersions apiVersions)
-         : base(ContractType.ClxApi)
+         : base(ContractType.Clx)
     {
         AccessToken = accessToken;
         RefreshToken = refreshToken;

@@ -21,7 +21,7 @@ internal class ClxSessionListener
     private string? code = null;
 
     public ClxSessionListener(ClxLoginListener listener)
-        : base(ContractType.ClxApi)
+        : base(ContractType.Clx)
     {
         Listener = listener;
         // Started without awaiting so construction returns at once; callers poll GetCode instead.

@@ -49,17 +49,10 @@ namespace Quanotra.Banking.Transmission.Implementation.Clx
             string? softwareVersion
         )
         {
-            // Unknown and Invalid service types are refused before any request or secret
-            // conversion happens.
-            if (serviceType == ServiceType.Unknown || serviceType == ServiceType.Invalid)
+            // An upload service type is refused before any request or secret conversion happens.
+            if (serviceType == ServiceType.UploadPaymentOrders)
             {
                 throw new UnauthorizedOperationException("Unauthorized download", null);
-            }
-            else if (serviceType == ServiceType.Manual)
-            {
-                // Manual mode performs no transfer and returns the session untouched beside a null
-                // packet.
-                return new List<Tuple<ITransmissionPacket, ILoginSession?>> { new Tuple<ITransmissionPacket, ILoginSession?>(null, session) };
             }
 
             // Requests are signed with the private form of the secret, never the public string
@@ -78,7 +71,7 @@ namespace Quanotra.Banking.Transmission.Implementation.Clx
 
             // Step 0100: If the user wants pain files, we recover them, if not, we recover camt files.
 
-            if (serviceType == ServiceType.Pain001File)
+            if (serviceType == ServiceType.DownloadStatusReports)
             {
                 // Status reports are looked up by IBAN because report references are stored per
                 // IBAN, not per account id.
@@ -100,13 +93,9 @@ namespace Quanotra.Banking.Transmission.Implementation.Clx
             string? softwareVersion,
             params string[] ibans)
         {
-            if (serviceType == ServiceType.Unknown || serviceType == ServiceType.Invalid)
+            if (serviceType == ServiceType.UploadPaymentOrders)
             {
                 throw new UnauthorizedOperationException("Unauthorized download", null);
-            }
-            else if (serviceType == ServiceType.Manual)
-            {
-                return new List<Tuple<ITransmissionPacket, ILoginSession?>> { new Tuple<ITransmissionPacket, ILoginSession?>(null, session) };
             }
 
             var clientSecret = publicClientSecret.ToPrivate();
@@ -123,7 +112,7 @@ namespace Quanotra.Banking.Transmission.Implementation.Clx
 
             // Step 0100: If the user wants pain files, we recover them, if not, we recover camt files.
 
-            if (serviceType == ServiceType.Pain001File)
+            if (serviceType == ServiceType.DownloadStatusReports)
             {
                 // IBANs the user asked for that are not among the bank's accounts are silently
                 // dropped. Duplicates in the request have no effect, since filtering runs over the
@@ -498,7 +487,7 @@ namespace Quanotra.Banking.Transmission.Implementation.Clx
                         var progression = ((i + 1) / (double)reportIds.Count());
                         // The file name keeps at most 16 characters of the reference, after the
                         // "__ID__" marker has been removed.
-                        packets.Add(new Tuple<IClxReportId, ClxTransmissionPacket>(reportId, new ClxTransmissionPacket(fileFactory.Create("PAIN002_" + iban + "_" + string.Join("", reportId.ReportId.Replace("__ID__", "").Take(16)) + "." + ServiceType.Pain001File.GetFileExtension(), json.report.FromBase64()), iban, null, null, reportId, i == reportIds.Count() - 1 ? 1.0 : progression)));
+                        packets.Add(new Tuple<IClxReportId, ClxTransmissionPacket>(reportId, new ClxTransmissionPacket(fileFactory.Create("PAIN002_" + iban + "_" + string.Join("", reportId.ReportId.Replace("__ID__", "").Take(16)) + "." + ServiceType.DownloadStatusReports.GetFileExtension(), json.report.FromBase64()), iban, null, null, reportId, i == reportIds.Count() - 1 ? 1.0 : progression)));
                     }
                 }
                 else
@@ -566,8 +555,8 @@ namespace Quanotra.Banking.Transmission.Implementation.Clx
         {
             // Step 0010: Invoke proper camt file command
 
-            if (serviceType == ServiceType.ReportCamtFile
-                   || serviceType == ServiceType.StatementCamtFile)
+            if (serviceType == ServiceType.DownloadNotifications
+                   || serviceType == ServiceType.DownloadStatements)
             {
                 return AccountIdTransactionsRoute(tenantId, accountId);
             }

@@ -32,7 +32,7 @@ namespace Quanotra.Banking.Transmission.Implementation.Ebics
             }
             else if (ex is HttpRequestException)
             {
-                throw new TransmissionException("No internet connection", TransmissionException.Errors.NetworkUnreachable, ex);
+                throw new TransmissionException("No internet connection", TransmissionException.Errors.MissingConnection, ex);
             }
             else if (ex is TaskCanceledException)
             {
@@ -53,11 +53,11 @@ namespace Quanotra.Banking.Transmission.Implementation.Ebics
             {
                 if (ex.IsWrongHttpCode("Forbidden"))
                 {
-                    throw new EbicsOperationException("IP address is unauthorized", EbicsOperationException.Errors.IPBlocked);
+                    throw new EbicsOperationException("IP address is unauthorized", EbicsOperationException.Errors.UnauthorizedIPAddress);
                 }
                 if (ex.IsWrongHttpCode("ServiceUnavailable"))
                 {
-                    throw new EbicsOperationException("The server is currently unavailable, please try again later", EbicsOperationException.Errors.Unavailable);
+                    throw new EbicsOperationException("The server is currently unavailable, please try again later", EbicsOperationException.Errors.ServerCurrentlyUnavailable);
                 }
                 if (ex.InnerException != null)
                 {
@@ -74,13 +74,13 @@ namespace Quanotra.Banking.Transmission.Implementation.Ebics
                     throw new EbicsOperationException("The server encountered an internal error", EbicsOperationException.Errors.InternalServerError);
                 case "091002":
                 case "091004":
-                    throw new EbicsOperationException("Invalid user or user state", EbicsOperationException.Errors.InvalidUser);
+                    throw new EbicsOperationException("Invalid user or user state", EbicsOperationException.Errors.InvalidUserOrState);
                 case "091003":
                     throw new EbicsOperationException("Unknown user", EbicsOperationException.Errors.UnknownUser);
                 case "091103":
-                    throw new EbicsOperationException("The server and client clocks do not match", EbicsOperationException.Errors.ClockNotMatch);
+                    throw new EbicsOperationException("The server and client clocks do not match", EbicsOperationException.Errors.ClientServerClockMissmatch);
                 case "091116":
-                    throw new EbicsOperationException("The server is currently busy, please try again later", EbicsOperationException.Errors.TooBusy);
+                    throw new EbicsOperationException("The server is currently busy, please try again later", EbicsOperationException.Errors.ServerCurrentlyBusy);
                 case "091120":
                     throw new EbicsOperationException("Unknown partner", EbicsOperationException.Errors.UnknownPartner);
                 case "090003":
@@ -96,7 +96,7 @@ namespace Quanotra.Banking.Transmission.Implementation.Ebics
                 default:
                     string message = string.Format(CultureInfo.InvariantCulture, "Received Ebics error code {0} ({1})", ex.ReturnCode.SymbolicName, ex.ReturnCode.Code);
                     InterfaceProvider.Provide<ILogger>().WriteLine(config, "Tranmission::EbicsErrors - {0}", message);
-                    throw new EbicsOperationException(message, EbicsOperationException.Errors.Unknown, ex);
+                    throw new EbicsOperationException(message, EbicsOperationException.Errors.InvalidCode, ex);
             }
         }
 

@@ -10,7 +10,7 @@ using Quanotra.Ebics;
 using Quanotra.Ebics.Certificates;
 using Quanotra.Ebics.Core;
 using Quanotra.Ebics.Interfaces;
-using Quanotra.Ebics.V25.Wrappers;
+using Quanotra.Ebics.Wrappers;
 
 namespace Quanotra.Banking.Transmission.Implementation.Ebics
 {
@@ -29,17 +29,15 @@ namespace Quanotra.Banking.Transmission.Implementation.Ebics
 			// files of that type can be named.
 			switch (ebicsOrderType)
 			{
-				case EbicsOrderType.BTD: 
-				case EbicsOrderType.BTC:
-				case EbicsOrderType.C53:
-				case EbicsOrderType.C54:
-				case EbicsOrderType.Z53:
-				case EbicsOrderType.Z54:
-				case EbicsOrderType.STA:
+				case EbicsOrderType.Camt052_AccountReport:
+				case EbicsOrderType.Camt053_Statement:
+				case EbicsOrderType.Camt054_Notification:
+				case EbicsOrderType.Pain002_StatusReport:
+				case EbicsOrderType.Archive_AllPaymentResults:
 					return ".xml";
-				case EbicsOrderType.CCT: return ".v11";
-				case EbicsOrderType.CH3: return ".pdf";
-				case EbicsOrderType.HPB: return ".txt";
+				case EbicsOrderType.V11_Bvr: return ".v11";
+				case EbicsOrderType.PDF_EDocument: return ".pdf";
+				case EbicsOrderType.Dta_CreditTransfer: return ".txt";
 				default:
 					throw new ArgumentException(string.Format("Unsupported ebics order type {0}", ebicsOrderType), nameof(ebicsOrderType));
 			}
@@ -93,7 +91,7 @@ namespace Quanotra.Banking.Transmission.Implementation.Ebics
 
 			return new Quanotra.Ebics.V24.Wrappers.EbicsClientWrapper(
 				new Product(config.SoftwareName, locale),
-				traceEbicsCommunication ? EbicsTracing.Activate : EbicsTracing.Deactivate);
+				traceEbicsCommunication ? EbicsTracing.On : EbicsTracing.Off);
 		}
 
 		public static EbicsClientWrapper CreateEbicsClientV2_5(this IUserConfig config)
@@ -102,7 +100,7 @@ namespace Quanotra.Banking.Transmission.Implementation.Ebics
 
 			return new EbicsClientWrapper(
 				new Product(config.SoftwareName, locale),
-				traceEbicsCommunication ? EbicsTracing.Activate : EbicsTracing.Deactivate);
+				traceEbicsCommunication ? EbicsTracing.On : EbicsTracing.Off);
 		}
 
 		private static (string locale, bool traceEbicsCommunication) GetEbicsClientStandardParams(this IUserConfig config)
@@ -156,7 +154,7 @@ namespace Quanotra.Banking.Transmission.Implementation.Ebics
 			// mean the subscriber is not activated.
 			if (checkActivation && xsession.BankKeys == null)
 			{
-				throw new EbicsOperationException("User has not been activated", EbicsOperationException.Errors.SubscriberNotActivated, null);
+				throw new EbicsOperationException("User has not been activated", EbicsOperationException.Errors.UserNotActivated, null);
 			}
 		}
 

@@ -1,7 +1,6 @@
 using Quanotra.Banking.Base;
 using Quanotra.Banking.Base.Config;
 using Quanotra.Banking.Base.Extensions;
-using Quanotra.Banking.Base.IO;
 using Quanotra.Banking.Base.Json;
 using Quanotra.Banking.Model.Account;
 using Quanotra.Banking.Model.Ebics;
@@ -14,7 +13,6 @@ using Quanotra.Banking.Transmission.Login;
 using Quanotra.Ebics;
 using Quanotra.Ebics.Certificates;
 using Quanotra.Ebics.Core;
-using Quanotra.Ebics.FileTransfer;
 using Quanotra.Ebics.Interfaces;
 using System;
 using System.Collections.Generic;
@@ -33,7 +31,7 @@ namespace Quanotra.Banking.Transmission.Implementation.Ebics
 		public IEbicsBank CreateBank(IUserConfig config, string hostId, string url, string name, bool useCertificate, string ebicsVersion)
 		{
 			//Get bank information depending on the manually set version
-			IBank bank = null;
+			Quanotra.Ebics.Interfaces.IBank bank = null;
 			// The version resolved here is only used to pick the client. The returned bank record
 			// does not carry it, so the same override must still be in effect when the session is
 			// created.
@@ -141,7 +139,7 @@ namespace Quanotra.Banking.Transmission.Implementation.Ebics
 					keyStore = config.CreateEbicsClientV2_4().GenerateKeyStore(xsession.ToEbicsCoreSession(config));
 					break;
 				case EbicsVersion.V2_5:
-					keyStore = config.CreateEbicsClientV2_5().GenerateKeyStore(xsession.ToEbicsCoreSession(config));
+					keyStore = config.CreateEbicsClientV2_5().GenerateKeyStore((EbicsCoreSession)xsession.ToEbicsCoreSession(config));
 					break;
 				case EbicsVersion.V3_0:
 					throw new NotImplementedException("Ebics 3.0 is not yet implemented. It will be in Banking v7.0");
@@ -177,12 +175,12 @@ namespace Quanotra.Banking.Transmission.Implementation.Ebics
 				case EbicsVersion.V2_4:
 					letters = config.CreateEbicsClientV2_4().GenerateInitializationLetters(
 						(session as EbicsLoginSession).ToEbicsCoreSession(config), 
-						Quanotra.Ebics.Core.Letters.LetterType.Md5Digest);
+						Quanotra.Ebics.Core.Letters.LetterType.Json);
 					break;
 				case EbicsVersion.V2_5:
 					letters = config.CreateEbicsClientV2_5().GenerateInitializationLetters(
-						(session as EbicsLoginSession).ToEbicsCoreSession(config), 
-						Quanotra.Ebics.Core.Letters.LetterType.Md5Digest);
+						(EbicsCoreSession)(session as EbicsLoginSession).ToEbicsCoreSession(config), 
+						Quanotra.Ebics.Core.Letters.LetterType.Json);
 					break;
 				case EbicsVersion.V3_0:
 					throw new NotImplementedException("Ebics 3.0 is not yet implemented. It will be in Banking v7.0");
@@ -220,7 +218,7 @@ namespace Quanotra.Banking.Transmission.Implementation.Ebics
 		{
 			if (keyStore == null)
 			{
-				throw new EbicsOperationException("Missing keystore", EbicsOperationException.Errors.ClientKeys, null);
+				throw new EbicsOperationException("Missing keystore", EbicsOperationException.Errors.MissingKeyStore, null);
 			}
 
 			// The password check uses the same version resolution as the session, so a configured
@@ -259,7 +257,7 @@ namespace Quanotra.Banking.Transmission.Implementation.Ebics
 							config.CreateEbicsClientV2_4().SendINIRequest((session as EbicsLoginSession).ToEbicsCoreSession(config));
 							break;
 						case EbicsVersion.V2_5:
-							config.CreateEbicsClientV2_5().SendINIRequest((session as EbicsLoginSession).ToEbicsCoreSession(config));
+							config.CreateEbicsClientV2_5().SendINIRequest((EbicsCoreSession)(session as EbicsLoginSession).ToEbicsCoreSession(config));
 							break;
 						case EbicsVersion.V3_0:
 							throw new NotImplementedException("Ebics 3.0 is not yet implemented. It will be in Banking v7.0");
@@ -291,7 +289,7 @@ namespace Quanotra.Banking.Transmission.Implementation.Ebics
 							config.CreateEbicsClientV2_4().SendHIARequest((session as EbicsLoginSession).ToEbicsCoreSession(config));
 							break;
 						case EbicsVersion.V2_5:
-							config.CreateEbicsClientV2_5().SendHIARequest((session as EbicsLoginSession).ToEbicsCoreSession(config));
+							config.CreateEbicsClientV2_5().SendHIARequest((EbicsCoreSession)(session as EbicsLoginSession).ToEbicsCoreSession(config));
 							break;
 						case EbicsVersion.V3_0:
 							throw new NotImplementedException("Ebics 3.0 is not yet implemented. It will be in Banking v7.0");
@@ -325,7 +323,7 @@ namespace Quanotra.Banking.Transmission.Implementation.Ebics
 							hpbresult = config.CreateEbicsClientV2_4().SendHPBRequest((session as EbicsLoginSession).ToEbicsCoreSession(config));
 							break;
 						case EbicsVersion.V2_5:
-							hpbresult = config.CreateEbicsClientV2_5().SendHPBRequest((session as EbicsLoginSession).ToEbicsCoreSession(config));
+							hpbresult = config.CreateEbicsClientV2_5().SendHPBRequest((EbicsCoreSession)(session as EbicsLoginSession).ToEbicsCoreSession(config));
 							break;
 						case EbicsVersion.V3_0:
 							throw new NotImplementedException("Ebics 3.0 is not yet implemented. It will be in Banking v7.0");
@@ -397,7 +395,7 @@ namespace Quanotra.Banking.Transmission.Implementation.Ebics
 							config.CreateEbicsClientV2_4().RevokeSubscriber((session as EbicsLoginSession).ToEbicsCoreSession(config));
 							break;
 						case EbicsVersion.V2_5:
-							config.CreateEbicsClientV2_5().RevokeSubscriber((session as EbicsLoginSession).ToEbicsCoreSession(config));
+							config.CreateEbicsClientV2_5().RevokeSubscriber((EbicsCoreSession)(session as EbicsLoginSession).ToEbicsCoreSession(config));
 							break;
 						case EbicsVersion.V3_0:
 							throw new NotImplementedException("Ebics 3.0 is not yet implemented. It will be in Banking v7.0");

@@ -60,7 +60,7 @@ namespace Quanotra.Banking.Transmission.Implementation.Ebics
                             break;
 
                         case EbicsVersion.V2_5:
-                            output = EbicsExtensions.CreateEbicsClientV2_5(config).FetchSafe(ebicsSession.ToEbicsCoreSession(config), orderTypeEbics, startDate, endDate, isTest);
+                            output = EbicsExtensions.CreateEbicsClientV2_5(config).FetchSafe((Quanotra.Ebics.Core.EbicsCoreSession)ebicsSession.ToEbicsCoreSession(config), orderTypeEbics, startDate, endDate, isTest);
                             break;
 
                         case EbicsVersion.V3_0:
@@ -68,8 +68,8 @@ namespace Quanotra.Banking.Transmission.Implementation.Ebics
                     }
                     // Item1 is kept with every packet as the raw file, while Item2 is the payload
                     // that is unpacked or stored.
-                    var rawFile = output.Item1;
-                    var payload = output.Item2;
+                    var rawFile = output.Item2; // FetchSafe gives (decompressed content, transaction id)
+                    var payload = output.Item1;
 
                     var archiver = InterfaceProvider.Provide<IArchiverFactory>().Create(ArchiveFormats.Zip);
 
@@ -156,7 +156,7 @@ namespace Quanotra.Banking.Transmission.Implementation.Ebics
                                 break;
 
                             case EbicsVersion.V2_5:
-                                EbicsExtensions.CreateEbicsClientV2_5(config).Ack(ebicsSession.ToEbicsCoreSession(config), ebicsPacket.OrderType, ebicsPacket.TransactionId);
+                                EbicsExtensions.CreateEbicsClientV2_5(config).Ack((Quanotra.Ebics.Core.EbicsCoreSession)ebicsSession.ToEbicsCoreSession(config), ebicsPacket.OrderType, ebicsPacket.TransactionId);
                                 break;
 
                             case EbicsVersion.V3_0:
@@ -207,7 +207,7 @@ namespace Quanotra.Banking.Transmission.Implementation.Ebics
                             break;
 
                         case EbicsVersion.V2_5:
-                            EbicsExtensions.CreateEbicsClientV2_5(config).Send(ebicsSession.ToEbicsCoreSession(config), new Quanotra.Ebics.OrderType(orderType), attribute, file.Content);
+                            EbicsExtensions.CreateEbicsClientV2_5(config).Send((Quanotra.Ebics.Core.EbicsCoreSession)ebicsSession.ToEbicsCoreSession(config), new Quanotra.Ebics.OrderType(orderType), attribute, file.Content);
                             break;
 
                         case EbicsVersion.V3_0:

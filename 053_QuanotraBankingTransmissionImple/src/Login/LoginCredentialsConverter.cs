@@ -1,6 +1,5 @@
 using Quanotra.Banking.Base.Extensions;
 using Quanotra.Banking.Model.Account;
-using Quanotra.Banking.Model.Extensions;
 using Quanotra.Banking.Transmission.Implementation.PostFinance;
 using Quanotra.Banking.Transmission.Login;
 
@@ -31,7 +30,7 @@ namespace Quanotra.Banking.Transmission.Implementation.Login
 			var type       = typeString.ToEnum<ContractType> ();
 
 			// Only PostFinance credentials can be restored. Every other contract type is rejected.
-			if (type == ContractType.PostFinance)
+			if (type == ContractType.PostFinanceEFinance)
 			{
 				return jsonObject.ToObject<EFinanceLoginCredentials> (serializer);
 			}

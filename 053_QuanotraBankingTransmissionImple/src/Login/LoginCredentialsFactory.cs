@@ -35,6 +35,11 @@ namespace Quanotra.Banking.Transmission.Implementation.Login
 			return new EFinanceLoginCredentials(eFinanceNumber, userId, password);
 		}
 
+		public ILoginCredentials CreatePostFinanceCredentials(string financeNumber, string userId, string password)
+		{
+			return new PostFinanceLoginCredentials(financeNumber, userId, password);
+		}
+
 		public ILoginCredentials CreateFromJson(string credentialsJson)
 		{
 			// The converter is registered only for ILoginCredentials, so any nested values use the

@@ -1,6 +1,5 @@
 using Quanotra.Banking.Base.Extensions;
 using Quanotra.Banking.Model.Account;
-using Quanotra.Banking.Model.Extensions;
 using Quanotra.Banking.Transmission.Implementation.Ebics;
 using Quanotra.Banking.Transmission.Implementation.PostFinance;
 using Quanotra.Banking.Transmission.Login;
@@ -30,7 +29,7 @@ namespace Quanotra.Banking.Transmission.Implementation.Login
 
 			switch (type)
 			{
-				case ContractType.PostFinance:
+				case ContractType.PostFinanceEFinance:
 					return jsonObject.ToObject<EFinanceLoginSession>(serializer);
 				
 				// Ebics sessions are handed to their own factory as raw JSON text, which needs a

@@ -9,7 +9,7 @@ namespace Quanotra.Banking.Transmission.Implementation.PostFinance
     /// </summary>
     internal class EFinanceLoginCredentials : LoginCredentials, ILoginCredentials
     {
-        public EFinanceLoginCredentials(string eFinanceNumber, string userId, string password) : base(Model.Account.ContractType.PostFinance)
+        public EFinanceLoginCredentials(string eFinanceNumber, string userId, string password) : base(Model.Account.ContractType.PostFinanceEFinance)
         {
             this.EFinanceNumber = eFinanceNumber;
             this.UserId = userId;

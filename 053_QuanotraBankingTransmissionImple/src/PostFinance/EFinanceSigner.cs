@@ -261,8 +261,8 @@ namespace Quanotra.Banking.Transmission.Implementation.PostFinance
 		private readonly string EFinanceMajorVersion = "11";
 		private readonly string EFinanceMinorVersion = "01";
 
-		private readonly string Login1Url = "https://www.postfinance.ch/ap/ba/ef/fsw/onl_kdl_sess.sw_login_a";
-		private readonly string Login2Url = "https://www.postfinance.ch/ap/ba/ef/fsw/onl_kdl_sess.sw_login_b";
-		private readonly string LogoutUrl = "https://www.postfinance.ch/ap/ba/ef/fsw/onl_kdl_sess.sw_sess_exit";
+		private readonly string Login1Url = EFinanceHost.Root + "/ap/ba/ef/fsw/onl_kdl_sess.sw_login_a";
+		private readonly string Login2Url = EFinanceHost.Root + "/ap/ba/ef/fsw/onl_kdl_sess.sw_login_b";
+		private readonly string LogoutUrl = EFinanceHost.Root + "/ap/ba/ef/fsw/onl_kdl_sess.sw_sess_exit";
 	}
 }

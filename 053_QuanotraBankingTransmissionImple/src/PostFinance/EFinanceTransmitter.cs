@@ -128,7 +128,7 @@ namespace Quanotra.Banking.Transmission.Implementation.PostFinance
 			// every other type keeps all files.
 			return (DataExtractor.Instance.ExtractTextElements(responseAsStr, "DATA", "FILE")
 				.Select(f => ExtractFileDefinition(f))
-				.Where(def => fileType == FileType.AcceptedPayments ? def.Format != "3" : (fileType == FileType.InitiatedPayments ? def.Format == "3" : true))).ToList();
+				.Where(def => fileType == FileType.StatusReport ? def.Format != "3" : true)).ToList();
 		}
 
 		private async Task<byte[]> GetFile(IUserConfig config, EFinanceLoginSession session, FileDefinition fileDef, CancellationToken token)
@@ -166,20 +166,14 @@ namespace Quanotra.Banking.Transmission.Implementation.PostFinance
 		/// </summary>
 		private string ConvertFileType(FileType fileType)
 		{
-            // InitiatedPayments is requested as AcceptedPayments, because the server lists both
-            // together and GetFileDefinitions splits them by format.
-            if (fileType == FileType.InitiatedPayments)
-            {
-				fileType = FileType.AcceptedPayments;
-            }
 			return Convert.ToString((int)fileType, 2).PadLeft(10, '0');
 		}
 
 		private readonly string VendorId = "558";
 		private readonly string Version = "1.0.0";
-		private readonly string GetFilesListUrl = "https://www.postfinance.ch/ap/ba/ef/fsw/onl_kdl_file.sw_file_list_get";
-		private readonly string GetFileUrl = "https://www.postfinance.ch/ap/ba/ef/fsw/appl/download/file";
-		private readonly string UploadFileUrl = "https://www.postfinance.ch/ap/ba/ef/fsw/appl/upload/xmlfile";
-		private readonly string AckFileUrl = "https://www.postfinance.ch/ap/ba/ef/fsw/onl_kdl_file.sw_file_ok";
+		private readonly string GetFilesListUrl = EFinanceHost.Root + "/ap/ba/ef/fsw/onl_kdl_file.sw_file_list_get";
+		private readonly string GetFileUrl = EFinanceHost.Root + "/ap/ba/ef/fsw/appl/download/file";
+		private readonly string UploadFileUrl = EFinanceHost.Root + "/ap/ba/ef/fsw/appl/upload/xmlfile";
+		private readonly string AckFileUrl = EFinanceHost.Root + "/ap/ba/ef/fsw/onl_kdl_file.sw_file_ok";
 	}
 }

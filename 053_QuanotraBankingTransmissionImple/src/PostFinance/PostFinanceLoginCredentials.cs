@@ -10,7 +10,7 @@ namespace Quanotra.Banking.Transmission.Implementation.PostFinance
     internal class PostFinanceLoginCredentials : LoginCredentials
     {
         public PostFinanceLoginCredentials(string financeNumber, string userId, string password)
-          : base(ContractType.Tcp)
+          : base(ContractType.PostFinanceEFinance)
         {
             this.FinanceNumber = financeNumber;
             this.UserId = userId;

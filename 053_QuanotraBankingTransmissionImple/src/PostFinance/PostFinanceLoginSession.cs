@@ -8,7 +8,7 @@ namespace Quanotra.Banking.Transmission.Implementation.PostFinance
     /// </summary>
     internal class PostFinanceLoginSession : LoginSession
     {
-        public PostFinanceLoginSession(string sessionId) : base(ContractType.Tcp)
+        public PostFinanceLoginSession(string sessionId) : base(ContractType.PostFinanceEFinance)
         {
             this.SessionId = sessionId;
         }

@@ -15,9 +15,9 @@ namespace Quanotra.Banking.Transmission.Implementation.PostFinance
     {
         private readonly string VendorId = "YOUR_VENDOR_ID";
         private readonly string Version = "1.0.0";
-        private readonly string Login1Url = "https://www.postfinance.ch/ap/ba/ef/fsw/onl_kdl_sess.sw_login_a";
-        private readonly string Login2Url = "https://www.postfinance.ch/ap/ba/ef/fsw/onl_kdl_sess.sw_login_b";
-        private readonly string LogoutUrl = "https://www.postfinance.ch/ap/ba/ef/fsw/onl_kdl_sess.sw_sess_exit";
+        private readonly string Login1Url = EFinanceHost.Root + "/ap/ba/ef/fsw/onl_kdl_sess.sw_login_a";
+        private readonly string Login2Url = EFinanceHost.Root + "/ap/ba/ef/fsw/onl_kdl_sess.sw_login_b";
+        private readonly string LogoutUrl = EFinanceHost.Root + "/ap/ba/ef/fsw/onl_kdl_sess.sw_sess_exit";
 
         public async Task<IPostFinanceLoginChallenge> LoginPhase1(IUserConfig config, ILoginCredentials credentials, CancellationToken token)
         {
@@ -27,7 +27,7 @@ namespace Quanotra.Banking.Transmission.Implementation.PostFinance
             // NullReferenceException rather than CredentialsException.
             if (string.IsNullOrWhiteSpace(credentialsFull.Password))
             {
-                throw new CredentialsException("Missing password");
+                throw new CredentialsException("Missing password", CredentialsException.Errors.MissingPassword);
             }
 
             var formData = new Dictionary<string, string>();
@@ -96,7 +96,7 @@ namespace Quanotra.Banking.Transmission.Implementation.PostFinance
 
             if (string.IsNullOrWhiteSpace(credentialsFull.Password))
             {
-                throw new CredentialsException("Missing password");
+                throw new CredentialsException("Missing password", CredentialsException.Errors.MissingPassword);
             }
 
             var formData = new Dictionary<string, string>();

@@ -21,10 +21,10 @@ namespace Quanotra.Banking.Transmission.Implementation.PostFinance
     {
         private readonly string VendorId = "YOUR_VENDOR_ID";
         private readonly string Version = "1.0.0";
-        private readonly string GetFilesListUrl = "https://www.postfinance.ch/ap/ba/ef/fsw/onl_kdl_file.sw_file_list_get";
-        private readonly string GetFileUrl = "https://www.postfinance.ch/ap/ba/ef/fsw/appl/download/file";
-        private readonly string UploadFileUrl = "https://www.postfinance.ch/ap/ba/ef/fsw/appl/upload/xmlfile";
-        private readonly string AckFileUrl = "https://www.postfinance.ch/ap/ba/ef/fsw/onl_kdl_file.sw_file_ok";
+        private readonly string GetFilesListUrl = EFinanceHost.Root + "/ap/ba/ef/fsw/onl_kdl_file.sw_file_list_get";
+        private readonly string GetFileUrl = EFinanceHost.Root + "/ap/ba/ef/fsw/appl/download/file";
+        private readonly string UploadFileUrl = EFinanceHost.Root + "/ap/ba/ef/fsw/appl/upload/xmlfile";
+        private readonly string AckFileUrl = EFinanceHost.Root + "/ap/ba/ef/fsw/onl_kdl_file.sw_file_ok";
 
         /// <summary>
         /// Cold observable: each subscription lists the files again and downloads them one by one,

@@ -108,7 +108,7 @@ namespace Quanotra.Banking.Transmission.Implementation.PostFinance
                         }
                         else if (response.StatusCode == HttpStatusCode.NotFound)
                         {
-                            throw new EFinanceException("The service is currently unavailable (http code NotFound)", EFinanceException.Errors.API);
+                            throw new EFinanceException("The service is currently unavailable (http code NotFound)", EFinanceException.Errors.ServiceBlocked);
                         }
                     }
 
@@ -125,13 +125,13 @@ namespace Quanotra.Banking.Transmission.Implementation.PostFinance
                     }
                     else
                     {
-                        throw new EFinanceException("An authentication error occurred while sending the request", EFinanceException.Errors.AuthenticationError, ex);
+                        throw new EFinanceException("An authentication error occurred while sending the request", EFinanceException.Errors.CommunicationError, ex);
                     }
                 }
                 else
                 {
                     // Every other WebException status is reported as no network.
-                    throw new TransmissionException("No internet connection", TransmissionException.Errors.NetworkUnreachable, ex);
+                    throw new TransmissionException("No internet connection", TransmissionException.Errors.MissingConnection, ex);
                 }
             }
             catch (TaskCanceledException ex)

@@ -47,7 +47,7 @@ namespace Quanotra.Banking.Transmission.Implementation.PostFinance
                 catch (Exception ex)
                 {
                     LogResponse(config, response);
-                    throw new EFinanceException(string.Format(CultureInfo.InvariantCulture, "Problem parsing the status code {0}", errNo), EFinanceException.Errors.UnexpectedSchema, ex);
+                    throw new EFinanceException(string.Format(CultureInfo.InvariantCulture, "Problem parsing the status code {0}", errNo), EFinanceException.Errors.InvalidStatusCode, ex);
                 }
 
                 switch (errNoParsed)
@@ -57,27 +57,27 @@ namespace Quanotra.Banking.Transmission.Implementation.PostFinance
                     case ResponseStatuses.Blocked:
                     case ResponseStatuses.TemporaryBlocked:
                         LogResponse(config, response);
-                        throw new EFinanceException("The service is currently blocked", EFinanceException.Errors.API);
+                        throw new EFinanceException("The service is currently blocked", EFinanceException.Errors.ServiceBlocked);
                     case ResponseStatuses.CommunicationError:
                         LogResponse(config, response);
-                        throw new EFinanceException(string.Format(CultureInfo.InvariantCulture, "An error occurred during the request processing: {0}", errMsgParsed), EFinanceException.Errors.AuthenticationError);
+                        throw new EFinanceException(string.Format(CultureInfo.InvariantCulture, "An error occurred during the request processing: {0}", errMsgParsed), EFinanceException.Errors.CommunicationError);
                     // Processing, session and passcode errors are thrown without logging the
                     // reply.
                     case ResponseStatuses.ProcessingError:
-                        throw new EFinanceException(string.Format(CultureInfo.InvariantCulture, "The user in unauthorized to execute the operation: {0}", errMsgParsed), EFinanceException.Errors.Unauthorized);
+                        throw new EFinanceException(string.Format(CultureInfo.InvariantCulture, "The user in unauthorized to execute the operation: {0}", errMsgParsed), EFinanceException.Errors.UnauthorizedUser);
                     case ResponseStatuses.SessionExpired:
                         throw new SessionExpiredException("The session has expired");
                     case ResponseStatuses.IncorrectPasscode:
                         throw new LoginException("The passcode is incorrect");
                     default:
                         LogResponse(config, response);
-                        throw new EFinanceException(string.Format(CultureInfo.InvariantCulture, "The status code {0} is not supported", errNoParsed), EFinanceException.Errors.UnsupportedStatus);
+                        throw new EFinanceException(string.Format(CultureInfo.InvariantCulture, "The status code {0} is not supported", errNoParsed), EFinanceException.Errors.UnsupportedStatusCode);
                 }
             }
             else
             {
                 LogResponse(config, response);
-                throw new EFinanceException("Could not find any status code", EFinanceException.Errors.Generic);
+                throw new EFinanceException("Could not find any status code", EFinanceException.Errors.StatusCodeNotFound);
             }
         }
 
