@@ -3,6 +3,7 @@ using Quanotra.Banking.Base;
 using Quanotra.Banking.Base.Implementation;
 using Quanotra.Banking.Base.Network;
 using Quanotra.Banking.Business.Implementation;
+using Quanotra.Banking.Engine.Implementation;
 using Quanotra.Banking.EventStore.Implementation;
 using Quanotra.Banking.Infrastructure.Implementation;
 using Quanotra.Banking.Model.Implementation;

@@ -8,7 +8,7 @@ using Quanotra.Banking.Shell.Communication.Announce;
 using Quanotra.Banking.Storage;
 using Quanotra.Banking.Storage.File;
 using Quanotra.Banking.Storage.Log;
-using NDesk.Options;
+using Mono.Options;
 using System;
 using System.Diagnostics;
 using System.Globalization;
@@ -76,7 +76,7 @@ namespace Quanotra.Banking.Shell
 
 
         /// <summary>
-        /// NDesk.Options calls each handler as its option is met during Parse, so handlers run in
+        /// Mono.Options calls each handler as its option is met during Parse, so handlers run in
         /// command-line order.
         /// </summary>
         private static void ProcessCommandLineOptions(string[] args)
@@ -469,15 +469,15 @@ namespace Quanotra.Banking.Shell
                     var communication = communicationProtocol.ToEnum<CommunicationProtocol>();
                     var platform = InterfaceProvider.Provide<IPlatform>();
 
-                    // The Messages protocol ends the process on every platform; the first check
+                    // The Messaging protocol ends the process on every platform; the first check
                     // only gives a platform-specific message.
-                    if (communication == CommunicationProtocol.Messages && !platform.IsRunningOnWindows())
+                    if (communication == CommunicationProtocol.Messaging && !platform.IsRunningOnWindows())
                     {
                         Console.WriteLine("Messaging communication protocol is unsupported on {0}", platform.GetPlatform());
                         Environment.Exit(1);
                     }
 
-                    if (communication == CommunicationProtocol.Messages)
+                    if (communication == CommunicationProtocol.Messaging)
                     {
                         Console.WriteLine("Messaging communication protocol is unsupported in v6.0, but will be in v6.1");
                         Environment.Exit(1);

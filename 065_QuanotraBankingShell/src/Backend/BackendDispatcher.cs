@@ -13,7 +13,6 @@ using Quanotra.Banking.Base.Extensions;
 using Quanotra.Banking.Base.Json;
 using Quanotra.Banking.Base.Utils;
 using Quanotra.Banking.Model;
-using Quanotra.Banking.Model.Entity;
 using Quanotra.Banking.Shell.Communication;
 using Quanotra.Banking.Storage.Log;
 

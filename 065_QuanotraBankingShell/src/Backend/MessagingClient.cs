@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using Quanotra.Banking.Base;
 using Quanotra.Banking.Base.Crypto;
 using Quanotra.Banking.Base.Extensions;
-using Quanotra.Banking.Shell.Messaging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 

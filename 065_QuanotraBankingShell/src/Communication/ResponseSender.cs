@@ -23,7 +23,7 @@ namespace Quanotra.Banking.Shell.Communication
 
             switch (protocol)
             {
-                case CommunicationProtocol.Messages:
+                case CommunicationProtocol.Messaging:
                     // With Messages, Sender stays null.
                     Sender = null;
                     break;

@@ -1,0 +1,81 @@
+using System.Reactive.Linq;
+using LiteDB;
+using Quanotra.Banking.Base;
+using Quanotra.Banking.Base.Config;
+using Quanotra.Banking.Base.Implementation;
+using Quanotra.Banking.EventStore.Events;
+using Quanotra.Banking.EventStore.Implementation;
+using Quanotra.Banking.Model.Account.Factories;
+using Quanotra.Banking.Model.Payment.Factories;
+using Quanotra.Banking.Model.Implementation;
+using Quanotra.Banking.Storage.Implementation;
+using Quanotra.Banking.Views;
+using Quanotra.Banking.Views.Implementation;
+using Xunit;
+
+namespace Quanotra.Banking.Views.Implementation.Tests
+{
+    public sealed class ViewsManagerTests : IDisposable
+    {
+        private readonly string DataPath = Directory.CreateTempSubdirectory().FullName;
+        private readonly IViewsManager Views;
+        private readonly IDomainEventFactory Events;
+
+        public ViewsManagerTests()
+        {
+            BaseInterfaceInitializer.Initialize();
+            StorageInterfaceInitializer.Initialize();
+            ModelInterfaceInitializer.Initialize();
+            EventStoreInterfaceInitializer.Initialize();
+            ViewsInterfaceInitializer.Initialize();
+            var config = InterfaceProvider.Provide<IUserConfigFactory>().Create("Acme", dataPath: DataPath);
+            Events = InterfaceProvider.Provide<IDomainEventFactory>();
+            Views = InterfaceProvider.Provide<IViewsManagerFactory>().Create(config);
+            Views.Load(false).Wait();
+        }
+
+        public void Dispose()
+        {
+            Views.Dispose();
+            Directory.Delete(DataPath, true);
+        }
+
+        private void Apply(IDomainEvent evt) => Views.OnEvent("1-0", evt, "test", new Dictionary<string, string>(), true);
+
+        private string[] Rows(string table, string field) =>
+            Views.GetDb().Db.GetCollection(table).FindAll().Select(doc => doc[field].AsString).OrderBy(v => v).ToArray();
+
+        [Fact]
+        public void PendingPaymentFollowsItsAccountTitle()
+        {
+            var id = Guid.NewGuid();
+            var account = InterfaceProvider.Provide<IBankAccountFactory>().CreateIban(id, "Main", null, null, null, null, null, null,
+                "CH9300762011623852957", "CHF", "Acme SA", null, null, null, null, null);
+            var payment = InterfaceProvider.Provide<IAtomicPaymentFactory>().Create("p1", null, "Iban", id, false, null, 10m, "CHF",
+                null, null, null, null, null, null, null, null, null, null, null);
+
+            Apply(Events.IbanAccountCreated(account));
+            Apply(Events.PaymentsCreated(new[] { payment }));
+            Assert.Equal(new[] { "Main" }, Rows("PendingPayments", "Title"));
+
+            Apply(Events.IbanAccountModified(id, "Salaries", null, null, "CHF", null, "Acme SA", null, null, null, null, null, null,
+                null, null, null, null, null, null, null, null, null, null));
+            Assert.Equal(new[] { "Salaries" }, Rows("IbanAccounts", "Title"));
+            Assert.Equal(new[] { "Salaries" }, Rows("PendingPayments", "Title"));
+        }
+
+        [Fact]
+        public void DeletingANamespaceKeepsItsChildrenUnlessAsked()
+        {
+            Apply(Events.ElementsNotificationsAdded("Payments", new[] { "p1" }));
+            Apply(Events.ElementsNotificationsAdded("Payments.Pending", new[] { "p2" }));
+            Apply(Events.ElementsNotificationsAdded("Orders", new[] { "o1" }));
+
+            Apply(Events.NotificationsDeleted(new[] { "Payments" }, false));
+            Assert.Equal(new[] { "o1", "p2" }, Rows("Notifications", "ElementId"));
+
+            Apply(Events.NotificationsDeleted(new[] { "Payments" }, true));
+            Assert.Equal(new[] { "o1" }, Rows("Notifications", "ElementId"));
+        }
+    }
+}
