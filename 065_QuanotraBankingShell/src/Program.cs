@@ -8,7 +8,7 @@ using Quanotra.Banking.Shell.Communication.Announce;
 using Quanotra.Banking.Storage;
 using Quanotra.Banking.Storage.File;
 using Quanotra.Banking.Storage.Log;
-using Mono.Options;
+using NDesk.Options;
 using System;
 using System.Diagnostics;
 using System.Globalization;
@@ -76,7 +76,7 @@ namespace Quanotra.Banking.Shell
 
 
         /// <summary>
-        /// Mono.Options calls each handler as its option is met during Parse, so handlers run in
+        /// NDesk.Options calls each handler as its option is met during Parse, so handlers run in
         /// command-line order.
         /// </summary>
         private static void ProcessCommandLineOptions(string[] args)

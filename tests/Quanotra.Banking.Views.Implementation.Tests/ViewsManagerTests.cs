@@ -71,10 +71,10 @@ namespace Quanotra.Banking.Views.Implementation.Tests
             Apply(Events.ElementsNotificationsAdded("Payments.Pending", new[] { "p2" }));
             Apply(Events.ElementsNotificationsAdded("Orders", new[] { "o1" }));
 
-            Apply(Events.NotificationsDeleted(new[] { "Payments" }, false));
+            Apply(Events.NotificationsDeleted(new[] { "Elements-Payments-p1" }, false));
             Assert.Equal(new[] { "o1", "p2" }, Rows("Notifications", "ElementId"));
 
-            Apply(Events.NotificationsDeleted(new[] { "Payments" }, true));
+            Apply(Events.NotificationsDeleted(new[] { "Elements-Payments" }, true));
             Assert.Equal(new[] { "o1" }, Rows("Notifications", "ElementId"));
         }
     }

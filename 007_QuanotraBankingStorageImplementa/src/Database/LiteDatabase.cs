@@ -46,6 +46,7 @@ namespace Quanotra.Banking.Storage.Implementation.Database
             this.Log("Loading database {0}", this.FilePath);
             this.Db?.Dispose();
             this.Db = new LiteDB.LiteDatabase(new LiteDB.ConnectionString { Filename = this.FilePath, ReadOnly = isReadonly });
+            this.IsReadonly = isReadonly;
         }
 
         /// <summary>
@@ -192,8 +193,14 @@ namespace Quanotra.Banking.Storage.Implementation.Database
                 }
                 this.Log("Restoring database {0} from {1}", this.FilePath, source);
                 var copy = Path.GetTempFileName();
+                // A database kept read-only for lookups is written in the write mode, then returned to it.
+                var wasReadonly = this.IsReadonly;
                 try
                 {
+                    if (wasReadonly)
+                    {
+                        this.Load(false, false);
+                    }
                     File.Copy(source, copy, true);
                     using var saved = new LiteDB.LiteDatabase(new LiteDB.ConnectionString { Filename = copy, ReadOnly = true });
                     this.DropAll(name => true);
@@ -213,6 +220,10 @@ namespace Quanotra.Banking.Storage.Implementation.Database
                 finally
                 {
                     File.Delete(copy);
+                    if (wasReadonly)
+                    {
+                        this.Load(false, true);
+                    }
                 }
             });
         }
@@ -292,5 +303,6 @@ namespace Quanotra.Banking.Storage.Implementation.Database
         private readonly string FilePath;
         private readonly bool LogOperations;
         private bool ShrinkRequested;
+        private bool IsReadonly;
     }
 }

@@ -704,7 +704,7 @@ namespace Quanotra.Banking.Storage.Database
                 .ToDictionary(
                     key => key.ToString(),
                     key => generalDict[key].ToBsonValue());
-            return new LiteDB.BsonValue(elements);
+            return new LiteDB.BsonDocument(elements);
         }
 
         /// <summary>

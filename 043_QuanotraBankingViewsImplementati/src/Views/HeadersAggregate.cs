@@ -233,7 +233,7 @@ namespace Quanotra.Banking.Views.Implementation.Views
             if (!existing.AreEqualTo(headers))
             {
                 this.Table("Headers")
-                    .Update(r.Update("Headers", new BsonValue(headers)));
+                    .Update(r.Update("Headers", new BsonArray(headers)));
                 Context.ChangeFeeds.Feed(table);
             }
         }

@@ -51,7 +51,7 @@ namespace Quanotra.Banking.Views.Implementation.Views
                         {
                             ["_id"] = added.Namespace + "/" + elementId,
                             ["Identification"] = added.Namespace + "/" + elementId,
-                            ["Namespace"] = added.Namespace,
+                            ["Namespace"] = $"Elements-{added.Namespace}-{elementId}",
                             ["ElementId"] = elementId,
                         });
                     }
@@ -60,11 +60,12 @@ namespace Quanotra.Banking.Views.Implementation.Views
 
                 case "NotificationsDeleted":
                     var deleted = evt as INotificationsDeleted;
-                    foreach (var ns in deleted.Namespaces ?? Array.Empty<string>())
+                    // The same namespace pattern as NotificationEngine.DeleteNotifications.
+                    var namespaces = string.Join(")|(", deleted.Namespaces ?? Array.Empty<string>());
+                    var pattern = new System.Text.RegularExpressions.Regex(deleted.ChildrenDeleted ? "^(" + namespaces + ")" : "^(" + namespaces + ")$");
+                    foreach (var notification in this.Table("Notifications").FindAll().Where(doc => pattern.IsMatch(doc["Namespace"].AsString)).ToList())
                     {
-                        this.Table("Notifications").DeleteMany(deleted.ChildrenDeleted
-                            ? Query.Or(Query.EQ("Namespace", ns), Query.StartsWith("Namespace", ns + "."))
-                            : Query.EQ("Namespace", ns));
+                        this.Table("Notifications").Delete(notification["_id"]);
                     }
                     this.Context.ChangeFeeds.Feed("Notifications");
                     break;

@@ -299,7 +299,7 @@ internal class OrdersAggregate : Aggregate
                 Title = info.Title,
                 Title_lower = info.Title.ToLower(),
                 Text = info.Text,
-                Text_lower = info.Text.ToLower(),
+                Text_lower = info.Text?.ToLower(),
                 Dates = new
                 {
                     CreationDate = info.Dates?.CreationDate?.Print(),
@@ -409,7 +409,7 @@ internal class OrdersAggregate : Aggregate
                         .ToList();
 
                     return doc.Update("Payments", bsonPayments)
-                        .Update("DynamicHeaders", new BsonValue(headers));
+                        .Update("DynamicHeaders", new BsonArray(headers));
                 }
             );
 
@@ -453,7 +453,7 @@ internal class OrdersAggregate : Aggregate
                         .ToList();
 
                     return doc.Update("Payments", bsonPayments)
-                        .Update("DynamicHeaders", new BsonValue(headers));
+                        .Update("DynamicHeaders", new BsonArray(headers));
                 }
             );
 
@@ -489,7 +489,7 @@ internal class OrdersAggregate : Aggregate
 
                     return doc.Update(
                         "Payments",
-                        new BsonValue(
+                        new BsonArray(
                             bsonPayments
                                 .Select(
                                     payment =>
@@ -545,7 +545,7 @@ internal class OrdersAggregate : Aggregate
 
                     return doc.Update(
                         "Payments",
-                        new BsonValue(
+                        new BsonArray(
                             bsonPayments
                                 .Select(
                                     payment =>
@@ -606,7 +606,7 @@ internal class OrdersAggregate : Aggregate
                     var bsonPayments = doc["Payments"].AsArray;
                     return doc.Update(
                         "Groups",
-                        new BsonValue(bsonGroups.Select(group =>
+                        new BsonArray(bsonGroups.Select(group =>
                         {
                             // The "All" group takes every payment, and each other group takes the
                             // payments whose Status text equals its Name. That is why InsertOrder
@@ -703,7 +703,7 @@ internal class OrdersAggregate : Aggregate
                     Title = title,
                     Title_lower = title.ToLower(),
                     Text = description,
-                    Text_lower = description.ToLower(),
+                    Text_lower = description?.ToLower(),
                     IbanAccountId = ibanAccountId.ToString(),
                     Dates = new
                     {

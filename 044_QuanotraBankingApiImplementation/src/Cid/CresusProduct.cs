@@ -1,5 +1,9 @@
-// Stand-in for the installed-products registry written by the desktop products' Windows installer: none is installed here, so no licence is ever found.
+// Stand-in for the installed-products registry written by the desktop products' Windows installer: read from the setting "InstalledProducts", empty by default.
+using System;
 using System.Collections.Generic;
+using System.Linq;
+using Quanotra.Banking.Base;
+using Quanotra.Banking.Storage;
 
 namespace Quanotra.Cid
 {
@@ -20,11 +24,18 @@ namespace Quanotra.Cid
 
         /// <summary>
         /// The products registered by their installer. The installer's registry does not exist on
-        /// this platform, so the list is empty and the subscription check reports a missing licence.
+        /// this platform: the setting "InstalledProducts" ("Kind=LicenseId;...") holds what it
+        /// would; without it the list is empty and the subscription check reports a missing licence.
         /// </summary>
         public static IReadOnlyList<CresusProduct> GetInstalledProducts()
         {
-            return new CresusProduct[0];
+            var registry = InterfaceProvider.Provide<IConfiguration>().GetString("InstalledProducts") ?? "";
+
+            return registry
+                .Split(';', StringSplitOptions.RemoveEmptyEntries)
+                .Select(entry => entry.Split('='))
+                .Select(pair => new CresusProduct(Enum.Parse<CresusProductKind>(pair[0].Trim()), pair[1].Trim()))
+                .ToList();
         }
     }
 }

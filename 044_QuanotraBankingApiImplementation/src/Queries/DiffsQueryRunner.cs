@@ -1,5 +1,5 @@
 using Quanotra.Banking.Api.Implementation.Issuers;
-using Quanotra.Banking.Api.Implementation.Proxy;
+using Quanotra.Banking.Api.Implementation.Queries;
 using Quanotra.Banking.Api.Implementation.Results;
 using Quanotra.Banking.Api.Queries;
 using Quanotra.Banking.Api.Results;
@@ -10,7 +10,7 @@ using System.Reactive.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
 
-namespace Quanotra.Banking.Api.Implementation.Queries
+namespace Quanotra.Banking.Api.Implementation.Proxy
 {
 	/// <summary>
 	/// Sends each event-store diff as a Data result. Its payload is indented JSON with id, language

@@ -1,0 +1,250 @@
+using System.Collections.Concurrent;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Xml.Linq;
+using System.Xml.Schema;
+using Newtonsoft.Json.Linq;
+using Quanotra.Banking.Shell.Backend;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace Quanotra.Banking.Shell.Payments.Tests
+{
+    /// <summary>
+    /// The shell's payment jobs, sent as JSON to its exec and query routes as the front end sends them,
+    /// on a data folder loaded with LoadIssuer. The server is a process-wide singleton started once.
+    /// </summary>
+    public sealed class ShellPaymentsTests
+    {
+        private const string Iban = "CH9300762011623852957";
+        private static readonly HttpClient Client = new HttpClient();
+        private static readonly Guid InstanceId = Guid.NewGuid();
+        private static readonly BlockingCollection<JObject> Callbacks = new BlockingCollection<JObject>();
+        private static readonly Lazy<string> CallbackUrl = new Lazy<string>(Start);
+        private readonly ITestOutputHelper output;
+        private readonly string issuer = "Acme" + Guid.NewGuid().ToString("N");
+        private readonly string dataPath = Directory.CreateTempSubdirectory().FullName;
+
+        public ShellPaymentsTests(ITestOutputHelper output)
+        {
+            this.output = output;
+        }
+
+        [Fact]
+        public async Task BankAccountsAreSetAndRemoved()
+        {
+            var ibanId = await this.LoadWithAccount();
+            Assert.Equal(Iban, (string)Assert.Single(await this.View("IbanAccounts"))["Iban"]);
+            var bvrId = Guid.NewGuid();
+            await this.Exec("SetBvrAccount", $",\"Account\":{{\"Type\":\"Bvr\",\"Identification\":\"{bvrId}\",\"Title\":\"BVR\",\"BvrNumber\":\"010001628\",\"IbanAccountId\":\"{ibanId}\"}}");
+            Assert.Equal("010001628", (string)Assert.Single(await this.View("BvrAccounts"))["BvrNumber"]);
+            await this.Exec("RemoveBankAccount", $",\"AccountId\":\"{bvrId}\"");
+            Assert.Empty(await this.View("BvrAccounts"));
+        }
+
+        [Fact]
+        public async Task PaymentsAreCreatedModifiedAndDeletedAndBadOnesRefused()
+        {
+            var accountId = await this.LoadWithAccount();
+            await this.Exec("CreatePayments", $",\"Payments\":[{Payment("P1", accountId, "12.50")},{Payment("P2", accountId, "7")}]");
+            Assert.Equal(2, (await this.View("PendingPayments")).Count);
+            var orderId = await this.CreateOrder(accountId);
+            await this.Exec("ModifyPayment", $",\"PaymentIdentification\":\"P1\",\"RequestedExecutionDate\":\"2030-01-15\",\"IbanAccountId\":\"{accountId}\",\"Amount\":20.25,\"Communication\":\"Changed\",\"Fields\":{{}}");
+            await this.Exec("ModifyPaymentsIbanAccount", $",\"PaymentsIdentifications\":[\"P1\"],\"IbanAccountId\":\"{accountId}\"");
+            await this.Exec("AddPayments", $",\"PaymentsIdentifications\":[\"P1\",\"P2\"],\"OrderId\":\"{orderId}\"");
+            var released = await this.View("ReleasedPayments");
+            Assert.Equal(20.25m, (decimal)released.Single(p => (string)p["Identification"] == "P1")["Amount"]);
+            await this.Exec("RemovePayments", $",\"PaymentsIdentifications\":[\"P2\"],\"OrderId\":\"{orderId}\"");
+            Assert.Equal("P2", (string)Assert.Single(await this.View("PendingPayments"))["Identification"]);
+            await this.Exec("DeletePayments", ",\"PaymentsIdentifications\":[\"P2\"]");
+            Assert.Empty(await this.View("PendingPayments"));
+
+            await this.Exec("CreatePayments", $",\"Payments\":[{Payment("P3", accountId, "-5").Replace("CH5604835012345678009", "CH0000000000000000000")}]");
+            var bad = Assert.Single(await this.View("PendingPayments"));
+            Assert.Equal(new[] { "Payment.Creditor.Account.Iban", "Payment.Amount" }, bad["Validation"]["Errors"].Select(e => (string)e["FieldName"]));
+        }
+
+        [Fact]
+        public async Task OrdersAreModifiedArchivedDeletedAndWrittenAsPain001()
+        {
+            var accountId = await this.LoadWithAccount();
+            await this.Exec("CreatePayments", $",\"Payments\":[{Payment("P1", accountId, "12.50")}]");
+            var orderId = await this.CreateOrder(accountId);
+            await this.Exec("AddPayments", $",\"PaymentsIdentifications\":[\"P1\"],\"OrderId\":\"{orderId}\"");
+            await this.Exec("ModifyOrderInfo", $",\"OrderId\":\"{orderId}\",\"Title\":\"Rent\",\"Text\":\"January\",\"IbanAccountId\":\"{accountId}\"");
+            Assert.Equal("Rent", (string)Assert.Single(await this.View("PendingOrders"))["Title"]);
+            await this.Exec("GenerateOrdersFiles", $",\"OrdersIds\":[\"{orderId}\"]");
+            await this.Exec("TransmitPaymentOrders", $",\"OrdersIds\":[\"{orderId}\"],\"ForceOfflineTransmission\":true");
+            Assert.Single(await this.View("TransmittedOrders"));
+            var pain = Assert.Single(Directory.GetFiles(this.dataPath, "pain001_*.xml", SearchOption.AllDirectories));
+            var schemas = new XmlSchemaSet();
+            schemas.Add(null, Path.Combine(AppContext.BaseDirectory, "Resources", "pain.001.xsd"));
+            var document = XDocument.Load(pain);
+            document.Validate(schemas, (sender, e) => Assert.Fail(e.Message));
+            Assert.Equal(new[] { "1", "12.5", "CH5604835012345678009" }, new[] { "NbOfTxs", "CtrlSum", "IBAN" }.Select(name => document.Descendants().Last(e => e.Name.LocalName == name).Value));
+            await this.Exec("SetOrderPaymentsStatus", $",\"OrderId\":\"{orderId}\",\"PaymentsIdentifications\":[\"P1\"],\"Status\":\"Executed\"");
+            Assert.Equal("Executed", (string)Assert.Single(await this.View("TransmittedOrders"))["Payments"][0]["Status"]);
+            await this.Exec("ArchiveOrder", $",\"OrderId\":\"{orderId}\"");
+            Assert.Single(await this.View("ArchivedOrders"));
+            await this.Exec("UnarchiveOrder", $",\"OrderId\":\"{orderId}\"");
+            Assert.Empty(await this.View("ArchivedOrders"));
+            await this.Exec("SetOrderUntransmitted", $",\"OrderId\":\"{orderId}\"");
+            Assert.Single(await this.View("PendingOrders"));
+            await this.Exec("DeleteOrder", $",\"OrderId\":\"{orderId}\"");
+            Assert.Empty(await this.View("PendingOrders"));
+        }
+
+        [Fact]
+        public async Task BvrsFromAGivenFileAreAckedRemovedRestoredAndDeleted()
+        {
+            var ibanId = await this.LoadWithAccount();
+            await this.Exec("SetBvrAccount", $",\"Account\":{{\"Type\":\"Bvr\",\"Identification\":\"{Guid.NewGuid()}\",\"Title\":\"BVR\",\"BvrNumber\":\"010001628\",\"IbanAccountId\":\"{ibanId}\","
+                + "\"ReferenceFormat\":{\"Prefix\":\"\",\"ReferenceNumberSize\":27,\"BillPositionStart\":1,\"BillPositionEnd\":26}}");
+            var file = Path.Combine(this.dataPath, "bvr.v11");
+            File.WriteAllText(file, "002010001628210000000003139471430009017000001255000000000002612102612102612100000000000000000000000000\r\n");
+            await this.Exec("Synchronize", $",\"FilePaths\":[\"{file}\"],\"Online\":false");
+            var bvr = (string)Assert.Single(await this.View("PendingBvrs"))["Identification"];
+            await this.Exec("AckBvrs", $",\"BvrsIds\":[\"{bvr}\"]");
+            Assert.Single(await this.View("AckedBvrs"));
+            await this.Exec("UnackBvrs", $",\"BvrsIds\":[\"{bvr}\"]");
+            Assert.Single(await this.View("PendingBvrs"));
+            await this.Exec("RemoveBvrs", $",\"BvrsIds\":[\"{bvr}\"]");
+            Assert.Single(await this.View("RemovedBvrs"));
+            await this.Exec("RestoreBvrs", $",\"BvrsIds\":[\"{bvr}\"]");
+            Assert.Single(await this.View("PendingBvrs"));
+            await this.Exec("GetBvrs", "");
+            await this.Exec("RemoveBvrs", $",\"BvrsIds\":[\"{bvr}\"]");
+            await this.Exec("DeleteBvrs", $",\"BvrsIds\":[\"{bvr}\"]");
+            Assert.Empty(await this.View("RemovedBvrs"));
+        }
+
+        [Fact]
+        public async Task NotificationsAreAddedAndRemoved()
+        {
+            await this.Exec("LoadIssuer", "");
+            await this.Exec("AddElementsNotifications", ",\"Namespace\":\"Payments\",\"ElementsIds\":[\"P1\",\"P2\"]");
+            Assert.Equal("Elements-Payments-P1", (string)(await this.View("Notifications"))[0]["Namespace"]);
+            await this.Exec("RemoveNotifications", ",\"Namespaces\":[\"Elements-Payments\"],\"RemoveChildren\":true");
+            Assert.Empty(await this.View("Notifications"));
+        }
+
+        [Fact]
+        public async Task QRInvoicesAreWrittenAsPng()
+        {
+            await this.Exec("LoadIssuer", "");
+            var folder = Path.Combine(this.dataPath, "qr");
+            Directory.CreateDirectory(folder);
+            var raw = "SPC\\n0200\\n1\\nCH4431999123000889012\\nS\\nRobert Schneider AG\\nRue du Lac\\n1268\\n2501\\nBiel\\nCH\\n\\n\\n\\n\\n\\n\\n\\n1949.75\\nCHF\\n"
+                + "S\\nPia Rutschmann\\nMarktgasse\\n28\\n9400\\nRorschach\\nCH\\nQRR\\n210000000003139471430009017\\nOrder of 15 June\\nEPD";
+            await this.Exec("GenerateQRInvoices", $",\"DestinationFolder\":\"{folder}\",\"RawInvoices\":[\"{raw}\"],\"Locale\":\"fr-CH\"");
+            var png = Assert.Single(Directory.GetFiles(folder, "*.png"));
+            Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(png)[..4]);
+        }
+
+        private async Task<Guid> CreateOrder(Guid accountId)
+        {
+            var orderId = Guid.NewGuid();
+            await this.Exec("CreateOrder", $",\"OrderId\":\"{orderId}\",\"IbanAccountId\":\"{accountId}\",\"Title\":\"Salaries\"");
+            return orderId;
+        }
+
+        private static string Payment(string id, Guid accountId, string amount)
+        {
+            return $"{{\"Identification\":\"{id}\",\"IbanAccountId\":\"{accountId}\",\"Amount\":{amount},\"Currency\":\"CHF\",\"RequestedExecutionDate\":\"2030-01-10\",\"RemittanceInformation\":{{\"Communication\":\"Invoice {id}\"}},"
+                + "\"Creditor\":{\"Name\":\"Bob Meier\",\"Address\":{\"StreetName\":\"Hauptstrasse\",\"BuildingNumber\":\"2\",\"Postcode\":\"3000\",\"TownName\":\"Bern\",\"Country\":\"CH\"},\"Account\":{\"Iban\":\"CH5604835012345678009\"},\"FinancialInstitution\":{\"Name\":\"PostFinance\",\"Bic\":\"POFICHBEXXX\"}}}";
+        }
+
+        private async Task<Guid> LoadWithAccount()
+        {
+            await this.Exec("LoadIssuer", "");
+            var accountId = Guid.NewGuid();
+            await this.Exec("SetIbanAccount", $",\"Account\":{{\"Type\":\"Iban\",\"Identification\":\"{accountId}\",\"Title\":\"Main\",\"Iban\":\"{Iban}\",\"Currency\":\"CHF\",\"OwnerName\":\"Acme SA\","
+                + "\"OwnerAddress\":{\"StreetName\":\"Rue Haute\",\"BuildingNumber\":\"1\",\"Postcode\":\"1000\",\"TownName\":\"Lausanne\",\"Country\":\"CH\"}}");
+            return accountId;
+        }
+
+        /// <summary>
+        /// Sends a command and returns its last response: Completed or Error.
+        /// </summary>
+        private async Task<JObject> Exec(string type, string fields, bool expectError = false)
+        {
+            var id = Guid.NewGuid();
+            var body = $"{{\"Type\":\"{type}\",\"Identification\":\"{id}\",\"Context\":{{\"InstanceId\":\"{InstanceId}\"}},"
+                + $"\"UserConfig\":{{\"Issuer\":\"{this.issuer}\",\"Url\":\"{CallbackUrl.Value}\",\"DataPath\":\"{this.dataPath}\",\"FilePath\":\"{this.dataPath}/acme.crb\",\"Locale\":\"fr-CH\"}}{fields}}}";
+            var response = await Client.PostAsync(HttpServerConfigManager.Instance.GetFullRoute("exec"), new StringContent(body, Encoding.UTF8));
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            while (true)
+            {
+                Assert.True(Callbacks.TryTake(out var callback, TimeSpan.FromSeconds(60)), $"no answer to {type}");
+                this.output.WriteLine($"{type}: {callback}");
+                var kind = (string)callback["Type"];
+                if (kind == "Completed" || kind == "Error")
+                {
+                    Assert.True(expectError == (kind == "Error"), $"{type}: {callback}");
+                    return callback;
+                }
+            }
+        }
+
+        private async Task<JArray> View(string table)
+        {
+            var id = Guid.NewGuid();
+            var body = $"{{\"Type\":\"Views\",\"QueryId\":\"{id}\",\"Issuer\":\"{this.issuer}\",\"Context\":{{\"InstanceId\":\"{InstanceId}\"}},\"ResultUrl\":\"{CallbackUrl.Value}\","
+                + $"\"DataPath\":\"{this.dataPath}\",\"Table\":\"{table}\",\"Count\":false,\"Page\":0,\"ItemsPerPage\":50,\"SortKey\":\"Identification\",\"SortDir\":\"Asc\"}}";
+            var response = await Client.PostAsync(HttpServerConfigManager.Instance.GetFullRoute("query"), new StringContent(body, Encoding.UTF8));
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            var rows = new JArray();
+            while (true)
+            {
+                Assert.True(Callbacks.TryTake(out var result, TimeSpan.FromSeconds(60)), $"no view {table}");
+                this.output.WriteLine($"{table}: {result}");
+                if ((string)result["Type"] != "Data")
+                {
+                    return rows;
+                }
+                rows.Add(JObject.Parse((string)result["Data"]));
+            }
+        }
+
+        /// <summary>
+        /// Starts the shell with its bank-info (pay server) addresses set to this listener, which
+        /// answers the test IBAN's bank and takes the callbacks.
+        /// </summary>
+        private static string Start()
+        {
+            var socket = new TcpListener(IPAddress.Loopback, 0);
+            socket.Start();
+            var root = $"http://127.0.0.1:{((IPEndPoint)socket.LocalEndpoint).Port}/";
+            socket.Stop();
+            var config = Directory.CreateTempSubdirectory("config").FullName;
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+            var settings = Directory.CreateDirectory(Path.Combine(config, "Quanotra", "Banking")).FullName;
+            File.WriteAllText(Path.Combine(settings, "Banking.config"), $"{{\"BankHelperIbanUrl\":\"{root}pay/iban/\",\"BankHelperUpdatesUrl\":\"{root}pay/updates/\"}}");
+            AppInitializer.Instance.Initialize();
+            ProgramOptions.Instance.CommunicationProtocol = CommunicationProtocol.Http;
+            HttpBackendModule.Instance.Start(InstanceId, null, null);
+            var listener = new HttpListener();
+            listener.Prefixes.Add(root);
+            listener.Start();
+            _ = Task.Run(() =>
+            {
+                const string bank = "{\"Bic\":\"UBSWCHZH80A\",\"Iid\":\"762\",\"Name\":\"Test Bank\",\"Address\":{\"Street\":\"Bahnhofstrasse 1\",\"Zip\":\"8001\",\"Town\":\"Zurich\",\"CountryCode\":\"CH\"}}";
+                while (listener.IsListening)
+                {
+                    var context = listener.GetContext();
+                    if (context.Request.Url.AbsolutePath.StartsWith("/pay/"))
+                    {
+                        context.Response.OutputStream.Write(Encoding.UTF8.GetBytes($"{{\"Status\":\"OK\",\"StatusCode\":100,\"Iban\":\"{Iban}\",\"MainBank\":{bank},\"BankBranch\":{bank},\"FormatVersion\":\"5\"}}"));
+                    }
+                    else
+                    {
+                        Callbacks.Add(JObject.Parse(new StreamReader(context.Request.InputStream).ReadToEnd()));
+                    }
+                    context.Response.Close();
+                }
+            });
+            return root + "callback/";
+        }
+    }
+}
