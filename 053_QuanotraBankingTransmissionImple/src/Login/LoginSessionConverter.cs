@@ -30,6 +30,7 @@ namespace Quanotra.Banking.Transmission.Implementation.Login
 			switch (type)
 			{
 				case ContractType.PostFinanceEFinance:
+				case ContractType.EFinance:
 					return jsonObject.ToObject<EFinanceLoginSession>(serializer);
 				
 				// Ebics sessions are handed to their own factory as raw JSON text, which needs a

@@ -9,7 +9,7 @@ namespace Quanotra.Banking.Transmission.Implementation.PostFinance
     /// </summary>
     internal class EFinanceLoginSession : LoginSession, ILoginSession
     {
-        public EFinanceLoginSession(string sessionId) : base(Model.Account.ContractType.PostFinanceEFinance)
+        public EFinanceLoginSession(string sessionId) : base(Model.Account.ContractType.EFinance)
         {
             this.SessionId = sessionId;
         }

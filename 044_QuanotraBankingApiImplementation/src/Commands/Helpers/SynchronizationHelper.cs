@@ -60,7 +60,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
                 {
                     try
                     {
-                        if (contract.Type == Model.Account.ContractType.PostFinanceEFinance || contract.Type == Model.Account.ContractType.PostFinanceEFinance)
+                        if (contract.Type == Model.Account.ContractType.PostFinanceEFinance || contract.Type == Model.Account.ContractType.EFinance)
                         {
                             foreach (var download in downloads)
                             {

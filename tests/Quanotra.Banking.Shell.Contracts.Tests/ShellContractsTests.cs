@@ -1,0 +1,304 @@
+using System.Collections.Concurrent;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using Newtonsoft.Json.Linq;
+using Quanotra.Banking.Shell.Backend;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace Quanotra.Banking.Shell.Contracts.Tests
+{
+    /// <summary>
+    /// The shell's contract, login, download and transmission jobs, sent as JSON to its exec route as the
+    /// front end sends them, against the EBICS, e-finance and CLX stand-ins. Banking.config (the settings
+    /// file) points the pay server's bank lookup at this test, which names the stand-ins' addresses.
+    /// The server is a process-wide singleton started once.
+    /// </summary>
+    public sealed class ShellContractsTests
+    {
+        private const string Iban = "CH9300762011623852957";
+        private static readonly HttpClient Client = new HttpClient();
+        private static readonly Guid InstanceId = Guid.NewGuid();
+        private static readonly BlockingCollection<JObject> Callbacks = new BlockingCollection<JObject>();
+        private static readonly string Banks = Directory.CreateTempSubdirectory("banks").FullName;
+        private static readonly EbicsBankServer.BankServer Ebics = new EbicsBankServer.BankServer(0, "TESTHOST", Path.Combine(Banks, "ebics"), new[] { ("PARTNER1", "USER1") });
+        private static readonly ClxServer.Server Clx = new ClxServer.Server(0, Path.Combine(Banks, "clx"), ("jo", "pass"), ("client", "secret"));
+        private static readonly Lazy<string> Root = new Lazy<string>(Start);
+        private static readonly EFinanceServer.Server EFinance = new EFinanceServer.Server(0, Path.Combine(Banks, "efinance"), new[] { new EFinanceServer.EFinanceUser("123456", "jo", "pass", "card-key") });
+        private readonly ITestOutputHelper output;
+        private string issuer;
+        private string dataPath;
+
+        /// <summary>
+        /// The responses to the last command, its Completed or Error last.
+        /// </summary>
+        private List<JObject> Responses = new List<JObject>();
+
+        public ShellContractsTests(ITestOutputHelper output)
+        {
+            this.output = output;
+        }
+
+        [Fact]
+        public async Task EbicsContractIsCreatedActivatedExportedAndImported()
+        {
+            var (_, bankId) = await this.LoadWithAccount();
+            var contractId = Guid.NewGuid();
+            await this.Exec("CreateEbicsContract", $",\"ContractId\":\"{contractId}\",\"BankId\":\"{bankId}\",\"Platform\":\"Production\",\"UserId\":\"USER1\",\"PartnerId\":\"PARTNER1\","
+                + "\"Password\":\"secret\",\"SavePassword\":false,\"UserName\":\"Jo Test\",\"UserEmail\":\"jo@example.ch\",\"UserCountry\":\"CH\",\"UserOrganization\":\"Acme\"");
+            await this.Exec("EbicsLogin", $",\"ContractId\":\"{contractId}\",\"Password\":\"wrong\"");
+            Assert.Equal("IncorrectPassword", (string)this.Event("Warning")["Code"]);
+            await this.Exec("EbicsLogin", $",\"ContractId\":\"{contractId}\",\"Password\":\"secret\"");
+            await this.Exec("CheckContractActivation", $",\"ContractId\":\"{contractId}\"");
+            await this.LinkAccount(contractId);
+            await this.Exec("SetSetting", ",\"Name\":\"Reconciliation.Enabled\",\"Value\":\"true\"");
+            File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(Banks, "ebics", "download", "Z53")).FullName, "camt053.xml"), Camt053("EBICS-1"));
+            await this.Exec("Synchronize", $",\"Online\":true,\"FromContractId\":\"{contractId}\"");
+            Assert.Equal(2, (int)this.Event("ImportSummary")["ImportedStatementsNo"]);
+            await this.Exec("CheckAllContractsActivation", ",\"Logout\":true");
+            await this.Exec("ModifyEbicsContract", $",\"ContractId\":\"{contractId}\",\"UseBankSigningService\":false");
+
+            await this.Exec("ExportEbicsUser", $",\"ContractId\":\"{contractId}\"");
+            var export = this.Event("EbicsExport");
+            using (var archive = new System.IO.Compression.ZipArchive(new MemoryStream(Convert.FromBase64String((string)export["Archive"]["Content"]))))
+            {
+                Assert.Contains(archive.Entries, e => e.Name == "letters.json");
+            }
+            await this.Exec("ExportEbicsUsers", ",\"MainBankCode\":\"762\"");
+
+            await this.LoadWithAccount();
+            await this.Exec("ImportEbicsUser", $",\"MainBankCode\":\"762\",\"UserId\":\"USER1\",\"PartnerId\":\"PARTNER1\",\"HostId\":\"TESTHOST\",\"Platform\":\"Production\","
+                + $"\"Archive\":{export["Archive"].ToString(Newtonsoft.Json.Formatting.None)}");
+        }
+
+        [Fact]
+        public async Task EFinanceContractLogsInByEachMethodAndIsRemoved()
+        {
+            var (accountId, bankId) = await this.LoadWithAccount();
+            var contractId = await this.EFinanceLogin(accountId, bankId);
+            var refused = await this.Exec("EFinancePostFinanceIdLogin", $",\"ContractId\":\"{contractId}\",\"Password\":\"wrong\"", expectError: true);
+            Assert.Equal("TransmissionEFinanceUnauthorizedUser", (string)refused["Code"]);
+            await this.Exec("Logout", $",\"ContractId\":\"{contractId}\"");
+
+            await this.Exec("ModifyEFinanceContract", $",\"ContractId\":\"{contractId}\",\"LoginMethod\":\"MobileId\"");
+            await this.Exec("EFinanceMobileIdLogin", $",\"ContractId\":\"{contractId}\",\"Password\":\"pass\"");
+            var mobile = this.Event("MobileSession");
+            await this.Exec("EFinanceMobileIdSessionLogin", $",\"ContractId\":\"{contractId}\",\"Session\":{mobile["Session"].ToString(Newtonsoft.Json.Formatting.None)}");
+
+            await this.Exec("ModifyEFinanceContract", $",\"ContractId\":\"{contractId}\",\"LoginMethod\":\"PostFinanceApp\"");
+            await this.Exec("EFinancePostFinanceAppLogin", $",\"ContractId\":\"{contractId}\",\"Password\":\"pass\"");
+            var app = this.Event("PostFinanceAppSession");
+            await this.Exec("EFinancePostFinanceAppSessionLogin", $",\"ContractId\":\"{contractId}\",\"Session\":{app["Session"].ToString(Newtonsoft.Json.Formatting.None)}");
+
+            await this.Exec("RemoveContractPassword", $",\"ContractId\":\"{contractId}\"");
+            await this.Exec("RemoveTransmissionContract", $",\"ContractId\":\"{contractId}\",\"ForceRemoveFromSystem\":true");
+        }
+
+        [Fact]
+        public async Task TransmittedOrderIsUploadedAndItsStatusReportDownloaded()
+        {
+            var (accountId, bankId) = await this.LoadWithAccount();
+            var contractId = await this.ClxLogin(bankId);
+            await this.Exec("ModifyClxContract", $",\"ContractId\":\"{contractId}\",\"Desactivated\":false");
+            await this.LinkAccount(contractId);
+            Directory.CreateDirectory(Path.Combine(Banks, "clx", "accounts", Iban));
+            await this.Exec("CreatePayments", $",\"Payments\":[{{\"Identification\":\"P1\",\"IbanAccountId\":\"{accountId}\",\"Amount\":12.50,\"Currency\":\"CHF\",\"RequestedExecutionDate\":\"2030-01-10\","
+                + "\"RemittanceInformation\":{\"Communication\":\"Invoice P1\"},\"Creditor\":{\"Name\":\"Bob Meier\",\"Address\":{\"StreetName\":\"Hauptstrasse\",\"BuildingNumber\":\"2\",\"Postcode\":\"3000\",\"TownName\":\"Bern\",\"Country\":\"CH\"},"
+                + "\"Account\":{\"Iban\":\"CH5604835012345678009\"},\"FinancialInstitution\":{\"Name\":\"PostFinance\",\"Bic\":\"POFICHBEXXX\"}}}]");
+            var orderId = Guid.NewGuid();
+            await this.Exec("CreateOrder", $",\"OrderId\":\"{orderId}\",\"IbanAccountId\":\"{accountId}\",\"Title\":\"Rent\"");
+            await this.Exec("AddPayments", $",\"PaymentsIdentifications\":[\"P1\"],\"OrderId\":\"{orderId}\"");
+            await this.Exec("TransmitPaymentOrders", $",\"OrdersIds\":[\"{orderId}\"]");
+            Assert.Single(await this.View("TransmittedOrders"));
+            await this.Exec("Synchronize", $",\"Online\":true,\"FromContractId\":\"{contractId}\",\"Logout\":true");
+            Assert.Single(Directory.GetFiles(Path.Combine(Banks, "clx", "upload")));
+            Assert.StartsWith("PAIN002_", (string)Assert.Single(this.Event("ImportSummary")["DownloadedFiles"]));
+        }
+
+        private async Task<Guid> ClxLogin(Guid bankId)
+        {
+            var contractId = Guid.NewGuid();
+            await this.Exec("CreateClxContract", $",\"ContractId\":\"{contractId}\",\"BankId\":\"{bankId}\",\"ContractNumber\":\"C-1\",\"Platform\":\"Production\"");
+            await this.Exec("ClxLogin", $",\"ContractId\":\"{contractId}\"");
+            var address = (string)this.Event("Url")["Url"];
+            var signIn = new FormUrlEncodedContent(new Dictionary<string, string> { { "username", "jo" }, { "password", "pass" } });
+            (await Client.PostAsync(address, signIn)).EnsureSuccessStatusCode();
+            await this.Exec("ClxSessionLogin", $",\"ContractId\":\"{contractId}\",\"SaveSession\":true");
+            Assert.DoesNotContain(this.Responses, r => r["Event"] != null);
+            return contractId;
+        }
+
+        [Fact]
+        public async Task SynchronizeDownloadsStatementsOnlineAndReadsGivenFiles()
+        {
+            var (accountId, bankId) = await this.LoadWithAccount();
+            var contractId = await this.EFinanceLogin(accountId, bankId);
+            await this.Exec("SetSetting", ",\"Name\":\"Reconciliation.Enabled\",\"Value\":\"true\"");
+            var statements = Directory.CreateDirectory(Path.Combine(Banks, "efinance", "download", "statement")).FullName;
+            File.WriteAllText(Path.Combine(statements, "camt053.xml"), Camt053("STMT-1"));
+            await this.Exec("Synchronize", $",\"Online\":true,\"FromContractId\":\"{contractId}\"");
+            Assert.Equal(new[] { 250.50m, 20.00m }, (await this.View("PendingTransactions")).Select(t => (decimal)t["Amount"]).Order().Reverse());
+            Assert.True(File.Exists(Path.Combine(statements, "sent", "camt053.xml")));
+
+            var file = Convert.ToBase64String(Encoding.UTF8.GetBytes(Camt053("STMT-2")));
+            await this.Exec("Synchronize", $",\"Online\":false,\"Files\":[{{\"FileName\":\"stmt2.xml\",\"Content\":\"{file}\"}}]");
+            Assert.Equal(4, (await this.View("PendingTransactions")).Count);
+        }
+
+        private async Task<Guid> EFinanceLogin(Guid accountId, Guid bankId)
+        {
+            var contractId = Guid.NewGuid();
+            await this.Exec("CreateEFinanceContract", $",\"ContractId\":\"{contractId}\",\"BankId\":\"{bankId}\",\"LoginMethod\":\"PostFinanceId\",\"EFinanceNumber\":\"123456\",\"UserId\":\"jo\"");
+            await this.Exec("EFinancePostFinanceIdLogin", $",\"ContractId\":\"{contractId}\",\"Password\":\"pass\"");
+            var challenge = this.Event("PostFinanceChallenge");
+            await this.Exec("EFinancePostFinanceIdPasscodeLogin", $",\"ContractId\":\"{contractId}\",\"Challenge\":{challenge["Challenge"].ToString(Newtonsoft.Json.Formatting.None)},"
+                + $"\"Passcode\":\"{EFinanceServer.Server.Passcode("card-key", (string)challenge["Challenge"]["Challenge"])}\"");
+            await this.LinkAccount(contractId);
+            return contractId;
+        }
+
+        private static string Camt053(string id)
+        {
+            return "<?xml version=\"1.0\" encoding=\"UTF-8\"?><Document xmlns=\"urn:iso:std:iso:20022:tech:xsd:camt.053.001.04\"><BkToCstmrStmt>"
+                + $"<GrpHdr><MsgId>{id}</MsgId><CreDtTm>2024-03-01T06:00:00</CreDtTm></GrpHdr><Stmt><Id>{id}</Id><ElctrncSeqNb>7</ElctrncSeqNb><CreDtTm>2024-03-01T06:00:00</CreDtTm>"
+                + $"<Acct><Id><IBAN>{Iban}</IBAN></Id><Ccy>CHF</Ccy></Acct>"
+                + "<Bal><Tp><CdOrPrtry><Cd>OPBD</Cd></CdOrPrtry></Tp><Amt Ccy=\"CHF\">1000.00</Amt><CdtDbtInd>CRDT</CdtDbtInd><Dt><Dt>2024-02-01</Dt></Dt></Bal>"
+                + "<Bal><Tp><CdOrPrtry><Cd>CLBD</Cd></CdOrPrtry></Tp><Amt Ccy=\"CHF\">1230.50</Amt><CdtDbtInd>CRDT</CdtDbtInd><Dt><Dt>2024-02-29</Dt></Dt></Bal>"
+                + $"<Ntry><Amt Ccy=\"CHF\">250.50</Amt><CdtDbtInd>CRDT</CdtDbtInd><Sts>BOOK</Sts><BookgDt><Dt>2024-02-10</Dt></BookgDt><AcctSvcrRef>{id}-1</AcctSvcrRef>"
+                + "<BkTxCd><Domn><Cd>PMNT</Cd><Fmly><Cd>RCDT</Cd><SubFmlyCd>DMCT</SubFmlyCd></Fmly></Domn></BkTxCd></Ntry>"
+                + $"<Ntry><Amt Ccy=\"CHF\">20.00</Amt><CdtDbtInd>DBIT</CdtDbtInd><Sts>BOOK</Sts><BookgDt><Dt>2024-02-29</Dt></BookgDt><AcctSvcrRef>{id}-2</AcctSvcrRef>"
+                + "<BkTxCd><Domn><Cd>ACMT</Cd><Fmly><Cd>MDOP</Cd><SubFmlyCd>CHRG</SubFmlyCd></Fmly></Domn></BkTxCd></Ntry></Stmt></BkToCstmrStmt></Document>";
+        }
+
+        private JToken Event(string type)
+        {
+            return this.Responses.Select(r => r["Event"]).Single(e => (string)e?["Type"] == type);
+        }
+
+        private async Task<(Guid Account, Guid Bank)> LoadWithAccount()
+        {
+            this.issuer = "Acme" + Guid.NewGuid().ToString("N");
+            this.dataPath = Directory.CreateTempSubdirectory().FullName;
+            await this.Exec("LoadIssuer", "");
+            var accountId = Guid.NewGuid();
+            await this.Exec("SetIbanAccount", $",\"Account\":{{\"Type\":\"Iban\",\"Identification\":\"{accountId}\",\"Title\":\"Main\",\"Iban\":\"{Iban}\",\"Currency\":\"CHF\",\"OwnerName\":\"Acme SA\","
+                + "\"OwnerAddress\":{\"StreetName\":\"Rue Haute\",\"BuildingNumber\":\"1\",\"Postcode\":\"1000\",\"TownName\":\"Lausanne\",\"Country\":\"CH\"}}");
+            return (accountId, (Guid)(await this.View("IbanAccounts"))[0]["BankId"]);
+        }
+
+        /// <summary>
+        /// Sets the contract that serves each transmission of the account, sent back as the view gives it.
+        /// </summary>
+        private async Task LinkAccount(Guid contractId)
+        {
+            var account = (await this.View("IbanAccounts"))[0];
+            account.Remove("_id");
+            var contracts = string.Concat(new[] { "UploadPayments", "DownloadStatusReports", "DownloadStatements" }.Select(c => $",\"{c}ContractId\":\"{contractId}\""));
+            await this.Exec("SetIbanAccount", $",\"Account\":{account.ToString(Newtonsoft.Json.Formatting.None)}{contracts}");
+        }
+
+        /// <summary>
+        /// Sends a command and returns its last response: Completed or Error.
+        /// </summary>
+        private async Task<JObject> Exec(string type, string fields, bool expectError = false)
+        {
+            var body = $"{{\"Type\":\"{type}\",\"Identification\":\"{Guid.NewGuid()}\",\"Context\":{{\"InstanceId\":\"{InstanceId}\"}},"
+                + $"\"UserConfig\":{{\"Issuer\":\"{this.issuer}\",\"Url\":\"{Root.Value}callback/\",\"DataPath\":\"{this.dataPath}\",\"FilePath\":\"{this.dataPath}/acme.crb\",\"Locale\":\"fr-CH\"}}{fields}}}";
+            var response = await Client.PostAsync(HttpServerConfigManager.Instance.GetFullRoute("exec"), new StringContent(body, Encoding.UTF8));
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            this.Responses = new List<JObject>();
+            while (true)
+            {
+                Assert.True(Callbacks.TryTake(out var callback, TimeSpan.FromSeconds(60)), $"no answer to {type}");
+                this.output.WriteLine($"{type}: {callback}");
+                this.Responses.Add(callback);
+                var kind = (string)callback["Type"];
+                if (kind == "Completed" || kind == "Error")
+                {
+                    Assert.True(expectError == (kind == "Error"), $"{type}: {callback}");
+                    return callback;
+                }
+            }
+        }
+
+        private async Task<List<JObject>> View(string table)
+        {
+            var body = $"{{\"Type\":\"Views\",\"QueryId\":\"{Guid.NewGuid()}\",\"Issuer\":\"{this.issuer}\",\"Context\":{{\"InstanceId\":\"{InstanceId}\"}},\"ResultUrl\":\"{Root.Value}callback/\","
+                + $"\"DataPath\":\"{this.dataPath}\",\"Table\":\"{table}\",\"Count\":false,\"Page\":0,\"ItemsPerPage\":50,\"SortKey\":\"Identification\",\"SortDir\":\"Asc\"}}";
+            var response = await Client.PostAsync(HttpServerConfigManager.Instance.GetFullRoute("query"), new StringContent(body, Encoding.UTF8));
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            var rows = new List<JObject>();
+            while (true)
+            {
+                Assert.True(Callbacks.TryTake(out var result, TimeSpan.FromSeconds(60)), $"no view {table}");
+                this.output.WriteLine($"{table}: {result}");
+                if ((string)result["Type"] != "Data")
+                {
+                    return rows;
+                }
+                rows.Add(JObject.Parse((string)result["Data"]));
+            }
+        }
+
+        /// <summary>
+        /// The pay server's answers for the test IBAN: its bank, and the bank's channels with the stand-ins' addresses.
+        /// </summary>
+        private static string PayServer(string path)
+        {
+            const string bank = "{\"Bic\":\"UBSWCHZH80A\",\"Iid\":\"762\",\"PC\":\"\",\"Name\":\"Test Bank\",\"ShortName\":\"TB\",\"Address\":{\"Street\":\"Bahnhofstrasse 1\",\"Zip\":\"8001\",\"Town\":\"Zurich\",\"CountryCode\":\"CH\"}}";
+            if (path.Contains("/iban/"))
+            {
+                return $"{{\"Status\":\"OK\",\"StatusCode\":100,\"Iban\":\"{Iban}\",\"MainBank\":{bank},\"BankBranch\":{bank}}}";
+            }
+            var ebics = $"{{\"Name\":\"Test EBICS\",\"EbicsVersion\":\"2.5\",\"HostId\":\"TESTHOST\",\"PlatformType\":\"Production\",\"UseCertificates\":false,\"Url\":\"{Ebics.Url}\",\"SupportedSignatures\":\"Individual\","
+                + "\"SupportedOrderTypes\":{\"Pain001_CreditTransfer\":\"XE2\",\"Pain002_StatusReport\":\"Z01\",\"Camt053_Statement\":\"Z53\",\"Camt054_Notification\":\"Z54\"}}";
+            var clx = $"{{\"Name\":\"Test CLX\",\"PlatformType\":\"Production\",\"ClientId\":\"client\",\"PublicClientSecret\":\"secret\",\"TenantId\":\"762\","
+                + $"\"ApiVersions\":{{\"AssetsAccounts\":\"2\",\"ContractContract\":\"1\",\"ContractPerson\":\"1\",\"PaymentPain\":\"1\"}},\"Urls\":{{\"RootUrl\":\"{Clx.Url}\",\"AuthorizeUrl\":\"{Clx.Url}/oauth/authorize\","
+                + $"\"TokenUrl\":\"{Clx.Url}/oauth/token\",\"CommunicationUrl\":\"{Clx.Url}/api\",\"ClientIdParam\":\"client_id\",\"RedirectParam\":\"redirect_uri\",\"ResponseTypeParam\":\"response_type\",\"ScopeParam\":\"scope\","
+                + "\"LoginIdParam\":\"login_id\",\"CodeParam\":\"code\",\"GrantTypeParam\":\"grant_type\",\"AccessTokenParam\":\"access_token\",\"RefreshTokenParam\":\"refresh_token\",\"LocaleParam\":\"locale\",\"ContractNumberParam\":\"contract_number\"}}";
+            return $"{{\"Status\":\"OK\",\"StatusCode\":100,\"FormatVersion\":\"5\",\"Revision\":1,\"AvailableChannels\":[\"Ebics\",\"EFinance\",\"Clx\"],\"EbicsServers\":[{ebics}],\"ClxServers\":[{clx}]}}";
+        }
+
+        private static string Start()
+        {
+            var socket = new TcpListener(IPAddress.Loopback, 0);
+            socket.Start();
+            var root = $"http://127.0.0.1:{((IPEndPoint)socket.LocalEndpoint).Port}/";
+            socket.Stop();
+            var config = Directory.CreateTempSubdirectory("config").FullName;
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+            var settings = Directory.CreateDirectory(Path.Combine(config, "Quanotra", "Banking")).FullName;
+            File.WriteAllText(Path.Combine(settings, "Banking.config"), $"{{\"BankHelperIbanUrl\":\"{root}pay/iban/\",\"BankHelperUpdatesUrl\":\"{root}pay/updates/\"}}");
+            Ebics.Start();
+            EFinance.Start();
+            Clx.Start();
+            Environment.SetEnvironmentVariable("QUANOTRA_EFINANCE_URL", EFinance.Url);
+
+            AppInitializer.Instance.Initialize();
+            ProgramOptions.Instance.CommunicationProtocol = CommunicationProtocol.Http;
+            HttpBackendModule.Instance.Start(InstanceId, null, null);
+            var listener = new HttpListener();
+            listener.Prefixes.Add(root);
+            listener.Start();
+            _ = Task.Run(() =>
+            {
+                while (listener.IsListening)
+                {
+                    var context = listener.GetContext();
+                    if (context.Request.Url.AbsolutePath.StartsWith("/pay/"))
+                    {
+                        var answer = Encoding.UTF8.GetBytes(PayServer(context.Request.Url.AbsolutePath));
+                        context.Response.OutputStream.Write(answer);
+                    }
+                    else
+                    {
+                        Callbacks.Add(JObject.Parse(new StreamReader(context.Request.InputStream).ReadToEnd()));
+                    }
+                    context.Response.Close();
+                }
+            });
+            return root;
+        }
+    }
+}
