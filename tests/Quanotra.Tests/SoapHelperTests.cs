@@ -43,7 +43,9 @@ namespace Quanotra.Tests
 
 		private static X509Certificate2 CreateCertificate()
 		{
-			var rsa = new RSACryptoServiceProvider (2048);
+			// Not kept in Mono's key store: a persisted key's finalizer can crash the test host at exit.
+			using (var rsa = new RSACryptoServiceProvider (2048) { PersistKeyInCsp = false })
+			{
 			var builder = new Mono.Security.X509.X509CertificateBuilder (3)
 			{
 				SerialNumber     = new byte[] { 1 },
@@ -58,6 +60,7 @@ namespace Quanotra.Tests
 			p12.AddCertificate (new Mono.Security.X509.X509Certificate (builder.Sign (rsa)));
 			p12.AddPkcs8ShroudedKeyBag (rsa);
 			return new X509Certificate2 (p12.GetBytes (), "t", X509KeyStorageFlags.Exportable);
+			}
 		}
 	}
 }
