@@ -32,12 +32,6 @@ namespace Quanotra.Banking.Api.Implementation
         }
 
         /// <summary>
-        /// Keeps at most the given number of characters.
-        /// </summary>
-        public static string Truncate(this string text, int length)
-            => text == null || text.Length <= length ? text : text.Substring(0, length);
-
-        /// <summary>
         /// Reads a list such as "1,2,5" or "1-3,7" into numbers; a malformed part throws.
         /// </summary>
         public static IEnumerable<int> ParseAsPageNumbers(this string text)

@@ -21,10 +21,10 @@ namespace Quanotra.Banking.Base.Extensions
             => text.Replace("\r\n", "\n").Replace('\r', '\n');
 
         /// <summary>
-        /// The first length characters; a shorter text is returned as it is.
+        /// The first length characters; a shorter text, or null, is returned as it is.
         /// </summary>
         public static string Truncate(this string text, int length)
-            => text.Length <= length ? text : text.Substring(0, length);
+            => text == null || text.Length <= length ? text : text.Substring(0, length);
 
         /// <summary>
         /// Pads on the left with zeroes to the length; null counts as empty, so it gives only zeroes.
