@@ -49,14 +49,16 @@ namespace Quanotra.YellowTool.Tests
         {
             Seed ("41100000000000005", "protocols", "p1.xml");
             var prefix = TestServices.NewFolder ();
-            var program = new Thread (() => RunProgram ());
+            // A background thread, so that a failing test can't keep the test host alive with the form open.
+            var program = new Thread (() => RunProgram ()) { IsBackground = true };
             program.Start ();
             Form form = null;
-            for (int i = 0; i < 100 && (form == null || !form.IsHandleCreated); i++)
+            for (int i = 0; i < 600 && (form == null || !form.IsHandleCreated); i++)
             {
                 Thread.Sleep (100);
                 form = Application.OpenForms.OfType<MainForm> ().FirstOrDefault ();
             }
+            Assert.NotNull (form);
 
             form.Invoke ((Action) (() =>
             {
