@@ -126,7 +126,7 @@ namespace Quanotra.Amandine.Mandate.Editor
             foreach (var folder in foldersInfo)
             {
                 
-                if (folder.ProcessorType == ProcessorType.AMANDINE_UPLOAD || folder.ProcessorType == ProcessorType.AMANDINE_BOTH)
+                if (folder.ProcessorType == ProcessorType.SalaireXml || folder.ProcessorType == ProcessorType.CreditXml)
                 {
                     traceText.Add($"Process Folder {folder.ProcessorType} - {folder.Path}");
 
@@ -226,9 +226,8 @@ namespace Quanotra.Amandine.Mandate.Editor
 
                     
                 }
-                // Download and BVR store folders add only their own file. For download folders,
-                // the ".crp" is added regardless of the main file's extension.
-                if (folder.ProcessorType == ProcessorType.BVR_STORE || folder.ProcessorType == ProcessorType.AMANDINE_DOWNLOAD) {
+                // Ledger and .crb folders add only their own file, a ledger with its ".crp".
+                if (folder.ProcessorType == ProcessorType.BvrXml || folder.ProcessorType == ProcessorType.Compta) {
                     var cresusFilePath = Path.Combine(folder.Path, folder.FullName);
                     traceText.Add($"Process Folder {folder.ProcessorType} - {folder.Path}");
                     try
@@ -237,7 +236,7 @@ namespace Quanotra.Amandine.Mandate.Editor
                         if (!fileIds.Contains(id.ToLowerInvariant()))
                         {
                             localFilePaths.Add(cresusFilePath);
-                            if (folder.ProcessorType == ProcessorType.AMANDINE_DOWNLOAD) {
+                            if (folder.ProcessorType == ProcessorType.Compta) {
                                 localFilePaths.Add(Path.ChangeExtension(cresusFilePath, ".crp"));
                             }
                             fileIds.Add(id.ToLowerInvariant());

@@ -1,10 +1,12 @@
-// Stand-in for the local synchro service: SYNC_ATTACH, SYNC_DETACH and SYNC_SYNC_MANDATE on 127.0.0.1, over the local mandate catalog.
+// Stand-in for the local synchro service: SYNC_ATTACH, SYNC_DETACH and SYNC_SYNC_MANDATE on 127.0.0.1, over the local mandate catalog and the exchange side-files.
 using System.Net;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Text.Json.Serialization.Metadata;
 using Obretec.Synchro.Model;
 using Quanotra.Amandine.Mandate.Editor;
+using Quanotra.Synchro.EntriesAccountFile;
+using Quanotra.Synchro.ExchangeFile;
 using Quanotra.Synchro.Mandatheque.Store.Storage;
 using Quanotra.Synchro.Utility.IO.Platform.Win32;
 
@@ -64,6 +66,7 @@ namespace SynchroService
 			{
 				var request = JsonNode.Parse(await new StreamReader(context.Request.InputStream).ReadToEndAsync());
 				var storage = new MandateStorage(this.fileSystem);
+				var entries = new EntriesAccountFile_API(this.fileSystem);
 				var mandate = await storage.Load((string)request["id"]) ?? throw new KeyNotFoundException("Unknown mandate " + request["id"]);
 				var machineId = await new MachineReader(this.fileSystem).GetMachineId();
 				var machine = mandate.Shared.Machines.FirstOrDefault(m => m.MachineId == machineId) ?? new MachineInfo(machineId, new List<FolderInfo>());
@@ -77,13 +80,13 @@ namespace SynchroService
 						break;
 					case "SYNC_DETACH":
 						var detached = request["file"];
-						var processor = (string)detached["processor"] == "Crb" ? ProcessorType.BankTransmissionFile : Enum.Parse<ProcessorType>((string)detached["processor"]);
+						var processor = (string)detached["processor"] == "Crb" ? ProcessorType.BvrXml : Enum.Parse<ProcessorType>((string)detached["processor"]);
 						machine = machine.With(machine.Folders.Where(f => !(f.ProcessorType == processor && f.Path == (string)detached["folder"] && f.FileName == (string)detached["files"])));
 						break;
 					case "SYNC_SYNC_MANDATE":
-						// Each exchange file beside the database is taken into the mandate's files of that folder.
+						// As CresusPEProcessor does for a GestionPE folder: the database's exchange files become its folder's files.
 						var database = (string)request["database"]["path"];
-						machine = machine.With(machine.Folders.Select(f => f.Path != Path.GetDirectoryName(database) ? f : f.UpdateFiles(Directory.GetFiles(f.Path, Path.GetFileNameWithoutExtension(database) + "*").Where(IsExchangeFile).Select(p => new Obretec.Synchro.Model.FileInfo(Path.GetFileName(p), 0, machineId, mandate.SequenceId + 1, null, null, 0, 0, default)))));
+						machine = machine.With(machine.Folders.Select(f => Path.Combine(f.Path, f.FullName) != database ? f : f.UpdateFiles(entries.GetInfosForExchange(database).Select(e => new Obretec.Synchro.Model.FileInfo(e.Value.LongFile, 0, machineId, mandate.SequenceId + 1, null, null, e.Value.Code, e.Value.Index, FileStatus.None)))));
 						break;
 					default:
 						throw new NotSupportedException(context.Request.Url.AbsolutePath);
@@ -91,6 +94,8 @@ namespace SynchroService
 
 				mandate = new MandateInfo(mandate.Connection, mandate.Shared.UpdateMachine(machine), mandate.Id, mandate.Name, mandate.Description, mandate.Type, mandate.FileSignature, mandate.Status, DateTime.UtcNow, mandate.SequenceId + 1);
 				File.WriteAllText(Path.Combine(storage.CatalogFolder, mandate.Id + ".json"), JsonSerializer.Serialize(mandate, Options));
+				// Each attached file's side-file then links its partners' exchange files.
+				new ExchangeFile_API(this.fileSystem).CreateOrUpdateExchanges(mandate.Shared, machineId, true, null, null, entries);
 			}
 			catch (Exception e)
 			{
@@ -103,11 +108,6 @@ namespace SynchroService
 			{
 				await writer.WriteAsync(answer);
 			}
-		}
-
-		private static bool IsExchangeFile(string path)
-		{
-			return new[] { ".ecx", ".ecs", ".ecf", ".ecb", ".ecc" }.Contains(Path.GetExtension(path));
 		}
 
 		/// <summary>
@@ -127,7 +127,7 @@ namespace SynchroService
 		{
 			switch (extension)
 			{
-				case ".crb": return ProcessorType.BankTransmissionFile;
+				case ".crb": return ProcessorType.BvrXml;
 				case ".nmc": return ProcessorType.Nmc;
 				case ".salx": return ProcessorType.SalaireXml;
 				case ".fac": return ProcessorType.CreditXml;

@@ -16,6 +16,13 @@ namespace Quanotra.Banking.Shell.Accounting.Tests
 	/// </summary>
 	public sealed class ShellFixture
 	{
+		/// <summary>
+		/// A 2024 ledger's plan (.crp): bank 1020, sales 3200, balance 9100.
+		/// </summary>
+		public static readonly string Plan2024 = string.Join("\r\n", "FLAGS=536870912", "DATEBEG=01.01.2024", "DATEEND=31.12.2024", "REFCURRENCY=CHF",
+			"BEGIN=LANGUAGES", "ENTRY", "NUM=1", "ISOCODE=fr", "END=LANGUAGES",
+			"BEGIN=COMPTES", "ENTRY", "NUM=1020", "NAME=Banque", "STATUS=0", "CAT=2", "BOUCLE=9100", "ENTRY", "NUM=3200", "NAME=Ventes", "STATUS=0", "CAT=16", "ENTRY", "NUM=9100", "NAME=Bilan", "STATUS=0", "CAT=32", "END=COMPTES");
+
 		public readonly HttpClient Client = new HttpClient();
 		public const string Iban = "CH9300762011623852957";
 		public readonly BlockingCollection<string> Callbacks = new BlockingCollection<string>();
@@ -23,6 +30,7 @@ namespace Quanotra.Banking.Shell.Accounting.Tests
 		public readonly string Issuer = Guid.NewGuid().ToString("N");
 		public readonly string DataPath = Directory.CreateTempSubdirectory().FullName;
 		public readonly string CatalogFile;
+		public readonly string CatalogText;
 		public readonly string SynchroUrl;
 		public readonly string CallbackUrl;
 
@@ -35,8 +43,10 @@ namespace Quanotra.Banking.Shell.Accounting.Tests
 			var machineId = Guid.NewGuid();
 			File.WriteAllText(Path.Combine(appData, "Quanotra", "CresusUpdater (global).settings"), "machine:" + machineId);
 			File.WriteAllText(Path.Combine(this.DataPath, "acme.cre"), $"*E7BCA81D14CD457E818CDB8578E14C8D*<FileDescription><File id=\"{this.Issuer}\" /></FileDescription>");
-			File.WriteAllText(this.CatalogFile, "{\"Id\":\"M1\",\"Name\":\"Acme\",\"Type\":0,\"Shared\":{\"UserEmails\":[],\"Machines\":[{\"MachineId\":\"" + machineId
-				+ "\",\"Folders\":[{\"ProcessorType\":0,\"Path\":\"" + this.DataPath + "\",\"FileName\":\"acme\",\"Id\":\"" + this.Issuer + "\"}]}]}}");
+			File.WriteAllText(Path.Combine(this.DataPath, "acme.crp"), Plan2024);
+			this.CatalogText = "{\"Id\":\"M1\",\"Name\":\"Acme\",\"Type\":0,\"Shared\":{\"UserEmails\":[],\"Machines\":[{\"MachineId\":\"" + machineId
+				+ "\",\"Folders\":[{\"ProcessorType\":0,\"Path\":\"" + this.DataPath + "\",\"FileName\":\"acme\",\"Id\":\"" + this.Issuer + "\"}]}]}}";
+			File.WriteAllText(this.CatalogFile, this.CatalogText);
 
 			var port = FreePort();
 			new SynchroServer(port).Start();
@@ -145,21 +155,29 @@ namespace Quanotra.Banking.Shell.Accounting.Tests
 
 		/// <summary>
 		/// Activation writes the .crb and attaches it to the mandate through the synchro service;
-		/// CheckSynchro then finds both files attached; deactivation detaches it again.
+		/// CheckSynchro attaches it again once it is detached elsewhere; reaccounting writes the
+		/// exchange file, which the synchro service links to the ledger; deactivation detaches the .crb.
 		/// </summary>
 		[Fact]
-		public void ReconciliationActivationAttachesAndDetachesTheCrb()
+		public void ReconciliationActivationAttachesSynchronisesAndDetachesTheCrb()
 		{
 			var synchroUrl = $"\"SynchroUrl\":\"{this.shell.SynchroUrl}\",";
 			Assert.Contains("\"Type\": \"Completed\"", this.shell.Exec("SetReconciliationActivation", "\"Enabled\":true," + synchroUrl));
 			Assert.True(File.Exists(Path.Combine(this.shell.DataPath, "acme.crb")));
-			Assert.Contains("\"ProcessorType\": 13", File.ReadAllText(this.shell.CatalogFile));
+			Assert.Contains("\"ProcessorType\": 4", File.ReadAllText(this.shell.CatalogFile));
 
+			File.WriteAllText(this.shell.CatalogFile, this.shell.CatalogText);
 			Assert.Contains("\"Type\": \"Completed\"", this.shell.Exec("CheckSynchro", synchroUrl));
-			Assert.Contains("\"ProcessorType\": 13", File.ReadAllText(this.shell.CatalogFile));
+			Assert.Contains("\"ProcessorType\": 4", File.ReadAllText(this.shell.CatalogFile));
+
+			Assert.Contains("\"Type\": \"Completed\"", this.shell.Exec("ModifyReconciliationStartingDate", "\"StartingDate\":\"2024-01-01\","));
+			Assert.Contains("\"Type\": \"Completed\"", this.shell.Exec("CheckAccountingPlanTemplates", ""));
+			Assert.Contains("\"Type\": \"Completed\"", this.shell.Exec("ReaccountAllTransactions", synchroUrl));
+			var link = Assert.Single(new ExchangeFile_API(new FileSystem()).ReadExchange(Path.Combine(this.shell.DataPath, "acme.cre"), true));
+			Assert.Equal("acme (01-01-2024 ~ 31-12-2024).ecb", link.Path);
 
 			Assert.Contains("\"Type\": \"Completed\"", this.shell.Exec("SetReconciliationActivation", "\"Enabled\":false," + synchroUrl));
-			Assert.DoesNotContain("\"ProcessorType\": 13", File.ReadAllText(this.shell.CatalogFile));
+			Assert.DoesNotContain("\"ProcessorType\": 4", File.ReadAllText(this.shell.CatalogFile));
 		}
 
 		/// <summary>
@@ -251,9 +269,7 @@ namespace Quanotra.Banking.Shell.Accounting.Tests
 			var filePath = Path.Combine(folder, "pe.crb");
 			File.WriteAllText(Path.Combine(folder, "pe.ini"), "// Generated automatically by GestionPE\n");
 			File.WriteAllText(Path.Combine(folder, "pe-2024.cre"), "bin" + Marker + $"<FileDescription><File id=\"{issuer}\"/></FileDescription>rest");
-			File.WriteAllText(Path.Combine(folder, "pe-2024.crp"), string.Join("\r\n", "FLAGS=536870912", "DATEBEG=01.01.2024", "DATEEND=31.12.2024", "REFCURRENCY=CHF",
-				"BEGIN=LANGUAGES", "ENTRY", "NUM=1", "ISOCODE=fr", "END=LANGUAGES",
-				"BEGIN=COMPTES", "ENTRY", "NUM=1020", "NAME=Banque", "STATUS=0", "CAT=2", "BOUCLE=9100", "ENTRY", "NUM=3200", "NAME=Ventes", "STATUS=0", "CAT=16", "ENTRY", "NUM=9100", "NAME=Bilan", "STATUS=0", "CAT=32", "END=COMPTES"));
+			File.WriteAllText(Path.Combine(folder, "pe-2024.crp"), ShellFixture.Plan2024);
 			Action<string, string> exec = (type, fields) => Assert.Contains("\"Type\": \"Completed\"", this.shell.Exec(type, fields, issuer, dataPath, filePath));
 			exec("LoadIssuer", "");
 			exec("SetReconciliationActivation", "\"Enabled\":true,");

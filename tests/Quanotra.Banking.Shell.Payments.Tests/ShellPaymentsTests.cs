@@ -44,7 +44,7 @@ namespace Quanotra.Banking.Shell.Payments.Tests
         }
 
         [Fact]
-        public async Task PaymentsAreCreatedModifiedAndDeletedAndBadOnesRefused()
+        public async Task PaymentsAreCreatedModifiedAndDeletedAndBadOnesKeepTheirValidationErrors()
         {
             var accountId = await this.LoadWithAccount();
             await this.Exec("CreatePayments", $",\"Payments\":[{Payment("P1", accountId, "12.50")},{Payment("P2", accountId, "7")}]");
@@ -62,7 +62,7 @@ namespace Quanotra.Banking.Shell.Payments.Tests
 
             await this.Exec("CreatePayments", $",\"Payments\":[{Payment("P3", accountId, "-5").Replace("CH5604835012345678009", "CH0000000000000000000")}]");
             var bad = Assert.Single(await this.View("PendingPayments"));
-            Assert.Equal(new[] { "Payment.Creditor.Account.Iban", "Payment.Amount" }, bad["Validation"]["Errors"].Select(e => (string)e["FieldName"]));
+            Assert.Equal(new[] { "Payment.Creditor.Account.Iban IbanFormat", "Payment.Amount Amount" }, bad["Validation"]["Errors"].Select(e => $"{e["FieldName"]} {e["Code"]}"));
         }
 
         [Fact]
@@ -75,14 +75,17 @@ namespace Quanotra.Banking.Shell.Payments.Tests
             await this.Exec("ModifyOrderInfo", $",\"OrderId\":\"{orderId}\",\"Title\":\"Rent\",\"Text\":\"January\",\"IbanAccountId\":\"{accountId}\"");
             Assert.Equal("Rent", (string)Assert.Single(await this.View("PendingOrders"))["Title"]);
             await this.Exec("GenerateOrdersFiles", $",\"OrdersIds\":[\"{orderId}\"]");
+            var generated = Convert.FromBase64String((string)Assert.Single(await this.View("PendingOrders"))["RawFileContent"]);
             await this.Exec("TransmitPaymentOrders", $",\"OrdersIds\":[\"{orderId}\"],\"ForceOfflineTransmission\":true");
             Assert.Single(await this.View("TransmittedOrders"));
             var pain = Assert.Single(Directory.GetFiles(this.dataPath, "pain001_*.xml", SearchOption.AllDirectories));
             var schemas = new XmlSchemaSet();
             schemas.Add(null, Path.Combine(AppContext.BaseDirectory, "Resources", "pain.001.xsd"));
-            var document = XDocument.Load(pain);
-            document.Validate(schemas, (sender, e) => Assert.Fail(e.Message));
-            Assert.Equal(new[] { "1", "12.5", "CH5604835012345678009" }, new[] { "NbOfTxs", "CtrlSum", "IBAN" }.Select(name => document.Descendants().Last(e => e.Name.LocalName == name).Value));
+            foreach (var document in new[] { XDocument.Load(new MemoryStream(generated)), XDocument.Load(pain) })
+            {
+                document.Validate(schemas, (sender, e) => Assert.Fail(e.Message));
+                Assert.Equal(new[] { "1", "12.5", "CH5604835012345678009" }, new[] { "NbOfTxs", "CtrlSum", "IBAN" }.Select(name => document.Descendants().Last(e => e.Name.LocalName == name).Value));
+            }
             await this.Exec("SetOrderPaymentsStatus", $",\"OrderId\":\"{orderId}\",\"PaymentsIdentifications\":[\"P1\"],\"Status\":\"Executed\"");
             Assert.Equal("Executed", (string)Assert.Single(await this.View("TransmittedOrders"))["Payments"][0]["Status"]);
             await this.Exec("ArchiveOrder", $",\"OrderId\":\"{orderId}\"");

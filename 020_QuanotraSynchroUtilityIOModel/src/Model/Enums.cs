@@ -15,11 +15,6 @@ namespace Obretec.Synchro.Model
         Gaia,
         Abacus,
         AbacusWithOptionPaie,
-        AMANDINE_UPLOAD,
-        AMANDINE_BOTH,
-        AMANDINE_DOWNLOAD,
-        BVR_STORE,
-        BankTransmissionFile,
         Obsolete,
         Permanent,
     }

@@ -128,7 +128,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
         {
             if (!this.IsGestionPE(mandate))
             {
-                return AmandineClient.GetMandateInfo(mandate.ConfigId).RunSync().Shared.Folders.Any(f => f.ProcessorType == ProcessorType.BankTransmissionFile);
+                return AmandineClient.GetMandateInfo(mandate.ConfigId).RunSync().Shared.Folders.Any(f => f.ProcessorType == ProcessorType.BvrXml);
             }
             else
             {
