@@ -227,13 +227,14 @@ namespace ClxServer
         }
 
         /// <summary>
-        /// pain.002.001.03: a transaction is accepted when it names the creditor's account and a
+        /// pain.002.001.03, in the scheme of the pain.001 (the Swiss .ch.02 one answers a Swiss
+        /// pain.001): a transaction is accepted when it names the creditor's account and a
         /// positive amount; a payment, and the group, are accepted, partly accepted or rejected
         /// after their transactions.
         /// </summary>
         private static byte[] StatusReport(XElement initiation)
         {
-            XNamespace ns = "urn:iso:std:iso:20022:tech:xsd:pain.002.001.03";
+            XNamespace ns = initiation.Name.NamespaceName.Replace("pain.001", "pain.002");
             string Value(XElement element, params string[] path) =>
                 path.Aggregate((IEnumerable<XElement>)new[] { element }, (found, name) => found.Elements().Where(e => e.Name.LocalName == name)).FirstOrDefault()?.Value;
             string Status(IEnumerable<string> statuses) =>

@@ -12,7 +12,8 @@ namespace Quanotra.Banking.Shell.Contracts.Tests
     /// <summary>
     /// The shell's contract, login, download and transmission jobs, sent as JSON to its exec route as the
     /// front end sends them, against the EBICS, e-finance and CLX stand-ins. Banking.config (the settings
-    /// file) points the pay server's bank lookup at this test, which names the stand-ins' addresses.
+    /// file) points the pay server's bank lookup at the PayServer stand-in, whose banks file names the bank
+    /// stand-ins' addresses.
     /// The server is a process-wide singleton started once.
     /// </summary>
     public sealed class ShellContractsTests
@@ -24,6 +25,7 @@ namespace Quanotra.Banking.Shell.Contracts.Tests
         private static readonly string Banks = Directory.CreateTempSubdirectory("banks").FullName;
         private static readonly EbicsBankServer.BankServer Ebics = new EbicsBankServer.BankServer(0, "TESTHOST", Path.Combine(Banks, "ebics"), new[] { ("PARTNER1", "USER1") });
         private static readonly ClxServer.Server Clx = new ClxServer.Server(0, Path.Combine(Banks, "clx"), ("jo", "pass"), ("client", "secret"));
+        private static readonly PayServer.Server Pay = new PayServer.Server(0, Path.Combine(Banks, "banks.json"));
         private static readonly Lazy<string> Root = new Lazy<string>(Start);
         private static readonly EFinanceServer.Server EFinance = new EFinanceServer.Server(0, Path.Combine(Banks, "efinance"), new[] { new EFinanceServer.EFinanceUser("123456", "jo", "pass", "card-key") });
         private readonly ITestOutputHelper output;
@@ -43,7 +45,7 @@ namespace Quanotra.Banking.Shell.Contracts.Tests
         [Fact]
         public async Task EbicsContractIsCreatedActivatedExportedAndImported()
         {
-            var (_, bankId) = await this.LoadWithAccount();
+            var (accountId, bankId) = await this.LoadWithAccount();
             var contractId = Guid.NewGuid();
             await this.Exec("CreateEbicsContract", $",\"ContractId\":\"{contractId}\",\"BankId\":\"{bankId}\",\"Platform\":\"Production\",\"UserId\":\"USER1\",\"PartnerId\":\"PARTNER1\","
                 + "\"Password\":\"secret\",\"SavePassword\":false,\"UserName\":\"Jo Test\",\"UserEmail\":\"jo@example.ch\",\"UserCountry\":\"CH\",\"UserOrganization\":\"Acme\"");
@@ -52,6 +54,8 @@ namespace Quanotra.Banking.Shell.Contracts.Tests
             await this.Exec("EbicsLogin", $",\"ContractId\":\"{contractId}\",\"Password\":\"secret\"");
             await this.Exec("CheckContractActivation", $",\"ContractId\":\"{contractId}\"");
             await this.LinkAccount(contractId);
+            await this.TransmitOrder(accountId);
+            Assert.Single(Directory.GetFiles(Path.Combine(Banks, "ebics", "upload", "XE2")));
             await this.Exec("SetSetting", ",\"Name\":\"Reconciliation.Enabled\",\"Value\":\"true\"");
             File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(Banks, "ebics", "download", "Z53")).FullName, "camt053.xml"), Camt053("EBICS-1"));
             await this.Exec("Synchronize", $",\"Online\":true,\"FromContractId\":\"{contractId}\"");
@@ -79,6 +83,8 @@ namespace Quanotra.Banking.Shell.Contracts.Tests
             var contractId = await this.EFinanceLogin(accountId, bankId);
             var refused = await this.Exec("EFinancePostFinanceIdLogin", $",\"ContractId\":\"{contractId}\",\"Password\":\"wrong\"", expectError: true);
             Assert.Equal("TransmissionEFinanceUnauthorizedUser", (string)refused["Code"]);
+            await this.TransmitOrder(accountId);
+            Assert.Single(Directory.GetFiles(Path.Combine(Banks, "efinance", "upload")));
             await this.Exec("Logout", $",\"ContractId\":\"{contractId}\"");
 
             await this.Exec("ModifyEFinanceContract", $",\"ContractId\":\"{contractId}\",\"LoginMethod\":\"MobileId\"");
@@ -103,6 +109,18 @@ namespace Quanotra.Banking.Shell.Contracts.Tests
             await this.Exec("ModifyClxContract", $",\"ContractId\":\"{contractId}\",\"Desactivated\":false");
             await this.LinkAccount(contractId);
             Directory.CreateDirectory(Path.Combine(Banks, "clx", "accounts", Iban));
+            await this.TransmitOrder(accountId);
+            await this.Exec("Synchronize", $",\"Online\":true,\"FromContractId\":\"{contractId}\",\"Logout\":true");
+            Assert.Single(Directory.GetFiles(Path.Combine(Banks, "clx", "upload")));
+            Assert.StartsWith("PAIN002_", (string)Assert.Single(this.Event("ImportSummary")["DownloadedFiles"]));
+            Assert.Equal("Accepted", (string)Assert.Single(await this.View("TransmittedPayments"))["Status"]);
+        }
+
+        /// <summary>
+        /// Creates a payment and its order, and transmits it through the account's upload contract.
+        /// </summary>
+        private async Task TransmitOrder(Guid accountId)
+        {
             await this.Exec("CreatePayments", $",\"Payments\":[{{\"Identification\":\"P1\",\"IbanAccountId\":\"{accountId}\",\"Amount\":12.50,\"Currency\":\"CHF\",\"RequestedExecutionDate\":\"2030-01-10\","
                 + "\"RemittanceInformation\":{\"Communication\":\"Invoice P1\"},\"Creditor\":{\"Name\":\"Bob Meier\",\"Address\":{\"StreetName\":\"Hauptstrasse\",\"BuildingNumber\":\"2\",\"Postcode\":\"3000\",\"TownName\":\"Bern\",\"Country\":\"CH\"},"
                 + "\"Account\":{\"Iban\":\"CH5604835012345678009\"},\"FinancialInstitution\":{\"Name\":\"PostFinance\",\"Bic\":\"POFICHBEXXX\"}}}]");
@@ -111,9 +129,6 @@ namespace Quanotra.Banking.Shell.Contracts.Tests
             await this.Exec("AddPayments", $",\"PaymentsIdentifications\":[\"P1\"],\"OrderId\":\"{orderId}\"");
             await this.Exec("TransmitPaymentOrders", $",\"OrdersIds\":[\"{orderId}\"]");
             Assert.Single(await this.View("TransmittedOrders"));
-            await this.Exec("Synchronize", $",\"Online\":true,\"FromContractId\":\"{contractId}\",\"Logout\":true");
-            Assert.Single(Directory.GetFiles(Path.Combine(Banks, "clx", "upload")));
-            Assert.StartsWith("PAIN002_", (string)Assert.Single(this.Event("ImportSummary")["DownloadedFiles"]));
         }
 
         private async Task<Guid> ClxLogin(Guid bankId)
@@ -241,25 +256,6 @@ namespace Quanotra.Banking.Shell.Contracts.Tests
             }
         }
 
-        /// <summary>
-        /// The pay server's answers for the test IBAN: its bank, and the bank's channels with the stand-ins' addresses.
-        /// </summary>
-        private static string PayServer(string path)
-        {
-            const string bank = "{\"Bic\":\"UBSWCHZH80A\",\"Iid\":\"762\",\"PC\":\"\",\"Name\":\"Test Bank\",\"ShortName\":\"TB\",\"Address\":{\"Street\":\"Bahnhofstrasse 1\",\"Zip\":\"8001\",\"Town\":\"Zurich\",\"CountryCode\":\"CH\"}}";
-            if (path.Contains("/iban/"))
-            {
-                return $"{{\"Status\":\"OK\",\"StatusCode\":100,\"Iban\":\"{Iban}\",\"MainBank\":{bank},\"BankBranch\":{bank}}}";
-            }
-            var ebics = $"{{\"Name\":\"Test EBICS\",\"EbicsVersion\":\"2.5\",\"HostId\":\"TESTHOST\",\"PlatformType\":\"Production\",\"UseCertificates\":false,\"Url\":\"{Ebics.Url}\",\"SupportedSignatures\":\"Individual\","
-                + "\"SupportedOrderTypes\":{\"Pain001_CreditTransfer\":\"XE2\",\"Pain002_StatusReport\":\"Z01\",\"Camt053_Statement\":\"Z53\",\"Camt054_Notification\":\"Z54\"}}";
-            var clx = $"{{\"Name\":\"Test CLX\",\"PlatformType\":\"Production\",\"ClientId\":\"client\",\"PublicClientSecret\":\"secret\",\"TenantId\":\"762\","
-                + $"\"ApiVersions\":{{\"AssetsAccounts\":\"2\",\"ContractContract\":\"1\",\"ContractPerson\":\"1\",\"PaymentPain\":\"1\"}},\"Urls\":{{\"RootUrl\":\"{Clx.Url}\",\"AuthorizeUrl\":\"{Clx.Url}/oauth/authorize\","
-                + $"\"TokenUrl\":\"{Clx.Url}/oauth/token\",\"CommunicationUrl\":\"{Clx.Url}/api\",\"ClientIdParam\":\"client_id\",\"RedirectParam\":\"redirect_uri\",\"ResponseTypeParam\":\"response_type\",\"ScopeParam\":\"scope\","
-                + "\"LoginIdParam\":\"login_id\",\"CodeParam\":\"code\",\"GrantTypeParam\":\"grant_type\",\"AccessTokenParam\":\"access_token\",\"RefreshTokenParam\":\"refresh_token\",\"LocaleParam\":\"locale\",\"ContractNumberParam\":\"contract_number\"}}";
-            return $"{{\"Status\":\"OK\",\"StatusCode\":100,\"FormatVersion\":\"5\",\"Revision\":1,\"AvailableChannels\":[\"Ebics\",\"EFinance\",\"Clx\"],\"EbicsServers\":[{ebics}],\"ClxServers\":[{clx}]}}";
-        }
-
         private static string Start()
         {
             var socket = new TcpListener(IPAddress.Loopback, 0);
@@ -269,7 +265,10 @@ namespace Quanotra.Banking.Shell.Contracts.Tests
             var config = Directory.CreateTempSubdirectory("config").FullName;
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
             var settings = Directory.CreateDirectory(Path.Combine(config, "Quanotra", "Banking")).FullName;
-            File.WriteAllText(Path.Combine(settings, "Banking.config"), $"{{\"BankHelperIbanUrl\":\"{root}pay/iban/\",\"BankHelperUpdatesUrl\":\"{root}pay/updates/\"}}");
+            var banks = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "banks.json")).Replace("http://127.0.0.1:8095/ebics/", Ebics.Url).Replace("http://127.0.0.1:8097", Clx.Url);
+            File.WriteAllText(Path.Combine(Banks, "banks.json"), banks);
+            Pay.Start();
+            File.WriteAllText(Path.Combine(settings, "Banking.config"), $"{{\"BankHelperIbanUrl\":\"{Pay.Url}/pay/v1/bank-info/iban/\",\"BankHelperUpdatesUrl\":\"{Pay.Url}/pay/v1/bank-info/updates/\"}}");
             Ebics.Start();
             EFinance.Start();
             Clx.Start();
@@ -286,15 +285,7 @@ namespace Quanotra.Banking.Shell.Contracts.Tests
                 while (listener.IsListening)
                 {
                     var context = listener.GetContext();
-                    if (context.Request.Url.AbsolutePath.StartsWith("/pay/"))
-                    {
-                        var answer = Encoding.UTF8.GetBytes(PayServer(context.Request.Url.AbsolutePath));
-                        context.Response.OutputStream.Write(answer);
-                    }
-                    else
-                    {
-                        Callbacks.Add(JObject.Parse(new StreamReader(context.Request.InputStream).ReadToEnd()));
-                    }
+                    Callbacks.Add(JObject.Parse(new StreamReader(context.Request.InputStream).ReadToEnd()));
                     context.Response.Close();
                 }
             });
