@@ -1,6 +1,7 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using System;
+using Quanotra.Banking.Model.Implementation.Account;
 
 namespace Quanotra.Pay.SixIbanTool
 {

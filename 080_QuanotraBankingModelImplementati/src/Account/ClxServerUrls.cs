@@ -6,7 +6,7 @@ namespace Quanotra.Banking.Model.Implementation.Account
     /// Endpoint URLs, then the names of the query and form parameters used when building requests.
     /// The *Param values are parameter names, not parameter values.
     /// </summary>
-    internal class ClxServerUrls : IClxServerUrls
+    public class ClxServerUrls : IClxServerUrls
     {
         /// <summary>
         /// Fifteen string parameters of the same type, so argument order is not checked by the
