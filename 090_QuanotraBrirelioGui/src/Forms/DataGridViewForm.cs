@@ -1,8 +1,12 @@
 using System.Drawing;
 using System.Windows.Forms;
-using Quanotra.Brirelio.Gui.Resources;
 
+// Also compiled into 095 (BRIRELIO3), in its namespace and with its texts.
+#if BRIRELIO3
+namespace Quanotra.Brirelio3.Gui.Forms
+#else
 namespace Quanotra.Brirelio.Gui.Forms
+#endif
 {
 	/// <summary>
 	/// Shows rows (employees, codes, notifications) in a read-only grid.
@@ -20,7 +24,7 @@ namespace Quanotra.Brirelio.Gui.Forms
 				AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.AllCells,
 				DataSource = dataSource,
 			});
-			this.Text = Texts.WindowTitle;
+			this.Text = Resources.Texts.WindowTitle;
 			this.ClientSize = new Size (800, 400);
 			this.StartPosition = FormStartPosition.CenterParent;
 			this.ShowInTaskbar = false;

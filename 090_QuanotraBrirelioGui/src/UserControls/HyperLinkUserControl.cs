@@ -1,9 +1,13 @@
 using System;
 using System.Diagnostics;
 using System.Windows.Forms;
-using Quanotra.Brirelio.Gui.Resources;
 
+// Also compiled into 095 (BRIRELIO3), in its namespace and with its texts.
+#if BRIRELIO3
+namespace Quanotra.Brirelio3.Gui.UserControls
+#else
 namespace Quanotra.Brirelio.Gui.UserControls
+#endif
 {
 	/// <summary>
 	/// A link that opens its URL in the browser, with the date the link expires.
@@ -41,7 +45,7 @@ namespace Quanotra.Brirelio.Gui.UserControls
 			set
 			{
 				this.expiryDate = value;
-				this.labelExpiry.Text = Texts.LinkValidUpTo + " " + value.ToString ("g");
+				this.labelExpiry.Text = Resources.Texts.LinkValidUpTo + " " + value.ToString ("g");
 			}
 		}
 

@@ -1,6 +1,11 @@
 using System.Windows.Forms;
 
+// Also compiled into 095 (BRIRELIO3), in its namespace.
+#if BRIRELIO3
+namespace Quanotra.Brirelio3.Gui.UserControls
+#else
 namespace Quanotra.Brirelio.Gui.UserControls
+#endif
 {
 	/// <summary>
 	/// A caption and its value side by side.

@@ -1,3 +1,4 @@
+using Quanotra.Brirelio.Program;
 using Quanotra.Brirelio3.Engine;
 using System;
 using System.Collections.Generic;

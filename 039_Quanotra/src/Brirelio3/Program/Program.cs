@@ -20,6 +20,8 @@ using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using ThreadState = System.Threading.ThreadState;
+using Command = Quanotra.Brirelio.Program.Command;
+using CaseType = Quanotra.Brirelio.Program.CaseType;
 
 namespace Quanotra.Brirelio3.Program
 {
