@@ -6,18 +6,17 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
-using System.Threading.Tasks;
 using System.Xml.Linq;
+using Stubs;
 
 namespace ClxServer
 {
     public sealed class Server : IDisposable
     {
-        private readonly HttpListener listener = new HttpListener();
+        private readonly LoopbackHttpServer http;
         private readonly string folder;
         private readonly (string Login, string Password) user;
         private readonly (string Id, string Secret) client;
@@ -28,38 +27,17 @@ namespace ClxServer
 
         public Server(int port, string folder, (string Login, string Password) user, (string Id, string Secret) client)
         {
-            if (port == 0)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
+            http = new LoopbackHttpServer(port, Handle);
             this.folder = folder;
             this.user = user;
             this.client = client;
-            Url = $"http://127.0.0.1:{port}";
-            listener.Prefixes.Add(Url + "/");
         }
 
-        public string Url { get; }
+        public string Url => http.Url;
 
-        public void Start()
-        {
-            listener.Start();
-            Task.Run(async () =>
-            {
-                while (listener.IsListening)
-                {
-                    HttpListenerContext context;
-                    try { context = await listener.GetContextAsync(); }
-                    catch (Exception) { return; }
-                    _ = Task.Run(() => Handle(context));
-                }
-            });
-        }
+        public void Start() => http.Start();
 
-        public void Dispose() => listener.Close();
+        public void Dispose() => http.Dispose();
 
         /// <summary>Expires every access token, so that the next call must renew it.</summary>
         public void ExpireAccessTokens() => accessTokens.Clear();
@@ -232,7 +210,7 @@ namespace ClxServer
         /// positive amount; a payment, and the group, are accepted, partly accepted or rejected
         /// after their transactions.
         /// </summary>
-        private static byte[] StatusReport(XElement initiation)
+        public static byte[] StatusReport(XElement initiation)
         {
             XNamespace ns = initiation.Name.NamespaceName.Replace("pain.001", "pain.002");
             string Value(XElement element, params string[] path) =>

@@ -5,11 +5,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
-using System.Threading.Tasks;
 using System.Xml.Linq;
+using Stubs;
 
 namespace EFinanceServer
 {
@@ -22,7 +21,7 @@ namespace EFinanceServer
     /// </summary>
     public sealed class Server : IDisposable
     {
-        private readonly HttpListener listener = new HttpListener();
+        private readonly LoopbackHttpServer http;
         private readonly string folder;
         private readonly List<EFinanceUser> users;
         private readonly ConcurrentDictionary<string, (EFinanceUser User, string Challenge)> pending = new();
@@ -37,37 +36,16 @@ namespace EFinanceServer
 
         public Server(int port, string folder, IEnumerable<EFinanceUser> users)
         {
-            if (port == 0)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
+            http = new LoopbackHttpServer(port, Handle);
             this.folder = folder;
             this.users = users.ToList();
-            Url = $"http://127.0.0.1:{port}";
-            listener.Prefixes.Add(Url + "/");
         }
 
-        public string Url { get; }
+        public string Url => http.Url;
 
-        public void Start()
-        {
-            listener.Start();
-            Task.Run(async () =>
-            {
-                while (listener.IsListening)
-                {
-                    HttpListenerContext context;
-                    try { context = await listener.GetContextAsync(); }
-                    catch (Exception) { return; }
-                    _ = Task.Run(() => Handle(context));
-                }
-            });
-        }
+        public void Start() => http.Start();
 
-        public void Dispose() => listener.Close();
+        public void Dispose() => http.Dispose();
 
         /// <summary>The passcode a user's PostFinance ID device shows for a challenge.</summary>
         public static string Passcode(string passcodeKey, string challenge)

@@ -7,10 +7,10 @@ using System.Linq;
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
-using System.Threading.Tasks;
 using System.Xml.Linq;
 using Quanotra.Ebics.Core.Certificates;
 using Quanotra.Ebics.Core.Helpers;
+using Stubs;
 
 namespace EbicsBankServer
 {
@@ -26,7 +26,7 @@ namespace EbicsBankServer
         private static readonly XNamespace S001 = "http://www.ebics.org/S001";
         private const int SegmentSize = 1024 * 1024;
 
-        private readonly HttpListener listener = new HttpListener();
+        private readonly LoopbackHttpServer http;
         private readonly string hostId;
         private readonly string folder;
         private readonly ConcurrentDictionary<string, Subscriber> subscribers;
@@ -42,44 +42,14 @@ namespace EbicsBankServer
             this.hostId = hostId;
             this.folder = folder;
             this.subscribers = new ConcurrentDictionary<string, Subscriber>(subscribers.ToDictionary(s => s.PartnerId + "/" + s.UserId, s => new Subscriber()));
-            if (port == 0)
-            {
-                var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
-            this.Url = "http://127.0.0.1:" + port + "/ebics/";
-            this.listener.Prefixes.Add(this.Url);
+            this.http = new LoopbackHttpServer(port, Handle, "/ebics/");
         }
 
-        public string Url { get; }
+        public string Url => this.http.Url + "/ebics/";
 
-        public void Start()
-        {
-            this.listener.Start();
-            Task.Run(async () =>
-            {
-                while (this.listener.IsListening)
-                {
-                    HttpListenerContext context;
-                    try
-                    {
-                        context = await this.listener.GetContextAsync();
-                    }
-                    catch (Exception)
-                    {
-                        return;
-                    }
-                    Handle(context);
-                }
-            });
-        }
+        public void Start() => this.http.Start();
 
-        public void Dispose()
-        {
-            this.listener.Close();
-        }
+        public void Dispose() => this.http.Dispose();
 
         private void Handle(HttpListenerContext context)
         {

@@ -2,27 +2,27 @@
 using System;
 using System.Net;
 using System.Text;
+using Stubs;
 
 namespace LocalServices
 {
     public abstract class LocalService
     {
-        readonly HttpListener listener = new HttpListener ();
+        readonly LoopbackHttpServer http;
 
         protected LocalService(int port)
         {
-            this.listener.Prefixes.Add ($"http://127.0.0.1:{port}/");
+            this.http = new LoopbackHttpServer (port, this.OnRequest);
         }
 
         public void Start()
         {
-            this.listener.Start ();
-            this.listener.BeginGetContext (this.OnRequest, null);
+            this.http.Start ();
         }
 
         public void Stop()
         {
-            this.listener.Close ();
+            this.http.Dispose ();
         }
 
         /// <summary>
@@ -40,19 +40,8 @@ namespace LocalServices
         /// </summary>
         protected abstract (int Status, string Text) Answer(HttpListenerRequest request);
 
-        void OnRequest(IAsyncResult ar)
+        void OnRequest(HttpListenerContext context)
         {
-            HttpListenerContext context;
-            try
-            {
-                context = this.listener.EndGetContext (ar);
-                this.listener.BeginGetContext (this.OnRequest, null);
-            }
-            catch (Exception)
-            {
-                return;  // listener stopped
-            }
-
             var answer = this.Answer (context.Request);
             var bytes = Encoding.UTF8.GetBytes (answer.Text);
             context.Response.StatusCode = answer.Status;

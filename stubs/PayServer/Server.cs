@@ -3,10 +3,9 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Text.Json.Nodes;
-using System.Threading.Tasks;
+using Stubs;
 
 namespace PayServer
 {
@@ -19,41 +18,20 @@ namespace PayServer
     public sealed class Server : IDisposable
     {
         private const string FormatVersion = "5";
-        private readonly HttpListener listener = new HttpListener();
+        private readonly LoopbackHttpServer http;
         private readonly string banksFile;
 
         public Server(int port, string banksFile)
         {
-            if (port == 0)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
+            http = new LoopbackHttpServer(port, Handle);
             this.banksFile = banksFile;
-            Url = $"http://127.0.0.1:{port}";
-            listener.Prefixes.Add(Url + "/");
         }
 
-        public string Url { get; }
+        public string Url => http.Url;
 
-        public void Start()
-        {
-            listener.Start();
-            Task.Run(async () =>
-            {
-                while (listener.IsListening)
-                {
-                    HttpListenerContext context;
-                    try { context = await listener.GetContextAsync(); }
-                    catch (Exception) { return; }
-                    _ = Task.Run(() => Handle(context));
-                }
-            });
-        }
+        public void Start() => http.Start();
 
-        public void Dispose() => listener.Close();
+        public void Dispose() => http.Dispose();
 
         private void Handle(HttpListenerContext context)
         {

@@ -5,10 +5,10 @@ using System.Net;
 using System.Reflection;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
-using System.Threading;
 using System.Xml;
 using System.Xml.Linq;
 using Quanotra.Xml.Soap;
+using Stubs;
 
 namespace SalaryDistributor
 {
@@ -23,12 +23,8 @@ namespace SalaryDistributor
 
 		public Distributor(int port)
 		{
-			this.BaseUri = new Uri (string.Format ("http://127.0.0.1:{0}/", port));
-			this.listener = new HttpListener ();
-			this.listener.Prefixes.Add (this.BaseUri.ToString ());
-			this.listener.Start ();
-			this.thread = new Thread (this.Serve) { IsBackground = true };
-			this.thread.Start ();
+			this.http = new LoopbackHttpServer (port, this.Answer).Start ();
+			this.BaseUri = new Uri (this.http.Url + "/");
 		}
 
 		public Uri BaseUri
@@ -43,24 +39,7 @@ namespace SalaryDistributor
 
 		public void Dispose()
 		{
-			this.listener.Close ();
-		}
-
-		private void Serve()
-		{
-			while (this.listener.IsListening)
-			{
-				HttpListenerContext context;
-				try
-				{
-					context = this.listener.GetContext ();
-				}
-				catch (Exception)
-				{
-					return;
-				}
-				this.Answer (context);
-			}
+			this.http.Dispose ();
 		}
 
 		private void Answer(HttpListenerContext context)
@@ -140,7 +119,6 @@ namespace SalaryDistributor
 		private static readonly X509Certificate2 ServerCertificate = new X509Certificate2 (Distributor.Resource ("server.p12"), string.Empty, X509KeyStorageFlags.Exportable);
 		private static readonly X509Certificate2 ClientCertificate = new X509Certificate2 (Distributor.Resource ("client.cer"));
 
-		private readonly HttpListener listener;
-		private readonly Thread thread;
+		private readonly LoopbackHttpServer http;
 	}
 }

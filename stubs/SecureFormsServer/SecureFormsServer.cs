@@ -17,23 +17,12 @@ public sealed class SecureFormsServer : IDisposable
 	{
 		this.file = Path.Combine(Directory.CreateDirectory(folder).FullName, "mandates.json");
 		this.mandates = File.Exists(this.file) ? File.ReadAllText(this.file).FromJson<List<Mandate>>() : [];
-		if (port == 0)
-		{
-			var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-		}
-		this.Port = port;
-		this.listener = new HttpListener();
-		this.listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-		this.listener.Start();
-		_ = Task.Run(this.Serve);
+		this.http = new LoopbackHttpServer(port, this.Handle).Start();
 	}
 
-	public int Port { get; }
+	public int Port => this.http.Port;
 
-	public string Url => $"http://127.0.0.1:{this.Port}";
+	public string Url => this.http.Url;
 
 	public static void Main(string[] args)
 	{
@@ -54,38 +43,26 @@ public sealed class SecureFormsServer : IDisposable
 		public List<MandateEmployee> Employees { get; set; } = [];
 	}
 
-	private async Task Serve()
+	private void Handle(HttpListenerContext context)
 	{
-		while (this.listener.IsListening)
+		var body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
+		try
 		{
-			HttpListenerContext context;
-			try
+			string answer;
+			lock (this.mandates)
 			{
-				context = await this.listener.GetContextAsync();
+				answer = this.Answer(context.Request.Url.Segments[^1], body);
+				File.WriteAllText(this.file, this.mandates.ToJson());
 			}
-			catch (Exception)
-			{
-				return; // listener stopped
-			}
-			var body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
-			try
-			{
-				string answer;
-				lock (this.mandates)
-				{
-					answer = this.Answer(context.Request.Url.Segments[^1], body);
-					File.WriteAllText(this.file, this.mandates.ToJson());
-				}
-				context.Response.ContentType = "application/json";
-				context.Response.OutputStream.Write(Encoding.UTF8.GetBytes(answer));
-			}
-			catch (Exception ex)
-			{
-				context.Response.StatusCode = ex is KeyNotFoundException ? 404 : 400;
-				context.Response.OutputStream.Write(Encoding.UTF8.GetBytes(ex.Message));
-			}
-			context.Response.Close();
+			context.Response.ContentType = "application/json";
+			context.Response.OutputStream.Write(Encoding.UTF8.GetBytes(answer));
 		}
+		catch (Exception ex)
+		{
+			context.Response.StatusCode = ex is KeyNotFoundException ? 404 : 400;
+			context.Response.OutputStream.Write(Encoding.UTF8.GetBytes(ex.Message));
+		}
+		context.Response.Close();
 	}
 
 	private string Answer(string request, string body)
@@ -158,9 +135,9 @@ public sealed class SecureFormsServer : IDisposable
 		return mandate;
 	}
 
-	public void Dispose() => this.listener.Close();
+	public void Dispose() => this.http.Dispose();
 
 	private readonly string file;
 	private readonly List<Mandate> mandates;
-	private readonly HttpListener listener;
+	private readonly LoopbackHttpServer http;
 }

@@ -9,6 +9,7 @@ using Quanotra.Synchro.EntriesAccountFile;
 using Quanotra.Synchro.ExchangeFile;
 using Quanotra.Synchro.Mandatheque.Store.Storage;
 using Quanotra.Synchro.Utility.IO.Platform.Win32;
+using Stubs;
 
 namespace SynchroService
 {
@@ -28,12 +29,12 @@ namespace SynchroService
 			}
 		};
 
-		private readonly HttpListener listener = new HttpListener();
+		private readonly LoopbackHttpServer http;
 		private readonly FileSystem fileSystem = new FileSystem();
 
 		public SynchroServer(int port)
 		{
-			this.listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+			this.http = new LoopbackHttpServer(port, context => this.Handle(context));
 		}
 
 		public static void Main(string[] args)
@@ -45,18 +46,7 @@ namespace SynchroService
 			Thread.Sleep(Timeout.Infinite);
 		}
 
-		public void Start()
-		{
-			this.listener.Start();
-			Task.Run(async () =>
-			{
-				while (this.listener.IsListening)
-				{
-					var context = await this.listener.GetContextAsync();
-					_ = Task.Run(() => this.Handle(context));
-				}
-			});
-		}
+		public void Start() => this.http.Start();
 
 		private async Task Handle(HttpListenerContext context)
 		{

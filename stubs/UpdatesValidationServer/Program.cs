@@ -1,6 +1,6 @@
 // Stand-in for the licence updates-subscription validation server: it refuses every licence ("Invalid").
-using System.Net;
 using System.Text;
+using Stubs;
 
 namespace UpdatesValidationServer;
 
@@ -22,22 +22,11 @@ public static class Program
         return 0;
     }
 
-    public static HttpListener Start(int port)
+    public static IDisposable Start(int port) => new LoopbackHttpServer(port, context =>
     {
-        var listener = new HttpListener();
-        listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-        listener.Start();
-        Task.Run(() =>
-        {
-            while (listener.IsListening)
-            {
-                var context = listener.GetContext();
-                var body = Encoding.UTF8.GetBytes($"{{\"status\":\"Invalid\",\"date\":\"{DateTime.Today:yyyy-MM-dd}\"}}");
-                context.Response.ContentType = "application/json";
-                context.Response.OutputStream.Write(body);
-                context.Response.Close();
-            }
-        });
-        return listener;
-    }
+        var body = Encoding.UTF8.GetBytes($"{{\"status\":\"Invalid\",\"date\":\"{DateTime.Today:yyyy-MM-dd}\"}}");
+        context.Response.ContentType = "application/json";
+        context.Response.OutputStream.Write(body);
+        context.Response.Close();
+    }).Start();
 }

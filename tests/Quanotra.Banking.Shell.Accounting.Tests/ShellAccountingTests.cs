@@ -1,8 +1,6 @@
-using System.Collections.Concurrent;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
-using Quanotra.Banking.Shell.Backend;
+using Newtonsoft.Json.Linq;
+using Quanotra.Banking.Shell.Tests;
 using Quanotra.Synchro.ExchangeFile;
 using Quanotra.Synchro.Utility.IO.Platform.Win32;
 using SynchroService;
@@ -23,16 +21,12 @@ namespace Quanotra.Banking.Shell.Accounting.Tests
 			"BEGIN=LANGUAGES", "ENTRY", "NUM=1", "ISOCODE=fr", "END=LANGUAGES",
 			"BEGIN=COMPTES", "ENTRY", "NUM=1020", "NAME=Banque", "STATUS=0", "CAT=2", "BOUCLE=9100", "ENTRY", "NUM=3200", "NAME=Ventes", "STATUS=0", "CAT=16", "ENTRY", "NUM=9100", "NAME=Bilan", "STATUS=0", "CAT=32", "END=COMPTES");
 
-		public readonly HttpClient Client = new HttpClient();
-		public const string Iban = "CH9300762011623852957";
-		public readonly BlockingCollection<string> Callbacks = new BlockingCollection<string>();
-		public readonly Guid InstanceId = Guid.NewGuid();
+		public readonly ShellHost Host;
 		public readonly string Issuer = Guid.NewGuid().ToString("N");
 		public readonly string DataPath = Directory.CreateTempSubdirectory().FullName;
 		public readonly string CatalogFile;
 		public readonly string CatalogText;
 		public readonly string SynchroUrl;
-		public readonly string CallbackUrl;
 
 		public ShellFixture()
 		{
@@ -48,100 +42,27 @@ namespace Quanotra.Banking.Shell.Accounting.Tests
 				+ "\",\"Folders\":[{\"ProcessorType\":0,\"Path\":\"" + this.DataPath + "\",\"FileName\":\"acme\",\"Id\":\"" + this.Issuer + "\"}]}]}}";
 			File.WriteAllText(this.CatalogFile, this.CatalogText);
 
-			var port = FreePort();
+			var port = ShellHost.FreePort();
 			new SynchroServer(port).Start();
 			this.SynchroUrl = $"http://127.0.0.1:{port}/";
 
-			// The pay server's bank lookup (setting BankHelperIbanUrl) is answered by this test's listener.
-			var root = $"http://127.0.0.1:{FreePort()}/";
-			var config = Directory.CreateTempSubdirectory().FullName;
-			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
-			File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(config, "Quanotra", "Banking")).FullName, "Banking.config"), $"{{\"BankHelperIbanUrl\":\"{root}pay/iban/\",\"BankHelperUpdatesUrl\":\"{root}pay/updates/\"}}");
-			const string Bank = "{\"Bic\":\"UBSWCHZH80A\",\"Iid\":\"762\",\"PC\":\"\",\"Name\":\"Test Bank\",\"ShortName\":\"TB\",\"Address\":{\"Street\":\"Bahnhofstrasse 1\",\"Zip\":\"8001\",\"Town\":\"Zurich\",\"CountryCode\":\"CH\"}}";
-
-			AppInitializer.Instance.Initialize();
-			ProgramOptions.Instance.CommunicationProtocol = CommunicationProtocol.Http;
-			HttpBackendModule.Instance.Start(this.InstanceId, null, null);
-			this.CallbackUrl = root + "callback/";
-			var listener = new HttpListener();
-			listener.Prefixes.Add(root);
-			listener.Start();
-			Task.Run(() =>
-			{
-				while (listener.IsListening)
-				{
-					var context = listener.GetContext();
-					if (context.Request.Url.AbsolutePath.StartsWith("/pay/iban/"))
-					{
-						context.Response.OutputStream.Write(Encoding.UTF8.GetBytes($"{{\"Status\":\"OK\",\"StatusCode\":100,\"Iban\":\"{Iban}\",\"MainBank\":{Bank},\"BankBranch\":{Bank}}}"));
-					}
-					else if (context.Request.Url.AbsolutePath.StartsWith("/pay/updates/"))
-					{
-						context.Response.OutputStream.Write(Encoding.UTF8.GetBytes("{\"Status\":\"OK\",\"StatusCode\":100,\"FormatVersion\":\"5\",\"Revision\":1,\"AvailableChannels\":[]}"));
-					}
-					else
-					{
-						this.Callbacks.Add(new StreamReader(context.Request.InputStream).ReadToEnd());
-					}
-					context.Response.Close();
-				}
-			});
-			Assert.Contains("\"Type\": \"Completed\"", this.Exec("LoadIssuer", ""));
+			var pay = new PayServer.Server(0, Path.Combine(AppContext.BaseDirectory, "banks.json"));
+			pay.Start();
+			ShellHost.UsePayServer(pay.Url);
+			this.Host = new ShellHost();
+			this.Exec("LoadIssuer", "");
 		}
 
 		/// <summary>
-		/// Sends a command and answers its last response (Completed or Error).
+		/// Sends a command and checks that it completes.
 		/// </summary>
-		public string Exec(string type, string fields, string issuer = null, string dataPath = null, string filePath = null)
-		{
-			issuer = issuer ?? this.Issuer;
-			dataPath = dataPath ?? this.DataPath;
-			filePath = filePath ?? $"{this.DataPath}/acme.cre";
-			var command = $"{{\"Type\":\"{type}\",\"Identification\":\"{Guid.NewGuid()}\",\"Context\":{{\"InstanceId\":\"{this.InstanceId}\"}},{fields}"
-				+ $"\"UserConfig\":{{\"Issuer\":\"{issuer}\",\"Url\":\"{this.CallbackUrl}\",\"DataPath\":\"{dataPath}\",\"FilePath\":\"{filePath}\",\"Locale\":\"fr-CH\"}}}}";
-			var sent = this.Client.PostAsync(HttpServerConfigManager.Instance.GetFullRoute("exec"), new StringContent(command, Encoding.UTF8)).Result;
-			Assert.Equal(HttpStatusCode.OK, sent.StatusCode);
-			string callback;
-			do
-			{
-				Assert.True(this.Callbacks.TryTake(out callback, TimeSpan.FromSeconds(60)));
-			}
-			while (!callback.Contains("\"Type\": \"Completed\"") && !callback.Contains("\"Type\": \"Error\""));
-			return callback;
-		}
+		public void Exec(string type, string fields, string issuer = null, string dataPath = null, string filePath = null)
+			=> this.Host.Exec(type, fields, issuer ?? this.Issuer, dataPath ?? this.DataPath, filePath ?? $"{this.DataPath}/acme.cre").GetAwaiter().GetResult();
 
 		/// <summary>
 		/// Answers the rows of a Views table (the Reconciliation tables among them).
 		/// </summary>
-		public Newtonsoft.Json.Linq.JArray View(string table, string issuer, string dataPath)
-		{
-			var query = $"{{\"Type\":\"Views\",\"QueryId\":\"{Guid.NewGuid()}\",\"Issuer\":\"{issuer}\",\"Context\":{{\"InstanceId\":\"{this.InstanceId}\"}},\"ResultUrl\":\"{this.CallbackUrl}\",\"DataPath\":\"{dataPath}\",\"Table\":\"{table}\",\"Count\":false,\"Page\":0,\"ItemsPerPage\":50}}";
-			this.Client.PostAsync(HttpServerConfigManager.Instance.GetFullRoute("query"), new StringContent(query, Encoding.UTF8)).Wait();
-			// Each row comes as one Data message, then QueryCompleted.
-			var rows = new Newtonsoft.Json.Linq.JArray();
-			while (true)
-			{
-				Assert.True(this.Callbacks.TryTake(out var result, TimeSpan.FromSeconds(60)));
-				var message = Newtonsoft.Json.Linq.JObject.Parse(result);
-				if ((string)message["Type"] == "QueryCompleted")
-				{
-					return rows;
-				}
-				if ((string)message["Type"] == "Data")
-				{
-					rows.Add(Newtonsoft.Json.Linq.JObject.Parse((string)message["Data"]));
-				}
-			}
-		}
-
-		private static int FreePort()
-		{
-			var socket = new TcpListener(IPAddress.Loopback, 0);
-			socket.Start();
-			var port = ((IPEndPoint)socket.LocalEndpoint).Port;
-			socket.Stop();
-			return port;
-		}
+		public List<JObject> View(string table, string issuer, string dataPath) => this.Host.View(table, issuer, dataPath).GetAwaiter().GetResult();
 	}
 
 	public sealed class ShellAccountingTests : IClassFixture<ShellFixture>
@@ -162,21 +83,21 @@ namespace Quanotra.Banking.Shell.Accounting.Tests
 		public void ReconciliationActivationAttachesSynchronisesAndDetachesTheCrb()
 		{
 			var synchroUrl = $"\"SynchroUrl\":\"{this.shell.SynchroUrl}\",";
-			Assert.Contains("\"Type\": \"Completed\"", this.shell.Exec("SetReconciliationActivation", "\"Enabled\":true," + synchroUrl));
+			this.shell.Exec("SetReconciliationActivation", "\"Enabled\":true," + synchroUrl);
 			Assert.True(File.Exists(Path.Combine(this.shell.DataPath, "acme.crb")));
 			Assert.Contains("\"ProcessorType\": 4", File.ReadAllText(this.shell.CatalogFile));
 
 			File.WriteAllText(this.shell.CatalogFile, this.shell.CatalogText);
-			Assert.Contains("\"Type\": \"Completed\"", this.shell.Exec("CheckSynchro", synchroUrl));
+			this.shell.Exec("CheckSynchro", synchroUrl);
 			Assert.Contains("\"ProcessorType\": 4", File.ReadAllText(this.shell.CatalogFile));
 
-			Assert.Contains("\"Type\": \"Completed\"", this.shell.Exec("ModifyReconciliationStartingDate", "\"StartingDate\":\"2024-01-01\","));
-			Assert.Contains("\"Type\": \"Completed\"", this.shell.Exec("CheckAccountingPlanTemplates", ""));
-			Assert.Contains("\"Type\": \"Completed\"", this.shell.Exec("ReaccountAllTransactions", synchroUrl));
+			this.shell.Exec("ModifyReconciliationStartingDate", "\"StartingDate\":\"2024-01-01\",");
+			this.shell.Exec("CheckAccountingPlanTemplates", "");
+			this.shell.Exec("ReaccountAllTransactions", synchroUrl);
 			var link = Assert.Single(new ExchangeFile_API(new FileSystem()).ReadExchange(Path.Combine(this.shell.DataPath, "acme.cre"), true));
 			Assert.Equal("acme (01-01-2024 ~ 31-12-2024).ecb", link.Path);
 
-			Assert.Contains("\"Type\": \"Completed\"", this.shell.Exec("SetReconciliationActivation", "\"Enabled\":false," + synchroUrl));
+			this.shell.Exec("SetReconciliationActivation", "\"Enabled\":false," + synchroUrl);
 			Assert.DoesNotContain("\"ProcessorType\": 4", File.ReadAllText(this.shell.CatalogFile));
 		}
 
@@ -187,17 +108,10 @@ namespace Quanotra.Banking.Shell.Accounting.Tests
 		public void ReconciliationStartingDateIsStored()
 		{
 			var synchroUrl = $"\"SynchroUrl\":\"{this.shell.SynchroUrl}\",";
-			Assert.Contains("\"Type\": \"Completed\"", this.shell.Exec("SetReconciliationActivation", "\"Enabled\":true," + synchroUrl));
-			Assert.Contains("\"Type\": \"Completed\"", this.shell.Exec("ModifyReconciliationStartingDate", "\"StartingDate\":\"2024-03-01\","));
-			var query = $"{{\"Type\":\"Settings\",\"QueryId\":\"{Guid.NewGuid()}\",\"Issuer\":\"{this.shell.Issuer}\",\"Context\":{{\"InstanceId\":\"{this.shell.InstanceId}\"}},\"ResultUrl\":\"{this.shell.CallbackUrl}\",\"DataPath\":\"{this.shell.DataPath}\",\"Field\":\"Reconciliation.StartingDate\"}}";
-			this.shell.Client.PostAsync(HttpServerConfigManager.Instance.GetFullRoute("query"), new StringContent(query, Encoding.UTF8)).Wait();
-			string result;
-			do
-			{
-				Assert.True(this.shell.Callbacks.TryTake(out result, TimeSpan.FromSeconds(60)));
-			}
-			while (!result.Contains("\"Type\": \"Data\""));
-			Assert.Contains("2024-03-01", result);
+			this.shell.Exec("SetReconciliationActivation", "\"Enabled\":true," + synchroUrl);
+			this.shell.Exec("ModifyReconciliationStartingDate", "\"StartingDate\":\"2024-03-01\",");
+			var results = this.shell.Host.Query("Settings", "\"Field\":\"Reconciliation.StartingDate\"", this.shell.Issuer, this.shell.DataPath, Guid.NewGuid(), "QueryCompleted").Result;
+			Assert.Contains(results, result => (string)result["Type"] == "Data" && result.ToString().Contains("2024-03-01"));
 		}
 
 		/// <summary>
@@ -270,7 +184,7 @@ namespace Quanotra.Banking.Shell.Accounting.Tests
 			File.WriteAllText(Path.Combine(folder, "pe.ini"), "// Generated automatically by GestionPE\n");
 			File.WriteAllText(Path.Combine(folder, "pe-2024.cre"), "bin" + Marker + $"<FileDescription><File id=\"{issuer}\"/></FileDescription>rest");
 			File.WriteAllText(Path.Combine(folder, "pe-2024.crp"), ShellFixture.Plan2024);
-			Action<string, string> exec = (type, fields) => Assert.Contains("\"Type\": \"Completed\"", this.shell.Exec(type, fields, issuer, dataPath, filePath));
+			Action<string, string> exec = (type, fields) => this.shell.Exec(type, fields, issuer, dataPath, filePath);
 			exec("LoadIssuer", "");
 			exec("SetReconciliationActivation", "\"Enabled\":true,");
 			exec("ModifyReconciliationStartingDate", "\"StartingDate\":\"2024-01-01\",");

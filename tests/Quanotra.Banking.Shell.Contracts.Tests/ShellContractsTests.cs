@@ -1,11 +1,9 @@
-using System.Collections.Concurrent;
-using System.Net;
-using System.Net.Sockets;
+using System.IO.Compression;
 using System.Text;
+using System.Xml.Linq;
 using Newtonsoft.Json.Linq;
-using Quanotra.Banking.Shell.Backend;
+using Quanotra.Banking.Shell.Tests;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Quanotra.Banking.Shell.Contracts.Tests
 {
@@ -19,16 +17,12 @@ namespace Quanotra.Banking.Shell.Contracts.Tests
     public sealed class ShellContractsTests
     {
         private const string Iban = "CH9300762011623852957";
-        private static readonly HttpClient Client = new HttpClient();
-        private static readonly Guid InstanceId = Guid.NewGuid();
-        private static readonly BlockingCollection<JObject> Callbacks = new BlockingCollection<JObject>();
         private static readonly string Banks = Directory.CreateTempSubdirectory("banks").FullName;
         private static readonly EbicsBankServer.BankServer Ebics = new EbicsBankServer.BankServer(0, "TESTHOST", Path.Combine(Banks, "ebics"), new[] { ("PARTNER1", "USER1") });
         private static readonly ClxServer.Server Clx = new ClxServer.Server(0, Path.Combine(Banks, "clx"), ("jo", "pass"), ("client", "secret"));
         private static readonly PayServer.Server Pay = new PayServer.Server(0, Path.Combine(Banks, "banks.json"));
-        private static readonly Lazy<string> Root = new Lazy<string>(Start);
+        private static readonly Lazy<ShellHost> Shell = new Lazy<ShellHost>(Start);
         private static readonly EFinanceServer.Server EFinance = new EFinanceServer.Server(0, Path.Combine(Banks, "efinance"), new[] { new EFinanceServer.EFinanceUser("123456", "jo", "pass", "card-key") });
-        private readonly ITestOutputHelper output;
         private string issuer;
         private string dataPath;
 
@@ -36,11 +30,6 @@ namespace Quanotra.Banking.Shell.Contracts.Tests
         /// The responses to the last command, its Completed or Error last.
         /// </summary>
         private List<JObject> Responses = new List<JObject>();
-
-        public ShellContractsTests(ITestOutputHelper output)
-        {
-            this.output = output;
-        }
 
         [Fact]
         public async Task EbicsContractIsCreatedActivatedExportedAndImported()
@@ -55,17 +44,24 @@ namespace Quanotra.Banking.Shell.Contracts.Tests
             await this.Exec("CheckContractActivation", $",\"ContractId\":\"{contractId}\"");
             await this.LinkAccount(contractId);
             await this.TransmitOrder(accountId);
-            Assert.Single(Directory.GetFiles(Path.Combine(Banks, "ebics", "upload", "XE2")));
+            var pain001 = Assert.Single(Directory.GetFiles(Path.Combine(Banks, "ebics", "upload", "XE2")));
+            File.WriteAllBytes(Path.Combine(Directory.CreateDirectory(Path.Combine(Banks, "ebics", "download", "Z01")).FullName, "pain002.xml"), ClxServer.Server.StatusReport(XDocument.Load(pain001).Root.Elements().First()));
             await this.Exec("SetSetting", ",\"Name\":\"Reconciliation.Enabled\",\"Value\":\"true\"");
-            File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(Banks, "ebics", "download", "Z53")).FullName, "camt053.xml"), Camt053("EBICS-1"));
+            // The statement comes zipped, as banks send camt; the status report comes as it is.
+            using (var zip = new ZipArchive(File.Create(Path.Combine(Directory.CreateDirectory(Path.Combine(Banks, "ebics", "download", "Z53")).FullName, "camt053.zip")), ZipArchiveMode.Create))
+            using (var entry = new StreamWriter(zip.CreateEntry("camt053.xml").Open()))
+            {
+                entry.Write(Camt053("EBICS-1"));
+            }
             await this.Exec("Synchronize", $",\"Online\":true,\"FromContractId\":\"{contractId}\"");
             Assert.Equal(2, (int)this.Event("ImportSummary")["ImportedStatementsNo"]);
+            Assert.Equal("Accepted", (string)Assert.Single(await this.View("TransmittedPayments"))["Status"]);
             await this.Exec("CheckAllContractsActivation", ",\"Logout\":true");
             await this.Exec("ModifyEbicsContract", $",\"ContractId\":\"{contractId}\",\"UseBankSigningService\":false");
 
             await this.Exec("ExportEbicsUser", $",\"ContractId\":\"{contractId}\"");
             var export = this.Event("EbicsExport");
-            using (var archive = new System.IO.Compression.ZipArchive(new MemoryStream(Convert.FromBase64String((string)export["Archive"]["Content"]))))
+            using (var archive = new ZipArchive(new MemoryStream(Convert.FromBase64String((string)export["Archive"]["Content"]))))
             {
                 Assert.Contains(archive.Entries, e => e.Name == "letters.json");
             }
@@ -108,12 +104,14 @@ namespace Quanotra.Banking.Shell.Contracts.Tests
             var contractId = await this.ClxLogin(bankId);
             await this.Exec("ModifyClxContract", $",\"ContractId\":\"{contractId}\",\"Desactivated\":false");
             await this.LinkAccount(contractId);
-            Directory.CreateDirectory(Path.Combine(Banks, "clx", "accounts", Iban));
+            await this.Exec("SetSetting", ",\"Name\":\"Reconciliation.Enabled\",\"Value\":\"true\"");
+            File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(Banks, "clx", "accounts", Iban, "CAMT053")).FullName, "camt053.xml"), Camt053("CLX-1"));
             await this.TransmitOrder(accountId);
             await this.Exec("Synchronize", $",\"Online\":true,\"FromContractId\":\"{contractId}\",\"Logout\":true");
             Assert.Single(Directory.GetFiles(Path.Combine(Banks, "clx", "upload")));
-            Assert.StartsWith("PAIN002_", (string)Assert.Single(this.Event("ImportSummary")["DownloadedFiles"]));
+            Assert.Contains(this.Event("ImportSummary")["DownloadedFiles"], f => ((string)f).StartsWith("PAIN002_"));
             Assert.Equal("Accepted", (string)Assert.Single(await this.View("TransmittedPayments"))["Status"]);
+            Assert.Equal(2, (await this.View("PendingTransactions")).Count);
         }
 
         /// <summary>
@@ -138,7 +136,7 @@ namespace Quanotra.Banking.Shell.Contracts.Tests
             await this.Exec("ClxLogin", $",\"ContractId\":\"{contractId}\"");
             var address = (string)this.Event("Url")["Url"];
             var signIn = new FormUrlEncodedContent(new Dictionary<string, string> { { "username", "jo" }, { "password", "pass" } });
-            (await Client.PostAsync(address, signIn)).EnsureSuccessStatusCode();
+            (await ShellHost.Client.PostAsync(address, signIn)).EnsureSuccessStatusCode();
             await this.Exec("ClxSessionLogin", $",\"ContractId\":\"{contractId}\",\"SaveSession\":true");
             Assert.DoesNotContain(this.Responses, r => r["Event"] != null);
             return contractId;
@@ -218,78 +216,23 @@ namespace Quanotra.Banking.Shell.Contracts.Tests
         /// </summary>
         private async Task<JObject> Exec(string type, string fields, bool expectError = false)
         {
-            var body = $"{{\"Type\":\"{type}\",\"Identification\":\"{Guid.NewGuid()}\",\"Context\":{{\"InstanceId\":\"{InstanceId}\"}},"
-                + $"\"UserConfig\":{{\"Issuer\":\"{this.issuer}\",\"Url\":\"{Root.Value}callback/\",\"DataPath\":\"{this.dataPath}\",\"FilePath\":\"{this.dataPath}/acme.crb\",\"Locale\":\"fr-CH\"}}{fields}}}";
-            var response = await Client.PostAsync(HttpServerConfigManager.Instance.GetFullRoute("exec"), new StringContent(body, Encoding.UTF8));
-            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-            this.Responses = new List<JObject>();
-            while (true)
-            {
-                Assert.True(Callbacks.TryTake(out var callback, TimeSpan.FromSeconds(60)), $"no answer to {type}");
-                this.output.WriteLine($"{type}: {callback}");
-                this.Responses.Add(callback);
-                var kind = (string)callback["Type"];
-                if (kind == "Completed" || kind == "Error")
-                {
-                    Assert.True(expectError == (kind == "Error"), $"{type}: {callback}");
-                    return callback;
-                }
-            }
+            this.Responses = await Shell.Value.Exec(type, fields, this.issuer, this.dataPath, $"{this.dataPath}/acme.crb", expectError);
+            return this.Responses.Last();
         }
 
-        private async Task<List<JObject>> View(string table)
-        {
-            var body = $"{{\"Type\":\"Views\",\"QueryId\":\"{Guid.NewGuid()}\",\"Issuer\":\"{this.issuer}\",\"Context\":{{\"InstanceId\":\"{InstanceId}\"}},\"ResultUrl\":\"{Root.Value}callback/\","
-                + $"\"DataPath\":\"{this.dataPath}\",\"Table\":\"{table}\",\"Count\":false,\"Page\":0,\"ItemsPerPage\":50,\"SortKey\":\"Identification\",\"SortDir\":\"Asc\"}}";
-            var response = await Client.PostAsync(HttpServerConfigManager.Instance.GetFullRoute("query"), new StringContent(body, Encoding.UTF8));
-            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-            var rows = new List<JObject>();
-            while (true)
-            {
-                Assert.True(Callbacks.TryTake(out var result, TimeSpan.FromSeconds(60)), $"no view {table}");
-                this.output.WriteLine($"{table}: {result}");
-                if ((string)result["Type"] != "Data")
-                {
-                    return rows;
-                }
-                rows.Add(JObject.Parse((string)result["Data"]));
-            }
-        }
+        private Task<List<JObject>> View(string table) => Shell.Value.View(table, this.issuer, this.dataPath);
 
-        private static string Start()
+        private static ShellHost Start()
         {
-            var socket = new TcpListener(IPAddress.Loopback, 0);
-            socket.Start();
-            var root = $"http://127.0.0.1:{((IPEndPoint)socket.LocalEndpoint).Port}/";
-            socket.Stop();
-            var config = Directory.CreateTempSubdirectory("config").FullName;
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
-            var settings = Directory.CreateDirectory(Path.Combine(config, "Quanotra", "Banking")).FullName;
             var banks = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "banks.json")).Replace("http://127.0.0.1:8095/ebics/", Ebics.Url).Replace("http://127.0.0.1:8097", Clx.Url);
             File.WriteAllText(Path.Combine(Banks, "banks.json"), banks);
             Pay.Start();
-            File.WriteAllText(Path.Combine(settings, "Banking.config"), $"{{\"BankHelperIbanUrl\":\"{Pay.Url}/pay/v1/bank-info/iban/\",\"BankHelperUpdatesUrl\":\"{Pay.Url}/pay/v1/bank-info/updates/\"}}");
+            ShellHost.UsePayServer(Pay.Url);
             Ebics.Start();
             EFinance.Start();
             Clx.Start();
             Environment.SetEnvironmentVariable("QUANOTRA_EFINANCE_URL", EFinance.Url);
-
-            AppInitializer.Instance.Initialize();
-            ProgramOptions.Instance.CommunicationProtocol = CommunicationProtocol.Http;
-            HttpBackendModule.Instance.Start(InstanceId, null, null);
-            var listener = new HttpListener();
-            listener.Prefixes.Add(root);
-            listener.Start();
-            _ = Task.Run(() =>
-            {
-                while (listener.IsListening)
-                {
-                    var context = listener.GetContext();
-                    Callbacks.Add(JObject.Parse(new StreamReader(context.Request.InputStream).ReadToEnd()));
-                    context.Response.Close();
-                }
-            });
-            return root;
+            return new ShellHost();
         }
     }
 }

@@ -1,13 +1,8 @@
-using System.Collections.Concurrent;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using System.Xml.Linq;
 using System.Xml.Schema;
 using Newtonsoft.Json.Linq;
-using Quanotra.Banking.Shell.Backend;
+using Quanotra.Banking.Shell.Tests;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Quanotra.Banking.Shell.Payments.Tests
 {
@@ -18,18 +13,9 @@ namespace Quanotra.Banking.Shell.Payments.Tests
     public sealed class ShellPaymentsTests
     {
         private const string Iban = "CH9300762011623852957";
-        private static readonly HttpClient Client = new HttpClient();
-        private static readonly Guid InstanceId = Guid.NewGuid();
-        private static readonly BlockingCollection<JObject> Callbacks = new BlockingCollection<JObject>();
-        private static readonly Lazy<string> CallbackUrl = new Lazy<string>(Start);
-        private readonly ITestOutputHelper output;
+        private static readonly Lazy<ShellHost> Shell = new Lazy<ShellHost>(Start);
         private readonly string issuer = "Acme" + Guid.NewGuid().ToString("N");
         private readonly string dataPath = Directory.CreateTempSubdirectory().FullName;
-
-        public ShellPaymentsTests(ITestOutputHelper output)
-        {
-            this.output = output;
-        }
 
         [Fact]
         public async Task BankAccountsAreSetAndRemoved()
@@ -167,87 +153,19 @@ namespace Quanotra.Banking.Shell.Payments.Tests
             return accountId;
         }
 
-        /// <summary>
-        /// Sends a command and returns its last response: Completed or Error.
-        /// </summary>
-        private async Task<JObject> Exec(string type, string fields, bool expectError = false)
-        {
-            var id = Guid.NewGuid();
-            var body = $"{{\"Type\":\"{type}\",\"Identification\":\"{id}\",\"Context\":{{\"InstanceId\":\"{InstanceId}\"}},"
-                + $"\"UserConfig\":{{\"Issuer\":\"{this.issuer}\",\"Url\":\"{CallbackUrl.Value}\",\"DataPath\":\"{this.dataPath}\",\"FilePath\":\"{this.dataPath}/acme.crb\",\"Locale\":\"fr-CH\"}}{fields}}}";
-            var response = await Client.PostAsync(HttpServerConfigManager.Instance.GetFullRoute("exec"), new StringContent(body, Encoding.UTF8));
-            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-            while (true)
-            {
-                Assert.True(Callbacks.TryTake(out var callback, TimeSpan.FromSeconds(60)), $"no answer to {type}");
-                this.output.WriteLine($"{type}: {callback}");
-                var kind = (string)callback["Type"];
-                if (kind == "Completed" || kind == "Error")
-                {
-                    Assert.True(expectError == (kind == "Error"), $"{type}: {callback}");
-                    return callback;
-                }
-            }
-        }
+        private Task<List<JObject>> Exec(string type, string fields) => Shell.Value.Exec(type, fields, this.issuer, this.dataPath, $"{this.dataPath}/acme.crb");
 
-        private async Task<JArray> View(string table)
-        {
-            var id = Guid.NewGuid();
-            var body = $"{{\"Type\":\"Views\",\"QueryId\":\"{id}\",\"Issuer\":\"{this.issuer}\",\"Context\":{{\"InstanceId\":\"{InstanceId}\"}},\"ResultUrl\":\"{CallbackUrl.Value}\","
-                + $"\"DataPath\":\"{this.dataPath}\",\"Table\":\"{table}\",\"Count\":false,\"Page\":0,\"ItemsPerPage\":50,\"SortKey\":\"Identification\",\"SortDir\":\"Asc\"}}";
-            var response = await Client.PostAsync(HttpServerConfigManager.Instance.GetFullRoute("query"), new StringContent(body, Encoding.UTF8));
-            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-            var rows = new JArray();
-            while (true)
-            {
-                Assert.True(Callbacks.TryTake(out var result, TimeSpan.FromSeconds(60)), $"no view {table}");
-                this.output.WriteLine($"{table}: {result}");
-                if ((string)result["Type"] != "Data")
-                {
-                    return rows;
-                }
-                rows.Add(JObject.Parse((string)result["Data"]));
-            }
-        }
+        private Task<List<JObject>> View(string table) => Shell.Value.View(table, this.issuer, this.dataPath);
 
         /// <summary>
-        /// Starts the shell with its bank-info (pay server) addresses set to this listener, which
-        /// answers the test IBAN's bank and takes the callbacks.
+        /// Starts the shell with its bank-info addresses set to the pay server's stand-in, which finds the test IBAN's bank.
         /// </summary>
-        private static string Start()
+        private static ShellHost Start()
         {
-            var socket = new TcpListener(IPAddress.Loopback, 0);
-            socket.Start();
-            var root = $"http://127.0.0.1:{((IPEndPoint)socket.LocalEndpoint).Port}/";
-            socket.Stop();
-            var config = Directory.CreateTempSubdirectory("config").FullName;
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
-            var settings = Directory.CreateDirectory(Path.Combine(config, "Quanotra", "Banking")).FullName;
-            File.WriteAllText(Path.Combine(settings, "Banking.config"), $"{{\"BankHelperIbanUrl\":\"{root}pay/iban/\",\"BankHelperUpdatesUrl\":\"{root}pay/updates/\"}}");
-            AppInitializer.Instance.Initialize();
-            ProgramOptions.Instance.CommunicationProtocol = CommunicationProtocol.Http;
-            HttpBackendModule.Instance.Start(InstanceId, null, null);
-            var listener = new HttpListener();
-            listener.Prefixes.Add(root);
-            listener.Start();
-            _ = Task.Run(() =>
-            {
-                const string bank = "{\"Bic\":\"UBSWCHZH80A\",\"Iid\":\"762\",\"Name\":\"Test Bank\",\"Address\":{\"Street\":\"Bahnhofstrasse 1\",\"Zip\":\"8001\",\"Town\":\"Zurich\",\"CountryCode\":\"CH\"}}";
-                while (listener.IsListening)
-                {
-                    var context = listener.GetContext();
-                    if (context.Request.Url.AbsolutePath.StartsWith("/pay/"))
-                    {
-                        context.Response.OutputStream.Write(Encoding.UTF8.GetBytes($"{{\"Status\":\"OK\",\"StatusCode\":100,\"Iban\":\"{Iban}\",\"MainBank\":{bank},\"BankBranch\":{bank},\"FormatVersion\":\"5\"}}"));
-                    }
-                    else
-                    {
-                        Callbacks.Add(JObject.Parse(new StreamReader(context.Request.InputStream).ReadToEnd()));
-                    }
-                    context.Response.Close();
-                }
-            });
-            return root + "callback/";
+            var pay = new PayServer.Server(0, Path.Combine(AppContext.BaseDirectory, "banks.json"));
+            pay.Start();
+            ShellHost.UsePayServer(pay.Url);
+            return new ShellHost();
         }
     }
 }

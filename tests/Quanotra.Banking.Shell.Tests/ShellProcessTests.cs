@@ -25,19 +25,8 @@ namespace Quanotra.Banking.Shell.Tests
         public async Task QuitAndShutdownEndTheShell(string route)
         {
             var announces = new BlockingCollection<string>();
-            var own = $"http://127.0.0.1:{ShellServerTests.FreePort()}/";
-            using var listener = new HttpListener();
-            listener.Prefixes.Add(own);
-            listener.Start();
-            _ = Task.Run(() =>
-            {
-                while (listener.IsListening)
-                {
-                    var context = listener.GetContext();
-                    announces.Add(new StreamReader(context.Request.InputStream).ReadToEnd());
-                    context.Response.Close();
-                }
-            });
+            var own = $"http://127.0.0.1:{ShellHost.FreePort()}/";
+            using var listener = ShellHost.Listen(own, announces.Add);
             using var shell = Process.Start(new ProcessStartInfo("dotnet") { ArgumentList = { ShellDll, "--launch", "--announce", own + "announce" }, RedirectStandardOutput = true, RedirectStandardInput = true });
 
             Assert.True(announces.TryTake(out var json, TimeSpan.FromSeconds(60)));

@@ -107,10 +107,10 @@ namespace Quanotra.Banking.Transmission.Implementation.Ebics
                             .Provide<Storage.Log.ILogger>()
                             .WriteLine(config, "Tranmission::EbicsTramsmitter - Received single file");
 
-                        // The fallback name uses the local time with a 12-hour "hh" and no AM/PM
-                        // marker, so two downloads twelve hours apart within the same second would
-                        // get the same name.
-                        result.Add(new EbicsTransmissionPacket(fileFactory.Create("EBICS_" + DateTime.Now.ToString("yyyy-MM-dd-hh-mm-ss", System.Globalization.CultureInfo.InvariantCulture) + ebicsOrderType.GetFileExtension(), payload), rawFile, orderTypeEbics, 1d));
+                        // The fallback name holds the order type, so that two order types fetched
+                        // in the same second don't share it, and the local time with a 12-hour "hh"
+                        // and no AM/PM marker.
+                        result.Add(new EbicsTransmissionPacket(fileFactory.Create("EBICS_" + orderType + "_" + DateTime.Now.ToString("yyyy-MM-dd-hh-mm-ss", System.Globalization.CultureInfo.InvariantCulture) + ebicsOrderType.GetFileExtension(), payload), rawFile, orderTypeEbics, 1d));
                     }
                 } catch (Exception e)
                 {
