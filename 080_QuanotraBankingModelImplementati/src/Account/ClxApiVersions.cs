@@ -5,7 +5,7 @@ namespace Quanotra.Banking.Model.Implementation.Account
     /// <summary>
     /// One version string per API area. Each is stored as given, with no parsing or validation.
     /// </summary>
-    internal class ClxApiVersions : IClxApiVersions
+    public class ClxApiVersions : IClxApiVersions
     {
         public ClxApiVersions(string assetsAccounts, string contractContract, string contractPerson, string paymentPain)
         {
