@@ -95,6 +95,32 @@ namespace Quanotra.Banking.Shell.Contracts.Tests
 
             await this.Exec("RemoveContractPassword", $",\"ContractId\":\"{contractId}\"");
             await this.Exec("RemoveTransmissionContract", $",\"ContractId\":\"{contractId}\",\"ForceRemoveFromSystem\":true");
+
+            // The older PostFinance commands: the same contract and logins under their first names.
+            var older = Guid.NewGuid();
+            await this.Exec("CreatePostFinanceContract", $",\"ContractId\":\"{older}\",\"BankId\":\"{bankId}\",\"EFinanceNumber\":\"123456\",\"UserId\":\"jo\",\"IsMobile\":false");
+            await this.Exec("LoginPostFinance", $",\"ContractId\":\"{older}\",\"Password\":\"pass\"");
+            var challenge = this.Event("PostFinanceChallenge");
+            await this.Exec("LoginPostFinancePasscode", $",\"ContractId\":\"{older}\",\"Challenge\":{challenge["Challenge"].ToString(Newtonsoft.Json.Formatting.None)},"
+                + $"\"Passcode\":\"{EFinanceServer.Server.Passcode("card-key", (string)challenge["Challenge"]["Challenge"])}\"");
+            Assert.DoesNotContain(this.Responses, r => r["Event"] != null);
+            await this.Exec("MobileLoginPostFinance", $",\"ContractId\":\"{older}\",\"Password\":\"pass\"");
+            await this.Exec("MobileSessionPostFinance", $",\"ContractId\":\"{older}\",\"Session\":{this.Event("MobileSession")["Session"].ToString(Newtonsoft.Json.Formatting.None)}");
+            Assert.DoesNotContain(this.Responses, r => r["Event"] != null);
+
+            // Through its session: the order's status report, then its debit notification and a BVR.
+            await this.LinkAccount(older, "DownloadNotifications", "DownloadBvrs");
+            var pain001 = XDocument.Load(Assert.Single(Directory.GetFiles(Path.Combine(Banks, "efinance", "upload")))).Root.Elements().First();
+            var status = Directory.CreateDirectory(Path.Combine(Banks, "efinance", "download", "status")).FullName;
+            File.WriteAllBytes(Path.Combine(status, "pain002.xml"), ClxServer.Server.StatusReport(pain001));
+            await this.Exec("Synchronize", $",\"Online\":true,\"FromContractId\":\"{older}\"");
+            Assert.Equal("Accepted", (string)Assert.Single(await this.View("TransmittedPayments"))["Status"]);
+            File.WriteAllText(Path.Combine(status, "camt054.xml"), Camt054(pain001));
+            File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(Banks, "efinance", "download", "bvr")).FullName, "bvr.v11"),
+                "002010001628210000000003139471430009017000001255000000000002612102612102612100000000000000000000000000\r\n");
+            await this.Exec("Synchronize", $",\"Online\":true,\"FromContractId\":\"{older}\"");
+            Assert.Equal("Executed", (string)Assert.Single(await this.View("TransmittedPayments"))["Status"]);
+            Assert.Single(await this.View("PendingBvrs"));
         }
 
         [Fact]
@@ -184,6 +210,20 @@ namespace Quanotra.Banking.Shell.Contracts.Tests
                 + "<BkTxCd><Domn><Cd>ACMT</Cd><Fmly><Cd>MDOP</Cd><SubFmlyCd>CHRG</SubFmlyCd></Fmly></Domn></BkTxCd></Ntry></Stmt></BkToCstmrStmt></Document>";
         }
 
+        /// <summary>
+        /// A camt.054 debit notification of the pain.001's payment.
+        /// </summary>
+        private static string Camt054(XElement pain001)
+        {
+            string Ref(string name) => pain001.Descendants().First(e => e.Name.LocalName == name).Value;
+            return "<?xml version=\"1.0\" encoding=\"UTF-8\"?><Document xmlns=\"urn:iso:std:iso:20022:tech:xsd:camt.054.001.04\"><BkToCstmrDbtCdtNtfctn>"
+                + "<GrpHdr><MsgId>NTF-1</MsgId><CreDtTm>2030-01-10T06:00:00</CreDtTm></GrpHdr><Ntfctn><Id>NTF-1</Id><CreDtTm>2030-01-10T06:00:00</CreDtTm>"
+                + $"<Acct><Id><IBAN>{Iban}</IBAN></Id></Acct><Ntry><Amt Ccy=\"CHF\">12.50</Amt><CdtDbtInd>DBIT</CdtDbtInd><Sts>BOOK</Sts><BookgDt><Dt>2030-01-10</Dt></BookgDt>"
+                + "<BkTxCd><Domn><Cd>PMNT</Cd><Fmly><Cd>ICDT</Cd><SubFmlyCd>DMCT</SubFmlyCd></Fmly></Domn></BkTxCd>"
+                + $"<NtryDtls><Btch><MsgId>{Ref("MsgId")}</MsgId><PmtInfId>{Ref("PmtInfId")}</PmtInfId></Btch><TxDtls><Refs><EndToEndId>{Ref("EndToEndId")}</EndToEndId></Refs>"
+                + "<Amt Ccy=\"CHF\">12.50</Amt><CdtDbtInd>DBIT</CdtDbtInd></TxDtls></NtryDtls></Ntry></Ntfctn></BkToCstmrDbtCdtNtfctn></Document>";
+        }
+
         private JToken Event(string type)
         {
             return this.Responses.Select(r => r["Event"]).Single(e => (string)e?["Type"] == type);
@@ -203,11 +243,11 @@ namespace Quanotra.Banking.Shell.Contracts.Tests
         /// <summary>
         /// Sets the contract that serves each transmission of the account, sent back as the view gives it.
         /// </summary>
-        private async Task LinkAccount(Guid contractId)
+        private async Task LinkAccount(Guid contractId, params string[] more)
         {
             var account = (await this.View("IbanAccounts"))[0];
             account.Remove("_id");
-            var contracts = string.Concat(new[] { "UploadPayments", "DownloadStatusReports", "DownloadStatements" }.Select(c => $",\"{c}ContractId\":\"{contractId}\""));
+            var contracts = string.Concat(new[] { "UploadPayments", "DownloadStatusReports", "DownloadStatements" }.Concat(more).Select(c => $",\"{c}ContractId\":\"{contractId}\""));
             await this.Exec("SetIbanAccount", $",\"Account\":{account.ToString(Newtonsoft.Json.Formatting.None)}{contracts}");
         }
 

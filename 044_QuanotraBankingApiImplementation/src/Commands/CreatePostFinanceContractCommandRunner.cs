@@ -18,13 +18,9 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 		/// <summary>
 		/// Run the command
 		/// </summary>
-		public override async Task Run()
+		public override void Run()
 		{			
 			this.CreateContract ();
-			
-			// The contract is created synchronously; this only satisfies the async signature and
-			// adds no real awaiting.
-			await Task.FromResult (true);
 		}
 
 		private void CreateContract()
@@ -36,7 +32,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 			// blank number.
 			if (string.IsNullOrWhiteSpace (this.Command.EFinanceNumber))
 			{
-				throw new CredentialsException ("Missing E-Finance number");
+				throw new CredentialsException ("Missing E-Finance number", CredentialsException.Errors.MissingEFinanceNumber);
 			}
 
 			// The display name combines number and user when a user is given, e.g. number 12345
@@ -45,15 +41,14 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 
 			ITransmissionContract contract = null;
 
-			// The mobile flag decides the contract type, which later login commands cast to, so it
-			// must match the login path used.
+			// The mobile flag decides the login method, which must match the login path used.
 			if (this.Command.IsMobile)
 			{
-				contract = factory.CreatePostFinanceMobileId (this.Command.ContractId, this.Command.BankId, name, this.Command.EFinanceNumber, this.Command.UserId);
+				contract = factory.CreateEFinance (this.Command.ContractId, this.Command.BankId, name, EFinanceLoginMethod.MobileId, this.Command.EFinanceNumber, this.Command.UserId);
 			}
 			else
 			{
-				contract = factory.CreatePostFinanceEFinance (this.Command.ContractId, this.Command.BankId, name, this.Command.EFinanceNumber, this.Command.UserId);
+				contract = factory.CreateEFinance (this.Command.ContractId, this.Command.BankId, name, EFinanceLoginMethod.PostFinanceId, this.Command.EFinanceNumber, this.Command.UserId);
 			}
 
 			contractEngine.CreateContract (this.Command.UserConfig, contract);

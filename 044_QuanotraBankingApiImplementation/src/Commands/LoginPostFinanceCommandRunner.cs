@@ -1,7 +1,9 @@
+using Quanotra.Banking.Api.Commands.Internals;
 using Quanotra.Banking.Api.Exceptions;
 using Quanotra.Banking.Api.Implementation.Commands.Helpers;
 using Quanotra.Banking.Api.Implementation.Responses;
 using Quanotra.Banking.Base;
+using Quanotra.Banking.Base.Extensions;
 using Quanotra.Banking.Engine;
 using Quanotra.Banking.Engine.Account;
 using Quanotra.Banking.Model.Account;
@@ -21,18 +23,18 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 		/// <summary>
 		/// Run the command
 		/// </summary>
-		public override async Task Run()
+		public override void Run()
 		{			
-			await this.LoginA ();
+			this.LoginA ().RunSync ();
 		}
 
 		private async Task LoginA()
 		{
-			var signer = InterfaceProvider.Provide<IPostFinanceSigner>();
+			var signer = InterfaceProvider.Provide<IEFinanceSigner>();
 			var passwordsStore = InterfaceProvider.Provide<IPasswordsStore> ();
 			var contractEngine = EngineProvider.Get<ITransmissionContractEngine>();
 
-			var contract = (IPostFinanceEFinanceContract) contractEngine.GetContract (this.Command.UserConfig, this.Command.ContractId);
+			var contract = (IEFinanceContract) contractEngine.GetContract (this.Command.UserConfig, this.Command.ContractId);
 
 			var eFinanceNo = contract.EFinanceNumber;
 			var user = contract.UserId;
@@ -49,8 +51,8 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 
 			try
 			{
-				var credentials = InterfaceProvider.Provide<ILoginCredentialsFactory> ().CreatePostFinanceCredentials (eFinanceNo, user, password);
-				var loginChallenge = await signer.LoginPhase1 (this.Command.UserConfig, credentials, this.Token);
+				var credentials = InterfaceProvider.Provide<ILoginCredentialsFactory> ().CreateEFinanceCredentials (eFinanceNo, user, password);
+				var loginChallenge = await signer.PostFinanceIdLoginPhase1 (this.Command.UserConfig, credentials, this.Token);
 
 				// Dipatch the login challenge to the Host or Hosted in order to input the passcode
 				this.DispatchEvent(new PostFinanceChallengeEvent(loginChallenge));

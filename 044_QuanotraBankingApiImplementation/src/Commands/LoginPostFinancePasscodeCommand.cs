@@ -20,7 +20,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 			IUserConfig userConfig, 
 			IContext context, 
 			Guid contractId, 
-			IPostFinanceLoginChallenge challenge, 
+			IPostFinanceIdLoginChallenge challenge, 
 			string passcode
 		)
 			: base(identification, userConfig, context, CommandType.LoginPostFinancePasscode)
@@ -59,7 +59,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 		/// <summary>
 		/// Must be the challenge returned by the first phase for the same contract.
 		/// </summary>
-		public IPostFinanceLoginChallenge Challenge
+		public IPostFinanceIdLoginChallenge Challenge
 		{
 			get;
 		}

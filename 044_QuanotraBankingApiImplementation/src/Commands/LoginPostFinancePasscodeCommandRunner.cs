@@ -2,7 +2,9 @@ using System;
 using System.Threading.Tasks;
 
 using Quanotra.Banking.Api.Implementation.Responses;
+using Quanotra.Banking.Api.Responses.Enumerations;
 using Quanotra.Banking.Base;
+using Quanotra.Banking.Base.Extensions;
 using Quanotra.Banking.Engine;
 using Quanotra.Banking.Engine.Account;
 using Quanotra.Banking.Model.Account;
@@ -20,21 +22,21 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 		/// <summary>
 		/// Run the command
 		/// </summary>
-		public override async Task Run()
+		public override void Run()
 		{			
-			await this.LoginB ();
+			this.LoginB ().RunSync ();
 		}
 
 		private async Task LoginB()
 		{
-			var signer = InterfaceProvider.Provide<IPostFinanceSigner>();
+			var signer = InterfaceProvider.Provide<IEFinanceSigner>();
 			var contractEngine = EngineProvider.Get<ITransmissionContractEngine>();
 
 			try
 			{
 				// The challenge must be the one dispatched by the first login phase for this
 				// contract.
-				var session = await signer.LoginPhase2 (this.Command.UserConfig, this.Command.Challenge, this.Command.Passcode, this.Token);
+				var session = await signer.PostFinanceIdLoginPhase2 (this.Command.UserConfig, this.Command.Challenge, this.Command.Passcode, this.Token);
 				
 				// The session is saved only after a successful second phase; failures below leave
 				// any previous session untouched.
@@ -43,12 +45,12 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 			catch (LoginException)
 			{
 				Logger.WriteLine (this.Command.UserConfig, "Api::CommandProcessor - The passcode is incorrect");
-				this.DispatchWarning (Responses.Enumerations.WarningCode.WrongIdentity, "The passcode is incorrect");
+				this.DispatchWarning (WarningCode.IncorrectPassword, "The passcode is incorrect");
 			}
 			catch (SessionExpiredException)
 			{
 				Logger.WriteLine (this.Command.UserConfig, "Api::CommandProcessor - The session has expired");
-				this.DispatchWarning (Responses.Enumerations.WarningCode.SessionExpired, "The session has expired");
+				this.DispatchWarning (WarningCode.SessionExpired, "The session has expired");
 			}
 		}
 	}

@@ -1,7 +1,9 @@
+using Quanotra.Banking.Api.Commands.Internals;
 using Quanotra.Banking.Api.Exceptions;
 using Quanotra.Banking.Api.Implementation.Commands.Helpers;
 using Quanotra.Banking.Api.Implementation.Responses;
 using Quanotra.Banking.Base;
+using Quanotra.Banking.Base.Extensions;
 using Quanotra.Banking.Engine;
 using Quanotra.Banking.Engine.Account;
 using Quanotra.Banking.Model.Account;
@@ -21,19 +23,18 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 		/// <summary>
 		/// Run the command
 		/// </summary>
-		public override async Task Run()
+		public override void Run()
 		{			
-			await this.MobileLogin ();
+			this.MobileLogin ().RunSync ();
 		}
 		
 		private async Task MobileLogin()
 		{
-			var signer = InterfaceProvider.Provide<IPostFinanceSigner>();
+			var signer = InterfaceProvider.Provide<IEFinanceSigner>();
 			var passwordsStore = InterfaceProvider.Provide<IPasswordsStore> ();
 			var contractEngine = EngineProvider.Get<ITransmissionContractEngine>();
 
-			// The cast fails unless the contract was created with the mobile flag set.
-			var contract = (IPostFinanceMobileIdContract) contractEngine.GetContract (this.Command.UserConfig, this.Command.ContractId);
+			var contract = (IEFinanceContract) contractEngine.GetContract (this.Command.UserConfig, this.Command.ContractId);
 
 			var eFinanceNo = contract.EFinanceNumber;
 			var user = contract.UserId;
@@ -47,8 +48,8 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 
 			try
 			{
-				var credentials = InterfaceProvider.Provide<ILoginCredentialsFactory> ().CreatePostFinanceCredentials (eFinanceNo, user, password);
-				var mobileSession = await signer.MobileLoginPhase1 (this.Command.UserConfig, credentials, this.Token);
+				var credentials = InterfaceProvider.Provide<ILoginCredentialsFactory> ().CreateEFinanceCredentials (eFinanceNo, user, password);
+				var mobileSession = await signer.MobileIdLoginPhase1 (this.Command.UserConfig, credentials, this.Token);
 
 				// The mobile session is handed to the host, which passes it back in the session
 				// command once confirmed.

@@ -20,7 +20,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 			IUserConfig userConfig, 
 			IContext context, 
 			Guid contractId, 
-			IPostFinanceMobileSession session
+			IMobileIdSession session
 		)
 			: base(identification, userConfig, context, CommandType.MobileSessionPostFinance)
 		{
@@ -51,7 +51,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 		/// <summary>
 		/// Must be the mobile session dispatched by the first mobile login phase.
 		/// </summary>
-		public IPostFinanceMobileSession Session
+		public IMobileIdSession Session
 		{
 			get;
 		}

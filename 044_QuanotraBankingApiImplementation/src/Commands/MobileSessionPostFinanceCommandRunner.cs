@@ -22,14 +22,14 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 		/// <summary>
 		/// Run the command
 		/// </summary>
-		public override async Task Run()
+		public override void Run()
 		{			
-			await this.MobileLogin ();
+			this.MobileLogin ().RunSync ();
 		}
 		
 		private async Task MobileLogin()
 		{
-			var signer = InterfaceProvider.Provide<IPostFinanceSigner>();
+			var signer = InterfaceProvider.Provide<IEFinanceSigner>();
 
 			// Stays null when either caught exception occurs, which the check below relies on.
 			ILoginSession session = null;
@@ -37,17 +37,17 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 			
 			try
 			{
-				session = await signer.MobileLoginPhase2 (this.Command.UserConfig, this.Command.Session, this.Token);
+				session = await signer.MobileIdLoginPhase2 (this.Command.UserConfig, this.Command.Session, this.Token);
 			}
 			catch (LoginException)
 			{
 				Logger.WriteLine (this.Command.UserConfig, "Api::CommandProcessor - The pin is incorrect");
-				this.DispatchWarning (Responses.Enumerations.WarningCode.WrongIdentity, "The pin is incorrect");
+				this.DispatchWarning (WarningCode.IncorrectPassword, "The pin is incorrect");
 			}
 			catch (SessionExpiredException)
 			{
 				Logger.WriteLine (this.Command.UserConfig, "Api::CommandProcessor - The session has expired");
-				this.DispatchWarning (Responses.Enumerations.WarningCode.SessionExpired, "The session has expired");
+				this.DispatchWarning (WarningCode.SessionExpired, "The session has expired");
 			}
 			// A null session also follows a caught failure, so the timeout warning is dispatched
 			// in addition to the one already sent.
@@ -57,7 +57,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 			}
 			else
 			{
-				this.DispatchWarning(Responses.Enumerations.WarningCode.LoginTimeoutExpired, "The PostFinance Mobile connection timeout has expired. Please try it again.");
+				this.DispatchWarning(WarningCode.UserConnectionTimeout, "The PostFinance Mobile connection timeout has expired. Please try it again.");
 			}
 		}
 	}
