@@ -39,7 +39,7 @@ namespace SynchroService
 
 		public static void Main(string[] args)
 		{
-			var setting = args.FirstOrDefault(a => a.StartsWith("--port="))?.Substring(7) ?? Environment.GetEnvironmentVariable("SYNCHRO_PORT") ?? "8098";
+			var setting = args.FirstOrDefault(a => a.StartsWith("--port="))?.Substring(7) ?? Environment.GetEnvironmentVariable("SYNCHRO_PORT") ?? "8099";
 			var server = new SynchroServer(int.Parse(setting));
 			server.Start();
 			Console.WriteLine($"Synchro service on http://127.0.0.1:{setting}/");
