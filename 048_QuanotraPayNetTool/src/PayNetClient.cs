@@ -42,7 +42,7 @@ namespace Quanotra.PayNetTool
         public string Password { get; set; }
 
         /// <summary>
-        /// The XML string is sent as bytes in Encoding.Default. The returned value is the shipment
+        /// The XML string is sent as bytes in ISO-8859-1. The returned value is the shipment
         /// ID assigned by the service.
         /// </summary>
         public string Upload(string data)
@@ -58,7 +58,7 @@ namespace Quanotra.PayNetTool
             using (var ws = GetWebService())
             {
                 var response = ws.getShipmentList(CreateListMessage());
-                if (response == null)
+                if (response?.Shipment == null)
                 {
                     // An empty array rather than null, so callers can enumerate the result
                     // directly.
@@ -122,7 +122,7 @@ namespace Quanotra.PayNetTool
                 Authorization = GetAuthorization(),
                 Content = new Content()
                 {
-                    Value = Encoding.Default.GetBytes(data)
+                    Value = Program.IsoEncoding.GetBytes(data)
                 },
             };
 

@@ -72,7 +72,7 @@ namespace Quanotra.PayNetTool
                     // fails.
                     File.WriteAllBytes(System.IO.Path.Combine(path, $"Paynet-{shipmentID}.Shipment.xml"), data);
 
-                    var xml = XDocument.Parse(Encoding.Default.GetString(data));
+                    var xml = XDocument.Parse(IsoEncoding.GetString(data));
 
                     var status = PayNetManager.GetShipmentStatus(shipmentID, xml);
                     // Confirmation happens only after saving and interpreting succeed. An

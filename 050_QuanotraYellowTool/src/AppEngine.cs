@@ -384,7 +384,7 @@ namespace Quanotra.YellowTool
                 if (f.Count > 0)
                 {
                     string path = Directory.GetCurrentDirectory ();
-                    WriteDownloadFiles (b2b.GetInvoice (b2b.BillerID, f.DeliveryDate, false), path);
+                    WriteDownloadFiles (b2b.GetInvoice (b2b.BillerID, f.DeliveryDate, archive), path);
                 }
             }
         }

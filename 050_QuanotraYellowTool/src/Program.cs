@@ -70,6 +70,7 @@ namespace Quanotra.YellowTool
             else if (args.Length < 3)
             {
                 Program.log.WriteLine (String.Format ("YellowTool: incorrect command line syntax"));
+                Program.log.Close ();
             }
             else
             {

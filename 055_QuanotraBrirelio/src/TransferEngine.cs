@@ -27,6 +27,7 @@ namespace Quanotra.Brirelio
 		public bool EncryptData { get; set; }
 		public string EivPath { get; set; }
 		public string SoapLogPath { get; set; }
+		public string Language { get; set; }
 		public string RequestId { get; private set; }
 		public string LastError { get; private set; }
 
@@ -90,7 +91,7 @@ namespace Quanotra.Brirelio
 				UserAgent = new UserAgentType { Producer = "Quanotra", Name = "XGen", Version = typeof (TransferEngine).Assembly.GetName ().Version.ToString () },
 				TransmissionDate = DateTime.Now,
 				RequestID = this.RequestId,
-				LanguageCode = LanguageCodeType.fr,
+				LanguageCode = Enum.TryParse (this.Language, out LanguageCodeType language) ? language : LanguageCodeType.fr,
 				MonitoringID = monitoringId,
 				TestCase = Properties.Settings.Default.OperatingMode == "Test" ? new EmptyType () : null,
 			};

@@ -242,7 +242,7 @@ namespace Quanotra.Brirelio
 		{
 			//	Liste tous les rapports de transfert contenus dans un dossier.
 
-			foreach (var file in sortAscending ? Directory.GetFiles (folderPath, "*.info", SearchOption.TopDirectoryOnly).OrderBy<string, string> ((@file) => @file) : Directory.GetFiles (folderPath, "*.info", SearchOption.TopDirectoryOnly).OrderByDescending<string, string> ((@file) => @file))
+			foreach (var file in sortAscending ? Directory.GetFiles (folderPath, "*.info", SearchOption.TopDirectoryOnly).OrderBy<string, DateTime> ((@file) => File.GetLastWriteTimeUtc (@file)) : Directory.GetFiles (folderPath, "*.info", SearchOption.TopDirectoryOnly).OrderByDescending<string, DateTime> ((@file) => File.GetLastWriteTimeUtc (@file)))
 			{
 				TransmissionReport report = null;
 				try

@@ -279,7 +279,7 @@ namespace Quanotra.XGen
 			{
 				get
 				{
-					return this.element.Name.ToString ();
+					return this.element.Name.LocalName;
 				}
 			}
 

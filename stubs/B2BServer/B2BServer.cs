@@ -80,6 +80,7 @@ namespace B2BServer
                     {
                         var target = this.BoxPath (query["box"], account, "archive");
                         Directory.CreateDirectory (target);
+                        File.Delete (Path.Combine (target, Path.GetFileName (file)));
                         File.Move (file, Path.Combine (target, Path.GetFileName (file)));
                     }
                     return result;

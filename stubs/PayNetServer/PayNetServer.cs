@@ -78,7 +78,7 @@ namespace PayNetServer
                     var data = Convert.FromBase64String ((string) request.Element (Ns + "Content").Element (Ns + "Value"));
                     var id = Server.NewShipmentId ();
                     File.WriteAllBytes (this.BoxPath ("taken", id), data);
-                    File.WriteAllText (this.BoxPath ("ready", Server.NewShipmentId ()), Server.CreateReply (data).ToString ());
+                    File.WriteAllText (this.BoxPath ("ready", Server.NewShipmentId ()), Server.CreateReply (data).ToString (), Encoding.GetEncoding ("iso-8859-1"));
                     return Server.Shipment ("ShipmentResponse", id, "Submitted");
 
                 case "ShipmentListMsg":

@@ -38,6 +38,7 @@ namespace Quanotra.PayNetTool.Tests
             Assert.Equal ("010125933", sent.Descendants ("Acct-No").Single ().Value);
             Assert.Equal ("CHE102355637", sent.Descendants ("Tax-No").Single ().Value);
             Assert.Equal ("CH", sent.Descendants ("Country").First ().Value);
+            Assert.Equal ("Zürich", sent.Descendants ("City").Last ().Value);
             Assert.Equal ("7.70", sent.Descendants ("VAT-AMOUNT").Single ().Value);
             Assert.Equal ("JVBERi0xLjQKJSVFT0YK", sent.Descendants ("Back-Pack-Container").Single ().Value);
 

@@ -58,7 +58,7 @@ namespace Quanotra.Tests
     <Header>
       <DocumentDate>2026-12-01</DocumentDate><DocumentID>{transaction}</DocumentID><Currency>CHF</Currency>
       <SenderParty><PartyType><Address><CompanyName>Biller SA</CompanyName><Address1>Rue du Lac 1</Address1><ZIP>1400</ZIP><City>Yverdon</City><Country>Suisse</Country></Address><TaxID>CHE-102.355.637 MWST</TaxID></PartyType></SenderParty>
-      <ReceiverParty><PartyType><Address><CompanyName>Payer AG</CompanyName><Address1>Bahnhofstrasse 2</Address1><ZIP>8000</ZIP><City>Zurich</City></Address></PartyType></ReceiverParty>
+      <ReceiverParty><PartyType><Address><CompanyName>Payer AG</CompanyName><Address1>Bahnhofstrasse 2</Address1><ZIP>8000</ZIP><City>Zürich</City></Address></PartyType></ReceiverParty>
       <PaymentInformation><PaymentDueDate>2026-12-31</PaymentDueDate><ESR><ESRReferenceNumber>210000000003139471430009017</ESRReferenceNumber><ESRCustomerNumber>01-12593-3</ESRCustomerNumber></ESR></PaymentInformation>
     </Header>
     <Summary>

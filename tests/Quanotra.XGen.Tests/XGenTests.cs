@@ -186,6 +186,33 @@ namespace Quanotra.XGen.Tests
 		}
 
 		[Fact]
+		public void Script_DateComparison_TakesBothDateForms()
+		{
+			this.Script ("if \"05-01-2025\" lt-date \"25-09-2025\"\nwrite \"lt\"\nend\nif \"2025-09-25\" gt-date \"05-01-2025\"\nwrite \"gt\"\nend");
+
+			Assert.True (this.Execute (out var output), output);
+			Assert.Equal (new[] { "lt", "gt" }, output.Split (new[] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries));
+		}
+
+		[Fact]
+		public void Script_ElementWithDefaultNamespace_IsClosed()
+		{
+			this.Script ("<DeclareSalary xmlns=\"urn:x\">\n</DeclareSalary>");
+
+			Assert.True (this.Execute (out var output), output);
+		}
+
+		[Fact]
+		public void LoadReports_LatestReportFirst()
+		{
+			TransmissionReport.CreateOfflineReport ("urn:uuid:older").Save (this.File ("b.info"));
+			System.IO.File.SetLastWriteTimeUtc (this.File ("b.info"), DateTime.UtcNow.AddMinutes (-1));
+			TransmissionReport.CreateOfflineReport ("urn:uuid:latest").Save (this.File ("a.info"));
+
+			Assert.Equal (new[] { "urn:uuid:latest", "urn:uuid:older" }, TransmissionReport.LoadReports (this.folder, false).Select (x => x.RequestId));
+		}
+
+		[Fact]
 		public void Script_WithUnclosedBlock_Fails()
 		{
 			this.Script ("if 1 == 1\nwrite \"x\"");

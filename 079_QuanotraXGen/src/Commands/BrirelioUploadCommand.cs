@@ -31,7 +31,7 @@ namespace Quanotra.XGen.Commands
             document.XmlResolver = null;
             document.Load (file);
 
-            BrirelioUploadCommand.UploadXmlToBrirelio (document, id);
+            BrirelioUploadCommand.UploadXmlToBrirelio (document, id, parser.DataProvider.EvalExpression ("$language$").TextValue);
         }
 
 
@@ -57,7 +57,7 @@ namespace Quanotra.XGen.Commands
             }
         }
 
-        private static void UploadXmlToBrirelio(XmlDocument document, string monitoringId)
+        private static void UploadXmlToBrirelio(XmlDocument document, string monitoringId, string language)
         {
             // Certificates are installed before any transfer engine is created, for both the
             // offline and the online path.
@@ -76,6 +76,7 @@ namespace Quanotra.XGen.Commands
 				engine.OfflineOnly = true;
 				engine.EncryptData = false;
                 engine.EivPath = BrirelioOption2Command.EivFilePath;
+                engine.Language = language;
 
                 engine.Upload (document, monitoringId, out result);
             }
@@ -101,6 +102,7 @@ namespace Quanotra.XGen.Commands
 			{
 				//	Upload the document to BrireLio :
 				engine = new Quanotra.Brirelio.TransferEngine ();
+				engine.Language = language;
 
 				// The online path builds a new engine, so any engine from the EIV step is
 				// discarded here.

@@ -96,15 +96,13 @@ namespace Quanotra.XGen.Commands
 				throw new Exception (string.Format ("Argument {0} not in standard dd-mm-yyyy or yyyy-mm-dd date format", valueB));
 			}
 
-			// Day-first dates become yyyymmdd with no dashes. "05-03-2021" becomes "20210305" and
-			// is compared ordinally, so comparing it against a dashed yyyy-mm-dd value mixes the
-			// two formats.
-			valueA = partsA[0].Length == 4 ? valueA : partsA[2] + partsA[1] + partsA[0];
-			valueB = partsB[0].Length == 4 ? valueB : partsB[2] + partsB[1] + partsB[0];
+			// Both forms become yyyymmdd with no dashes: "05-03-2021" and "2021-03-05" both become
+			// "20210305" and are compared ordinally.
+			valueA = partsA[0].Length == 4 ? valueA.Replace ("-", "") : partsA[2] + partsA[1] + partsA[0];
+			valueB = partsB[0].Length == 4 ? valueB.Replace ("-", "") : partsB[2] + partsB[1] + partsB[0];
 
-			// Callers test for exactly -1 or 1, yet CompareOrdinal may return any negative or
-			// positive number.
-			return string.CompareOrdinal (valueA, valueB);
+			// Callers test for exactly -1 or 1.
+			return Math.Sign (string.CompareOrdinal (valueA, valueB));
 		}
 
 		private static int CompareNum(string valueA, string valueB)
