@@ -52,7 +52,7 @@ File.WriteAllText(Path.Combine(folder, "gmail-password.txt"), "secret");
 File.WriteAllText(Path.Combine(folder, "gmail-to-auth.txt"), user.GetCommonClaim("mail", ResourceScope.FromScope("web")));
 new MailSender(folder).Send("auth", "token", $"refresh token {refreshed.TokenId} issued");
 Console.WriteLine($"mail written to {Directory.GetFiles(smtp.Folder).Single()}");
-DnsMailResolver.Instance.SetDnsServers(dns.Address);
+Environment.SetEnvironmentVariable("QUANOTRA_DNS_SERVERS", dns.Address);
 Console.WriteLine($"anna@mail.test valid: {await EmailValidator.IsValidEmailAndHost("anna@mail.test")}, anna@nomail.test valid: {await EmailValidator.IsValidEmailAndHost("anna@nomail.test")}");
 
 // 006: an envelope is built, serialised to the JSON sent over the bus, and dispatched to a listener.

@@ -19,7 +19,7 @@ public sealed class DnsStub : IDisposable
 		_ = Task.Run(this.Serve);
 	}
 
-	/// <summary>"127.0.0.1:port", the form that QUANOTRA_DNS_SERVERS and SetDnsServers take.</summary>
+	/// <summary>"127.0.0.1:port", the form that QUANOTRA_DNS_SERVERS takes.</summary>
 	public string Address { get; }
 
 	/// <summary>The table file holds one "domain mailhost" pair a line.</summary>

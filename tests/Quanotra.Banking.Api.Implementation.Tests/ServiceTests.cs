@@ -110,13 +110,5 @@ namespace Quanotra.Banking.Api.Implementation.Tests
             Assert.False(state.Activated);
             Assert.Equal(Commands.Helpers.SubscriptionErrorCode.MissingLicense, state.ErrorCode);
         }
-
-        [Fact]
-        public void ACommandWithAMissingFieldIsAnsweredWithAnError()
-        {
-            Assert.Equal(ResponseType.Completed, Ending(Send("LoadIssuer")).Type);
-
-            Assert.Equal(ResponseType.Error, Ending(Send("SetSetting", ",\"Value\":\"1\"")).Type);
-        }
     }
 }

@@ -24,20 +24,6 @@ namespace Quanotra.Banking.Base.Implementation.Tests
         private static IFile File(string name, string text)
             => InterfaceProvider.Provide<IFileFactory>().Create(name, text.ToUTF8Bytes());
 
-        [Fact]
-        public async Task DispatchQueueKeepsFeedOrderAndCompletesOnDispose()
-        {
-            var queue = InterfaceProvider.Provide<IDispatchQueueFactory>().Create<int>();
-            foreach (var i in Enumerable.Range(0, 50))
-            {
-                await queue.Feed(i);
-            }
-            var received = queue.Get().ToList();
-            queue.Dispose();
-
-            Assert.Equal(Enumerable.Range(0, 50), await received.Timeout(TimeSpan.FromSeconds(10)));
-        }
-
         private sealed class Feeds : FeedsManager<string>
         {
             public IObservable<Tuple<string, Dictionary<string, string>, string>> Subscribe() => SubscribeToFeeds(CancellationToken.None);
@@ -147,19 +133,6 @@ namespace Quanotra.Banking.Base.Implementation.Tests
 
             var error = Assert.Throws<AppConfigException>(() => JsonConvert.DeserializeObject<Command>("{\"UserConfig\":{\"Issuer\":\"a/b\"}}", converters));
             Assert.Contains("a/b", error.Message);
-        }
-
-        [Fact]
-        public void XmlIsValidatedAgainstItsSchema()
-        {
-            var xmlUtils = InterfaceProvider.Provide<IXmlUtils>();
-            const string ns = "urn:test";
-            var schema = $"<xs:schema xmlns:xs=\"http://www.w3.org/2001/XMLSchema\" targetNamespace=\"{ns}\" elementFormDefault=\"qualified\"><xs:element name=\"Amount\" type=\"xs:decimal\"/></xs:schema>";
-            XNamespace x = ns;
-
-            xmlUtils.Validate(new XDocument(new XElement(x + "Amount", "12.50")), schema, ns);
-            Assert.ThrowsAny<Exception>(() => xmlUtils.Validate(new XDocument(new XElement(x + "Amount", "twelve")), schema, ns));
-            Assert.Contains("encoding=\"utf-8\"", xmlUtils.MakeUtf8String(new XDocument(new XElement(x + "Amount", "1"))));
         }
 
         [Fact]

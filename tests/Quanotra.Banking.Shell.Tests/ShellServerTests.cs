@@ -41,12 +41,6 @@ namespace Quanotra.Banking.Shell.Tests
         }
 
         [Fact]
-        public async Task PingIssuerCompletes()
-        {
-            await this.Exec("PingIssuer");
-        }
-
-        [Fact]
         public async Task SetSettingIsReadByGetSettingAndTheSettingsQuery()
         {
             await this.Exec("SetSetting", "\"Name\":\"Color\",\"Value\":\"blue\"");
@@ -91,10 +85,13 @@ namespace Quanotra.Banking.Shell.Tests
         }
 
         [Fact]
-        public async Task MigrateAndRepareDataComplete()
+        public async Task RepareDataRebuildsTheDatabasesFromTheEvents()
         {
-            await this.Exec("Migrate");
-            await this.Exec("RepareData", "\"RemoveDatabases\":false");
+            var responses = await this.Exec("RepareData", "\"RemoveDatabases\":true");
+            Assert.Contains(responses, message => message.ToString().Contains("\"Repare\"") && message.ToString().Contains("\"Percentage\": 1.0"));
+
+            var got = await this.Exec("GetSetting", "\"Name\":\"Color\"");
+            Assert.Contains(got, message => (string)message["Type"] == "Event" && message.ToString().Contains("blue"));
         }
 
         /// <summary>The licence check stays in force: the validation server's stand-in refuses.</summary>

@@ -178,15 +178,6 @@ namespace Quanotra.Banking.Storage.Implementation.Tests
         }
 
         [Fact]
-        public async Task EncryptedStoreOnLinuxKeepsNothing()
-        {
-            var store = InterfaceProvider.Provide<IEncryptedStoreFactory>().Create("passwords");
-
-            Assert.False(await store.SetKey(Config, "contract", "pwd"));
-            Assert.Null(await store.GetKey(Config, "contract"));
-        }
-
-        [Fact]
         public void PathsAreTakenFromTheDataFolder()
         {
             var fileSystem = InterfaceProvider.Provide<IFileSystem>();

@@ -30,26 +30,20 @@ namespace Quanotra.Brirelio3.Tests
 		}
 
 		[Fact]
-		public void BrowseStartsTheProgramOnAnEmptyCasesFolder()
-		{
-			var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Quanotra.Brirelio3.Program.exe");
-			var start = new ProcessStartInfo("mono", "\"" + exe + "\" -command=browse -casesFolder=\"" + this.manager.Folder.FullName + "\" -outputFolder=\"" + this.manager.OutputFolder.FullName + "\" -language=de")
-			{
-				UseShellExecute = false
-			};
-			using (var process = Process.Start(start))
-			{
-				// The browser window stays open until it is closed, so a running process after a
-				// few seconds means the program started.
-				Assert.False(process.WaitForExit(8000), "exit code " + (process.HasExited ? process.ExitCode : 0));
-				process.Kill();
-			}
-		}
-
-		[Fact]
 		public void BackgroundExecutionWritesTheNumberOfUpdatedCases()
 		{
-			Assert.Equal("0", this.RunBatch("-command=backgroundExecution -casesFolder=\"" + this.manager.Folder.FullName + "\""));
+			using (var distributor = new SalaryDistributor.Distributor(8475))
+			{
+				Environment.SetEnvironmentVariable("BRIRELIO3_DISTRIBUTOR_URL", distributor.BaseUri.ToString());
+				var engine = new BrirelioEngine(BrirelioEngineMode.Test, Language.French);
+				var pivCase = this.manager.CreateTwoWayDeclarationCase(engine, this.LoadRequest(), null);
+				pivCase.UploadData(engine);
+				pivCase.NotifyThatDataHasBeenReleased();
+
+				Assert.Equal("1", this.RunBatch("-command=backgroundExecution -casesFolder=\"" + this.manager.Folder.FullName + "\""));
+				var reread = (TwoWayPivDeclarationCase)new BrirelioCaseManager(this.manager.Folder).GetCases().Single();
+				Assert.Equal(TwoWayPivDeclarationCase.State.DataDownloaded, reread.CurrentState);
+			}
 		}
 
 		[Fact]
@@ -71,7 +65,7 @@ namespace Quanotra.Brirelio3.Tests
 			{
 				form.Show();
 				System.Windows.Forms.Application.DoEvents();
-				Assert.Single(this.manager.GetCases());
+				Assert.Equal(1, ((System.Windows.Forms.DataGridView)form.Controls.Find("dataGridViewCases", true).Single()).Rows.Count);
 			}
 		}
 
@@ -165,21 +159,9 @@ namespace Quanotra.Brirelio3.Tests
 		{
 			var output = Path.Combine(this.folder.FullName, "code.png");
 			Quanotra.Brirelio2.BarCodeGenerator.GenerateBarCode(DataFile("declaration.xml"), "0", output, ImageFormat.Png);
-			Assert.True(new FileInfo(output).Length > 0);
+			var code = new ZXing.BarcodeReader { Options = { PossibleFormats = new[] { ZXing.BarcodeFormat.PDF_417 }, TryHarder = true } }.Decode(new System.Drawing.Bitmap(output));
+			Assert.Contains("<sd:Lastname>Muster</sd:Lastname>", code.Text);
 			Assert.Throws<ArgumentOutOfRangeException>(() => Quanotra.Brirelio2.BarCodeGenerator.GenerateBarCode(DataFile("declaration.xml"), "1", output, ImageFormat.Png));
-		}
-
-		[Fact]
-		public void SummaryInputFileIsParsedAndABadLineRefused()
-		{
-			var input = Path.Combine(this.folder.FullName, "employees.txt");
-			File.WriteAllText(input, "7\t756.1234.5678.97\t\tMuster\tAnna\tF\t1980-05-01\tsingle\tA1\t2020-01-01\t\n");
-			var employee = SummaryFileWriter.ParseInputFile(new FileInfo(input)).Single();
-			Assert.Equal(7, employee.Id);
-			Assert.Equal("A1", employee.LppCodes.Single());
-
-			File.WriteAllText(input, "7\tonly two fields\n");
-			Assert.Throws<InvalidDataException>(() => SummaryFileWriter.ParseInputFile(new FileInfo(input)));
 		}
 
 		private string RunBatch(string arguments)

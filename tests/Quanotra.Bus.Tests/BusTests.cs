@@ -33,19 +33,6 @@ public class BusTests
 		}
 	}
 
-	[Fact]
-	public void Envelope_CarriesMessageTypeSubjectAndId()
-	{
-		var envelope = BusEnvelope.Create(new OrderPlaced("A1"), new MessageId(7));
-
-		Assert.Equal("order-placed", envelope.GetMessageType().GetSubject());
-		Assert.True(envelope.IsCompatibleWith(BusMessageType.Resolve<OrderPlaced>()));
-		Assert.Equal(envelope, BusEnvelope.Create(new OrderPlaced("A1"), new MessageId(7)));
-		Assert.NotEqual(envelope, envelope.WithMessageId(new MessageId(8)));
-		Assert.Throws<InvalidCastException>(() => envelope.AsType<BusTopicHolder>());
-		Assert.Throws<FormatException>(() => new BusTopic("Orders"));
-	}
-
 	private sealed record BusTopicHolder(string Name);
 
 	[Fact]

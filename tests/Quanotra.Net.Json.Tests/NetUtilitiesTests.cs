@@ -91,7 +91,7 @@ public class NetUtilitiesTests
 	public async Task EmailValidator_ChecksSyntaxThenTheMxRecordOfTheHost()
 	{
 		using var dns = new DnsStub(new Dictionary<string, string> { ["good.test"] = "mx.good.test" });
-		DnsMailResolver.Instance.SetDnsServers(dns.Address);
+		Environment.SetEnvironmentVariable("QUANOTRA_DNS_SERVERS", dns.Address);
 
 		Assert.True(await EmailValidator.IsValidEmailAndHost("anna@good.test"));
 		Assert.False(await EmailValidator.IsValidEmailAndHost("anna@bad.test"));

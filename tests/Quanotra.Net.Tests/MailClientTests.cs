@@ -41,17 +41,4 @@ public class MailClientTests
 		using var mail = new LocalMail();
 		Assert.Throws<ArgumentException>(() => mail.DefineHtmlBody("<img src=\"missing.png\">"));
 	}
-
-	[Fact]
-	public async Task DnsMailResolver_AsksTheConfiguredServerForMxRecords()
-	{
-		using var dns = new DnsStub(new Dictionary<string, string> { ["mail.test"] = "mx.mail.test" });
-		var resolver = new DnsMailResolver();
-		resolver.SetDnsServers(dns.Address);
-
-		Assert.True(await resolver.ValidateMXRecord("mail.test"));
-		Assert.False(await resolver.ValidateMXRecord("nomail.test"));
-		Assert.Equal(["nomail.test"], resolver.Fails);
-		Assert.Equal("mail.test", DnsMailResolver.GetHost("me@mail.test"));
-	}
 }

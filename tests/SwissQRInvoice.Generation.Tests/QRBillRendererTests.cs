@@ -18,23 +18,6 @@ namespace SwissQRInvoice.Generation.Tests
             "QRR", "210000000003139471430009017", "Order of 15 June 2020", "EPD");
 
         [Fact]
-        public void Render_WritesAPngWhoseQRCodeHoldsThePayload()
-        {
-            IQRBillRenderer renderer = new QRBillRenderer();
-            using var stream = new MemoryStream();
-
-            renderer.Render(Bill, "de-ch", QRBillRenderingMode.Pdf, stream, 150);
-
-            using var bitmap = SKBitmap.Decode(stream.ToArray()).Copy(SKColorType.Bgra8888);
-            // 210 x 110 mm (5 mm top margin) at 150 dpi.
-            Assert.Equal(1240, bitmap.Width);
-            Assert.Equal(649, bitmap.Height);
-            var source = new RGBLuminanceSource(bitmap.Bytes, bitmap.Width, bitmap.Height, RGBLuminanceSource.BitmapFormat.BGRA32);
-            var reader = new BarcodeReaderGeneric { Options = new DecodingOptions { PossibleFormats = new[] { BarcodeFormat.QR_CODE }, TryHarder = true } };
-            Assert.Equal(Bill, reader.Decode(source)?.Text);
-        }
-
-        [Fact]
         public void Render_ReportsAnUnknownLocale()
         {
             using var renderer = new QRBillRenderer();

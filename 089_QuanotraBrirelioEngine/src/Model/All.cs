@@ -68,6 +68,15 @@ namespace Quanotra.Brirelio.Engine.Model
 		Credentials Credentials { get; }
 	}
 	
+	public interface IUserAgent
+	{
+		String Producer { get; }
+		String Name { get; }
+		String AgentVersion { get; }
+		String Certificate { get; }
+		String ElmSalaryStandardVersion { get; }
+	}
+	
 	public interface IDomain
 	{
 		DomainId DomainId { get; }
@@ -128,6 +137,19 @@ namespace Quanotra.Brirelio.Engine.Model
 	{
 		CivilStatus Status { get; }
 		DateTime? ValidAsOf { get; }
+	}
+	
+	public interface IRequestConfiguration: IUserAgent
+	{
+		/// <summary>
+		/// Nullable members are optional in the request; null means the value is left out.
+		/// </summary>
+		DateTime? TransmissionDate { get; }
+		String RequestId { get; }
+		Boolean? TestCase { get; }
+		String LanguageCode { get; }
+		String MonitoringId { get; }
+		String CompanyName { get; }
 	}
 	
 	/// <summary>

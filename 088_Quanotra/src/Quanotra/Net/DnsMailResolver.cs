@@ -24,12 +24,7 @@ namespace Quanotra.Net
             this.fails = new List<string>();
             // The DNS server comes from the QUANOTRA_DNS_SERVERS setting ("host[:port]", ';'
             // between servers), else Google's public one.
-            this.SetDnsServers((Environment.GetEnvironmentVariable("QUANOTRA_DNS_SERVERS") ?? "8.8.8.8").Split(';', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries));
-        }
-
-        public void SetDnsServers(params string[] servers)
-        {
-            this.dns.SetDnsServers(servers);
+            this.dns.SetDnsServers((Environment.GetEnvironmentVariable("QUANOTRA_DNS_SERVERS") ?? "8.8.8.8").Split(';', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries));
         }
 
         /// <summary>
