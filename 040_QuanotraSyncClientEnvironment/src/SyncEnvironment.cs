@@ -87,6 +87,7 @@ namespace Quanotra.Sync.Client.Environment
                     break;
                 case AuthType.OAuthV2:
                     this.accountManager = new Account.OAuthV2.AccountManager();
+                    TokenValidator.PartoutRootUrl = Sync.Common.SyncConfiguration.Current.IdsSrvUri.ToString();
                     if (preparation.AccountCommand || preparation.CheckLogin)
                     {
                         try

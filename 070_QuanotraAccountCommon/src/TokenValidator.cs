@@ -10,8 +10,9 @@ namespace Quanotra.Account.Common
 {
     public class TokenValidator
     {
-        // The QUANOTRA_AUTH_URL setting points the key server elsewhere, e.g. at a local one.
-        private static readonly string PartoutRootUrl = System.Environment.GetEnvironmentVariable("QUANOTRA_AUTH_URL") ?? "https://keys.example/";
+        // The QUANOTRA_AUTH_URL setting points the key server elsewhere, e.g. at a local one; the
+        // sync client sets it to its identity server (set-id-srv-uri).
+        public static string PartoutRootUrl { get; set; } = System.Environment.GetEnvironmentVariable("QUANOTRA_AUTH_URL") ?? "https://keys.example/";
         private static readonly string LocalhostRootUrl = "http://localhost:5000/";
 
         /// <summary>

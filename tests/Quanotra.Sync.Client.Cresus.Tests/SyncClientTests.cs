@@ -133,6 +133,31 @@ namespace Quanotra.Sync.Client.Cresus.Tests
         }
 
         [Fact]
+        public void Sync_UploadsAChangedRatesFileOfTheOlderLedger_AtOnce()
+        {
+            Machine("y1");
+            var older = Ledger("y1data", "Compta2024", 2024, "USD");
+            var id = Run("y1", "create", "Years", older, Ledger("y1data", "Compta2025", 2025, "USD")).Out;
+            Assert.Equal(0, Run("y1", "sync", id).Code);
+            var tcc = Path.ChangeExtension(older, ".tcc");
+            File.SetAttributes(tcc, FileAttributes.Normal);
+            File.AppendAllText(tcc, "JPY\t1\t2\t2\t2\t2\t2\t2\t2\t2\t2\t2\t2\t2\t\tJP\r\n");
+            Assert.Equal(0, Run("y1", "sync", id).Code);
+
+            // A second machine reads what that one sync put into the bucket.
+            var ticket = Path.Combine(this.work, "years.crsync");
+            Assert.Equal(0, Run("y1", "save", id, ticket).Code);
+            Machine("y2");
+            Run("y2", "register", ticket);
+            var bank = Path.Combine(Directory.CreateDirectory(Path.Combine(this.work, "y2data")).FullName, "Bank.crb");
+            File.WriteAllText(bank, "{\"DocumentId\":\"" + Guid.NewGuid() + "\"}");
+            Assert.Equal(0, Run("y2", "attach", id, bank).Code);
+            Assert.Equal(0, Run("y2", "sync", id).Code);
+            var received = Directory.GetFiles(Path.Combine(this.work, "y2data", ".crsync"), "Compta2024.tcc", SearchOption.AllDirectories);
+            Assert.Contains("JPY\t", File.ReadAllText(received.Single()));
+        }
+
+        [Fact]
         public void Attach_Migrate_Detach_AndTheirErrors()
         {
             Machine("c");

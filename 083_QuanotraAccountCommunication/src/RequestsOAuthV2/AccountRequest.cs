@@ -28,10 +28,10 @@ namespace Quanotra.Account.Communication.RequestsOAuthV2
             this.TokenValidator = validator;
         }
 
-        // The QUANOTRA_AUTH_URL setting points both auth roots elsewhere, e.g. at a local server.
-        private static readonly string PartoutRootUrl = System.Environment.GetEnvironmentVariable("QUANOTRA_AUTH_URL") ?? "https://sync-auth.example/";
+        // Both auth roots are the identity server that serves the token keys.
+        private static string PartoutRootUrl => TokenValidator.PartoutRootUrl;
 
-        private static readonly string LocalhostRootUrl = System.Environment.GetEnvironmentVariable("QUANOTRA_AUTH_URL") ?? "http://localhost:5000/";
+        private static string LocalhostRootUrl => TokenValidator.PartoutRootUrl;
 
         public (string userId, string key) Credential { get; }
 

@@ -107,9 +107,10 @@ namespace Quanotra.Sync.Client.Cresus.Processors.Compta
 							}
 							if (remoteCrcTcc != folderTcc.Crc32)
 							{
-								// A changed currency file is recorded through UpdateFolderFile but
-								// not put into the upload batch, unlike a new one.
-								this.creFiles = UploadDownload.UpdateFolderFile(this.creFiles, folderTcc.ItemName, mandateType, crpInfo, folderTcc.Crc32, this.engine).ToList();
+								// A changed currency file is recorded with its new checksum and
+								// uploaded, like a new one.
+								bucketUploadBatch[folder.Id + "-" + folderTcc.ItemName] = tmptccFileConverted;
+								this.creFiles = UploadDownload.UpdateFolderFile(this.creFiles, folderTcc.ItemName, mandateType, folderTcc, remoteCrcTcc, this.engine).ToList();
 							}
 						}
 						else
