@@ -158,8 +158,8 @@ namespace Quanotra.Synchro.ExchangeFile
                         currentEcxInfos = this.ReadExchange(cresusFilePath, false);
                     }
                     IEnumerable<EcxInfo> otherInfos = new List<EcxInfo>();
-                    // Loro-side files link to every non-Loro folder, and Vostro-side files link to
-                    // Loro folders. When removed is set, the partners come from this machine's
+                    // Compta and Nmc files link to every folder of another type, and SalaireXml and
+                    // CreditXml files link to Compta and Nmc folders. When removed is set, the partners come from this machine's
                     // folders only, not the whole share.
                     if (linkedFolder.ProcessorType == ProcessorType.Compta
                         || linkedFolder.ProcessorType == ProcessorType.Nmc)

@@ -43,7 +43,7 @@ namespace Quanotra.Account.Client
                     this.accountManager = new OAuthV2.AccountManager();
                     
                     // Any exception from creating the validator becomes a SyncException with
-                    // IO_NoInternetConnection, so callers see one error type whatever failed.
+                    // Network, so callers see one error type whatever failed.
                     try
                     {
                         this.tokenValidator = new TokenValidator();

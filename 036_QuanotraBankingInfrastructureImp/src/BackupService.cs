@@ -217,7 +217,7 @@ namespace Quanotra.Banking.Infrastructure.Implementation
         /// Restores a zipped save over the current data. Without force, a save whose event store is
         /// empty is refused while the current store holds events, so real data is not replaced by
         /// nothing. RestoreException is passed through as is; any other failure is wrapped as
-        /// Errors.Unknown.
+        /// Errors.UnknownError.
         /// </summary>
         public IObservable<double> Restore(IUserConfig config, string archivePath, bool force)
         {
@@ -236,7 +236,7 @@ namespace Quanotra.Banking.Infrastructure.Implementation
 
                             try
                             {
-                                // Any unzip failure is reported as BadArchive. The partly
+                                // Any unzip failure is reported as CorruptedArchive. The partly
                                 // extracted folder is removed first, and a failure to remove it is
                                 // ignored so the archive error is the one raised.
                                 archiver.Unarchive(fileSystem.GetRealPath(config, archivePath), tempFolder, Array.Empty<string>());
@@ -433,7 +433,7 @@ namespace Quanotra.Banking.Infrastructure.Implementation
         /// <summary>
         /// Returns the save's store version. A missing "version" file, or one that will not parse,
         /// is a plain Exception; that differs from RestoreException, so Restore reports it as
-        /// Errors.Unknown.
+        /// Errors.UnknownError.
         /// </summary>
         private int EnsureSupportedVersions(IUserConfig config, string storeVersionFilePath, string modelVersionFilePath)
         {

@@ -183,7 +183,7 @@ namespace Quanotra.Sync.Client.Environment
                 this.uri = new Uri(this.Configuration.Connection.ServiceUri);
                 this.Store = new SettingsStore(this.configPath);
 
-                // The "share" command forces Classic so the ticket cannot change the mandate type.
+                // The "share" command forces Shared so the ticket cannot change the mandate type.
                 if (!command.Equals("share")) // synchronization ticket should not change mandate type
                 {
                     this.Type = this.Configuration.Type;

@@ -157,7 +157,7 @@ namespace Quanotra.Mandate.Editor
                             logs.Add("Get id  for " + crFolder + " FAIL");
                         }
 
-                        // Accounting (Cresus) folders use the .ecf exchange file, and Declaration
+                        // Accounting (Cresus) folders use the .ecf exchange file, and Salx
                         // folders use .ecs.
                         var exchange = ".ecf";
                         if (folder.ProcessorType == ProcessorType.Salx)

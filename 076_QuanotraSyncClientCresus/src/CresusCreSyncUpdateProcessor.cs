@@ -15,7 +15,7 @@ using Quanotra.Utility.IO.Model.FileSystem;
 namespace Quanotra.Sync.Client.Cresus
 {
     /// <summary>
-    /// Builds the shared exchange file for a CRESUS folder from every linked file of every machine
+    /// Builds the shared exchange file for a Cre folder from every linked file of every machine
     /// in the shared settings, grouped by the processor type of the folder that holds the file.
     /// </summary>
     public class CresusCreSyncUpdateProcessor : IUpdateProcessor
@@ -100,7 +100,7 @@ namespace Quanotra.Sync.Client.Cresus
             }
             else if (ecxFolder.AttachState == AttachState.Detached)
             {
-                // A detached folder is referenced where it lives, relative to the CRESUS folder;
+                // A detached folder is referenced where it lives, relative to the Cre folder;
                 // an empty relative path means both are the same folder.
                 string relativePath = UpdateProcessor.GetRelativePath(crePath, ecxFolder.Path);
                 if (string.IsNullOrEmpty(relativePath))

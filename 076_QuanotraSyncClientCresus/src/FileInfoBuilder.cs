@@ -22,7 +22,7 @@ namespace Quanotra.Sync.Client.Cresus
 
         /// <summary>
         /// Builds file metadata with a CRC32 and an exchange code/index, the latter only for .ecf,
-        /// .ecs and .ecb files. The status starts as Excluded. Throws SyncException FileNotFound
+        /// .ecs and .ecb files. The status starts as Excluded. Throws SyncException NoFile
         /// when the path is missing.
         /// </summary>
         public static async Task<Quanotra.Mandate.Model.Structure.FileInfo> Create(string path, System.Guid machineId)

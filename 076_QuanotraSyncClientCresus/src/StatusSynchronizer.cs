@@ -26,7 +26,7 @@ namespace Quanotra.Sync.Client.Cresus
         }
 
         /// <summary>
-        /// Reads the ".ecc" file of each local CRESUS folder and writes any archive status it
+        /// Reads the ".ecc" file of each local Cre or Mch folder and writes any archive status it
         /// reports back into the shared settings, then stores the config once at the end.
         /// </summary>
         public void SyncroniseAll(Guid machineId)
@@ -66,7 +66,7 @@ namespace Quanotra.Sync.Client.Cresus
         }
 
         /// <summary>
-        /// Rebuilds the shared settings immutably: only files of linked, non-CRESUS folders get new
+        /// Rebuilds the shared settings immutably: only files of linked, non-Cre, non-Mch folders get new
         /// statuses, and every other folder and machine is copied through unchanged.
         /// </summary>
         private void UpdateFiles(Dictionary<long, FileStatus> ecxs, Guid machineId)

@@ -76,7 +76,7 @@ namespace Quanotra.Brirelio.Model
 			// This property applies only to BrirelioVersion V4!
 			get
 			{
-				// Reads the V4 tag whatever the version. Only InstitutionSets limits it to V40 or
+				// Reads the V4 tag whatever the version. Only InstitutionSets limits it to V4 or
 				// later.
 				return this.Elements(SdcTag.TaxAtSource).Select(e => new TaxAtSourceReference(e, this.Version));
 			}
@@ -241,7 +241,7 @@ namespace Quanotra.Brirelio.Model
 					yield return insuranceSet;
 				}
 
-				// Before V40 the tax-at-source references are left out of Institutions and
+				// Before V4 the tax-at-source references are left out of Institutions and
 				// lookups, even if such elements exist.
 				if (this.Version >= BrirelioVersion.V4)
 				{

@@ -5,7 +5,7 @@ namespace Quanotra.Brirelio.Model
 {
 
         /// <summary>
-        /// One AHV/AVS institution entry, identified by its V1 attribute.
+        /// One AHV/AVS institution entry, identified by its InstitutionId attribute.
         /// </summary>
         public class AhvAvsInstance : AhvAvsInfo, IAhvAvsInstance
         {
@@ -27,7 +27,7 @@ namespace Quanotra.Brirelio.Model
 
 
                 /// <summary>
-                /// Null when the V1 attribute is absent; the ReceiverId is then built with a null
+                /// Null when the InstitutionId attribute is absent; the ReceiverId is then built with a null
                 /// id.
                 /// </summary>
                 public string InstitutionId

@@ -41,7 +41,7 @@ namespace Quanotra.Brirelio.Model
 
 		/// <summary>
 		/// Deferred: every enumeration builds new AhvAvsPerson wrappers, so one record gives
-		/// different objects across passes. Only AhvAvsCompetenceRecord children count.
+		/// different objects across passes. Only Person children count.
 		/// </summary>
 		private IEnumerable<AhvAvsPerson> Person
 		{

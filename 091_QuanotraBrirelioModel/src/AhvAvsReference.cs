@@ -4,7 +4,7 @@ using System.Xml.Linq;
 namespace Quanotra.Brirelio.Model
 {
 	/// <summary>
-	/// Two-way case. It wraps an AhvAvsSalaryResultQuery element, the same root tag that
+	/// Two-way case. It wraps an AhvAvs element, the same root tag that
 	/// AhvAvsSalaryResult accepts.
 	/// </summary>
 	public class AhvAvsReference : InstitutionReference, IInsuranceReference

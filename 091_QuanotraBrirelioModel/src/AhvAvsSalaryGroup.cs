@@ -6,7 +6,7 @@ using System.Collections.Generic;
 namespace Quanotra.Brirelio.Model
 {
 	/// <summary>
-	/// Pension salary group rooted at Eck6. It enumerates one AhvAvsSalary for each Eck8 child, in
+	/// Pension salary group rooted at AhvAvsSalaries. It enumerates one AhvAvsSalary for each AhvAvsSalary child, in
 	/// document order.
 	/// </summary>
 	public class AhvAvsSalaryGroup : CustomerSalaryGroup, IInsuranceSalaryGroup

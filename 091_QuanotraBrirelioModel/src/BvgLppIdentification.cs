@@ -10,7 +10,7 @@ namespace Quanotra.Brirelio.Model
         {
                 /// <summary>
                 /// Builds an outbound LPP identification, choosing the class by the version carried
-                /// in the info: anything below V40 gets the V3 layout, V40 and above the V4 layout.
+                /// in the info: anything below V4 gets the V3 layout, V4 and above the V4 layout.
                 /// </summary>
                 public static IBvgLppIdentification Create(Credentials credentials, CommonInsuranceInfo info)
                 {

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 namespace Quanotra.Brirelio.Model
 {
 	/// <summary>
-	/// Pension-fund group. Period salaries (Eck20) are counted only from v40 on; older versions
+	/// Pension-fund group. Period salaries (BvgLppPeriodSalary) are counted only from V4 on; older versions
 	/// expose salaries only.
 	/// </summary>
 	public class BvgLppSalaryGroup : CustomerSalaryGroup, IInsuranceSalaryGroup
@@ -54,7 +54,7 @@ namespace Quanotra.Brirelio.Model
 		}
 
 		/// <summary>
-		/// The order of tags matters: Eck22 comes first, and Eck20 is allowed only from v40 on, so
+		/// The order of tags matters: BvgLppSalary comes first, and BvgLppPeriodSalary is allowed only from V4 on, so
 		/// earlier documents reject period salaries.
 		/// </summary>
 		protected override IEnumerable<SdTag> OrderedSdTags
@@ -80,7 +80,7 @@ namespace Quanotra.Brirelio.Model
 
                 if (this.Version >= BrirelioVersion.V4)
                 {
-					// Below v40, any Eck20 elements are left out of the enumeration even though
+					// Below V4, any BvgLppPeriodSalary elements are left out of the enumeration even though
 					// the BvgLppPeriodSalary property still reads them.
 					salaries = salaries.Concat(this.BvgLppPeriodSalary);
 				}

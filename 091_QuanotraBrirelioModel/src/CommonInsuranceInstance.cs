@@ -3,7 +3,7 @@ using System.Xml.Linq;
 namespace Quanotra.Brirelio.Model
 {
         /// <summary>
-        /// Base for insurance instances sharing the common info layout, each identified by the V1
+        /// Base for insurance instances sharing the common info layout, each identified by the InstitutionId
         /// attribute of its element.
         /// </summary>
         public abstract class CommonInsuranceInstance : CommonInsuranceInfo, ICommonInsuranceInstance
@@ -26,7 +26,7 @@ namespace Quanotra.Brirelio.Model
 
 
                 /// <summary>
-                /// Null when the V1 attribute is absent.
+                /// Null when the InstitutionId attribute is absent.
                 /// </summary>
                 public string InstitutionId
                 {

@@ -5,7 +5,7 @@ using System.Xml.Linq;
 namespace Quanotra.Brirelio.Model
 {
 	/// <summary>
-	/// This is the CompanyOwner element.
+	/// This is the Owner element.
 	/// </summary>
 	public partial class CompanyOwner : SdModel
 	{

@@ -3,7 +3,7 @@ using System.Xml.Linq;
 namespace Quanotra.Brirelio.Model
 {
 	/// <summary>
-	/// Reads a mutation declaration category detail, accepted only when rooted at Eck94.
+	/// Reads a mutation declaration category detail, accepted only when rooted at Mutation.
 	/// </summary>
 	public class DeclarationCategoryDetailMutation : DeclarationCategoryDetailBase
 	{
@@ -21,7 +21,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				// A missing Eck125 yields null, and Enum.Parse then throws; the match ignores
+				// A missing Reason yields null, and Enum.Parse then throws; the match ignores
 				// case.
 				string value = (string) this.Element (SdTag.Reason);
 				return (DeclarationCategoryReasonMutation) System.Enum.Parse (typeof (DeclarationCategoryReasonMutation), value, true);

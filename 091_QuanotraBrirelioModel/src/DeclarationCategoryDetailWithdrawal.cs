@@ -3,7 +3,7 @@ using System.Xml.Linq;
 namespace Quanotra.Brirelio.Model
 {
 	/// <summary>
-	/// Reads a withdrawal declaration category detail, accepted only when rooted at Eck189.
+	/// Reads a withdrawal declaration category detail, accepted only when rooted at Withdrawal.
 	/// </summary>
 	public class DeclarationCategoryDetailWithdrawal : DeclarationCategoryDetailBase
 	{
@@ -21,7 +21,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				// Underscores become hyphens before parsing; if Eck125 is missing, Replace is
+				// Underscores become hyphens before parsing; if Reason is missing, Replace is
 				// called on null and throws.
 				string value = ((string) this.Element (SdTag.Reason)).Replace ('_', '-');
 				return (DeclarationCategoryReasonWithdrawal) System.Enum.Parse (typeof (DeclarationCategoryReasonWithdrawal), value, true);

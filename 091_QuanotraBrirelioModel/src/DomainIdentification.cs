@@ -260,15 +260,15 @@ namespace Quanotra.Brirelio.Model
                         }
                 }
                 /// <summary>
-                /// Child order used when writing elements. Below V40 only Lpp is listed, so Lpp is
+                /// Child order used when writing elements. Below V4 only BvgLpp is listed, so BvgLpp is
                 /// the only child slot that version knows.
                 /// </summary>
                 protected override Generic::IEnumerable<SdcTag> OrderedSdcTags
                 {
                         get
                         {
-                                // From V40 on the order is A, UvgLaa, UvgzLaac, Ktg, then Lpp,
-                                // then FakCaf, Tax, Statistics, TaxAtSource.
+                                // From V4 on the order is AhvAvs, UvgLaa, UvgzLaac, KtgAmc, then BvgLpp,
+                                // then FakCaf, Tax, Statistic, TaxAtSource.
                                 if (this.Version >= BrirelioVersion.V4)
                                 {
                                         yield return SdcTag.AhvAvs;
@@ -298,7 +298,7 @@ namespace Quanotra.Brirelio.Model
 
 
                 /// <summary>
-                /// Below V40 this yields only the LPP entry; from V40 on it adds the other
+                /// Below V4 this yields only the LPP entry; from V4 on it adds the other
                 /// insurance domains. Entries may be null and are filtered by the public wrapper.
                 /// </summary>
                 private System.Collections.Generic.IEnumerable<IInsuranceIdentification> InsurancesHelper
@@ -337,7 +337,7 @@ namespace Quanotra.Brirelio.Model
                         }
                 }
                 /// <summary>
-                /// Offices exist only from V40 on; below that the sequence is empty.
+                /// Offices exist only from V4 on; below that the sequence is empty.
                 /// </summary>
                 private Generic::IEnumerable<IOfficeIdentification> OfficesHelper
                 {

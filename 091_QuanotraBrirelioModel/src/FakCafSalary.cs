@@ -4,7 +4,7 @@ namespace Quanotra.Brirelio.Model
 {
 	/// <summary>
 	/// Family-allowance salary entry; it is one of the items a FakCafSalaryGroup enumerates from
-	/// its Eck67 children.
+	/// its FakCafSalary children.
 	/// </summary>
 	public class FakCafSalary : InstitutionSalary, IInsuranceSalary
 	{

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 namespace Quanotra.Brirelio.Model
 {
 	/// <summary>
-	/// Family-allowance group rooted at Eck66. It enumerates one FakCafSalary for each Eck67 child,
+	/// Family-allowance group rooted at FakCafSalaries. It enumerates one FakCafSalary for each FakCafSalary child,
 	/// in document order.
 	/// </summary>
 	public class FakCafSalaryGroup : CustomerSalaryGroup, IInsuranceSalaryGroup

@@ -28,7 +28,7 @@ namespace Quanotra.Brirelio.Model
 		}
 
 		/// <summary>
-		/// Exists only before V050200; reading it on later versions throws rather than returning
+		/// Exists only up to V4; reading it on later versions throws rather than returning
 		/// null.
 		/// </summary>
 		public AccessInformation Information

@@ -5,7 +5,7 @@ using System.Xml.Linq;
 namespace Quanotra.Brirelio.Model
 {
 	/// <summary>
-	/// Receiver identified by domain plus the IdRef attribute, so it can be matched to a configured
+	/// Receiver identified by domain plus the InstitutionIdRef attribute, so it can be matched to a configured
 	/// institution.
 	/// </summary>
 	public abstract class InstitutionState : ReceiverState, IInstitutionState
@@ -98,7 +98,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				// IdRef may be missing, which gives a null institution part in the id.
+				// InstitutionIdRef may be missing, which gives a null institution part in the id.
 				return new ReceiverId(this.DomainId, this.InstitutionIdRef);
 			}
 		}

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 namespace Quanotra.Brirelio.Model
 {
 	/// <summary>
-	/// Typed view over an SDCJob reply. Enumerating it yields every receiver: institutions first,
+	/// Typed view over a JobState reply. Enumerating it yields every receiver: institutions first,
 	/// then offices.
 	/// </summary>
 	public class JobState : SdModel, IEnumerable<IReceiverState>

@@ -11,7 +11,7 @@ namespace Quanotra.Brirelio.Model
         public class KtgAmcIdentification : ReceiverIdentification, IInsuranceIdentification
         {
                 /// <summary>
-                /// Builds a new KTG/AMC identification under a Ktg root and writes the institution
+                /// Builds a new KTG/AMC identification under a KtgAmc root and writes the institution
                 /// child from the shared insurance info.
                 /// </summary>
                 public KtgAmcIdentification(Credentials credentials, CommonInsuranceInfo info) :
@@ -21,7 +21,7 @@ namespace Quanotra.Brirelio.Model
                 }
 
                 /// <summary>
-                /// Parses an existing Ktg element.
+                /// Parses an existing KtgAmc element.
                 /// </summary>
                 public KtgAmcIdentification(XElement element) :
                         base(element)

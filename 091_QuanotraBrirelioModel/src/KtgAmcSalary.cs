@@ -4,7 +4,7 @@ namespace Quanotra.Brirelio.Model
 {
 	/// <summary>
 	/// Sickness-insurance salary entry; it is one of the items a KtgAmcSalaryGroup enumerates from
-	/// its Eck84 children.
+	/// its KtgAmcSalary children.
 	/// </summary>
 	public class KtgAmcSalary : InstitutionSalary, IInsuranceSalary
 	{

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 namespace Quanotra.Brirelio.Model
 {
 	/// <summary>
-	/// Sickness-insurance group rooted at Eck83. It enumerates one KtgAmcSalary for each Eck84
+	/// Sickness-insurance group rooted at KtgAmcSalaries. It enumerates one KtgAmcSalary for each KtgAmcSalary
 	/// child, in document order.
 	/// </summary>
 	public class KtgAmcSalaryGroup : CustomerSalaryGroup, IInsuranceSalaryGroup

@@ -5,7 +5,7 @@ namespace Quanotra.Brirelio.Model
 {
 	/// <summary>
 	/// Sickness-insurance reply, handled by the under-construction base; its root is the
-	/// LamalSalDatRes tag, and it is only reachable from version 4.0 on.
+	/// KtgAmc tag, and it is only reachable from version 4.0 on.
 	/// </summary>
 	public class KtgAmcSalaryResult : UnderConstructionSalaryResult, Quanotra.Brirelio.Model.IInsuranceSalaryResult, Quanotra.Brirelio.Model.IInstitutionSalaryResult
 	{

@@ -80,7 +80,7 @@ namespace Quanotra.Brirelio.Model {
         }
 
         /// <summary>
-        /// Below v4 it always returns a V3 view over this element, never null. From v4 it returns
+        /// Below V4 it always returns a V3 view over this element, never null. From V4 it returns
         /// null when the element is missing.
         /// </summary>
         public ICivilStatusAndDate CivilStatus {
@@ -201,7 +201,7 @@ namespace Quanotra.Brirelio.Model {
 
         /// <summary>
         /// The order in which child elements are written. Email, phone, municipality and language
-        /// only exist from v4, so older documents never get those slots.
+        /// only exist from V4, so older documents never get those slots.
         /// </summary>
         protected override IEnumerable<SdTag> OrderedSdTags {
             get {

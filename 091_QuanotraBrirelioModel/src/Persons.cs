@@ -6,7 +6,7 @@ using System.Xml.Linq;
 namespace Quanotra.Brirelio.Model
 {
 	/// <summary>
-	/// This is the IndividualEmployeeListContainer element.
+	/// This is the Staff element.
 	/// </summary>
 	public partial class Persons : SdModel, IEnumerable<Person>
 	{

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace Quanotra.Brirelio.Model
 {
 	/// <summary>
-	/// Plausibility part of a BrirelioMessages document.
+	/// Plausibility part, rooted at PlausibilityState.
 	/// </summary>
 	public class PlausibilityState : SdModel
 	{

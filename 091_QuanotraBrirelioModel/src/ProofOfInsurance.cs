@@ -58,8 +58,8 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				// The company address uses AddressRow and CompensationOffice uses
-				// CompensationOfficeRow. AddressRows allows both.
+				// The company address uses Address and CompensationOffice uses
+				// CompensationOffice. AddressRows allows both.
 				XElement e = this.Element (SdTag.Address);
 
 				if (e != null)

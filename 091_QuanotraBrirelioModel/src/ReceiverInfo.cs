@@ -26,7 +26,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				// Before V5_0 only the plain Comments string exists, so the structured form
+				// Up to V4 only the plain Comments string exists, so the structured form
 				// throws.
 				if (Version < (BrirelioVersion.V4 + 1))
 				{
@@ -43,8 +43,8 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				// From V5_0 the same tag holds notifications, so the plain string is only read
-				// before it.
+				// After V4 the same tag holds notifications, so the plain string is only read
+				// up to V4.
 				if (Version < (BrirelioVersion.V4 + 1))
 				{
 					return (string)Element(SdTag.Comment);

@@ -56,13 +56,13 @@ namespace Quanotra. Brirelio. Model
 		}
 
 		/// <summary>
-		/// Only versions before V050200 carry a partial declaration; newer versions throw on read.
+		/// Only versions up to V4 carry a partial declaration; newer versions throw on read.
 		/// </summary>
 		public PartialDeclaration PartialDeclaration
 		{
 			get
 			{
-				// Reading on V050200 or later throws instead of returning null, so callers must
+				// Reading on versions after V4 throws instead of returning null, so callers must
 				// check the version first.
 				if (Version >= (BrirelioVersion.V4 + 1))
 					throw PropertyNotAvailableException(SdcTag.PartialDeclaration);
@@ -76,7 +76,7 @@ namespace Quanotra. Brirelio. Model
 		}
 
 		/// <summary>
-		/// Versions before V050200 use SubstitutionV3, all later ones SubstitutionV4.
+		/// Versions up to V4 use SubstitutionV3, all later ones SubstitutionV4.
 		/// </summary>
 		public ISubstitution CreateSubstitution()
 		{

@@ -34,8 +34,8 @@ namespace Quanotra. Brirelio. Model
 		}
 
 		/// <summary>
-		/// Same version split as the request: SubstitutionV3 before V050200, SubstitutionV4 from
-		/// then on.
+		/// Same version split as the request: SubstitutionV3 up to V4, SubstitutionV4 after
+		/// it.
 		/// </summary>
 		public ISubstitution CreateSubstitution()
 		{

@@ -22,7 +22,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				// An explicit DateTime cast of a missing element throws, so Eck95 must be present.
+				// An explicit DateTime cast of a missing element throws, so Date must be present.
 				return (System.DateTime) this.Element (SdTag.Date);
 			}
 		}
@@ -59,7 +59,7 @@ namespace Quanotra.Brirelio.Model
 		}
 
 		/// <summary>
-		/// Comment notifications are taken from Eck30.
+		/// Comment notifications are taken from Notification.
 		/// </summary>
 		public INotifications Comment
 		{

@@ -42,14 +42,14 @@ namespace Quanotra.Brirelio.Model {
 
         /// <summary>
         /// Flattens every insurance body in a fixed order: AHV/AVS, UVG/LAA, UVGZ/LAAC, KTG/AMC,
-        /// BVG/LPP (v4 and later only), then FAK/CAF.
+        /// BVG/LPP (V4 and later only), then FAK/CAF.
         /// </summary>
         public IEnumerable<IInsuranceTotals> InsuranceTotals {
             get { return InsuranceTotalsSets.SelectMany(x => x); }
         }
 
         /// <summary>
-        /// Returns the insurance totals plus tax at source. Below v4 the tax at source totals are
+        /// Returns the insurance totals plus tax at source. Below V4 the tax at source totals are
         /// left out even if the XML holds them.
         /// </summary>
         public IEnumerable<IInstitutionTotals> InstitutionTotals {
@@ -87,7 +87,7 @@ namespace Quanotra.Brirelio.Model {
                 yield return UvgLaaTotals;
                 yield return UvgzLaacTotals;
                 yield return KtgAmcTotals;
-                // Below v4, BvgLppTotals elements are skipped even when present, so code that
+                // Below V4, BvgLppTotals elements are skipped even when present, so code that
                 // reads the BVG totals must check the version.
                 if (Version >= BrirelioVersion.V4)
                     yield return BvgLppTotals;
@@ -101,7 +101,7 @@ namespace Quanotra.Brirelio.Model {
                     yield return y;
                 }
                 // Tax at source totals are an institution but not an insurance, so they are added
-                // only here and only from v4 onwards.
+                // only here and only from V4 onwards.
                 if (Version < BrirelioVersion.V4) yield break;
                 yield return TaxAtSourceTotals;
             }

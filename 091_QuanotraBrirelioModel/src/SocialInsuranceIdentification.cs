@@ -5,7 +5,7 @@ using System.Xml.Linq;
 namespace Quanotra.Brirelio.Model
 {
 	/// <summary>
-	/// This is the SocialInsuranceIdentificationContainer element.
+	/// This is the SocialInsuranceIdentification element.
 	/// </summary>
 	public partial class SocialInsuranceIdentification : SdModel
 	{

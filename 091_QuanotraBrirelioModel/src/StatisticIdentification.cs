@@ -20,7 +20,7 @@ namespace Quanotra.Brirelio.Model
                 }
 
                 /// <summary>
-                /// Parses an existing Statistics element.
+                /// Parses an existing Statistic element.
                 /// </summary>
                 public StatisticIdentification(XElement element) :
                         base(element)

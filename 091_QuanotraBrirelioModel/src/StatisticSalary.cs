@@ -4,7 +4,7 @@ namespace Quanotra.Brirelio.Model
 {
 	/// <summary>
 	/// Statistics-office salary entry; it is one of the items a StatisticSalaryGroup enumerates
-	/// from its Eck139 children.
+	/// from its StatisticSalary children.
 	/// </summary>
 	public class StatisticSalary : CustomerSalary, IOfficeSalary
 	{

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 namespace Quanotra.Brirelio.Model
 {
 	/// <summary>
-	/// Statistics-office group rooted at Eck138. It enumerates one StatisticSalary for each Eck139
+	/// Statistics-office group rooted at StatisticSalaries. It enumerates one StatisticSalary for each StatisticSalary
 	/// child, in document order.
 	/// </summary>
 	public class StatisticSalaryGroup : CustomerSalaryGroup, IOfficeSalaryGroup

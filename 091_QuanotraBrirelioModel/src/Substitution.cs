@@ -14,7 +14,7 @@ namespace Quanotra.Brirelio.Model
 		#region Creation
 
 		/// <summary>
-		/// Picks the concrete type by version. Anything below V40 becomes SubstitutionV3, and
+		/// Picks the concrete type by version. Anything below V4 becomes SubstitutionV3, and
 		/// everything else, including later versions, becomes SubstitutionV4.
 		/// </summary>
 		public static ISubstitution Create(XElement element, BrirelioVersion version)

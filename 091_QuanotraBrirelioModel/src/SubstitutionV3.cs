@@ -37,7 +37,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				// This throws only if Version is V40 or later. These constructors always pass V30.
+				// This throws only if Version is V4 or later. These constructors always pass V3.
 				if (this.Version >= BrirelioVersion.V4)
 				{
 					throw this.PropertyNotAvailableException(SdcTag.PredecessorRequestId);

@@ -6,7 +6,7 @@ namespace Quanotra.Brirelio.Model
 	public class SubstitutionV4 : Substitution
 	{
 		/// <summary>
-		/// Stores the literal "EIV" and rejects request contexts older than V40.
+		/// Stores the literal "EIV" and rejects request contexts older than V4.
 		/// </summary>
 		public SubstitutionV4(RequestContext requestContext)
 			: this("EIV")

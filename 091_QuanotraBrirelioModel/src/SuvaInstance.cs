@@ -27,7 +27,7 @@ namespace Quanotra.Brirelio.Model
 
 
                 /// <summary>
-                /// Null when the V1 attribute is absent; the ReceiverId is then built with a null
+                /// Null when the InstitutionId attribute is absent; the ReceiverId is then built with a null
                 /// id.
                 /// </summary>
                 public string InstitutionId

@@ -4,7 +4,7 @@ namespace Quanotra.Brirelio.Model
 {
 	/// <summary>
 	/// Annuity entry under the tax domain. It reports DomainId.Tax, the same as TaxSalary; only its
-	/// root tag Eck149 differs.
+	/// root tag TaxAnnuity differs.
 	/// </summary>
 	public class TaxAnnuity : CustomerSalary, IOfficeSalary
 	{

@@ -4,7 +4,7 @@ using System.Xml.Linq;
 namespace Quanotra.Brirelio.Model
 {
         /// <summary>
-        /// One tax-at-source institution entry, identified by its V1 attribute.
+        /// One tax-at-source institution entry, identified by its InstitutionId attribute.
         /// </summary>
         public class TaxAtSourceInstance : TaxAtSourceInfo, ITaxAtSourceInstance
         {
@@ -26,7 +26,7 @@ namespace Quanotra.Brirelio.Model
 
 
                 /// <summary>
-                /// Null when the V1 attribute is absent; the ReceiverId is then built with a null
+                /// Null when the InstitutionId attribute is absent; the ReceiverId is then built with a null
                 /// id.
                 /// </summary>
                 public string InstitutionId

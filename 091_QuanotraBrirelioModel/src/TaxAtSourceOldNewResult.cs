@@ -3,7 +3,7 @@ using System.Xml.Linq;
 namespace Quanotra.Brirelio.Model
 {
 	/// <summary>
-	/// Accepts both Eck113 and Eck99 as root, so one type serves both ReversalResult.Old and
+	/// Accepts both Old and New as root, so one type serves both ReversalResult.Old and
 	/// ReversalResult.New.
 	/// </summary>
 	public class TaxAtSourceOldNewResult : TaxAtSourceCorrectionBase

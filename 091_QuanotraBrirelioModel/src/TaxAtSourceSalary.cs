@@ -24,7 +24,7 @@ namespace Quanotra.Brirelio.Model
 			get
 			{
 				string value = (string) this.Element (SdTag.TaxAtSourceCanton);
-				// Parsing is case-sensitive. A missing Eck151 gives null and Enum.Parse throws.
+				// Parsing is case-sensitive. A missing TaxAtSourceCanton gives null and Enum.Parse throws.
 				return (Canton) System.Enum.Parse (typeof (Canton), value);
 			}
 		}
@@ -33,7 +33,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				// An int cast of a missing element throws, so Eck154 is required.
+				// An int cast of a missing element throws, so TaxAtSourceMunicipalityId is required.
 				return (int) this.Element (SdTag.TaxAtSourceMunicipalityId);
 			}
 		}
@@ -51,7 +51,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				// Confirmation is shown only by Eck44 being present; its content is never read.
+				// Confirmation is shown only by CurrentConfirmed being present; its content is never read.
 				return this.Element (SdTag.CurrentConfirmed) != null;
 			}
 		}

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 namespace Quanotra.Brirelio.Model
 {
 	/// <summary>
-	/// Withdrawal-tax group rooted at Eck155. It enumerates one TaxAtSourceSalary for each Eck156
+	/// Withdrawal-tax group rooted at TaxAtSourceSalaries. It enumerates one TaxAtSourceSalary for each TaxAtSourceSalary
 	/// child, in document order.
 	/// </summary>
 	public class TaxAtSourceSalaryGroup : CustomerSalaryGroup, IInstitutionSalaryGroup

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 namespace Quanotra.Brirelio.Model
 {
 	/// <summary>
-	/// Tax-office group that holds two kinds of entry, salaries (Eck159) and annuities (Eck149),
+	/// Tax-office group that holds two kinds of entry, salaries (TaxSalary) and annuities (TaxAnnuity),
 	/// both with DomainId.Tax.
 	/// </summary>
 	public class TaxSalaryGroup : CustomerSalaryGroup, IOfficeSalaryGroup

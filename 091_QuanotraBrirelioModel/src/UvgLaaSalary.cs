@@ -4,7 +4,7 @@ namespace Quanotra.Brirelio.Model
 {
 	/// <summary>
 	/// Accident-insurance salary entry; it is one of the items a UvgLaaSalaryGroup enumerates from
-	/// its Eck180 children.
+	/// its UvgLaaSalary children.
 	/// </summary>
 	public class UvgLaaSalary : InstitutionSalary, IInsuranceSalary
 	{

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 namespace Quanotra.Brirelio.Model
 {
 	/// <summary>
-	/// Accident-insurance group rooted at Eck179. It enumerates one UvgLaaSalary for each Eck180
+	/// Accident-insurance group rooted at UvgLaaSalaries. It enumerates one UvgLaaSalary for each UvgLaaSalary
 	/// child, in document order.
 	/// </summary>
 	public class UvgLaaSalaryGroup : CustomerSalaryGroup, IInsuranceSalaryGroup

@@ -4,7 +4,7 @@ namespace Quanotra.Brirelio.Model
 {
 	/// <summary>
 	/// Supplementary accident salary entry; it is one of the items a UvgzLaacSalaryGroup enumerates
-	/// from its Eck185 children.
+	/// from its UvgzLaacSalary children.
 	/// </summary>
 	public class UvgzLaacSalary : InstitutionSalary, IInsuranceSalary
 	{

@@ -6,8 +6,8 @@ using System.Collections.Generic;
 namespace Quanotra.Brirelio.Model
 {
 	/// <summary>
-	/// Supplementary accident group rooted at Eck184. It enumerates one UvgzLaacSalary for each
-	/// Eck185 child, in document order.
+	/// Supplementary accident group rooted at UvgzLaacSalaries. It enumerates one UvgzLaacSalary for each
+	/// UvgzLaacSalary child, in document order.
 	/// </summary>
 	public class UvgzLaacSalaryGroup : CustomerSalaryGroup, IInsuranceSalaryGroup
 	{

@@ -6,7 +6,7 @@ using System.Xml.Linq;
 namespace Quanotra.Brirelio.Model
 {
 	/// <summary>
-	/// This is the ActivityAndPayment element.
+	/// This is the Work element.
 	/// </summary>
 	public partial class Work : SdModel
 	{

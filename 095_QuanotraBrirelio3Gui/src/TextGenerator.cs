@@ -306,8 +306,8 @@ namespace Quanotra.Brirelio3.Gui
             {
                 switch (brirelioCase.CurrentState)
                 {
-                    // SendingData has no text and throws, so callers must not ask for state text
-                    // while sending is in progress.
+                    // InitialState has no text and throws, so callers must not ask for state text
+                    // before the case leaves it.
                     case EivDeclarationCase.State.InitialState:
                         throw new NotImplementedException();
                     case EivDeclarationCase.State.EivFileGenerated:

@@ -12,7 +12,7 @@ namespace Quanotra.Banking.Business.Implementation.Bvr
 {
     /// <summary>
     /// Sorts incoming files, after unpacking archives, into supported kinds (camt.054 v2 or v4,
-    /// camt.053 v4, ctl) and unsupported ones.
+    /// camt.053 v4, V11) and unsupported ones.
     /// </summary>
     internal class BvrClassifier : IBvrClassifier
     {

@@ -13,8 +13,8 @@ namespace Quanotra.Banking.Business.Implementation.Payment
 			: IPaymentGuesser
 	{
 		/// <summary>
-		/// Allowed pairs: without batch booking only None or Individual; with batch booking
-		/// anything except Individual.
+		/// Allowed pairs: without batch booking only NoAdvice or SingleAdvice; with batch booking
+		/// anything except SingleAdvice.
 		/// </summary>
 		private readonly IEnumerable<Tuple<bool, AdviceMode>> ConsistentBatchBookingAdviceModeCombinations = new List<Tuple<bool, AdviceMode>>
 		{
@@ -48,8 +48,8 @@ namespace Quanotra.Banking.Business.Implementation.Payment
 			}
 			else if (batchBooking)
 			{
-				// With batch booking, salary payments get Consolidated and others get
-				// ConsolidatedWithIndividual.
+				// With batch booking, salary payments get CollectiveAdviceWithNoDetails and others get
+				// CollectiveAdviceWithDetails.
 				return new Tuple<bool, AdviceMode>(true, isSalary ? AdviceMode.CollectiveAdviceWithNoDetails : AdviceMode.CollectiveAdviceWithDetails);
 			}
 			else

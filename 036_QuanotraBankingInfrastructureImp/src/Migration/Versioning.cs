@@ -85,7 +85,7 @@ namespace Quanotra.Banking.Infrastructure.Implementation.Migration
             }
 
             // Automigration is tested before the newer and older checks, so a listed range takes
-            // priority over the Older error.
+            // priority over the OldStoreVersion error.
             if (this.ShouldAutomigrateStore(currentStoreVersion))
             {
                 throw new AutoMigrationException(

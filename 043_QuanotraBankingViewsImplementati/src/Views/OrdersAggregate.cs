@@ -201,7 +201,7 @@ internal class OrdersAggregate : Aggregate
                     new List<string>()
                 );
                 // The order is still in TransmittedOrders here, so its groups must be recounted
-                // there before it moves. The moved document then carries the counts for Pending
+                // there before it moves. The moved document then carries the counts for Released
                 // status.
                 this.UpdateOrderPaymentGroups("TransmittedOrders", untransEvt.OrderId);
                 // Moving after the status change keeps the step atomic per table: the new status
@@ -496,7 +496,7 @@ internal class OrdersAggregate : Aggregate
                                     {
                                         // A null id list means every payment of the order takes
                                         // the new status. OrderUntransmitted relies on this to put
-                                        // all payments back to Pending.
+                                        // all payments back to Released.
                                         if (paymentIds != null &&
                                             !paymentIds.Contains(payment.AsDocument["Identification"].AsString))
                                         {

@@ -216,7 +216,7 @@ namespace Quanotra.Banking.Views.Implementation.Views
                     break;
                 case "OrderUntransmitted":
                     MoveOrderPayments("TransmittedPayments", "ReleasedPayments", (evt as IOrderUntransmitted).OrderId);
-                    // The Open status sends this call down the refresh path. With no account
+                    // The Untransmitted status sends this call down the refresh path. With no account
                     // given, the debtor is taken from the first released payment of the order.
                     SetOrderPaymentsDebtor((evt as IOrderUntransmitted).OrderId, TransmissionStatus.Untransmitted, false, null);
                     Context.ChangeFeeds.Feed("ReleasedPayments");
@@ -458,7 +458,7 @@ namespace Quanotra.Banking.Views.Implementation.Views
             var orderStatus = FindOrderTable(orderId);
             // Proceeds in only two cases. Either neither a status nor an archive flag is given and
             // the order's payments are still in ReleasedPayments, or the status is explicitly
-            // Open. Any other combination leaves the debtors as they are.
+            // Untransmitted. Any other combination leaves the debtors as they are.
             if (!((!status.HasValue && !isArchived.HasValue && orderStatus == "Released") ||
                     (status.HasValue && status.Value == TransmissionStatus.Untransmitted)))
             {

@@ -293,7 +293,7 @@ internal class TransmitPaymentOrdersCommandRunner
         OrderTransmissionWrapper wrapper
     )
     {
-        // The ZSR order type check applies only to EBICS; for CLX, a matching server on the
+        // The Pain001_CreditTransfer order type check applies only to EBICS; for CLX, a matching server on the
         // platform is enough.
         if (wrapper.Contract.Type == ContractType.Ebics)
         {

@@ -305,7 +305,7 @@ namespace Quanotra.Banking.Api.Implementation.Issuers
 										}
 										else if (ex is TaskCanceledException)
 										{
-											// A cancelled delay becomes a Cancelled error reply
+											// A cancelled delay becomes a CommandCanceled error reply
 											// rather than a stream error, so the command queue
 											// keeps running.
 											return Observable.Return(Implementation.Responses.ResponseConstructor.GenerateError(command, new CommandOperationException("Command has been canceled", CommandOperationException.Errors.CommandCanceled), true));

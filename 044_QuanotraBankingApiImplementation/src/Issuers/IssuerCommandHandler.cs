@@ -112,7 +112,7 @@ namespace Quanotra.Banking.Api.Implementation.Issuers
     }
 
     /// <summary>
-    /// A Dispose command is answered here without touching storage. Errors from local processing
+    /// A DisposeIssuer command is answered here without touching storage. Errors from local processing
     /// become responses, so this sequence completes and does not fault.
     /// </summary>
     private IObservable<IApiResponse> HandleRedirectionAndProcess(
@@ -125,7 +125,7 @@ namespace Quanotra.Banking.Api.Implementation.Issuers
       {
         try
         {
-          // A Dispose command yields a dispose response followed by a completed response, even
+          // A DisposeIssuer command yields a dispose response followed by a completed response, even
           // when no infrastructure was ever created.
           if (command.Type == CommandType.DisposeIssuer)
           {
@@ -322,7 +322,7 @@ namespace Quanotra.Banking.Api.Implementation.Issuers
     }
 
     /// <summary>
-    /// Initialize and Restore skip recovery, because they replace the data set rather than repair
+    /// Initialize and RestoreData skip recovery, because they replace the data set rather than repair
     /// it.
     /// </summary>
     private IObservable<IApiResponse> EnsureConsistentState(
@@ -402,7 +402,7 @@ namespace Quanotra.Banking.Api.Implementation.Issuers
         }
       }      
 
-      // Migrate and Restore skip the version check, because they are what bring the data to the
+      // Migrate and RestoreData skip the version check, because they are what bring the data to the
       // right version.
       if (command.Type != CommandType.Migrate && command.Type != CommandType.RestoreData)
       {

@@ -28,7 +28,7 @@ namespace Quanotra.Banking.Api.Implementation.Proxy
         )
         {
             // Each ping is paired with the latest issuer status; TakeWhile ends the stream on the
-            // first non-Data result, so the Complete result for a disposed issuer is never sent.
+            // first non-Data result, so the QueryCompleted result for a disposed issuer is never sent.
             return Ping(query, issuer, token)
                 .WithLatestValueFrom(issuer.GetStatuses())
                 .Select(tuple => ReduceResultAndStatus(tuple.Item1, tuple.Item2))

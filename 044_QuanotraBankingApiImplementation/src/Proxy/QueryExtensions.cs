@@ -223,7 +223,7 @@ namespace Quanotra.Banking.Api.Implementation.Proxy
         }
 
         /// <summary>
-        /// Cancellation is reported as a normal Complete result, not as an error.
+        /// Cancellation is reported as a normal QueryCompleted result, not as an error.
         /// </summary>
         public static void HandleAsContinuousQueryException(
             this Exception ex,

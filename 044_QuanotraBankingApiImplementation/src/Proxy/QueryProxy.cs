@@ -189,7 +189,7 @@ namespace Quanotra.Banking.Api.Implementation.Proxy
 						return Disposable.Empty;
 					}
 
-					// Marks whether an Aborted result was already sent, so continuous queries
+					// Marks whether a QueryAborted result was already sent, so continuous queries
 					// don't get a second one.
 					bool abortedSent = false;
 					var cts = new CancellationTokenSource();
@@ -214,7 +214,7 @@ namespace Quanotra.Banking.Api.Implementation.Proxy
 					},
 					() =>
 					{
-						// A continuous query that ended without an Aborted result is told its
+						// A continuous query that ended without a QueryAborted result is told its
 						// issuer went away.
 						if (queryProcessor.Query.IsContinuous() && !abortedSent)
 						{

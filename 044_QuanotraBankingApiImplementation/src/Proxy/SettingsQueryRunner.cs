@@ -26,7 +26,7 @@ namespace Quanotra.Banking.Api.Implementation.Proxy
                 // NullReferenceException here.
                 var _query = query as SettingsQuery;
                 // Changes mode streams updates after the initial value; otherwise a single value
-                // is sent, followed by End.
+                // is sent, followed by QueryCompleted.
                 return (_query.Changes.ToValue() ? RunChanges(_query, issuer, token) : GetValue(_query, issuer, token))
                     .Subscribe(observer);
             });

@@ -5,7 +5,7 @@ namespace Quanotra.Banking.Api.Implementation.Responses
     internal sealed class SettingEvent : Event
     {
         /// <summary>
-        /// Wraps a single setting value in a SettingValue event.
+        /// Wraps a single setting value in a Setting event.
         /// </summary>
         public SettingEvent(string value) : base(EventType.Setting)
         {

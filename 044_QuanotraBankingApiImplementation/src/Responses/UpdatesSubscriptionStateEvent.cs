@@ -6,7 +6,7 @@ namespace Quanotra.Banking.Api.Implementation.Responses
     internal sealed class UpdatesSubscriptionStateEvent : Event
     {
         /// <summary>
-        /// Carries the subscription state exactly as given inside an UpdateSubscriptionState event.
+        /// Carries the subscription state exactly as given inside an UpdatesSubscriptionState event.
         /// </summary>
         public UpdatesSubscriptionStateEvent(UpdatesSubscriptionState state) : base(EventType.UpdatesSubscriptionState)
         {

@@ -39,7 +39,7 @@ namespace Quanotra.Banking.Transmission.Implementation.Login
 					var session = jsonObject.ToString();
 					return new EbicsLoginSessionFactory ().CreateFromJson (session);
 
-				// Contract types other than PostFinance and Ebics cannot be restored and throw
+				// Contract types other than PostFinanceEFinance, EFinance and Ebics cannot be restored and throw
 				// here.
 				default:
 					throw new ArgumentException ($"Contract type {type} not supported");

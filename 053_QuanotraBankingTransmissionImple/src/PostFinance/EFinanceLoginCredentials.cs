@@ -4,7 +4,7 @@ using Quanotra.Banking.Transmission.Login;
 namespace Quanotra.Banking.Transmission.Implementation.PostFinance
 {
     /// <summary>
-    /// PostFinance login data: e-finance number, user id and password, tagged with the PostFinance
+    /// PostFinance login data: e-finance number, user id and password, tagged with the PostFinanceEFinance
     /// contract type.
     /// </summary>
     internal class EFinanceLoginCredentials : LoginCredentials, ILoginCredentials

@@ -123,9 +123,8 @@ namespace Quanotra.Banking.Transmission.Implementation.PostFinance
 			var responseAsStr = response.ToUTF8String();
 			ResponseStatusChecker.Instance.CheckResponseStatus(config, responseAsStr);
 
-			// Format "3" separates the two payment kinds, which share one server file type:
-			// AcceptedPayments drops format "3", InitiatedPayments keeps only format "3", and
-			// every other type keeps all files.
+			// StatusReport, which shares its value with Notification, drops format "3"; every
+			// other type keeps all files.
 			return (DataExtractor.Instance.ExtractTextElements(responseAsStr, "DATA", "FILE")
 				.Select(f => ExtractFileDefinition(f))
 				.Where(def => fileType == FileType.StatusReport ? def.Format != "3" : true)).ToList();

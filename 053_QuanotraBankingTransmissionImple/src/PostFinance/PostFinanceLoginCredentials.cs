@@ -4,7 +4,7 @@ using Quanotra.Banking.Transmission.Implementation.Login;
 namespace Quanotra.Banking.Transmission.Implementation.PostFinance
 {
     /// <summary>
-    /// Credentials for the Tcp contract type; the signer casts to this type and expects all three
+    /// Credentials for the PostFinanceEFinance contract type; the signer casts to this type and expects all three
     /// values to be set.
     /// </summary>
     internal class PostFinanceLoginCredentials : LoginCredentials

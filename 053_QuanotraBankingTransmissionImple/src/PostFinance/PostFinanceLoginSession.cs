@@ -4,7 +4,7 @@ using Quanotra.Banking.Transmission.Implementation.Login;
 namespace Quanotra.Banking.Transmission.Implementation.PostFinance
 {
     /// <summary>
-    /// Session for the Tcp contract type; SessionId is sent as p_sess_id with every later request.
+    /// Session for the PostFinanceEFinance contract type; SessionId is sent as p_sess_id with every later request.
     /// </summary>
     internal class PostFinanceLoginSession : LoginSession
     {

@@ -277,7 +277,7 @@ namespace Quanotra.Banking.Engine.Implementation.Account
                 var engine = this.EngineProvider.Get<IPaymentEngine>();
 
                 // Payments are checked before orders; an account tied to both reports
-                // PaymentLinked.
+                // LinkedToPayment.
                 if (engine.UnterminatedPaymentsWithIbanAccountIdExist(config, accountId))
                 {
                     throw new AccountException("Could not delete bank account because an unterminated (accepted or released) payment is linked with", AccountException.Errors.LinkedToPayment);

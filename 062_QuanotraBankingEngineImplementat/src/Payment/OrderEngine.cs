@@ -328,7 +328,7 @@ namespace Quanotra.Banking.Engine.Implementation.Payment
 			var paymentsIds = GetOrderPaymentsIds(config, orderId);
 
 			// An untransmitted order can always be archived. A transmitted one only when none of
-			// its payments is still Pending or Accepted.
+			// its payments is still Released or Accepted.
 			if (GetOrderTransmissionStatus(config, orderId) != TransmissionStatus.Untransmitted &&
 				paymentEngine.PaymentsWithStatusesExist(config, paymentsIds, new[] { PaymentStatus.Released, PaymentStatus.Accepted }))
 			{

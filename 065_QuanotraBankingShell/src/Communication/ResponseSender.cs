@@ -24,7 +24,7 @@ namespace Quanotra.Banking.Shell.Communication
             switch (protocol)
             {
                 case CommunicationProtocol.Messaging:
-                    // With Messages, Sender stays null.
+                    // With Messaging, Sender stays null.
                     Sender = null;
                     break;
                case CommunicationProtocol.Http:

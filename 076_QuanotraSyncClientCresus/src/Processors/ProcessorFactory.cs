@@ -11,7 +11,7 @@ using Quanotra.Sync.Client.Cresus.Processors.Salaire;
 namespace Quanotra.Sync.Client.Cresus.Processors
 {
     /// <summary>
-    /// Maps a file extension or ProcessorType to the concrete processor. Cre and Nmc share the Cre
+    /// Maps a file extension or ProcessorType to the concrete processor. Cre and Mch share the Cre
     /// implementations throughout, and any unmapped value throws ArgumentException.
     /// </summary>
     public class ProcessorFactory
@@ -33,7 +33,7 @@ namespace Quanotra.Sync.Client.Cresus.Processors
             {
                 case ".cre":
                     return new CresusCreSetupProcessor(engine, ProcessorType.Cre);
-                // Nmc reuses the Cre setup processor and differs only by the ProcessorType passed
+                // Mch reuses the Cre setup processor and differs only by the ProcessorType passed
                 // in.
                 case ".nmc":
                     return new CresusCreSetupProcessor(engine, ProcessorType.Mch);

@@ -4,7 +4,7 @@ using Quanotra.Banking.Model.Account;
 namespace Quanotra.Banking.Model.Implementation.Account
 {
     /// <summary>
-    /// Accounting plan for IBAN accounts. Its type is always BankAccountType.IBAN, because the base
+    /// Accounting plan for IBAN accounts. Its type is always BankAccountType.Iban, because the base
     /// constructor is given that value whatever the caller passes.
     /// </summary>
     internal class IbanAccountingPlan : AccountingPlan, IIbanAccountingPlan

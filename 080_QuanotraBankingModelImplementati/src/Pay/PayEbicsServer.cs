@@ -27,8 +27,8 @@ namespace Quanotra.Banking.Model.Implementation.Pay
         }
 
         /// <summary>
-        /// VOP and YCW are moved out of the order types into extensions, so each key lands in
-        /// exactly one of the two maps. Example: {A, VOP, YCW} gives order types {A} and extensions
+        /// VOP and YCW are moved out of the order types into additionalSupportedOrderTypes, so each key lands in
+        /// exactly one of the two maps. Example: {A, VOP, YCW} gives order types {A} and additionalSupportedOrderTypes
         /// {VOP, YCW}.
         /// </summary>
         public IEbicsServer ToEbicsServer()

@@ -117,7 +117,7 @@ namespace Quanotra.Brirelio.Engine.Case
 
         public override bool IsStateValidForSubstitution()
         {
-            // Substitution is allowed from UploadStatusReceived onwards, relying on the ordinal
+            // Substitution is allowed from DataProcessing onwards, relying on the ordinal
             // ordering of the CaseState values.
             return !this.IsError && !this.IsSubstituted && this.CurrentState >= CaseState.DataProcessing;
         }

@@ -42,7 +42,7 @@ namespace Quanotra.Brirelio.Engine.Case
         }
 
         /// <summary>
-        /// From Sd43 on, the status answer is parsed as a status response. Earlier versions parse
+        /// From V4 on, the status answer is parsed as a status response. Earlier versions parse
         /// it as a synchronous declare-salary response.
         /// </summary>
         protected override Func<XDocument, UploadStatusResponse> GetUploadStatusResponseFactory()

@@ -19,7 +19,7 @@ namespace Quanotra.Brirelio.Engine.Check
 		{
 			var version = engine.Version;
 
-			// Versions below V40 get the V3 ping, all others the V4 ping.
+			// Versions below V4 get the V3 ping, all others the V4 ping.
 			if (version < BrirelioVersion.V4)
 			{
 				//	V3.0 - pings do not take a DateTime parameter.

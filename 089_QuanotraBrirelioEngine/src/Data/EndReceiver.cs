@@ -250,7 +250,7 @@ namespace Quanotra.Brirelio.Engine.Data
         public EndReceiverInstitution(BrirelioVersion version, IEnumerator<Tuple<string, string>> data)
             : base(version, data)
         {
-            // Institution ids are stored only from V40 on; older data has no id tuple, so the
+            // Institution ids are stored only from V4 on; older data has no id tuple, so the
             // field stays null.
             if (version >= BrirelioVersion.V4)
             {
@@ -303,7 +303,7 @@ namespace Quanotra.Brirelio.Engine.Data
         public override int GetHashCode()
         {
             // This throws if the id is null, which can happen after deserializing data older than
-            // V40.
+            // V4.
             return base.GetHashCode() ^ this.InstitutionId.GetHashCode();
         }
 

@@ -5,7 +5,7 @@ namespace Quanotra.Brirelio.Engine.Model
 	using System.Xml.Linq;
 	
 	/// <summary>
-	/// Typed view of a result element; only a ResultNotSupported root tag is accepted by the base
+	/// Typed view of a result element; only a NotSupported root tag is accepted by the base
 	/// checks.
 	/// </summary>
 	public class ResultNotSupported : ResultStatus, IResultNotSupported

@@ -5,7 +5,7 @@ namespace Quanotra.Brirelio.Engine.Model
 	using System.Xml.Linq;
 	
 	/// <summary>
-	/// Typed view of a result element that is still being processed; only a ResultProcessing root
+	/// Typed view of a result element that is still being processed; only a Processing root
 	/// tag is accepted.
 	/// </summary>
 	public class ResultProcessing : ResultStatus, IResultProcessing

@@ -5,7 +5,7 @@ namespace Quanotra.Brirelio.Engine.Model
 	using System.Xml.Linq;
 	
 	/// <summary>
-	/// Typed view of a result element; only a ResultSuccess root tag is accepted.
+	/// Typed view of a result element; only a Success root tag is accepted.
 	/// </summary>
 	public class ResultSuccess : ResultStatus, IResultSuccess
 	{

@@ -71,7 +71,7 @@ namespace Quanotra.Brirelio.Gui.Forms
 		else
 		{
 			// The command bar is rebuilt only for the selected case, and only past
-			// CreatedAndValid. Links then come from the event's upload status.
+			// InitialState. Links then come from the event's upload status.
 			if (useCase == this.selectedCase && e.CurrentState > CaseState.InitialState)
 			{
 				UpdateCommandBar(useCase, e);

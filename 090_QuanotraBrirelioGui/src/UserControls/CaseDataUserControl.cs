@@ -81,7 +81,7 @@ namespace Quanotra.Brirelio.Gui.UserControls
 	            return;
 	        }
 
-	        // For versions before Svdec000401 the substitution is cast to SubstitutionV3; a
+	        // For versions before V4 the substitution is cast to SubstitutionV3; a
 	        // different type there would make svdec3 null and throw on the next line.
 	        if (Case.Version < BrirelioVersion.V4)
 	        {

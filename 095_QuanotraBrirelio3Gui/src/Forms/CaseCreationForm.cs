@@ -15,7 +15,7 @@ namespace Quanotra.Brirelio3.Gui.Forms
     {
         /// <summary>
         /// uploadRequest must match caseType: SalaryDeclarationRequest for the declaration types,
-        /// ContractSynchronizationRequest for Synchronization; CreateCase casts it and throws on a
+        /// ContractSynchronizationRequest for TwoWayPivSynchronizationCase; CreateCase casts it and throws on a
         /// mismatch. The request must also have exactly one end receiver.
         /// </summary>
         public CaseCreationForm(BrirelioEngine engine, BrirelioCaseManager manager, AbstractUploadRequest uploadRequest, CaseType caseType, FileInfo originalInputFile)
@@ -80,7 +80,7 @@ namespace Quanotra.Brirelio3.Gui.Forms
         }
 
         /// <summary>
-        /// Each declaration type checks its own state; Synchronization is never a candidate, and an
+        /// Each declaration type checks its own state; TwoWayPivSynchronizationCase is never a candidate, and an
         /// unknown type throws.
         /// </summary>
         private bool IsStateCompatibleForSubstitution(AbstractCase brirelioCase)
@@ -325,7 +325,7 @@ namespace Quanotra.Brirelio3.Gui.Forms
                 case CaseType.OneWayPivDeclarationCase:
                 case CaseType.TwoWayPivDeclarationCase:
                 case CaseType.TwoWayPivSynchronizationCase:
-                    // Synchronization is also cast to AbstractOneWayCase here, so its case class
+                    // TwoWayPivSynchronizationCase is also cast to AbstractOneWayCase here, so its case class
                     // must derive from it.
                     var declarationCase = (AbstractOneWayCase)abstractCase;
                     declarationCase.UploadData(engine);
@@ -345,7 +345,7 @@ namespace Quanotra.Brirelio3.Gui.Forms
                     substitutedCase.NotifyThatCaseHasBeenSubstituted();
                     break;
                 case CaseType.TwoWayPivSynchronizationCase:
-                    // Substitution is never enabled for Synchronization, so this is not reached
+                    // Substitution is never enabled for TwoWayPivSynchronizationCase, so this is not reached
                     // through the dialog.
                     throw new InvalidOperationException();
                 default:

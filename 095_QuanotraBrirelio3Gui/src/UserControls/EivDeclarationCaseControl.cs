@@ -67,11 +67,11 @@ namespace Quanotra.Brirelio3.Gui.UserControls
             bool caseWithoutError = !this.eivDeclarationCase.IsError;
             var caseState = this.eivDeclarationCase.CurrentState;
 
-            // Upload is offered only in exactly the Saved state, while saving the file stays
-            // available for Saved and every later state.
+            // Upload is offered only in exactly the EivFileGenerated state, while saving the file stays
+            // available for EivFileGenerated and every later state.
             bool isStateSaved = caseWithoutError && caseState == EivDeclarationCase.State.EivFileGenerated;
             // Relies on the State enum being ordered so that later states compare greater than
-            // Saved.
+            // EivFileGenerated.
             bool isStateFinished = caseWithoutError && caseState >= EivDeclarationCase.State.EivFileGenerated;
 
             this.buttonUpload.Enabled = isStateSaved;

@@ -8,7 +8,7 @@ using Quanotra.Banking.Model.Payment.Factories;
 namespace Quanotra.Banking.Business.Implementation.Payment.Factories
 {
     /// <summary>
-    /// Creates External payments with local instrument Ch03, transfer method and a remittance built
+    /// Creates BankIs payments with local instrument Ch03, transfer method and a remittance built
     /// from the creditor reference. No charge bearer is given, so the charge bearer override or the
     /// payment's empty value decides ChrgBr.
     /// </summary>

@@ -69,7 +69,7 @@ namespace Quanotra.Banking.Business.Implementation.StatusReport.Validation
 
         /// <summary>
         /// Codes listed explicitly map to a fixed field and code whatever the report type; only
-        /// NARR and unlisted codes depend on whether the report is a accepted report.
+        /// NARR and unlisted codes depend on whether the report is an accepted report.
         /// </summary>
         private (ValidationMessageType messageType, IValidationReportMessage message) Validate(StatusReportMessage message, StatusReportTypes reportType, IValidationReportFieldName name, Dictionary<string, string> fields)
         {
@@ -180,7 +180,7 @@ namespace Quanotra.Banking.Business.Implementation.StatusReport.Validation
                 case "CH056":
                     return name.Add("Currency").GenerateWarning(ValidationWarningCodes.CurrencyChanged, message);
                 case "NARR":
-                    // On a accepted report a NARR code produces no message; on any other report
+                    // On an accepted report a NARR code produces no message; on any other report
                     // type it becomes a status error.
                     if (reportType != StatusReportTypes.Accepted)
                     {

@@ -226,7 +226,7 @@ namespace Quanotra.Brirelio.Program
 		}
 
 		/// <summary>
-		/// Barcode generation needs no cases folder or engine; it validates against Version_4 only.
+		/// Barcode generation needs no cases folder or engine; it validates against V4 only.
 		/// </summary>
 		private bool IsBrirelio2Command(Command command)
 		{
@@ -528,7 +528,7 @@ namespace Quanotra.Brirelio.Program
 		}
 
 		/// <summary>
-		/// Payroll files below Version_4 are split with the Sync request classes and newer ones
+		/// Payroll files below V4 are split with the Sync request classes and newer ones
 		/// with DeclareSalary; each part becomes one upload request.
 		/// </summary>
 		private static IEnumerable<UploadRequest> SplitDeclaration(BrirelioVersion version, XDocument xDocument)

@@ -215,7 +215,7 @@ namespace Quanotra.Brirelio3.Program
 				brirelioCase.DownloadData (engine);
 				bool isErrorNow = brirelioCase.IsError;
 
-				// A case counts as updated when it reached Acknowledged, or when it was in error
+				// A case counts as updated when it reached DataDownloaded, or when it was in error
 				// both before and after the download. A case that was fine and is now in error is
 				// not counted.
 				if (brirelioCase.CurrentState == TwoWayPivDeclarationCase.State.DataDownloaded || (isError && isErrorNow))
@@ -318,7 +318,7 @@ namespace Quanotra.Brirelio3.Program
 						caseType = Quanotra.Brirelio3.Engine.Case.CaseType.EivDeclarationCase;
 						break;
 					case CaseType.PivDeclaration:
-						// A PIV declaration gets an acknowledgement case only when it has an Eiv
+						// A PIV declaration gets an acknowledgement case only when it has a BVGLPP
 						// insurance receiver; otherwise no reply is expected.
 						bool isTwoWayCase = Program.IsTwoWayCase (request);
 						if (isTwoWayCase)
@@ -342,7 +342,7 @@ namespace Quanotra.Brirelio3.Program
 
 		/// <summary>
 		/// A request is two-way only when at least one of its end receivers is an insurance of kind
-		/// Eiv. With no end receivers it is one-way.
+		/// BVGLPP. With no end receivers it is one-way.
 		/// </summary>
 		private static bool IsTwoWayCase(AbstractUploadRequest request)
 		{

@@ -109,7 +109,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
 			ILoginSession currentSession = session;
 			var sessionUpdated = false;
 
-			// Notifications are never downloaded on their own, so the Notifications case in the
+			// Notifications are never downloaded on their own, so the DownloadNotifications case in the
 			// switch below is never reached from this loop.
 			foreach (var service in services.Where(service => service != ServiceType.DownloadNotifications).ToList())
 			{

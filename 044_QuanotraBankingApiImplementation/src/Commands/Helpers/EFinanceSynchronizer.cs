@@ -38,8 +38,8 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
 
             var exceptions = new List<BankingException>();
 
-            // Each service triggers its own download, so CreditAdvice and Statement, which both
-            // map to Intraday, download it twice; the file name deduplication below keeps one copy
+            // Each service triggers its own download, so UploadPaymentOrders and DownloadStatusReports, which both
+            // map to StatusReport, download it twice; the file name deduplication below keeps one copy
             // for processing.
             var packets = wrapper.Services.SelectMany(service =>
             {

@@ -70,7 +70,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
 
             IEnumerable<ITransmissionPacket> packets;
 
-            // When the server supports HVU, a single HVU download replaces the per-service
+            // When the server supports Archive_AllPaymentResults, a single Archive_AllPaymentResults download replaces the per-service
             // downloads and the services in the wrapper are ignored.
             if (!server.SupportedOrderTypes.ContainsKey(EbicsOrderType.Archive_AllPaymentResults))
             {
@@ -187,8 +187,8 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
             }
             catch (UnauthorizedOperationException e)
             {
-                // Uses the HVU code from supportedOrderTypes, which the caller only reaches after
-                // checking that HVU is a key.
+                // Uses the Archive_AllPaymentResults code from supportedOrderTypes, which the caller only reaches after
+                // checking that Archive_AllPaymentResults is a key.
                 throw new EbicsOperationException(supportedOrderTypes[EbicsOrderType.Archive_AllPaymentResults], Errors.UnauthorizedDownload, e);
             }
         }

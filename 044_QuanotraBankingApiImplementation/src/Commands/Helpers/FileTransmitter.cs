@@ -77,7 +77,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
             var contract = transmissionEngine.GetContract(context.Config, contractId);
             var bank = bankEngine.GetBank(context.Config, contract.BankId);
             var ebicsServer = EbicsHelper.Instance.ExtractEbicsServer(bank, ((Model.Account.IEbicsContract)contract).Platform);
-            // Payment files always go up as CCT; the order type the server expects is read from
+            // Payment files always go up as Pain001_CreditTransfer; the order type the server expects is read from
             // its SupportedOrderTypes map with this key.
             var type = Model.Account.EbicsOrderType.Pain001_CreditTransfer;
 

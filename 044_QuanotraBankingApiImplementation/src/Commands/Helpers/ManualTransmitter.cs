@@ -14,9 +14,9 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
     {
         public bool TransmitManually(ProcessingContext context, OrderTransmissionWrapper wrapper, string defaultFolderPath = null)
         {
-            // Only TransmitWarning50 from the save step clears this flag; every other warning
+            // Only FileUnsaved from the save step clears this flag; every other warning
             // still counts as a saved file.
-            bool fileSaved = true; // If transmitworning 50 appears the file should not be saved. Default true in any other cases
+            bool fileSaved = true; // If FileUnsaved appears the file should not be saved. Default true in any other cases
 
             // A bank with no e-banking platform is not checked; one whose platform cannot take
             // pain.001 is refused before anything is written.

@@ -179,7 +179,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
             var defaultStrategy = ibanAccount.GenerationOptions?.ExecutionStatusStrategy ?? ExecutionStatusStrategy.WhenTransmitted;
 
             // Payments are marked as executed right away only when reconciliation is off and the
-            // account's strategy is DoNothing, which is also the default when no generation
+            // account's strategy is WhenTransmitted, which is also the default when no generation
             // options exist. Otherwise execution is left to a later step.
             if (reconciliationEnabled == 0 && defaultStrategy == ExecutionStatusStrategy.WhenTransmitted)
             {

@@ -26,7 +26,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
 
                 foreach (var statusReport in group)
                 {
-                    // Only Paid and NoFund are counted; any other report type adds nothing, so an
+                    // Only Accepted and Rejected are counted; any other report type adds nothing, so an
                     // order with only such reports yields an empty summary.
                     switch (statusReport.Type)
                     {

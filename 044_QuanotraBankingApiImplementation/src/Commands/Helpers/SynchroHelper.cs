@@ -136,7 +136,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
 			if (MandateHelper.Instance.IsGestionPE(mandate) == true)
 			{
 				// Any exception from the PE processor, including a failure to read the machine id,
-				// becomes either a SynchronizationFailed warning or an IntegratorError
+				// becomes either a SynchroUnknownError warning or an UnknownError
 				// SynchroException.
 				try
 				{

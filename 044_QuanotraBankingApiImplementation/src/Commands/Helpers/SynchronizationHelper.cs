@@ -234,14 +234,14 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
             {
                 var fileSystem = InterfaceProvider.Provide<IFileSystem>();
                 var filesSaved = warnings.Where(tuple => tuple.Item1 == WarningCode.FileSaved).ToList();
-                // One ImportPath warning per distinct folder, not per file, e.g. three files in
+                // One AutoSynchronizationFilesSavedFallbackPath warning per distinct folder, not per file, e.g. three files in
                 // one folder give one warning.
                 foreach (string path in warnings.Where(tuple => tuple.Item1 == WarningCode.FileSavedFallbackPath).Select(fileSaved => fileSystem.GetDirectoryName(fileSaved.Item2)).Distinct().ToList())
                 {
                     context.DispatchWarning.Invoke(WarningCode.AutoSynchronizationFilesSavedFallbackPath, $"{contractId};{path}");
                 }
 
-                // A single DownloadsPath warning covers any number of files saved outside the
+                // A single AutoSynchronizationDefaultDownloadsPath warning covers any number of files saved outside the
                 // import path.
                 if (filesSaved.Any())
                 {

@@ -24,7 +24,7 @@ namespace Quanotra.Sync.Client.Cresus.Processors.Compta
 {
 	/// <summary>
 	/// Attaches a .cre accounting file: requires a .crp beside it, refuses an accounting period
-	/// that overlaps another Cresus or CreZip folder, then uploads the .crp and its currency files.
+	/// that overlaps another Cre or Mch folder, then uploads the .crp and its currency files.
 	/// </summary>
 	public class CresusCreSetupProcessor : ISetupProcessor
 	{

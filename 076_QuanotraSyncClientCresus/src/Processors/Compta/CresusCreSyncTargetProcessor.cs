@@ -13,7 +13,7 @@ using Quanotra.Utility.Crc32;
 namespace Quanotra.Sync.Client.Cresus.Processors.Compta
 {
     /// <summary>
-    /// Target side for compta exchange files: for each local non-Cre/Crf folder, downloads every
+    /// Target side for compta exchange files: for each local non-Cre/Mch folder, downloads every
     /// shared file whose local copy is missing or has a different CRC32.
     /// </summary>
     public class CresusCreSyncTargetProcessor : ISyncProcessor

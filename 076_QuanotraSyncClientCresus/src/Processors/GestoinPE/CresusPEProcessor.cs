@@ -162,7 +162,7 @@ namespace Quanotra.Sync.Client.Cresus.Processors.GestoinPE
 
         /// <summary>
         /// The period comes from the date embedded in the file name, and every entry is marked
-        /// Synchronized with the timestamp of this run.
+        /// Nominal with the timestamp of this run.
         /// </summary>
         private EcxInfo GetEcxInfo(string exchangeFile, string mainDirectory, long code, int index, DateTime now)
         {

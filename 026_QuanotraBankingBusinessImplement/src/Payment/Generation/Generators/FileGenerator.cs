@@ -76,7 +76,7 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Generation.Generators
 			// key unique within one file.
 			var paymentIds = new Dictionary<String, IEnumerable<string>>();
 			var xmlPaymentOrders = new List<XElement>();
-			// Special processings for salaries: AdviceMode must be "NotifyReceived"
+			// Special processings for salaries: AdviceMode must be "CollectiveAdviceWithNoDetails"
 			// For these processings, override the asked wishes
 			bool salaryBehavior = generationOptions.IsSalary.ToValue();
 			bool batchBooking = salaryBehavior || generationOptions.BatchBooking.ToValue();

@@ -24,7 +24,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation
             )
         {
             // At transaction level the reference, counterparty and communication are passed as
-            // null, so leaf criteria on those fields see an empty value. Contains, Equals and the
+            // null, so leaf criteria on those fields see an empty value. Contains, IsEqualTo and the
             // regular expression then fail, and IsEmpty succeeds.
             return transaction.WithMatchingRule
                 (
@@ -318,7 +318,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation
 
         /// <summary>
         /// Every predicate except IsEmpty returns false for a null or empty value. This includes
-        /// ContainsNot and EqualsNot, so a missing field never satisfies a negated criterion.
+        /// DoesNotContain and IsDifferentThan, so a missing field never satisfies a negated criterion.
         /// </summary>
         private static bool MatchString
             (
@@ -446,7 +446,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation
                 .RemoveDiacritics() ?? "";
 
         /// <summary>
-        /// An Or node is rewritten as Direction AND (Or of the other criteria), so the direction
+        /// An Or node is rewritten as IsCredit AND (Or of the other criteria), so the direction
         /// criterion always applies. And nodes and leaves are returned unchanged.
         /// </summary>
         private static ITransactionRuleMatcher FixSingleCriteriaOption(this ITransactionRuleMatcher matcher)

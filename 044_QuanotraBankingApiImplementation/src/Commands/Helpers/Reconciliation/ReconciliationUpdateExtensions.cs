@@ -36,13 +36,13 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation
       transaction = transaction.WithBvrNumberFromQrIban(bvrAccounts);
 
       // A blank starting date becomes DateTime.MinValue, so no booking date can fall before it and
-      // nothing is marked Outdated.
+      // nothing is marked ExcludedStartingDate.
       var ibanStartingDate = string.IsNullOrWhiteSpace(startingDate) ? DateTime.MinValue : startingDate.AsDate();
       var template = AccountingPlansHelper.Instance.GetMatchingTemplate(transaction.BookingDate, templates);
       var ibanPlan = AccountingPlansHelper.Instance.GetCurrentPlan(transaction.BookingDate, templates, ibanAccount?.AccountingPlans) as IIbanAccountingPlan;
       var (bvrAccount, bvrPlan) = GetBvrInfo(transaction, templates, ibanAccount, bvrAccounts);
 
-      // UpdateGroupedBvr comes first because it can change the type to TransitIssuedCredit. The
+      // UpdateGroupedBvr comes first because it can change the type to IssuedCredit. The
       // later steps branch on that type.
       return transaction
           .WithTemplate(template?.Identification)
@@ -277,7 +277,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation
     }
 
     /// <summary>
-    /// Marks a credit as a grouped BVR payment: its type becomes TransitIssuedCredit and it gets a
+    /// Marks a credit as a grouped BVR payment: its type becomes IssuedCredit and it gets a
     /// BVR number. A type other than these two credit types always has its BVR number cleared.
     /// </summary>
     private static IStatementTransaction UpdateGroupedBvr(this IStatementTransaction transaction, IUserConfig config, IBvrAccount bvrAccount)
@@ -327,7 +327,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation
 
     /// <summary>
     /// Sets the management status in order of priority. Reconciliation disabled on the account wins
-    /// over Outdated, Outdated wins over the rule or type setting, and Managed is the fallback.
+    /// over ExcludedStartingDate, ExcludedStartingDate wins over the rule or type setting, and Accounted is the fallback.
     /// </summary>
     private static IStatementTransaction UpdateManagement(this IStatementTransaction transaction, IUserConfig config, IIbanAccount ibanAccount, IIbanAccountingPlan ibanPlan, IBvrAccountingPlan bvrPlan, DateTime startingDate)
     {
@@ -336,8 +336,8 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation
         return transaction.WithManagement(TransactionManagement.ExcludedIbanIgnored);
       }
 
-      // Only a booking date strictly before the starting date is Outdated. A missing booking date
-      // is never Outdated.
+      // Only a booking date strictly before the starting date is ExcludedStartingDate. A missing booking date
+      // is never ExcludedStartingDate.
       if (transaction.BookingDate.HasValue && transaction.BookingDate.Value.CompareTo(startingDate) < 0)
       {
         return transaction.WithManagement(TransactionManagement.ExcludedStartingDate);
