@@ -1,4 +1,4 @@
-// Stand-in for the sign-in servers (sync server account routes, OAuth V2 auth service, its JWK): a small HTTP service on 127.0.0.1 with users from a file.
+// Stand-in for the sign-in servers (sync server account routes, OAuth V2 auth service, its JWK, the synchro login's token endpoint): a small HTTP service on 127.0.0.1 with users from a file.
 using System.Collections.Concurrent;
 using System.Net;
 using System.Security.Cryptography;
@@ -26,7 +26,8 @@ namespace AccountServer
 	/// name and password the client sends (Authorization header, or x-quanotra-sync-account for OAuth);
 	/// OAuth V2 routes (auth/v2/user/authenticate, token/refresh, token/cancel) hand out RS512 access
 	/// tokens signed with a key made at start, published at auth/v2/keys/jwk, and refresh tokens kept
-	/// in memory. Start: dotnet AccountServer.dll --port=5000 --users=users.json
+	/// in memory; connect/token signs in the synchro login (016/031) with the password grant and
+	/// answers the same tokens. Start: dotnet AccountServer.dll --port=5000 --users=users.json
 	/// (the client finds it through QUANOTRA_AUTH_URL=http://127.0.0.1:5000/).
 	/// </summary>
 	public static class Server
@@ -120,6 +121,12 @@ namespace AccountServer
 				refreshTokens.TryRemove(refreshToken, out var user) ? Tokens(user, nonce) : Results.Text("Unknown refresh token", statusCode: 401));
 			app.MapGet("/auth/v2/token/cancel/{refreshToken}", (string refreshToken) =>
 				refreshTokens.TryRemove(refreshToken, out _) ? Results.Ok() : Results.NotFound());
+			app.MapPost("/connect/token", async (HttpRequest request) =>
+			{
+				var form = await request.ReadFormAsync();
+				var user = form["grant_type"] == "password" ? Find(form["username"], form["password"]) : null;
+				return user == null ? Results.Json(new { error = "invalid_grant" }, statusCode: 400) : Tokens(user, null);
+			});
 			app.MapGet("/auth/v2/keys/jwk", () =>
 			{
 				var key = rsa.ExportParameters(false);

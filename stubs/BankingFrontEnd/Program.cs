@@ -11,6 +11,7 @@ namespace BankingFrontEnd;
 
 /// <summary>
 /// Usage: BankingFrontEnd [--secure] &lt;Quanotra.Banking.Shell.dll&gt; &lt;data folder&gt; [exec=file.json | query=file.json | abortQuery=file.json | wait=seconds]...
+/// wait=N waits until every command sent so far has had its Completed or Error callback, N seconds at most.
 /// With --secure a random key is written to a key file handed to the shell with -c, and every
 /// body both ways is AES-256-CBC encrypted (16-byte IV in front).
 /// In the JSON files $INSTANCE, $CALLBACK, $RESULT and $DATA are replaced by the shell's instance
@@ -22,6 +23,8 @@ internal static class Program
 {
     private static readonly BlockingCollection<string> Announces = new();
     private static DateTime LastCallback = DateTime.UtcNow;
+    /// <summary>Commands sent, by Identification; true once their Completed or Error callback came.</summary>
+    private static readonly ConcurrentDictionary<Guid, bool> Commands = new();
     private static byte[] Key;
 
     private static int Main(string[] args)
@@ -71,7 +74,7 @@ internal static class Program
             var (kind, value) = (step[..step.IndexOf('=')], step[(step.IndexOf('=') + 1)..]);
             if (kind == "wait")
             {
-                WaitQuiet(TimeSpan.FromSeconds(double.Parse(value)));
+                WaitCommands(TimeSpan.FromSeconds(double.Parse(value)));
                 continue;
             }
             var route = announce.GetProperty(kind switch
@@ -87,7 +90,17 @@ internal static class Program
                 .Replace("$RESULT", own + "/result")
                 .Replace("$DATA", Path.GetFullPath(args[1]).Replace("\\", "\\\\"))
                 .Replace("$NEWID", Guid.NewGuid().ToString());
+            var id = kind == "exec" && JsonDocument.Parse(body).RootElement.TryGetProperty("Identification", out var identification)
+                && Guid.TryParse(identification.GetString(), out var parsed) ? parsed : (Guid?)null;
+            if (id != null)
+            {
+                Commands.TryAdd(id.Value, false);
+            }
             var response = client.PostAsync(shellUrl + route, Content(body)).Result;
+            if (id != null && !response.IsSuccessStatusCode)
+            {
+                Commands.TryRemove(id.Value, out _);
+            }
             Console.WriteLine($">>> {kind} {value}: {(int)response.StatusCode} {response.Content.ReadAsStringAsync().Result}");
             WaitQuiet(TimeSpan.FromSeconds(3));
         }
@@ -118,6 +131,18 @@ internal static class Program
         }
     }
 
+    /// <summary>
+    /// Waits until every command sent so far has had its Completed or Error callback, at most the given time.
+    /// </summary>
+    private static void WaitCommands(TimeSpan most)
+    {
+        var until = DateTime.UtcNow + most;
+        while (Commands.Values.Contains(false) && DateTime.UtcNow < until)
+        {
+            Thread.Sleep(200);
+        }
+    }
+
     private static void Listen(HttpListener listener)
     {
         while (listener.IsListening)
@@ -136,12 +161,32 @@ internal static class Program
             var body = Key == null ? Encoding.UTF8.GetString(received.ToArray()) : Decrypt(received.ToArray());
             LastCallback = DateTime.UtcNow;
             Console.WriteLine($"<<< {context.Request.HttpMethod} {context.Request.Url.AbsolutePath} {body}");
+            Finish(body);
             if (context.Request.Url.AbsolutePath == "/announce")
             {
                 Announces.Add(body);
             }
             context.Response.StatusCode = 200;
             context.Response.Close();
+        }
+    }
+
+    /// <summary>
+    /// Marks the command of a Completed or Error callback finished.
+    /// </summary>
+    private static void Finish(string body)
+    {
+        try
+        {
+            var callback = JsonDocument.Parse(body).RootElement;
+            if (callback.TryGetProperty("CommandId", out var commandId) && callback.TryGetProperty("Type", out var type)
+                && type.GetString() is "Completed" or "Error")
+            {
+                Commands[commandId.GetGuid()] = true;
+            }
+        }
+        catch (Exception e) when (e is JsonException or InvalidOperationException or FormatException)
+        {
         }
     }
 
