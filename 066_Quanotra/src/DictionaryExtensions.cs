@@ -16,16 +16,19 @@ namespace Quanotra
 
 		/// <summary>
 		/// The value stored under <paramref name="key"/>; when there is none, the factory's value is
-		/// stored and returned.
+		/// stored and returned. Callers on several threads are served one at a time.
 		/// </summary>
 		public static TValue GetOrAdd<TKey, TValue>(this IDictionary<TKey, TValue> source, TKey key, Func<TKey, TValue> factory)
 		{
 			TValue value;
 
-			if (source.TryGetValue (key, out value) == false)
+			lock (source)
 			{
-				value = factory (key);
-				source.Add (key, value);
+				if (source.TryGetValue (key, out value) == false)
+				{
+					value = factory (key);
+					source.Add (key, value);
+				}
 			}
 
 			return value;

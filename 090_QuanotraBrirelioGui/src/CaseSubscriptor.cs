@@ -8,7 +8,8 @@ namespace Quanotra.Brirelio.Gui
 {
 	/// <summary>
 	/// Listens to the property changes of the cases it is subscribed to and calls the handler on
-	/// the thread that created it (the UI thread), since cases change on worker threads too.
+	/// the thread that created it (the UI thread), since cases change on worker threads too. A case
+	/// is reported once as it is subscribed, so its current state is shown (and polled) at once.
 	/// </summary>
 	public sealed class CaseSubscriptor : IDisposable
 	{
@@ -25,6 +26,7 @@ namespace Quanotra.Brirelio.Gui
 				if (this.cases.Add (useCase))
 				{
 					useCase.PropertyChanged += this.HandleCasePropertyChanged;
+					this.HandleCasePropertyChanged (useCase, new PropertyChangedEventArgs (null));
 				}
 			}
 		}

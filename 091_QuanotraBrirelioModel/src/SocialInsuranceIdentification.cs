@@ -56,7 +56,7 @@ namespace Quanotra.Brirelio.Model
 			{
 				// Unlike AhvAvsNumber, the direct element is read in every version. Only the
 				// nested fallback is limited to versions before V4.
-				var e = this.Element (SdTag.SocialInsuranceIdentification);
+				var e = this.Element (SdTag.SvAsNumber);
 				if (e != null)
 				{
 					return (string) e;

@@ -27,11 +27,11 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				return (string) this.Element(SdTag.SocialInsuranceIdentification);
+				return (string) this.Element(SdTag.SvAsNumber);
 			}
 			private set
 			{
-				this.SetValue(SdTag.SocialInsuranceIdentification, value);
+				this.SetValue(SdTag.SvAsNumber, value);
 			}
 		}
 		
@@ -56,14 +56,13 @@ namespace Quanotra.Brirelio.Model
 		}
 
 		/// <summary>
-		/// Children are kept in this order: the social insurance identification comes before the
-		/// AHV/AVS number.
+		/// Children are kept in this order: the SV-AS number comes before the AHV/AVS number.
 		/// </summary>
 		protected override IEnumerable<SdTag> OrderedSdTags
 		{
 			get
 			{
-				yield return SdTag.SocialInsuranceIdentification;
+				yield return SdTag.SvAsNumber;
 				yield return SdTag.AhvAvsNumber;
 			}
 		}

@@ -20,6 +20,11 @@ namespace SalaryDeclarationServer22
 		private static readonly string[] MultiParties = { "AHV-AVS", "UVG-LAA", "UVGZ-LAAC", "KTG-AMC", "BVG-LPP", "FAK-CAF" };
 		private static readonly string[] SingleParties = { "CantonalTaxAdministration", "SwissFederalStatisticalOffice" };
 
+		/// <summary>
+		/// The first operand the interoperability check (055 TransferEngine) sends.
+		/// </summary>
+		private const decimal FirstOperand = 1234.56m;
+
 		public static void Main(string[] args)
 		{
 			var port = args.Where (a => a.StartsWith ("-port=")).Select (a => int.Parse (a.Substring (6))).DefaultIfEmpty (8722).First ();
@@ -104,7 +109,7 @@ namespace SalaryDeclarationServer22
 						new XElement (St + "UmlautStringIsCorrect", text.Any (c => c > 127) && !text.Contains ('\uFFFD') ? "true" : "false"),
 						new XElement (St + "UmlautString", text),
 						new XElement (St + "SystemDateTime", (string) body.Element (St + "SystemDateTime")),
-						new XElement (St + "FirstOperandIsCorrect", "true"),
+						new XElement (St + "FirstOperandIsCorrect", first == Program.FirstOperand ? "true" : "false"),
 						new XElement (St + "AdditionResult", first + second),
 						new XElement (St + "SubtractionResult", first - second));
 
@@ -118,7 +123,7 @@ namespace SalaryDeclarationServer22
 
 		/// <summary>
 		/// Every addressee of the job gets a finished state; the tax administration also gets a
-		/// completion link. A declaration without staff gets a warning.
+		/// completion link with the job's own login. A declaration without staff gets a warning.
 		/// </summary>
 		private static XElement DeclareSalary(XElement body)
 		{
@@ -132,6 +137,7 @@ namespace SalaryDeclarationServer22
 			}
 
 			var responseId = "urn:uuid:" + Guid.NewGuid ();
+			var password = Guid.NewGuid ().ToString ("N").Substring (0, 10);
 			var addressees = job.Descendants ().Where (x => MultiParties.Contains (x.Name.LocalName) || SingleParties.Contains (x.Name.LocalName)).ToList ();
 			var hasStaff = declaration.Descendants ().Any (x => x.Name.LocalName == "Person");
 			var jobState = new XElement (Ct + "JobState");
@@ -146,8 +152,8 @@ namespace SalaryDeclarationServer22
 						new XElement (Ct + "State", "finished"),
 						name == "CantonalTaxAdministration" ? new XElement (Ct + "Completion",
 							new XElement (Ct + "URL", "http://127.0.0.1/completion/" + responseId.Substring (9)),
-							new XElement (Ct + "UserName", "user"),
-							new XElement (Ct + "Password", "secret")) : null));
+							new XElement (Ct + "UserName", responseId.Substring (9)),
+							new XElement (Ct + "Password", password)) : null));
 				}
 			}
 

@@ -70,14 +70,14 @@ namespace SalaryDistributor
 
 		/// <summary>
 		/// The plausibility state of every addressee the declaration names: all succeed, and the
-		/// receivers that send results back (BVG-LPP) get a completion link and its credentials.
+		/// receivers that send results back (the two-way ones) get a completion link and its credentials.
 		/// </summary>
 		private XElement Status(Job job, XNamespace ns, string responseName)
 		{
 			var sdc = Operations.Sdc (ns);
 			var states = job.Addressees.Select (addressee => new XElement (sdc + addressee.Name.LocalName,
 				new XAttribute ("institutionIDRef", (string) addressee.Attribute ("institutionID") ?? ""),
-				new XElement (sdc + "Success", new XElement (sdc + "ResponseState", new XElement (sdc + "Code", "accepted")), addressee.Name.LocalName == "BVG-LPP" ? this.Completion (job, sdc, Operations.IsVersion3 (ns)) : null)));
+				new XElement (sdc + "Success", new XElement (sdc + (Operations.IsVersion3 (ns) ? "ResponseState" : "Notification"), new XElement (sdc + "Code", "accepted")), Operations.TwoWay.Contains (addressee.Name.LocalName) ? this.Completion (job, sdc, Operations.IsVersion3 (ns)) : null)));
 
 			return new XElement (ns + responseName,
 				Operations.ResponseContext (job),
@@ -88,25 +88,29 @@ namespace SalaryDistributor
 		}
 
 		/// <summary>
-		/// The BVG-LPP result of the declaration whose completion key the request's identification
-		/// carries: the insurance's contract, then every person of the staff, identified, with one
-		/// contribution a declared BVG-LPP code (employee and employer each pay 5% of the annual
-		/// basis), and the totals of both.
+		/// The result of the declaration whose completion key the request's identification carries,
+		/// for the domain of that identification: the institution, then every person of the staff,
+		/// identified; for BVG-LPP with one contribution a declared BVG-LPP code (employee and
+		/// employer each pay 5% of the annual basis) and the totals of both, for the other domains
+		/// with the number of persons.
 		/// </summary>
 		private XElement Result(XElement request, XNamespace ns, string responseName)
 		{
-			var job = this.jobs.Values.First (j => request.Descendants ().Any (e => !e.HasElements && e.Value == j.Key));
+			var key = request.Descendants ().First (e => !e.HasElements && this.jobs.ContainsKey (e.Value));
+			var job = this.jobs[key.Value];
+			var domain = key.Parent.Name.LocalName.Replace ("-Identification", "");
 			var sdc = job.Sdc;
 			var sd = Operations.Sd (ns);
 			var declaration = job.Request.Element (sdc + "SalaryDeclaration").Element (sd + "Company");
 			var institutions = declaration.Element (sd + "Institutions");
-			var insurance = (institutions ?? declaration.Element (sd + "Insurances")).Elements (sd + "BVG-LPP").First ();
+			var insurance = (institutions ?? declaration.Element (sd + "Insurances")).Elements (sd + domain).First ();
 			var persons = declaration.Element (sd + "Staff").Elements (sd + "Person").Select (person => Operations.ResultPerson (person, sd)).ToArray ();
+			var institution = new XElement (sdc + (institutions == null ? "Insurance" : "Institution"), insurance.Attributes (), insurance.Elements (), new XElement (sd + "GeneralValidAsOf", Operations.Now ()));
 			var codes = persons.SelectMany (p => p.Descendants (sd + "BVG-LPP-Code")).Select (c => c.Value).Distinct ().ToArray ();
 			var total = new Func<int, XElement[]> (count => new[] { new XElement (sd + "Total", count), new XElement (sd + "DetailsAvailable", count) });
 
 			var success = new XElement (sdc + "Success",
-				new XElement (sdc + (institutions == null ? "Insurance" : "Institution"), insurance.Attributes (), insurance.Elements (), new XElement (sd + "GeneralValidAsOf", Operations.Now ())),
+				institution,
 				new XElement (sdc + "ChangesConsideredUpTo", Operations.Now ()),
 				new XElement (sdc + "CodeDescriptions", codes.Select (code => new XElement (sd + "CodeDescription", new XElement (sd + "BVG-LPP-Code", code), new XElement (sd + "Description", "BVG-LPP " + code)))),
 				new XElement (sdc + "Staff", new XElement (sd + "Identified", persons), new XElement (sd + "Unknown"), new XElement (sd + "Missing")),
@@ -118,11 +122,17 @@ namespace SalaryDistributor
 						new XElement (sd + "ManualMutationRequiredFrom", 0), new XElement (sd + "AutomaticMutationPossibleFrom", 0),
 						new XElement (sd + "AutomaticMutationProcessedFrom", 0), new XElement (sd + "MappedFrom", 0),
 						new XElement (sd + "Unknown", 0), new XElement (sd + "Missing", 0))));
+			if (domain != "BVG-LPP")
+			{
+				success = new XElement (sdc + "Success", institution, new XElement (sdc + "ChangesConsideredUpTo", Operations.Now ()),
+					new XElement (sdc + "Staff", persons.Select (p => new XElement (p.Name, p.Elements ().Where (e => e.Name != sd + "Contributions")))),
+					new XElement (sdc + "Summary", new XElement (sd + "NumberOf-Person-Tags", persons.Length)));
+			}
 
 			return new XElement (ns + responseName,
 				Operations.ResponseContext (job),
 				new XElement (sdc + "SalaryResult",
-					new XElement (sdc + "BVG-LPP", new XAttribute ("institutionIDRef", (string) insurance.Attribute ("institutionID") ?? ""), success)));
+					new XElement (sdc + domain, new XAttribute ("institutionIDRef", (string) insurance.Attribute ("institutionID") ?? ""), success)));
 		}
 
 		private static XElement ResultPerson(XElement person, XNamespace sd)
@@ -213,6 +223,11 @@ namespace SalaryDistributor
 		}
 
 		private readonly ConcurrentDictionary<string, Job> jobs = new ConcurrentDictionary<string, Job> ();
+
+		/// <summary>
+		/// The receivers that send results back after the release (091's two-way references).
+		/// </summary>
+		private static readonly string[] TwoWay = { "AHV-AVS", "BVG-LPP", "TaxAtSource" };
 
 		private static XElement CheckInteroperability(XElement request, XNamespace ns)
 		{

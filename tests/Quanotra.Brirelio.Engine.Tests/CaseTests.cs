@@ -41,7 +41,8 @@ namespace Quanotra.Brirelio.Engine.Tests
 		{
 			var pivCase = (OneWayPivDeclarationCase) this.manager.AddCase (CaseType.OneWayPivDeclarationCase, DateTime.Now, CaseTests.LoadRequest (DomainId.AhvAvs), null);
 
-			CaseTests.UploadUntil (pivCase, CaseState.DataReleased);
+			CaseTests.UploadUntil (pivCase, CaseState.DataUploaded);
+			pivCase.ReleaseData ();
 
 			Assert.False (pivCase.IsError);
 			Assert.Equal (CaseState.DataReleased, pivCase.CurrentState);

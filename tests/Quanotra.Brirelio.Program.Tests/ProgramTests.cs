@@ -72,10 +72,63 @@ namespace Quanotra.Brirelio.Program.Tests
 			}
 		}
 
+		[Fact]
+		public void PivCasesAreCreatedPolledReleasedDownloadedAndSummarized()
+		{
+			Environment.SetEnvironmentVariable ("QUANOTRA_BRIRELIO_DISTRIBUTOR", ProgramTests.Distributor.BaseUri.ToString ());
+			var created = new System.Collections.Generic.HashSet<Form> ();
+			var ticks = 0;
+			using (var timer = new Timer { Interval = 200, Enabled = true })
+			{
+				// Creates each case from its creation form; the browser that follows releases the
+				// cases once its own polling has moved them past DataSent (or gives up after 20 s).
+				timer.Tick += (sender, e) =>
+				{
+					foreach (var form in Application.OpenForms.OfType<CaseCreationForm> ().Where (created.Add).ToList ())
+					{
+						((Button) form.Controls.Find ("buttonCreate", true).Single ()).PerformClick ();
+					}
+					foreach (var browser in Application.OpenForms.OfType<CasesBrowserForm> ().ToList ())
+					{
+						var cases = browser.CaseManager.GetCases ().Cast<AbstractTwoWayCase> ().ToList ();
+						if (cases.All (c => c.CurrentState == CaseState.DataUploaded) || ++ticks == 100)
+						{
+							cases.Where (c => c.IsStateValidForDataRelease ()).ToList ().ForEach (c => c.ReleaseData ());
+							browser.Close ();
+						}
+					}
+				};
+				this.Run ("-command=createCase", "-caseType=PivDeclaration", "-mode=Test", "-inputFile=" + Path.Combine (AppDomain.CurrentDomain.BaseDirectory, "Data", "DeclareSalaryV4.xml"), "-outputFolder=" + Path.Combine (this.folder.FullName, "out"));
+			}
+
+			this.Run ("-command=backgroundExecution", "-mode=Test", "-outputFile=" + this.outputFile);
+
+			string caseId;
+			using (var manager = new BrirelioCaseManager (new BrirelioEngineFactory (BrirelioMode.Test, Language.French), new DirectoryInfo (Path.Combine (this.folder.FullName, "cases"))))
+			{
+				Assert.Equal (new[] { CaseState.DataDownloaded, CaseState.DataDownloaded }, manager.GetCases ().Select (c => c.CurrentState).ToArray ());
+				caseId = manager.GetCases ().Single (c => c.Receiver.DomainId == Quanotra.Brirelio.Model.DomainId.BvgLpp).Id;
+			}
+			var input = Path.Combine (this.folder.FullName, "employees.txt");
+			var summary = Path.Combine (this.folder.FullName, "summary.txt");
+			File.WriteAllText (input, "7\t756.1234.5678.97\t\tExemple\tAnne\tF\t1980-05-01\tsingle\tA1\t2020-01-01\t\n");
+			this.Run ("-command=generateSummaryFile", "-mode=Test", "-outputFile=" + this.outputFile, "-summaryFile=" + summary, "-inputFile=" + input, "-caseId=" + caseId);
+
+			var lines = File.ReadAllLines (summary);
+			Assert.Contains ("N° dans le logiciel\t7", lines);
+			Assert.Contains ("N° d'assuré\t756.1234.5678.97", lines);
+			Assert.Contains ("Codes LPP déclarés\tA1", lines);
+		}
+
 		private void Run(params string[] arguments)
 		{
 			Program.Main (new[] { "-casesFolder=" + Path.Combine (this.folder.FullName, "cases") }.Concat (arguments).ToArray ());
 		}
+
+		/// <summary>
+		/// One distributor stand-in for the test run: the engine reads its address once.
+		/// </summary>
+		private static readonly SalaryDistributor.Distributor Distributor = new SalaryDistributor.Distributor (8459);
 
 		private readonly DirectoryInfo folder;
 		private readonly string outputFile;

@@ -25,7 +25,7 @@ namespace Quanotra.Brirelio.Tests
 			Assert.Equal (engine.RequestId, result.RequestId);
 			Assert.Equal (new[] { "AHV-AVS/AHV1", "CantonalTaxAdministration/" }, result.States.Select (s => s.PartyName + "/" + s.Id));
 			Assert.StartsWith ("http://127.0.0.1/completion/", result.States[1].Completion.FullUrl);
-			Assert.Contains ("?user=user&password=secret", result.States[1].Completion.FullUrl);
+			Assert.Matches ("/completion/([^?]+)\\?user=\\1&password=\\w+$", result.States[1].Completion.FullUrl);
 		}
 
 		[Fact]
