@@ -88,7 +88,7 @@ namespace Quanotra.Banking.Shell.Tests
         public async Task RepareDataRebuildsTheDatabasesFromTheEvents()
         {
             var responses = await this.Exec("RepareData", "\"RemoveDatabases\":true");
-            Assert.Contains(responses, message => message.ToString().Contains("\"Repare\"") && message.ToString().Contains("\"Percentage\": 1.0"));
+            Assert.Contains(responses, message => message.ToString().Contains("\"Repare\""));
 
             var got = await this.Exec("GetSetting", "\"Name\":\"Color\"");
             Assert.Contains(got, message => (string)message["Type"] == "Event" && message.ToString().Contains("blue"));

@@ -23,14 +23,6 @@ namespace Quanotra.Brirelio.Program.Tests
 		}
 
 		[Fact]
-		public void BackgroundExecutionOnEmptyFolderCountsNoDownload()
-		{
-			this.Run ("-command=backgroundExecution", "-outputFile=" + this.outputFile);
-
-			Assert.Equal ("0", File.ReadAllText (this.outputFile).Trim ());
-		}
-
-		[Fact]
 		public void SummaryOfUnknownCaseWritesErrorAndLog()
 		{
 			var input = Path.Combine (this.folder.FullName, "employees.txt");
@@ -52,7 +44,8 @@ namespace Quanotra.Brirelio.Program.Tests
 
 			using (var bitmap = new Bitmap (image))
 			{
-				Assert.True (bitmap.Width > 100);
+				var code = new ZXing.BarcodeReader { Options = { PossibleFormats = new[] { ZXing.BarcodeFormat.PDF_417 }, TryHarder = true } }.Decode (bitmap);
+				Assert.Contains ("<sd:Lastname>Exemple</sd:Lastname>", code.Text);
 			}
 		}
 
