@@ -139,8 +139,8 @@ namespace Quanotra.Banking.Shell
 
 
         /// <summary>
-        /// Any failure here is reported and swallowed; the shell then keeps running with whatever
-        /// SecurityInfo was left, possibly null.
+        /// Any failure here is reported and swallowed; the shell then runs with the default settings
+        /// (no SecurityInfo).
         /// </summary>
         private static void SetSecure(string keyPath)
         {
@@ -166,6 +166,7 @@ namespace Quanotra.Banking.Shell
             }
             catch (Exception e)
             {
+                ProgramOptions.Instance.SecurityInfo = null;
                 Console.WriteLine("Could not extract security information from path {0}, using default settings", keyPath);
                 Console.WriteLine(e.GetFullMessage());
             }

@@ -146,11 +146,12 @@ namespace Quanotra.Banking.Shell.Accounting.Tests
 			var fee = (string)pending.Single(t => (decimal)t["Amount"] == 20.00m)["Identification"];
 
 			exec("ModifyReconciliationTransactionsCustomManagement", $"\"TransactionsIds\":[{{\"Item1\":\"{fee}\"}}],\"CustomManagement\":\"KeepedPending\",");
-			exec("ModifyReconciliationTransaction", $"\"Id\":\"{credit}\",\"TransactionType\":\"UnknownCredit\",\"CustomManagement\":\"Automatic\",\"CustomTransitAccount\":\"3200\",\"CustomAssetsAccount\":\"1020\",\"AccountingTextType\":\"Communication\",");
+			exec("ModifyReconciliationTransaction", $"\"Id\":\"{credit}\",\"TransactionType\":\"UnknownCredit\",\"CustomManagement\":\"Automatic\",\"CustomTransitAccount\":\"3200\",\"CustomAssetsAccount\":\"1020\",\"CustomPieceNumber\":\"P-480\",\"CustomAccountingLabel\":\"Rent March\",\"AccountingTextType\":\"Communication\",");
 			exec("Reconciliate", $"\"All\":false,\"TransactionsIds\":[{{\"Item1\":\"{credit}\"}}],");
 			Assert.Single(this.shell.View("ReconciliatedTransactions", issuer, dataPath));
 			var exchange = Path.Combine(folder, "pe (01-01-2024 ~ 31-12-2024).ecb");
-			Assert.Contains("\tC\t250.50\t", File.ReadAllText(exchange));
+			Assert.Contains("\tP-480\t3200\tC\t250.50\t[B] Rent March\t", File.ReadAllText(exchange));
+			Assert.Contains("\tP-480\t1020\tD\t250.50\t[B] Rent March\t", File.ReadAllText(exchange));
 			exec("DeaccountAllTransactions", "");
 			Assert.DoesNotContain("250.50", File.ReadAllText(exchange));
 			exec("ReaccountAllTransactions", "");

@@ -79,9 +79,11 @@ namespace Quanotra.Banking.Shell.Payments.Tests
             await this.Exec("UnarchiveOrder", $",\"OrderId\":\"{orderId}\"");
             Assert.Empty(await this.View("ArchivedOrders"));
             await this.Exec("SetOrderUntransmitted", $",\"OrderId\":\"{orderId}\"");
-            Assert.Single(await this.View("PendingOrders"));
+            var untransmitted = Assert.Single(await this.View("PendingOrders"));
+            Assert.Equal(new[] { "Untransmitted", "Released", "Released" }, new[] { untransmitted["TransmissionStatus"], untransmitted["Payments"][0]["Status"], Assert.Single(await this.View("ReleasedPayments"))["Status"] }.Select(status => (string)status));
             await this.Exec("DeleteOrder", $",\"OrderId\":\"{orderId}\"");
             Assert.Empty(await this.View("PendingOrders"));
+            Assert.Equal("Released", (string)Assert.Single(await this.View("PendingPayments"))["Status"]);
         }
 
         [Fact]

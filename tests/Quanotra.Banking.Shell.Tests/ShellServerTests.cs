@@ -91,6 +91,63 @@ namespace Quanotra.Banking.Shell.Tests
         }
 
         [Fact]
+        public async Task DeleteApplicationDataWipesTheIssuerAndRestoreDataBringsBackItsStatelessSave()
+        {
+            await this.Exec("Initialize");
+            await this.Exec("SetSetting", "\"Name\":\"Kept\",\"Value\":\"green\"");
+            var archive = Path.Combine(DataPath, "stateless.zip");
+            await this.Exec("SaveDataStateless", $"\"ArchivePath\":\"{archive}\"");
+
+            await this.Exec("DeleteApplicationData");
+            Assert.DoesNotContain("green", string.Join("", await this.Exec("GetSetting", "\"Name\":\"Kept\"")));
+
+            await this.Exec("RestoreData", $"\"ArchivePath\":\"{archive}\",\"Force\":true");
+            Assert.Contains("green", string.Join("", await this.Exec("GetSetting", "\"Name\":\"Kept\"")));
+        }
+
+        /// <summary>A second client gets the progression events of the first one's commands until it removes its broadcast endpoint.</summary>
+        [Fact]
+        public async Task ProgressionEventsReachAnotherClientUntilItRemovesItsBroadcastEndpoint()
+        {
+            var url = $"http://127.0.0.1:{ShellHost.FreePort()}/";
+            var received = new List<string>();
+            using var listener = ShellHost.Listen(url, body => { lock (received) received.Add(body); });
+            async Task Send(string type)
+            {
+                var id = Guid.NewGuid();
+                await ShellHost.Post("exec", $"{{\"Type\":\"{type}\",\"Identification\":\"{id}\",\"Context\":{{\"InstanceId\":\"{this.Shell.InstanceId}\"}},\"UserConfig\":{{\"Issuer\":\"Acme\",\"Url\":\"{url}\",\"DataPath\":\"{DataPath}\"}}}}");
+                for (var waited = 0; !received.ToList().Any(body => body.Contains(id.ToString()) && body.Contains("Completed")); waited++)
+                {
+                    Assert.True(waited < 500, type + string.Join(Environment.NewLine, received));
+                    await Task.Delay(20);
+                }
+                received.Clear();
+            }
+
+            await Send("Initialize");
+            await this.Exec("CreateBackup");
+            Assert.Contains(received.ToList(), body => body.Contains("CompletionPercentage") && body.Contains(Guid.Empty.ToString()));
+
+            await Send("RemoveBroadcastEndpoint");
+            await this.Exec("CreateBackup");
+            Assert.Empty(received);
+        }
+
+        /// <summary>The issuer lets go of its data (its lock) once its last client has left, by either command.</summary>
+        [Fact]
+        public async Task RemoveEndpointAndRemoveBroadcastEndpointReleaseTheIssuerOfItsLastClient()
+        {
+            var issuerLock = Path.Combine(DataPath, "Share", "issuer.lock");
+            foreach (var type in new[] { "RemoveBroadcastEndpoint", "RemoveEndpoint" })
+            {
+                await this.Exec("PingIssuer");
+                Assert.Throws<IOException>(() => File.Open(issuerLock, FileMode.Open, FileAccess.ReadWrite, FileShare.None));
+                await this.Exec(type);
+                File.Open(issuerLock, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
+            }
+        }
+
+        [Fact]
         public async Task MigrateAndRepareDataComplete()
         {
             await this.Exec("Migrate");

@@ -211,7 +211,7 @@ internal class OrdersAggregate : Aggregate
                     .UpdateElement(
                         "Identification",
                         untransEvt.OrderId.ToString(),
-                        new { Dates = new { LastModificationDate = untransEvt.Date.Print() } }
+                        new { TransmissionStatus = TransmissionStatus.Untransmitted, Dates = new { LastModificationDate = untransEvt.Date.Print() } }
                     );
                 Context.ChangeFeeds.Feed("PendingOrders");
                 Context.ChangeFeeds.Feed("TransmittedOrders");
@@ -496,7 +496,7 @@ internal class OrdersAggregate : Aggregate
                                     {
                                         // A null id list means every payment of the order takes
                                         // the new status. OrderUntransmitted relies on this to put
-                                        // all payments back to Pending.
+                                        // all payments back to Released.
                                         if (paymentIds != null &&
                                             !paymentIds.Contains(payment.AsDocument["Identification"].AsString))
                                         {

@@ -216,6 +216,7 @@ namespace Quanotra.Banking.Views.Implementation.Views
                     break;
                 case "OrderUntransmitted":
                     MoveOrderPayments("TransmittedPayments", "ReleasedPayments", (evt as IOrderUntransmitted).OrderId);
+                    this.Table("ReleasedPayments").UpdateElements(Query.EQ("OrderId", (evt as IOrderUntransmitted).OrderId.ToString()), new { Status = PaymentStatus.Released });
                     // The Open status sends this call down the refresh path. With no account
                     // given, the debtor is taken from the first released payment of the order.
                     SetOrderPaymentsDebtor((evt as IOrderUntransmitted).OrderId, TransmissionStatus.Untransmitted, false, null);

@@ -25,7 +25,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 		/// The store version is written into each archive and must match the current store exactly
 		/// for a save to proceed.
 		/// </summary>
-		private static int SupportedStoreVersion = 3;
+		private static int SupportedStoreVersion = 4;
 		private static int MaxRetryTimeout = 20;
 
 		public override IObservable<IApiResponse> RunAsync()

@@ -37,6 +37,8 @@ namespace Quanotra.Banking.Api.Implementation.Issuers
 		private readonly bool                       Shared;
 		private readonly ISecurityInfo              SecurityInfo;
 		private readonly BehaviorSubject<string>    StatusSubject;
+		private readonly EndpointManager            EndpointManager;
+		private readonly BroadcastManager           BroadcastManager;
 
 		public Issuer(string identification, Urls urls, bool shared, ISecurityInfo securityInfo)
 		{
@@ -49,6 +51,8 @@ namespace Quanotra.Banking.Api.Implementation.Issuers
 			this.RetryingFromQueriesQueue = InterfaceProvider.Provide<IDispatchQueueFactory>().Create<IQuery>();
 			
 			this.StatusSubject = new BehaviorSubject<string>("Initial");
+			this.EndpointManager = new EndpointManager(identification);
+			this.BroadcastManager = new BroadcastManager();
 			this.IssuerOpened = false;
 			
 			// Throttle keeps only the last query in each one-second quiet window, so a burst of
@@ -93,6 +97,7 @@ namespace Quanotra.Banking.Api.Implementation.Issuers
 				InterfaceProvider.Provide<ILogger>().WriteCrash(ex, "could not cancel command retry");
 			}
 			
+			await this.BroadcastManager.SignalCommand(command);
 			await this.CommandQueue.Feed(command);
 		}
 
@@ -109,6 +114,8 @@ namespace Quanotra.Banking.Api.Implementation.Issuers
 
             this.RetryingFromQueriesQueue.Dispose();
             this.CommandQueue.Dispose();
+            this.BroadcastManager.Dispose();
+            this.EndpointManager.Dispose();
         }
 
         public void InitiateRetryingFromQuery(IQuery query)
@@ -123,6 +130,7 @@ namespace Quanotra.Banking.Api.Implementation.Issuers
 				.Get()
 				.Select(command => this.HandleIssuerOpenedRetriesCancellationAndGetResponses(command))
 				.Concat()
+				.BroadcastProgressionEvents(this.BroadcastManager)
 				.OnCompleted(() =>
 				{
 					    InterfaceProvider.Provide<ILogger>().WriteGlobal("Shutting down issuer {0}", this.Identification);
@@ -341,7 +349,8 @@ namespace Quanotra.Banking.Api.Implementation.Issuers
 								this.CommandHandler = new IssuerCommandHandler(command.UserConfig, this.Urls, this.Shared, this.SecurityInfo, (newStatus) => this.StatusSubject?.OnNext(newStatus));
 							}
 
-							var shouldDispose = false;
+							// The issuer is flushed when its last endpoint has left.
+							var shouldDispose = this.EndpointManager.SignalCommand(command);
 							var shouldRetry = false;
 							Exception retryException = null;
 							return this

@@ -428,10 +428,10 @@ namespace Quanotra.Banking.Engine.Implementation.Statement
                 // instead of being kept.
                 this.Collection.UpdateElement("Identification", identification, new
                 {
-					TransactionType = transactionType,
+					Type = transactionType,
                     MatchingRule = matchingRule,
                     BvrNumber = bvrNumber,
-                    Accounting = new
+                    AccountingInfo = new
                     {
                         Management = management,
                         CustomManagement = customManagement,
@@ -449,7 +449,7 @@ namespace Quanotra.Banking.Engine.Implementation.Statement
                         CustomVatRate = customVatRate,
                         AnalyticCode = analyticCode,
                         CustomAnalyticCode = customAnalyticCode,
-                        CustomAccoutingLabel = customAccountingLabel,
+                        CustomAccountingLabel = customAccountingLabel,
                         SynthesizedAccountingLabel = synthesizedAccountingLabel,
                         AccountingTextType = accountingTextType,
                         AccountingPeriod = accountingPeriod,
@@ -471,10 +471,10 @@ namespace Quanotra.Banking.Engine.Implementation.Statement
                         {
                             return detailDoc.AsDocument.Update(new
                             {
-								TransactionType = transactionType,
+								Type = transactionType,
 								MatchingRule = matchingRule,
                                 BvrNumber = bvrNumber,
-                                Accounting = new
+                                AccountingInfo = new
                                 {
                                     Management = management,
                                     CustomManagement = customManagement,
@@ -492,7 +492,7 @@ namespace Quanotra.Banking.Engine.Implementation.Statement
                                     CustomVatRate = customVatRate,
                                     AnalyticCode = analyticCode,
                                     CustomAnalyticCode = customAnalyticCode,
-                                    CustomAccoutingLabel = customAccountingLabel,
+                                    CustomAccountingLabel = customAccountingLabel,
                                     SynthesizedAccountingLabel = synthesizedAccountingLabel,
                                     AccountingTextType = accountingTextType,
                                     AccountingPeriod = accountingPeriod,

@@ -1,0 +1,11 @@
+namespace Quanotra.Banking.Api.Implementation.Commands
+{
+    class RemoveBroadcastEndpointCommandRunner :
+        CommandRunner<RemoveBroadcastEndpointCommand>
+    {
+        public override void Run()
+        {
+            // Does nothing here; the issuer removes the sender's endpoint before the command reaches it.
+        }
+    }
+}
