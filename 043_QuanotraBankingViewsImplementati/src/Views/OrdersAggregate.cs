@@ -211,7 +211,7 @@ internal class OrdersAggregate : Aggregate
                     .UpdateElement(
                         "Identification",
                         untransEvt.OrderId.ToString(),
-                        new { Dates = new { LastModificationDate = untransEvt.Date.Print() } }
+                        new { TransmissionStatus = TransmissionStatus.Untransmitted, Dates = new { LastModificationDate = untransEvt.Date.Print() } }
                     );
                 Context.ChangeFeeds.Feed("PendingOrders");
                 Context.ChangeFeeds.Feed("TransmittedOrders");
