@@ -96,17 +96,21 @@ namespace Quanotra.Banking.Shell.Contracts.Tests
             await this.Exec("RemoveContractPassword", $",\"ContractId\":\"{contractId}\"");
             await this.Exec("RemoveTransmissionContract", $",\"ContractId\":\"{contractId}\",\"ForceRemoveFromSystem\":true");
 
-            // The older PostFinance commands: the same contract and logins under their first names.
-            var older = Guid.NewGuid();
-            await this.Exec("CreatePostFinanceContract", $",\"ContractId\":\"{older}\",\"BankId\":\"{bankId}\",\"EFinanceNumber\":\"123456\",\"UserId\":\"jo\",\"IsMobile\":false");
-            await this.Exec("LoginPostFinance", $",\"ContractId\":\"{older}\",\"Password\":\"pass\"");
-            var challenge = this.Event("PostFinanceChallenge");
-            await this.Exec("LoginPostFinancePasscode", $",\"ContractId\":\"{older}\",\"Challenge\":{challenge["Challenge"].ToString(Newtonsoft.Json.Formatting.None)},"
-                + $"\"Passcode\":\"{EFinanceServer.Server.Passcode("card-key", (string)challenge["Challenge"]["Challenge"])}\"");
-            Assert.DoesNotContain(this.Responses, r => r["Event"] != null);
-            await this.Exec("MobileLoginPostFinance", $",\"ContractId\":\"{older}\",\"Password\":\"pass\"");
-            await this.Exec("MobileSessionPostFinance", $",\"ContractId\":\"{older}\",\"Session\":{this.Event("MobileSession")["Session"].ToString(Newtonsoft.Json.Formatting.None)}");
-            Assert.DoesNotContain(this.Responses, r => r["Event"] != null);
+            // The older PostFinance commands: the same contract and logins under their first names, three times in a row.
+            var older = Guid.Empty;
+            for (var run = 0; run < 3; run++)
+            {
+                older = Guid.NewGuid();
+                await this.Exec("CreatePostFinanceContract", $",\"ContractId\":\"{older}\",\"BankId\":\"{bankId}\",\"EFinanceNumber\":\"123456\",\"UserId\":\"jo\",\"IsMobile\":false");
+                await this.Exec("LoginPostFinance", $",\"ContractId\":\"{older}\",\"Password\":\"pass\"");
+                var challenge = this.Event("PostFinanceChallenge");
+                await this.Exec("LoginPostFinancePasscode", $",\"ContractId\":\"{older}\",\"Challenge\":{challenge["Challenge"].ToString(Newtonsoft.Json.Formatting.None)},"
+                    + $"\"Passcode\":\"{EFinanceServer.Server.Passcode("card-key", (string)challenge["Challenge"]["Challenge"])}\"");
+                Assert.DoesNotContain(this.Responses, r => r["Event"] != null);
+                await this.Exec("MobileLoginPostFinance", $",\"ContractId\":\"{older}\",\"Password\":\"pass\"");
+                await this.Exec("MobileSessionPostFinance", $",\"ContractId\":\"{older}\",\"Session\":{this.Event("MobileSession")["Session"].ToString(Newtonsoft.Json.Formatting.None)}");
+                Assert.DoesNotContain(this.Responses, r => r["Event"] != null);
+            }
 
             // Through its session: the order's status report, then its debit notification and a BVR.
             await this.LinkAccount(older, "DownloadNotifications", "DownloadBvrs");

@@ -43,12 +43,16 @@ namespace Quanotra.Banking.Transmission.Implementation.PostFinance
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(uri);
 
                 request.Method = "POST";
+                // Each post opens its own connection: an idle kept-alive one may be closed by the
+                // server just as it is reused, and the post then fails.
+                request.KeepAlive = false;
 
-                // A timeout of zero or less keeps the default; the value only sets
-                // ContinueTimeout.
+                // A timeout of zero or less keeps the default; the value applies to the whole
+                // request and to each read and write.
                 if (timeout > 0)
                 {
-                    request.ContinueTimeout = timeout;
+                    request.Timeout = timeout;
+                    request.ReadWriteTimeout = timeout;
                 }
 
                 request.ContentType = contentType;
