@@ -55,7 +55,7 @@ namespace Quanotra.Banking.Shell.Tests
         [Fact]
         public async Task ViewsPingAndDiffsQueriesAnswerAndAbortQueryStopsOne()
         {
-            var views = await this.Query("Views", "\"Table\":\"IbanAccounts\",\"Count\":true,\"Page\":0,\"ItemsPerPage\":10,\"SortKey\":\"Title\",\"SortDir\":\"Desc\","
+            var views = await this.Query("Views", "\"Table\":\"IbanAccounts\",\"Count\":true,\"Page\":1,\"ItemsPerPage\":10,\"SortKey\":\"Title\",\"SortDir\":\"Desc\","
                 + "\"Filtering\":{\"Aggregate\":\"And\",\"Filters\":[{\"Field\":\"Title\",\"Value\":\"x\",\"Predicate\":\"Contains\"}]}", "QueryCompleted");
             Assert.DoesNotContain(views, result => (string)result["Type"] == "Error");
             Assert.Contains(views, result => (string)result["Type"] == "Data");

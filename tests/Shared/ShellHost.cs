@@ -74,7 +74,7 @@ namespace Quanotra.Banking.Shell.Tests
         /// </summary>
         public async Task<List<JObject>> View(string table, string issuer, string dataPath)
         {
-            var results = await this.Query("Views", $"\"Table\":\"{table}\",\"Count\":false,\"Page\":0,\"ItemsPerPage\":50,\"SortKey\":\"Identification\",\"SortDir\":\"Asc\"",
+            var results = await this.Query("Views", $"\"Table\":\"{table}\",\"Count\":false,\"Page\":1,\"ItemsPerPage\":50,\"SortKey\":\"Identification\",\"SortDir\":\"Asc\"",
                 issuer, dataPath, Guid.NewGuid(), "QueryCompleted", "QueryAborted", "Error");
             return results.Where(r => (string)r["Type"] == "Data").Select(r => JObject.Parse((string)r["Data"])).ToList();
         }
