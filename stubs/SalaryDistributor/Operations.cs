@@ -109,25 +109,23 @@ namespace SalaryDistributor
 			var codes = persons.SelectMany (p => p.Descendants (sd + "BVG-LPP-Code")).Select (c => c.Value).Distinct ().ToArray ();
 			var total = new Func<int, XElement[]> (count => new[] { new XElement (sd + "Total", count), new XElement (sd + "DetailsAvailable", count) });
 
-			var success = new XElement (sdc + "Success",
-				institution,
-				new XElement (sdc + "ChangesConsideredUpTo", Operations.Now ()),
-				new XElement (sdc + "CodeDescriptions", codes.Select (code => new XElement (sd + "CodeDescription", new XElement (sd + "BVG-LPP-Code", code), new XElement (sd + "Description", "BVG-LPP " + code)))),
-				new XElement (sdc + "Staff", new XElement (sd + "Identified", persons), new XElement (sd + "Unknown"), new XElement (sd + "Missing")),
-				new XElement (sdc + "Summary",
-					new XElement (sd + "Persons",
-						new XElement (sd + "Identified", total (persons.Length)), new XElement (sd + "Unknown", total (0)), new XElement (sd + "Missing", total (0))),
-					new XElement (sd + "Contributions-BVG-LPP-Code",
-						new XElement (sd + "Identical", persons.SelectMany (p => p.Descendants (sd + "Contribution")).Count ()),
-						new XElement (sd + "ManualMutationRequiredFrom", 0), new XElement (sd + "AutomaticMutationPossibleFrom", 0),
-						new XElement (sd + "AutomaticMutationProcessedFrom", 0), new XElement (sd + "MappedFrom", 0),
-						new XElement (sd + "Unknown", 0), new XElement (sd + "Missing", 0))));
-			if (domain != "BVG-LPP")
-			{
-				success = new XElement (sdc + "Success", institution, new XElement (sdc + "ChangesConsideredUpTo", Operations.Now ()),
+			var success = domain != "BVG-LPP"
+				? new XElement (sdc + "Success", institution, new XElement (sdc + "ChangesConsideredUpTo", Operations.Now ()),
 					new XElement (sdc + "Staff", persons.Select (p => new XElement (p.Name, p.Elements ().Where (e => e.Name != sd + "Contributions")))),
-					new XElement (sdc + "Summary", new XElement (sd + "NumberOf-Person-Tags", persons.Length)));
-			}
+					new XElement (sdc + "Summary", new XElement (sd + "NumberOf-Person-Tags", persons.Length)))
+				: new XElement (sdc + "Success",
+					institution,
+					new XElement (sdc + "ChangesConsideredUpTo", Operations.Now ()),
+					new XElement (sdc + "CodeDescriptions", codes.Select (code => new XElement (sd + "CodeDescription", new XElement (sd + "BVG-LPP-Code", code), new XElement (sd + "Description", "BVG-LPP " + code)))),
+					new XElement (sdc + "Staff", new XElement (sd + "Identified", persons), new XElement (sd + "Unknown"), new XElement (sd + "Missing")),
+					new XElement (sdc + "Summary",
+						new XElement (sd + "Persons",
+							new XElement (sd + "Identified", total (persons.Length)), new XElement (sd + "Unknown", total (0)), new XElement (sd + "Missing", total (0))),
+						new XElement (sd + "Contributions-BVG-LPP-Code",
+							new XElement (sd + "Identical", persons.SelectMany (p => p.Descendants (sd + "Contribution")).Count ()),
+							new XElement (sd + "ManualMutationRequiredFrom", 0), new XElement (sd + "AutomaticMutationPossibleFrom", 0),
+							new XElement (sd + "AutomaticMutationProcessedFrom", 0), new XElement (sd + "MappedFrom", 0),
+							new XElement (sd + "Unknown", 0), new XElement (sd + "Missing", 0))));
 
 			return new XElement (ns + responseName,
 				Operations.ResponseContext (job),

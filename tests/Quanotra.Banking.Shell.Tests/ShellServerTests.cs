@@ -120,11 +120,7 @@ namespace Quanotra.Banking.Shell.Tests
             {
                 var id = Guid.NewGuid();
                 await ShellHost.Post("exec", $"{{\"Type\":\"{type}\",\"Identification\":\"{id}\",\"Context\":{{\"InstanceId\":\"{this.Shell.InstanceId}\"}},\"UserConfig\":{{\"Issuer\":\"Acme\",\"Url\":\"{url}\",\"DataPath\":\"{DataPath}\"}}}}");
-                for (var waited = 0; !received.ToList().Any(body => body.Contains(id.ToString()) && body.Contains("Completed")); waited++)
-                {
-                    Assert.True(waited < 500, type + string.Join(Environment.NewLine, received));
-                    await Task.Delay(20);
-                }
+                await Eventually(() => received.ToList().Any(body => body.Contains(id.ToString()) && body.Contains("Completed")));
                 received.Clear();
             }
 
