@@ -11,7 +11,8 @@ namespace BankingFrontEnd;
 
 /// <summary>
 /// Usage: BankingFrontEnd [--secure] &lt;Quanotra.Banking.Shell.dll&gt; &lt;data folder&gt; [exec=file.json | query=file.json | abortQuery=file.json | wait=seconds]...
-/// wait=N waits until every command sent so far has had its Completed or Error callback, N seconds at most.
+/// wait=N waits until every command sent so far has had its Completed or Error callback and every query its
+/// QueryCompleted, QueryAborted or Error, N seconds at most; the end of the run waits so too, as long as the last wait=N, else 10 s.
 /// With --secure a random key is written to a key file handed to the shell with -c, and every
 /// body both ways is AES-256-CBC encrypted (16-byte IV in front).
 /// In the JSON files $INSTANCE, $CALLBACK, $RESULT and $DATA are replaced by the shell's instance
@@ -23,8 +24,8 @@ internal static class Program
 {
     private static readonly BlockingCollection<string> Announces = new();
     private static DateTime LastCallback = DateTime.UtcNow;
-    /// <summary>Commands sent, by Identification; true once their Completed or Error callback came.</summary>
-    private static readonly ConcurrentDictionary<Guid, bool> Commands = new();
+    /// <summary>Commands and queries sent, by Identification or QueryId; true once their Completed, QueryCompleted, QueryAborted or Error callback came.</summary>
+    private static readonly ConcurrentDictionary<Guid, bool> Sent = new();
     private static byte[] Key;
 
     private static int Main(string[] args)
@@ -68,13 +69,15 @@ internal static class Program
         var shellUrl = $"http://{announce.GetProperty("Host").GetString()}:{announce.GetProperty("Port").GetString()}";
         var instanceId = announce.GetProperty("InstanceId").GetString();
         var client = new HttpClient { Timeout = TimeSpan.FromMinutes(5) };
+        var lastWait = TimeSpan.FromSeconds(10);
 
         foreach (var step in args.Skip(2))
         {
             var (kind, value) = (step[..step.IndexOf('=')], step[(step.IndexOf('=') + 1)..]);
             if (kind == "wait")
             {
-                WaitCommands(TimeSpan.FromSeconds(double.Parse(value)));
+                lastWait = TimeSpan.FromSeconds(double.Parse(value));
+                WaitSent(lastWait);
                 continue;
             }
             var route = announce.GetProperty(kind switch
@@ -90,21 +93,21 @@ internal static class Program
                 .Replace("$RESULT", own + "/result")
                 .Replace("$DATA", Path.GetFullPath(args[1]).Replace("\\", "\\\\"))
                 .Replace("$NEWID", Guid.NewGuid().ToString());
-            var id = kind == "exec" && JsonDocument.Parse(body).RootElement.TryGetProperty("Identification", out var identification)
-                && Guid.TryParse(identification.GetString(), out var parsed) ? parsed : (Guid?)null;
+            var id = kind switch { "exec" => Id(body, "Identification"), "query" => Id(body, "QueryId"), _ => null };
             if (id != null)
             {
-                Commands.TryAdd(id.Value, false);
+                Sent.TryAdd(id.Value, false);
             }
             var response = client.PostAsync(shellUrl + route, Content(body)).Result;
             if (id != null && !response.IsSuccessStatusCode)
             {
-                Commands.TryRemove(id.Value, out _);
+                Sent.TryRemove(id.Value, out _);
             }
             Console.WriteLine($">>> {kind} {value}: {(int)response.StatusCode} {response.Content.ReadAsStringAsync().Result}");
             WaitQuiet(TimeSpan.FromSeconds(3));
         }
 
+        WaitSent(lastWait);
         var shutdown = client.PostAsync(shellUrl + announce.GetProperty("ShutdownRoute").GetString(),
             Content(JsonSerializer.Serialize(new { Url = own + "/callback" }))).Result;
         Console.WriteLine($">>> shutdown: {(int)shutdown.StatusCode}");
@@ -132,12 +135,12 @@ internal static class Program
     }
 
     /// <summary>
-    /// Waits until every command sent so far has had its Completed or Error callback, at most the given time.
+    /// Waits until every command and query sent so far has had its last callback, at most the given time.
     /// </summary>
-    private static void WaitCommands(TimeSpan most)
+    private static void WaitSent(TimeSpan most)
     {
         var until = DateTime.UtcNow + most;
-        while (Commands.Values.Contains(false) && DateTime.UtcNow < until)
+        while (Sent.Values.Contains(false) && DateTime.UtcNow < until)
         {
             Thread.Sleep(200);
         }
@@ -172,21 +175,36 @@ internal static class Program
     }
 
     /// <summary>
-    /// Marks the command of a Completed or Error callback finished.
+    /// Marks the command or query of a Completed, QueryCompleted, QueryAborted or Error callback finished.
     /// </summary>
     private static void Finish(string body)
     {
         try
         {
             var callback = JsonDocument.Parse(body).RootElement;
-            if (callback.TryGetProperty("CommandId", out var commandId) && callback.TryGetProperty("Type", out var type)
-                && type.GetString() is "Completed" or "Error")
+            if ((callback.TryGetProperty("CommandId", out var id) || callback.TryGetProperty("QueryId", out id))
+                && callback.TryGetProperty("Type", out var type) && type.GetString() is "Completed" or "QueryCompleted" or "QueryAborted" or "Error")
             {
-                Commands[commandId.GetGuid()] = true;
+                Sent[id.GetGuid()] = true;
             }
         }
         catch (Exception e) when (e is JsonException or InvalidOperationException or FormatException)
         {
+        }
+    }
+
+    /// <summary>
+    /// The id a command or query body is tracked by; null when it has none or the body is no valid JSON (it is sent all the same).
+    /// </summary>
+    private static Guid? Id(string body, string name)
+    {
+        try
+        {
+            return JsonDocument.Parse(body).RootElement.TryGetProperty(name, out var id) && Guid.TryParse(id.GetString(), out var parsed) ? parsed : null;
+        }
+        catch (Exception e) when (e is JsonException or InvalidOperationException)
+        {
+            return null;
         }
     }
 
