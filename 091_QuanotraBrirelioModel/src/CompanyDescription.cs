@@ -24,7 +24,7 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				var e = this.Element (SdTag.HrRcName);
+				var e = this.Element (SdTag.Name);
 				return e == null ? null : new CompanyName (e, this.Version);
 			}
 		}

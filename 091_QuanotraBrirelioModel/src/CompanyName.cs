@@ -121,12 +121,12 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				yield return SdTag.HrRcName;
+				yield return SdTag.Name;
 			}
 		}
 
 		/// <summary>
-		/// Both SdTag.HrRcName and SdcTag.CompanyName are accepted as roots. The version-only
+		/// Both SdTag.Name and SdcTag.CompanyName are accepted as roots. The version-only
 		/// constructor creates the element under the Sdc tag.
 		/// </summary>
 		protected override IEnumerable<SdcTag> AllowedSdcRootTags

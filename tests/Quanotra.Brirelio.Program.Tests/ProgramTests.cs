@@ -108,6 +108,7 @@ namespace Quanotra.Brirelio.Program.Tests
 			this.Run ("-command=generateSummaryFile", "-mode=Test", "-outputFile=" + this.outputFile, "-summaryFile=" + summary, "-inputFile=" + input, "-caseId=" + caseId);
 
 			var lines = File.ReadAllLines (summary);
+			Assert.Contains ("Nom de l'entreprise\tMuster SA", lines);
 			Assert.Contains ("N° dans le logiciel\t7", lines);
 			Assert.Contains ("N° d'assuré\t756.1234.5678.97", lines);
 			Assert.Contains ("Codes LPP déclarés\tA1", lines);
