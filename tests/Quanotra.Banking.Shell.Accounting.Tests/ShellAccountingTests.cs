@@ -202,5 +202,33 @@ namespace Quanotra.Banking.Shell.Accounting.Tests
 			+ "<BkTxCd><Domn><Cd>PMNT</Cd><Fmly><Cd>RCDT</Cd><SubFmlyCd>DMCT</SubFmlyCd></Fmly></Domn></BkTxCd><AddtlNtryInf>Invoice 42</AddtlNtryInf></Ntry>"
 			+ "<Ntry><Amt Ccy=\"CHF\">20.00</Amt><CdtDbtInd>DBIT</CdtDbtInd><Sts>BOOK</Sts><BookgDt><Dt>2024-02-29</Dt></BookgDt><AcctSvcrRef>S1-2</AcctSvcrRef>"
 			+ "<BkTxCd><Domn><Cd>ACMT</Cd><Fmly><Cd>MDOP</Cd><SubFmlyCd>CHRG</SubFmlyCd></Fmly></Domn></BkTxCd></Ntry></Stmt></BkToCstmrStmt></Document>";
+
+		/// <summary>
+		/// Each detail line of a split entry is given its accounts and piece, then both are
+		/// reconciled into the exchange file with the detail's own label.
+		/// </summary>
+		[Fact]
+		public void DetailLinesOfASplitEntryAreModifiedAndReconciled()
+		{
+			var (exec, folder) = this.LoadGestionPE();
+			exec("SetIbanAccount", "\"Account\":{\"Type\":\"Iban\",\"Identification\":\"" + Guid.NewGuid() + "\",\"Title\":\"Main\",\"Iban\":\"CH9300762011623852957\",\"Currency\":\"CHF\",\"OwnerName\":\"Acme SA\"},");
+			string Detail(string amount, string label) => $"<TxDtls><Amt Ccy=\"CHF\">{amount}</Amt><CdtDbtInd>CRDT</CdtDbtInd><RmtInf><Ustrd>{label}</Ustrd></RmtInf></TxDtls>";
+			var camt = Camt053.Substring(0, Camt053.IndexOf("<Ntry>")) + "<Ntry><Amt Ccy=\"CHF\">900.00</Amt><CdtDbtInd>CRDT</CdtDbtInd><Sts>BOOK</Sts><BookgDt><Dt>2024-02-12</Dt></BookgDt>"
+				+ "<NtryDtls>" + Detail("600.00", "Facture 1003") + Detail("300.00", "Facture 1004") + "</NtryDtls></Ntry></Stmt></BkToCstmrStmt></Document>";
+			exec("Synchronize", $"\"Online\":false,\"Files\":[{{\"FileName\":\"stmt.xml\",\"Content\":\"{Convert.ToBase64String(Encoding.UTF8.GetBytes(camt))}\"}}],");
+			var details = this.shell.View("PendingTransactions", this.peIssuer, this.peDataPath);
+			foreach (var detail in details)
+			{
+				exec("ModifyReconciliationTransaction", $"\"Id\":\"{detail["Identification"]}\",\"TransactionIdentification\":\"{detail["TransactionIdentification"]}\",\"TransactionType\":\"UnknownCredit\",\"CustomManagement\":\"Automatic\","
+					+ $"\"CustomTransitAccount\":\"3200\",\"CustomAssetsAccount\":\"1020\",\"CustomPieceNumber\":\"P-{((string)detail["Communication"])[^4..]}\",\"AccountingTextType\":\"Communication\",");
+			}
+			exec("Reconciliate", $"\"All\":false,\"TransactionsIds\":[{string.Join(",", details.Select(d => $"{{\"Item1\":\"{d["Identification"]}\",\"Item2\":\"{d["TransactionIdentification"]}\"}}"))}],");
+			var exchange = File.ReadAllText(Path.Combine(folder, "pe (01-01-2024 ~ 31-12-2024).ecb"));
+			foreach (var (invoice, amount) in new[] { ("1003", "600.00"), ("1004", "300.00") })
+			{
+				Assert.Contains($"\tP-{invoice}\t3200\tC\t{amount}\t[B] Facture {invoice}\t", exchange);
+				Assert.Contains($"\tP-{invoice}\t1020\tD\t{amount}\t[B] Facture {invoice}\t", exchange);
+			}
+		}
 	}
 }

@@ -375,7 +375,7 @@ namespace Quanotra.Banking.Engine.Implementation.Statement
                         return detailDoc;
                     }).ToList();
 
-                    var docWithUpdatedDetails = doc.Update("Details", new BsonValue(updatedDetailsDoc));
+                    var docWithUpdatedDetails = doc.Update("Details", new BsonArray(updatedDetailsDoc));
 
                     // The parent becomes Reconciliated only when no detail is still Pending.
                     // Removed details count as settled, so a parent with details [Reconciliated,
@@ -505,7 +505,7 @@ namespace Quanotra.Banking.Engine.Implementation.Statement
                         return detailDoc;
                     }).ToList();
 
-                    return doc.Update("Details", new BsonValue(updatedDetailsDoc));
+                    return doc.Update("Details", new BsonArray(updatedDetailsDoc));
                 });
             }
         }
@@ -541,7 +541,7 @@ namespace Quanotra.Banking.Engine.Implementation.Statement
                         return detailDoc;
                     }).ToList();
 
-                    var docWithUpdatedDetails = doc.Update("Details", new BsonValue(updatedDetailsDoc));
+                    var docWithUpdatedDetails = doc.Update("Details", new BsonArray(updatedDetailsDoc));
 
                     // Unlike reconciliation, the parent is marked Removed only when every detail
                     // is Removed. A mix of [Removed, Reconciliated] leaves the parent status as it
@@ -600,7 +600,7 @@ namespace Quanotra.Banking.Engine.Implementation.Statement
                         return detailDoc;
                     }).ToList();
 
-                    var docWithUpdatedDetails = doc.Update("Details", new BsonValue(updatedDetailsDoc));
+                    var docWithUpdatedDetails = doc.Update("Details", new BsonArray(updatedDetailsDoc));
                     // Restoring any single detail always sets the parent back to Pending, even if
                     // other details stay Reconciliated or Removed. One pending line is enough to
                     // make the whole statement pending again.
@@ -674,7 +674,7 @@ namespace Quanotra.Banking.Engine.Implementation.Statement
                         statementsToDelete.Add(doc["Identification"].AsString);
                     }
 
-                    return doc.Update("Details", new BsonValue(updatedDetailsDoc));
+                    return doc.Update("Details", new BsonArray(updatedDetailsDoc));
                 });
 
                 if (statementsToDelete.Any())
@@ -702,7 +702,7 @@ namespace Quanotra.Banking.Engine.Implementation.Statement
                         return detailDoc.AsDocument.Update(new { TemplateIdentification = migration.Item2.Identification });
                     }).ToList();
 
-                    var docWithUpdatedDetails = doc.Update("Details", new BsonValue(updatedDetailsDoc));
+                    var docWithUpdatedDetails = doc.Update("Details", new BsonArray(updatedDetailsDoc));
 
                     return docWithUpdatedDetails.Update("TemplateIdentification", new BsonValue(migration.Item2.Identification));
                 });
