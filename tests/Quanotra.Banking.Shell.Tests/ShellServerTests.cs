@@ -182,6 +182,25 @@ namespace Quanotra.Banking.Shell.Tests
             await this.Exec("DisposeIssuer");
         }
 
+        /// <summary>A Diffs query sends each stored event once, then a new command's event once.</summary>
+        [Fact]
+        public async Task ADiffsQuerySendsEachStoredEventOnceThenANewOne()
+        {
+            await this.Exec("LoadIssuer");
+            await this.Exec("SetSetting", "\"Name\":\"Tone\",\"Value\":\"ochre\"");
+            var queryId = Guid.NewGuid();
+            await this.Shell.Query("Diffs", "\"Middleware\":\"test\"", "Acme", DataPath, queryId, "Data");
+            await this.Exec("SetSetting", "\"Name\":\"Tone\",\"Value\":\"teal\"");
+            await Task.Delay(1000);
+            Assert.Equal(HttpStatusCode.OK, await ShellHost.Post("abortQuery", $"{{\"QueryId\":\"{queryId}\",\"Issuer\":\"Acme\",\"Context\":{{\"InstanceId\":\"{this.Shell.InstanceId}\"}}}}"));
+
+            var diffs = (await this.Shell.Until("QueryId", queryId, "QueryAborted")).Where(r => (string)r["Type"] == "Data").Select(r => JObject.Parse((string)r["Data"])).ToList();
+            var ids = diffs.Select(diff => (string)diff["language"]).ToList();
+            Assert.Equal(ids.Distinct(), ids);
+            Assert.Contains(diffs, diff => diff.ToString().Contains("ochre"));
+            Assert.Contains("teal", diffs.Last().ToString());
+        }
+
         [Fact]
         public async Task ACommandForAnotherShellInstanceStopsTheServer()
         {

@@ -14,7 +14,7 @@ namespace Quanotra.Banking.Base.Utils
     {
         public FeedsManager(bool continousFeeding = false)
         {
-            Feeds = InterfaceProvider.Provide<IDispatchQueueFactory>().Create<Tuple<string, Dictionary<string, string>, T>>();
+            Feeds = InterfaceProvider.Provide<IDispatchQueueFactory>().Create<Tuple<string, Dictionary<string, string>, T>>(live: true);
             FeedsCache = new List<T>();
             ContinousFeeding = continousFeeding;
         }
