@@ -59,7 +59,9 @@ namespace Quanotra.Tests
 			var p12 = new Mono.Security.X509.PKCS12 { Password = "t" };
 			p12.AddCertificate (new Mono.Security.X509.X509Certificate (builder.Sign (rsa)));
 			p12.AddPkcs8ShroudedKeyBag (rsa);
-			return new X509Certificate2 (p12.GetBytes (), "t", X509KeyStorageFlags.Exportable);
+			var certificate = new X509Certificate2 (p12.GetBytes (), "t", X509KeyStorageFlags.Exportable);
+			// Mono's PKCS#12 import now and then loads no private key for a random key (about one in 300): make another.
+			return certificate.PrivateKey != null ? certificate : CreateCertificate ();
 			}
 		}
 	}
