@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reactive;
+using System.Reactive.Disposables;
 using System.Reactive.Linq;
 
 namespace Quanotra.Banking.Api.Implementation
@@ -12,10 +14,43 @@ namespace Quanotra.Banking.Api.Implementation
     internal static class SequenceExtensions
     {
         /// <summary>
-        /// Subscribes to this sequence only once the given one has completed.
+        /// Sends the given sequence first, then this one. This sequence is listened to from the
+        /// start and what it sends meanwhile is held until the given one has completed; with a key,
+        /// an item whose key the given sequence has already sent is not sent again.
         /// </summary>
-        public static IObservable<T> After<T>(this IObservable<T> source, IObservable<T> first)
-            => first.Concat(source);
+        public static IObservable<T> After<T>(this IObservable<T> source, IObservable<T> first, Func<T, object> key = null)
+            => Observable.Create<T>(observer =>
+            {
+                var gate = new object();
+                var sent = new HashSet<object>();
+                var held = new List<Notification<T>>();
+                void Send(Notification<T> notification)
+                {
+                    if (notification.Kind != NotificationKind.OnNext || key == null || !sent.Contains(key(notification.Value)))
+                    {
+                        notification.Accept(observer);
+                    }
+                }
+                var running = source.Materialize().Subscribe(notification =>
+                {
+                    lock (gate)
+                    {
+                        if (held != null)
+                        {
+                            held.Add(notification);
+                        }
+                        else
+                        {
+                            Send(notification);
+                        }
+                    }
+                });
+                var stored = first.Subscribe(
+                    item => { lock (gate) { if (key != null) sent.Add(key(item)); observer.OnNext(item); } },
+                    error => { lock (gate) { running.Dispose(); observer.OnError(error); } },
+                    () => { lock (gate) { held.ForEach(Send); held = null; } });
+                return new CompositeDisposable(running, stored);
+            });
 
         /// <summary>
         /// Drops the trailing elements that match the predicate.

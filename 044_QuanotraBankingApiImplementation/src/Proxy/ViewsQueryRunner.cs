@@ -57,8 +57,8 @@ namespace Quanotra.Banking.Api.Implementation.Proxy
     .RetryOnErrors(query, issuer, token);
 
     /// <summary>
-    /// Change notifications are subscribed only after the current view has completed, so initial
-    /// records come before any change.
+    /// Change notifications are held until the current view has completed, so initial records
+    /// come before any change.
     /// </summary>
     private IObservable<IResult> RunChanges(ViewsQuery query, Issuer issuer, CancellationToken token)
       => this.GetViewChanges(query, issuer, token)

@@ -23,9 +23,10 @@ namespace Quanotra.Banking.Api.Implementation.Queries
 			DiffsQuery query, CancellationToken token)
 		{
 			// Stored diffs are sent first and running diffs follow, so no gap appears between
-			// history and live changes.
+			// history and live changes; a diff already sent from history (same sequence number)
+			// is not sent twice.
 			return eventStore.RunningDiffs(query.Middleware, token)
-				.After(eventStore.GetStoredDiffs(query));
+				.After(eventStore.GetStoredDiffs(query), diff => diff.Item4);
 		}
 
 		internal static IObservable<Tuple<string, Dictionary<string, string>, string, string, object, string>> GetStoredDiffs(
