@@ -567,9 +567,16 @@ namespace Quanotra.Auth
         /// <returns>A hash code for this instance.</returns>
         public override int GetHashCode()
         {
-            // The hash uses the list reference, while Equals compares the elements; equal
-            // collections can hash differently.
-            return HashCode.Combine(this.Claims);
+            // The hash is taken from the elements in order, matching Equals, which compares the
+            // elements in sequence.
+            var hash = new HashCode();
+
+            foreach (var claim in this.Claims)
+            {
+                hash.Add(claim);
+            }
+
+            return hash.ToHashCode();
         }
 
         /// <summary>
