@@ -89,8 +89,9 @@ namespace Quanotra.Auth.JsonConverters
             // ... retourne uniquement les filtres s'il y en a
             return new ResourceScopeCollection
             (
-                value.Split('\t', StringSplitOptions.RemoveEmptyEntries)
+                value.Split('\t')
                     .Skip(1)
+                    .Where(x => x.Length != 0)
                      .Select(x => new ResourceScope(x))
             );
         }
