@@ -26,13 +26,13 @@ namespace Quanotra.Ebics.Core.Client
         }
 
         /// <summary>
-        /// Picks a random value in [466560, 1679616] and writes it as four base-36 digits, most
+        /// Picks a random value in [466560, 1679615] and writes it as four base-36 digits, most
         /// significant first. 466560 is 36^3*10, which gives "A000". 1679616 is 36^4, whose top
         /// digit would be 36 and so past the 36-character alphabet.
         /// </summary>
         public string NextOrderId()
         {
-            this.orderId = RandomWithRange(MIN_ORDER_ID, MAX_ORDER_ID);
+            this.orderId = RandomWithRange(MIN_ORDER_ID, MAX_ORDER_ID - 1);
             var orderChars = new char[4];
             orderChars[3] = ALPHA_NUM_CHARS[orderId % 36];
             orderChars[2] = ALPHA_NUM_CHARS[orderId / 36 % 36];
