@@ -34,6 +34,9 @@ namespace Quanotra.Bucket.HttpClient
         {
             var serialized = configuration.Serialize();
 
+            foreach (var name in new[] { "Authorization", "x-quanotra-sync-serverids", "x-quanotra-sync-refresh-token", "x-quanotra-sync-account", "x-quanotra-sync-access-token", "x-quanotra-sync-config", "x-quanotra-sync-machineid" })
+                client.DefaultRequestHeaders.Remove(name);
+
             switch (configuration.Auth)
             {
                 case AuthType.Libcreact:
@@ -61,7 +64,8 @@ namespace Quanotra.Bucket.HttpClient
             client.DefaultRequestHeaders.Add("x-quanotra-sync-config", serialized);
             client.DefaultRequestHeaders.TryAddWithoutValidation("x-quanotra-sync-machineid", machineId.ToString());
             // 30000 seconds is 8 h 20 min; HttpClient refuses this change after its first request.
-            client.Timeout = TimeSpan.FromSeconds(30000);
+            if (client.Timeout != TimeSpan.FromSeconds(30000))
+                client.Timeout = TimeSpan.FromSeconds(30000);
 
             return client;
         }
