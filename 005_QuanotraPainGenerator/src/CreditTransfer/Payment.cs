@@ -523,7 +523,7 @@ namespace Quanotra.Pain.Generator.CreditTransfer
         {
             // The creditor name is passed along as additional information for the remittance
             // block.
-            return this.PaymentInformation == null ? null : this.PaymentInformation.BuildXmlForCommunication((string) (Tools.RestrictedString) this.Creditor.Name);
+            return this.PaymentInformation == null ? null : this.PaymentInformation.BuildXmlForCommunication(this.Creditor == null ? null : (string) (Tools.RestrictedString) this.Creditor.Name);
         }
 
     }
