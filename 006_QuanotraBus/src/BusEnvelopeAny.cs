@@ -16,6 +16,12 @@ public sealed class BusEnvelopeAny : BusEnvelope
 		this.Data    = data;
 	}
 
+	private BusEnvelopeAny(System.ReadOnlyMemory<byte> message, BusEnvelopeData data, MessageId messageId) : base (messageId)
+	{
+		this.Message = message;
+		this.Data    = data;
+	}
+
 	public System.ReadOnlyMemory<byte> Message { get; }
 
 	public BusEnvelopeData Data { get; }
@@ -28,7 +34,7 @@ public sealed class BusEnvelopeAny : BusEnvelope
 		}
 		else
 		{
-			return new BusEnvelopeAny (this.Message, messageId);
+			return new BusEnvelopeAny (this.Message, this.Data.Json is null ? this.Data : this.Data.WithMessageId (messageId), messageId);
 		}
 	}
 

@@ -55,4 +55,15 @@ public class BusTests
 		Assert.Equal(new MessageId(3), reloaded.Current.LastMessageId);
 		Assert.Equal(new MessageId(3), consumer.Start);
 	}
+
+	[Fact]
+	public void AnyEnvelope_KeepsItsDataWhenTheMessageIdChanges()
+	{
+		var data = new BusEnvelopeData(UnixSeconds.FromSeconds(1_700_000_000), new SchemaId(7), new MessageId(1), "orders", """{"orderId":"A1"}""");
+
+		var envelope = (BusEnvelopeAny)BusEnvelopeAny.CreateTimedBusEnvelope(data).WithMessageId(new MessageId(2)).Envelope;
+
+		Assert.Equal(new MessageId(2), envelope.MessageId);
+		Assert.Equal(data.WithMessageId(new MessageId(2)), envelope.Data);
+	}
 }
