@@ -1,3 +1,4 @@
+using System;
 using System.Text;
 using Quanotra.Bus.Schemas;
 using JetBrains.Annotations;
@@ -56,7 +57,7 @@ public readonly struct BusIOLogEntry
 	{
 		if (this.MessageId == other.MessageId)
 		{
-			return this.Data.Equals (other.Data);
+			return this.Data.Span.SequenceEqual (other.Data.Span);
 		}
 		else
 		{
