@@ -107,10 +107,11 @@ namespace Quanotra.Banking.Storage.Implementation.Database
           // Every file is zipped separately under its own name into the snapshot folder. Snapshot
           // mode for reading uses ReadWrite sharing because the server still holds these files
           // open.
-          var inputStream = new System.IO.FileStream(fs.GetRealPath(config, inputPath), System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
-          var outputStream = new System.IO.FileStream(fs.GetRealPath(config, outputPath), System.IO.FileMode.Create);
-
-          archiver.ArchiveStream(inputStream, outputStream);
+          using (var inputStream = new System.IO.FileStream(fs.GetRealPath(config, inputPath), System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
+          using (var outputStream = new System.IO.FileStream(fs.GetRealPath(config, outputPath), System.IO.FileMode.Create))
+          {
+            archiver.ArchiveStream(inputStream, outputStream);
+          }
         }
       }
     }
@@ -135,10 +136,11 @@ namespace Quanotra.Banking.Storage.Implementation.Database
           var outputPath = fs.CombinePath(this.DbPath, name);
           var inputPath = fs.CombinePath(snapshotPath, name);
 
-          var inputStream = new System.IO.FileStream(fs.GetRealPath(config, inputPath), System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
-          var outputStream = new System.IO.FileStream(fs.GetRealPath(config, outputPath), System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Write, System.IO.FileShare.ReadWrite);
-
-          archiver.UnarchiveStream(inputStream, outputStream);
+          using (var inputStream = new System.IO.FileStream(fs.GetRealPath(config, inputPath), System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
+          using (var outputStream = new System.IO.FileStream(fs.GetRealPath(config, outputPath), System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.ReadWrite))
+          {
+            archiver.UnarchiveStream(inputStream, outputStream);
+          }
         }
 
         this.Init(this.Port);
