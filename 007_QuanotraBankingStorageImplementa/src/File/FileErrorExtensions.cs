@@ -70,9 +70,10 @@ namespace Quanotra.Banking.Storage.Implementation.File
         }
 
         /// <summary>
-        /// For the three listed IOException HResults, the existing target is deleted and the action
-        /// is run once more. Any failure during that recovery, including from the retried action,
-        /// yields false so the caller rethrows the first exception.
+        /// For the three listed IOException HResults, the existing target is moved aside and the
+        /// action is run once more; it is deleted only after the retry succeeded, else put back.
+        /// Any failure during that recovery, including from the retried action, yields false so
+        /// the caller rethrows the first exception.
         /// </summary>
         private static bool TryHandleUnauthorizedFileOverwriteException(this Exception ex, string filePath, Action actionToRetry)
         {
@@ -84,14 +85,36 @@ namespace Quanotra.Banking.Storage.Implementation.File
                         || ex.HResult.Equals(NotSupportedWindowsHResult)
                         || ex.HResult.Equals(AlreadyExistsWindowsHResult))
                     {
-                        // The target is removed only if it exists, so a missing file goes straight
-                        // to the retry.
+                        // The target is moved aside only if it exists, so a missing file goes
+                        // straight to the retry.
+                        string backupPath = null;
                         if (System.IO.File.Exists(filePath))
                         {
-                            filePath.DeleteFileSafe();
+                            backupPath = filePath + "." + Path.GetRandomFileName();
+                            System.IO.File.Move(filePath, backupPath);
                         }
 
-                        actionToRetry();
+                        try
+                        {
+                            actionToRetry();
+                        }
+                        catch (Exception)
+                        {
+                            if (backupPath != null)
+                            {
+                                if (System.IO.File.Exists(filePath))
+                                {
+                                    filePath.DeleteFileSafe();
+                                }
+                                System.IO.File.Move(backupPath, filePath);
+                            }
+                            return false;
+                        }
+
+                        if (backupPath != null)
+                        {
+                            backupPath.DeleteFileSafe();
+                        }
                         return true;
                     }
                 }
@@ -104,8 +127,8 @@ namespace Quanotra.Banking.Storage.Implementation.File
         }
 
         /// <summary>
-        /// Same recovery as for files, but the existing destination folder is deleted recursively
-        /// before the retry.
+        /// Same recovery as for files, but the existing destination folder is moved aside and is
+        /// deleted recursively after the retry succeeded.
         /// </summary>
         private static bool TryHandleUnauthorizedFolderOverwriteException(this Exception ex, string folderPath, Action actionToRetry)
         {
@@ -117,12 +140,34 @@ namespace Quanotra.Banking.Storage.Implementation.File
                         || ex.HResult.Equals(NotSupportedWindowsHResult)
                         || ex.HResult.Equals(AlreadyExistsWindowsHResult))
                     {
+                        string backupPath = null;
                         if (System.IO.Directory.Exists(folderPath))
                         {
-                            folderPath.DeleteFolderSafe(true);
+                            backupPath = folderPath.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + "." + Path.GetRandomFileName();
+                            System.IO.Directory.Move(folderPath, backupPath);
                         }
 
-                        actionToRetry();
+                        try
+                        {
+                            actionToRetry();
+                        }
+                        catch (Exception)
+                        {
+                            if (backupPath != null)
+                            {
+                                if (System.IO.Directory.Exists(folderPath))
+                                {
+                                    folderPath.DeleteFolderSafe(true);
+                                }
+                                System.IO.Directory.Move(backupPath, folderPath);
+                            }
+                            return false;
+                        }
+
+                        if (backupPath != null)
+                        {
+                            backupPath.DeleteFolderSafe(true);
+                        }
                         return true;
                     }
                 }
@@ -170,7 +215,7 @@ namespace Quanotra.Banking.Storage.Implementation.File
 
                             // Only the hidden flag is restored, so a retried write leaves a
                             // formerly read-only file writable.
-                            if (isHidden)
+                            if (isHidden && System.IO.File.Exists(filePath))
                             {
                                 fileInfo.Attributes |= FileAttributes.Hidden;
                             }
