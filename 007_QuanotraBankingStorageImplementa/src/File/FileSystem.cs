@@ -162,11 +162,11 @@ namespace Quanotra.Banking.Storage.Implementation.File
 
             try
             {
-                // DirectoryNotFoundException falls back to deleting piece by piece. Other errors
-                // are wrapped directly.
+                // IO and access errors other than a missing folder fall back to deleting piece by
+                // piece. Other errors are wrapped directly.
                 this.DeleteFolderWithRetry(config, absPath, true, 50);
             }
-            catch (DirectoryNotFoundException)
+            catch (Exception ioEx) when ((ioEx is IOException || ioEx is UnauthorizedAccessException) && !(ioEx is DirectoryNotFoundException))
             {
                 try
                 {
