@@ -197,10 +197,10 @@ namespace Quanotra.Banking.Storage.Implementation.Identities
             }
             catch (Exception)
             {
-                // Any read, decrypt or parse failure leaves an empty store instead of throwing, so
-                // callers see a missing identity; the next Save then writes this empty store over
-                // the file.
-                Identities = new Dictionary<string, string>();
+                // Any read, decrypt or parse failure leaves the store unloaded and is passed on, so
+                // callers report failure and the file is kept for a later load.
+                Identities = null;
+                throw;
             }
         }
 
