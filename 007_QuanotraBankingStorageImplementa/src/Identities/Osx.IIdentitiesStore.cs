@@ -26,6 +26,7 @@ namespace Quanotra.Banking.Storage.Implementation.Identities
                 // caller's thread blocks on the process.
                 await Task.FromResult(this.LaunchSecurityProcess(
                     "add-generic-password",
+                    "-U",
                     "-a",
                     this.GetUserName(),
                     "-s",
