@@ -366,12 +366,20 @@ namespace Quanotra.Banking.Storage.Implementation.LocalStorage
                         // Clearing also abandons an open transaction and writes the empty set
                         // straight to the original file.
                         this.ResetTransaction();
-                        // Subscribers receive current values before they are removed, reported as
-                        // sets with a null old value.
-                        this.NotifyAll(config.Url, config.UserData);
+                        // Subscribers of public keys are told each removed value, reported as
+                        // removals with a null new value.
+                        var removedEntries = new List<KeyValuePair<string, LocalStorageEntry>>(this.Entries);
                         this.Entries.Clear();
                         InterfaceProvider.Provide<IFileWriter>()
                             .Write(null, this.FilePath, JsonConvert.SerializeObject(this.Entries), false);
+                        this.EntriesFeeds.SetForwarding(config.Url, config.UserData);
+                        foreach (var kv in removedEntries)
+                        {
+                            if (kv.Value.IsPublic)
+                            {
+                                this.EntriesFeeds.Feed(new Tuple<string, string, string>(kv.Key, kv.Value.Value, null));
+                            }
+                        }
                         observer.OnCompleted();
                     }
                     catch (Exception ex)
