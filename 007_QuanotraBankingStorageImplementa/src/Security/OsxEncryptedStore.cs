@@ -32,8 +32,8 @@ namespace Quanotra.Banking.Storage.Implementation.Security
 					await RemoveKey(config, key);
 				}
 
-				// The value is passed as a command-line argument to "security".
-				var result = LaunchSecurityProcess("add-generic-password", "-a", GetUserName(), "-s", WrapKey(key), "-w", value);
+				// The value is passed to "security" on standard input, in its interactive mode.
+				var result = LaunchSecurityInteractive("add-generic-password", "-a", GetUserName(), "-s", WrapKey(key), "-w", value);
 
 				return true;
 			}
@@ -143,6 +143,37 @@ namespace Quanotra.Banking.Storage.Implementation.Security
 
 			var errStr = process.StandardError.ReadToEnd();
 			var outStr = process.StandardOutput.ReadToEnd();
+
+			if (!string.IsNullOrWhiteSpace(errStr))
+			{
+				throw new StandardErrorException(errStr);
+			}
+
+			return outStr.TrimEnd('\r', '\n');
+		}
+
+		private string LaunchSecurityInteractive(params string[] args)
+		{
+			var process = new Process();
+			var startInfo = process.StartInfo;
+
+			startInfo.CreateNoWindow = true;
+			startInfo.RedirectStandardInput = true;
+			startInfo.RedirectStandardError = true;
+			startInfo.RedirectStandardOutput = true;
+			startInfo.UseShellExecute = false;
+			startInfo.FileName = "security";
+			startInfo.ArgumentList.Add("-i");
+
+			process.Start();
+			process.StandardInput.WriteLine(string.Join(" ", Array.ConvertAll(args, a => "\"" + a.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"")));
+			process.StandardInput.Close();
+
+			var errTask = process.StandardError.ReadToEndAsync();
+			var outStr = process.StandardOutput.ReadToEnd();
+			var errStr = errTask.Result;
+
+			process.WaitForExit();
 
 			if (!string.IsNullOrWhiteSpace(errStr))
 			{
