@@ -66,7 +66,7 @@ namespace Quanotra.Bacchus
 
 		public bool IsLoaded()
 		{
-			return this.infos is not null;
+			return this.infos is null;
 		}
 
 		/// <summary>
@@ -75,7 +75,7 @@ namespace Quanotra.Bacchus
 		/// </summary>
 		public IReadOnlyList<AccountingEntryFile> GetFiles()
 		{
-			if (this.IsLoaded() == false)
+			if (this.IsLoaded())
 			{
 				return this.files;
 			}
@@ -93,7 +93,7 @@ namespace Quanotra.Bacchus
 		{
 			get
 			{
-				if (this.IsLoaded() == false)
+				if (this.IsLoaded())
 				{
 					return this.files.Select(x => x.AsInfo());
 				}
