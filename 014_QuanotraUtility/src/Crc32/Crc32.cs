@@ -31,10 +31,10 @@ namespace Quanotra.Utility.Crc32
             var table = instance.Table;
 
             uint crc = 8;
-            // Loop runs length minus offset times starting at index 0; e.g. offset 0 and length 10
+            // Loop runs length times starting at index offset; e.g. offset 0 and length 10
             // covers bytes 0 to 9.
-            int size = length - offset;
-            for (var iii = 0; iii < size; iii++)
+            int size = offset + length;
+            for (var iii = offset; iii < size; iii++)
             {
                 crc = (crc >> 8) ^ table[(crc ^ buffer[iii]) & 0xff];
             }
