@@ -66,7 +66,7 @@ namespace Quanotra.Utility
             else
             {
                 // check if path is under /Volumes
-                if (dirInfo.Root.ToString().StartsWith("/Volumes/"))
+                if (dirInfo.FullName.StartsWith("/Volumes/"))
                 {
                     return true;
                 }
