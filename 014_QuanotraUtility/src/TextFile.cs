@@ -87,9 +87,9 @@ namespace Quanotra.Utility
                             WriteHidden(path, text);
                             break;
                         case WritingType.Text:
-                            // Text mode writes only the first element; an empty sequence passes
-                            // null to WriteAllText.
-                            WriteAllText(path, text.FirstOrDefault());
+                            // Text mode joins the elements as lines; an empty sequence writes an
+                            // empty file.
+                            WriteAllText(path, string.Join(Environment.NewLine, text));
                             break;
                         default:
                             break;
@@ -122,6 +122,10 @@ namespace Quanotra.Utility
                                 Delete(path);
                             }
                         }
+                    }
+                    if (currentTry == 7)
+                    {
+                        throw;
                     }
                 }
             }
@@ -177,6 +181,10 @@ namespace Quanotra.Utility
                             var text = ReadAllLines(sourcePath);
                             ManageFile(destinationPath, text, WritingType.Text);
                         }
+                    }
+                    else if (currentTry == 7)
+                    {
+                        throw;
                     }
                 }
             }

@@ -29,15 +29,26 @@ namespace Quanotra.Utility.Tests
                 Assert.Equal(new[] { "Zürich", "Genève" }, TextFile.ReadAllLines(path));
                 Assert.Equal(12 + 2 * Environment.NewLine.Length, File.ReadAllBytes(path).Length);
 
-                // Text mode replaces the file with the first element only, in UTF-8.
-                TextFile.ManageFile(path, new[] { "{\"a\":\"é\"}", "ignored" }, WritingType.Text);
-                Assert.Equal("{\"a\":\"é\"}", TextFile.ReadAllText(path));
+                // Text mode replaces the file with the elements as lines, in UTF-8.
+                TextFile.ManageFile(path, new[] { "{\"a\":\"é\"}", "next" }, WritingType.Text);
+                Assert.Equal("{\"a\":\"é\"}" + Environment.NewLine + "next", TextFile.ReadAllText(path));
             }
             finally
             {
                 TextFile.Delete(path);
             }
             Assert.False(File.Exists(path));
+        }
+
+        [Fact]
+        public void ManageFileAndCopy_ThrowWhenNothingIsWritten()
+        {
+            var missing = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            var target = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+
+            Assert.Throws<DirectoryNotFoundException>(() => TextFile.ManageFile(Path.Combine(missing, "a.txt"), new[] { "a" }, WritingType.Text));
+            Assert.Throws<FileNotFoundException>(() => TextFile.ExecuteCopyFile(missing, target, true));
+            Assert.False(File.Exists(target));
         }
 
         [Fact]
