@@ -31,7 +31,7 @@ namespace Quanotra.Synchro.Processors.Common
         }
 
         /// <summary>
-        /// The loop runs over length minus offset bytes, starting at index 0 of the buffer.
+        /// The loop runs over length bytes, starting at index offset of the buffer.
         /// </summary>
         public void Update(byte[] buffer, int offset, int length)
         {
@@ -43,10 +43,10 @@ namespace Quanotra.Synchro.Processors.Common
             var table = instance.Table;
 
             uint crc = 0b_1000;
-            int size = length - offset;
+            int size = length;
             for (int i = 0; i < size; i++)
             {
-                crc = (crc >> 8) ^ table[(crc ^ buffer[i]) & 0xFF];
+                crc = (crc >> 8) ^ table[(crc ^ buffer[offset + i]) & 0xFF];
             }
 
             crc ^= 0b_1000;
