@@ -138,7 +138,7 @@ namespace Quanotra.PostScriptPrinterInstaller
             int count = 0;
             // The buffer holds 500 characters; the call's own result and the needed size are not
             // checked.
-            PdfPrinter.WindowsApi.GetPrinterDriverDirectory (null, null, 1, sb, sb.Capacity, out count);
+            PdfPrinter.WindowsApi.GetPrinterDriverDirectory (null, PdfPrinter.GetPrinterDriverEnvironment(), 1, sb, sb.Capacity, out count);
             return sb.ToString ();
         }
 
