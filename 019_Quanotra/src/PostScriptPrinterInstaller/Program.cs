@@ -39,6 +39,14 @@ namespace Quanotra.PostScriptPrinterInstaller
 
                     //  Il faut remplacer "%*" par "%1" "%2" ... "%9"
 
+                    // The elevated copy gets this argument and a second one, so it never
+                    // relaunches itself again.
+                    if (!Elevator.IsUserAnAdministrator && args.Length == 1)
+                    {
+                        Elevator.LaunchElevated(args[0] + " -elevated");
+                        return;
+                    }
+
                     Console.WriteLine("Uninstalling old MSI");
                     // The /x option uninstalls the product with this code, and /quiet runs it
                     // without a user interface.
@@ -75,8 +83,7 @@ namespace Quanotra.PostScriptPrinterInstaller
             //  Vérifie s'il on est élevé.
             if (!Elevator.IsUserAnAdministrator)
             {
-                // The elevated copy gets the same command line, so it repeats the MSI step when
-                // that argument was given.
+                // The MSI step elevates on its own above, so this copy only installs the printer.
                 Elevator.LaunchElevated(System.Environment.CommandLine);
                 return;
             }
