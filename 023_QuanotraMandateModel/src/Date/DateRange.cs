@@ -103,7 +103,7 @@ namespace Quanotra.Mandate.Model.Date
             // With no end, only a start after b's end excludes an overlap.
             if (a.Last.CompareTo(Date.Empty) == 0)
             {
-                if (a.First.CompareTo(b.Last) > 0)
+                if (b.Last.CompareTo(Date.Empty) != 0 && a.First.CompareTo(b.Last) > 0)
                 {
                     return false;
                 }
@@ -120,7 +120,7 @@ namespace Quanotra.Mandate.Model.Date
             // The second branch repeats the start-after-end test for a, mirrored from b's side.
             if (b.Last.CompareTo(Date.Empty) == 0)
             {
-                if (b.First.CompareTo(a.Last) > 0)
+                if (a.Last.CompareTo(Date.Empty) != 0 && b.First.CompareTo(a.Last) > 0)
                 {
                     return false;
                 }
@@ -160,6 +160,12 @@ namespace Quanotra.Mandate.Model.Date
             if (this.Newer(date))
             {
                 return -1;
+            }
+
+            if (!date.Newer(this))
+            {
+                int byFirst = date.First.CompareTo(this.First);
+                return byFirst != 0 ? byFirst : date.Last.CompareTo(this.Last);
             }
 
             return 1;
