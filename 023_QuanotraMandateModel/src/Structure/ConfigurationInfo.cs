@@ -62,8 +62,8 @@ namespace Quanotra.Mandate.Model.Structure
                 return this;
             }
 
-            // lastSync is not passed on, so the copy gets default(DateTime).
-            return new ConfigurationInfo(this.Connection, this.Shared, this.Id, this.Name, this.Description, this.Type, this.FileSignature, this.Status, hash);
+            // lastSync is passed on, so the copy keeps the current date.
+            return new ConfigurationInfo(this.Connection, this.Shared, this.Id, this.Name, this.Description, this.Type, this.FileSignature, this.Status, hash, this.LastSync);
         }
 
         /// <summary>
