@@ -167,8 +167,8 @@ namespace Quanotra.Mandate.Model.Structure
             if (other == this)
                 return true;
 
-            // ItemName is matched ignoring case under the current culture, but GetHashCode uses
-            // the case-sensitive string hash.
+            // ItemName is matched ignoring case under the current culture, and GetHashCode uses
+            // the same comparer.
             if (StringComparer.CurrentCultureIgnoreCase.Equals(this.ItemName, other.ItemName) && this.Crc32 == other.Crc32 && this.SequenceId == other.SequenceId && this.Code == other.Code && this.Index == other.Index)
             {
                 if ((object)this.AddEntries == other.AddEntries || this.AddEntries.SequenceEqual(other.AddEntries))
@@ -194,15 +194,15 @@ namespace Quanotra.Mandate.Model.Structure
 
         public override int GetHashCode()
         {
-            // The entry lists add their reference hash here, while Equals compares them by
-            // content. Equal instances can therefore hash differently.
-            return this.ItemName.GetHashCode()
+            // The entry lists add only their count here, since Equals compares them by
+            // content.
+            return StringComparer.CurrentCultureIgnoreCase.GetHashCode(this.ItemName)
                 ^ this.Crc32.GetHashCode()
                 ^ this.SequenceId.GetHashCode()
                 ^ this.Code.GetHashCode()
                 ^ this.Index.GetHashCode()
-                ^ this.AddEntries.GetHashCode()
-                ^ this.RemoveEntries.GetHashCode()
+                ^ this.AddEntries.Count.GetHashCode()
+                ^ this.RemoveEntries.Count.GetHashCode()
                 ^ this.LastChanger.GetHashCode()
                 ^ this.FileState.GetHashCode()
                 ^ this.Version.GetHashCode()
