@@ -144,8 +144,8 @@ namespace Quanotra.Mandate.Model.Structure
                 ^ this.Path.GetHashCode()
                 ^ this.FileName.GetHashCode()
                 ^ this.Id.GetHashCode()
-                ^ this.PathId.GetHashCode()
-                ^ this.Files.GetHashCode()
+                ^ (this.PathId?.GetHashCode() ?? 0)
+                ^ this.files.Aggregate(17, (h, f) => unchecked(h * 31 + (f?.GetHashCode() ?? 0)))
                 ^ this.AttachState.GetHashCode()
                 ^ this.IsRemote.GetHashCode();
         }
