@@ -85,7 +85,7 @@ namespace Quanotra.Mandate.Model.Structure
 
         public override int GetHashCode()
         {
-            return this.MachineId.GetHashCode() ^ this.Folders.GetHashCode() ^ this.HostName.GetHashCode();
+            return this.MachineId.GetHashCode() ^ this.Folders.Aggregate(17, (h, f) => unchecked(h * 31 + (f == null ? 0 : f.GetHashCode()))) ^ this.HostName.GetHashCode();
         }
 
         public MachineInfo With(IEnumerable<FolderInfo> folders)
