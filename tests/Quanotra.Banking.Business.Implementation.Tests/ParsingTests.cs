@@ -132,6 +132,32 @@ namespace Quanotra.Banking.Business.Implementation.Tests
         }
 
         [Fact]
+        public void Camt054_ChddEndToEndIdWithoutReferenceFallsBackToTheRemittanceReference()
+        {
+            var camt054 = $@"<?xml version=""1.0"" encoding=""UTF-8""?>
+<Document xmlns=""urn:iso:std:iso:20022:tech:xsd:camt.054.001.04"">
+  <BkToCstmrDbtCdtNtfctn>
+    <GrpHdr><MsgId>MSG-55</MsgId><CreDtTm>2024-03-01T06:00:00</CreDtTm></GrpHdr>
+    <Ntfctn>
+      <Id>NTF-2</Id><Acct><Id><IBAN>{QrIban}</IBAN></Id></Acct>
+      <Ntry>
+        <NtryRef>{QrIban}</NtryRef><Amt Ccy=""CHF"">10.00</Amt><CdtDbtInd>CRDT</CdtDbtInd><Sts>BOOK</Sts>
+        <BookgDt><Dt>2024-03-01</Dt></BookgDt>
+        <NtryDtls><TxDtls>
+          <Refs><AcctSvcrRef>SVC-55</AcctSvcrRef><EndToEndId>chdd-123</EndToEndId></Refs><Amt Ccy=""CHF"">10.00</Amt><CdtDbtInd>CRDT</CdtDbtInd>
+          <RmtInf><Strd><CdtrRefInf><Tp><CdOrPrtry><Prtry>QRR</Prtry></CdOrPrtry></Tp><Ref>{QrReference}</Ref></CdtrRefInf></Strd></RmtInf>
+        </TxDtls></NtryDtls>
+      </Ntry>
+    </Ntfctn>
+  </BkToCstmrDbtCdtNtfctn>
+</Document>";
+            var result = Get<IBvrParser>().Parse(Config, Get<IBvrClassifier>().Classify(Config, new[] { File("chdd.xml", camt054) }), false);
+
+            Assert.Empty(result.IgnoredFiles);
+            Assert.Equal(QrReference, Assert.Single(result.Items).BvrReferenceNumber);
+        }
+
+        [Fact]
         public void V11_Type3LinesBecomeNotificationsAndTheTotalRecordIsSkipped()
         {
             var credit = "002" + "010001628" + QrReference + "0000012345" + "0000000000" + "240210" + "240211" + "240212" + "000000000" + "0" + "000000000" + "0000";

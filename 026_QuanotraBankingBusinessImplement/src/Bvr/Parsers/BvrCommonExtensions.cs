@@ -122,7 +122,7 @@ namespace Quanotra.Banking.Business.Implementation.Bvr.Parsers
         }
 
         /// <summary>
-        /// Takes the second dash-separated part. First throws when there is none, as with
+        /// Takes the second dash-separated part. Returns null when there is none, as with
         /// "chdd-123".
         /// </summary>
         public static string ExtractBvrReferenceNumberFromEndToEndId(this string endToEndId)
@@ -130,10 +130,15 @@ namespace Quanotra.Banking.Business.Implementation.Bvr.Parsers
             if (!string.IsNullOrWhiteSpace(endToEndId)
                 && endToEndId.StartsWith(CHDD_Pattern))
             {
-                return InterfaceProvider.Provide<IFinanceUtilsFactory>().CreateReferenceNumberUtils().Canonicalize(endToEndId.Replace(CHDD_Pattern, "")
+                string reference = endToEndId.Replace(CHDD_Pattern, "")
                     .Split('-')
                     .Skip(1)
-                    .First());
+                    .FirstOrDefault();
+                if (reference == null)
+                {
+                    return null;
+                }
+                return InterfaceProvider.Provide<IFinanceUtilsFactory>().CreateReferenceNumberUtils().Canonicalize(reference);
             }
             return null;
         }
