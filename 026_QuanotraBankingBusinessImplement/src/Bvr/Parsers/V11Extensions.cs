@@ -117,9 +117,13 @@ namespace Quanotra.Banking.Business.Implementation.Bvr.Parsers
 
 		public static string Format(this DateTime? date)
 		{
-			// A null date is written as 00010101, not as zeroes, so it does not round-trip to null
-			// through ToType4Date.
-			return (date ?? new DateTime()).ToString(V11Extensions.DateType4Format, CultureInfo.InvariantCulture);
+			// A null date is written as zeroes, so it round-trips to null through ToType4Date.
+			if (date == null)
+			{
+				return "00000000";
+			}
+
+			return date.Value.ToString(V11Extensions.DateType4Format, CultureInfo.InvariantCulture);
 		}
 
 		public static decimal ToDecimal(this string value)
