@@ -55,6 +55,16 @@ namespace Quanotra.Banking.Business.Implementation.Tests
         }
 
         [Fact]
+        public void Pain001_SalaryAndOrdinaryPaymentsGoToSeparateOrders()
+        {
+            var salary = Get<IDomesticPaymentFactory>().Create("P2", null, Guid.Empty, true, Party("Robert Schneider AG", "CH9300762011623852957"), 50m, "CHF", Execution,
+                null, "Salary P2", null, null, null, "1020", null, null);
+            var file = Generate(Domestic("P1", "CH5604835012345678009", 100.25m), salary);
+
+            Assert.Equal(2, file.Content.Descendants(Six + "PmtInf").Count());
+        }
+
+        [Fact]
         public void Validator_RefusesABadIbanAndAMissingAmount()
         {
             var good = Get<IPaymentValidator>().Validate(Config, PaymentType.Domestic, Domestic("P1", "CH5604835012345678009", 10m), "CH9300762011623852957", null, false);

@@ -42,6 +42,11 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Generation
         {
             var other = obj as PaymentOrderKey;
 
+            if (this.IsSalary != other.IsSalary)
+            {
+                return false;
+            }
+
             if (this.IsSalary)
             {
                 return
