@@ -563,7 +563,7 @@ namespace Quanotra.Banking.Business.Implementation.Statement.Validation
 
             // Obsolete templates do not define the allowed period. If every template is obsolete
             // or none is given, any date is accepted.
-            var availablePlans = templates.Where(template => !template.Obsolete.ToValue()).ToList();
+            var availablePlans = templates.Ensure().Where(template => !template.Obsolete.ToValue()).ToList();
 
             if (!availablePlans.Any())
             {
@@ -628,11 +628,11 @@ namespace Quanotra.Banking.Business.Implementation.Statement.Validation
             {
                 if (!String.IsNullOrWhiteSpace(template.Currency))
                 {
-                    if (amount.Currency != template.Currency)
+                    if (amount?.Currency != template.Currency)
                     {
                         // A currency other than the template's must be listed among the template's
                         // foreign currencies. Otherwise it is an error.
-                        if (!(template.ForeignCurrencies.Ensure().Any(foreignCurrency => foreignCurrency.Name == amount.Currency)))
+                        if (!(template.ForeignCurrencies.Ensure().Any(foreignCurrency => foreignCurrency.Name == amount?.Currency)))
                         {
                             return name.WithError(ValidationErrorCodes.UnknownForeignCurrency);
                         }
