@@ -115,7 +115,7 @@ namespace Quanotra.Banking.Business.Implementation.StatusReport.Validation
                     return name.Add("Currency").GenerateError(ValidationErrorCodes.UnauthorizedCurrency, message);
                 case "AM04":
                 case "AM07":
-                    return name.Add("Creditor.Account").GenerateError(ValidationErrorCodes.InsufficientFunds, message);
+                    return name.Add("Debtor.Account").GenerateError(ValidationErrorCodes.InsufficientFunds, message);
                 case "AM12":
                 case "CH20":
                     return name.Add("Amount").GenerateError(Quanotra.Banking.Business.Payment.Validation.ValidationErrorCodes.Invalid, message);
