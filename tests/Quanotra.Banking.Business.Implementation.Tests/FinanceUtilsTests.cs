@@ -10,6 +10,7 @@ namespace Quanotra.Banking.Business.Implementation.Tests
         [InlineData("CH93 0076 2011 6238 5295 8", false)]
         [InlineData("DZ580002100001113000000570", true)]
         [InlineData("DZ580002100001113000000571", false)]
+        [InlineData("DZ12", false)]
         public void Iban_ChecksumAndCountryFormat(string iban, bool valid) =>
             Assert.Equal(valid, Get<IFinanceUtilsFactory>().CreateIbanUtils().IsValid(iban));
 

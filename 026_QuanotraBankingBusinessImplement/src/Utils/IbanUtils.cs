@@ -93,11 +93,10 @@ namespace Quanotra.Banking.Business.Implementation.Utils
 
         private bool IsChecksumCorrect(string? iban)
         {
-            // A null or very short IBAN throws FormatException, which the catch in IsValid cannot
-            // handle.
+            // A null or very short IBAN cannot carry a valid checksum.
             if (iban == null || iban.Length < 5)
             {
-                throw new FormatException();
+                return false;
             }
             
             var textForCalculation = iban.Substring(4) + iban.Substring(0, 4);
