@@ -196,7 +196,7 @@ namespace Quanotra.Banking.Business.Implementation.Validation
                         {
                             return true;
                         }
-                        else if (value.SubfieldsExist())
+                        else if (value.Exists())
                         {
                             return true;
                         }
