@@ -611,7 +611,7 @@ namespace Quanotra.Banking.EventStore.Implementation.ES
                         .UsingCustomSerialization(new JsonSerializer())
                         .Build();
 
-                    var migratedEventsStream = evtStore.OpenStream("Banking", "Banking", 0, Int32.MaxValue);
+                    var migratedEventsStream = evtStore.OpenStream("Banking", string.IsNullOrWhiteSpace(this.StreamInfo?.StreamId) == false ? this.StreamInfo.StreamId : "Banking", 0, Int32.MaxValue);
 
                     observer.OnNext(0.05);
                     // Each source commit is committed again with its original CommitId. A commit
