@@ -70,7 +70,7 @@ internal static class SQLiteDumpExtensions
         }
         else if (name.Equals("sqlite_stat1", StringComparison.InvariantCultureIgnoreCase))
         {
-            dump.Add($"ANALYZE Sqlite3.SQLITE_master;");
+            dump.Add($"ANALYZE sqlite_master;");
         }
         else
         {
@@ -88,7 +88,7 @@ internal static class SQLiteDumpExtensions
                     dump.Add($"PRAGMA writable_schema=ON;");
                     writableSchema = true;
                 }
-                var q = $"INSERT INTO Sqlite3.SQLITE_master(type,name,tbl_name,rootpage,sql)VALUES('table','{name}','{name}',0,'{sql}');";
+                var q = $"INSERT INTO sqlite_master(type,name,tbl_name,rootpage,sql)VALUES('table','{name}','{name}',0,'{sql.Replace("'", "''")}');";
                 dump.Add(q);
                 return writableSchema;
             }
