@@ -106,12 +106,12 @@ namespace Quanotra.Banking.Storage.Database
                         var match = DuplicateKeyErrorPattern.Match(lex.Message);
                         if (match.Success && match.Groups.Count == 3)
                         { // batch contains one or more duplicates
-                            // If the duplicate value parses as a Guid, the key is read as a Guid
-                            // for the whole batch; otherwise it is read as a string.
+                            // If the duplicate value parses as a Guid and every key in the batch is
+                            // stored as a Guid, the key is read as a Guid; otherwise as a string.
                             var indexName = match.Groups[1].Value;
                             // Matching documents receive the stored "_id", so Update overwrites
                             // the existing record instead of creating a new one.
-                            var elementsToUpdate = Guid.TryParse(match.Groups[2].Value, out Guid indexGuidValue)
+                            var elementsToUpdate = Guid.TryParse(match.Groups[2].Value, out Guid indexGuidValue) && batchList.All(element => element[indexName].IsGuid)
                                 ? batchList
                                     .Where(element => ElementExists(col, indexName, element[indexName].AsGuid))
                                     .Select(element => Update(element, "_id", PluckElement(col, indexName, element[indexName].AsGuid, "_id")))
