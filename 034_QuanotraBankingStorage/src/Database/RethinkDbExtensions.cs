@@ -66,7 +66,7 @@ namespace Quanotra.Banking.Storage.Database
                 {
                     // The primary key is fixed only when the table is created. When the table
                     // already exists, indexName is not checked again.
-                    db.Run(db.R.Db(dbName).TableCreate(tableName)[new { primaryKey = indexName }]);
+                    db.Run(db.R.Db(dbName).TableCreate(tableName)[new { primary_key = indexName }]);
                     foreach ( var index in additionalIndexes )
                     {
                         CreateSecondaryIndex(db, dbName, tableName, index);
