@@ -61,8 +61,7 @@ public class FileSystem : IFileSystem
     public async Task ExecuteCopyFile(string sourcePath, string destinationPath, bool overwrite)
     {
         int attempt = 0;
-        // Up to 8 attempts. Any other IOException is swallowed and the loop tries again without
-        // delay.
+        // Up to 8 attempts. Any other IOException is passed on to the caller.
         while (attempt < 8)
         {
             try
@@ -84,16 +83,20 @@ public class FileSystem : IFileSystem
                         File.Delete(destinationPath);
                     }
 
-                    // On the last attempt the file is rewritten as UTF-8 text, so binary content
-                    // and the original encoding are not kept.
+                    // On the last attempt the bytes are copied through streams instead.
                     if (attempt == 7)
                     {
                         Trace.WriteLine("----- SyncClient -> Too many tries to copy");
-                        var body = await this.CreateReader(sourcePath).ReadFile().ConfigureAwait(false);
-                        var bodyWriter = this.CreateWriter(destinationPath);
-                        await bodyWriter.WriteFile(body, false).ConfigureAwait(false);
-                        await bodyWriter.FlushAndClose().ConfigureAwait(false);
+                        using (var sourceStream = File.OpenRead(sourcePath))
+                        using (var destinationStream = File.Create(destinationPath))
+                        {
+                            await sourceStream.CopyToAsync(destinationStream).ConfigureAwait(false);
+                        }
                     }
+                }
+                else
+                {
+                    throw;
                 }
             }
 
@@ -153,7 +156,7 @@ public class FileSystem : IFileSystem
         }
 
         // A locked file is skipped silently and its dates and flags are left unchanged.
-        if (!IsFileLocked(filePath))
+        if (!IsFileLocked(filePath, FileAccess.Read))
         {
             File.SetCreationTimeUtc(filePath, meta.CreateDate);
             File.SetLastWriteTimeUtc(filePath, meta.UpdateTime);
@@ -173,7 +176,7 @@ public class FileSystem : IFileSystem
     public IEnumerable<string> GetFiles(string path, string pattern = "*", SearchOption searchOption = SearchOption.TopDirectoryOnly)
     {
         string searchFileOrDirectory = path;
-        var attributes = File.GetAttributes(searchFileOrDirectory);
+        var attributes = File.Exists(searchFileOrDirectory) || Directory.Exists(searchFileOrDirectory) ? File.GetAttributes(searchFileOrDirectory) : FileAttributes.Directory;
 
         // When given a file path, the search runs in that file's folder.
         if (!attributes.HasFlag(FileAttributes.Directory))
@@ -188,7 +191,7 @@ public class FileSystem : IFileSystem
                 var extension = Path.GetExtension(pattern);
                 // The extra extension check drops matches that Windows' short-name pattern rules
                 // let through, e.g. "*.jso" matching ".json".
-                var listfile = from f in Directory.GetFiles(searchFileOrDirectory, pattern, searchOption) where Path.GetExtension(f).Equals(extension) select f.Normalize();
+                var listfile = from f in Directory.GetFiles(searchFileOrDirectory, pattern, searchOption) where Path.GetExtension(f).Equals(extension, StringComparison.OrdinalIgnoreCase) select f.Normalize();
 
                 if (listfile.Any())
                 {
@@ -197,7 +200,7 @@ public class FileSystem : IFileSystem
 
                 // If nothing matched, the search is retried with a compatibility-decomposed (KD)
                 // pattern for names stored in decomposed form.
-                var listfile2 = from f in Directory.GetFiles(searchFileOrDirectory, pattern.Normalize(NormalizationForm.FormKD), searchOption) where Path.GetExtension(f).Equals(extension) select f.Normalize();
+                var listfile2 = from f in Directory.GetFiles(searchFileOrDirectory, pattern.Normalize(NormalizationForm.FormKD), searchOption) where Path.GetExtension(f).Equals(extension, StringComparison.OrdinalIgnoreCase) select f.Normalize();
 
                 return listfile2;
             }
@@ -238,7 +241,7 @@ public class FileSystem : IFileSystem
     {
         if (File.Exists(filePath))
         {
-            if (!this.IsFileLocked(filePath))
+            if (!this.IsFileLocked(filePath, FileAccess.Read))
             {
                 // Clearing read-only first, since File.Delete refuses read-only files.
                 File.SetAttributes(filePath, FileAttributes.Normal);
