@@ -26,13 +26,21 @@ namespace Quanotra.Banking.Infrastructure.Implementation
             // touching the data.
             this.EnsureAvailable(config);
 
-            this.Context         = new InfrastructureContext(config, setStatusFunc);
-            this.LoadingService  = new LoadingService(this.Context);
-            this.RecoveryService = new RecoveryService(this.Context);
-            // The migration and backup services need the concrete RecoveryService, not only the
-            // interface.
-            this.MigrationService = new MigrationService(this.Context, this.RecoveryService as RecoveryService);
-            this.BackupService    = new BackupService(this.Context,    this.RecoveryService as RecoveryService);
+            try
+            {
+                this.Context         = new InfrastructureContext(config, setStatusFunc);
+                this.LoadingService  = new LoadingService(this.Context);
+                this.RecoveryService = new RecoveryService(this.Context);
+                // The migration and backup services need the concrete RecoveryService, not only the
+                // interface.
+                this.MigrationService = new MigrationService(this.Context, this.RecoveryService as RecoveryService);
+                this.BackupService    = new BackupService(this.Context,    this.RecoveryService as RecoveryService);
+            }
+            catch
+            {
+                this.LockDisposable?.Dispose();
+                throw;
+            }
         }
 
         public void Dispose()
