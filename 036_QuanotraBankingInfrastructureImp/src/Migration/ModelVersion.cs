@@ -26,12 +26,12 @@ namespace Quanotra.Banking.Infrastructure.Implementation.Migration
 
 		public static bool operator ==(ModelVersion a, ModelVersion b)
 		{
-			return (a.Major == b.Major && a.Minor == b.Minor);
+			return object.ReferenceEquals(a, null) ? object.ReferenceEquals(b, null) : a.Equals(b);
 		}
 
 		public static bool operator !=(ModelVersion a, ModelVersion b)
 		{
-			return (a.Major != b.Major || !(a.Minor == b.Minor));
+			return !(a == b);
 		}
 
 		public static bool operator >(ModelVersion a, ModelVersion b)
