@@ -187,9 +187,8 @@ namespace Quanotra.Banking.Infrastructure.Implementation.Migration
         }
 
         /// <summary>
-        /// An unreadable or unparsable marker is overwritten with the supported version and
-        /// reported as supported. A corrupt marker therefore passes the version check instead of
-        /// failing it.
+        /// An unreadable or unparsable marker is left as it is and the read or parse error is
+        /// passed to the caller, so a corrupt marker fails the version check.
         /// </summary>
         public int GetCurrentStoreVersion(IUserConfig config)
         {
@@ -200,18 +199,12 @@ namespace Quanotra.Banking.Infrastructure.Implementation.Migration
             }
             catch (Exception)
             {
-                InterfaceProvider.Provide<IFileWriter>().Write(
-                    config,
-                    "version",
-                    this.SupportedStoreVersion.ToString(CultureInfo.InvariantCulture).ToUTF8Bytes());
-
-                return this.SupportedStoreVersion;
+                throw;
             }
         }
 
         /// <summary>
-        /// Corrupt or unreadable content is handled the same way as in GetCurrentStoreVersion: it
-        /// is rewritten and the supported version is returned.
+        /// Corrupt or unreadable content is rewritten and the supported version is returned.
         /// </summary>
         public ModelVersion GetCurrentModelVersion(IUserConfig config)
         {
