@@ -278,9 +278,9 @@ public class JsonFilePersistence<TItem, TPayload>
 					}
 					catch (IOException)
 					{
-						// IO failures are swallowed here, so Save reports no error for a failed
-						// write.
-						return;
+						// IO failures are passed on to the caller of Save, with the old state
+						// kept.
+						throw;
 					}
 				}
 			}
