@@ -59,7 +59,7 @@ namespace Quanotra.Net.Json
         return x => constructor.Invoke(new object[] { x });
       }
 
-      var parser = type.GetMethod("Parse", BindingFlags.Static, SingleStringType);
+      var parser = type.GetMethod("Parse", BindingFlags.Static | BindingFlags.Public, SingleStringType);
 
       if (parser is not null)
       {
@@ -103,12 +103,18 @@ namespace Quanotra.Net.Json
 
       if (typeof(IDictionary).IsAssignableFrom(typeToConvert))
       {
-        return ReadDictionary(ref reader, typeToConvert, options, acceptNullValue: false);
+        var dictionaryReader = reader;
+        var dictionaryResult = ReadDictionary(ref dictionaryReader, typeToConvert, options, acceptNullValue: false);
+        reader.TrySkip();
+        return dictionaryResult;
       }
       
       if (typeof(IList).IsAssignableFrom(typeToConvert))
       {
-        return ReadList(ref reader, typeToConvert, options, acceptNullValue: false);
+        var listReader = reader;
+        var listResult = ReadList(ref listReader, typeToConvert, options, acceptNullValue: false);
+        reader.TrySkip();
+        return listResult;
       }
 
       if (reader.TokenType != JsonTokenType.StartObject)
@@ -230,7 +236,8 @@ namespace Quanotra.Net.Json
       jsonPropName = reader.GetString() ?? throw new JsonException("Deserialization failure");
       var propName = ConvertAndNormalizeName(jsonPropName, options);
 
-      if (namedPropertiesMapping.TryGetValue(propName, out var prop))
+      if (namedPropertiesMapping.TryGetValue(NormalizeName(jsonPropName, options), out var prop)
+        || namedPropertiesMapping.TryGetValue(propName, out prop))
       {
         obProp = prop;
         return true;
@@ -677,7 +684,7 @@ namespace Quanotra.Net.Json
             if (TryGetMigrationMissingArgument(typeToConvert, out var missing)
               && missing.TryMapMissingArgument(parameter, out var missingValue))
             {
-              return true;
+              continue;
             }
 
             return false;
