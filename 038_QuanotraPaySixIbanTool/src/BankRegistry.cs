@@ -314,6 +314,10 @@ namespace Quanotra.Pay.SixIbanTool
             }
 
             var parts = account.Split ('-');
+            if (parts[1].Length > 6)
+            {
+                return null;
+            }
             var pcNum1 = "000000".Substring(0, 6 - parts[1].Length) + parts[1];
 
             return parts[0] + "-" + pcNum1 + "-" + parts[2];
@@ -331,7 +335,7 @@ namespace Quanotra.Pay.SixIbanTool
                 complement = null;
                 return false;
             }
-            if (account.StartsWith ("CH", StringComparison.Ordinal) || account.StartsWith ("LI", StringComparison.Ordinal))
+            if ((account.StartsWith ("CH", StringComparison.Ordinal) || account.StartsWith ("LI", StringComparison.Ordinal)) && account.Length >= 9)
             {
                 complement = account.Substring (4, 5);
                 return true;

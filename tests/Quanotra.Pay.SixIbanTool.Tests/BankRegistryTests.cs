@@ -45,5 +45,14 @@ namespace Quanotra.Pay.SixIbanTool.Tests
             Assert.Equal(IbanResolutionStatus.BankResolvedByPC, resolver.Resolve("01-12345-6", null).Status);
             Assert.Equal(IbanResolutionStatus.BankPCCodeUnknown, resolver.Resolve("01-999999-9", null).Status);
         }
+
+        [Fact]
+        public async Task TooLongPostalAccountAndShortIbanAreAnsweredWithoutThrowing()
+        {
+            var resolver = await LoadResolver();
+
+            Assert.False(resolver.Resolve("01-1234567-8", null).Status.IsValid());
+            Assert.False(resolver.Resolve("CH12", null).Status.IsValid());
+        }
     }
 }
