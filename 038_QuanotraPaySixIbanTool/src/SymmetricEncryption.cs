@@ -156,7 +156,9 @@ namespace Quanotra.Pay.SixIbanTool
 
             // Only decryptedByteCount bytes are decoded, so trailing zero bytes of the buffer are
             // dropped.
-            var decryptedByteCount = cs.Read(plainBytes, 0, plainBytes.Length);
+            var decryptedByteCount = 0;
+            int read;
+            while ((read = cs.Read(plainBytes, decryptedByteCount, plainBytes.Length - decryptedByteCount)) > 0) decryptedByteCount += read;
 
             ms.Dispose();
             cs.Dispose();
