@@ -95,10 +95,10 @@ namespace Quanotra.Sync.Client.Environment.Host
                 }
             }
 
-            // It does not really make sense to create a new machine id here, but we don't
-            // know how this method will be used in the future.
+            // No machine id is created here; Load creates and saves one when it gets
+            // Guid.Empty.
 
-            return Guid.NewGuid();
+            return Guid.Empty;
         }
 
         private readonly string path;
