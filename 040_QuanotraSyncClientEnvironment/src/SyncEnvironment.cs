@@ -202,7 +202,15 @@ namespace Quanotra.Sync.Client.Environment
             }
             catch (System.Exception)
             {
-                string content = Quanotra.Utility.TextFile.ReadAllText(this.configPath);
+                string content = string.Empty;
+                try
+                {
+                    content = Quanotra.Utility.TextFile.ReadAllText(this.configPath);
+                }
+                catch (System.Exception)
+                {
+                    // unreadable file; reported as corrupted below
+                }
                 // file config should be located with a "FileSignature":"crsync-x" key/value pair
                 int indexFileSignature = content.IndexOf("\"FileSignature\":");
                 // x + 17 is the index of the value
