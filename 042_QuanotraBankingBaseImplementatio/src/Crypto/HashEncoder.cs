@@ -39,13 +39,13 @@ namespace Quanotra.Banking.Base.Implementation.Crypto
         public string EncodeWithSha256WithSalt(object obj, byte[] salt)
         {
             // Salt is appended after the JSON bytes; moving it changes every hash.
-            var data = JsonConvert.SerializeObject(obj).ToUTF8Bytes().Concat(salt);
+            var data = JsonConvert.SerializeObject(obj).ToUTF8Bytes().Concat(salt).ToArray();
             return this.EncodeWithSha256(data);
         }
 
         public byte[] EncodeBytesWithSha256WithSalt(object obj, byte[] salt)
         {
-            var data = JsonConvert.SerializeObject(obj).ToUTF8Bytes().Concat(salt);
+            var data = JsonConvert.SerializeObject(obj).ToUTF8Bytes().Concat(salt).ToArray();
             return this.EncodeBytesWithSha256(data);
         }
 
@@ -63,13 +63,13 @@ namespace Quanotra.Banking.Base.Implementation.Crypto
 
         public string EncodeWithMD5WithSalt(object obj, byte[] salt)
         {
-            var data = JsonConvert.SerializeObject(obj).ToUTF8Bytes().Concat(salt);
+            var data = JsonConvert.SerializeObject(obj).ToUTF8Bytes().Concat(salt).ToArray();
             return this.EncodeWithMD5(data);
         }
 
         public byte[] EncodeBytesWithMD5WithSalt(object obj, byte[] salt)
         {
-            var data = JsonConvert.SerializeObject(obj).ToUTF8Bytes().Concat(salt);
+            var data = JsonConvert.SerializeObject(obj).ToUTF8Bytes().Concat(salt).ToArray();
             return this.EncodeBytesWithMD5(data);
         }
 
