@@ -65,6 +65,31 @@ namespace Quanotra.Banking.Views.Implementation.Tests
         }
 
         [Fact]
+        public void ANumberFieldWithADecimalPointKeepsItsValueUnderACommaCulture()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var field = InterfaceProvider.Provide<Model.Dynamic.Factories.IDynamicFieldFactory>().Create(new Dictionary<string, string>(),
+                    Model.Dynamic.DynamicFieldType.TextField, "1.5", Model.Dynamic.DynamicValueType.Number, null);
+                var id = Guid.NewGuid();
+                var payment = InterfaceProvider.Provide<IAtomicPaymentFactory>().Create("p1", null, "Iban", id, false, null, 10m, "CHF",
+                    null, null, null, null, null, null, null, null, null, null, new Dictionary<string, Model.Dynamic.IDynamicField> { { "rate", field } });
+
+                Apply(Events.IbanAccountCreated(InterfaceProvider.Provide<IBankAccountFactory>().CreateIban(id, "Main", null, null, null, null, null, null,
+                    "CH9300762011623852957", "CHF", "Acme SA", null, null, null, null, null)));
+                Apply(Events.PaymentsCreated(new[] { payment }));
+
+                Assert.Equal(1.5, Views.GetDb().Db.GetCollection("PendingPayments").FindAll().Single()["DynamicFields"]["rate"]["Value"].AsDouble);
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void DeletingANamespaceKeepsItsChildrenUnlessAsked()
         {
             Apply(Events.ElementsNotificationsAdded("Payments", new[] { "p1" }));

@@ -202,7 +202,7 @@ namespace Quanotra.Banking.Views.Implementation.Utils
           {
             try
             {
-              return double.Parse(value.ToString());
+              return double.Parse(value.ToString(), NumberStyles.Float);
             }
             catch (Exception)
             {
