@@ -88,8 +88,9 @@ namespace Quanotra.Banking.Views.Implementation.Views
                     break;
 
                 case "OrderUntransmitted":
-                    // No merge here, so the released table gains no columns from the payments that
-                    // come back.
+                    // The returning payments' fields are merged into the released table's headers,
+                    // then the source is rebuilt.
+                    this.MoveElements("TransmittedPayments", "ReleasedPayments");
                     this.RecomputeHeaders("TransmittedPayments", "ReleasedPayments");
                     break;
 
