@@ -132,6 +132,8 @@ namespace Quanotra.Banking.Shell.Contracts.Tests
         {
             var (accountId, bankId) = await this.LoadWithAccount();
             var contractId = await this.ClxLogin(bankId);
+            // The activation check only concerns EBICS contracts; a CLX contract passes through.
+            await this.Exec("CheckContractActivation", $",\"ContractId\":\"{contractId}\"");
             await this.Exec("ModifyClxContract", $",\"ContractId\":\"{contractId}\",\"Desactivated\":false");
             await this.LinkAccount(contractId);
             await this.Exec("SetSetting", ",\"Name\":\"Reconciliation.Enabled\",\"Value\":\"true\"");

@@ -25,13 +25,13 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 		{
 			var transmissionContractEngine = this.EngineProvider.Get<ITransmissionContractEngine>();
 
-			var contract = (IEbicsContract) transmissionContractEngine.GetContract(this.Command.UserConfig, this.Command.ContractId);
+			var contract = transmissionContractEngine.GetContract(this.Command.UserConfig, this.Command.ContractId);
 			// Without an existing session the check is skipped; no login is attempted here.
 			var session = transmissionContractEngine.RetrieveSession(this.Command.UserConfig, contract.Identification);
 
 			if (contract.Type == ContractType.Ebics)
 			{
-				this.CheckEbicsActivation(context, contract, session);
+				this.CheckEbicsActivation(context, (IEbicsContract) contract, session);
 			}
 
 			// Logout runs whenever the command asks for it, even if the check was skipped.
