@@ -17,10 +17,9 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 {
 	internal class GenerateOrdersCopiesCommandRunner : CommandRunner<GenerateOrdersCopiesCommand>
 	{
-		public override async Task Run()
+		public override void Run()
 		{
 			GenerateOrdersCopies();
-			await Task.FromResult(true);
 		}
 
 		private void GenerateOrdersCopies()
