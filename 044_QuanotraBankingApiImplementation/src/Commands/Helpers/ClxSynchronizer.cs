@@ -93,7 +93,8 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
 			}
 			else
 			{
-				return new Tuple<SynchronizationResult, IEnumerable<BankingException>>(SynchronizationResult.Empty, exceptions);
+				// Nothing to process, but a renewed session is still handed back.
+				return new Tuple<SynchronizationResult, IEnumerable<BankingException>>(new SynchronizationResult(downloadedFiles, ProcessingResult.Empty, updatedSession), exceptions);
 			}
 		}
 
