@@ -19,7 +19,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
     internal class ImportPaymentsCommandRunner : CommandRunner<ImportPaymentsCommand>
     {
         
-        public override async Task Run()
+        public override void Run()
         {
             // A null account id skips the check and the order is created without an account; only
             // a given id that does not exist fails.
@@ -34,8 +34,6 @@ namespace Quanotra.Banking.Api.Implementation.Commands
             CreateOrder();
 
             AddPayments(payments.Select(p => p.Identification));
-
-            await Task.FromResult(true);
         }
         
 
