@@ -28,7 +28,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
             var accounts = bankAccountEngine.GetAllIbanAccounts(context.Config);
             var accountingPlanTemplates = accountingPlanTemplateEngine.GetAllAccountingPlanTemplates(context.Config);
 
-            // Holds the accounting account of the last payment processed; with no payments it
+            // Holds the accounting account of the payment being processed; with no payments it
             // stays empty.
             var accountingAccount = "";
 
@@ -45,8 +45,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
                         accounts,
                         accountingPlanTemplates);
 
-                // Only the last value survives, and that single account is later written for all
-                // payments.
+                // Each payment's own accounting account is written with its account change.
                 accountingAccount = newPayment.AccountingAccount;
 
                 if (!newPayment.Validation.IsEqual(oldPayment.Validation))
@@ -56,15 +55,15 @@ namespace Quanotra.Banking.Api.Implementation.Commands
                         oldPayment.Identification,
                         newPayment.Validation);
                 }
-            }
 
-            // The account change is written once for all payments, after each validation has been
-            // saved.
-            paymentEngine.ChangePaymentsIbanAccount(
-                    context.Config,
-                    this.Command.PaymentsIdentifications.ToArray(),
-                    this.Command.IbanAccountId,
-                    accountingAccount);
+                // The account change is written for each payment, after its validation has been
+                // saved.
+                paymentEngine.ChangePaymentsIbanAccount(
+                        context.Config,
+                        new[] { paymentId },
+                        this.Command.IbanAccountId,
+                        accountingAccount);
+            }
         }
     }
 }
