@@ -79,7 +79,11 @@ namespace Quanotra.Banking.Api.Implementation.Issuers
                 }
                 catch (Exception ex)
                 {
-                    observer.OnError(ex);
+                    HandleException(ex, command, observer);
+
+                    this.LogEnd(command);
+
+                    observer.OnCompleted();
                 }
 
                 return Disposable.Empty;
