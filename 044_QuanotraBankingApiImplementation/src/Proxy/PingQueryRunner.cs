@@ -61,6 +61,7 @@ namespace Quanotra.Banking.Api.Implementation.Proxy
         ) =>
             Observable.Create<IResult>(observer =>
             {
+                var stop = CancellationTokenSource.CreateLinkedTokenSource(token);
                 // A reattached query gets no new pings.
                 if (query.Reattached.ToValue())
                 {
@@ -73,15 +74,15 @@ namespace Quanotra.Banking.Api.Implementation.Proxy
                         observer.OnCompleted();
                     });
 
-                    // A blocking sleep loop runs on a pool thread. Nothing stops it when the
-                    // subscription is disposed; only the token ends it.
+                    // A blocking wait loop runs on a pool thread. It ends when the token is
+                    // cancelled or the subscription is disposed.
                     Task.Run(() =>
                     {
                         try
                         {
-                            while (!token.IsCancellationRequested)
+                            while (!stop.IsCancellationRequested)
                             {
-                                Thread.Sleep(PingInterval);
+                                if (stop.Token.WaitHandle.WaitOne(PingInterval)) break;
                                 observer.OnNext(
                                     new Result(
                                         query.QueryId,
@@ -104,7 +105,7 @@ namespace Quanotra.Banking.Api.Implementation.Proxy
 
 
 
-                return Disposable.Empty;
+                return Disposable.Create(() => stop.Cancel());
             });
     }
 }
