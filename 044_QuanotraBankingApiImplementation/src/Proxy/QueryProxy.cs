@@ -29,8 +29,8 @@ namespace Quanotra.Banking.Api.Implementation.Proxy
 		private readonly IDispatchQueue<Tuple<Guid, bool>> AbortingQueriesQueue;
 		private readonly IssuersCollection Issuers;
 		/// <summary>
-		/// Holds the cancel source and result URL per running query id. An entry is added on start
-		/// and removed through AbortingQueriesQueue.
+		/// Holds the cancel source and result URL per queued or running query id. An entry is added
+		/// when the query is queued and removed through AbortingQueriesQueue.
 		/// </summary>
 		private readonly ConcurrentDictionary<Guid, Tuple<CancellationTokenSource, string>> ProcessorsTokens;
 
@@ -53,6 +53,7 @@ namespace Quanotra.Banking.Api.Implementation.Proxy
 				if (issuer != null)
 				{
 					var processor = new QueryProcessor(issuer, query);
+					ProcessorsTokens.TryAdd(query.QueryId, new Tuple<CancellationTokenSource, string>(new CancellationTokenSource(), query.ResultUrl));
 					await ProcessorsQueue.Feed(processor);
 				}
 			}
@@ -66,7 +67,7 @@ namespace Quanotra.Banking.Api.Implementation.Proxy
 		{
 			try
 			{
-				// A local running query is cancelled here. Otherwise the abort is passed on to the
+				// A local queued or running query is cancelled here. Otherwise the abort is passed on to the
 				// issuer's redirection.
 				if (ProcessorsTokens.ContainsKey(queryAbort.QueryId))
 				{
@@ -170,9 +171,24 @@ namespace Quanotra.Banking.Api.Implementation.Proxy
 						return Disposable.Empty;
 					}
 
+					// An abort that arrived while the query was queued removed or cancelled its token.
+					if (!ProcessorsTokens.TryGetValue(queryProcessor.Query.QueryId, out Tuple<CancellationTokenSource, string> entry) || entry.Item1.IsCancellationRequested)
+					{
+						// A continuous query still gets its QueryAborted result, as when aborted while running.
+						if (queryProcessor.Query.IsContinuous())
+						{
+							observer.OnNext(new Result(queryProcessor.Query.QueryId, ResultType.QueryAborted, queryProcessor.Query.ResultUrl, String.Empty, new Dictionary<string, string>(), "Issuer disposed"));
+						}
+
+						AbortingQueriesQueue.Feed(new Tuple<Guid, bool>(queryProcessor.Query.QueryId, false));
+						observer.OnCompleted();
+						return Disposable.Empty;
+					}
+
 					// Redirected queries run elsewhere, so no token is kept here.
 					if (queryProcessor.Issuer.Redirection.TryRedirectQuery(queryProcessor.Query))
 					{
+						ProcessorsTokens.TryRemove(queryProcessor.Query.QueryId, out Tuple<CancellationTokenSource, string> redirectedToken);
 						AbortingQueriesQueue.Feed(new Tuple<Guid, bool>(queryProcessor.Query.QueryId, false));
 						observer.OnCompleted();
 						return Disposable.Empty;
@@ -192,10 +208,9 @@ namespace Quanotra.Banking.Api.Implementation.Proxy
 					// Marks whether a QueryAborted result was already sent, so continuous queries
 					// don't get a second one.
 					bool abortedSent = false;
-					var cts = new CancellationTokenSource();
-					// Registered before Execute, so an abort arriving during start-up can find the
-					// token.
-					ProcessorsTokens.TryAdd(queryProcessor.Query.QueryId, new Tuple<CancellationTokenSource, string>(cts, queryProcessor.Query.ResultUrl));
+					// Registered when the query is queued, so an abort arriving before or during
+					// start-up can find the token.
+					var cts = entry.Item1;
 					return queryProcessor.Execute(cts.Token)
 					.Subscribe(result =>
 					{
