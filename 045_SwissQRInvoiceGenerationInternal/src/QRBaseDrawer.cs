@@ -170,7 +170,7 @@ namespace SwissQRInvoice.Generation.Internal
 			{
 				// Lines that no longer fit the field height add nothing; their height stays 0 and
 				// the rest is still tried.
-				usedHeight += this.DrawFieldLine(lines[i], i, x, y + usedHeight, width, height, titleSize, !string.IsNullOrWhiteSpace(name));
+				usedHeight += this.DrawFieldLine(lines[i], i, x, y + usedHeight, width, height - usedHeight, titleSize, !string.IsNullOrWhiteSpace(name));
 			}
 			return usedHeight;
 		}
