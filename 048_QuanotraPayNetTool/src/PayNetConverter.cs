@@ -39,6 +39,7 @@ namespace Quanotra.PayNetTool
                 BillerTaxID         = xml.GetValue("Envelope/Body/Bill/Header/SenderParty/PartyType/TaxID").CleanupTaxID(),
                 PayerName           = xml.GetValue("Envelope/Body/Bill/Header/ReceiverParty/PartyType/Address/CompanyName"),
                 PayerAddress1       = xml.GetValue("Envelope/Body/Bill/Header/ReceiverParty/PartyType/Address/Address1"),
+                PayerAddress2       = xml.GetValue("Envelope/Body/Bill/Header/ReceiverParty/PartyType/Address/Address2"),
                 PayerZip            = xml.GetValue("Envelope/Body/Bill/Header/ReceiverParty/PartyType/Address/ZIP"),
                 PayerCity           = xml.GetValue("Envelope/Body/Bill/Header/ReceiverParty/PartyType/Address/City"),
                 PayerCountry        = xml.GetValue("Envelope/Body/Bill/Header/ReceiverParty/PartyType/Address/Country").CleanupCountry(),
