@@ -122,10 +122,10 @@ namespace Quanotra.PayNetTool
             {
                 using (var writer = new StreamWriter(this.Path + ".log", false, Program.IsoEncoding))
                 {
-                    // The ID is the second '_'-separated part of the full path. For example,
-                    // "C:\out\inv_123" gives "123". A path without '_' throws after the log file
+                    // The ID is the second '_'-separated part of the file name. For example,
+                    // "C:\out\inv_123" gives "123". A file name without '_' throws after the log file
                     // has already been created empty.
-                    var id = this.Path.Split('_')[1];
+                    var id = System.IO.Path.GetFileName(this.Path).Split('_')[1];
 
                     if (!string.IsNullOrEmpty(this.ErrorMessage))
                     {

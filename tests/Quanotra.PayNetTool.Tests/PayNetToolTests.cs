@@ -69,6 +69,18 @@ namespace Quanotra.PayNetTool.Tests
         }
 
         [Fact]
+        public void LogTakesTheInvoiceIdFromTheFileNameNotTheFolder()
+        {
+            var folder = Directory.CreateDirectory (Path.Combine (TestServices.NewFolder (), "in_box")).FullName;
+            var path = TestServices.WriteInvoice (folder, "41010000000000001", "0000000003", "41100000000000090", withPdf: false);
+            var engine = new PayNetEngine (null, TestServices.User, TestServices.Password, "41010000000000001");
+            engine.UploadCresusInvoices (new[] { path });
+
+            TestServices.ClosingMessageBoxes (engine.ReportResults);
+            Assert.Equal ("0000000003;0\r\n", File.ReadAllText (path + ".log"));
+        }
+
+        [Fact]
         public void ConfirmationRepliesAreReadAndOtherDocumentsRefused()
         {
             var xml = XDocument.Parse (@"<XML-FSCM-CONFIRMATION-2003A><CONFIRMATION><CONFIRMATION-STATUS>
