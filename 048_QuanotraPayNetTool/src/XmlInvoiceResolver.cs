@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace Quanotra.PayNetTool
 {
@@ -45,9 +46,9 @@ namespace Quanotra.PayNetTool
 
         public void Add(string keyword, decimal amount)
         {
-            // Rounded to two decimals, so 7.7 becomes "7.70". The decimal separator follows the
-            // current culture.
-            this.Add(keyword, amount.ToString("0.00"));
+            // Rounded to two decimals, so 7.7 becomes "7.70". The decimal separator is always a
+            // period, whatever the current culture.
+            this.Add(keyword, amount.ToString("0.00", CultureInfo.InvariantCulture));
         }
 
         public void Add(string keyword, byte[] attachment)

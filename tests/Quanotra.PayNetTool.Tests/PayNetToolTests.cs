@@ -81,6 +81,24 @@ namespace Quanotra.PayNetTool.Tests
         }
 
         [Fact]
+        public void AmountsAreWrittenWithAPeriodWhateverTheCulture()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo ("de-DE");
+            try
+            {
+                var resolver = new XmlInvoiceResolver ();
+                resolver.Add ("@amount", 107.7m);
+
+                Assert.Equal ("107.70", resolver.Resolve ("@amount"));
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void ConfirmationRepliesAreReadAndOtherDocumentsRefused()
         {
             var xml = XDocument.Parse (@"<XML-FSCM-CONFIRMATION-2003A><CONFIRMATION><CONFIRMATION-STATUS>
