@@ -66,12 +66,13 @@ public class CresusPEProcessor
 		var facFilteredFiles = facFiles.Where(f => string.Equals(System.IO.Path.GetFileName(f), "pe.fac", StringComparison.OrdinalIgnoreCase));
 		var salxFilteredFiles = salxFiles.Where(f => salxRegex.IsMatch(f));
 		var crbFilteredFiles = crbFiles.Where(f => string.Equals(System.IO.Path.GetFileName(f), "pe.crb", StringComparison.OrdinalIgnoreCase));
-		var crxFilteredFiles = crbFiles.Where(f => string.Equals(System.IO.Path.GetFileName(f), "pe.crx", StringComparison.OrdinalIgnoreCase));
+		var crxFilteredFiles = crxFiles.Where(f => string.Equals(System.IO.Path.GetFileName(f), "pe.crx", StringComparison.OrdinalIgnoreCase));
 		// Accounting files are handled separately below, so this list holds only the
 		// non-accounting files that get exchange entries.
 		List<string> notCreFiles = facFilteredFiles.ToList();
 		notCreFiles.AddRange(salxFilteredFiles.ToList());
 		notCreFiles.AddRange(crbFilteredFiles.ToList());
+		notCreFiles.AddRange(crxFilteredFiles.ToList());
 
 		var folders = new List<FolderInfo>();
 
