@@ -73,7 +73,7 @@ namespace Quanotra.YellowTool
             // directly.
             bp.Thread = new Thread (() => bp.ExecuteAndAction (() => form.Invoke (close)));
             bp.Thread.Name = "BackgroundProcess";
-            bp.Thread.Start ();
+            form.Load += (sender, e) => bp.Thread.Start ();
 
             Application.Run (form);
 
