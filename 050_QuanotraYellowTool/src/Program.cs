@@ -66,6 +66,8 @@ namespace Quanotra.YellowTool
                 Dialogs.MainForm main = new Dialogs.MainForm ();
                 Application.EnableVisualStyles ();
                 Application.Run (main);
+                Program.log.Flush ();
+                Program.log.Close ();
             }
             else if (args.Length < 3)
             {
