@@ -242,9 +242,9 @@ namespace Quanotra.Banking.Transmission.Implementation.Clx
             }
             else
             {
-                // This returns the incoming session, not session1, so a session renewed during the
-                // calls is dropped when no packet was produced.
-                return new List<Tuple<ITransmissionPacket, ILoginSession?>> { new Tuple<ITransmissionPacket, ILoginSession?>(null, session) };
+                // This returns session1, not the incoming session, so a session renewed during the
+                // calls is kept when no packet was produced.
+                return new List<Tuple<ITransmissionPacket, ILoginSession?>> { new Tuple<ITransmissionPacket, ILoginSession?>(null, session1) };
             }
         }
 
@@ -402,7 +402,7 @@ namespace Quanotra.Banking.Transmission.Implementation.Clx
             }
             else
             {
-                return new List<Tuple<ITransmissionPacket, ILoginSession?>> { new Tuple<ITransmissionPacket, ILoginSession?>(null, session) };
+                return new List<Tuple<ITransmissionPacket, ILoginSession?>> { new Tuple<ITransmissionPacket, ILoginSession?>(null, session1) };
             }
         }
 
@@ -469,7 +469,7 @@ namespace Quanotra.Banking.Transmission.Implementation.Clx
             {
                 // Each stored report reference is polled on its own request, one after another.
                 var relativeRoute = StatusReportRoute + "?reportId=" + reportId.ReportId;
-                var result = await session.GetBytes(config, contractNumber, session.ApiVersions.PaymentPain, relativeRoute, clientId, clientSecret, softwareVersion);
+                var result = await clxSession.GetBytes(config, contractNumber, clxSession.ApiVersions.PaymentPain, relativeRoute, clientId, clientSecret, softwareVersion);
                 clxSession = result.Item1;
                 var bytes = result.Item2;
 
