@@ -354,8 +354,8 @@ namespace Quanotra.Banking.Transmission.Implementation.Ebics
 					{
 						x.Handle(config);
 
-						// If Handle does not throw, the session is returned without a key store or
-						// bank keys, which leaves it unactivated.
+						// If Handle does not throw, the session keeps its key store but is returned
+						// without bank keys, which leaves it unactivated.
 						return new EbicsLoginSessionFactory().Create(
 						xsession.User,
 						xsession.Partner,
@@ -363,7 +363,7 @@ namespace Quanotra.Banking.Transmission.Implementation.Ebics
 						xsession.Password,
 						xversion,
 						xsession.BankSigningService,
-						null,
+						xsession.KeyStore,
 						null);
 					}
 					catch (LoginException l)
