@@ -129,7 +129,9 @@ namespace Quanotra.Brirelio.Assertions
 						{
 							for (int i = 0; i < security.Elements.Count; ++i)
 							{
-								if (security.Elements[i] is MessageSignature)
+								if (security.Elements[i] is MessageSignature &&
+									((MessageSignature) security.Elements[i]).SigningToken is X509SecurityToken &&
+									((X509SecurityToken) ((MessageSignature) security.Elements[i]).SigningToken).Certificate.Thumbprint == this.encToken.Certificate.Thumbprint)
 								{
 									MessageSignature signature = (MessageSignature) security.Elements[i];
 									System.Collections.ArrayList signatureReferences = signature.SignedInfo.References;
