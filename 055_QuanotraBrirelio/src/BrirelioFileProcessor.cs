@@ -244,10 +244,10 @@ namespace Quanotra.Brirelio
 		/// <returns>a string reprsenting the full path of the file to generate</returns>
 		protected static string GetFileName(string outputDirectory, string distributor, string institution)
 		{
-			// The directory must end with a separator, because it is concatenated rather than
-			// combined. For example, "out\" with "BVG-LPP" and "I2" gives "out\brirelio BVG-LPP
+			// The directory is combined with the file name, so a trailing separator is optional.
+			// For example, "out\" with "BVG-LPP" and "I2" gives "out\brirelio BVG-LPP
 			// I2.xml".
-			var fileNameToCreate = outputDirectory + @"brirelio " + distributor;
+			var fileNameToCreate = Path.Combine (outputDirectory, @"brirelio " + distributor);
 			if (institution != null && institution != "")
 			{
 				fileNameToCreate = fileNameToCreate + " " + institution;
@@ -530,10 +530,9 @@ namespace Quanotra.Brirelio
 		protected static bool IsProcessByDistributor(XElement xmlDistributor)
 		{
 			var xmlProcessByDistributor = xmlDistributor.Element (XName.Get ("ProcessByDistributor", BrirelioFileProcessor.nameSpaces[BrirelioFileProcessor.XmlSchemaTag.CT]));
-			// bool.Parse accepts only "True" or "False", case-insensitive and trimmed. The schema
-			// forms "1" and "0" throw FormatException, and a missing element throws
-			// NullReferenceException.
-			return bool.Parse (xmlProcessByDistributor.Value);
+			// XmlConvert.ToBoolean accepts the schema forms "true", "false", "1" and "0", trimmed.
+			// A missing element throws NullReferenceException.
+			return XmlConvert.ToBoolean (xmlProcessByDistributor.Value);
 		}
 
 
@@ -696,6 +695,7 @@ namespace Quanotra.Brirelio
 		protected static IEnumerable<string> GetInsuranceTagNames()
 		{
 			yield return @"AHV-AVS";
+			yield return @"UVG-LAA";
 			yield return @"UVGZ-LAAC";
 			yield return @"KTG-AMC";
 			yield return @"BVG-LPP";
