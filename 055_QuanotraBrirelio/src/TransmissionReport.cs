@@ -288,7 +288,7 @@ namespace Quanotra.Brirelio
 				string tag = "PartyNotif." + key + "/";
 				// Each stored value is "code\tdescription"; only the description after the tab is
 				// shown.
-				messages.AddRange (values.Select (pair => new { key = pair.Key, pair = pair }).Where (a => a.key.StartsWith (tag)).OrderBy (a => a.key).Select (a => a.pair.Value.Split (new[] { '\t' })[1]));
+				messages.AddRange (values.Select (pair => new { key = pair.Key, pair = pair }).Where (a => a.key.StartsWith (tag)).OrderBy (a => a.key).Select (a => a.pair.Value.Split (new[] { '\t' })).Select (parts => parts.Length > 1 ? parts[1] : ""));
 			}
 
 			return messages;
