@@ -178,11 +178,11 @@ namespace Quanotra.Synchro.InternalFolder
         public IEnumerable<string> GetFromTmp(string cresusId = null)
         {
             // With no id, this returns the per-document subfolders themselves rather than files.
-            // The lookup goes through Directory directly and throws if the tmp area was removed by
-            // CleanInternal.
+            // The lookup goes through Directory directly and returns an empty list if the tmp area
+            // was removed by CleanInternal.
             if (cresusId == null)
             {
-                return Directory.GetDirectories(storage.TmpFolder).ToList();
+                return Directory.Exists(storage.TmpFolder) ? Directory.GetDirectories(storage.TmpFolder).ToList() : new List<string>();
             }
             else
             {
@@ -201,7 +201,7 @@ namespace Quanotra.Synchro.InternalFolder
         {
             if (cresusId == null)
             {
-                return Directory.GetDirectories(storage.ExchangeFolder).ToList();
+                return Directory.Exists(storage.ExchangeFolder) ? Directory.GetDirectories(storage.ExchangeFolder).ToList() : new List<string>();
             }
             else
             {
@@ -217,7 +217,7 @@ namespace Quanotra.Synchro.InternalFolder
         {
             if (cresusId == null)
             {
-                return Directory.GetDirectories(storage.CmtFolder).ToList();
+                return Directory.Exists(storage.CmtFolder) ? Directory.GetDirectories(storage.CmtFolder).ToList() : new List<string>();
             }
             else
             {
