@@ -45,7 +45,7 @@ namespace Quanotra.Bucket.LocalBucketStore.Requests
 
                 // A first segment of exactly three characters is taken as a prefix plus a dash,
                 // and four characters are stripped. For "abc-data", the key becomes "data".
-                if (name.Length == 3)
+                if (name.Length == 3 && fileSplitted.Length > 1)
                 {
                     fileNameTruncated =  fileName.Substring(4);
                 }
@@ -63,6 +63,10 @@ namespace Quanotra.Bucket.LocalBucketStore.Requests
                 }
                 if (FileAndDirectory.IsFileLocked(path))
                 {
+                    foreach (var opened in files2.Values)
+                    {
+                        opened.Dispose();
+                    }
                     throw new RequestException($"File {fileName} busy, retry later", fileName, true);
                 }
 
