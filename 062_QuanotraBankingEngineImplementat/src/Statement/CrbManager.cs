@@ -269,6 +269,7 @@ namespace Quanotra.Banking.Engine.Implementation.Statement
                     this.DeleteDataFile(crbFileName);
                 }
                 this.DeleteDataFileInfo(crbFileName);
+                this.DataFiles.Remove(crbFileName);
             }
         }
 
