@@ -62,8 +62,8 @@ namespace Quanotra.Banking.Base.Extensions
             catch (DirectoryNotFoundException) { }
             catch (Exception ex) 
             { 
-                // string.Format can throw again here, for example on a malformed format string.
-                ex.LogCrash("Could not log global message: " + string.Format(format, args));
+                // The raw format is logged, since formatting it may be what failed.
+                ex.LogCrash("Could not log global message: " + format);
             }
         }
 
