@@ -136,6 +136,20 @@ namespace Quanotra.Banking.Base.Implementation.Tests
         }
 
         [Fact]
+        public void TicksCountFromOneWithoutBlockingTheSubscriber()
+        {
+            var ticks = new List<int>();
+            var done = new ManualResetEventSlim();
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            using (RxExtensions.Ticks(0, 1000).Take(2).Subscribe(ticks.Add, done.Set))
+            {
+                Assert.True(watch.ElapsedMilliseconds < 500);
+                Assert.True(done.Wait(TimeSpan.FromSeconds(10)));
+            }
+            Assert.Equal(new[] { 1, 2 }, ticks);
+        }
+
+        [Fact]
         public void BankingErrorCodeComesFromTheDeepestLayer()
         {
             var inner = new BankingException("store", "Storage", "Database", "Locked");

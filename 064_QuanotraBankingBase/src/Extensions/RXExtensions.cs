@@ -63,8 +63,8 @@ namespace Quanotra.Banking.Base.Extensions
 		}
 
 		/// <summary>
-		/// Emits 1, 2, 3, and so on, the first after delay ms and then one every interval ms. Zip
-		/// with Range turns each timer tick into a counter that starts at 1.
+		/// Emits 1, 2, 3, and so on, the first after delay ms and then one every interval ms. The
+		/// indexed Select turns each timer tick into a counter that starts at 1.
 		/// </summary>
 		public static IObservable<int> Ticks(int delay = 0, int interval = 1000)
 		{
@@ -72,7 +72,7 @@ namespace Quanotra.Banking.Base.Extensions
 				TimeSpan.FromMilliseconds(delay),
 				TimeSpan.FromMilliseconds(interval));
 
-			return Observable.Range(1, int.MaxValue).Zip(timer, (s, t) => s);
+			return timer.Select((t, i) => i + 1);
 		}
 
 		public static IObservable<T> MergeUntilAnyCompletes<T>(
@@ -281,7 +281,7 @@ namespace Quanotra.Banking.Base.Extensions
 			return Observable.Create<T>(o =>
 			{
 				// add the work to the blocking collection
-				var subscription = source.Subscribe(x => task.Add(() => o.OnNext(x)), ex => o.OnError(ex), () =>
+				var subscription = source.Subscribe(x => task.Add(() => o.OnNext(x)), ex => { task.CompleteAdding(); o.OnError(ex); }, () =>
 				{
 					try
 					{
@@ -296,9 +296,9 @@ namespace Quanotra.Banking.Base.Extensions
 					}
 				});
 
-				// Disposing only disposes the collection; the worker tasks are not stopped
-				// directly.
-				return () => task.Dispose();
+				// Disposing ends the source subscription and disposes the collection; the worker
+				// tasks are not stopped directly.
+				return () => { subscription.Dispose(); task.Dispose(); };
 			});
 		}
 
