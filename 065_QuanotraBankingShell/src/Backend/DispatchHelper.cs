@@ -123,7 +123,7 @@ namespace Quanotra.Banking.Shell.Backend
 
 				context.Response.StatusCode = 500;
 
-				await context.Response.WriteAsync(ex.GetFullMessage() + Environment.NewLine + ex.StackTrace);
+				await context.Response.WriteAsync("Could not process the request.");
 
 				return;
 			}
