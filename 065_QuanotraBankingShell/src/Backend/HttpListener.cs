@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Net;
 
 using Quanotra.Banking.Api;
 using Quanotra.Banking.Api.Responses.Types;
@@ -12,8 +13,9 @@ namespace Quanotra.Banking.Shell.Backend
 {
     class NetworkLogger
     {
-        public static NetworkLogger Instance { get { if (instance == null) instance = new NetworkLogger(); return instance; } }
+        public static NetworkLogger Instance { get { lock (instanceLock) { if (instance == null) instance = new NetworkLogger(); return instance; } } }
         static NetworkLogger instance;
+        static readonly object instanceLock = new object();
 
         private NetworkLogger()
         {
@@ -31,14 +33,16 @@ namespace Quanotra.Banking.Shell.Backend
             Console.WriteLine(line);
             // "hh" is a 12-hour clock with no AM/PM marker, so 01:05 and 13:05 both print as
             // 01:05. Entries are never trimmed, so the list grows for the life of the process.
-            Logs.Add($"[{DateTime.Now.ToString("hh:mm:ss.ff", CultureInfo.InvariantCulture)}] {line}");
+            lock (Logs)
+                Logs.Add($"[{DateTime.Now.ToString("hh:mm:ss.ff", CultureInfo.InvariantCulture)}] {WebUtility.HtmlEncode(line)}");
         }
 
         public string GetLogs()
         {
             // Entries are joined with HTML breaks so the log can be shown as a page. One line
             // reads "[01:05:09.42] SENDING: ...".
-            return string.Join("<br/><br/>", Logs);
+            lock (Logs)
+                return string.Join("<br/><br/>", Logs);
         }
     }
 
