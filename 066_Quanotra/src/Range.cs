@@ -69,7 +69,7 @@ namespace Quanotra
 			var items = ranges.Skip(1);
 			if (items.Any())
 			{
-				return range.Intersect(Create(items));
+				return range.Intersect(Range.Intersect(items));
 			}
 
 			return range;
@@ -189,7 +189,7 @@ namespace Quanotra
 			if (string.IsNullOrEmpty(value))
 			{
 				// An empty piece, as in "1,,3", becomes null; MergeItemsArray skips nulls and
-				// drops them once any merge has happened.
+				// drops them.
 				return null;
 			}
 
@@ -344,9 +344,9 @@ namespace Quanotra
 				}
 			}
 
-			// The array is copied only when something was nulled; otherwise the caller's array is
+			// The array is copied only when it holds a null; otherwise the caller's array is
 			// returned unchanged.
-			return count != 0
+			return count != 0 || items.Contains(null)
 				? items.NonNull().ToArray()
 				: items;
 		}

@@ -22,5 +22,12 @@ namespace Quanotra.Tests
 			Assert.Equal (Range.Parse ("1..5"), Range.Parse ("1..3").Add (Range.Parse ("3..5")));
 			Assert.True (Range.Create (Inty.MaxValue).IsLeftBounded ());
 		}
+
+		[Fact]
+		public void IntersectOfSeveralAndParseWithAnEmptyPiece()
+		{
+			Assert.Equal (Range.Parse ("4..5"), Range.Intersect (new[] { Range.Parse ("1..10"), Range.Parse ("1..5"), Range.Parse ("4..20") }));
+			Assert.Equal (Range.Parse ("1, 3").ToString (), Range.Parse ("1,,3").ToString ());
+		}
 	}
 }
