@@ -41,6 +41,20 @@ namespace Quanotra.Tests
 			Assert.Equal (SignatureException.Reasons.Tampered, Assert.Throws<SignatureException> (() => received.CheckSignature (certificate)).Reason);
 		}
 
+		[Fact]
+		public void ExpiredMessageFailsCheck()
+		{
+			var certificate = CreateCertificate ();
+			var message = new XmlDocument ();
+			message.LoadXml ("<Ping xmlns='urn:test'><Text>hello</Text></Ping>");
+			var sent = message.AddSoapHeaderAndBody ().Sign (certificate, TimeSpan.FromMinutes (-1)).OuterXml;
+
+			var received = new XmlDocument { PreserveWhitespace = true };
+			received.LoadXml (sent);
+
+			Assert.Throws<SignatureException> (() => received.CheckSignature (certificate));
+		}
+
 		private static X509Certificate2 CreateCertificate()
 		{
 			// Not kept in Mono's key store: a persisted key's finalizer can crash the test host at exit.

@@ -165,9 +165,45 @@ namespace Quanotra.Xml.Soap
 				throw new SignatureException (SignatureException.Reasons.Tampered, "Invalid signature");
 			}
 
+			XmlElement timestampNode = (XmlElement) securityNode.SelectSingleNode("wsu:Timestamp", xmlNamespaceManager);
+			if (timestampNode == null)
+			{
+				throw new SignatureException (SignatureException.Reasons.Missing, "Missing timestamp");
+			}
+
+			if (!IsSignedReference(xmlSignature, source, GetBodyNode(source, xmlNamespaceManager)) || !IsSignedReference(xmlSignature, source, timestampNode))
+			{
+				throw new SignatureException (SignatureException.Reasons.Tampered, "Invalid signature");
+			}
+
+			XmlNode expiresNode = timestampNode.SelectSingleNode("wsu:Expires", xmlNamespaceManager);
+			if (expiresNode != null && XmlConvert.ToDateTime(expiresNode.InnerText, XmlDateTimeSerializationMode.Utc) < DateTime.UtcNow)
+			{
+				throw new SignatureException (SignatureException.Reasons.Tampered, "Expired signature");
+			}
+
 			securityNode.ParentNode.RemoveChild (securityNode);
 
 			return source;
+		}
+
+		private static bool IsSignedReference(CustomIdSignedXml signedXml, XmlDocument xmlMessage, XmlElement element)
+		{
+			XmlAttribute idAttribute = element == null ? null : element.Attributes["Id", XmlNamespace.WsUtility];
+			if (idAttribute == null)
+			{
+				return false;
+			}
+
+			foreach (Reference reference in signedXml.SignedInfo.References)
+			{
+				if (reference.Uri == "#" + idAttribute.Value)
+				{
+					return signedXml.GetIdElement(xmlMessage, idAttribute.Value) == element;
+				}
+			}
+
+			return false;
 		}
 
 		private static string GetSoapFaultPart(XmlNode faultNode, string faultPart)
