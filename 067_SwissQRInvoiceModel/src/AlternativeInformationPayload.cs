@@ -90,12 +90,13 @@ namespace SwissQRInvoice.Model
             if (number >= fields.Length)
                 return new SwissQRInvoiceField(TextField.Line, TextField.Value.Length + TextField.Column + 1, null);
 
-            // Column is the length of the preceding parts joined with the separator plus one, so
+            // Column is the length of the preceding parts joined with the separator, plus the
+            // trailing separator and one, so
             // "eBill/B/x" gives field 2 at column 9 when the text starts at column 0.
             return fields[number]
                 .ToField(
                     TextField.Line,
-                    fields.Take(number).Join(Separator.Value).Length + TextField.Column + 1);
+                    fields.Take(number).Join(Separator.Value).Length + Separator.Value.Length + TextField.Column + 1);
         }
 
         protected abstract void ParseFields(SwissQRInvoicePayload invoicePayload);
