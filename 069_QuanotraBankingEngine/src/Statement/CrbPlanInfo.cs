@@ -74,7 +74,7 @@ namespace Quanotra.Banking.Engine.Statement
             return new CrbPlanInfo(
                 template.StartDate,
                 template.EndDate,
-                fileSystem.GetDirectoryName(template.FilePath) + fileSystem.GetFileNameWithoutExtension(template.FilePath) + ".cre",
+                fileSystem.CombinePath(fileSystem.GetDirectoryName(template.FilePath), fileSystem.GetFileNameWithoutExtension(template.FilePath) + ".cre"),
                 template.Currency,
                 template.ForeignCurrencies.Ensure().Select(fCurrency => fCurrency.Name).ToList(),
                 false,
