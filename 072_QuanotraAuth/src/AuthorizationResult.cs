@@ -9,8 +9,8 @@ using System.Text.Json.Serialization;
 public sealed class AuthorizationResult
 {
     /// <summary>
-    /// Every string is required, so a token response without a refresh token cannot be built here,
-    /// though the property's summary calls it optional.
+    /// Every string except the refresh token is required; the refresh token may be null,
+    /// as the property's summary calls it optional.
     /// </summary>
     public AuthorizationResult(
         string accessToken,
@@ -24,7 +24,7 @@ public sealed class AuthorizationResult
         this.TokenType = tokenType ?? throw new ArgumentNullException(nameof(tokenType));
         // Seconds; not checked, so zero or negative values pass through.
         this.ExpiresIn = expiresIn;
-        this.RefreshToken = refreshToken ?? throw new ArgumentNullException(nameof(refreshToken));
+        this.RefreshToken = refreshToken;
         this.Scope = scope ?? throw new ArgumentNullException(nameof(scope));
     }
 
