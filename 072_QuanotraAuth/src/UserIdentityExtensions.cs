@@ -62,23 +62,23 @@ namespace Quanotra.Auth
 				throw new ArgumentNullException(nameof(resourceScope));
 			}
 
-			// A persona is kept only if it both covers the scope and has exactly the requested id;
-			// personaId 0 never matches a real persona.
+			// A persona is kept only if it both covers the scope and, when a non-zero id is
+			// requested, has exactly that id; personaId 0 keeps every persona covering the scope.
 			var personae = user.Personae
 				.Where(p => p.MatchesRequiredScope(resourceScope))
-				.Where(x => x.Id == personaId)
-				.FirstOrDefault();
+				.Where(x => personaId == 0 || x.Id == personaId)
+				.ToArray();
 
 			//	Make sure that if we do not find any persona at all, then the user gets rejected
 			//	as a whole; if we do have a requested persona id, we want to filter the list so
 			//	that only that persona id remains.
 
-			if (personae == null)
+			if (personae.Length == 0)
 			{
 				return null;
 			}
 
-			return user.WithPersonae(new[] { personae });
+			return user.WithPersonae(personae);
 		}
 
 		public static string GetCommonClaim(this UserIdentity identity, string type, ResourceScope scope)
