@@ -114,6 +114,14 @@ namespace Quanotra.Sync.Client.ExchangeFiles.SynthesizedFile
 						foundOld = true;
 						break;
 					}
+				}
+
+				foreach (var current in newInfo)
+				{
+					if (foundOld)
+					{
+						break;
+					}
 
 					// On a partial name match the old code, range, date and index are kept under
 					// the new name, with the lock reset and the status set to Sent.
@@ -171,7 +179,7 @@ namespace Quanotra.Sync.Client.ExchangeFiles.SynthesizedFile
 
 					if (DateRange.Overlap(current.Range, old.Range))
 					{
-						if (!current.Remove)
+						if (!current.Remove && !result.Contains(current))
 						{
 							result.Add(current);
 						}
