@@ -338,9 +338,10 @@ namespace SecureFormsClient.Actions
 			}
 			catch (Exception ex)
 			{
-				// Upload errors are logged and not rethrown, so the result file is still written,
-				// possibly as an empty list.
+				// Upload errors are logged and rethrown, so no result file is written and the
+				// sync fails.
 				LogError("Error during export:", ex);
+				throw;
 			}
 
 			File.WriteAllText(resultFile.FullName, employeesAccoreda.ToJson(), Encoding.Default);
