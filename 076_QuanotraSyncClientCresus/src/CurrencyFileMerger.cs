@@ -110,6 +110,8 @@ namespace Quanotra.Sync.Client.Cresus
                         fileToUpload[compta.Id + '-' + tcc.ItemName] = mergedPath;
 
                         await UpdateConfiguration(mergedPath, tcc, compta, machine);
+
+                        GetComptaWithTcc(out compta, out machine);
                     }
                 }
                 catch (RequestException)
