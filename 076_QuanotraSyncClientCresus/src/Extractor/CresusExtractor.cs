@@ -167,7 +167,15 @@ namespace Quanotra.Sync.Client.Cresus.Extractor
         {
             string content = TextFile.ReadAllText(this.Path);
             // GetValue returns null when DocumentId is absent.
-            string id = JObject.Parse(content).GetValue("DocumentId").ToString();
+            string id;
+            try
+            {
+                id = JObject.Parse(content).GetValue("DocumentId")?.ToString();
+            }
+            catch (JsonException)
+            {
+                throw this.ThrowException();
+            }
 
             if (!string.IsNullOrEmpty(id))
             {
