@@ -95,7 +95,10 @@ namespace Quanotra.Sync.Client.Cresus.Folder
                 if (remoteFolder != null)
                 {
                     validMigrateFile = true;
+                    // An earlier move already listed this machine; only its latest state is kept.
+                    var previousLocal = this.machine;
                     var updated = await this.MoveFolderFromRemote(remoteFolder, remote);
+                    updatedMachine.RemoveAll(m => ReferenceEquals(m, previousLocal));
                     updatedMachine.AddRange(updated);
                 }
                 else
