@@ -37,12 +37,9 @@ namespace Quanotra.Sync.Client.Cresus.Processors
 
 			foreach (FolderInfo folder in foldersToProcess)
 			{
-				foreach (FileInfo file in folder.Files)
-				{
-					// Only the folder slots of the tuple are used on this path; the name and range
-					// slots stay empty because GetAllCrpInfos is called with fromGestionPE false.
-					crpFiles.Add((null, default, null, folder, cresusFolder, mandateId));
-				}
+				// Only the folder slots of the tuple are used on this path; the name and range
+				// slots stay empty because GetAllCrpInfos is called with fromGestionPE false.
+				crpFiles.Add((null, default, null, folder, cresusFolder, mandateId));
 			}
 			return GetAllCrpInfos(longFiles, crpFiles, false);
 		}
