@@ -31,9 +31,9 @@ namespace Quanotra.Bucket.BucketStore.Requests
 
             var client = new HttpClientGenerator().GetHttpClient(machineId, accountManager, configuration);
 
-            // The item name is appended without escaping, so names holding "/", "?" or "#" change
-            // the path.
-            var htmlUrl = new Uri(uri + $"buckets/" + bucketId + "/items/" + itemName);
+            // The item name is escaped before it is appended, so names holding "/", "?" or "#" stay
+            // within the last path segment.
+            var htmlUrl = new Uri(uri + $"buckets/" + bucketId + "/items/" + Uri.EscapeDataString(itemName));
             response = client.GetAsync(htmlUrl, ct);
         }
 
