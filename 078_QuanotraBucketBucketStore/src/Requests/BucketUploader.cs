@@ -50,7 +50,7 @@ namespace Quanotra.Bucket.BucketStore.Requests
             // pulled.
             queue = new BufferBlock<byte[]>();
 
-            Uri url = new Uri(uri + $"buckets/" + bucketId + "/items/" + itemName+"?" 
+            Uri url = new Uri(uri + $"buckets/" + bucketId + "/items/" + Uri.EscapeDataString(itemName)+"?" 
                 + $"seq="+ itemSeq);
             response = client.PutAsync(url, content, ct);
         }
