@@ -26,7 +26,7 @@ namespace Quanotra.XGen.Commands
 		/// </summary>
 		protected override string GetRegexSource()
 		{
-			return "load xml (?:from |from file) " + TokenOrString + @"\s*$";
+			return "load xml from (?:file )?" + TokenOrString + @"\s*$";
 		}
 	}
 }
