@@ -57,10 +57,10 @@ namespace Quanotra.XGen
 				{
 					//	Cette accolade est provisoirement protégée
 					
-					result.Append (eval (source.Substring (pos, open-pos)));
+					result.Append (eval (source.Substring (pos, open-pos+1)));
 					
-					// pos is left on the protected '{' and the shared pos++ below skips it, so the
-					// brace itself is never copied to the output.
+					// pos is left on the protected '{', which was copied above with its backslash,
+					// and the shared pos++ below moves past it.
 					pos = open;
 				}
 				else
