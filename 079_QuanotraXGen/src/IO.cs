@@ -11,7 +11,7 @@ namespace Quanotra.XGen
 	{
 		public static DataTable ReadCsv(string path, CsvFormat format)
 		{
-			using (var stream = new FileStream (path, FileMode.Open))
+			using (var stream = new FileStream (path, FileMode.Open, FileAccess.Read))
 			{
 				return  IO.ReadCsv (stream, format);
 			}
@@ -89,7 +89,7 @@ namespace Quanotra.XGen
 
 		public static DataItemCollection ReadSettings(string path)
 		{
-			using (var stream = new FileStream (path, FileMode.Open))
+			using (var stream = new FileStream (path, FileMode.Open, FileAccess.Read))
 			{
 				return IO.ReadSettings (stream);
 			}
@@ -278,7 +278,9 @@ namespace Quanotra.XGen
 				throw new System.InvalidOperationException ("Read did not return expected byte count");
 			}
 
-			return encoding.GetString (data);
+			var text = encoding.GetString (data);
+
+			return ((text.Length > 0) && (text[0] == '\uFEFF')) ? text.Substring (1) : text;
 
 		}
 	}
