@@ -45,7 +45,7 @@ namespace Quanotra.Banking.Model.Implementation.DbConverters
           {
             // The "$date" text is treated as UTC and converted to local time, so the result
             // depends on the machine's time zone.
-            DateTime date = DateTime.SpecifyKind(DateTime.Parse(jtoken["$date"].ToString()), DateTimeKind.Utc);
+            DateTime date = DateTime.SpecifyKind(DateTime.Parse(jtoken["$date"].ToString(), CultureInfo.CurrentCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal), DateTimeKind.Utc);
             return date.ToLocalTime();
           }
           catch (Exception ex)
