@@ -41,9 +41,8 @@ namespace Quanotra.Banking.Model.Implementation.DbConverters
           break;
 
         case JTokenType.Object:
-          // Parsed with the current culture, unlike the string case, so a comma-decimal culture
-          // may misread "1.5".
-          return decimal.Parse(jtoken["$numberDecimal"].ToString());
+          // Parsed with the invariant culture, like the string case.
+          return decimal.Parse(jtoken["$numberDecimal"].ToString(), CultureInfo.InvariantCulture);
       }
 
       throw new JsonSerializationException("Unexpected token type: " + jtoken.Type.ToString());
