@@ -44,12 +44,11 @@ namespace Quanotra.Sync.Common
             return new SyncConfiguration(new Uri("http://localhost:4321/"), AuthType.None, new Uri("https://localhost:44339"), "en-US");
         }
         /// <summary>
-        /// Serializes the static shared instance, not this one, so an instance built through the
-        /// constructor writes the values of Current.
+        /// Serializes this instance.
         /// </summary>
         public string Serialize()
         {
-            return Newtonsoft.Json.JsonConvert.SerializeObject(SyncConfiguration.current);
+            return Newtonsoft.Json.JsonConvert.SerializeObject(this);
         }
         private static SyncConfiguration current;
     }
