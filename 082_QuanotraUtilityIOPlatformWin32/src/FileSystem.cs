@@ -122,9 +122,9 @@ namespace Quanotra.Utility.IO.Platform.Win32
                     var extension = Path.GetExtension(pattern);
                     var files = Directory.GetFiles(actualPath, pattern, searchOption);
                     // The system match on a short pattern also catches longer extensions (".htm"
-                    // matches ".html"), so results are filtered to the exact extension. Names are
-                    // returned in composed form (NFC).
-                    var normalized = files.Where(f => Path.GetExtension(f).Equals(extension)).Select(p => p.Normalize());
+                    // matches ".html"), so results are filtered to the exact extension, ignoring case
+                    // and skipped for a wildcard extension. Names are returned in composed form (NFC).
+                    var normalized = files.Where(f => MatchesExtension(f, extension)).Select(p => p.Normalize());
                     // Count runs the whole query, and returning it runs it again, so the directory
                     // is listed twice.
                     if (normalized.Count() != 0)
@@ -139,7 +139,7 @@ namespace Quanotra.Utility.IO.Platform.Win32
                         // original pattern.
                         var normalizedPattern = pattern.Normalize(NormalizationForm.FormKD);
                         var files2 = Directory.GetFiles(actualPath, normalizedPattern, searchOption);
-                        var normalized2 = files2.Where(f => Path.GetExtension(f).Equals(extension))
+                        var normalized2 = files2.Where(f => MatchesExtension(f, extension))
                         .Select(p => p.Normalize());
 
                         return normalized2;
@@ -159,6 +159,16 @@ namespace Quanotra.Utility.IO.Platform.Win32
         {
             // NFC normalisation keeps full paths comparable with the names GetFiles returns.
             return Path.GetFullPath(path).Normalize();
+        }
+
+        private static bool MatchesExtension(string file, string extension)
+        {
+            if (extension.IndexOfAny(new[] { '*', '?' }) >= 0)
+            {
+                return true;
+            }
+
+            return string.Equals(Path.GetExtension(file), extension, StringComparison.OrdinalIgnoreCase);
         }
     }
 }
