@@ -25,7 +25,7 @@ namespace Quanotra.Utility.IO.Platform.Win32
             // The parent directory is created when missing, so a writer can target a path in a new
             // folder.
             var directory = Path.GetDirectoryName(path);
-            if (!Directory.Exists(directory))
+            if (!string.IsNullOrEmpty(directory) && !Directory.Exists(directory))
             {
                 Directory.CreateDirectory(directory);
             }
