@@ -118,7 +118,7 @@ namespace Quanotra.Account.Communication.RequestsOAuthV2
             {
                 // The refresh token goes into the path, so a null token yields a URI ending in
                 // "cancel/".
-                var requestUri = LocalhostRootUrl + "auth/v2/token/cancel/" + RefreshToken;
+                var requestUri = PartoutRootUrl + "auth/v2/token/cancel/" + RefreshToken;
 
                 var httpClient = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 
