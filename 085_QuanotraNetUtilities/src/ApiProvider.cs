@@ -133,7 +133,7 @@ namespace Quanotra.Net.Utilities
             ArgumentNullException.ThrowIfNull(securityToken);
 
             // Without a key id, every key registered for the token's issuer is offered. With a key
-            // id, keys are matched by id across all issuers.
+            // id, keys of the token's issuer are matched by id.
             if (String.IsNullOrEmpty(kid))
             {
                 var issuer = securityToken.Issuer;
@@ -141,7 +141,7 @@ namespace Quanotra.Net.Utilities
             }
             else
             {
-                return this.securityKeys.Values.Select(x => x.Key).Where(x => x.KeyId == kid);
+                return this.securityKeys.Values.Where(x => x.Issuer == securityToken.Issuer).Select(x => x.Key).Where(x => x.KeyId == kid);
             }
         }
 
