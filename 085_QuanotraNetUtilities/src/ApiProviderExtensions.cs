@@ -27,10 +27,15 @@ namespace Quanotra.Net.Utilities
                 conf.RemoteCertificateValidationCallback = apiProvider.RemoteCertificateValidationCallback;
             };
 
-            // The handler passed in is ignored and a new HttpClientHandler is returned, so
-            // settings already made on that handler do not carry over.
+            // The handler passed in keeps its settings and gets the certificate check; a new
+            // HttpClientHandler is returned only when the handler passed in is not one.
             options.HttpMessageHandlerFactory = handler =>
             {
+                if (handler is HttpClientHandler clientHandler)
+                {
+                    clientHandler.ServerCertificateCustomValidationCallback = apiProvider.ServerCertificateValidationCallback;
+                    return clientHandler;
+                }
                 return new HttpClientHandler()
                 {
                     ServerCertificateCustomValidationCallback = apiProvider.ServerCertificateValidationCallback
