@@ -148,6 +148,9 @@ namespace Quanotra.Net.Utilities
                 catch (FormatException)
                 {
                 }
+                catch (ArgumentException)
+                {
+                }
             }
 
             return false;
