@@ -49,21 +49,29 @@ namespace Quanotra.Net.Utilities
                 throw new ArgumentNullException(nameof(island));
             }
 
-            // The entry is removed before it is compared. If the stored island differs from the
-            // argument, it stays removed and the call still throws.
-            if (ImmutableInterlocked.TryRemove(ref this.islands, island.Id, out var found))
+            // The entry is compared before it is removed. If the stored island differs from the
+            // argument, it is kept and the call throws.
+            var removed = false;
+            ImmutableInterlocked.Update(ref this.islands, current =>
             {
-                // Uses reference comparison, because Island does not overload ==, so an equal copy
-                // with the same Id counts as a mismatch.
-                if (found == island)
+                removed = false;
+                if (!current.TryGetValue(island.Id, out var found))
                 {
-                    return true;
+                    return current;
                 }
 
-                throw new ArgumentException("Island mismatch.", nameof(island));
-            }
+                // Uses reference comparison, because Island does not overload ==, so an equal copy
+                // with the same Id counts as a mismatch.
+                if (found != island)
+                {
+                    throw new ArgumentException("Island mismatch.", nameof(island));
+                }
 
-            return false;
+                removed = true;
+                return current.Remove(island.Id);
+            });
+
+            return removed;
         }
 
         public Island? Find(string id)
