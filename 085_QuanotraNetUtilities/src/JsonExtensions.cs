@@ -57,9 +57,8 @@ public static class JsonExtensions
         JsonSerializerOptions? options = null
     )
     {
-        // The type argument is not passed to the serializer, so the runtime type of value decides
-        // the output.
-        return JsonDocument.Parse(JsonSerializer.SerializeToUtf8Bytes(value, options));
+        // The type argument is passed to the serializer, so the declared type decides the output.
+        return JsonDocument.Parse(JsonSerializer.SerializeToUtf8Bytes(value, type, options));
     }
 
     public static JsonElement JsonElementFromObject<TValue>(
