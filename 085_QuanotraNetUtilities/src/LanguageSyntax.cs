@@ -237,6 +237,7 @@ public static class LanguageSyntax
             {
                 separator = true;
                 skip = true;
+                state = LanguageSyntax.CaseState.ExpectAny;
             }
             else if (char.IsUpper(c))
             {
