@@ -6,15 +6,15 @@ namespace Quanotra.Net.Json
     public sealed class JsonDateOnlyConverter : JsonSimpleTypeConverter<DateOnly>
     {
         public JsonDateOnlyConverter(string? format = null) :
-            base(Parse, v => ToString(v, format ?? "yyyy-MM-dd"))
+            base(v => Parse(v, format ?? "yyyy-MM-dd"), v => ToString(v, format ?? "yyyy-MM-dd"))
         {
         }
 
-        private static DateOnly Parse(string value)
+        private static DateOnly Parse(string value, string format)
         {
             // An empty string reads as DateOnly.MinValue, and MinValue (day number 0) writes back
             // as an empty string, so the two map onto each other.
-            return string.IsNullOrEmpty(value) ? DateOnly.MinValue : DateOnly.Parse(value);
+            return string.IsNullOrEmpty(value) ? DateOnly.MinValue : DateOnly.ParseExact(value, format, CultureInfo.InvariantCulture);
         }
 
         private static string ToString(DateOnly value, string format)
