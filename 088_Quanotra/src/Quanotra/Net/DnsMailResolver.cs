@@ -55,15 +55,17 @@ namespace Quanotra.Net
           
             var timeout = 1000;
             using (var sync = new SemaphoreSlim(0,1))
+            using (var cts = new CancellationTokenSource())
             {
-                var ver = new Data();
+                var ver = new Data { Token = cts.Token };
                 //start a thread with an async task
                 var t = new Thread(()=>  ThreadValidateRecord(host, sync, ver));
                 t.Start();
-                // If no answer comes within one second this returns false, but the lookup keeps
-                // running and may still cache its result.
+                // If no answer comes within one second this returns false and the lookup is
+                // cancelled.
                 if (!sync.Wait(timeout))
                 {
+                    cts.Cancel();
                     return false; //we timed out, execution failed
                 }
                 else
@@ -76,7 +78,7 @@ namespace Quanotra.Net
 
         private void ThreadValidateRecord(string host, SemaphoreSlim sync, Data data)
         {
-            _ = ValidateMXRecord(host).ContinueWith(task =>
+            _ = ValidateMXRecord(host, data.Token).ContinueWith(task =>
             {
                 // A faulted lookup rethrows here, so the semaphore is never released and the wait
                 // runs out.
@@ -88,6 +90,7 @@ namespace Quanotra.Net
         class Data
         {
             public bool Result { get; set; }
+            public CancellationToken Token { get; set; }
         }
 
         public async Task<bool> ValidateMXRecord(string host, CancellationToken ct=default)
