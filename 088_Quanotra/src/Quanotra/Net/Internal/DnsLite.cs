@@ -49,6 +49,9 @@ public sealed class DnsLite
             catch (ArgumentException)
             {
             }
+            catch (SocketException)
+            {
+            }
         }
 
         return Array.Empty<MXRecord>();
