@@ -248,9 +248,9 @@ namespace Quanotra.Brirelio.Engine.Case
 		Brirelio.Engine.Data.EndReceiver FixEndReceiver()
 		{
 			var taxEndReceiver = this.endReceiver as EndReceiverTax;
-			// A tax end receiver carrying a canton is rebuilt from the receiver model rather than
+			// A tax end receiver lacking a canton is rebuilt from the receiver model rather than
 			// kept as stored.
-			bool mustReplaceEndReceiver = (taxEndReceiver != null && taxEndReceiver.Canton != null);
+			bool mustReplaceEndReceiver = (taxEndReceiver != null && taxEndReceiver.Canton == null);
 			if (mustReplaceEndReceiver)
 			{
 				return Data.EndReceiver.FromModel(this.receiver);
