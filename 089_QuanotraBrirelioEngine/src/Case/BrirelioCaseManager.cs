@@ -335,8 +335,7 @@ namespace Quanotra.Brirelio.Engine.Case
 		{
 			get
 			{
-				return this.rootFolder
-					.GetDirectories()
+				return this.GetChildrenFolders(this.rootFolder)
 					.Where(x => !WellKnownDrawerNames.Contains(x.Name, StringComparer.OrdinalIgnoreCase));
 			}
 		}
