@@ -25,8 +25,8 @@ namespace Quanotra.Brirelio.Engine.Data
 
         public override int GetHashCode()
         {
-            // Both IDs must be non-null, or hashing throws NullReferenceException.
-            return this.RequestId.GetHashCode() ^ this.ResponseId.GetHashCode();
+            // A null ID contributes zero to the hash.
+            return (this.RequestId == null ? 0 : this.RequestId.GetHashCode()) ^ (this.ResponseId == null ? 0 : this.ResponseId.GetHashCode());
         }
 
         public sealed override bool Equals(object obj)
