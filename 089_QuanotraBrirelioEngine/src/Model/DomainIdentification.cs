@@ -46,6 +46,12 @@ namespace Quanotra.Brirelio.Engine.Model
                 case DomainId.TaxAtSource:
                     this.TaxAtSourceIdentification = customerIdentification as TaxAtSourceIdentification;
                     break;
+                case DomainId.Tax:
+                    this.TaxIdentification = customerIdentification as TaxIdentification;
+                    break;
+                case DomainId.Statistic:
+                    this.StatisticIdentification = customerIdentification as StatisticIdentification;
+                    break;
                 // Any DomainId without a case here throws, so a domain without a case cannot be
                 // built this way.
                 default:
