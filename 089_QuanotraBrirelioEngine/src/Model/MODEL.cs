@@ -191,7 +191,7 @@ namespace Quanotra.Brirelio.Engine.Model
 		{
 			// Equality is by root node reference, since XElement does not override Equals. Two
 			// models are equal only when they wrap the same node, which also matches GetHashCode.
-			return other != null && Object.Equals(this.Root, other.Root);
+			return other != null && !(other is EmptyModel) && Object.Equals(this.Root, other.Root);
 		}
 
 
@@ -211,9 +211,11 @@ namespace Quanotra.Brirelio.Engine.Model
 					throw new InvalidOperationException("Cannot convert non root element to XDocument");
 				}
 
-				// This attaches the model's root to the new document, so the root's Parent becomes
-				// the document until Dispose detaches it.
-				this.document = new XDocument(root);
+				// A root that already heads its own document is used in place. Otherwise this
+				// attaches the model's root to a new document, so the root's Parent becomes the
+				// document until Dispose detaches it.
+				this.ownsDocument = root.Document == null;
+				this.document = this.ownsDocument ? new XDocument(root) : root.Document;
 			}
 
 			public static implicit operator XDocument(XDocumentConverter source)
@@ -233,11 +235,15 @@ namespace Quanotra.Brirelio.Engine.Model
 			{
 				// move root out of the document when disposing
 				
-				this.model.Root.Remove();
+				if (this.ownsDocument)
+				{
+					this.model.Root.Remove();
+				}
 			}
 
 			private readonly XModel model;
 			private readonly XDocument document;
+			private readonly Boolean ownsDocument;
 		}
 
 		/// <summary>
