@@ -104,14 +104,17 @@ namespace Quanotra.Brirelio.Engine.Model
 
 				clone.UpdateUserAgent(userAgent);
 
-				// A null date keeps the existing one, while RequestId and TestCase are always
+				// A null date or request id keeps the existing one, while TestCase is always
 				// overwritten, even with null.
 				if (transmissionDate.HasValue)
 				{
 					clone.TransmissionDate = transmissionDate.Value;
 				}
 
-				clone.RequestId = requestId;
+				if (requestId != null)
+				{
+					clone.RequestId = requestId;
+				}
 				clone.TestCase = testCase;
 
 				return clone;
@@ -132,7 +135,10 @@ namespace Quanotra.Brirelio.Engine.Model
 				this.TransmissionDate = transmissionDate.Value;
 			}
 			
-			this.RequestId = requestId;
+			if (requestId != null)
+			{
+				this.RequestId = requestId;
+			}
 			this.TestCase = testCase;
 		}
 
