@@ -32,9 +32,9 @@ namespace Quanotra.Brirelio.Model
 			{
 				return source.DomainId.GetHashCode ();
 			}
-			// Hashing the institution means Default can put two ids it calls equal into different
-			// hash buckets when only one has an institution.
-			return source.DomainId.GetHashCode () ^ source.InstitutionId.GetHashCode ();
+			// The institution is left out of the hash so that ids Default calls equal share a
+			// hash bucket even when only one has an institution.
+			return source.DomainId.GetHashCode ();
 		}
 
 		class StrictComparer : IEqualityComparer<ReceiverId>
