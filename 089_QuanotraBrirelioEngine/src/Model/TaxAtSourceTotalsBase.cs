@@ -35,9 +35,8 @@ namespace Quanotra.Brirelio.Engine.Model
 		{
 			get
 			{
-				// Cast to non-nullable DateTime first, so a missing Month element throws instead
-				// of yielding null.
-				return (System.DateTime) this.Element (SdTag.Month);
+				// Null when no Month element is present.
+				return (System.DateTime?) this.Element (SdTag.Month);
 			}
 		}
 		
