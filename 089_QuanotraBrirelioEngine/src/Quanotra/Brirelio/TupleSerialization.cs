@@ -132,7 +132,7 @@ namespace Quanotra.Brirelio
             return enumerator.ParseNextElement(key, s =>
                 {
                     DateTime x;
-                    if (!DateTime.TryParse(s, out x))
+                    if (!DateTime.TryParse(s, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out x))
                     {
                         throw new InvalidDataException("Invalid date time.");
                     }
@@ -212,9 +212,8 @@ namespace Quanotra.Brirelio
             return enumerator.ParseElement(key, s =>
             {
                 DateTime x;
-                // TryParse without a culture uses the current culture. It still accepts the "O"
-                // text written by CreateTupleForDateTime.
-                if (!DateTime.TryParse(s, out x))
+                // RoundtripKind keeps the Kind of the "O" text written by CreateTupleForDateTime.
+                if (!DateTime.TryParse(s, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out x))
                 {
                     throw new InvalidDataException("Invalid date time.");
                 }
