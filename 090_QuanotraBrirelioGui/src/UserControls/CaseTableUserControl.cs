@@ -54,6 +54,8 @@ namespace Quanotra.Brirelio.Gui.UserControls {
 			// Unsubscribe from the old cases before the rows are rebuilt, so changes to them no
 			// longer reach this grid.
 			this.Subscriptor.Unsubscribe(this.Cases);
+			this.rowsToCases.Clear();
+			this.casesToRows.Clear();
 			this.dataGridViewCases.DataSource = this.GetDataSource (value);
 			this.Subscriptor.Subscribe(value);
 		}
