@@ -124,6 +124,11 @@ namespace Quanotra.Brirelio.Gui.UserControls
 
 		private void UpdateResponseIdLabel(CaseChangedEventArgs args)
 		{
+			if (args.UploadStatusResponse.ResponseContext == null)
+			{
+				return;
+			}
+
 			var responseId = args.UploadStatusResponse.ResponseContext.ResponseId;
 
 			// The label is created on the first response and only updated afterwards, so its
@@ -141,6 +146,11 @@ namespace Quanotra.Brirelio.Gui.UserControls
 
 		private void UpdateResponseDateLabel(CaseChangedEventArgs args)
 		{
+			if (args.UploadStatusResponse.ResponseContext == null)
+			{
+				return;
+			}
+
 			var responseDate = args.UploadStatusResponse.ResponseContext.TransmissionDate;
 
 			if (this.labelResponseDate == null)
