@@ -18,8 +18,8 @@ namespace Quanotra.Brirelio.Model
     public class CheckInteroperability : SdService
     {
         /// <summary>
-        /// The optional arguments are always written through the setters, so any argument left at
-        /// null is passed on as null rather than keeping the loaded value.
+        /// The optional arguments are passed on to the constructor, so any argument left at
+        /// null keeps the loaded value.
         /// </summary>
         public static CheckInteroperability Load(string uri, string umlautString = null, decimal? firstOperand = null, decimal? secondOperand = null, DateTime? systemDateTime = null, string monitoringId = null)
         {
@@ -50,17 +50,17 @@ namespace Quanotra.Brirelio.Model
         }
 
         /// <summary>
-        /// Wraps the existing document and then applies the five values, which means loaded values
-        /// are replaced by the arguments, nulls included.
+        /// Wraps the existing document and then applies the five values; an argument left at null
+        /// keeps the loaded value.
         /// </summary>
         public CheckInteroperability(XDocument document, string umlautString = null, decimal? firstOperand = null, decimal? secondOperand = null, DateTime? systemDateTime = null, string monitoringId = null)
             : base(document)
         {
-            this.UmlautString = umlautString;
-            this.FirstOperand = firstOperand;
-            this.SecondOperand = secondOperand;
-            this.SystemDateTime = systemDateTime;
-            this.MonitoringId = monitoringId;
+            if (umlautString != null) this.UmlautString = umlautString;
+            if (firstOperand != null) this.FirstOperand = firstOperand;
+            if (secondOperand != null) this.SecondOperand = secondOperand;
+            if (systemDateTime != null) this.SystemDateTime = systemDateTime;
+            if (monitoringId != null) this.MonitoringId = monitoringId;
         }
 
         public CheckInteroperability(XDocument document, BrirelioVersion version, string umlautString = null, decimal? firstOperand = null, decimal? secondOperand = null, DateTime? systemDateTime = null, string monitoringId = null)
