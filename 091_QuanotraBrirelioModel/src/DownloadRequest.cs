@@ -66,7 +66,10 @@ namespace Quanotra.Brirelio.Model
 
             if (typed != this)
             {
-                typed.Domain = domain;
+                if (WillCauseChange(typed.Domain, domain))
+                {
+                    typed.Domain = domain;
+                }
                 return typed;
             }
             else
