@@ -71,10 +71,12 @@ namespace Quanotra.Brirelio.Model
                 if (transmissionDate != null)
                     clone.TransmissionDate = transmissionDate.Value;
 
-                // Request id and test flag are always overwritten on the copy, so passing null
-                // clears them where the setters treat null as removal.
-                clone.RequestId = requestId;
-                clone.TestCase = testCase;
+                // Request id and test flag are overwritten on the copy only when given, so passing
+                // null keeps the existing values.
+                if (requestId != null)
+                    clone.RequestId = requestId;
+                if (testCase != null)
+                    clone.TestCase = testCase;
 
                 return clone;
             }
@@ -83,8 +85,8 @@ namespace Quanotra.Brirelio.Model
         }
 
         /// <summary>
-        /// Changes this instance in place with the same rules as With, including clearing request
-        /// id and test flag when null is passed.
+        /// Changes this instance in place; unlike With, it clears request id and test flag when
+        /// null is passed.
         /// </summary>
         public void Modify(IUserAgent userAgent = null, DateTime? transmissionDate = null, string requestId = null, bool? testCase = null)
         {
