@@ -20,7 +20,7 @@ namespace Quanotra.Brirelio
 			var institutions =
 				source.SalaryDeclaration.Company.Institutions
 					.Select(i => new { i, r = references[i.ReceiverId] })
-					.Where(e => e.r.ProcessByDistributor)
+					.Where(e => e.r != null && e.r.ProcessByDistributor)
 					.Select(e => Institution.Create(e.r, e.i, null));
 
 			// Institutions come before offices in the result.
