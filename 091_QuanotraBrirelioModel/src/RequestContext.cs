@@ -276,7 +276,7 @@ namespace Quanotra. Brirelio. Model
 			if (WillCauseChange(CompanyName, companyName) ||
 				WillCauseChange(LanguageCode, languageCode) ||
 				WillCauseChange(MonitoringId, monitoringId) ||
-				WillCauseChange(PartialDeclaration, partialDeclaration))
+				WillCauseChange(Version < BrirelioVersion.V4 + 1 ? PartialDeclaration : null, partialDeclaration))
 			{
 				var requestContext = Clone();
 
