@@ -446,16 +446,19 @@ namespace Quanotra.Brirelio.Model
                 var element = model.Root;
                 var parent = element.Parent;
                 // XDocument would copy an element that already has a parent, and edits to the
-                // document would then not reach the model.
+                // document would then not reach the model. A root that already heads its own
+                // document is used in place.
                 if(parent != null)
                     throw new InvalidOperationException("Cannot convert non root element to XDocument");
-                document = new XDocument(element);
+                ownsDocument = element.Document == null;
+                document = ownsDocument ? new XDocument(element) : element.Document;
             }
             public XDocument Document => document;
-            public void Dispose() => model.Root.Remove();
+            public void Dispose() { if (ownsDocument) model.Root.Remove(); }
             
             private readonly SdModel model;
             private readonly XDocument document;
+            private readonly bool ownsDocument;
         }
         
         static Func<SdTag, string> me;
