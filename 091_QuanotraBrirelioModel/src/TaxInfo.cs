@@ -7,7 +7,10 @@ namespace Quanotra.Brirelio.Model
 	{
 		public TaxInfo(SdTag tag, TaxInfo info) : base(info.Version, tag)
 		{
-			this.CantonId = info.CantonId;
+			if (info.CantonId != null)
+			{
+				this.CantonId = info.CantonId;
+			}
 		}
 		
 		public TaxInfo(XElement element) : base(element)
@@ -35,7 +38,7 @@ namespace Quanotra.Brirelio.Model
 			}
 			private set
 			{
-				// Throws if given null, so copying an info without a canton fails.
+				// Throws if given null.
 				SetValue(SdTag.CantonId, value.Value.ToString());
 			}
 		}
