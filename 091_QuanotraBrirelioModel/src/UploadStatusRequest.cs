@@ -97,7 +97,7 @@ namespace Quanotra.Brirelio.Model
 			// directly without touching this request.
 			if (request != this)
 			{
-				request.JobKey = jobKey;
+				request.JobKey = jobKey ?? request.JobKey;
 				return request;
 			}
 			else
