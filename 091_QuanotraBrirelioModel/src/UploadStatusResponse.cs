@@ -41,7 +41,7 @@ namespace Quanotra.Brirelio.Model
 			get
 			{
 				// The element is optional, so a missing plausibility state yields null rather than
-				// an empty object; the members below dereference it without checking.
+				// an empty object; the validation members below dereference it without checking.
 				XElement e = this.Element (SdcTag.PlausibilityState);
 				return e == null ? null : new PlausibilityState (e, this.Version);
 			}
@@ -71,7 +71,12 @@ namespace Quanotra.Brirelio.Model
 			{
 				// Only receivers that carry completion login information are returned; receivers
 				// needing no further completion step are left out.
-				return this.PlausibilityState.Plausible.JobState.Where (state => state.HasCompletionLoginInformation);
+				var ps = this.PlausibilityState;
+				if (ps == null)
+				{
+					return Enumerable.Empty<IReceiverState> ();
+				}
+				return ps.Plausible.JobState.Where (state => state.HasCompletionLoginInformation);
 			}
 		}
 
@@ -85,7 +90,12 @@ namespace Quanotra.Brirelio.Model
 			{
 				// Statuses that do not expose completion login information are dropped by type,
 				// and those whose completion part is null are dropped as well.
-				return this.PlausibilityState.Plausible.JobState.Select (state => state.Status).OfType<ICompletionLoginInformation> ().Where (info => info.Completion != null);
+				var ps = this.PlausibilityState;
+				if (ps == null)
+				{
+					return Enumerable.Empty<ICompletionLoginInformation> ();
+				}
+				return ps.Plausible.JobState.Select (state => state.Status).OfType<ICompletionLoginInformation> ().Where (info => info.Completion != null);
 			}
 		}
 
