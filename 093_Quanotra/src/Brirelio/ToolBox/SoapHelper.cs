@@ -153,7 +153,42 @@ namespace Quanotra.Brirelio.ToolBox
 				throw new SignatureException(SignatureException.Reasons.Tampered, "Invalid signature");
 			}
 
+			XmlElement bodyNode = GetBodyNode(xmlMessage, xmlNamespaceManager);
+			var timestampNode = (XmlElement) securityNode.SelectSingleNode("wsu:Timestamp", xmlNamespaceManager);
+
+			if (bodyNode == null || timestampNode == null || ! IsSignedElement(signedXml, xmlMessage, bodyNode) || ! IsSignedElement(signedXml, xmlMessage, timestampNode))
+			{
+				throw new SignatureException(SignatureException.Reasons.Tampered, "Signed content does not match message");
+			}
+
+			XmlNode expiresNode = timestampNode.SelectSingleNode("wsu:Expires", xmlNamespaceManager);
+
+			if (expiresNode != null && XmlConvert.ToDateTime(expiresNode.InnerText, XmlDateTimeSerializationMode.Utc) < DateTime.UtcNow)
+			{
+				throw new SignatureException(SignatureException.Reasons.Tampered, "Expired timestamp");
+			}
+
 			securityNode.ParentNode.RemoveChild(securityNode);
+		}
+
+		private static bool IsSignedElement(SignedXml signedXml, XmlDocument xmlMessage, XmlElement element)
+		{
+			string id = element.GetAttribute("Id", XmlNamespace.WsUtility);
+
+			if (id.Length == 0 || signedXml.GetIdElement(xmlMessage, id) != element)
+			{
+				return false;
+			}
+
+			foreach (Reference reference in signedXml.SignedInfo.References)
+			{
+				if (reference.Uri == "#" + id)
+				{
+					return true;
+				}
+			}
+
+			return false;
 		}
 
 		private static string GetSoapFaultPart(XmlNode faultNode, string faultPart)
