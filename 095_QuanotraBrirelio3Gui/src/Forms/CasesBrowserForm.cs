@@ -96,7 +96,7 @@ namespace Quanotra.Brirelio3.Gui.Forms
             {
                 this.RemoveControlsFromBottomPanel();
             }
-            if (this.selectedCase != null)
+            if ((this.selectedCase != null) && (this.loaderThread == null))
             {
                 // Releases data loaded for the previously selected case so only the displayed case
                 // keeps its cache in memory.
@@ -142,7 +142,14 @@ namespace Quanotra.Brirelio3.Gui.Forms
                     // whose handle is gone would throw on this worker thread.
                     if (!this.closing)
                     {
-                        this.BeginInvoke((Action) (() => this.HandleLoaderThreadHasFinished(brirelioCase, exceptionThrown)));
+                        try
+                        {
+                            this.BeginInvoke((Action) (() => this.HandleLoaderThreadHasFinished(brirelioCase, exceptionThrown)));
+                        }
+                        catch (InvalidOperationException)
+                        {
+                            // The form closed after the check; there is nothing left to report to.
+                        }
                     }
                 }
             });
