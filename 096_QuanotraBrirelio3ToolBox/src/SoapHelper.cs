@@ -407,6 +407,11 @@ namespace Quanotra.Brirelio3.ToolBox
 			CheckSignedReference(xmlMessage, signedXml, body, "Body");
 			var timestamp = xmlElement.SelectSingleNode(XmlPrefix.WsUtility + ":Timestamp", xmlNamespaceManager) as XmlElement;
 			CheckSignedReference(xmlMessage, signedXml, timestamp, "Timestamp");
+			var expires = timestamp.SelectSingleNode(XmlPrefix.WsUtility + ":Expires", xmlNamespaceManager);
+			if (expires != null && XmlConvert.ToDateTime(expires.InnerText, XmlDateTimeSerializationMode.Utc) < DateTime.UtcNow)
+			{
+				throw new Exception("Timestamp has expired.");
+			}
 
 			xmlElement.ParentNode.RemoveChild(xmlElement);
 		}
