@@ -252,6 +252,11 @@ namespace Quanotra.Bacchus
 			{
 				this.ValidateEntry(entry);
 				this.ValidateCorrelationId(entry);
+
+				if (this.entries.Contains(entry.EntryId))
+				{
+					throw new InvalidOperationException($"Entry {entry.EntryId} already exists");
+				}
 			}
 
 			this.entries.AddRange(entries);
