@@ -50,5 +50,20 @@ namespace Quanotra.Bacchus.Tests
 			Assert.StartsWith("05.03.2023\t3\tP5\t1020\tD", lines[6]);
 			Assert.Equal("#END", lines[7]);
 		}
+
+		[Fact]
+		public void AnEntryIdAlreadyInTheStoreIsRefused()
+		{
+			var store = new AccountingEntryStore(new AccountingEntryMap(new AccountingExchangeInfo(1)));
+			var entry = Entry("tx1", 5, 100.5m);
+			var sameId = new AccountingEntry(entry.EntryId, new EntryDate(2023, 3, 6), "P6", new CorrelationId("tx2"), entry.Lines);
+
+			store.Add(entry);
+			Assert.Throws<InvalidOperationException>(() => store.Add(sameId));
+			Assert.Throws<InvalidOperationException>(() => store.AddRange([sameId]));
+
+			store.Remove(entry.EntryId);
+			Assert.Empty(store.Entries);
+		}
 	}
 }
