@@ -124,4 +124,26 @@ public class AuthTests
 		Assert.False(WebTokenFactory.TryParse(key.ToRSA(), jwt[..^4] + "AAAA", out _, out var error));
 		Assert.NotNull(error);
 	}
+
+	[Fact]
+	public void Filter_WithoutPersonaIdKeepsThePersonaeOfTheScope()
+	{
+		var user = CreateUser("cresus");
+
+		Assert.Equal([1], user.Filter(ResourceScope.FromScope("cresus"), 0).Personae.Select(p => p.Id));
+		Assert.Equal([1], user.Filter(ResourceScope.FromScope("cresus"), 1).Personae.Select(p => p.Id));
+		Assert.Null(user.Filter(ResourceScope.FromScope("web"), 0));
+	}
+
+	[Fact]
+	public void ScopedClaimCollection_KeepsTheScopeOfAnEmptyValueAndHashesByContent()
+	{
+		var settings = new Newtonsoft.Json.JsonSerializerSettings { Converters = { new ScopedClaimCollectionNewtonsoftJsonConverter() } };
+		var claims = new ScopedClaimCollection(new ScopedClaim(new Claim("mail", ""), new ResourceScopeCollection(ResourceScope.FromScope("cresus"))));
+
+		var read = Newtonsoft.Json.JsonConvert.DeserializeObject<ScopedClaimCollection>(Newtonsoft.Json.JsonConvert.SerializeObject(claims, settings), settings);
+
+		Assert.Equal(claims.ToString(), read.ToString());
+		Assert.Single(new HashSet<ScopedClaimCollection> { new(claims.Claims[0]), new(claims.Claims[0]) });
+	}
 }
