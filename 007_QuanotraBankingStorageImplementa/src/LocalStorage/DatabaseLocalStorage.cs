@@ -272,11 +272,19 @@ namespace Quanotra.Banking.Storage.Implementation.LocalStorage
                 {
                     try
                     {
-                        // Notification happens before clearing and carries current values as new
-                        // values, not removals, since the entries are still present.
-                        this.NotifyAll(config.Url, config.UserData);
+                        // Subscribers of public keys are told each removed value, reported as
+                        // removals with a null new value.
+                        var removedEntries = new List<KeyValuePair<string, LocalStorageEntry>>(this.Entries);
                         this.Entries.Clear();
                         this.WriteFile();
+                        this.EntriesFeeds.SetForwarding(config.Url, config.UserData);
+                        foreach (var kv in removedEntries)
+                        {
+                            if (kv.Value.IsPublic)
+                            {
+                                this.EntriesFeeds.Feed(new Tuple<string, string, string>(kv.Key, kv.Value.Value, null));
+                            }
+                        }
                         // Unlike SaveTo and RestoreFrom, no progress value is emitted before
                         // completion.
                         observer.OnCompleted();
