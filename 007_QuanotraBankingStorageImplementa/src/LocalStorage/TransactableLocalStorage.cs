@@ -420,6 +420,11 @@ namespace Quanotra.Banking.Storage.Implementation.LocalStorage
 
             foreach (var kv in this.Entries)
             {
+                if (!kv.Value.IsPublic)
+                {
+                    continue;
+                }
+
                 this.EntriesFeeds.Feed(new Tuple<string, string, string>(kv.Key, null, kv.Value.Value));
             }
         }
