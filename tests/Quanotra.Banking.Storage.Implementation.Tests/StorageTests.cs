@@ -178,6 +178,39 @@ namespace Quanotra.Banking.Storage.Implementation.Tests
         }
 
         [Fact]
+        public async Task LocalStoragesAnnounceOnlyPublicValuesAndTheirRemovalOnClear()
+        {
+            using var db = Open(false);
+            var factory = InterfaceProvider.Provide<IStorageFactory>();
+            foreach (var storage in new Quanotra.Banking.Storage.LocalStorage.ILocalStorage[] { factory.CreateDatabaseLocalStorage(Config, () => db), factory.CreateTransactableLocalStorage(Config) })
+            {
+                using (storage)
+                {
+                    storage.Load(false);
+                    storage.Set("http://front", new Dictionary<string, string>(), "Theme", "dark", true);
+                    storage.Set("http://front", new Dictionary<string, string>(), "Token", "secret", false);
+                    var changes = new List<string>();
+                    using var cts = new CancellationTokenSource();
+                    storage.Changes("Theme", cts.Token).Subscribe(change => { lock (changes) changes.Add($"Theme:{change.Item3}>{change.Item4}"); }, _ => { });
+                    storage.Changes("Token", cts.Token).Subscribe(change => { lock (changes) changes.Add($"Token:{change.Item3}>{change.Item4}"); }, _ => { });
+
+                    storage.NotifyAll("http://front", new Dictionary<string, string>());
+                    storage.ReleaseChanges();
+                    await Task.Delay(300);
+                    await storage.Clear(Config).DefaultIfEmpty();
+                    storage.ReleaseChanges();
+                    await Task.Delay(300);
+
+                    lock (changes)
+                    {
+                        Assert.Equal(new[] { "Theme:>dark", "Theme:dark>" }, changes);
+                    }
+                    cts.Cancel();
+                }
+            }
+        }
+
+        [Fact]
         public void PathsAreTakenFromTheDataFolder()
         {
             var fileSystem = InterfaceProvider.Provide<IFileSystem>();
