@@ -138,6 +138,11 @@ namespace Quanotra.Banking.Storage.Implementation.Tests
             Assert.Equal(2, payments.Count());
             Assert.Equal("New", payments.PluckElement("Identification", id, "Name").AsString);
             Assert.Equal(2, names.PluckElement("Name", "n", "V").AsInt32);
+
+            var guidText = Guid.NewGuid().ToString();
+            names.InsertDocuments(new BsonDocument { ["Name"] = guidText, ["V"] = 1 });
+            names.InsertDocuments(new BsonDocument { ["Name"] = guidText, ["V"] = 2 });
+            Assert.Equal(2, names.PluckElement("Name", guidText, "V").AsInt32);
         }
 
         [Fact]
