@@ -37,6 +37,8 @@ namespace Quanotra.Banking.Infrastructure.Implementation.Tests
             Assert.Null(CheckStore("4"));
             Assert.EndsWith(nameof(VersionException.Errors.OldStoreVersion), Assert.IsType<VersionException>(CheckStore("3")).ErrorCode);
             Assert.EndsWith(nameof(VersionException.Errors.UnsupportedStoreVersion), Assert.IsType<VersionException>(CheckStore("5")).ErrorCode);
+            Assert.IsType<FormatException>(CheckStore(""));
+            Assert.Equal("", File.ReadAllText(Path.Combine(DataPath, "version")));
         }
 
         [Fact]
