@@ -24,7 +24,8 @@ namespace Quanotra.Banking.Storage.Implementation.Identities
             {
                 // The work runs synchronously; Task.FromResult only wraps the result, so the
                 // caller's thread blocks on the process.
-                await Task.FromResult(this.LaunchSecurityProcess(
+                // The password is passed to "security" on standard input, in its interactive mode.
+                await Task.FromResult(this.LaunchSecurityInteractive(
                     "add-generic-password",
                     "-U",
                     "-a",
@@ -160,6 +161,37 @@ namespace Quanotra.Banking.Storage.Implementation.Identities
 
             // Only trailing CR and LF are stripped, so a password read with -w keeps any leading
             // or inner whitespace.
+            return standardOutput.TrimEnd(new[] { '\r', '\n' });
+        }
+
+        private string LaunchSecurityInteractive(params string[] args)
+        {
+            var process = new Process();
+
+            var startInfo = process.StartInfo;
+            startInfo.CreateNoWindow = true;
+            startInfo.RedirectStandardInput = true;
+            startInfo.RedirectStandardError = true;
+            startInfo.RedirectStandardOutput = true;
+            startInfo.UseShellExecute = false;
+            startInfo.FileName = "security";
+            startInfo.ArgumentList.Add("-i");
+
+            process.Start();
+            process.StandardInput.WriteLine(string.Join(" ", args.Select(x => "\"" + (x ?? string.Empty).Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"")));
+            process.StandardInput.Close();
+
+            var standardErrorTask = process.StandardError.ReadToEndAsync();
+            var standardOutput = process.StandardOutput.ReadToEnd();
+            var standardError = standardErrorTask.Result;
+
+            process.WaitForExit();
+
+            if (!string.IsNullOrWhiteSpace(standardError))
+            {
+                throw new StandardErrorException(standardError);
+            }
+
             return standardOutput.TrimEnd(new[] { '\r', '\n' });
         }
 
