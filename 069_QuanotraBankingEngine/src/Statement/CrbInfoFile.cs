@@ -165,9 +165,9 @@ namespace Quanotra.Banking.Engine.Statement
         {
             var fileSystem = InterfaceProvider.Provide<IFileSystem>();
             var newTemplateId = newTemplate.Identification;
-            // Joins directory and base name with no separator, then swaps the extension for .cre;
+            // Joins directory and base name as a path, then swaps the extension for .cre;
             // the same rule appears in CrbPlanInfo.FromTemplate and the two must stay in step.
-            var newFilePath = fileSystem.GetDirectoryName(newTemplate.FilePath) + fileSystem.GetFileNameWithoutExtension(newTemplate.FilePath) + ".cre";
+            var newFilePath = fileSystem.CombinePath(fileSystem.GetDirectoryName(newTemplate.FilePath), fileSystem.GetFileNameWithoutExtension(newTemplate.FilePath) + ".cre");
 
             if (this.PlanInfos.TryGetValue(oldTemplateId, out var oldPlanInfo))
             {
