@@ -231,11 +231,12 @@ namespace Quanotra.Banking.Engine.Implementation.Statement
                 }
 
                 // The content is loaded under the old name and saved again under the new one; the
-                // old cache key stays in DataFiles until Reset.
+                // old cache key is dropped with the old file.
                 var newDataFile = this.GetDataFile(migration.Item1).WithNewName(newDataFileName);  // migrated content is exactly the same  (with or without metadata changes)
 
                 this.MigrateDataFile(oldDataFileName, newDataFileName, newDataFile);
                 this.MigrateDataFileInfo(migration.Item1, oldDataFileName, newDataFile);
+                this.DataFiles.Remove(oldDataFileName);
             }
         }
 
