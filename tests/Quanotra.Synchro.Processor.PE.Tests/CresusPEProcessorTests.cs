@@ -31,5 +31,23 @@ namespace Quanotra.Synchro.Processor.PE.Tests
             var comptaLink = Assert.Single(exchange.ReadExchange(Path.Combine(dir, "pe-2024.cre")));
             Assert.Equal((EcxType.Facx, 4242L), (comptaLink.EcxType, comptaLink.Code));
         }
+
+        [Fact]
+        public async Task InvoiceListOfAGestionPEFolder_IsLinkedToItsLedger()
+        {
+            var dir = Directory.CreateTempSubdirectory().FullName;
+            File.WriteAllText(Path.Combine(dir, "pe.ini"), "// Generated automatically by GestionPE\n");
+            File.WriteAllText(Path.Combine(dir, "pe-2024.cre"), "bin" + Marker + $"<FileDescription><File id=\"{Guid.NewGuid()}\"/></FileDescription>rest");
+            File.WriteAllText(Path.Combine(dir, "pe-2024.crp"), "DATEBEG=01.01.2024\nDATEEND=31.12.2024\nBEGIN=JOURNAUX\n");
+            File.WriteAllText(Path.Combine(dir, "pe.crx"), $"{{\"DocumentId\":\"{Guid.NewGuid()}\"}}");
+            File.WriteAllText(Path.Combine(dir, "pe (01-01-2024 ~ 31-12-2024).ecx"), "#FSC\t9.6.2\tECX\n#FILE\t\"pe-2024.cre\"; 01/01/2024 10:00:00\n#EXCHANGE\t1; \"pe (01-01-2024 ~ 31-12-2024).ecx\"; 4242\n#UNIQUE\t77\n#END\n", Encoding.Latin1);
+            var fileSystem = new FileSystem();
+            var exchange = new ExchangeFile_API(fileSystem);
+
+            await new CresusPEProcessor(dir, Guid.NewGuid(), fileSystem, exchange, new EntriesAccountFile_API(fileSystem)).Synchro();
+
+            var link = Assert.Single(exchange.ReadExchange(Path.Combine(dir, "pe-2024.cre")));
+            Assert.Equal((EcxType.Saxx, 4242L), (link.EcxType, link.Code));
+        }
     }
 }
