@@ -133,6 +133,19 @@ namespace Quanotra.Bucket.Agent.Tests
             await Assert.ThrowsAsync<RequestException>(() => agent.DownloadFile("fld-missing.txt", Path.Combine(folder, "missing.txt"), ct));
         }
 
+        [Fact]
+        public async Task RemoteBucket_KeepsAnItemNameHoldingAHash()
+        {
+            var (server, root) = await StartServer();
+            await using var _ = server;
+            var agent = Agent(await CreateRemoteBucket(root), new ZeroCompressor(), new ZeroEncryptor());
+            var name = "fld-Compta #2.cre";
+
+            var missing = await agent.DownloadData(name, ct);
+            Assert.Equal(ResultCode.Success, (await agent.UploadData(name, new byte[] { 1, 2 }, missing.SequenceId, ct)).ResultCode);
+            Assert.Equal(new byte[] { 1, 2 }, (await agent.DownloadData(name, ct)).ItemData);
+        }
+
         /// <summary>
         /// Uploads a dated, read-only file under the "fil" prefix, then fetches it alone and with its
         /// prefix: both copies carry its content, date and attribute. Returns the file's folder.
