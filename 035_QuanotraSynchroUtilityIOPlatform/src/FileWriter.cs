@@ -184,7 +184,7 @@ public sealed class FileWriter : IFileWriter, IOutputStream
     private static void CreateMissingDirectory(string path)
     {
         var missingDir = System.IO.Path.GetDirectoryName(path);
-        if (!Directory.Exists(missingDir))
+        if (!string.IsNullOrEmpty(missingDir) && !Directory.Exists(missingDir))
         {
             Directory.CreateDirectory(missingDir);
         }
