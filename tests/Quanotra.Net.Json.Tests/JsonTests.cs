@@ -79,6 +79,31 @@ public sealed class Strict(string name)
 	public string Name { get; } = name;
 }
 
+public sealed class Counts(Dictionary<int, string> names)
+{
+	public Dictionary<int, string> Names { get; } = names;
+}
+
+/// <summary>Read by the serializer itself (no constructor), its list by the generic converter.</summary>
+public struct Batch
+{
+	public List<Strict> Items { get; set; }
+	public int Count { get; set; }
+}
+
+/// <summary>The longer constructor needs a port that the migration can't supply.</summary>
+public sealed class Limits
+{
+	public Limits(string name, int retries) { this.Name = name; this.Retries = retries; }
+	public Limits(string name, int retries, int port) : this(name, retries) { this.Port = port; }
+
+	public string Name { get; }
+	public int Retries { get; }
+	public int Port { get; }
+
+	public static IMigrationStrategy GetMigrationStrategy() => Settings.GetMigrationStrategy();
+}
+
 public class JsonTests
 {
 	private static T Read<T>(string json) => JsonSerializer.Deserialize<T>(json, JsonSupport.Instance.DeserializerOptions);
@@ -107,6 +132,26 @@ public class JsonTests
 
 		Assert.Equal("old name", settings.Name);
 		Assert.Equal(3, settings.Retries);
+	}
+
+	[Fact]
+	public void GenericConverter_ReadsNumberKeysListsAndPicksAConstructorItCanFill()
+	{
+		Assert.Equal("a", Read<Counts>("""{"names":{"1":"a"}}""").Names[1]);
+		Assert.Equal("x", Read<Batch>("""{"items":[{"name":"x"}],"count":1}""").Items.Single().Name);
+		Assert.Equal(3, Read<Limits>("""{"name":"x"}""").Retries);
+	}
+
+	[Fact]
+	public async Task DictionaryStore_SaveReportsAFailedWrite()
+	{
+		var root = new Root(Directory.CreateTempSubdirectory().FullName);
+		Directory.CreateDirectory(Path.Combine(root.RootPath, "items.json"));
+		var store = new ItemStore(root);
+
+		await store.Add(new Item("a", "first"));
+
+		await Assert.ThrowsAnyAsync<IOException>(async () => await store.Save());
 	}
 
 	[Fact]

@@ -120,4 +120,23 @@ public class NetUtilitiesTests
 		Assert.True(minute.HasExpired(UnixClock.Instance.Now + TimeSpan.FromMinutes(2)));
 		Assert.Throws<ArgumentException>(() => new IslandPersistence(Expiration.Hour, UnixSeconds.Empty));
 	}
+
+	[Fact]
+	public void IslandCollection_KeepsTheStoredIslandWhenAnotherIsRemoved()
+	{
+		var island = new Island("a", "Alpha", "ann", IslandPersistence.New(Expiration.Never));
+		var islands = new IslandCollection([island]);
+
+		Assert.Throws<ArgumentException>(() => islands.TryRemove(new Island("a", "Alpha", "ann", IslandPersistence.New(Expiration.Never))));
+
+		Assert.Same(island, islands.Find("a"));
+		Assert.True(islands.TryRemove(island));
+	}
+
+	[Fact]
+	public void MalformedNames_AreAnsweredWithoutThrowing()
+	{
+		Assert.False(Base64UrlConverter.IsValidEncodedGuid("AAAA", null));
+		Assert.Equal(["ABC", "d"], LanguageSyntax.ToWords("ABC_d"));
+	}
 }
