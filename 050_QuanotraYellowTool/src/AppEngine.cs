@@ -307,15 +307,14 @@ namespace Quanotra.YellowTool
                             }
                             MessageBox.Show (globalError, "Crésus YellowTool - Erreur avec E-finance", MessageBoxButtons.OK, MessageBoxIcon.Error);
 
-                            // Takes the text after the first underscore of the full path, so the
-                            // directory part must contain no underscore.
-                            log.Write ("{0}", source.Split ('_')[1]);  // transaction ID
+                            // Takes the text after the first underscore of the file name.
+                            log.Write ("{0}", Path.GetFileName (source).Split ('_')[1]);  // transaction ID
                             log.Write (";");
                             log.Write ("0\r\n");
                         }
                         else
                         {
-                            log.Write ("{0}", source.Split ('_')[1]);  // transaction ID
+                            log.Write ("{0}", Path.GetFileName (source).Split ('_')[1]);  // transaction ID
                             log.Write (";");
                             log.Write ("1\r\n");
                         }

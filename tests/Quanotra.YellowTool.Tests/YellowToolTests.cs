@@ -170,5 +170,16 @@ namespace Quanotra.YellowTool.Tests
             Assert.Equal ("0000000005;0\r\n", File.ReadAllText (path + ".log"));
             Assert.Empty (LogOf ("getpayerlist-archive", TestServices.User, TestServices.Password, "41100000000000104"));
         }
+
+        [Fact]
+        public void UploadLogTakesTheInvoiceIdFromTheFileNameNotTheFolder()
+        {
+            var folder = Directory.CreateDirectory (Path.Combine (TestServices.NewFolder (), "in_box")).FullName;
+            var path = TestServices.WriteInvoice (folder, "41100000000000004", "0000000006", "41100000000000104", withPdf: false);
+
+            TestServices.ClosingMessageBoxes (() => RunProgram ("yb-upload", TestServices.User, TestServices.Password, path));
+
+            Assert.Equal ("0000000006;0\r\n", File.ReadAllText (path + ".log"));
+        }
     }
 }
