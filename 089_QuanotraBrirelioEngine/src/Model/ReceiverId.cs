@@ -99,11 +99,7 @@ namespace Quanotra.Brirelio.Model
 		/// </summary>
 		public override int GetHashCode()
 		{
-			if (this.institutionId == null)
-			{
-				return this.domainId.GetHashCode ();
-			}
-			return this.domainId.GetHashCode () ^ this.institutionId.GetHashCode ();
+			return ReceiverIdEqualityComparer.Default.GetHashCode (this);
 		}
 
 		public override string ToString()
