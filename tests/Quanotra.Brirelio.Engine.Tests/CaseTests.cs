@@ -79,6 +79,17 @@ namespace Quanotra.Brirelio.Engine.Tests
 			Assert.Empty (this.manager.OutputFolder.GetFiles ());
 		}
 
+		[Fact]
+		public void CaseManagerStartsOnAMissingFolder()
+		{
+			var missing = new DirectoryInfo (Path.Combine (this.folder.FullName, "missing"));
+
+			using (var manager = new BrirelioCaseManager (new BrirelioEngineFactory (BrirelioMode.Test, Language.French), missing))
+			{
+				Assert.Empty (manager.GetCases ());
+			}
+		}
+
 		/// <summary>
 		/// Uploads to the distributor stand-in and polls the status until the case reaches the state.
 		/// </summary>

@@ -1,0 +1,33 @@
+using System;
+using System.Collections.Generic;
+using Quanotra.Brirelio.Model;
+using Xunit;
+
+namespace Quanotra.Brirelio.Engine.Tests
+{
+	public class DataTests
+	{
+		[Fact]
+		public void ReceiverIdsThatAreEqualAreFoundInASet()
+		{
+			var withInstitution = new ReceiverId (DomainId.BvgLpp, "Caisse A");
+			var domainOnly = new ReceiverId (DomainId.BvgLpp);
+
+			Assert.Contains (domainOnly, new HashSet<ReceiverId> { withInstitution });
+			Assert.Contains (domainOnly, new HashSet<ReceiverId> (new[] { withInstitution }, ReceiverIdEqualityComparer.Default));
+		}
+
+		[Fact]
+		public void DateTimeReadsBackAsWritten()
+		{
+			var written = new DateTime (2024, 3, 1, 10, 30, 0, DateTimeKind.Utc);
+			var data = new List<Tuple<string, string>> { TupleSerialization.CreateTupleForDateTime ("Start time", written) }.GetEnumerator ();
+			data.MoveNext ();
+
+			var read = data.ParseDateTime ("Start time");
+
+			Assert.Equal (written, read);
+			Assert.Equal (DateTimeKind.Utc, read.Kind);
+		}
+	}
+}
