@@ -65,11 +65,11 @@ namespace Quanotra.Brirelio.Engine.Model
             string umlautString = null, decimal? firstOperand = null, decimal? secondOperand = null, System.DateTime? systemDateTime = null, string monitoringId = null) :
             base(document)
         {
-            this.UmlautString = umlautString;
-            this.FirstOperand = firstOperand;
-            this.SecondOperand = secondOperand;
-            this.SystemDateTime = systemDateTime;
-            this.MonitoringId = monitoringId;
+            if (umlautString != null) this.UmlautString = umlautString;
+            if (firstOperand != null) this.FirstOperand = firstOperand;
+            if (secondOperand != null) this.SecondOperand = secondOperand;
+            if (systemDateTime != null) this.SystemDateTime = systemDateTime;
+            if (monitoringId != null) this.MonitoringId = monitoringId;
         }
 
         /// <summary>
