@@ -176,7 +176,7 @@ namespace Quanotra.Brirelio.Gui.Forms
 			this.splitContainerCases.Panel2.Enabled = false;
 		}
 
-		if (this.selectedCase != null)
+		if (this.selectedCase != null && this.loaderThread == null)
 		{
 			// Frees the data loaded for the case that is being deselected.
 			this.selectedCase.ClearCache();
@@ -390,7 +390,14 @@ namespace Quanotra.Brirelio.Gui.Forms
 					// needs a live window handle.
 					if (!this.closing)
 					{
-						this.BeginInvoke(handler);
+						try
+						{
+							this.BeginInvoke(handler);
+						}
+						catch (InvalidOperationException)
+						{
+							// The form closed after the check; there is nothing left to report to.
+						}
 					}
 				}
 			});
