@@ -195,6 +195,17 @@ namespace Quanotra.XGen.Tests
 		}
 
 		[Fact]
+		public void Script_LoadXmlFrom_EscapedBraceAndBomFile_AreReadAsWritten()
+		{
+			System.IO.File.WriteAllText (this.File ("in.xml"), "<a/>");
+			System.IO.File.WriteAllText (this.File ("staff.txt"), "anna: 1980\n", new UTF8Encoding (true));
+			this.Script ("load xml from \"{0}\"\nload from file \"{1}\" into dict staff\nwrite \"\\{{x}} {{staff.anna}}\"", this.File ("in.xml"), this.File ("staff.txt"));
+
+			Assert.True (this.Execute (out var output), output);
+			Assert.Equal ("{x} 1980", output.Trim ());
+		}
+
+		[Fact]
 		public void Script_ElementWithDefaultNamespace_IsClosed()
 		{
 			this.Script ("<DeclareSalary xmlns=\"urn:x\">\n</DeclareSalary>");
