@@ -72,7 +72,7 @@ namespace Quanotra.Brirelio.Model
         public string ToString(IIndent indent) => indent.Join(ToStringAtoms(indent));
         
         public sealed override bool Equals(object obj) => Equals(obj as ISdModel);
-        public virtual bool Equals(ISdModel other) => other != null && Object.Equals(Root, other.Root);
+        public virtual bool Equals(ISdModel other) => other != null && !(other is EmptyModel) && Object.Equals(Root, other.Root);
 
         /// <summary>
         /// A null new value never counts as a change, matching the setters that ignore null.
