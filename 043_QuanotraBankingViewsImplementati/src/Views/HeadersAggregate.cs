@@ -100,6 +100,8 @@ namespace Quanotra.Banking.Views.Implementation.Views
                     break;
 
                 case "OrderUnarchived":
+                    this.MoveElements("ArchivedPayments", "TransmittedPayments");
+                    this.RecomputeHeaders("ArchivedPayments", "TransmittedPayments");
                     break;
             }
         }
