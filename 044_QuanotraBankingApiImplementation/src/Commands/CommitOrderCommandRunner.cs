@@ -7,14 +7,13 @@ using Quanotra.Banking.Engine.Payment;
 namespace Quanotra.Banking.Api.Implementation.Commands
 {
 	/// <summary>
-	/// Commits an already existing order; the work is synchronous and Run only wraps it in a task.
+	/// Commits an already existing order; the work is synchronous.
 	/// </summary>
 	internal class CommitOrderCommandRunner : CommandRunner<CommitOrderCommand>
 	{
-		public override async Task Run()
+		public override void Run()
 		{
 			WriteToStore();
-			await Task.FromResult(true);
 		}
 
 		private void WriteToStore()

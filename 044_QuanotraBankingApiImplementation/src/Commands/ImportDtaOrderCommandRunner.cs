@@ -19,7 +19,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 	/// </summary>
 	internal class ImportDtaOrderCommandRunner : CommandRunner<ImportDtaOrderCommand>
 	{
-		public override async Task Run()
+		public override void Run()
 		{
 			// Rejects a given account id that does not exist before anything is parsed or stored.
 			if(this.Command.IbanAccountId != null && !this.AccountExists(this.Command.IbanAccountId.Value))
@@ -34,8 +34,6 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 
 			this.CreateOrder(payments, dtaKey);
 			this.AddPayments(payments.Select(p => p.Identification));
-
-			await Task.FromResult(true);
 		}
 
 		private System.Tuple<string, IEnumerable<IAtomicPayment>> CreatePayments()
