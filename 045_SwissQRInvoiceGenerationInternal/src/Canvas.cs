@@ -44,7 +44,7 @@ namespace SwissQRInvoice.Generation.Internal
 
         void DrawImage(ICanvasImage image, int x, int y, int width, int height);
 
-        void DrawLine(Color color, int x, int y, int dx, int dy, DashMode dashMode, int lineWidth, double[] dashPattern = null);
+        void DrawLine(Color color, int x, int y, int endX, int endY, DashMode dashMode, int lineWidth, double[] dashPattern = null);
 
         void DrawRectangle(Color color, int x, int y, int width, int height, int lineWidth);
 

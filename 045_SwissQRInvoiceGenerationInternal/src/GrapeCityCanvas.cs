@@ -102,7 +102,7 @@ namespace SwissQRInvoice.Generation.Internal
                 new RectangleF(x, y, width, height).ToGraphicUnits(this.Bitmap));
         }
 
-        public void DrawLine(Color color, int x, int y, int dx, int dy, DashMode dashMode, int lineWidth, double[] dashPattern = null)
+        public void DrawLine(Color color, int x, int y, int endX, int endY, DashMode dashMode, int lineWidth, double[] dashPattern = null)
         {
             // The pen width is a fifth of a unit per lineWidth, so a width of 1 gives 0.2 units.
             var pen = new GrapeCity.Documents.Drawing.Pen(color)
@@ -121,11 +121,10 @@ namespace SwissQRInvoice.Generation.Internal
                     .Select(pattern => pattern.ToGraphicUnits(this.Graphics.Bitmap))
                     .ToArray();
 
-            // dx and dy are an offset from x and y as callers use them, but they are converted as
-            // an absolute end point.
+            // The line runs from (x, y) to the absolute end point (endX, endY).
             this.Graphics.DrawLine(
                 new PointF(x, y).ToGraphicUnits(this.Bitmap),
-                new PointF(dx, dy).ToGraphicUnits(this.Bitmap),
+                new PointF(endX, endY).ToGraphicUnits(this.Bitmap),
                 pen);
         }
 

@@ -205,16 +205,16 @@ namespace Quanotra.Banking.Business.Implementation.Statement.Parsers
 			var totalAmount = entry?.Amt.Extract(config, entry?.AmtDtls);
 			// This stays null when the indicator is not specified, so absent and false remain
 			// distinguishable.
-			bool? isChargeIncluded = null;
+			bool? isReversed = null;
 			if (entry.RvslIndSpecified)
 			{
-				isChargeIncluded = entry.RvslInd;
+				isReversed = entry.RvslInd;
 			}
 			var txnType = entry.ExtractType(
 				config,
 				transactionCodes,
 				isCredit,
-				isChargeIncluded,
+				isReversed,
 				accountingText,
 				bvrNumber,
 				qrIban
@@ -264,7 +264,7 @@ namespace Quanotra.Banking.Business.Implementation.Statement.Parsers
 					bvrNumber,
 					qrIban,
 					isCredit,
-					isChargeIncluded,
+					isReversed,
 					transactionCodes,
 					execDate,
 					valDate,

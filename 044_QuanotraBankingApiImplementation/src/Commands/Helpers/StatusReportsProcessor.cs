@@ -39,7 +39,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
 
             var hashPayments = PersistValidationAndStatus(context, validations);
 
-            var hashPaymentsValidations = hashPayments.Item3;
+            var alreadyProcessedFiles = hashPayments.Item3;
 
             IEnumerable<IParsingFileError> errorsProcessed;
             // When files are processed independently, each parsing error is copied with high
@@ -56,7 +56,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
 
             return new ProcessingResult(
                 errorsProcessed,
-                hashPaymentsValidations,
+                alreadyProcessedFiles,
                 new Dictionary<string, int>
                 {
                     { "AcceptedPayments", hashPayments.Item1 },
@@ -128,7 +128,7 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
 
             IOrderEngine orderEngine = context.Provider.Get<IOrderEngine>();
 
-            var allErrors = new List<string>();
+            var alreadyProcessedFiles = new List<string>();
 
             int accepted = 0;
 
@@ -169,18 +169,19 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers
                     summary.SelectMany(p => p.Item2).Distinct().ToList(),
                     summary.Where(p => p.Item1.Validation.Errors.Count() > 0).Select(p => p.Item1.Identification).ToArray());
 
-                // Only entries returned by both calls are kept as errors. An entry reported by
-                // just one of the two calls is dropped.
-                allErrors.AddRange(acceptedResult.Item2.Intersect(rejectedResult.Item2));
+                // Each call returns the given file names already recorded on the order; the
+                // accepted call records them all before the rejected call reads them, so only the
+                // names both return were processed before this run.
+                alreadyProcessedFiles.AddRange(acceptedResult.Item2.Intersect(rejectedResult.Item2));
 
                 accepted = accepted + acceptedResult.Item1;
 
                 rejected = rejected + rejectedResult.Item1;
             }
 
-            // Accepted and rejected are sums over all orders. Errors are de-duplicated across
+            // Accepted and rejected are sums over all orders. File names are de-duplicated across
             // orders.
-            return new Tuple<int, int, IEnumerable<string>>(accepted, rejected, allErrors.Distinct().ToList());
+            return new Tuple<int, int, IEnumerable<string>>(accepted, rejected, alreadyProcessedFiles.Distinct().ToList());
         }
 
         /// <summary>
