@@ -229,11 +229,7 @@ namespace Quanotra.Bacchus
 			ArgumentNullException.ThrowIfNull(entry);
 			this.ValidateEntry(entry);
 			this.ValidateCorrelationId(entry);
-
-			if (this.entries.Contains(entry.EntryId))
-			{
-				throw new InvalidOperationException($"Entry {entry.EntryId} already exists");
-			}
+			this.ValidateEntryId(entry);
 
 			this.entries.AddRange([entry]);
 
@@ -252,11 +248,7 @@ namespace Quanotra.Bacchus
 			{
 				this.ValidateEntry(entry);
 				this.ValidateCorrelationId(entry);
-
-				if (this.entries.Contains(entry.EntryId))
-				{
-					throw new InvalidOperationException($"Entry {entry.EntryId} already exists");
-				}
+				this.ValidateEntryId(entry);
 			}
 
 			this.entries.AddRange(entries);
@@ -467,6 +459,14 @@ namespace Quanotra.Bacchus
 			if (this.entries.Contains(entry.SourceCorrelationId))
 			{
 				throw new InvalidOperationException("Multiple accounting entries share the same correlation id");
+			}
+		}
+
+		private void ValidateEntryId(AccountingEntry entry)
+		{
+			if (this.entries.Contains(entry.EntryId))
+			{
+				throw new InvalidOperationException($"Entry {entry.EntryId} already exists");
 			}
 		}
 
