@@ -28,10 +28,6 @@ namespace Quanotra.Brirelio.Model
 
 		public int GetHashCode(ReceiverId source)
 		{
-			if (source.InstitutionId == null)
-			{
-				return source.DomainId.GetHashCode ();
-			}
 			// The institution is left out of the hash so that ids Default calls equal share a
 			// hash bucket even when only one has an institution.
 			return source.DomainId.GetHashCode ();
