@@ -65,6 +65,14 @@ namespace Quanotra.Banking.Business.Implementation.Tests
         }
 
         [Fact]
+        public void Pain001_WithoutGenerationOptionsUsesTheDefaults()
+        {
+            var file = Get<IPaymentGenerator>().Generate(Config, "Tests", "1.0", Guid.NewGuid(), new[] { Domestic("P1", "CH5604835012345678009", 100.25m) }, Party("Acme SA", "CH9300762011623852957", "UBSWCHZH80A"), null, 1);
+
+            Assert.Equal("false", file.Content.Descendants(Six + "BtchBookg").Single().Value);
+        }
+
+        [Fact]
         public void Validator_RefusesABadIbanAndAMissingAmount()
         {
             var good = Get<IPaymentValidator>().Validate(Config, PaymentType.Domestic, Domestic("P1", "CH5604835012345678009", 10m), "CH9300762011623852957", null, false);

@@ -78,18 +78,18 @@ namespace Quanotra.Banking.Business.Implementation.Payment.Generation.Generators
 			var xmlPaymentOrders = new List<XElement>();
 			// Special processings for salaries: AdviceMode must be "CollectiveAdviceWithNoDetails"
 			// For these processings, override the asked wishes
-			bool salaryBehavior = generationOptions.IsSalary.ToValue();
-			bool batchBooking = salaryBehavior || generationOptions.BatchBooking.ToValue();
+			bool salaryBehavior = (generationOptions?.IsSalary).ToValue();
+			bool batchBooking = salaryBehavior || (generationOptions?.BatchBooking).ToValue();
 			// Without salary behaviour and without an explicit choice, the advice mode falls back
 			// to NoAdvice.
-			AdviceMode adviceMode = salaryBehavior ? AdviceMode.CollectiveAdviceWithNoDetails : generationOptions.AdviceMode ?? AdviceMode.NoAdvice;
+			AdviceMode adviceMode = salaryBehavior ? AdviceMode.CollectiveAdviceWithNoDetails : generationOptions?.AdviceMode ?? AdviceMode.NoAdvice;
 
 			// The index is 1-based and feeds the three-digit PmtInfId suffix, so the first order
 			// becomes 001. A 1000th order throws in GeneratePaymentInformationIdentification.
 			var orderIndex = 1;
 			foreach (var paymentOrder in paymentOrders)
 			{
-				var xmlPaymentInformation = paymentOrder.GenerateXmlOrder(config, paymentFileId, orderIndex, debtor, salaryBehavior, batchBooking, adviceMode, generationOptions.ChargeBearer.EnsureNull(), generationOptions.ExpressExecution.ToValue());
+				var xmlPaymentInformation = paymentOrder.GenerateXmlOrder(config, paymentFileId, orderIndex, debtor, salaryBehavior, batchBooking, adviceMode, generationOptions?.ChargeBearer.EnsureNull(), (generationOptions?.ExpressExecution).ToValue());
 				paymentIds.Add(xmlPaymentInformation.Item1, xmlPaymentInformation.Item2);
 				xmlPaymentOrders.Add(xmlPaymentInformation.Item3);
 				orderIndex++;
