@@ -87,6 +87,18 @@ namespace Quanotra.Banking.Business.Implementation.Tests
         }
 
         [Fact]
+        public void Camt052_DetailWithoutItsOwnIndicatorTakesTheDebitOfItsEntry()
+        {
+            var camt052 = Camt053.Replace("camt.053.001.04", "camt.052.001.04").Replace("BkToCstmrStmt>", "BkToCstmrAcctRpt>").Replace("Stmt>", "Rpt>")
+                .Replace("<CdtDbtInd>CRDT</CdtDbtInd><Sts>", "<CdtDbtInd>DBIT</CdtDbtInd><Sts>").Replace("250.50</Amt><CdtDbtInd>CRDT</CdtDbtInd>", "250.50</Amt>").Replace("Dbtr", "Cdtr");
+            var files = Get<IStatementClassifier>().Classify(Config, new[] { File("report.xml", camt052) }, null);
+            var detail = Assert.Single(Assert.Single(Get<IStatementParser>().Parse(Config, files).Items).Transactions.First().Details);
+
+            Assert.False(detail.IsCredit);
+            Assert.Equal("Client AG", detail.CounterParty.Name);
+        }
+
+        [Fact]
         public void Camt053_FileThatIsNotAStatementIsUnsupported()
         {
             var files = Get<IStatementClassifier>().Classify(Config, new[] { File("other.xml", "<Document xmlns=\"urn:other\"/>") }, null);

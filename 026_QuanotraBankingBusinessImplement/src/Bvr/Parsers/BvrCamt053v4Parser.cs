@@ -65,7 +65,7 @@ namespace Quanotra.Banking.Business.Implementation.Bvr.Parsers
                 return null;
             }
 
-            bool isCredit = details.CdtDbtInd == CreditDebitCode.CRDT;
+            bool isCredit = (details.CdtDbtIndSpecified ? details.CdtDbtInd : entry.CdtDbtInd) == CreditDebitCode.CRDT;
             string bvrClientNumber = details.Refs?.EndToEndId?.ExtractClientBvrNumberFromEndToEnd() ?? clientBvrNumber;
             IParty debtor = details.ExtractDebtor();
             IParty creditor = details.ExtractCreditor();

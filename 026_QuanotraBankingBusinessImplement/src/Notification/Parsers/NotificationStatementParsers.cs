@@ -74,7 +74,7 @@ namespace Quanotra.Banking.Business.Implementation.Notification.Parsers
             from tx in details?.TxDtls ?? Enumerable.Empty<Camt053V4.EntryTransaction4>()
             where tx.Refs != null
             select new Transaction(details.Btch?.MsgId ?? tx.Refs.MsgId, details.Btch?.PmtInfId ?? tx.Refs.PmtInfId, tx.Refs.InstrId, tx.Refs.EndToEndId,
-                tx.CdtDbtInd == Camt053V4.CreditDebitCode.CRDT, entry.BookgDt?.Item.ToNullable());
+                (tx.CdtDbtIndSpecified ? tx.CdtDbtInd : entry.CdtDbtInd) == Camt053V4.CreditDebitCode.CRDT, entry.BookgDt?.Item.ToNullable());
     }
 
     internal class NotificationCamt052v4Parser : NotificationStatementParser
@@ -86,6 +86,6 @@ namespace Quanotra.Banking.Business.Implementation.Notification.Parsers
             from tx in details?.TxDtls ?? Enumerable.Empty<Camt052V4.EntryTransaction4>()
             where tx.Refs != null
             select new Transaction(details.Btch?.MsgId ?? tx.Refs.MsgId, details.Btch?.PmtInfId ?? tx.Refs.PmtInfId, tx.Refs.InstrId, tx.Refs.EndToEndId,
-                tx.CdtDbtInd == Camt052V4.CreditDebitCode.CRDT, entry.BookgDt?.Item.ToNullable());
+                (tx.CdtDbtIndSpecified ? tx.CdtDbtInd : entry.CdtDbtInd) == Camt052V4.CreditDebitCode.CRDT, entry.BookgDt?.Item.ToNullable());
     }
 }

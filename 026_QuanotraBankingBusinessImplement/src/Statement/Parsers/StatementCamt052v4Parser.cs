@@ -319,6 +319,7 @@ namespace Quanotra.Banking.Business.Implementation.Statement.Parsers
 						detailsPmtId,
 						detailsIndex,
 						index + 1,
+						isCredit,
 						transactionAccountingText,
 						transactionCodes,
 						isSingleDetail && txDtlsCount == 1,
@@ -344,6 +345,7 @@ namespace Quanotra.Banking.Business.Implementation.Statement.Parsers
 			string detailsPmtId,
 			int detailsIndex,
 			int transactionIndex,
+			bool entryIsCredit,
 			string transactionAccountingText,
 			IBankTransactionCodes transactionCodes,
 			bool isSingleDetail,
@@ -366,7 +368,9 @@ namespace Quanotra.Banking.Business.Implementation.Statement.Parsers
 				detailsIndex,
 				transactionIndex
 			);
-			var isCredit = transactionDetails.CdtDbtInd == CreditDebitCode.CRDT;
+			var isCredit = transactionDetails.CdtDbtIndSpecified
+				? transactionDetails.CdtDbtInd == CreditDebitCode.CRDT
+				: entryIsCredit;
 			var counterParty = ExtractCounterParty(
 				config,
 				transactionDetails,

@@ -172,17 +172,17 @@ internal class StatementCamt053v4Parser
     // isSingleDetail is true only when the entry has one EntryDetails and that one has one TxDtls;
     // the charge and currency handling downstream relies on this.
     return entryDetails.TxDtls.Ensure().SelectMany((transactionDetails, index) =>
-       ParseTransactionDetails(config, transactionDetails, bvrNumber, qrIban, msgId, stmtId, stmtIndex, entryId, entryRef, entryIndex, detailsMsgId, detailsPmtId, detailsIndex, index + 1, transactionAccountingText, transactionCodes, isSingleDetail && txDtlsCount == 1, totalAmount, totalAmountDetails, totalCharges));
+       ParseTransactionDetails(config, transactionDetails, bvrNumber, qrIban, msgId, stmtId, stmtIndex, entryId, entryRef, entryIndex, detailsMsgId, detailsPmtId, detailsIndex, index + 1, isCredit, transactionAccountingText, transactionCodes, isSingleDetail && txDtlsCount == 1, totalAmount, totalAmountDetails, totalCharges));
   }
 
   private IEnumerable<IStatementTransactionDetail> ParseTransactionDetails(IUserConfig config, EntryTransaction4 transactionDetails,
-                                                                           string bvrNumber, string qrIban, string msgId, string stmtId, int stmtIndex, string entryId, string entryRef, int entryIndex, string detailsMsgId, string detailsPmtId, int detailsIndex, int transactionIndex, string transactionAccountingText,
+                                                                           string bvrNumber, string qrIban, string msgId, string stmtId, int stmtIndex, string entryId, string entryRef, int entryIndex, string detailsMsgId, string detailsPmtId, int detailsIndex, int transactionIndex, bool entryIsCredit, string transactionAccountingText,
                                                                            IBankTransactionCodes transactionCodes, bool isSingleDetail, IAmountInfo totalAmount, AmountAndCurrencyExchange3 totalAmountDetails, Charges4 totalCharges)
   {
     var factory = InterfaceProvider.Provide<IStatementTransactionDetailFactory>();
     var id = transactionDetails?.ExtractIdentification(msgId, stmtId, stmtIndex, entryId, entryRef, entryIndex, detailsMsgId, detailsPmtId, detailsIndex, transactionIndex);
 
-    var isCredit = transactionDetails.CdtDbtInd == Quanotra.Banking.Business.Implementation.Resources.Camt053.V4.CreditDebitCode.CRDT ? true : false;
+    var isCredit = transactionDetails.CdtDbtIndSpecified ? transactionDetails.CdtDbtInd == Quanotra.Banking.Business.Implementation.Resources.Camt053.V4.CreditDebitCode.CRDT : entryIsCredit;
     var otherParty = ExtractCounterParty(config, transactionDetails, isCredit);
     var ownParty = ExtractOwnParty(config, transactionDetails, isCredit);
 

@@ -224,6 +224,8 @@ namespace Quanotra.Banking.Business.Implementation.Resources.Camt052.V4 {
         public TransactionReferences3 Refs { get; set; }
         public ActiveOrHistoricCurrencyAndAmount Amt { get; set; }
         public CreditDebitCode CdtDbtInd { get; set; }
+        [XmlIgnore]
+        public bool CdtDbtIndSpecified { get; set; }
         public AmountAndCurrencyExchange3 AmtDtls { get; set; }
         public BankTransactionCodeStructure4 BkTxCd { get; set; }
         public Charges4 Chrgs { get; set; }
