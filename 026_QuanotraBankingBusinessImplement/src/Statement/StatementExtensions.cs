@@ -17,10 +17,9 @@ namespace Quanotra.Banking.Business.Implementation.Statement
         public static IAmountInfo ExtractAmount(this Resources.Camt053.V4.EntryTransaction4 transactionDetails, IUserConfig config)
         {
             var factory = InterfaceProvider.Provide<IAmountInfoFactory>();
-            // The cast to decimal throws InvalidOperationException when the entry or its amount is
-            // missing, so an entry without Amt never yields an amount object; the transaction
-            // amount, currency and rate stay nullable.
-            return factory.Create((decimal)(transactionDetails?.Amt?.Value),
+            // A missing entry or amount becomes 0 instead of failing; the transaction amount,
+            // currency and rate stay nullable.
+            return factory.Create(transactionDetails?.Amt?.Value ?? 0.0m,
                                     transactionDetails?.Amt?.Ccy,
                                     transactionDetails?.AmtDtls?.TxAmt?.Amt?.Value,
                                     transactionDetails?.AmtDtls?.TxAmt?.Amt?.Ccy,
