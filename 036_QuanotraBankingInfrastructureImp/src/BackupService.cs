@@ -118,13 +118,6 @@ namespace Quanotra.Banking.Infrastructure.Implementation
 
                         string tempFolder = fileSystem.GetTemporaryFolder(null);
 
-                        // The old archive is deleted before the new one exists. A failure later in
-                        // this method leaves no archive at this path.
-                        if (fileSystem.FileExists(config, archivePath))
-                        {
-                            fileSystem.DeleteFile(config, archivePath);
-                        }
-
                         fileSystem.CopyFile(config, "version", fileSystem.CombinePath(tempFolder, "version"));
 
                         // "model-version" is optional. Restore treats a missing one as model
@@ -161,6 +154,15 @@ namespace Quanotra.Banking.Infrastructure.Implementation
                                         archiver.Archive(tempFolder, fileSystem.GetRealPath(config, tempArchivePath));
 
                                         observer.OnNext(0.9);
+
+                                        // The old archive is deleted only once the new one is
+                                        // zipped, so a failed store save or zip keeps it. It goes
+                                        // before the checksum is recorded, so a failed move never
+                                        // leaves it beside the new checksum.
+                                        if (fileSystem.FileExists(config, archivePath))
+                                        {
+                                            fileSystem.DeleteFile(config, archivePath);
+                                        }
 
                                         // The checksum is taken from the ".tmp" file before the
                                         // move, so it describes exactly the bytes that become the

@@ -97,6 +97,19 @@ namespace Quanotra.Banking.Api.Implementation.Tests
             Assert.Equal("0", Results.Single(result => result.QueryId == queryId && result.Type == ResultType.Data).Data);
         }
 
+        /// <summary>A save whose zip cannot be written keeps the previous archive.</summary>
+        [Fact]
+        public void AFailedSaveKeepsThePreviousArchive()
+        {
+            Assert.Equal(ResponseType.Completed, Ending(Send("LoadIssuer")).Type);
+            var archive = Path.Combine(DataPath, "saved.zip");
+            File.WriteAllText(archive, "previous");
+            Directory.CreateDirectory(archive + ".tmp");
+
+            Assert.Equal(ResponseType.Error, Ending(Send("SaveData", ",\"ArchivePath\":" + Newtonsoft.Json.JsonConvert.ToString(archive))).Type);
+            Assert.Equal("previous", File.ReadAllText(archive));
+        }
+
         [Fact]
         public void TheUpdatesSubscriptionOfAnUnlicensedProductIsRefused()
         {
