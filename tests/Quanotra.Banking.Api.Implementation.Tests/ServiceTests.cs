@@ -110,6 +110,18 @@ namespace Quanotra.Banking.Api.Implementation.Tests
             Assert.Equal("previous", File.ReadAllText(archive));
         }
 
+        /// <summary>A stateless save refused for an older store version keeps the previous archive.</summary>
+        [Fact]
+        public void AStatelessSaveRefusedForTheStoreVersionKeepsThePreviousArchive()
+        {
+            File.WriteAllText(Path.Combine(DataPath, "version"), "3");
+            var archive = Path.Combine(DataPath, "stateless.zip");
+            File.WriteAllText(archive, "previous");
+
+            Assert.Equal(ResponseType.Error, Ending(Send("SaveDataStateless", ",\"ArchivePath\":" + Newtonsoft.Json.JsonConvert.ToString(archive))).Type);
+            Assert.Equal("previous", File.ReadAllText(archive));
+        }
+
         [Fact]
         public void TheUpdatesSubscriptionOfAnUnlicensedProductIsRefused()
         {

@@ -124,13 +124,6 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 					var fileWriter = InterfaceProvider.Provide<Quanotra.Banking.Storage.File.IFileWriter>();
 					var tempFolder = fileSystem.GetTemporaryFolder(null);
 
-					// Any existing archive is removed first, so a failed save leaves no archive
-					// rather than a stale one.
-					if (fileSystem.FileExists(context.Config, archivePath))
-					{
-						fileSystem.DeleteFile(context.Config, archivePath);
-					}
-
 					// A store version that cannot be read is assumed to be the supported one.
 					var storeVersion = this.GetCurrentStoreVersion(context);
 					if (storeVersion > SupportedStoreVersion)
@@ -201,6 +194,13 @@ namespace Quanotra.Banking.Api.Implementation.Commands
 								var tempArchiveFile = archivePath + ".tmp";
 								archiver.Archive(tempFolder, fileSystem.GetRealPath(context.Config, tempArchiveFile));
 								observer.OnNext(0.9);
+
+								// Any existing archive is removed only once the new one is zipped,
+								// so a failed save keeps the previous archive.
+								if (fileSystem.FileExists(context.Config, archivePath))
+								{
+									fileSystem.DeleteFile(context.Config, archivePath);
+								}
 
 								fileSystem.MoveFile(context.Config, tempArchiveFile, archivePath);
 								observer.OnNext(0.95);
