@@ -65,6 +65,20 @@ namespace Quanotra.Banking.Views.Implementation.Tests
         }
 
         [Fact]
+        public void AnArchivedOrderModifiedWithoutAStatusTakesItsNewTitle()
+        {
+            var id = Guid.NewGuid();
+            var order = InterfaceProvider.Provide<IOrderInfoFactory>().Create(id, Guid.NewGuid(), "Old", null, null,
+                Model.Payment.TransmissionStatus.Untransmitted, null, new string[0], false, null);
+            Apply(Events.OrderCreated(order));
+            Apply(Events.OrderManuallyTransmitted(id, new Tuple<string, string>[0], DateTime.Now));
+            Apply(Events.OrderArchived(id, new Tuple<string, string>[0], DateTime.Now));
+
+            Apply(Events.OrderModified(id, DateTime.Now, "New", null, null, true, Guid.NewGuid(), null, null, null, null, null, null));
+            Assert.Equal(new[] { "New" }, Rows("ArchivedOrders", "Title"));
+        }
+
+        [Fact]
         public void ANumberFieldWithADecimalPointKeepsItsValueUnderACommaCulture()
         {
             var culture = System.Globalization.CultureInfo.CurrentCulture;

@@ -681,13 +681,13 @@ internal class OrdersAggregate : Aggregate
         {
             tableName = this.FindOrderTable(orderId) + "Orders";
         }
-        else if (status.Value == TransmissionStatus.Untransmitted)
+        else if (status == TransmissionStatus.Untransmitted)
         {
             tableName = "PendingOrders";
         }
         else
         {
-            // A non-pending status goes to ArchivedOrders when isArchived is true, and to
+            // A non-pending or missing status goes to ArchivedOrders when isArchived is true, and to
             // TransmittedOrders otherwise.
             tableName = isArchived.ToValue() ? "ArchivedOrders" : "TransmittedOrders";
         }
