@@ -301,11 +301,11 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation
                         matcher.MatchString(partyAccount?.Number);
 
                 case RuleMatcherFieldName.OtherPartyName:
-                    // Name and prettified address are joined with a space. A null name leaves a
-                    // leading space, which CanonicalizeForMatch trims before comparing.
+                    // Name and prettified address are joined with a space. The space left by a
+                    // missing name or address is trimmed, so with neither the value is empty.
                     return matcher.MatchString
                         (
-                            $"{partyName ?? ""} {partyAddress.Prettify(partyName)}"
+                            $"{partyName ?? ""} {partyAddress.Prettify(partyName)}".Trim(' ')
                         );
 
                 case RuleMatcherFieldName.ReferenceNumber:
