@@ -66,9 +66,12 @@ namespace Quanotra.Synchro.EntriesAccount
                     !line.StartsWith("#VALID") &&
                     !line.StartsWith("#FILE") &&
                     !line.StartsWith("#EXCHANGE") &&
+                    !line.StartsWith("#OUTFILE") &&
                     !line.StartsWith("#UNIQUE") &&
                     !line.StartsWith("#SERIE") &&
                     !line.StartsWith("#ECC") &&
+                    !line.StartsWith("#BACKUP") &&
+                    !line.StartsWith("#END") &&
                     !String.IsNullOrWhiteSpace(line))
                 {
                     result = true;
