@@ -62,9 +62,9 @@ namespace Quanotra.YellowTool
 
                 if (operation == "upload")
                 {
-                    // Takes args.Length-5 paths starting at args[4]. For example, 7 arguments give
+                    // Takes args.Length-4 paths starting at args[4]. For example, 6 arguments give
                     // args[4] and args[5].
-                    string[] paths = new string[args.Length-5];
+                    string[] paths = new string[args.Length-4];
                     Array.Copy (args, 4, paths, 0, paths.Length);
                     UploadNativeInvoices (b2b, paths);
                 }

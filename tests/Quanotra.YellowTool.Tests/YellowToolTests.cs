@@ -119,7 +119,7 @@ namespace Quanotra.YellowTool.Tests
             const string payer = "41100000000000102";
             var path = TestServices.WriteInvoice (TestServices.NewFolder (), biller, "0000000004", payer);
 
-            RunProgram ("upload", TestServices.User, TestServices.Password, biller, path + ".xml", path + ".pdf", "unused");
+            RunProgram ("upload", TestServices.User, TestServices.Password, biller, path + ".xml", path + ".pdf");
 
             var current = Directory.GetCurrentDirectory ();
             var folder = TestServices.NewFolder ();
