@@ -76,5 +76,28 @@ namespace Quanotra.Banking.Base.Implementation.Tests
 
             await Assert.ThrowsAnyAsync<Exception>(() => client.SendJsonAsync(url, new { Type = "Event" }, CancellationToken.None, 2000, blocking: true));
         }
+
+        [Fact]
+        public async Task CancelledRequestEndsBeforeItsTimeout()
+        {
+            var client = InterfaceProvider.Provide<INetworkClient>();
+            // Accepts the connection but never answers.
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            try
+            {
+                var url = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}/callback";
+                using var cancel = new CancellationTokenSource(500);
+
+                var send = client.SendJsonAsync(url, new { Type = "Event" }, cancel.Token, 30000);
+
+                Assert.Same(send, await Task.WhenAny(send, Task.Delay(15000)));
+                Assert.Equal(HttpStatusCode.ExpectationFailed, (await send).Item1);
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
     }
 }

@@ -62,8 +62,10 @@ namespace Quanotra.Banking.Base.Implementation.Network
             var handle = client.ExecuteAsync(restSharpRequest, response => completionSource.TrySetResult(response));
 
             IRestResponse restSharpResponse = null;
-            // On timeout the handle is aborted, which completes the callback with an abort error.
+            // On timeout, or when the caller cancels the request's token, the handle is aborted,
+            // which completes the callback with an abort error.
             using (var registration = timeoutSource.Token.Register(() => handle.Abort()))
+            using (var cancellation = request.Token.Register(() => handle.Abort()))
             {
                 restSharpResponse = await completionSource.Task;
             }
