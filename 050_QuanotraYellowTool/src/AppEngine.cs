@@ -271,8 +271,10 @@ namespace Quanotra.YellowTool
 
                 Program.Log.WriteLine ("Done, {0} failures", results.Length);
 
+                List<string> pdfFailures = new List<string> (failures);
                 RemoveSuccessfulUploads (failures, results, ".xml");
-                RemoveSuccessfulUploads (failures, results, ".pdf");
+                RemoveSuccessfulUploads (pdfFailures, results, ".pdf");
+                failures.AddRange (pdfFailures);  // a path fails when its XML or its PDF failed
             }
             catch (Exception e)
             {

@@ -97,6 +97,12 @@ namespace Quanotra.YellowTool.Tests
             Assert.Equal (listed, LogOf ("getpayerlist-archive", TestServices.User, TestServices.Password, payer));
             RunProgram ("getallpayerinvoices-archive", TestServices.User, TestServices.Password, payer, log, prefix);
             Assert.Contains (";RGXMLbad;", File.ReadAllText (log));
+
+            // An invoice whose PDF alone is refused is logged as failed.
+            path = TestServices.WriteInvoice (TestServices.NewFolder (), "41100000000000001", "0000000007", payer);
+            File.WriteAllText (path + ".pdf", "not a PDF");
+            TestServices.ClosingMessageBoxes (() => RunProgram ("yb-upload", TestServices.User, TestServices.Password, path));
+            Assert.Equal ("0000000007;0\r\n", File.ReadAllText (path + ".log"));
         }
 
         [Fact]
