@@ -21,9 +21,9 @@ namespace Quanotra.Brirelio.Model
 		{
 			get
 			{
-				// Underscores become hyphens before parsing; if Reason is missing, Replace is
-				// called on null and throws.
-				string value = ((string) this.Element (SdTag.Reason)).Replace ('_', '-');
+				// Hyphens become underscores before parsing, so "Settled-C" reads as Settled_C; if
+				// Reason is missing, Replace is called on null and throws.
+				string value = ((string) this.Element (SdTag.Reason)).Replace ('-', '_');
 				return (DeclarationCategoryReasonWithdrawal) System.Enum.Parse (typeof (DeclarationCategoryReasonWithdrawal), value, true);
 			}
 		}

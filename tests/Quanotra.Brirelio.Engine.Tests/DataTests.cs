@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Xml.Linq;
 using Quanotra.Brirelio.Model;
 using Xunit;
 
@@ -29,5 +30,15 @@ namespace Quanotra.Brirelio.Engine.Tests
 			Assert.Equal (written, read);
 			Assert.Equal (DateTimeKind.Utc, read.Kind);
 		}
+
+		[Fact]
+		public void WithdrawalReasonSettledCIsRead()
+		{
+			var v = BrirelioVersion.V4;
+			var withdrawal = new XElement (SdTag.Withdrawal.XName (v), new XElement (SdTag.Reason.XName (v), "Settled-C"));
+
+			Assert.Equal (DeclarationCategoryReasonWithdrawal.Settled_C, new DeclarationCategoryDetailWithdrawal (withdrawal, v).Reason);
+		}
+
 	}
 }
