@@ -41,7 +41,7 @@ namespace Quanotra.Brirelio.Model
 			get
 			{
 				// The element is optional, so a missing plausibility state yields null rather than
-				// an empty object; the validation members below dereference it without checking.
+				// an empty object; ValidateJobFinished below dereferences it without checking.
 				XElement e = this.Element (SdcTag.PlausibilityState);
 				return e == null ? null : new PlausibilityState (e, this.Version);
 			}
@@ -107,9 +107,9 @@ namespace Quanotra.Brirelio.Model
 		{
 			var ps = this.PlausibilityState;
 
-			// While the validity check is still running, the job counts as pending whatever the
-			// individual receiver states say.
-			if (ps.ValidityPlausibilityChecking)
+			// Before any plausibility state is reported, or while the validity check is still
+			// running, the job counts as pending whatever the individual receiver states say.
+			if (ps == null || ps.ValidityPlausibilityChecking)
 			{
 				return true;
 			}

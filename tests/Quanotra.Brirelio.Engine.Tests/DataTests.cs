@@ -40,5 +40,13 @@ namespace Quanotra.Brirelio.Engine.Tests
 			Assert.Equal (DeclarationCategoryReasonWithdrawal.Settled_C, new DeclarationCategoryDetailWithdrawal (withdrawal, v).Reason);
 		}
 
+		[Fact]
+		public void StatusWithoutPlausibilityStateIsPending()
+		{
+			var v = BrirelioVersion.V4;
+			var status = new XDocument (new XElement (SdstTag.GetStatusFromDeclareSalaryResponse.XName (v), new XElement (SdcTag.JobFinished.XName (v), false)));
+
+			Assert.True (new GetStatusFromDeclareSalaryResponse (status, v).ValidateJobPending ());
+		}
 	}
 }

@@ -71,9 +71,9 @@ namespace Quanotra.Brirelio.Engine.Model
 		{
 			var state = this.PlausibilityState;
 			
-			// Validity and plausibility checking still running means the job counts as pending,
-			// whatever the receiver states say.
-			if (state.ValidityPlausibilityChecking)
+			// No plausibility state yet, or validity and plausibility checking still running,
+			// means the job counts as pending, whatever the receiver states say.
+			if (state == null || state.ValidityPlausibilityChecking)
 			{
 				return true;
 			}
