@@ -3,7 +3,7 @@ using System.Xml.Linq;
 namespace Quanotra.Brirelio.Model
 {
 	/// <summary>
-	/// Accepts only the AHV/AVS institution tag as root, the same as the other consumers.
+	/// Accepts only the Institution tag as root, the same as the other consumers.
 	/// </summary>
 	public class BvgLppConsumer : CommonInsuranceInfo, IBvgLppConsumer
 	{

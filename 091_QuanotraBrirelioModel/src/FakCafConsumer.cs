@@ -3,7 +3,7 @@ using System.Xml.Linq;
 namespace Quanotra.Brirelio.Model
 {
 	/// <summary>
-	/// Accepts only the AHV/AVS institution tag as root.
+	/// Accepts only the Institution tag as root.
 	/// </summary>
 	public class FakCafConsumer : FakCafInfo, IInsuranceConsumer
 	{

@@ -3,8 +3,7 @@ using System.Xml.Linq;
 namespace Quanotra.Brirelio.Model
 {
 	/// <summary>
-	/// A UVGZ/LAAC receiver with the common insurance fields, rooted at the AHV/AVS institution
-	/// tag.
+	/// A UVGZ/LAAC receiver with the common insurance fields, rooted at the Institution tag.
 	/// </summary>
 	public class UvgzLaacConsumer : CommonInsuranceInfo, IInsuranceConsumer
 	{
