@@ -112,6 +112,7 @@ namespace Quanotra.Sync.Client.Cresus
                 {
                     File.SetAttributes(localpath, attr);
                 }
+                TextFile.Delete(tempPath);
             }
             return folderFilesByName;
         }

@@ -57,6 +57,7 @@ namespace Quanotra.Sync.Client.Cresus.Tests
                 start.ArgumentList.Add(arg);
             }
             start.Environment["HOME"] = Path.Combine(this.work, machine);
+            start.Environment["TMPDIR"] = Directory.CreateDirectory(Path.Combine(this.work, machine, "tmp")).FullName;
             using var process = Process.Start(start);
             var output = process.StandardOutput.ReadToEndAsync();
             var error = process.StandardError.ReadToEnd();
@@ -130,6 +131,25 @@ namespace Quanotra.Sync.Client.Cresus.Tests
             var downloaded = Directory.GetFiles(Path.Combine(this.work, "m2data", ".crsync"), "Compta2024.*", SearchOption.AllDirectories);
             Assert.Equal(new[] { ".crp", ".tcc" }, downloaded.Select(Path.GetExtension).OrderBy(e => e));
             Assert.Contains("CHF\t", File.ReadAllText(downloaded.Single(f => f.EndsWith(".tcc"))));
+        }
+
+        [Fact]
+        public void Sync_LeavesNoTempFileOfTheLedgerFilesItDownloads()
+        {
+            Machine("t1");
+            var cre = Ledger("t1data", "Compta2024", 2024, "USD");
+            File.Delete(Path.ChangeExtension(cre, ".tcc"));
+            var id = Run("t1", "create", "Temp", cre).Out;
+            var ticket = Path.Combine(this.work, "temp.crsync");
+            Assert.Equal(0, Run("t1", "save", id, ticket).Code);
+            Machine("t2");
+            Run("t2", "register", ticket);
+            var bank = Path.Combine(Directory.CreateDirectory(Path.Combine(this.work, "t2data")).FullName, "Bank.crb");
+            File.WriteAllText(bank, "{\"DocumentId\":\"" + Guid.NewGuid() + "\"}");
+            Assert.Equal(0, Run("t2", "attach", id, bank).Code);
+            Assert.Equal(0, Run("t2", "sync", id).Code);
+            Assert.Single(Directory.GetFiles(Path.Combine(this.work, "t2data"), "Compta2024.crp", SearchOption.AllDirectories));
+            Assert.Empty(Directory.GetFiles(Path.Combine(this.work, "t2", "tmp")));
         }
 
         [Fact]

@@ -138,6 +138,7 @@ namespace Quanotra.Sync.Client.Cresus.Processors.Compta
                 // containing "..".
                 if (!IsInsideFolder(exchangeFolder, dst))
                 {
+                    TextFile.Delete(tmp);
                     return;
                 }
 
@@ -167,6 +168,7 @@ namespace Quanotra.Sync.Client.Cresus.Processors.Compta
                 }
 
                 System.IO.File.SetAttributes(dst, attributeToSet);
+                TextFile.Delete(tmp);
             }
         }
 
