@@ -153,6 +153,19 @@ namespace Quanotra.Sync.Client.Cresus.Tests
         }
 
         [Fact]
+        public void Sync_TakesAnExtendedPeriodOfTheSameLedger()
+        {
+            Machine("e");
+            var cre = Ledger("edata", "Compta2024", 2024, "USD");
+            var id = Run("e", "create", "Extended", cre).Out;
+            Assert.Equal(0, Run("e", "sync", id).Code);
+            var crp = Path.ChangeExtension(cre, ".crp");
+            File.SetAttributes(crp, FileAttributes.Normal);
+            File.WriteAllText(crp, File.ReadAllText(crp).Replace("DATEEND=31.12.2024", "DATEEND=31.12.2025"));
+            Assert.Equal(0, Run("e", "sync", id).Code);
+        }
+
+        [Fact]
         public void Sync_UploadsAChangedRatesFileOfTheOlderLedger_AtOnce()
         {
             Machine("y1");

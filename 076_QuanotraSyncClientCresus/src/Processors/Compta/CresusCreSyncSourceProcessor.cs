@@ -153,8 +153,8 @@ namespace Quanotra.Sync.Client.Cresus.Processors.Compta
 			{
 				foreach (var folder in shared.Folders.Where(x => x.ProcessorType == ProcessorType.Cre || x.ProcessorType == ProcessorType.Mch))
 				{
-					// folderId is not used to exclude this folder from the comparison.
-					if (DateRange.Overlap(range, folder.DateRange))
+					// The folder itself (folderId, on any machine) is not compared with its new period.
+					if (folder.Id != folderId && DateRange.Overlap(range, folder.DateRange))
 					{
 						throw new SyncException(CresusCreSyncSourceProcessor.Catalog.GetString("You can't have multiple .cre for the same period ({0})", range.ToString()));
 					}
