@@ -276,9 +276,9 @@ namespace Quanotra.Synchro.Exchange
             var firstLine = (fileLine == null) ? $"#FILE\t\"{cresusPath}\"; {now.Day}/{now.Month}/{now.Year} {now:HH:mm:ss}" : fileLine ?? "";
 
             // An existing file keeps its first five header lines. The part this method regenerates
-            // is replaced, and every line after it is carried over. The skip of 9 plus the new
-            // line count assumes the earlier block had the same number of exchange lines; if that
-            // count changed, lines are lost or repeated.
+            // is replaced, and every line after it is carried over. The skip of 9 plus the old
+            // file's #EXCHANGE and #OUTFILE line count passes over the earlier block, whatever the
+            // new count is.
             if (existingLines.Any() && existingLines.Count() >= 5)
             {
                 var newLines = WriteText(cresusPath, fromCresus, exchangeExtension);
@@ -289,7 +289,7 @@ namespace Quanotra.Synchro.Exchange
                 text.AddRange(newLines);
                 text.Add("");
                 text.Add($"#UNIQUE\t{uniqueNumber}");
-                foreach (var l in existingLines.Skip(9 + newLines.Count()))
+                foreach (var l in existingLines.Skip(9 + existingLines.Count(x => x.StartsWith("#EXCHANGE") || x.StartsWith("#OUTFILE"))))
                 {
                     text.Add(l);
                 }
