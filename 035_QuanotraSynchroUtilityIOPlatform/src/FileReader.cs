@@ -34,6 +34,9 @@ public class FileReader : IFileReader
         }
 
         var buffer = new byte[16 * 1024];
+        // The stream is disposed on leaving, also when a read or write throws, so this reader
+        // serves a single call of any of its read methods.
+        using var file = this.file;
         while (true)
         {
             var nRead = await this.file.ReadAsync(buffer, 0, buffer.Length).ConfigureAwait(false);
@@ -46,9 +49,6 @@ public class FileReader : IFileReader
         }
 
         await output.FlushAndClose().ConfigureAwait(false);
-        // The stream is disposed here, so this reader serves a single call of any of its read
-        // methods.
-        this.file.Dispose();
     }
 
     public async Task<byte[]> ReadFileData()

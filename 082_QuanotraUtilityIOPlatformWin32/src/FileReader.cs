@@ -21,8 +21,8 @@ namespace Quanotra.Utility.IO.Platform.Win32
         #region Public Constructors
 
         /// <summary>
-        /// The file is opened as soon as the reader is built and stays open until CopyTo ends the
-        /// stream.
+        /// The file is opened as soon as the reader is built and stays open until CopyTo ends,
+        /// whether it completes, fails or is cancelled.
         /// </summary>
         public FileReader(string path)
         {
@@ -46,6 +46,7 @@ namespace Quanotra.Utility.IO.Platform.Win32
             // A 16 KiB buffer is reused for each chunk; only the first n bytes of it are valid on
             // each pass.
             var buffer = new byte[16 * 1024];
+            using var file = this.file;
 
             while (true)
             {
@@ -65,8 +66,6 @@ namespace Quanotra.Utility.IO.Platform.Win32
             // Closing the output flushes and disposes the writer, so the target is complete before
             // this file is released.
             await output.Close(ct).ConfigureAwait(false);
-
-            this.file.Dispose();
         }
 
         #endregion

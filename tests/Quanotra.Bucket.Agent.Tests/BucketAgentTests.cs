@@ -173,6 +173,17 @@ namespace Quanotra.Bucket.Agent.Tests
             return folder;
         }
 
+        [Fact]
+        public async Task AFileToUpload_IsReleasedWhenItsCopyIsCancelled()
+        {
+            var source = Path.GetTempFileName();
+            var fileSystem = new Quanotra.Utility.IO.Platform.Win32.FileSystem();
+            var reader = fileSystem.CreateReader(source);
+
+            await Assert.ThrowsAnyAsync<OperationCanceledException>(() => reader.CopyTo(fileSystem.CreateWriter(source + ".copy"), new CancellationToken(true)));
+            File.Open(source, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
+        }
+
         static string[] Describe(Dictionary<ItemNameDecomposed, byte[]> data)
         {
             var list = new List<string>();
