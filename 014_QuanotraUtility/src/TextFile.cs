@@ -169,8 +169,8 @@ namespace Quanotra.Utility
                             Delete(destinationPath);
                         }
 
-                        // On the last attempt falls back to reading the source as lines and
-                        // writing it as text through ManageFile.
+                        // On the last attempt falls back to reading the source's bytes and
+                        // writing them unchanged.
                         if (currentTry == 7)
                         {
                             try
@@ -178,8 +178,7 @@ namespace Quanotra.Utility
                                 System.IO.File.WriteAllText(tempFilePath, "Failed to copy from " + sourcePath + " to file " + destinationPath + " - Try write file");
                             }
                             catch (System.Exception) { }
-                            var text = ReadAllLines(sourcePath);
-                            ManageFile(destinationPath, text, WritingType.Text);
+                            File.WriteAllBytes(destinationPath, File.ReadAllBytes(sourcePath));
                         }
                     }
                     else if (currentTry == 7)
