@@ -192,6 +192,17 @@ namespace Quanotra.Banking.Business.Implementation.Tests
         }
 
         [Fact]
+        public void V11_Type4LineGivesTheDatesInTheOrderTheGeneratorWritesThem()
+        {
+            var line = "01" + "1" + "01" + "1" + "010001628" + QrReference + "CHF" + "00" + "0000012345" + new string(' ', 35)
+                + "20240210" + "20240211" + "20240212" + "0" + "CHF" + "00" + "0000" + new string(' ', 74);
+            var bvr = Assert.Single(Get<IBvrParser>().Parse(Config, Get<IBvrClassifier>().Classify(Config, new[] { File("esr4.v11", line) }), false).Items);
+
+            Assert.Equal(new DateTime(2024, 2, 10), bvr.SubmissionDate);
+            Assert.Equal(new DateTime(2024, 2, 12), bvr.AccountingDate);
+        }
+
+        [Fact]
         public void AccountingPlanExport_GivesItsAccountsInTheirCurrencies()
         {
             var crp = string.Join("\r\n", "FLAGS=536870912", "DATEBEG=01.01.2024", "DATEEND=31.12.2024", "REFCURRENCY=CHF",

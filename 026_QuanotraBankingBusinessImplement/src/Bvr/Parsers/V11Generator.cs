@@ -40,7 +40,8 @@ namespace Quanotra.Banking.Business.Implementation.Bvr.Parsers
 		public IBvrNotification GenerateFromType3Line(IUserConfig config, string identification, string fileName, string line)
 		{
 			// Type 3 offsets: 0–2 code, 3–11 client number, 12–38 reference, 39–48 amount, 59–76
-			// three yyMMdd dates, 86 rejection code. The currency is always CHF.
+			// submission, processing and accounting dates (yyMMdd), 86 rejection code. The currency
+			// is always CHF.
 			return InterfaceProvider.Provide<IBvrNotificationFactory>().Create(
 				identification: identification,
 				status: BvrStatuses.Unacked,
@@ -55,9 +56,9 @@ namespace Quanotra.Banking.Business.Implementation.Bvr.Parsers
 				amount: line.Substring(39, 10).ToDecimal(),
 				debtor: null,
 				creditor: null,
-				comptabilisationDate: line.Substring(59, 6).ToType3Date(),
+				comptabilisationDate: line.Substring(71, 6).ToType3Date(),
 				processingDate: line.Substring(65, 6).ToType3Date(),
-				submissionDate: line.Substring(71, 6).ToType3Date(),
+				submissionDate: line.Substring(59, 6).ToType3Date(),
 				rejectionCode: line.Substring(86, 1),
 				taxCurrency: null,
 				taxAmount: null,
@@ -68,8 +69,8 @@ namespace Quanotra.Banking.Business.Implementation.Bvr.Parsers
 
 		/// <summary>
 		/// Type 4 offsets: 0–1 transaction code, 2 type code, 3–4 origin, 42–44 currency, 47–56
-		/// amount, 92–115 three yyyyMMdd dates, 116 rejection code, 117–119 tax currency, 122–125
-		/// tax amount.
+		/// amount, 92–115 submission, processing and accounting dates (yyyyMMdd, as GenerateLine
+		/// writes them), 116 rejection code, 117–119 tax currency, 122–125 tax amount.
 		/// </summary>
 		public IBvrNotification GenerateFromType4Line(IUserConfig config, string identification, string fileName, string line)
 		{
@@ -87,9 +88,9 @@ namespace Quanotra.Banking.Business.Implementation.Bvr.Parsers
 				amount: line.Substring(47, 10).ToDecimal(),
 				debtor: null,
 				creditor: null,
-				comptabilisationDate: line.Substring(92, 8).ToType4Date(),
+				comptabilisationDate: line.Substring(108, 8).ToType4Date(),
 				processingDate: line.Substring(100, 8).ToType4Date(),
-				submissionDate: line.Substring(108, 8).ToType4Date(),
+				submissionDate: line.Substring(92, 8).ToType4Date(),
 				rejectionCode: line.Substring(116, 1),
 				taxCurrency: line.Substring(117, 3),
 				taxAmount: line.Substring(122, 4).ToDecimal(),
