@@ -30,7 +30,8 @@ internal static class SQLiteDumpExtensions
         conn.Statement("PRAGMA writable_schema=OFF");
         dump.Add($"COMMIT;");
 
-        // Every line is given a closing ';' because ReconstructDatabase splits the script on ';'.
+        // Every line is given a closing ';' because ReconstructDatabase runs the script as one
+        // sequence of statements.
         return String.Join(Environment.NewLine, dump.Select(_line => _line.EndsWith(";") ? _line : _line + ";"));
     }
 

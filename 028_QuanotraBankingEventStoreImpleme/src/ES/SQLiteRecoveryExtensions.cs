@@ -84,12 +84,9 @@ internal static class SQLiteRecoveryExtensions
             try
             {
                 conn.Open();
-                // Splitting on ';' breaks any statement whose literal data contains ';' or a
-                // newline.
-                foreach (var stmt in dump.Split(';').Select(stmt => stmt.Replace(Environment.NewLine, "")).Where(stmt => !string.IsNullOrWhiteSpace(stmt)))
-                {
-                    conn.Statement(stmt);
-                }
+                // The script runs as one command, statement after statement, so ';' or line
+                // breaks inside quoted data stay part of their value.
+                conn.Statement(dump);
             }
             catch (Exception)
             {
