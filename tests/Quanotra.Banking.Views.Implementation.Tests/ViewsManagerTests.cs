@@ -79,6 +79,27 @@ namespace Quanotra.Banking.Views.Implementation.Tests
         }
 
         [Fact]
+        public void AnOrderLosingSomePaymentsKeepsTheHeadersOfThoseLeft()
+        {
+            var id = Guid.NewGuid();
+            var orderId = Guid.NewGuid();
+            Model.Payment.IAtomicPayment Payment(string paymentId, string field) => InterfaceProvider.Provide<IAtomicPaymentFactory>().Create(paymentId, null, "Iban", id,
+                false, null, 10m, "CHF", null, null, null, null, null, null, null, null, null, null, new Dictionary<string, Model.Dynamic.IDynamicField>
+                { { field, InterfaceProvider.Provide<Model.Dynamic.Factories.IDynamicFieldFactory>().Create(new Dictionary<string, string>(),
+                    Model.Dynamic.DynamicFieldType.TextField, "x", Model.Dynamic.DynamicValueType.String, null) } });
+            Apply(Events.IbanAccountCreated(InterfaceProvider.Provide<IBankAccountFactory>().CreateIban(id, "Main", null, null, null, null, null, null,
+                "CH9300762011623852957", "CHF", "Acme SA", null, null, null, null, null)));
+            Apply(Events.PaymentsCreated(new[] { Payment("p1", "kept"), Payment("p2", "removed") }));
+            Apply(Events.OrderCreated(InterfaceProvider.Provide<IOrderInfoFactory>().Create(orderId, id, "Order", null, null,
+                Model.Payment.TransmissionStatus.Untransmitted, null, new string[0], false, null)));
+            Apply(Events.OrderPaymentsAdded(orderId, new[] { Tuple.Create("p1", "p1"), Tuple.Create("p2", "p2") }));
+
+            Apply(Events.OrderPaymentsRemoved(orderId, new[] { Tuple.Create("p2", "p2") }));
+            var headers = Views.GetDb().Db.GetCollection("PendingOrders").FindAll().Single()["DynamicHeaders"].AsArray;
+            Assert.Equal(new[] { "DynamicFields.kept" }, headers.Select(header => header["Field"].AsString));
+        }
+
+        [Fact]
         public void ANumberFieldWithADecimalPointKeepsItsValueUnderACommaCulture()
         {
             var culture = System.Globalization.CultureInfo.CurrentCulture;

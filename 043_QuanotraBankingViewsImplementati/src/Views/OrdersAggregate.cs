@@ -421,9 +421,10 @@ internal class OrdersAggregate : Aggregate
     private void MovePaymentsFromOrder(Guid orderId, Tuple<string, string>[] paymentTuples)
     {
         var paymentIds = paymentTuples.Select(tuple => tuple.Item1).ToArray();
-        // Removed payments are read from PendingPayments.
-        var payments = this.Table("PendingPayments")
-            .GetElements("Identification", paymentIds);
+        // The payments left in the order are read from ReleasedPayments, where the removed ones
+        // no longer carry its OrderId.
+        var payments = this.Table("ReleasedPayments")
+            .Find(Query.EQ("OrderId", orderId.ToString())).ToList();
         this.Table("PendingOrders")
             .UpdateElement(
                 "Identification",
@@ -441,8 +442,8 @@ internal class OrdersAggregate : Aggregate
                         bsonPayments.Remove(bsonPayment);
                     }
 
-                    // Headers are rebuilt from an empty list and the payments read above,
-                    // replacing the stored headers rather than merging with them.
+                    // Headers are rebuilt from an empty list and the remaining payments read
+                    // above, replacing the stored headers rather than merging with them.
                     var headers = new List<BsonDocument>()
                         .MergeHeaders(
                             payments
