@@ -31,5 +31,20 @@ namespace Quanotra.Banking.Api.Implementation.Tests
 
             Assert.Equal("No name", matched.MatchingRule);
         }
+
+        [Fact]
+        public void AnOrRuleWithoutADirectionCriterionIsMatched()
+        {
+            BaseInterfaceInitializer.Initialize();
+            ModelInterfaceInitializer.Initialize();
+            var matchers = InterfaceProvider.Provide<ITransactionRuleMatcherFactory>();
+            var rule = InterfaceProvider.Provide<ITransactionRuleFactory>().Create("No name", matchers.CreateNode(RuleMatcherOperator.Or,
+                new[] { matchers.CreateLeaf(RuleMatcherFieldName.OtherPartyName, RuleMatcherPredicate.IsEmpty, "") }), null);
+            var plan = InterfaceProvider.Provide<IAccountingPlanFactory>().CreateIban("t1", null, null, null, null, null, null, null, null, null, new[] { rule });
+            var detail = InterfaceProvider.Provide<IStatementTransactionDetailFactory>().Create("d1", default(TransactionStatus), default(TransactionType), null,
+                true, null, null, null, null, null, null, null, null);
+
+            Assert.Equal("No name", detail.IdentifyMatchingRule(InterfaceProvider.Provide<IUserConfigFactory>().Create("Acme"), plan).MatchingRule);
+        }
     }
 }

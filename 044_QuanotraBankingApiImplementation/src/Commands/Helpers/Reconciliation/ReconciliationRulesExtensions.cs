@@ -447,7 +447,8 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation
 
         /// <summary>
         /// An Or node is rewritten as IsCredit AND (Or of the other criteria), so the direction
-        /// criterion always applies. And nodes and leaves are returned unchanged.
+        /// criterion always applies. And nodes, leaves and an Or node with no direct direction
+        /// leaf are returned unchanged.
         /// </summary>
         private static ITransactionRuleMatcher FixSingleCriteriaOption(this ITransactionRuleMatcher matcher)
         {
@@ -462,7 +463,12 @@ namespace Quanotra.Banking.Api.Implementation.Commands.Helpers.Reconciliation
                     //  Assume there's only one leaf concerning direction, just like the user interface
                     //  is supposed to limit the number of direction criteria to 1
                     ITransactionRuleMatcher subMatcherDirection = node.SubMatchers
-                        .Single(_matcher => _matcher.Type == RuleMatcherType.Leaf && (_matcher as ITransactionRuleMatcherLeaf).FieldName == RuleMatcherFieldName.IsCredit);
+                        .SingleOrDefault(_matcher => _matcher.Type == RuleMatcherType.Leaf && (_matcher as ITransactionRuleMatcherLeaf).FieldName == RuleMatcherFieldName.IsCredit);
+
+                    if (subMatcherDirection == null)
+                    {
+                        return matcher;
+                    }
 
                     // Only direct children are inspected. A direction leaf nested deeper stays
                     // inside the Or group.
