@@ -79,5 +79,13 @@ namespace Quanotra.Banking.Model.Implementation.Tests
                 new[] { new Message { Information = "Account closed", Code = "AC04" } }));
             Assert.Equal("AC04", report.Messages.Single().Code);
         }
+
+        [Fact]
+        public void ABankPlatformTakingOnlyPain001IsNotReadAsTakingDta()
+        {
+            var bank = RoundTrip<IBankFactory, IBank>(InterfaceProvider.Provide<IBankFactory>().Create(Guid.NewGuid(), 1, 1, null, new ContractType[0],
+                eBankingPlatform: new Implementation.Account.EBankingPlatform("https://ebanking.example", UploadableFiles.Pain001)));
+            Assert.False(bank.EBankingPlatform.UploadableFiles.HasFlag(UploadableFiles.Dta));
+        }
     }
 }

@@ -11,7 +11,7 @@ namespace Quanotra.Banking.Model.Account
         /// <summary>
         /// DTA files
         /// </summary>
-        Dta = 0x0,
+        Dta = 0x4,
 
         /// <summary>
         /// Pain.001 files
