@@ -19,6 +19,19 @@ namespace Quanotra.Brirelio.Engine.Tests
 		}
 
 		[Fact]
+		public void InsuranceReceiverReadFromVersion3DataIsFoundInASet()
+		{
+			var written = new Data.EndReceiverInsurance ("Caisse A", "LPP1", Data.EndReceiverInsuranceKind.BVGLPP);
+
+			var data = written.GetData (BrirelioVersion.V3).GetEnumerator ();
+			data.MoveNext ();
+
+			var read = Data.EndReceiver.Deserialize (BrirelioVersion.V3, data);
+
+			Assert.Contains (read, new HashSet<Data.EndReceiver> { read });
+		}
+
+		[Fact]
 		public void DateTimeReadsBackAsWritten()
 		{
 			var written = new DateTime (2024, 3, 1, 10, 30, 0, DateTimeKind.Utc);

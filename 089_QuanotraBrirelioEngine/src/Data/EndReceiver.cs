@@ -251,10 +251,14 @@ namespace Quanotra.Brirelio.Engine.Data
             : base(version, data)
         {
             // Institution ids are stored only from V4 on; older data has no id tuple, so the
-            // field stays null.
+            // id is empty, as for a receiver built without one.
             if (version >= BrirelioVersion.V4)
             {
                 this.institutionId = TupleSerialization.ParseString(data, Strings.EndReceiverId);
+            }
+            else
+            {
+                this.institutionId = string.Empty;
             }
         }
 
@@ -302,8 +306,6 @@ namespace Quanotra.Brirelio.Engine.Data
 
         public override int GetHashCode()
         {
-            // This throws if the id is null, which can happen after deserializing data older than
-            // V4.
             return base.GetHashCode() ^ this.InstitutionId.GetHashCode();
         }
 
