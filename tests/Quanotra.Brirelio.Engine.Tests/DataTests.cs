@@ -32,6 +32,14 @@ namespace Quanotra.Brirelio.Engine.Tests
 		}
 
 		[Fact]
+		public void TaxReceiverReadsBackFromItsData()
+		{
+			var written = new Data.EndReceiverTax (Canton.VD);
+
+			Assert.Equal (written, Data.EndReceiver.Deserialize (BrirelioVersion.V4, written.GetData (BrirelioVersion.V4)));
+		}
+
+		[Fact]
 		public void DateTimeReadsBackAsWritten()
 		{
 			var written = new DateTime (2024, 3, 1, 10, 30, 0, DateTimeKind.Utc);

@@ -25,7 +25,10 @@ namespace Quanotra.Brirelio.Engine.Data
         /// </summary>
         public static EndReceiver Deserialize(BrirelioVersion version, IEnumerable<Tuple<string, string>> data)
         {
-            return Deserialize(version, data.GetEnumerator());
+            var enumerator = data.GetEnumerator();
+            // Positions the enumerator on the first pair, as every Parse* call expects.
+            enumerator.MoveNext();
+            return Deserialize(version, enumerator);
         }
 
         /// <summary>
