@@ -112,12 +112,10 @@ namespace Quanotra.Brirelio.Model
 		/// <param name="webService">The web service.</param>
 		/// <param name="updateContext">If set to <c>true</c> the request context is updated with
 		/// the data received from the web service in this exchange</param>
-		/// <returns>The <c>SynchronizeContractResponse</c></returns>
-		public SynchronizeContractResponse GetResponse(IBrirelioWebService webService, bool updateContext = true)
+		/// <returns>The <c>SynchronizeContractSyncResponse</c></returns>
+		public SynchronizeContractSyncResponse GetResponse(IBrirelioWebService webService, bool updateContext = true)
 		{
-			// The result is wrapped as the asynchronous response type even though a separate sync
-			// response class exists.
-			return new SynchronizeContractResponse (this.GetResponseDocument (webService, updateContext));
+			return new SynchronizeContractSyncResponse (this.GetResponseDocument (webService, updateContext));
 		}
 
 		///<inheritdoc/>

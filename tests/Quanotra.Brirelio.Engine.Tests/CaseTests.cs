@@ -80,6 +80,19 @@ namespace Quanotra.Brirelio.Engine.Tests
 		}
 
 		[Fact]
+		public void SynchronousContractRequestReadsTheSynchronousReply()
+		{
+			Assert.NotNull (TestDistributor.Instance);
+			var text = File.ReadAllText (Path.Combine (AppDomain.CurrentDomain.BaseDirectory, "Data", "DeclareSalaryV4.xml"));
+			var request = SynchronizeContractSync.Parse (text.Replace ("20130514", "20090803").Replace ("DeclareSalary", "SynchronizeContract"));
+			var engine = new BrirelioEngineFactory (BrirelioMode.Test, Language.French).CreateEngine (BrirelioVersion.V3);
+
+			var response = request.GetResponse (engine.BuildSecuredWebService ());
+
+			Assert.True (response.ValidateJobFinished ());
+		}
+
+		[Fact]
 		public void CaseManagerStartsOnAMissingFolder()
 		{
 			var missing = new DirectoryInfo (Path.Combine (this.folder.FullName, "missing"));

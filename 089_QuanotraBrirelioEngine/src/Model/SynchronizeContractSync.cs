@@ -61,11 +61,11 @@ namespace Quanotra.Brirelio.Engine.Model
 			return this.Split<SynchronizeContractSync> ();
 		}
 		
-		public SynchronizeContractResponse GetResponse(BrirelioWebService webService, bool updateContext = true)
+		public SynchronizeContractSyncResponse GetResponse(BrirelioWebService webService, bool updateContext = true)
 		{
 			// By default the request context is refreshed from the service configuration before
 			// sending.
-			return new SynchronizeContractResponse (this.GetResponseDocument (webService, updateContext));
+			return new SynchronizeContractSyncResponse (this.GetResponseDocument (webService, updateContext));
 		}
 		
 		protected override IEnumerable<SdstTag> AllowedSdstRootTags
