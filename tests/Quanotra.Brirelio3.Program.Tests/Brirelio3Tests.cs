@@ -109,6 +109,20 @@ namespace Quanotra.Brirelio3.Tests
 		}
 
 		[Fact]
+		public void UploadDetailsShowAReceiverStillProcessing()
+		{
+			var receiver = new Quanotra.Brirelio3.Engine.Data.EndReceiverSwissFederalStatisticalOffice();
+			var request = new Quanotra.Brirelio3.Engine.Data.UploadRequest("Q-1", DateTime.Now, null, true, false, null, receiver);
+			var notifications = new Quanotra.Brirelio3.Engine.Data.Notifications(new Quanotra.Brirelio3.Engine.Data.Notification[0], new Quanotra.Brirelio3.Engine.Data.Notification[0]);
+			var response = new Quanotra.Brirelio3.Engine.Data.UploadResponse("R-1", DateTime.Now, null, "D-1", null, notifications, new[] { new Quanotra.Brirelio3.Engine.Data.PlausibilityResultProcessing(receiver) });
+
+			using (var control = new Quanotra.Brirelio3.Gui.UserControls.UploadDataUserControl(request, response))
+			{
+				Assert.Contains(Descendants(control), c => c.Text == "Traitement en cours");
+			}
+		}
+
+		[Fact]
 		public void PingCheckGetsTheDistributorTime()
 		{
 			using (var distributor = new SalaryDistributor.Distributor(8471))
@@ -178,6 +192,11 @@ namespace Quanotra.Brirelio3.Tests
 		private SalaryDeclarationRequest LoadRequest()
 		{
 			return new SalaryDeclarationRequest(XDocument.Load(DataFile("declaration.xml"))).Split().Single();
+		}
+
+		private static System.Collections.Generic.IEnumerable<System.Windows.Forms.Control> Descendants(System.Windows.Forms.Control control)
+		{
+			return control.Controls.Cast<System.Windows.Forms.Control>().SelectMany(c => new[] { c }.Concat(Descendants(c)));
 		}
 
 		private static string DataFile(string name)

@@ -1,8 +1,7 @@
 namespace Quanotra.Brirelio3.Engine.Data
 {
 	/// <summary>
-	/// Processing result, but Type reports Ignored, so callers that switch on Type cannot tell the
-	/// two apart.
+	/// End receiver whose plausibility check is still in progress.
 	/// </summary>
 	public class PlausibilityResultProcessing : PlausibilityResult
 	{
@@ -15,7 +14,7 @@ namespace Quanotra.Brirelio3.Engine.Data
 		{
 			get
 			{
-				return PlausibilityResultType.Ignored;
+				return PlausibilityResultType.Processing;
 			}
 		}
 	}
