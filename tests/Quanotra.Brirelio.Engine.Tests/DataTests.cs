@@ -23,10 +23,7 @@ namespace Quanotra.Brirelio.Engine.Tests
 		{
 			var written = new Data.EndReceiverInsurance ("Caisse A", "LPP1", Data.EndReceiverInsuranceKind.BVGLPP);
 
-			var data = written.GetData (BrirelioVersion.V3).GetEnumerator ();
-			data.MoveNext ();
-
-			var read = Data.EndReceiver.Deserialize (BrirelioVersion.V3, data);
+			var read = Data.EndReceiver.Deserialize (BrirelioVersion.V3, written.GetData (BrirelioVersion.V3));
 
 			Assert.Contains (read, new HashSet<Data.EndReceiver> { read });
 		}
