@@ -11,7 +11,7 @@ namespace Quanotra.Banking.Infrastructure.Implementation.Migration
 	internal abstract class SimpleMigrator : Migrator
 	{
 		public SimpleMigrator(InfrastructureContext context, int fromVersion, int toVersion)
-			: base(context, fromVersion)
+			: base(context, null, fromVersion)
 		{
 			this.ToVersion = toVersion;
 		}
