@@ -12,7 +12,7 @@ namespace Quanotra.Banking.Api.Implementation.Responses.Types
         IWarningResponse
     {
         public WarningResponse(Guid commandId, Api.Responses.Enumerations.WarningCode code, string message)
-            : base(commandId, ResponseType.Warning)
+            : base(commandId, ResponseType.Warning, null)
         {
             this.Code = code;
             this.Message = message;
