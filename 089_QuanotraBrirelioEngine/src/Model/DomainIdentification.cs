@@ -25,31 +25,31 @@ namespace Quanotra.Brirelio.Engine.Model
 
             switch (domainId)
             {
-                case DomainId.AhvAvs:
+                case DomainId id when id == DomainId.AhvAvs:
                     this.AhvAvsIdentification = customerIdentification as AhvAvsIdentification;
                     break;
-                case DomainId.UvgLaa:
+                case DomainId id when id == DomainId.UvgLaa:
                     this.UvgLaaIdentification = customerIdentification as UvgLaaIdentification;
                     break;
-                case DomainId.UvgzLaac:
+                case DomainId id when id == DomainId.UvgzLaac:
                     this.UvgzLaacIdentification = customerIdentification as UvgzLaacIdentification;
                     break;
-                case DomainId.KtgAmc:
+                case DomainId id when id == DomainId.KtgAmc:
                     this.KtgAmcIdentification = customerIdentification as KtgAmcIdentification;
                     break;
-                case DomainId.BvgLpp:
+                case DomainId id when id == DomainId.BvgLpp:
                     this.BvgLppIdentification = customerIdentification as IBvgLppIdentification;
                     break;
-                case DomainId.FakCaf:
+                case DomainId id when id == DomainId.FakCaf:
                     this.FakCafIdentification = customerIdentification as FakCafIdentification;
                     break;
-                case DomainId.TaxAtSource:
+                case DomainId id when id == DomainId.TaxAtSource:
                     this.TaxAtSourceIdentification = customerIdentification as TaxAtSourceIdentification;
                     break;
-                case DomainId.Tax:
+                case DomainId id when id == DomainId.Tax:
                     this.TaxIdentification = customerIdentification as TaxIdentification;
                     break;
-                case DomainId.Statistic:
+                case DomainId id when id == DomainId.Statistic:
                     this.StatisticIdentification = customerIdentification as StatisticIdentification;
                     break;
                 // Any DomainId without a case here throws, so a domain without a case cannot be
