@@ -72,7 +72,7 @@ namespace Quanotra.Mandate.Model.Structure
         /// </summary>
         public new ConfigurationInfo With(SharedInfo shared = null, IEnumerable<string> users = null, ConnectionInfo connection = null, BucketStatus? status = null, MandateType? type = null, DateTime lastSync = default)
         {
-            var n_shared = shared ?? this.Shared;
+            var n_shared = (shared ?? this.Shared)?.With(usersEmail: users);
             var n_connection = connection ?? this.Connection;
             var n_status = status ?? this.Status;
             var n_type = type ?? this.Type;
