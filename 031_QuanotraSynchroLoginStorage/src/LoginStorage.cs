@@ -84,9 +84,7 @@ namespace Quanotra.Synchro.Login.Storage
         /// <returns>Return the account.</returns>
         public async Task<string> GetAccount()
         {
-            // The existence check uses File directly, not the injected file system, so an
-            // in-memory file system never passes it.
-            if (File.Exists(tokenFile))
+            if (current.fileSystem.FileExists(tokenFile))
             {
                 try
                 {
@@ -153,7 +151,7 @@ namespace Quanotra.Synchro.Login.Storage
         /// <returns>Return the stored key.</returns>
         public async Task<string> GetKey()
         {
-            if (File.Exists(keyFile))
+            if (current.fileSystem.FileExists(keyFile))
             {
                 try
                 {

@@ -85,9 +85,7 @@ namespace Quanotra.Synchro.Login.Storage
         /// <returns>Return the account.</returns>
         public async Task<string> GetAccount()
         {
-            // The existence check goes through File, not the injected file system, so the file
-            // system must write to disk for this to pass.
-            if (File.Exists(tokenFile))
+            if (current.fileSystem.FileExists(tokenFile))
             {
                 try
                 {
@@ -148,7 +146,7 @@ namespace Quanotra.Synchro.Login.Storage
         /// <returns>Return the stored key.</returns>
         public async Task<string> GetKey()
         {
-            if (File.Exists(keyFile))
+            if (current.fileSystem.FileExists(keyFile))
             {
                 try
                 {

@@ -79,7 +79,7 @@ namespace Quanotra.Synchro.Login.Storage
         public async Task<string> GetAccount()
         {
             // Read-only use: the token is returned as stored, with no user-name lookup.
-            if (File.Exists(current.tokenFile))
+            if (current.fileSystem.FileExists(current.tokenFile))
             {
                 try
                 {
@@ -121,7 +121,7 @@ namespace Quanotra.Synchro.Login.Storage
         /// <returns>Return the stored key.</returns>
         public async Task<string> GetKey()
         {
-            if (File.Exists(keyFile))
+            if (current.fileSystem.FileExists(keyFile))
             {
                 try
                 {
