@@ -134,7 +134,7 @@ namespace Quanotra.XGen
 
 			while (true)
 			{
-				// Only two-digit hexadecimal references such as "&#41;" are decoded; any other
+				// Only two-digit decimal references such as "&#41;" are decoded; any other
 				// form is left as text.
 				int index = text.IndexOf ("&#", offset);
 
@@ -151,7 +151,7 @@ namespace Quanotra.XGen
 				
 				if (area.IndexOf (';') == 2)
 				{
-					code = int.Parse (area.Substring (0, 2), NumberStyles.HexNumber);
+					code = int.Parse (area.Substring (0, 2), NumberStyles.None, CultureInfo.InvariantCulture);
 					result = before + new string ((char) code, 1) + area.Substring (3);
 					text = result;
 				}

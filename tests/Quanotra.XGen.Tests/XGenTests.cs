@@ -214,6 +214,16 @@ namespace Quanotra.XGen.Tests
 		}
 
 		[Fact]
+		public void Script_DecimalCharacterReferenceInText_IsDecoded()
+		{
+			this.Script ("<a>(x&#41;</a>");
+			var parser = new ScriptParser (ScriptSource.Load (this.File ("test.xgen"), Encoding.UTF8), new DataProvider ());
+			parser.Run ();
+
+			Assert.Equal ("(x)", parser.XmlProducer.Document.Root.Value);
+		}
+
+		[Fact]
 		public void LoadReports_LatestReportFirst()
 		{
 			TransmissionReport.CreateOfflineReport ("urn:uuid:older").Save (this.File ("b.info"));
