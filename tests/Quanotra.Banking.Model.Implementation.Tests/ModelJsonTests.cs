@@ -5,6 +5,8 @@ using Quanotra.Banking.Base;
 using Quanotra.Banking.Base.Json;
 using Quanotra.Banking.Model.Account;
 using Quanotra.Banking.Model.Account.Factories;
+using Quanotra.Banking.Model.Clx;
+using Quanotra.Banking.Model.Clx.Factories;
 using Quanotra.Banking.Model.Ebics;
 using Quanotra.Banking.Model.Ebics.Factories;
 using Quanotra.Banking.Model.Implementation;
@@ -86,6 +88,15 @@ namespace Quanotra.Banking.Model.Implementation.Tests
             var bank = RoundTrip<IBankFactory, IBank>(InterfaceProvider.Provide<IBankFactory>().Create(Guid.NewGuid(), 1, 1, null, new ContractType[0],
                 eBankingPlatform: new Implementation.Account.EBankingPlatform("https://ebanking.example", UploadableFiles.Pain001)));
             Assert.False(bank.EBankingPlatform.UploadableFiles.HasFlag(UploadableFiles.Dta));
+        }
+
+        [Fact]
+        public void AClxAccessEqualsItsCopyReadBackFromJson()
+        {
+            var factory = InterfaceProvider.Provide<IClxAccessFactory>();
+            var access = factory.Create(Guid.NewGuid(), "client", "C-1", new Dictionary<string, DateTime>(),
+                new Dictionary<string, IEnumerable<IClxReportId>> { ["camt"] = new[] { InterfaceProvider.Provide<IClxReportIdFactory>().Create("R-1", "https://clx/delete/R-1") } });
+            Assert.True(factory.AreEqual(access, RoundTrip<IClxAccessFactory, IClxAccess>(access)));
         }
     }
 }

@@ -59,9 +59,8 @@ namespace Quanotra.Banking.Model.Implementation.Clx.Factories
             }
             foreach (var key in access1.ReportIds.Keys)
             {
-                // Report ids are compared by reference equality and in order, since ClxReportId
-                // does not override Equals.
-                if (!access2.ReportIds.ContainsKey(key) || !access1.ReportIds[key].Ensure().SequenceEqual(access2.ReportIds[key].Ensure()))
+                // Report ids are compared by their values (ReportId, DeleteLink) and in order.
+                if (!access2.ReportIds.ContainsKey(key) || !access1.ReportIds[key].Ensure().Select(id => (id.ReportId, id.DeleteLink)).SequenceEqual(access2.ReportIds[key].Ensure().Select(id => (id.ReportId, id.DeleteLink))))
                 {
                     return false;
                 }
