@@ -150,6 +150,14 @@ namespace Quanotra.Banking.Base.Implementation.Tests
         }
 
         [Fact]
+        public void AsParallelDeliversAllItemsToEachSubscription()
+        {
+            var items = Observable.Range(0, 20).AsParallel(2).Synchronize();
+            for (var i = 0; i < 2; i++)
+                Assert.Equal(Enumerable.Range(0, 20), items.ToList().Timeout(TimeSpan.FromSeconds(10)).Wait().OrderBy(x => x));
+        }
+
+        [Fact]
         public void BankingErrorCodeComesFromTheDeepestLayer()
         {
             var inner = new BankingException("store", "Storage", "Database", "Locked");

@@ -258,28 +258,27 @@ namespace Quanotra.Banking.Base.Extensions
 		{
 			// Items run on whichever of the count workers is free. OnNext calls can therefore
 			// overlap and arrive out of source order.
-			var task = new BlockingCollection<Action>();
-			var tasks = new System.Threading.Tasks.Task[count];
-
-			// initialize the threads
-			for (int i = 0; i < count; i++)
-			{
-				// The workers start when AsParallel is called, not on subscribe, and the whole
-				// operation uses one shared collection. Once CompleteAdding runs, the collection
-				// accepts no further additions, so a later item or a second subscription cannot be
-				// queued.
-				tasks[i] = System.Threading.Tasks.Task.Factory.StartNew(
-					() =>
-					{
-						foreach (var taskItem in task.GetConsumingEnumerable())
-						{
-							taskItem();
-						}
-					});
-			}
-
 			return Observable.Create<T>(o =>
 			{
+				var task = new BlockingCollection<Action>();
+				var tasks = new System.Threading.Tasks.Task[count];
+
+				// initialize the threads
+				for (int i = 0; i < count; i++)
+				{
+					// The workers start on subscribe, and each subscription uses its own
+					// collection. Once CompleteAdding runs, that collection accepts no further
+					// additions, so a later item of that subscription cannot be queued.
+					tasks[i] = System.Threading.Tasks.Task.Factory.StartNew(
+						() =>
+						{
+							foreach (var taskItem in task.GetConsumingEnumerable())
+							{
+								taskItem();
+							}
+						});
+				}
+
 				// add the work to the blocking collection
 				var subscription = source.Subscribe(x => task.Add(() => o.OnNext(x)), ex => { task.CompleteAdding(); o.OnError(ex); }, () =>
 				{
