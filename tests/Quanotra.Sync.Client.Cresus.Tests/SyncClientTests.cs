@@ -85,6 +85,21 @@ namespace Quanotra.Sync.Client.Cresus.Tests
             return Path.Combine(dir, name + ".cre");
         }
 
+        /// <summary>
+        /// A second machine registers the mandate from the first one's ticket and attaches a bank
+        /// file in its own folder, second + "data".
+        /// </summary>
+        void JoinSecondMachine(string first, string second, string id)
+        {
+            var ticket = Path.Combine(this.work, second + ".crsync");
+            Assert.Equal(0, Run(first, "save", id, ticket).Code);
+            Machine(second);
+            Run(second, "register", ticket);
+            var bank = Path.Combine(Directory.CreateDirectory(Path.Combine(this.work, second + "data")).FullName, "Bank.crb");
+            File.WriteAllText(bank, "{\"DocumentId\":\"" + Guid.NewGuid() + "\"}");
+            Assert.Equal(0, Run(second, "attach", id, bank).Code);
+        }
+
         [Fact]
         public void Login_GetUser_Logout()
         {
@@ -140,13 +155,7 @@ namespace Quanotra.Sync.Client.Cresus.Tests
             var cre = Ledger("t1data", "Compta2024", 2024, "USD");
             File.Delete(Path.ChangeExtension(cre, ".tcc"));
             var id = Run("t1", "create", "Temp", cre).Out;
-            var ticket = Path.Combine(this.work, "temp.crsync");
-            Assert.Equal(0, Run("t1", "save", id, ticket).Code);
-            Machine("t2");
-            Run("t2", "register", ticket);
-            var bank = Path.Combine(Directory.CreateDirectory(Path.Combine(this.work, "t2data")).FullName, "Bank.crb");
-            File.WriteAllText(bank, "{\"DocumentId\":\"" + Guid.NewGuid() + "\"}");
-            Assert.Equal(0, Run("t2", "attach", id, bank).Code);
+            JoinSecondMachine("t1", "t2", id);
             Assert.Equal(0, Run("t2", "sync", id).Code);
             Assert.Single(Directory.GetFiles(Path.Combine(this.work, "t2data"), "Compta2024.crp", SearchOption.AllDirectories));
             Assert.Empty(Directory.GetFiles(Path.Combine(this.work, "t2", "tmp")));
@@ -178,13 +187,7 @@ namespace Quanotra.Sync.Client.Cresus.Tests
             Assert.Equal(0, Run("y1", "sync", id).Code);
 
             // A second machine reads what that one sync put into the bucket.
-            var ticket = Path.Combine(this.work, "years.crsync");
-            Assert.Equal(0, Run("y1", "save", id, ticket).Code);
-            Machine("y2");
-            Run("y2", "register", ticket);
-            var bank = Path.Combine(Directory.CreateDirectory(Path.Combine(this.work, "y2data")).FullName, "Bank.crb");
-            File.WriteAllText(bank, "{\"DocumentId\":\"" + Guid.NewGuid() + "\"}");
-            Assert.Equal(0, Run("y2", "attach", id, bank).Code);
+            JoinSecondMachine("y1", "y2", id);
             Assert.Equal(0, Run("y2", "sync", id).Code);
             var received = Directory.GetFiles(Path.Combine(this.work, "y2data", ".crsync"), "Compta2024.tcc", SearchOption.AllDirectories);
             Assert.Contains("JPY\t", File.ReadAllText(received.Single()));
